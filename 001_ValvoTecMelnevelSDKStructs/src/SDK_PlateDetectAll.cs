@@ -1,0 +1,13 @@
+using System.Runtime.InteropServices;
+
+namespace ValvoTec.MelnevelSDK.Structs
+{
+	/// <summary>
+	/// Exactly 64 per-channel entries.
+	/// </summary>
+	public struct SDK_PlateDetectAll
+	{
+		[MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
+		public SDK_PlateDetect[] vPlateDetect;
+	}
+}

@@ -1,0 +1,17 @@
+using ValvoTec.Core.Logging;
+using ValvoTec.View.Events;
+using ValvoTec.ViewModel.DeviceSettings;
+using System.Windows;
+using System.Windows.Controls;
+using ValvoTec.View.Styles;
+
+namespace ValvoTec.View.DeviceSettings
+{
+    public partial class RemoteDeviceModalView : BaseWindow
+    {
+        public RemoteDeviceModalView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Xml.Serialization;
+
+namespace ValvoTec.Model.DeviceSettings.Enums
+{
+    /// <summary>
+    /// Resting state of an alarm output contact.
+    /// </summary>
+    public enum AlarmOutputType
+    {
+        NormalOpen = 0,
+        NormalClosed = 1
+    }
+}

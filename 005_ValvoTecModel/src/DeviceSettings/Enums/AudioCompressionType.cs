@@ -1,0 +1,25 @@
+namespace ValvoTec.Model.DeviceSettings.Enums
+{
+    /// <summary>
+    /// Members up to G722_1 count up from 0; ADPCM jumps to 21 and MP3 follows as 22.
+    /// </summary>
+    public enum AudioCompressionType
+    {
+        DEFAULT,
+        PCM,
+        G711a,
+        AMR,
+        G711u,
+        G726,
+        G723_53,
+        G723_63,
+        AAC,
+        OGG,
+        G729,
+        MPEG2,
+        MPEG2_Layer2,
+        G722_1,
+        ADPCM = 21,
+        MP3
+    }
+}

@@ -1,0 +1,12 @@
+namespace ValvoTec.Model.DeviceSettings.Enums
+{
+    /// <summary>
+    /// Which encoder stream a setting applies to.
+    /// </summary>
+    public enum EncoderStreamType
+    {
+        Normal,
+        Detect,
+        Alarm
+    }
+}

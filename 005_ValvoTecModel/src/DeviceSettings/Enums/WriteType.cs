@@ -1,0 +1,11 @@
+namespace ValvoTec.Model.DeviceSettings.Enums
+{
+    /// <summary>
+    /// Behaviour when the disk is full.
+    /// </summary>
+    public enum WriteType
+    {
+        StopRecording = 0,
+        Overwrite = 1,
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace ValvoTec.Model.Devices
+{
+    public class ExtraIp : NotifyPropertyChanged, IPersistenceModel
+    {
+        #region Fields
+        private long _id;
+
+        private string _ip;
+
+        private Device _device;
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Identity column: the database assigns the value on insert, and the setter then raises
+        /// the change notice.
+        /// </summary>
+        [Key]
+        [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
+        public long Id
+        {
+            get { return _id; }
+            set
+            {
+                _id = value;
+                OnPropertyChanged("Id");
+            }
+        }
+
+
+
+
+        /// <summary>
+        /// Column 2 of the unique index UniqueDeviceChannel, which Entity Framework builds from
+        /// every Index attribute with that name. No change notice is raised here.
+        /// </summary>
+        [Index("UniqueDeviceChannel", 2, IsUnique = true)]
+        public long DeviceId { get; set; }
+        public string Ip
+        {
+            get { return _ip; }
+            set
+            {
+                _ip = value;
+                OnPropertyChanged("Ip");
+            }
+        }
+
+        public Device Device
+        {
+            get { return _device; }
+            set
+            {
+                _device = value;
+                OnPropertyChanged("Device");
+            }
+        }
+
+
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,33 @@
+namespace ValvoTec.Model.Devices
+{
+    /// <summary>
+    /// Fisheye display layouts. Names give the main view followed by how many secondary views
+    /// surround it.
+    /// </summary>
+    public enum FisheyeVisualization
+    {
+        Circle = 0,
+
+        MainWithPanoramic = 1,
+
+        DoublePanoramic = 2,
+
+        CircleWithThreeSecondaries = 3,
+
+        Panoramic = 4,
+
+        LeftMainWithFourSecondaries = 5,
+
+        MainWithEightSecondaries = 6,
+
+        LeftCircleWithFourSecondaries = 7,
+
+        PanoramicWithSixSecondaries = 8,
+
+        CircleWithEightSecondaries = 9,
+
+        LeftCircleWithTwoSecondaries = 10,
+
+        MainwithThreeSecondaries = 11
+    }
+}

@@ -1,0 +1,15 @@
+namespace ValvoTec.Model.Devices
+{
+    /// <summary>
+    /// Kind of recorded video; MP4 is 0.
+    /// </summary>
+    public enum VideoType
+    {
+        MP4 = 0,
+        Regular = 1,
+        Alarm = 2,
+        MotionDetection = 3,
+        IVS = 4,
+        POS = 5
+    }
+}

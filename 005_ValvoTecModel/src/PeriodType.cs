@@ -1,0 +1,18 @@
+using System;
+
+namespace ValvoTec.Model
+{
+    /// <summary>
+    /// Flag values combine with | ; 8 is unused, so MotionDetectionAndAlarm (16) is its own bit,
+    /// not 2 | 4.
+    /// </summary>
+    [Flags]
+    public enum PeriodType
+    {
+        Normal = 1,
+        MotionDetection = 2,
+        Alarm = 4,
+        MotionDetectionAndAlarm = 16,
+        Intelligent = 32
+    }
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// Kinds of picture attached to detection results.
+/// </summary>
+public enum PictureType
+{
+    Global = 0,
+    DetectedObject = 1,
+    Candidate = 2,
+    DB = 3,
+    Face = 4,
+    Human = 5,
+}

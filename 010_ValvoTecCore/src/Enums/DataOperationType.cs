@@ -1,0 +1,24 @@
+namespace ValvoTec.Core.Enums
+{
+    /// <summary>
+    /// Values are implicit from zero. Add new members at the end so values that have already been
+    /// stored keep their meaning.
+    /// </summary>
+    public enum DataOperationType
+    {
+        Create,
+        Update,
+        Delete,
+        Import,
+        Connected,
+        Disconnected,
+        LostConnection,
+        Reconnected,
+        ParameterError,
+        GDPRIncompatibility,
+        AuthError,
+        Offline,
+        UnsupportedConnection,
+        SerialNumberMismatch
+    }
+}

@@ -1,0 +1,12 @@
+namespace ValvoTec.Core.Enums
+{
+    /// <summary>
+    /// Values are numbered from zero in declaration order.
+    /// </summary>
+    public enum GridDrawingMode
+    {
+        New,
+        Apply,
+        Cancel
+    }
+}

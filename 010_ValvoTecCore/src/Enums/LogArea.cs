@@ -1,0 +1,12 @@
+namespace ValvoTec.Core.Enums
+{
+    /// <summary>
+    /// Each area has its own log level, set through ILogLevelManager.
+    /// </summary>
+    public enum LogArea 
+    {
+        Visualization,
+        Connection,
+        VideoDiagnosis,
+    }
+}

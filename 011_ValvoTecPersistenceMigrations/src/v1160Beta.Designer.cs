@@ -1,0 +1,30 @@
+namespace ValvoTec.Persistence.Migrations {
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class v1160Beta : IMigrationMetadata {
+        
+        private readonly ResourceManager Resources = new ResourceManager(typeof(v1160Beta));
+        
+        string IMigrationMetadata.Id {
+            get {
+                return "201901300012140_v1160Beta";
+            }
+        }
+        
+        string IMigrationMetadata.Source {
+            get {
+                return null;
+            }
+        }
+        
+        string IMigrationMetadata.Target {
+            get {
+                return this.Resources.GetString("Target");
+            }
+        }
+    }
+}

@@ -1,0 +1,27 @@
+namespace ValvoTec.Persistence.Migrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.2.0-61023")]
+    public sealed partial class v1203 : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(v1203));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "202203281839230_v1203"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

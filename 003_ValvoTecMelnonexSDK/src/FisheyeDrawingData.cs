@@ -7,7 +7,7 @@ namespace ValvoTec.MelnonexSDK
     /// <summary>
     /// Drawing state for a fisheye view on one playback port, with warp points keyed by an int.
     /// </summary>
-    internal class FisheyeDrawingData
+    public class FisheyeDrawingData
     {
         public int PortHandle { get; set; }
         public FisheyeDrawingProperties DrawingProperties { get; set; }

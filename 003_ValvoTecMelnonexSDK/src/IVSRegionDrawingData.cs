@@ -4,7 +4,7 @@ namespace ValvoTec.MelnonexSDK
     /// Analytics regions drawn on one playback port; the list starts empty and is never null after
     /// construction.
     /// </summary>
-    internal class IVSRegionDrawingData
+    public class IVSRegionDrawingData
     {
         public int PortHandle { get; set; }
         public System.Collections.Generic.List<IVSRegionProperties> Regions { get; set; }
@@ -18,7 +18,7 @@ namespace ValvoTec.MelnonexSDK
     /// <summary>
     /// One analytics region; Points starts empty and Direction defaults to Right.
     /// </summary>
-    internal class IVSRegionProperties
+    public class IVSRegionProperties
     {
         public ValvoTec.Model.Alarms.AlarmType Type { get; set; }
         public bool Enabled { get; set; }

@@ -5,8 +5,6 @@ using ValvoTec.Core.Enums;
 using ValvoTec.Core.Events;
 using ValvoTec.Core.Utils;
 using ValvoTec.Model.Devices;
-using ValvoTec.Model.DriverFile;
-using ValvoTec.Model.DriverFile.Interfaces;
 using ValvoTec.Model.FaceRecognition;
 using ValvoTec.Model.IVS.FaceDetection;
 using System;

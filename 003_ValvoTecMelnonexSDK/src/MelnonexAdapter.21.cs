@@ -15,7 +15,6 @@ using ValvoTec.Core.Enums;
 using ValvoTec.Core.Exceptions;
 using ValvoTec.Core.Logging;
 using ValvoTec.Core.Utils;
-using ValvoTec.MelnonexSDK.Lib;
 using ValvoTec.MelnonexSDK.Structs;
 using ValvoTec.MelnonexSDK.Utils;
 using ValvoTec.MelnonexSDK.Wrapper;

@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using ValvoTec.Core;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.Exceptions;
-using ValvoTec.Core.Types;
 using ValvoTec.Core.Utils;
 using ValvoTec.MelnonexSDK.Structs;
 using ValvoTec.MelnonexSDK.Wrapper;
@@ -19,10 +18,8 @@ using ValvoTec.Model.Devices;
 using Utils = ValvoTec.Core.Utils;
 using Structs = ValvoTec.MelnonexSDK.Structs;
 using static ValvoTec.MelnonexSDK.Structs.IVSInfo;
-using ValvoTec.MelnonexSDK.Extensions;
 using NLog;
 using System.Net.NetworkInformation;
-using Win32;
 
 namespace ValvoTec.MelnonexSDK
 {

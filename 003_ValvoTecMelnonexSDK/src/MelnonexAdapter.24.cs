@@ -13,7 +13,6 @@ using System.Drawing;
 using System.Linq;
 using System.Runtime.InteropServices;
 using ValvoTec.Core.Utils;
-using ValvoTec.Core.Extensions;
 
 
 namespace ValvoTec.MelnonexSDK

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using NLog;
 using NetSDKCS;
 using ValvoTec.Model.Devices;
-using ValvoTec.Model.Events;
 using ValvoTec.Model;
 using ValvoTec.Core;
 using ValvoTec.MelnonexSDK.Structs;

@@ -10,7 +10,6 @@ using ValvoTec.Model.DeviceSettings;
 using ValvoTec.Model.DeviceSettings.Enums;
 using ValvoTec.Model.Devices;
 using ValvoTec.Model.Enums;
-using ValvoTec.Model.Mvp.Devices;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -9,17 +9,9 @@ using ValvoTec.Core;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.Helpers;
 using ValvoTec.Core.Utils;
-using ValvoTec.Misc.Enums;
-using ValvoTec.Misc.Extensions;
 using ValvoTec.Model.DeviceSettings;
-using ValvoTec.Model.DeviceSettings.Device;
-using ValvoTec.Model.DeviceSettings.Encoder;
 using ValvoTec.Model.DeviceSettings.Enums;
-using ValvoTec.Model.DeviceSettings.Nas;
-using ValvoTec.Model.DeviceSettings.System.Maintenance;
 using ValvoTec.Model.Devices;
-using ValvoTec.Model.Records;
-using ValvoTec.Model.ViewModels;
 using MoreLinq;
 
 namespace ValvoTec.MelnonexSDK

@@ -9,7 +9,6 @@ using ValvoTec.Model;
 using ValvoTec.Model.Devices;
 using ValvoTec.Model.DeviceSettings;
 using ValvoTec.Model.DeviceSettings.Enums;
-using ValvoTec.Model.Evaluations;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using Newtonsoft.Json.Linq;
 using NLog;
 using NLog.LayoutRenderers;
 using ValvoTec.Core;
-using ValvoTec.Core.Managers;
 using ValvoTec.Core.Utils;
 using ValvoTec.Model;
 using ValvoTec.Model.DeviceSettings;

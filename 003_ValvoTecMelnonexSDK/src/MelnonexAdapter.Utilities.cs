@@ -1,14 +1,10 @@
 using Newtonsoft.Json.Linq;
 using MoreLinq;
 using ValvoTec.Core;
-using ValvoTec.MelnonexSDK.Enums;
-using ValvoTec.MelnonexSDK.Resources;
 using ValvoTec.Model;
-using ValvoTec.Model.Calls;
 using ValvoTec.Model.DeviceSettings;
 using ValvoTec.Model.DeviceSettings.Enums;
 using ValvoTec.Model.Devices;
-using ValvoTec.Model.NetSdk;
 using System;
 using System.Collections;
 using System.Collections.Generic;

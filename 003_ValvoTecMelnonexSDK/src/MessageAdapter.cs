@@ -16,7 +16,6 @@ using ValvoTec.Core;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.Events;
 using ValvoTec.Core.Utils;
-using ValvoTec.MelnonexSDK.Enums;
 using ValvoTec.MelnonexSDK.Structs;
 using ValvoTec.Model;
 using ValvoTec.Model.Alarms;

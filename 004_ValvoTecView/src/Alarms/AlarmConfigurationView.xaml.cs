@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ValvoTec.Core;
 using ValvoTec.Core.ViewModel;
-using ValvoTec.Core.Model;
 using ValvoTec.View.Localization;
 
 namespace ValvoTec.View.Alarms

@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ValvoTec.View.Helpers;
-using ValvoTec.View.MainWindow;
-using ValvoTec.View.Overview.LogsView;
 using ValvoTec.View.Styles;
 
 namespace ValvoTec.View.Alarms

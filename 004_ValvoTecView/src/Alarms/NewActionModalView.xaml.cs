@@ -1,11 +1,9 @@
 using System.Windows;
 using System.Windows.Input;
 using ValvoTec.Core;
-using ValvoTec.Model.interfaces;
 using ValvoTec.View.Controls;
 using ValvoTec.View.Helpers;
 using ValvoTec.View.Styles;
-using ValvoTec.Core.Messages;
 
 namespace ValvoTec.View.Alarms
 {

@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using ValvoTec.Core.Messages;
-using ValvoTec.Model.interfaces;
 using ValvoTec.View.Styles;
 
 namespace ValvoTec.View.Alarms

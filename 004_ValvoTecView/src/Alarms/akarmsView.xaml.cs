@@ -1,7 +1,5 @@
 using NLog;
 using ValvoTec.Core;
-using ValvoTec.View.Converters;
-using ValvoTec.View.Logging;
 using System;
 using System.Globalization;
 using System.Windows;

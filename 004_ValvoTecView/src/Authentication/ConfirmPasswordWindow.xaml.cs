@@ -1,4 +1,3 @@
-using ValvoTec.Core.DataAccess;
 using ValvoTec.ViewModel;
 using ValvoTec.View.Styles;
 using System.Windows;

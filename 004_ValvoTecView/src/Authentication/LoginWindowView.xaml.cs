@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using ValvoTec.Core.ViewModel;
-using ValvoTec.ViewModel.Authentication;
 
 namespace ValvoTec.View.Authentication
 {

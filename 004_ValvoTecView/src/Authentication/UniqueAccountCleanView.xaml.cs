@@ -1,4 +1,3 @@
-using ValvoTec.ViewModel.Authentication;
 using System;
 using System.Diagnostics;
 using System.Windows;

@@ -1,4 +1,3 @@
-using ValvoTec.ViewModel.Controls;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using ValvoTec.View.Controls.Diary;
 using ValvoTec.View.Styles;
 using ValvoTec.ViewModel.DeviceSettings;
 

@@ -2,8 +2,6 @@ using ValvoTec.Core.Helpers;
 using ValvoTec.Core.Wrappers;
 using ValvoTec.Model;
 using ValvoTec.Model.Devices;
-using ValvoTec.View.Controls.Diary;
-using ValvoTec.View.Events;
 using ValvoTec.ViewModel.DeviceSettings;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using ValvoTec.Core.Logging;
-using ValvoTec.View.Events;
 using ValvoTec.ViewModel.DeviceSettings;
 using System.Windows;
 using System.Windows.Controls;

@@ -4,7 +4,6 @@ using Quartz;
 using ValvoTec.Core;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.ViewModel;
-using ValvoTec.Model.Configurations;
 using ValvoTec.Model.Devices.Dto;
 using ValvoTec.Service;
 using ValvoTec.View.Localization;

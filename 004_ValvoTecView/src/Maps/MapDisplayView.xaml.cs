@@ -1,4 +1,3 @@
-using ValvoTec.Core.Delegates;
 using ValvoTec.Core.Wrappers;
 using ValvoTec.Model;
 using System;

@@ -1,5 +1,4 @@
 using ValvoTec.Core;
-using ValvoTec.Core.Permissions;
 using System.Windows.Controls;
 
 namespace ValvoTec.View.Users

@@ -1,10 +1,7 @@
 using ValvoTec.Core;
-using ValvoTec.Core.ViewModel.Controls;
 using ValvoTec.Core.ViewModel.Visualization;
 using ValvoTec.Model.Devices;
-using ValvoTec.Model.Navigation;
 using ValvoTec.View.Styles;
-using ValvoTec.ViewModel.Controls;
 using ValvoTec.ViewModel.Visualization;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
 using ValvoTec.Core;
-using ValvoTec.Core.Permissions;
-using ValvoTec.View.Analytics;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using ValvoTec.Model.DeviceSettings;
-using ValvoTec.Model.Exceptions;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;

@@ -1,6 +1,5 @@
 using ValvoTec.Model.Alarms;
 using ValvoTec.Model;
-using ValvoTec.Model.Live;
 using System;
 
 namespace ValvoTec.Core.Events

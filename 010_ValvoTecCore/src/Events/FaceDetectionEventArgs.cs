@@ -1,7 +1,6 @@
 using ValvoTec.Model.Alarms;
 using ValvoTec.Model.Devices;
 using ValvoTec.Model;
-using ValvoTec.Model.Live;
 using System;
 using System.Drawing;
 

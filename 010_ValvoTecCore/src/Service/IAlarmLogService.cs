@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ValvoTec.Core.Helper;
 using ValvoTec.Core.Persistence;
 using ValvoTec.Model.Alarms;
 using Action = ValvoTec.Model.Alarms.BaseAction;

@@ -4,7 +4,6 @@ using System.Windows;
 using Newtonsoft.Json;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.Events;
-using ValvoTec.Core.Logger;
 using ValvoTec.Core.Persistence;
 using ValvoTec.Model;
 using ValvoTec.Model.Devices;

@@ -3,16 +3,12 @@
 using System;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.Events;
-using ValvoTec.Core.Helper;
-using ValvoTec.Core.Logger;
-using ValvoTec.Core.Model;
 using ValvoTec.Core.Persistence;
 using ValvoTec.Model;
 using ValvoTec.Model.Alarms;
 using ValvoTec.Model.Broadcast;
 using ValvoTec.Model.LiveEvents;
 using ValvoTec.Model.Devices;
-using ValvoTec.Model.Scenarios;
 using ValvoTec.Model.Layouts;
 
 #endregion

@@ -3,8 +3,6 @@ using System.Net.Http;
 using System.Windows;
 using Newtonsoft.Json;
 using ValvoTec.Core.Enums;
-using ValvoTec.Core.Helper;
-using ValvoTec.Core.Logger;
 using ValvoTec.Core.Persistence;
 using ValvoTec.Model;
 using ValvoTec.Model.Devices;

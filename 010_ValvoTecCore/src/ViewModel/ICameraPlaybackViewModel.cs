@@ -5,17 +5,12 @@ using ValvoTec.Model.Devices;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using ValvoTec.Core.Utils;
-using ValvoTec.Core.Common;
 using ValvoTec.Core.Enums;
 using System.Collections.ObjectModel;
 using System.Timers;
-using ValvoTec.Core.Languages;
-using ValvoTec.Core.Services.Events;
 using Microsoft.Win32;
 using System.Threading;
-using ValvoTec.Core.Devices;
 using Timer = System.Timers.Timer;
-using ValvoTec.Core.Services.Factories;
 
 namespace ValvoTec.Core.ViewModel
 {

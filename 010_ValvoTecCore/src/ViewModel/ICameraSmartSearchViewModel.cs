@@ -5,19 +5,14 @@ using ValvoTec.Model.Devices;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using ValvoTec.Core.Utils;
-using ValvoTec.Core.Common;
 using ValvoTec.Core.Enums;
 using System.Collections.ObjectModel;
 using System.Timers;
-using ValvoTec.Core.Languages;
-using ValvoTec.Core.Services.Events;
 using DrawingImage = System.Drawing.Image;
 using DrawingColor = System.Drawing.Color;
 using DrawingBrush = System.Drawing.Brush;
 using Newtonsoft.Json;
 using Timer = System.Timers.Timer;
-using ValvoTec.Core.Services.Factories;
-using ValvoTec.Model.NAudio;
 
 namespace ValvoTec.Core.ViewModel
 {

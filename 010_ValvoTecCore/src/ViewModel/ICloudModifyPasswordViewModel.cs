@@ -1,6 +1,5 @@
 using System.Windows.Input;
 using DrawingImage = System.Drawing.Image;
-using ValvoTec.Core.Languages;
 using ValvoTec.Model;
 using ValvoTec.Model.Devices;
 using ValvoTec.Model.Settings;

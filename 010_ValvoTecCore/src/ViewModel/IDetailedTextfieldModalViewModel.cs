@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using ValvoTec.Core.Languages;
 
 namespace ValvoTec.Core.ViewModel
 {

@@ -1,12 +1,7 @@
 using System.Windows;
 using System.Windows.Input;
-using ValvoTec.Core.Common;
-using ValvoTec.Core.Services.Discovery;
 using ValvoTec.Core.Utils;
 using ValvoTec.Core.Wrappers;
-using ValvoTec.Core.Languages;
-using ValvoTec.Core.Services.Callazo;
-using ValvoTec.Core.Settings;
 using ValvoTec.Model.Devices;
 using ValvoTec.Model.Settings;
 using System.Collections.Generic;

@@ -1,14 +1,9 @@
 using System.Timers;
 using System.Windows;
-using ValvoTec.Core.Services;
-using ValvoTec.Core.Services.Factories;
-using ValvoTec.Core.Languages;
 using ValvoTec.Core.Utils;
 using ValvoTec.Core.Wrappers;
 using ValvoTec.Model.Devices;
 using ValvoTec.Core.Enums;
-using ValvoTec.Model.Enuns;
-using ValvoTec.Model.Events;
 
 namespace ValvoTec.Core.ViewModel
 {

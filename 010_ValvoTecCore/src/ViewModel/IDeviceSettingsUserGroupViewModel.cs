@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using ValvoTec.Core.Languages;
 using ValvoTec.Core.Wrappers;
 using ValvoTec.Model.DeviceSettings;
 using DeviceServiceProxy = ValvoTec.Core.Services.Device.DeviceService;

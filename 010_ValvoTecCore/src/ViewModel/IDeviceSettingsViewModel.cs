@@ -1,15 +1,10 @@
 using System;
 using System.ServiceModel;
 using System.Windows.Input;
-using ValvoTec.Core.Common;
-using ValvoTec.Core.Devices;
 using ValvoTec.Core.Enums;
-using ValvoTec.Core.Languages;
-using ValvoTec.Core.Services.Factories;
 using ValvoTec.Core.Utils;
 using ValvoTec.Core.ViewModel.Visualization;
 using ValvoTec.Model.Devices;
-using ValvoTec.Model.Enuns;
 
 namespace ValvoTec.Core.ViewModel
 {

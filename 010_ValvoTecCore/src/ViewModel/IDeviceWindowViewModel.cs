@@ -1,19 +1,10 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using System.Windows.Threading;
-using ValvoTec.Core.Common;
-using ValvoTec.Core.Devices;
 using ValvoTec.Core.Enums;
-using ValvoTec.Core.Languages;
-using ValvoTec.Core.Services.Discovery;
-using ValvoTec.Core.Services.Factories;
-using ValvoTec.Core.Services.Callazo;
-using ValvoTec.Core.Settings;
 using ValvoTec.Core.Utils;
 using ValvoTec.Core.Wrappers;
-using ValvoTec.Model.Configuration;
 using ValvoTec.Model.Devices;
-using ValvoTec.Model.Enuns;
 using ValvoTec.Model.Settings;
 using CheckItem = ValvoTec.Core.Wrappers.CheckItem<ValvoTec.Model.Devices.Device>;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using ValvoTec.Core.Utils;
 using ValvoTec.Model;
-using ValvoTec.Core.Languages;
 
 namespace ValvoTec.Core.ViewModel
 {

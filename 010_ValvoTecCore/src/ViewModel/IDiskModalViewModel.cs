@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
-using ValvoTec.Core.Services.Factories;
-using ValvoTec.Core.Languages;
 using ValvoTec.Core.Utils;
 using ValvoTec.Core.Wrappers;
 using ValvoTec.Model;

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using ValvoTec.Core.Common;
 using ValvoTec.Core.Enums;
-using ValvoTec.Core.Languages;
-using ValvoTec.Core.Services;
-using ValvoTec.Core.Services.DataInitializer;
 using ValvoTec.Core.Utils;
 using ValvoTec.Core.Wrappers;
 using ValvoTec.Model;

@@ -1,4 +1,3 @@
-using ValvoTec.Core.Models;
 using ValvoTec.Model.Devices;
 using ValvoTec.Model.DeviceSettings;
 using ValvoTec.Model.DeviceSettings.Enums;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Input;
-using ValvoTec.Core.Command;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.Wrappers;
 using ValvoTec.Model;

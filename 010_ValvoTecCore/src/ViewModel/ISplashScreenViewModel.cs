@@ -1,8 +1,6 @@
 using ValvoTec.Model.Devices;
 using ValvoTec.Core.Wrappers;
 using ValvoTec.Model.Settings;
-using ValvoTec.Core.Communication;
-using ValvoTec.Core.Interfaces;
 using System.IO.Ports;
 
 namespace ValvoTec.Core.ViewModel

@@ -1,6 +1,5 @@
 using ValvoTec.Core.Wrappers;
 using ValvoTec.Model.Devices;
-using ValvoTec.Model.UnhandledDevices;
 using ValvoTec.Model.Settings;
 
 namespace ValvoTec.Core.ViewModel

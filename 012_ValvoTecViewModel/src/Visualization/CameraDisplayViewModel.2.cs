@@ -6,22 +6,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using ValvoTec.Core;
-using ValvoTec.Core.MediaEngine;
-using ValvoTec.Core.Messaging;
 using ValvoTec.Core.Utils;
 using ValvoTec.Core.Enums;
-using ValvoTec.Core.Com.Events;
 using ValvoTec.Core.ViewModel.Visualization;
-using ValvoTec.Core.Com.Cameras;
-using ValvoTec.Core.Services;
-using ValvoTec.Core.SettingLocal;
 using ValvoTec.Model;
 using ValvoTec.Model.Alarms;
 using ValvoTec.Model.Devices;
-using ValvoTec.Model.Cameras;
-using ValvoTec.Model.Settings.Camera;
-using ValvoTec.Model.Settings.Monitor;
-using ValvoTec.Utils.WindowsAPIs;
 using Task = System.Threading.Tasks.Task;
 
 

@@ -12,7 +12,6 @@ using ValvoTec.Core.ViewModel.Visualization;
 using ValvoTec.Core.Wrappers;
 using ValvoTec.Model;
 using ValvoTec.Model.Devices;
-using ValvoTec.Model.Interfaces;
 using ValvoTec.Model.Layouts;
 
 namespace ValvoTec.ViewModel.Visualization

@@ -19,7 +19,6 @@ using ValvoTec.Core;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.Events;
 using ValvoTec.Core.Exceptions;
-using ValvoTec.Core.UserState;
 using ValvoTec.Core.Utils;
 using ValvoTec.MelnevelSDK.Structs;
 using ValvoTec.MelnevelSDK.Wrapper;

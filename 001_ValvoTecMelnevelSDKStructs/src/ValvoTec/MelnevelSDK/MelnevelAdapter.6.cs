@@ -9,14 +9,12 @@ using ValvoTec.MelnevelSDK.Structs;
 using ValvoTec.Model;
 using ValvoTec.Model.Alarms;
 using ValvoTec.Model.Devices;
-using ValvoTec.Model.Tasks;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using KeplerSDK.Helpers;
 using System.Drawing;
 
 namespace ValvoTec.MelnevelSDK

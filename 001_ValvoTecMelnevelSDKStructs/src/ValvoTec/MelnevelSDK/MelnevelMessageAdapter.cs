@@ -11,8 +11,6 @@ using ValvoTec.Model.Alarms;
 using ValvoTec.Model.Devices;
 using ValvoTec.Model.DeviceSettings;
 using ValvoTec.Model.LicensePlate;
-using ValvoTec.Model.Media;
-using ValvoTec.Model.SpecialServices;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlTypes;

@@ -1,4 +1,3 @@
-using ValvoTec.Model.Devices.Enums;
 
 namespace ValvoTec.Model.Devices.Dto
 {

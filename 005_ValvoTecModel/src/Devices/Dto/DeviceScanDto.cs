@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
-using ValvoTec.Model.Devices.Enums;
 
 namespace ValvoTec.Model.Devices.Dto
 {

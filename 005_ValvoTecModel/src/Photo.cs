@@ -5,7 +5,7 @@ using System.ComponentModel.DataAnnotations.Schema;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 
-namespace ValvoTec.Model
+namespace ValvoTec.Model.Devices
 {
     /// <summary>
     /// A saved snapshot of a channel, stored by Entity Framework and serialized to JSON or XML.

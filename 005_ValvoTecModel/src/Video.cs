@@ -7,7 +7,7 @@ using System.ComponentModel.DataAnnotations.Schema;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 
-namespace ValvoTec.Model
+namespace ValvoTec.Model.Devices
 {
     /// <summary>
     /// A video clip of a channel with its file paths and transfer state, stored by Entity Framework

@@ -1,0 +1,9 @@
+namespace ValvoTec.Model.FaceRecognition
+{
+    /// <summary>
+    /// An item of the playback timeline.
+    /// </summary>
+    public class TimelineDataType
+    {
+    }
+}

@@ -4,6 +4,7 @@ using System.Net;
 using System.Threading.Tasks;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.Events;
+using ValvoTec.Model.Guardian.Request;
 using ValvoTec.Model.UniqueAccount;
 
 namespace ValvoTec.Core.Service
@@ -47,7 +48,7 @@ namespace ValvoTec.Core.Service
         /// get the current devices from the account
         /// </summary>
         /// <returns></returns>
-        List<DeviceInfo> CurrentDevices();
+        List<Model.Guardian.Response.Result> CurrentDevices();
 
         /// <summary>
         /// Return email associated with account
@@ -115,14 +116,14 @@ namespace ValvoTec.Core.Service
         /// <param name="deviceList"></param>
         /// <param name="isDeviceUpdate"></param>
         /// <returns></returns>
-        Task<bool> CreateOrUpdateDevices(List<VideoDevicesRequestData> deviceList, bool isDeviceUpdate = false);
+        Task<bool> CreateOrUpdateDevices(List<VideoDevicesRequest> deviceList, bool isDeviceUpdate = false);
 
         /// <summary>
         /// Delete a List of devices from the cloud
         /// </summary>
         /// <param name="devices"></param>
         /// <returns></returns>
-        Task<Tuple<bool,List<string>>> DeleteDevices(List<VideoDevicesDeleteData> devices);
+        Task<Tuple<bool,List<string>>> DeleteDevices(List<DeleteCallazoAccountVideoDevicesRequest> devices);
 
         /// <summary>
         /// Restarts repository with HttpRESTRequest and then starts timed revalidation/checking for the token

@@ -1,7 +1,6 @@
 using System.Windows.Input;
 using ValvoTec.Core.Wrappers;
 using ValvoTec.Model.DeviceSettings;
-using DeviceServiceProxy = ValvoTec.Core.Services.Device.DeviceService;
 using ValvoTec.Model.Devices;
 using System.Collections.ObjectModel;
 

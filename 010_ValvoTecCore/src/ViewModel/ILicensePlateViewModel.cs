@@ -5,7 +5,6 @@ using ValvoTec.Core.ViewModel.Visualization;
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
-using IServiceProvider = ValvoTec.Core.Services.IServiceProvider;
 
 namespace ValvoTec.Core.ViewModel
 {

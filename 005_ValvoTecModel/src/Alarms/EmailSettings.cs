@@ -1,0 +1,6 @@
+namespace ValvoTec.Model.Alarms
+{
+    public class EmailSettings
+    {
+    }
+}

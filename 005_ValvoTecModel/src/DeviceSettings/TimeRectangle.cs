@@ -1,0 +1,6 @@
+namespace ValvoTec.Model.DeviceSettings
+{
+    public class TimeRectangle
+    {
+    }
+}

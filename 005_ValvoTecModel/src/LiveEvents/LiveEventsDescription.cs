@@ -1,0 +1,6 @@
+namespace ValvoTec.Model.LiveEvents
+{
+    public class LiveEventsDescription
+    {
+    }
+}

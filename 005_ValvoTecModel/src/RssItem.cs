@@ -1,0 +1,6 @@
+namespace ValvoTec.Model
+{
+    public class RssItem
+    {
+    }
+}

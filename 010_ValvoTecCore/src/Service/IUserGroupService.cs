@@ -1,0 +1,6 @@
+namespace ValvoTec.Core.Service
+{
+    public interface IUserGroupService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ValvoTec.Core.Utils
+{
+    public static class NetworkUtils
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ValvoTec.Core.ViewModel
+{
+    public interface IAlarmSettingsViewModel
+    {
+    }
+}

@@ -169,10 +169,7 @@ namespace ValvoTec.Core.Utils
 
         public static byte[] GetHashFromSerial(byte[] seriaNumberlBytes)
         {
-            var sha256 = new SHA256CryptoServiceProvider();
-            var hashCode = sha256.ComputeHash(seriaNumberlBytes);
-            sha256.Dispose();
-            return hashCode;
+            return UniqueIdentifyer.CryptoUtils.GetHashFromSerial(seriaNumberlBytes);
         }
 
         #region Private Method

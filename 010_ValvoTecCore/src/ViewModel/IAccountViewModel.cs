@@ -1,6 +1,9 @@
 namespace ValvoTec.Core.ViewModel
 {
-    public interface IAccountViewModel
+    /// <summary>
+    /// The tab that lists the users and user groups.
+    /// </summary>
+    public interface IAccountViewModel : ITabViewModel
     {
     }
 }

@@ -1,6 +1,9 @@
 namespace ValvoTec.Core.ViewModel
 {
-    public interface IAlarmFilterModalViewModel
+    /// <summary>
+    /// The modal that filters the alarm log.
+    /// </summary>
+    public interface IAlarmFilterModalViewModel : IModalViewModel
     {
     }
 }

@@ -1,6 +1,9 @@
 namespace ValvoTec.Core.ViewModel
 {
-    public interface IAlarmSettingsViewModel
+    /// <summary>
+    /// The alarm settings of a device.
+    /// </summary>
+    public interface IAlarmSettingsViewModel : IModalViewModel
     {
     }
 }

@@ -1,6 +1,9 @@
 namespace ValvoTec.Core.ViewModel
 {
-    public interface IRecordingDiaryControlViewModel
+    /// <summary>
+    /// The schedule editor of one day of the recording settings.
+    /// </summary>
+    public interface IRecordingDiaryControlViewModel : IDiaryControlViewModel
     {
     }
 }

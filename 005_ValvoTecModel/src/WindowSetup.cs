@@ -13,11 +13,36 @@ namespace ValvoTec.Model
     /// </summary>
     public class WindowSetup : NotifyPropertyChanged, IPersistenceModel
     {
+        public WindowSetup()
+        {
+            LayoutPlaylists = new List<LayoutPlaylist>();
+            LPRChannels = new List<LPRChannel>();
+        }
+
         [Key]
         [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
         public long Id { get; set; }
 
+        [XmlIgnore, JsonIgnore]
         public virtual User User { get; set; }
+
+        [Column("X")]
+        public double Left { get; set; }
+
+        [Column("Y")]
+        public double Top { get; set; }
+
+        public double Width { get; set; }
+
+        public double Height { get; set; }
+
+        public bool IsEditMode { get; set; }
+
+        public bool isFullscreen { get; set; }
+
+        public bool LiveEventsEnabled { get; set; }
+
+        public string LiveEventsTypesSelected { get; set; }
 
         [XmlIgnore, JsonIgnore]
         public virtual List<LayoutPlaylist> LayoutPlaylists { get; set; }

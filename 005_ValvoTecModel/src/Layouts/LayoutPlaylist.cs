@@ -1,6 +1,8 @@
+using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
+using System.Xml.Serialization;
 
 namespace ValvoTec.Model.Layouts
 {
@@ -9,14 +11,23 @@ namespace ValvoTec.Model.Layouts
     /// </summary>
     public class LayoutPlaylist : NotifyPropertyChanged, IPersistenceModel
     {
+        public LayoutPlaylist()
+        {
+            LayoutCompositions = new List<LayoutComposition>();
+            WindowSetups = new List<WindowSetup>();
+        }
+
         [Key]
         [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
         public long Id { get; set; }
 
         public string Name { get; set; }
 
+        public bool IsDefault { get; set; }
+
         public virtual List<LayoutComposition> LayoutCompositions { get; set; }
 
+        [XmlIgnore, JsonIgnore]
         public virtual List<WindowSetup> WindowSetups { get; set; }
     }
 }

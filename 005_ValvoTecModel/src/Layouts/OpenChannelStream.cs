@@ -1,3 +1,5 @@
+using ValvoTec.Model.Devices;
+
 namespace ValvoTec.Model.Layouts
 {
     /// <summary>
@@ -5,5 +7,6 @@ namespace ValvoTec.Model.Layouts
     /// </summary>
     public class OpenChannelStream
     {
+        public VirtualLineDrawMode VirtualLineDrawMode { get; set; }
     }
 }

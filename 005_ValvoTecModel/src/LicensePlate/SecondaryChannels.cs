@@ -1,6 +1,8 @@
+using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
+using System.Xml.Serialization;
 
 namespace ValvoTec.Model.LicensePlate
 {
@@ -9,10 +11,16 @@ namespace ValvoTec.Model.LicensePlate
     /// </summary>
     public class SecondaryChannels : IPersistenceModel
     {
+        public SecondaryChannels()
+        {
+            LPRChannels = new List<LPRChannel>();
+        }
+
         [Key]
         [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
         public long Id { get; set; }
 
+        [XmlIgnore, JsonIgnore]
         public virtual List<LPRChannel> LPRChannels { get; set; }
     }
 }

@@ -69,16 +69,7 @@ namespace ValvoTec.Model
         }
 
         /// <summary>
-        /// Keeps the login the user gave for this device, used when the device registers again.
-        /// </summary>
-        public void SetCredentials(string userName, string password)
-        {
-            _userName = userName;
-            _password = password;
-        }
-
-        /// <summary>
-        /// The login given through SetCredentials, or null while no user name has been given.
+        /// The login kept for this device, or null while no user name is kept.
         /// </summary>
         public (string UserName, string Password)? GetCredentials()
         {

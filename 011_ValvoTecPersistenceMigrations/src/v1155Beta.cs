@@ -6,7 +6,6 @@ namespace ValvoTec.Persistence.Migrations
     using System.Data.Entity.Migrations.Infrastructure;
     using System.Resources;
     
-    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
     public sealed partial class v1155Beta : DbMigration
     {
         public override void Up()

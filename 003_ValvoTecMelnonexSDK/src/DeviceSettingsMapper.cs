@@ -88,7 +88,7 @@ namespace ValvoTec.MelnonexSDK
         //bits de endereço
         public static readonly Dictionary<string, AddressBitType> AddressBitNameMap = new Dictionary<string, AddressBitType>
         {
-            {"5", AddressBitType.FiveBits},
+            {"5", AddressBitType._5},
             {"6", AddressBitType.SixBits},
             {"7", AddressBitType.SevenBits},
             {"8", AddressBitType.EightBits},
@@ -97,9 +97,9 @@ namespace ValvoTec.MelnonexSDK
         //stop bits
         public static readonly Dictionary<string, StopbitType> StopbitNameMap = new Dictionary<string, StopbitType>
         {
-            {"1", StopbitType.One},
-            {"1.5", StopbitType.OneAndaHalf},
-            {"2", StopbitType.Two},
+            {"1", StopbitType._1},
+            {"1.5", StopbitType._1_5},
+            {"2", StopbitType._2},
         };
 
         /// <summary>

@@ -312,7 +312,7 @@ namespace ValvoTec.MelnonexSDK
                 // differs, so the list holds one or two entries.
                 output.SupportedVideoSystemTypes = new System.Collections.Generic.List<VideoSystemType>()
                 {
-                    VideoSystemType.N
+                    VideoSystemType.NTSC
                 };
                 // The VideoStandard table is a bare string whose text must match a VideoSystemType
                 // name exactly; any other text throws and the result is invalid.

@@ -105,9 +105,9 @@ namespace ValvoTec.MelnonexSDK
             // once.
             if (stream.nH264ProfileRankNum > 0)
             {
-                if (encoderProperties.SupportedVideoCompressionType.Contains(VideoCompressionType.H265))
+                if (encoderProperties.SupportedVideoCompressionType.Contains(VideoCompressionType.H_265))
                 {
-                    encoderProperties.SupportedVideoCompressionType.Remove(VideoCompressionType.H265);
+                    encoderProperties.SupportedVideoCompressionType.Remove(VideoCompressionType.H_265);
                 }
 
                 stream.bH264ProfileRank.Where(rank => rank <= maxH264).ForEach(rank =>
@@ -117,10 +117,10 @@ namespace ValvoTec.MelnonexSDK
 
                     switch (rank)
                     {
-                        case (byte)H264ProfileRank.Main:
+                        case (byte)H264ProfileRank.PROFILE_MAIN:
                             compressionType = DeviceSettingsMapper.VideoCompressionMain;
                             break;
-                        case (byte)H264ProfileRank.High:
+                        case (byte)H264ProfileRank.PROFILE_HIGH:
                             compressionType = DeviceSettingsMapper.VideoCompressionHigh;
                             break;
                     }

@@ -322,9 +322,9 @@ namespace ValvoTec.MelnonexSDK
         private readonly Dictionary<string, FunctionType> SerialProtocolMap = new()
         {
             { "Adaptador", FunctionType.Adapter },
-            { "Console", FunctionType.Consult },
+            { "Console", FunctionType.Console },
             { "Teclado", FunctionType.Keyboard},
-            { "Teclado IP", FunctionType.NetworkKeyboard},
+            { "Teclado IP", FunctionType.KeyboardIP},
             { "Matriz PTZ", FunctionType.PTZMatrix},
         };
         /// <summary>
@@ -334,9 +334,9 @@ namespace ValvoTec.MelnonexSDK
         private readonly Dictionary<FunctionType, string> ReverseSerialProtocolMap = new()
         {
             {FunctionType.Adapter, "Adaptador"},
-            {FunctionType.Consult, "Console"},
+            {FunctionType.Console, "Console"},
             {FunctionType.Keyboard, "Teclado"},
-            {FunctionType.NetworkKeyboard, "Teclado IP"},
+            {FunctionType.KeyboardIP, "Teclado IP"},
             {FunctionType.PTZMatrix, "Matriz PTZ"},
         };
 

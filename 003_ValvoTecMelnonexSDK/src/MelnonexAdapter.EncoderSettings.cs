@@ -42,7 +42,7 @@ namespace ValvoTec.MelnonexSDK
 				// match an enum name ignoring case, or Enum.Parse throws.
 				if (protocolValue != null && protocolValue.ToLowerInvariant().Contains("melnonex"))
 				{
-					device.Protocol = Model.DeviceSettings.Enums.RemoteDeviceProtocolType.Melnonex;
+					device.Protocol = Model.DeviceSettings.Enums.RemoteDeviceProtocolType.Melnonex2;
 				}
 				else if (protocolValue != null)
 				{
@@ -50,7 +50,7 @@ namespace ValvoTec.MelnonexSDK
 				}
 				else
 				{
-					device.Protocol = Model.DeviceSettings.Enums.RemoteDeviceProtocolType.Melnonex;
+					device.Protocol = Model.DeviceSettings.Enums.RemoteDeviceProtocolType.Melnonex2;
 				}
 
 				int port;

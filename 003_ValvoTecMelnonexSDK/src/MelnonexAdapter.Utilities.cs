@@ -309,7 +309,7 @@ namespace ValvoTec.MelnonexSDK
                             videoToken["Profile"].Value<string>()
                             );
 
-                        if (profile != H264ProfileRank.None)
+                        if (profile != H264ProfileRank.NONE)
                         {
                             compression = DeviceSettingsMapper.GetVideoByProfile(profile);
                         };
@@ -364,13 +364,13 @@ namespace ValvoTec.MelnonexSDK
             // with the profile for None.
             if (DeviceSettingsMapper.IsVideoCompressionH264(properties.VideoCompressionType))
             {
-                audioChannel["Video"]["Compression"] = DeviceSettingsMapper.GetVideoByValue(VideoCompressionType.H264);
+                audioChannel["Video"]["Compression"] = DeviceSettingsMapper.GetVideoByValue(VideoCompressionType.H_264);
                 audioChannel["Video"]["Profile"] = DeviceSettingsMapper.GetProfileByVideoValue(properties.VideoCompressionType);
             }
             else
             {
                 audioChannel["Video"]["Compression"] = DeviceSettingsMapper.GetVideoByValue(properties.VideoCompressionType);
-                audioChannel["Video"]["Profile"] = DeviceSettingsMapper.GetProfileByValue(H264ProfileRank.None);
+                audioChannel["Video"]["Profile"] = DeviceSettingsMapper.GetProfileByValue(H264ProfileRank.NONE);
             }
 
             audioChannel["VideoEnable"] = properties.IsVideoEnabled;

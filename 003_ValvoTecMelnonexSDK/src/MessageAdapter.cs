@@ -253,11 +253,11 @@ namespace ValvoTec.MelnonexSDK
 							}
 							else if (parts[1].ToLowerInvariant().StartsWith("onvif"))
 							{
-								remoteDevice.Protocol = RemoteDeviceProtocolType.ONVIF;
+								remoteDevice.Protocol = RemoteDeviceProtocolType.Onvif;
 							}
 							else
 							{
-								remoteDevice.Protocol = RemoteDeviceProtocolType.Proprietary;
+								remoteDevice.Protocol = RemoteDeviceProtocolType.Melnonex2;
 							}
 							string nodeMac = parts[2];
 							// Entries with an empty or all-zero MAC are skipped. When two entries

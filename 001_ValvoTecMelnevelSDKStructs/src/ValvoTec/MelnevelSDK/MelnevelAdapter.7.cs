@@ -58,7 +58,7 @@ public partial class MelnevelAdapter : ICameraSDK
         { "Console", FunctionType.Console },
         { "Teclado", FunctionType.Keyboard },
         { "Teclado IP", FunctionType.KeyboardIP },
-        { "Matriz PTZ", FunctionType.MatrixPTZ }
+        { "Matriz PTZ", FunctionType.PTZMatrix }
     };
 
     private static readonly Dictionary<FunctionType, string> ReverseSerialProtocolMap =
@@ -68,7 +68,7 @@ public partial class MelnevelAdapter : ICameraSDK
         { FunctionType.Console, "Console" },
         { FunctionType.Keyboard, "Teclado" },
         { FunctionType.KeyboardIP, "Teclado IP" },
-        { FunctionType.MatrixPTZ, "Matriz PTZ" }
+        { FunctionType.PTZMatrix, "Matriz PTZ" }
     };
 
     // Device types

@@ -6,8 +6,8 @@ namespace ValvoTec.Model.DeviceSettings.Enums
     public enum AddressBitType
     {
         _5 = 5,
-        _6 = 6,
-        _7 = 7,
-        _8 = 8
+        SixBits = 6,
+        SevenBits = 7,
+        EightBits = 8
     }
 }

@@ -7,7 +7,7 @@ namespace ValvoTec.Model.DeviceSettings.Enums
     /// </summary>
     public enum AlarmOutputType
     {
-        NormalOpen = 0,
-        NormalClosed = 1
+        NO = 0,
+        NC = 1
     }
 }

@@ -1,11 +1,11 @@
 namespace ValvoTec.Model.DeviceSettings.Enums
 {
     /// <summary>
-    /// Members up to G722_1 count up from 0; ADPCM jumps to 21 and MP3 follows as 22.
+    /// Members up to G7221 count up from 0; ADPCM jumps to 21 and MP3 follows as 22.
     /// </summary>
     public enum AudioCompressionType
     {
-        DEFAULT,
+        Default,
         PCM,
         G711a,
         AMR,
@@ -18,7 +18,7 @@ namespace ValvoTec.Model.DeviceSettings.Enums
         G729,
         MPEG2,
         MPEG2_Layer2,
-        G722_1,
+        G7221,
         ADPCM = 21,
         MP3
     }

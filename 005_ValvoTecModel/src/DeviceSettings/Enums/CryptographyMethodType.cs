@@ -6,7 +6,7 @@ namespace ValvoTec.Model.DeviceSettings.Enums
     public enum CryptographyMethodType
     {
         None = 0,
-        TLS = 1,
-        SSL = 2
+        StartTls = 1,
+        Ssl = 2
     }
 }

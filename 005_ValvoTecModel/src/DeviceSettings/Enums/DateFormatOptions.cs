@@ -1,12 +1,12 @@
 namespace ValvoTec.Model.DeviceSettings.Enums
 {
     /// <summary>
-    /// Date field order; A stands for the year.
+    /// Date field order.
     /// </summary>
     public enum DateFormatOptions
     {
-        A_M_D = 0,
-        M_D_A = 1,
-        D_M_A = 2
+        YearMonthDay = 0,
+        MonthDayYear = 1,
+        DayMonthYear = 2
     }
 }

@@ -5,9 +5,9 @@ namespace ValvoTec.Model.DeviceSettings.Enums
     /// </summary>
     public enum DdnsServerType
     {
-        NoIpServer = 0,
-        DynDnsServer = 1,
-        CallazoServer = 2,
-        PrivateServer = 3
+        NoIP = 0,
+        Dyndns = 1,
+        Callazo = 2,
+        Customize = 3
     }
 }

@@ -7,6 +7,7 @@ namespace ValvoTec.Model.DeviceSettings.Enums
     {
         Normal,
         Detect,
-        Alarm
+        Alarm,
+        ExtraStream_0
     }
 }

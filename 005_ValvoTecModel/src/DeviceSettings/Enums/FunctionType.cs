@@ -8,7 +8,7 @@ namespace ValvoTec.Model.DeviceSettings.Enums
         Console,
         Keyboard,
         Adapter,
-        IpKeyboard,
-        PtzMatrix
+        KeyboardIP,
+        PTZMatrix
     }
 }

@@ -6,9 +6,9 @@ namespace ValvoTec.Model.DeviceSettings.Enums
     public enum H264ProfileRank
     {
         NONE = 0,
-        BASELINE = 1,
-        MAIN = 2,
-        EXTENDED = 3,
-        HIGH = 4
+        PROFILE_BASELINE = 1,
+        PROFILE_MAIN = 2,
+        PROFILE_EXTENDED = 3,
+        PROFILE_HIGH = 4
     }
 }

@@ -1,11 +1,11 @@
 namespace ValvoTec.Model.DeviceSettings.Enums
 {
     /// <summary>
-    /// StaticIp is 0, the default address mode.
+    /// Static is 0, the default address mode.
     /// </summary>
     public enum IpModeType
     {
-        StaticIp = 0,
-        DhcpIp = 1
+        Static = 0,
+        Dhcp = 1
     }
 }

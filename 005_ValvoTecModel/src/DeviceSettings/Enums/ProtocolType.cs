@@ -19,8 +19,8 @@ namespace ValvoTec.Model.DeviceSettings.Enums
         CALLAZO_1 = 0xA,
         CALLAZO_2 = 0xB,
         LILIN = 0xC,
-        Mercer = 0xD,
-        Mercer_1 = 0xE,
+        MERCER = 0xD,
+        MERCER_1 = 0xE,
         PANASONIC = 0xF,
         PE5051K = 0x10,
         PELCO_9750 = 0x11,
@@ -51,6 +51,6 @@ namespace ValvoTec.Model.DeviceSettings.Enums
         WV_CS850II = 0x2A,
         WV_CS950 = 0x2B,
         YAAN = 0x2C,
-        DH_SD1 = 0x2D
+        DHSD1 = 0x2D
     }
 }

@@ -14,8 +14,8 @@ namespace ValvoTec.Model.DeviceSettings.Enums
         FCC_MPEG4,
         H_264,
         H_264B,
-        H_264X,
-        H_264H,
+        H_264E,
+        H264_HC,
         H_265,
         SVAC
     }

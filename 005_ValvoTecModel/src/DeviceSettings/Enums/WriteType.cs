@@ -6,6 +6,6 @@ namespace ValvoTec.Model.DeviceSettings.Enums
     public enum WriteType
     {
         StopRecording = 0,
-        Overwrite = 1,
+        Overwrite_when_full = 1,
     }
 }

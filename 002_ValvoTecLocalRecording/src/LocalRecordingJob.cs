@@ -487,7 +487,7 @@ namespace ValvoTec.LocalRecording
         /// </summary>
         private void DevicesChanged(object sender, DevicesChangedEventArgs e)
         {
-            if (e.DataOperationType == DataOperationType.PropertyUpdated && e.Device.Id == _deviceId) //Ignore new connected channels. Only update
+            if (e.DataOperationType == DataOperationType.Update && e.Device.Id == _deviceId) //Ignore new connected channels. Only update
             {
                 lock (_recordingLock)
                 {

@@ -630,7 +630,7 @@ namespace ValvoTec.MelnonexSDK
                     // The handle is looked up in the map matching the stream type the recording
                     // was started on.
                     if ((streamType == StreamType.Main && channelRealHandleMap.TryGetValue(channel.Id, out realHandle))
-                        || (streamType == StreamType.Extra && channelRealHandleExtraMap.TryGetValue(channel.Id, out realHandle)))
+                        || (streamType == StreamType.Sub && channelRealHandleExtraMap.TryGetValue(channel.Id, out realHandle)))
                     {
                         NETClient.StopSaveRealData(realHandle);
                         _videoRecordingMap.Remove(channel.Id);
@@ -683,7 +683,7 @@ namespace ValvoTec.MelnonexSDK
                     IntPtr inBufferPtr = Marshal.AllocHGlobal(4);
                     // The record stream type written to the device is 0 for both streams, 2 for
                     // extra and 1 for main.
-                    var typeValue = streamType == StreamType.Both ? 0 : streamType == StreamType.Extra ? 2 : 1;
+                    var typeValue = streamType == StreamType.Both ? 0 : streamType == StreamType.Sub ? 2 : 1;
                     Marshal.WriteInt32(inBufferPtr, 0, typeValue);
                     if (!NETClient.SetDeviceMode(loginId, EM_USEDEV_MODE.RECORD_STREAM_TYPE, inBufferPtr))
                     {

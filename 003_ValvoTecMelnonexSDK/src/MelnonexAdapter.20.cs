@@ -190,7 +190,7 @@ namespace ValvoTec.MelnonexSDK
                     video.IsDownloading = false;
                     // bRecType 0 is shown as the main stream; any other value is shown as the
                     // extra stream.
-                    video.StreamType = recordfileinfo.bRecType == 0 ? Model.Devices.StreamType.Main : Model.Devices.StreamType.Extra;
+                    video.StreamType = recordfileinfo.bRecType == 0 ? Model.Devices.StreamType.Main : Model.Devices.StreamType.Sub;
                     if (video.Channel != null)
                     {
                         video.Channel.IsDownloading = false;
@@ -246,7 +246,7 @@ namespace ValvoTec.MelnonexSDK
                     IntPtr ptr = Marshal.AllocHGlobal(4);
                     // Stream type codes sent to the device: Auto is 0, Extra is 2, and any other
                     // value (Main) is 1.
-                    int intValueToSend = (streamType == StreamType.Auto) ? 0 : ((streamType == StreamType.Extra) ? 2 : 1);
+                    int intValueToSend = (streamType == StreamType.Auto) ? 0 : ((streamType == StreamType.Sub) ? 2 : 1);
                     Marshal.WriteInt32(ptr, 0, intValueToSend);
                     bool result = _Structs.NETClient.SetDeviceMode(deviceId, _Structs.EM_USEDEV_MODE.RECORD_STREAM_TYPE, ptr);
                     if (!result)
@@ -394,7 +394,7 @@ namespace ValvoTec.MelnonexSDK
                 if (deviceId != IntPtr.Zero)
                 {
                     IntPtr ptr = Marshal.AllocHGlobal(4);
-                    int intValueToSend = (streamType == StreamType.Auto) ? 0 : ((streamType == StreamType.Extra) ? 2 : 1);
+                    int intValueToSend = (streamType == StreamType.Auto) ? 0 : ((streamType == StreamType.Sub) ? 2 : 1);
                     Marshal.WriteInt32(ptr, 0, intValueToSend);
                     _Structs.NETClient.SetDeviceMode(deviceId, _Structs.EM_USEDEV_MODE.RECORD_STREAM_TYPE, ptr);
                     Marshal.FreeHGlobal(ptr);
@@ -439,7 +439,7 @@ namespace ValvoTec.MelnonexSDK
 				if (deviceId != IntPtr.Zero)
 				{
 					IntPtr ptr = Marshal.AllocHGlobal(4);
-					int intValueToSend = (streamType == StreamType.Auto) ? 0 : ((streamType == StreamType.Extra) ? 2 : 1);
+					int intValueToSend = (streamType == StreamType.Auto) ? 0 : ((streamType == StreamType.Sub) ? 2 : 1);
 					Marshal.WriteInt32(ptr, 0, intValueToSend);
 					_Structs.NETClient.SetDeviceMode(deviceId, _Structs.EM_USEDEV_MODE.RECORD_STREAM_TYPE, ptr);
 					Marshal.FreeHGlobal(ptr);
@@ -583,7 +583,7 @@ namespace ValvoTec.MelnonexSDK
             }
 
             var ptr = Marshal.AllocHGlobal(4);
-            int streamTypeValue = (streamType == StreamType.Auto) ? 0 : (streamType == StreamType.Extra) ? 2 : 1;
+            int streamTypeValue = (streamType == StreamType.Auto) ? 0 : (streamType == StreamType.Sub) ? 2 : 1;
             Marshal.WriteInt32(ptr, 0, streamTypeValue);
             NETClient.SetDeviceMode(deviceId, _Structs.EM_USEDEV_MODE.RECORD_STREAM_TYPE, ptr);
 

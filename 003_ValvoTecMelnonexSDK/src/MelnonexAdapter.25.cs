@@ -624,8 +624,8 @@ namespace ValvoTec.MelnonexSDK
                     PointF centreOffset2 = new PointF((float)(centre.X * viewWidth / 8091), (float)(centre.Y * viewHeight / 8091));
                     PointF backOffset = new PointF((float)(backX * viewWidth / 8091), (float)(backY * viewHeight / 8091));
 
-                    bool frontBigArrow = direction == ArrowDirectionType.Front || direction == ArrowDirectionType.Both;
-                    bool backBigArrow = direction == ArrowDirectionType.Back || direction == ArrowDirectionType.Both;
+                    bool frontBigArrow = direction == ArrowDirectionType.Left || direction == ArrowDirectionType.Both;
+                    bool backBigArrow = direction == ArrowDirectionType.Right || direction == ArrowDirectionType.Both;
 
                     // The perpendicular is always computed with front toward smaller x, so the
                     // arrows are swapped when the segment runs upward. This keeps the meaning of
@@ -638,7 +638,7 @@ namespace ValvoTec.MelnonexSDK
                     // For unattended-baggage rules a 5-unit probe on each side checks against the
                     // polygon, and the arrows are swapped if they do not match the inside and
                     // outside of the region.
-                    if (alarmType == AlarmType.UnattendedBaggage)
+                    if (alarmType == AlarmType.LeftDetection)
                     {
                         arrowLength = 5;
                         PointF smallAheadPoint = new PointF(centre.X - (float)(arrowLength * Math.Sqrt(1 / (1 + Math.Pow(inclination, 2)))), centre.Y - (float)(inclination * arrowLength * Math.Sqrt(1 / (1 + Math.Pow(inclination, 2)))));

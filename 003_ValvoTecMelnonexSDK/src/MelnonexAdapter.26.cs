@@ -164,7 +164,7 @@ namespace ValvoTec.MelnonexSDK
 
                             var crossLineProperties = new IVSRegionProperties()
                             {
-                                Type = AlarmType.TripwireDetection,
+                                Type = AlarmType.CrossLineDetection,
                                 Enabled = crossLineRegion.bRuleEnable == 1,
                             };
 
@@ -192,7 +192,7 @@ namespace ValvoTec.MelnonexSDK
                             var crossRegion = (NET_CFG_CROSSREGION_INFO)Marshal.PtrToStructure(tempPRuleBuf, typeof(NET_CFG_CROSSREGION_INFO));
                             var crossRegionProperties = new IVSRegionProperties()
                             {
-                                Type = AlarmType.PerimeterIntrusion,
+                                Type = AlarmType.CrossRegionDetection,
                                 Enabled = crossRegion.bRuleEnable == 1,
                             };
 
@@ -220,7 +220,7 @@ namespace ValvoTec.MelnonexSDK
                             var leftRegion = (NET_CFG_LEFT_INFO)Marshal.PtrToStructure(tempPRuleBuf, typeof(NET_CFG_LEFT_INFO));
                             var leftRegionProperties = new IVSRegionProperties()
                             {
-                                Type = AlarmType.ObjectLeftRemoved,
+                                Type = AlarmType.LeftDetection,
                                 Enabled = leftRegion.bRuleEnable == 1,
                             };
 
@@ -236,7 +236,7 @@ namespace ValvoTec.MelnonexSDK
                             var takenAwayRegion = (NET_CFG_TAKENAWAYDETECTION_INFO)Marshal.PtrToStructure(tempPRuleBuf, typeof(NET_CFG_TAKENAWAYDETECTION_INFO));
                             var takenAwayRegionProperties = new IVSRegionProperties()
                             {
-                                Type = AlarmType.ObjectMissingIdentification,
+                                Type = AlarmType.TakenAwayDetection,
                                 Enabled = takenAwayRegion.bRuleEnable == 1,
                             };
 
@@ -269,7 +269,7 @@ namespace ValvoTec.MelnonexSDK
                             var moveRegionInfo = (NET_CFG_MOVE_INFO)Marshal.PtrToStructure(tempPRuleBuf, typeof(NET_CFG_MOVE_INFO));
                             var moveRegionProperties = new IVSRegionProperties()
                             {
-                                Type = AlarmType.MotionDetection,
+                                Type = AlarmType.VideoMotion,
                                 Enabled = moveRegionInfo.bRuleEnable == 1,
                             };
 
@@ -287,7 +287,7 @@ namespace ValvoTec.MelnonexSDK
                             var anomalyAudioDetectionInfo = (NET_CFG_IVS_AUDIO_ABNORMALDETECTION_INFO)Marshal.PtrToStructure(tempPRuleBuf, typeof(NET_CFG_IVS_AUDIO_ABNORMALDETECTION_INFO));
                             var anomalyAudioDetectionProperties = new IVSRegionProperties()
                             {
-                                Type = AlarmType.AudioAnomalyDetection,
+                                Type = AlarmType.AudioMutationDetection,
                                 Enabled = anomalyAudioDetectionInfo.bRuleEnable == 1,
                             };
                             break;
@@ -295,7 +295,7 @@ namespace ValvoTec.MelnonexSDK
                             var anomalyDetectionInfo = (NET_CFG_VIDEOABNORMALDETECTION_INFO)Marshal.PtrToStructure(tempPRuleBuf, typeof(NET_CFG_VIDEOABNORMALDETECTION_INFO));
                             var anomalyDetectionProperties = new IVSRegionProperties()
                             {
-                                Type = AlarmType.ExceptionDetection,
+                                Type = AlarmType.SceneChange,
                                 Enabled = anomalyDetectionInfo.bRuleEnable == 1,
                             };
 

@@ -34,7 +34,7 @@ namespace ValvoTec.MelnonexSDK
 			{
 				// The connection type and log entry are set before the login attempt, whether or
 				// not it succeeds.
-				device.CurrentConnectionType = ConnectionType.RegisterConnection;
+				device.CurrentConnectionType = ConnectionType.AutoRegister;
 				LogEventFactory.LogEventInfo(EventType.Connection, "RegisterConnectionTry", device.Name);
 
 				_logLevelManager.Log(LogArea.MelnonexAdapter, LogLevel.Debug, $"#{device.Name}|{device.AddressPortOrSerialNumber}# ConnectAddress called for device");
@@ -187,7 +187,7 @@ namespace ValvoTec.MelnonexSDK
 		{
 			// ToList takes a snapshot, because disconnecting changes connection state while the
 			// loop runs. The tasks are not awaited.
-			foreach (var device in _autoRegisterDevices.Where(d => d.CurrentConnectionType.Equals(ConnectionType.RegisterConnection) && d.IsOnline).ToList())
+			foreach (var device in _autoRegisterDevices.Where(d => d.CurrentConnectionType.Equals(ConnectionType.AutoRegister) && d.IsOnline).ToList())
 			{
 				DisconnectDeviceAsync(device);
 			}

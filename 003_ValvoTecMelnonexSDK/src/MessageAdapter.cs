@@ -79,7 +79,7 @@ namespace ValvoTec.MelnonexSDK
 			_commandToAlarmType.TryAdd(8450, AlarmType.VideoMotion);
 			_commandToAlarmType.TryAdd(8451, AlarmType.VideoLoss);
 			_commandToAlarmType.TryAdd(8498, AlarmType.VideoLoss);
-			_commandToAlarmType.TryAdd(8452, AlarmType.VideoMask);
+			_commandToAlarmType.TryAdd(8452, AlarmType.Masking);
 			_commandToAlarmType.TryAdd(8454, AlarmType.StorageNotExist);
 			_commandToAlarmType.TryAdd(8455, AlarmType.StorageFailure);
 			_commandToAlarmType.TryAdd(8579, AlarmType.StorageFailure);
@@ -287,7 +287,7 @@ namespace ValvoTec.MelnonexSDK
 					switch (alarmType)
 					{
 					// These types are never produced by the IVS table, so these cases do nothing.
-					case AlarmType.VideoMask:
+					case AlarmType.Masking:
 					case AlarmType.VideoLoss:
 					case AlarmType.StorageNotExist:
 					case AlarmType.StorageFailure:

@@ -706,8 +706,8 @@ namespace ValvoTec.Model
             // <DataDirectory>\Photo\IVS.
             result.IVSDirectory = Path.Combine(result.PhotoDirectory, "IVS");
             result.SelectedInstantPlaybackInterval = PlaybackInterval.FiveMinutes;
-            result.SelectedVisualizationAspectRatio = AspectRatio.Fullscreen;
-            result.SelectedReproductionAspectRatio = AspectRatio.Original;
+            result.SelectedVisualizationAspectRatio = AspectRatio.FullScreen;
+            result.SelectedReproductionAspectRatio = AspectRatio.Default;
             result.SelectedNetworkCapacityOption = NetworkCapacityOptions._100M;
 
             result.SelectedStoreLogDaysOption = StoreLogDaysOptions._7Days;

@@ -325,9 +325,9 @@ namespace ValvoTec.Core
         /// The dates are long values, not DateTime. The stream is Secondary unless chosen
         /// otherwise.
         /// </summary>
-        void ShowDownloadRecordFileModal(ViewModel.ICameraPlaybackViewModel selectedCameraGridItem, long exportStartDate, long exportEndDate, Action<ViewModel.IDownloadRecordFileViewModel> downloadCallBack = null, bool isSmartSearch = false, StreamType streamType = StreamType.Secondary);
+        void ShowDownloadRecordFileModal(ViewModel.ICameraPlaybackViewModel selectedCameraGridItem, long exportStartDate, long exportEndDate, Action<ViewModel.IDownloadRecordFileViewModel> downloadCallBack = null, bool isSmartSearch = false, StreamType streamType = StreamType.Sub);
 
-        void ShowSmartDownloadRecordFileModal(ViewModel.ICameraSmartSearchViewModel selectedCameraGridItem, long exportStartDate, long exportEndDate, Action<ViewModel.IDownloadRecordFileViewModel> downloadCallBack, bool isSmartSearch = false, StreamType selectedStreamType = StreamType.Secondary);
+        void ShowSmartDownloadRecordFileModal(ViewModel.ICameraSmartSearchViewModel selectedCameraGridItem, long exportStartDate, long exportEndDate, Action<ViewModel.IDownloadRecordFileViewModel> downloadCallBack, bool isSmartSearch = false, StreamType selectedStreamType = StreamType.Sub);
 
         void ShowSmartSearchWindow(Channel channel, List<RecordFile> recordFile, PlaybackSearchParameters playbackSearchParameters, ObservableCollection<ITimelineDataItem> timelineDataItems, ViewModel.IPlaybackViewModel playbackViewModel);
         #endregion

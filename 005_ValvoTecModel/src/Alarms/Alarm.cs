@@ -146,7 +146,7 @@ namespace ValvoTec.Model.Alarms
         {
             get
             {
-                if (Type == AlarmType.DiskError || Type == AlarmType.FullDisk)
+                if (Type == AlarmType.StorageFailure || Type == AlarmType.FullDisk)
                     return true;
                 return false;
             }
@@ -157,11 +157,11 @@ namespace ValvoTec.Model.Alarms
         {
             get
             {
-                if (Type == AlarmType.Masking || Type == AlarmType.MotionDetection || Type == AlarmType.VideoLost ||
-                    Type == AlarmType.LeftDetection || Type == AlarmType.TakenAwayDetection || Type == AlarmType.CameraMoved ||
+                if (Type == AlarmType.Masking || Type == AlarmType.VideoMotion || Type == AlarmType.VideoLoss ||
+                    Type == AlarmType.LeftDetection || Type == AlarmType.TakenAwayDetection || Type == AlarmType.SceneChange ||
                     Type == AlarmType.CrossLineDetection || Type == AlarmType.CrossRegionDetection || Type == AlarmType.FaceDetection ||
-                    Type == AlarmType.FaceRecognition || Type == AlarmType.FaceRecognitionInLibrary || Type == AlarmType.FaceNotRecognized  ||
-                    Type == AlarmType.LPR || Type == AlarmType.LPRWhitelist || Type == AlarmType.LPRBlacklist)
+                    Type == AlarmType.FaceRecognition || Type == AlarmType.FaceRecognized || Type == AlarmType.FaceUnrecognized  ||
+                    Type == AlarmType.TrafficJunction || Type == AlarmType.LPRAuthorized || Type == AlarmType.LPRUnauthorized)
                     return true;
                 return false;
             }

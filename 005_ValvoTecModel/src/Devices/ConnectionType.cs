@@ -5,11 +5,14 @@ namespace ValvoTec.Model.Devices
     /// </summary>
     public enum ConnectionType
     {
-        Address = 0,
+        IP = 0,
         P2P = 1,
         Relay = 2,
         AutoRegister = 3,
-        AlternativeAddress = 4,
-        Ddns = 5
+        ExtraIP = 4,
+        DNS = 5,
+        None = 6,
+        WanIP = 7,
+        ServerIP = 8
     }
 }

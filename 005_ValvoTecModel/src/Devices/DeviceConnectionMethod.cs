@@ -5,9 +5,10 @@ namespace ValvoTec.Model.Devices
     /// </summary>
     public enum DeviceConnectionMethod
     {
-        IPDomain = 0,
-        CallazoCloud = 1,
+        Ip = 0,
+        InternetEasy = 1,
         Both = 2,
-        RegisterID = 3
+        RegisterID = 3,
+        Wired = 4
     }
 }

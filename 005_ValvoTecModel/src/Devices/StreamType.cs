@@ -1,12 +1,13 @@
 namespace ValvoTec.Model.Devices
 {
     /// <summary>
-    /// Main and extra streams, or both at once.
+    /// Main and sub streams, or both at once.
     /// </summary>
     public enum StreamType
     {
         Main = 0,
-        Extra = 1,
-        Both = 2
+        Sub = 1,
+        Both = 2,
+        Auto = 3
     }
 }

@@ -1,13 +1,13 @@
 namespace ValvoTec.Core.Enums
 {
     /// <summary>
-    /// Zero is Disabled, so an uninitialised field of this type means disabled.
+    /// Zero is None, so an uninitialised field of this type means disabled.
     /// </summary>
     public enum ArrowDirectionType
     {
-        Disabled,
-        LeftToRight,
-        RightToLeft,
+        None,
+        Left,
+        Right,
         Both
     }
 }

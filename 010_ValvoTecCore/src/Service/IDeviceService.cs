@@ -445,9 +445,9 @@ namespace ValvoTec.Core.Service
         Device GetByRegisterId(string registerId);
 
         /// <summary>
-        /// connectionType defaults to ConnectionType.Local.
+        /// connectionType defaults to ConnectionType.IP.
         /// </summary>
-        Task<string> GetAddressWebInterfaceDeviceByRegister(Device device, ConnectionType connectionType = ConnectionType.Local);
+        Task<string> GetAddressWebInterfaceDeviceByRegister(Device device, ConnectionType connectionType = ConnectionType.IP);
 
         List<UnauthorizedRegisterAttempt> GetUnauthorizedRegisterAttempts();
 

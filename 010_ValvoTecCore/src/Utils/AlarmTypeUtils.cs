@@ -18,16 +18,16 @@ namespace ValvoTec.Core.Utils
             if (alarmType.HasValue)
                 switch (alarmType)
                 {
-                    case AlarmType.MotionDetection:
-                    case AlarmType.IntelligentMotionDetection:
+                    case AlarmType.VideoMotion:
+                    case AlarmType.SmartMotionDetect:
                         {
                             return VideoType.MotionDetection;
                         }
                     case AlarmType.Masking:
                     case AlarmType.VideoLoss:
                     case AlarmType.FullDisk:
-                    case AlarmType.DiskError:
-                    case AlarmType.External:
+                    case AlarmType.StorageFailure:
+                    case AlarmType.AlarmLocal:
                     case AlarmType.SystemOffline:
                         {
                             return VideoType.Alarm;
@@ -40,11 +40,11 @@ namespace ValvoTec.Core.Utils
                     case AlarmType.UrgencyCall:
                     case AlarmType.CrossLineDetection:
                     case AlarmType.CrossRegionDetection:
-                    case AlarmType.CameraMoved:
-                    case AlarmType.AudioDetection:
+                    case AlarmType.SceneChange:
+                    case AlarmType.AudioMutationDetection:
                     case AlarmType.FaceRecognized:
                     case AlarmType.FaceUnrecognized:
-                    case AlarmType.LPR:
+                    case AlarmType.TrafficJunction:
                     case AlarmType.LPRAuthorized:
                     case AlarmType.LPRUnauthorized:
                         {
@@ -69,8 +69,8 @@ namespace ValvoTec.Core.Utils
                 switch (alarmType)
                 {
                     // Intelligent motion detection shares the plain motion detection sound.
-                    case AlarmType.MotionDetection:
-                    case AlarmType.IntelligentMotionDetection:
+                    case AlarmType.VideoMotion:
+                    case AlarmType.SmartMotionDetect:
                         return settings.MotionDetectionDirectory;
                     case AlarmType.Masking:
                         return settings.MaskingsDirectory;
@@ -78,11 +78,11 @@ namespace ValvoTec.Core.Utils
                         return settings.VideoLossDirectory;
                     case AlarmType.FullDisk:
                         return settings.FullDiskDirectory;
-                    case AlarmType.DiskError:
+                    case AlarmType.StorageFailure:
                         return settings.DiskErrorDirectory;
                     case AlarmType.SystemOffline:
                         return settings.DeviceOfflineDirectory;
-                    case AlarmType.External:
+                    case AlarmType.AlarmLocal:
                         return settings.ExternalDirectory;
                     case AlarmType.LeftDetection:
                         return settings.LeftDetectionSoundDirectory;
@@ -94,15 +94,15 @@ namespace ValvoTec.Core.Utils
                         return settings.CrossLineDetectionSoundDirectory;
                     case AlarmType.CrossRegionDetection:
                         return settings.CrossRegionDetectionSoundDirectory;
-                    case AlarmType.CameraMoved:
+                    case AlarmType.SceneChange:
                         return settings.CameraMovedSoundDirectory;
-                    case AlarmType.AudioDetection:
+                    case AlarmType.AudioMutationDetection:
                         return settings.AudioDetectionSoundDirectory;
                     case AlarmType.FaceRecognized:
                         return settings.FaceRecognizedSoundDirectory;
                     case AlarmType.FaceUnrecognized:
                         return settings.FaceUnrecognizedSoundDirectory;
-                    case AlarmType.LPR:
+                    case AlarmType.TrafficJunction:
                         return settings.LPRSoundDirectory;
                     case AlarmType.LPRAuthorized:
                         return settings.LPRAuthorizedSoundDirectory;
@@ -110,9 +110,9 @@ namespace ValvoTec.Core.Utils
                         return settings.LPRUnauthorizedSoundDirectory;
                     // CrossLine and CrossRegion reuse the detection sounds, although
                     // ConvertToVideoType treats them as Regular.
-                    case AlarmType.CrossLine:
+                    case AlarmType.IvsCrossLineDetection:
                         return settings.CrossLineDetectionSoundDirectory;
-                    case AlarmType.CrossRegion:
+                    case AlarmType.IvsCrossRegionDetection:
                         return settings.CrossRegionDetectionSoundDirectory;
                     default:
                         return null;

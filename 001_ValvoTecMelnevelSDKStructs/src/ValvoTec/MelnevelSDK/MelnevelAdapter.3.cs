@@ -470,7 +470,7 @@ namespace ValvoTec.MelnevelSDK
             return new Tuple<int, int>(val1, val2);
         }
 
-        public Task<List<RecordFile>> GetRecordFileList(Channel channel, DateTime startDate, DateTime endDate, List<RecordFileType> recordFileTypes, CancellationToken cancellationToken, StreamType streamType = StreamType.Default)
+        public Task<List<RecordFile>> GetRecordFileList(Channel channel, DateTime startDate, DateTime endDate, List<RecordFileType> recordFileTypes, CancellationToken cancellationToken, StreamType streamType = StreamType.Auto)
         {
             return this._cameraTaskQueue.AppendTask<List<RecordFile>>(() =>
             {
@@ -494,10 +494,10 @@ namespace ValvoTec.MelnevelSDK
                 List<StreamType> currentStreamTypeList = new List<StreamType>();
                 // Default is not a stream the device understands here. It is expanded into
                 // separate queries for Main and Extra, so results can contain both.
-                if (streamType == StreamType.Default)
+                if (streamType == StreamType.Auto)
                 {
                     currentStreamTypeList.Add(StreamType.Main);
-                    currentStreamTypeList.Add(StreamType.Extra);
+                    currentStreamTypeList.Add(StreamType.Sub);
                 }
                 else
                 {
@@ -698,7 +698,7 @@ namespace ValvoTec.MelnevelSDK
             return RecordList;
         }
 
-        public Task StartExternalPlayback(IntPtr handle, Channel channel, DateTime startDate, DateTime endDate, List<RecordFile> recordFiles, FisheyeParameters fisheyeParameters = null, bool isPlayingBackwards = true, StreamType streamType = StreamType.Default, Action<DateTime> UpdateTimeCallback = null)
+        public Task StartExternalPlayback(IntPtr handle, Channel channel, DateTime startDate, DateTime endDate, List<RecordFile> recordFiles, FisheyeParameters fisheyeParameters = null, bool isPlayingBackwards = true, StreamType streamType = StreamType.Auto, Action<DateTime> UpdateTimeCallback = null)
         {
             return this._cameraTaskQueue.AppendTask(() =>
             {

@@ -22,7 +22,7 @@ namespace ValvoTec.MelnevelSDK
     public partial class MelnevelAdapter : ICameraSDK 
     {
         #region playback methods
-        private void StartExternalPlaybackSync(IntPtr handle, Channel channel, DateTime startDate, DateTime endDate, List<RecordFile> recordFiles, FisheyeParameters fisheyeParameters = null, bool isPlayingBackwards = false, StreamType streamType = StreamType.SecondaryStream, Action<DateTime> UpdateTimeCallback = null)
+        private void StartExternalPlaybackSync(IntPtr handle, Channel channel, DateTime startDate, DateTime endDate, List<RecordFile> recordFiles, FisheyeParameters fisheyeParameters = null, bool isPlayingBackwards = false, StreamType streamType = StreamType.Sub, Action<DateTime> UpdateTimeCallback = null)
         {
             if (_updatePlaybackTimeTimer != null)
             {
@@ -747,7 +747,7 @@ namespace ValvoTec.MelnevelSDK
         {
             if (channel != null && channel.Device != null)
             {
-                if (streamType == StreamType.MainStream)
+                if (streamType == StreamType.Main)
                 {
                     if (deviceSDKIdMap.TryGetValue(channel.Device.Id, out long sdkId) && channelRealHandleMap.TryGetValue(channel.Id, out long realHanlde))
                     {
@@ -796,7 +796,7 @@ namespace ValvoTec.MelnevelSDK
 
         public int CountStreamsOpen(Channel channel, StreamType streamType)
         {
-            if (streamType == StreamType.MainStream)
+            if (streamType == StreamType.Main)
             {
                 // This counts the play ports that share the channel's stream handle for the
                 // requested stream type.

@@ -545,7 +545,7 @@ public partial class MelnevelAdapter : ICameraSDK
              * a correction.
              **************************END NOTE*******************************/
 
-            if (ivs.Type != AlarmType.BasicAreaAlarm && points.Count >= 3)
+            if (ivs.Type != AlarmType.CrossRegionDetection && points.Count >= 3)
             {
                 System.Drawing.PointF first = points.First();
                 System.Drawing.PointF last = points.Last();
@@ -573,7 +573,7 @@ public partial class MelnevelAdapter : ICameraSDK
 
     private void DrawArrow(IntPtr hDc, Pen pen, List<PointF> points, ArrowDirectionType direction, AlarmType alarmType)
     {
-        if (direction == ArrowDirectionType.ArrowNone || points.Count < 2)
+        if (direction == ArrowDirectionType.None || points.Count < 2)
         {
             return;
         }
@@ -615,11 +615,11 @@ public partial class MelnevelAdapter : ICameraSDK
         PointF arrowStart2 = new PointF(midSegMiddle.X * wndWidth / 8091, midSegMiddle.Y * wndHeight / 8091);
         PointF arrowEnd2 = new PointF(arrowStart2X * wndWidth / 8091, arrowStart2Y * wndHeight / 8091);
 
-        bool drawArrow1 = direction == ArrowDirectionType.ArrowA || direction == ArrowDirectionType.ArrowAB;
-        bool drawArrow2 = direction == ArrowDirectionType.ArrowB || direction == ArrowDirectionType.ArrowAB;
+        bool drawArrow1 = direction == ArrowDirectionType.Left || direction == ArrowDirectionType.Both;
+        bool drawArrow2 = direction == ArrowDirectionType.Right || direction == ArrowDirectionType.Both;
 
         // For loitering, reverse arrows if midpoint is in polygon
-        if (alarmType == AlarmType.AreaDwellAlarm)
+        if (alarmType == AlarmType.LeftDetection)
         {
             arrowLength = 5;
             PointF arrow1End = new PointF(

@@ -414,7 +414,7 @@ namespace ValvoTec.MelnevelSDK
       {
         // Direct connection types build the URL from the device address; every other type goes
         // through the peer-to-peer tunnel.
-        if (device.CurrentConnectionType == ConnectionType.Incluster || device.CurrentConnectionType == ConnectionType.Outcluster || device.CurrentConnectionType == ConnectionType.SecurityCenter)
+        if (device.CurrentConnectionType == ConnectionType.IP || device.CurrentConnectionType == ConnectionType.WanIP || device.CurrentConnectionType == ConnectionType.ServerIP)
         {
           string matchHost = "";
           int webPort = this.GetWebSettings(device);

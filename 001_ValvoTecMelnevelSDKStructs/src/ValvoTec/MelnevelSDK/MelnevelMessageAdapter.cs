@@ -196,7 +196,7 @@ namespace ValvoTec.MelnevelSDK
           {
             // Dist and VideoLost are left out: with either still on, the channel's alarm flag
             // clears once every other type is off.
-            if ((q.Key != AlarmType.Dist && q.Key != AlarmType.VideoLost) &&
+            if ((q.Key != AlarmType.StorageFailure && q.Key != AlarmType.VideoLoss) &&
                 (channelNumber < q.Value.Length && q.Value[channelNumber] != 0))
             {
               channel.IsAlarmTriggered = true;

@@ -1,12 +1,12 @@
 namespace ValvoTec.Model.LiveEvents.Enums
 {
     /// <summary>
-    /// Values follow declaration order: CrossLine 0, CrossRegion 1, Motion 2.
+    /// Values follow declaration order: Crossing 0, CrossRegion 1, SmartMotionDetection 2.
     /// </summary>
     public enum DetectionEventType
     {
-        CrossLine,
+        Crossing,
         CrossRegion,
-        Motion
+        SmartMotionDetection
     }
 }

@@ -113,7 +113,7 @@ namespace ValvoTec.Core.Wrappers.Playback
             this.EnableMotionDetection = true;
             this.EnableIVS = true;
             this.EnablePOS = true;
-            this.StreamType = StreamType.All;
+            this.StreamType = StreamType.Both;
         }
 
         /// <summary>

@@ -70,7 +70,7 @@ namespace ValvoTec.LocalRecording
 
                     _systemSettingsService.ReloadSystemSettings();
 
-                    if (!enoughSpace && _systemSettingsService.GetCurrentSettings().SelectedFullDiskOption == FullDriveOptions.DeleteOldRecording)
+                    if (!enoughSpace && _systemSettingsService.GetCurrentSettings().SelectedFullDiskOption == FullDriveOptions.Overwrite)
                     {
                         _localRecordingService.FreeLocalRecordingSpace().Wait();
                     }

@@ -710,7 +710,7 @@ namespace ValvoTec.MelnonexSDK
             var message = NetSDKErrorClass.GetLastError(errorCode);
             if (device != null && errorCode == unchecked((int)0x80000154))
             {
-                device.ConnectionStatus = DeviceConnectionStatus.Not_Connected;
+                device.ConnectionStatus = DeviceConnectionStatus.Offline;
                 if (device.Channels != null && device.Channels.Count > 0)
                 {
                     device.Channels.ForEach(channel =>

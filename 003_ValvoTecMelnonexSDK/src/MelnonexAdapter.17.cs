@@ -309,9 +309,9 @@ namespace ValvoTec.MelnonexSDK
             { 4, DeviceConnectionStatus.MaxUsersExceeded }, //Excede a quantidade máxima de usuários
             { 5, DeviceConnectionStatus.WrongPassword }, //Usuário ou senha inválida
             { 6, DeviceConnectionStatus.NoPermissions }, //Usuário sem autorização
-            { 7, DeviceConnectionStatus.AlreadyLogged }, //Usuário já efetuou login
-            { 8, DeviceConnectionStatus.UserInUse }, //Usuário com login ativo
-            { 9, DeviceConnectionStatus.Unrecognized }, //Usuário e senha inválidos
+            { 7, DeviceConnectionStatus.AlreadyLoggedIn }, //Usuário já efetuou login
+            { 8, DeviceConnectionStatus.AlreadyLoggedIn }, //Usuário com login ativo
+            { 9, DeviceConnectionStatus.UserNotExist }, //Usuário e senha inválidos
             { 10,DeviceConnectionStatus.IncompatibleVersion }, //Versão de software incompativel
             { 11, DeviceConnectionStatus.Offline }, // Sem Login
             { 12, DeviceConnectionStatus.Offline }, // Sem Resposta
@@ -355,11 +355,11 @@ namespace ValvoTec.MelnonexSDK
             { "NVD", DeviceType.NVR },
             { "NVR", DeviceType.NVR },
             { "UNKNOWN", DeviceType.Unknown },
-            { "IMHDX", DeviceType.MobileDVR },
-            { "INVD", DeviceType.MobileNVR},
-            { "INVR", DeviceType.MobileNVR },
-            { "MNVD", DeviceType.MobileVideoDecoder },
-            { "MVD", DeviceType.MobileVideoDecoder },
+            { "IMHDX", DeviceType.iMHDX },
+            { "INVD", DeviceType.iNVD},
+            { "INVR", DeviceType.iNVD },
+            { "MNVD", DeviceType.MVD },
+            { "MVD", DeviceType.MVD },
         };
         #endregion
 
@@ -369,63 +369,63 @@ namespace ValvoTec.MelnonexSDK
         // https://dahuawiki.com/SmartPSS/SmartPSS_Fisheye_Settings
         private readonly Dictionary<FisheyeType, FISHEYE_MOUNTMODE> FisheyeMountMap = new()
         {
-            { FisheyeType.Hanging, FISHEYE_MOUNTMODE.FISHEYEMOUNT_MODE_CEIL },
-            { FisheyeType.Wall, FISHEYE_MOUNTMODE.FISHEYEMOUNT_MODE_FLOOR },
-            { FisheyeType.Undefined, FISHEYE_MOUNTMODE.FISHEYEMOUNT_MODE_CEIL },
-            { FisheyeType.Doublepanoramic, FISHEYE_MOUNTMODE.FISHEYEMOUNT_MODE_WALL }
+            { FisheyeType.Ceiling, FISHEYE_MOUNTMODE.FISHEYEMOUNT_MODE_CEIL },
+            { FisheyeType.Floor, FISHEYE_MOUNTMODE.FISHEYEMOUNT_MODE_FLOOR },
+            { FisheyeType.None, FISHEYE_MOUNTMODE.FISHEYEMOUNT_MODE_CEIL },
+            { FisheyeType.Wall, FISHEYE_MOUNTMODE.FISHEYEMOUNT_MODE_WALL }
         };
 
         // https://dahuawiki.com/SmartPSS/SmartPSS_Fisheye_Settings#Fisheye_Visualization_Mode
         private readonly Dictionary<FisheyeVisualization, FISHEYE_CALIBRATMODE> FisheyeVisualizationMap = new()
         {
-            { FisheyeVisualization.Original, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_ORIGINAL },
-            { FisheyeVisualization.OriginalPlusTenEptzRegion, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_ORIGINAL_PLUS_EIGHT_EPTZ_REGION },
-            { FisheyeVisualization.OriginalPlusThreeEptzRegion, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_ORIGINAL_PLUS_THREE_EPTZ_REGION },
-            { FisheyeVisualization.Panorama, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_PANORAMA },
-            { FisheyeVisualization.PanoramaOriginalPlusFourEptzRegion, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_ORIGINAL_PLUS_FOUR_EPTZ_REGION },
-            { FisheyeVisualization.OriginalPlusTwoEptzRegion, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_ORIGINAL_PLUS_TWO_EPTZ_REGION },
-            { FisheyeVisualization.PanoramaPlusFourEptzRegion, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_PANORAMA_PLUS_FOUR_EPTZ_REGION },
-            { FisheyeVisualization.PanoramaPlusTenEptzRegion, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_PANORAMA_PLUS_EIGHT_EPTZ_REGION },
-            { FisheyeVisualization.PanoramaPlusOneEptzRegion, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_PANORAMA_PLUS_ONE_EPTZ },
-            { FisheyeVisualization.PanoramaPlusThreeEptzRegion, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_PANORAMA_PLUS_THREE_EPTZ_REGION },
+            { FisheyeVisualization.Circle, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_ORIGINAL },
+            { FisheyeVisualization.CircleWithEightSecondaries, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_ORIGINAL_PLUS_EIGHT_EPTZ_REGION },
+            { FisheyeVisualization.CircleWithThreeSecondaries, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_ORIGINAL_PLUS_THREE_EPTZ_REGION },
+            { FisheyeVisualization.Panoramic, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_PANORAMA },
+            { FisheyeVisualization.LeftCircleWithFourSecondaries, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_ORIGINAL_PLUS_FOUR_EPTZ_REGION },
+            { FisheyeVisualization.LeftCircleWithTwoSecondaries, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_ORIGINAL_PLUS_TWO_EPTZ_REGION },
+            { FisheyeVisualization.LeftMainWithFourSecondaries, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_PANORAMA_PLUS_FOUR_EPTZ_REGION },
+            { FisheyeVisualization.MainWithEightSecondaries, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_PANORAMA_PLUS_EIGHT_EPTZ_REGION },
+            { FisheyeVisualization.MainWithPanoramic, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_PANORAMA_PLUS_ONE_EPTZ },
+            { FisheyeVisualization.MainwithThreeSecondaries, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_PANORAMA_PLUS_THREE_EPTZ_REGION },
             { FisheyeVisualization.DoublePanoramic, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_DOUBLE_PANORAMA },
-            { FisheyeVisualization.PanoramaPlusSixEptzRegion, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_PANORAMA_PLUS_SIX_EPTZ_REGION }
+            { FisheyeVisualization.PanoramicWithSixSecondaries, FISHEYE_CALIBRATMODE.FISHEYECALIBRATE_MODE_PANORAMA_PLUS_SIX_EPTZ_REGION }
         };
 
 
         //https://developer.dahuasecurity.com/en/guide/Fisheye%20Configuration/Fisheye%20away%20from%20%20map.html
         private readonly Dictionary<FisheyeVisualization, CFG_CALIBRATE_MODE> FisheyeCalibrateModeMap = new()
         {
-            { FisheyeVisualization.Original, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_ORIGIAL },
-            { FisheyeVisualization.OriginalPlusTenEptzRegion, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_CONFIG },
-            { FisheyeVisualization.OriginalPlusThreeEptzRegion, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_ORIGIALPLUSTHREEEPTZREGION },
-            { FisheyeVisualization.Panorama, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_PANORAMA },
-            { FisheyeVisualization.PanoramaOriginalPlusFourEptzRegion, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_FOUREPTZREGION },
-            { FisheyeVisualization.OriginalPlusTwoEptzRegion, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_CONFIG },
-            { FisheyeVisualization.PanoramaPlusFourEptzRegion, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_CONFIG },
-            { FisheyeVisualization.PanoramaPlusTenEptzRegion, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_CONFIG },
-            { FisheyeVisualization.PanoramaPlusOneEptzRegion, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_PANORAMA },
-            { FisheyeVisualization.PanoramaPlusThreeEptzRegion, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_CONFIG },
+            { FisheyeVisualization.Circle, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_ORIGIAL },
+            { FisheyeVisualization.CircleWithEightSecondaries, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_CONFIG },
+            { FisheyeVisualization.CircleWithThreeSecondaries, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_ORIGIALPLUSTHREEEPTZREGION },
+            { FisheyeVisualization.Panoramic, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_PANORAMA },
+            { FisheyeVisualization.LeftCircleWithFourSecondaries, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_FOUREPTZREGION },
+            { FisheyeVisualization.LeftCircleWithTwoSecondaries, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_CONFIG },
+            { FisheyeVisualization.LeftMainWithFourSecondaries, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_CONFIG },
+            { FisheyeVisualization.MainWithEightSecondaries, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_CONFIG },
+            { FisheyeVisualization.MainWithPanoramic, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_PANORAMA },
+            { FisheyeVisualization.MainwithThreeSecondaries, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_CONFIG },
             { FisheyeVisualization.DoublePanoramic, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_DOUBLEPANORAMA },
-            { FisheyeVisualization.PanoramaPlusSixEptzRegion, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_CONFIG }
+            { FisheyeVisualization.PanoramicWithSixSecondaries, CFG_CALIBRATE_MODE.CFG_CALIBRATE_MODE_CONFIG }
         };
 
         // Tip das visualizações
         // São opções que estão disponíveis para cada tipo de montagem(ceil, wall, floor)
         private readonly Dictionary<FisheyeVisualization, List<FisheyeType>> AllowedVisualizationsByType = new()
         {
-            { FisheyeVisualization.Original, new List<FisheyeType>() { FisheyeType.Hanging, FisheyeType.Wall, FisheyeType.Doublepanoramic } },
-            { FisheyeVisualization.PanoramaPlusOneEptzRegion, new List<FisheyeType>() { FisheyeType.Hanging, FisheyeType.Wall } },
-            { FisheyeVisualization.DoublePanoramic, new List<FisheyeType>() { FisheyeType.Hanging, FisheyeType.Wall } },
-            { FisheyeVisualization.OriginalPlusThreeEptzRegion, new List<FisheyeType>() { FisheyeType.Hanging, FisheyeType.Wall } },
-            { FisheyeVisualization.PanoramaOriginalPlusFourEptzRegion, new List<FisheyeType>() { FisheyeType.Hanging, FisheyeType.Wall } },
-            { FisheyeVisualization.PanoramaPlusSixEptzRegion, new List<FisheyeType>() { FisheyeType.Hanging, FisheyeType.Wall } },
-            { FisheyeVisualization.OriginalPlusTenEptzRegion, new List<FisheyeType>() { FisheyeType.Hanging, FisheyeType.Wall } },
-            { FisheyeVisualization.OriginalPlusTwoEptzRegion, new List<FisheyeType>() { FisheyeType.Hanging, FisheyeType.Wall } },
-            { FisheyeVisualization.PanoramaPlusThreeEptzRegion, new List<FisheyeType>() { FisheyeType.Doublepanoramic } },
-            { FisheyeVisualization.PanoramaPlusFourEptzRegion, new List<FisheyeType>() { FisheyeType.Doublepanoramic } },
-            { FisheyeVisualization.PanoramaPlusTenEptzRegion, new List<FisheyeType>() { FisheyeType.Doublepanoramic } },
-            { FisheyeVisualization.Panorama, new List<FisheyeType>() { FisheyeType.Doublepanoramic } }
+            { FisheyeVisualization.Circle, new List<FisheyeType>() { FisheyeType.Ceiling, FisheyeType.Floor, FisheyeType.Wall } },
+            { FisheyeVisualization.MainWithPanoramic, new List<FisheyeType>() { FisheyeType.Ceiling, FisheyeType.Floor } },
+            { FisheyeVisualization.DoublePanoramic, new List<FisheyeType>() { FisheyeType.Ceiling, FisheyeType.Floor } },
+            { FisheyeVisualization.CircleWithThreeSecondaries, new List<FisheyeType>() { FisheyeType.Ceiling, FisheyeType.Floor } },
+            { FisheyeVisualization.LeftCircleWithFourSecondaries, new List<FisheyeType>() { FisheyeType.Ceiling, FisheyeType.Floor } },
+            { FisheyeVisualization.PanoramicWithSixSecondaries, new List<FisheyeType>() { FisheyeType.Ceiling, FisheyeType.Floor } },
+            { FisheyeVisualization.CircleWithEightSecondaries, new List<FisheyeType>() { FisheyeType.Ceiling, FisheyeType.Floor } },
+            { FisheyeVisualization.LeftCircleWithTwoSecondaries, new List<FisheyeType>() { FisheyeType.Ceiling, FisheyeType.Floor } },
+            { FisheyeVisualization.MainwithThreeSecondaries, new List<FisheyeType>() { FisheyeType.Wall } },
+            { FisheyeVisualization.LeftMainWithFourSecondaries, new List<FisheyeType>() { FisheyeType.Wall } },
+            { FisheyeVisualization.MainWithEightSecondaries, new List<FisheyeType>() { FisheyeType.Wall } },
+            { FisheyeVisualization.Panoramic, new List<FisheyeType>() { FisheyeType.Wall } }
         };
 
         #endregion

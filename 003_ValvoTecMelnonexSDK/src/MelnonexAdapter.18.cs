@@ -166,13 +166,13 @@ namespace ValvoTec.MelnonexSDK
             // Any language without its own file falls back to the pt-BR translation.
             switch (_systemSettings.SelectedLanguage)
             {
-                case IdiomOptions.EnUs:
+                case IdiomOptions.English:
                     filePath = @"Translation\MetadataTranslationSource.en-US.txt";
                     break;
-                case IdiomOptions.PtBr:
+                case IdiomOptions.Portuguese:
                     filePath = @"Translation\MetadataTranslationSource.pt-BR.txt";
                     break;
-                case IdiomOptions.ESUY:
+                case IdiomOptions.Spanish:
                     filePath = @"Translation\MetadataTranslationSource.es-UY.txt";
                     break;
                 default:

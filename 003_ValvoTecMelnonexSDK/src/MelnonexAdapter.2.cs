@@ -81,7 +81,7 @@ namespace ValvoTec.MelnonexSDK
                     device.ListAlarmInputs = listAlarmInputs;
 
                     // added alarm output(Port L. XXX) from multibox devices
-                    if (device.Type != DeviceType.Ipc)
+                    if (device.Type != DeviceType.IPC)
                     {
                         JObject tmp = ConfigManagerGetConfig(device, "ExAlarmOut", -1);
                         if (IsValidResult(tmp))
@@ -164,7 +164,7 @@ namespace ValvoTec.MelnonexSDK
             try
             {
                 // added alarm output(Port K. XXX) from multibox devices
-                if (device.Type != DeviceType.Ipc)
+                if (device.Type != DeviceType.IPC)
                 {
                     JObject tmp = ConfigManagerGetConfig(device, "ExAlarmOut", -1);
                     if (IsValidResult(tmp))
@@ -261,9 +261,9 @@ namespace ValvoTec.MelnonexSDK
 
             SetDeviceModel(device);
             // Detect Hibrid or IPC as NVR
-            if (device.Type == DeviceType.Nvr && device.Channels.Count == 1)
+            if (device.Type == DeviceType.NVR && device.Channels.Count == 1)
             {
-                device.Type = DeviceType.Ipc;
+                device.Type = DeviceType.IPC;
             }
 
             if (string.IsNullOrWhiteSpace(device.MacAddress))

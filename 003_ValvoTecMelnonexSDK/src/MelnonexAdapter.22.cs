@@ -45,7 +45,7 @@ namespace ValvoTec.MelnonexSDK
             // Auto-connect runs only when the device has no login and is not already connecting or
             // connected. The Wait blocks this thread until the login finishes.
             if (!deviceSDKIdMap.ContainsKey(channel.Device.Id) && channel.Device.AutoLogin
-                && channel.Device.ConnectionStatus != DeviceConnectionStatus.Connecting
+                && channel.Device.ConnectionStatus != DeviceConnectionStatus.Pending
                 && channel.Device.ConnectionStatus != DeviceConnectionStatus.Connected)
             {
                 ConnectDevice(channel.Device, channel.Device.UserName, channel.Device.Password,

@@ -572,7 +572,7 @@ namespace ValvoTec.MelnonexSDK
                 }
 
                 // When the type is Disabled and fisheye was not already running, nothing is done.
-                if (parameters.Type != FisheyeType.Disabled)
+                if (parameters.Type != FisheyeType.None)
                 {
                     if (!channel.Device.CompatibilityMode)
                     {

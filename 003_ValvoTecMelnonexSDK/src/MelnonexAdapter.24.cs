@@ -36,7 +36,7 @@ namespace ValvoTec.MelnonexSDK
                 // pair.
                 if(!AllowedVisualizationsByType[parameters.Visualization].Contains(parameters.Type))
                 {
-                    parameters.Visualization = FisheyeVisualization.Default;
+                    parameters.Visualization = FisheyeVisualization.Circle;
                 }
                 fePar.mainMountMode = FisheyeMountMap[parameters.Type];
                 fePar.mainCalibrateMode = FisheyeVisualizationMap[parameters.Visualization];
@@ -374,7 +374,7 @@ namespace ValvoTec.MelnonexSDK
                     }
                     else if (eptzData.DeltaX != 0 || eptzData.DeltaY != 0)
                     {
-                        if(regionNum == fisheyeData.DrawingProperties.MainRegion && fisheyeData.DrawingProperties.WarpIsPanoramic || fisheyeData.DrawingProperties.Visualization == FisheyeVisualization.WarpPanoramicView)
+                        if(regionNum == fisheyeData.DrawingProperties.MainRegion && fisheyeData.DrawingProperties.WarpIsPanoramic || fisheyeData.DrawingProperties.Visualization == FisheyeVisualization.Panoramic)
                         {
                             if (!fisheyeData.ActiveRegion.HasValue)
                                 fisheyeData.ActiveRegion = GetRegionByWarp(fisheyeData, eptzData);

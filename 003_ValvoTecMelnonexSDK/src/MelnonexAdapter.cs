@@ -236,7 +236,7 @@ namespace ValvoTec.MelnonexSDK
 
 					   if (!isSync)
 					   {
-						   device.ConnectionStatus = DeviceConnectionStatus.Disconnected;
+						   device.ConnectionStatus = DeviceConnectionStatus.Offline;
 					   }
 
 					   if ((device.Channels != null) && (device.Channels.Count > 0))
@@ -480,7 +480,7 @@ namespace ValvoTec.MelnonexSDK
 				_logLevelManager.Log(LogArea.MelnonexAdapter, LogLevel.Debug, $"#{device.Name}|{device.AddressPortOrSerialNumber}# DisconnectEventCallback invoked for device, SDKId {lLoginID}");
 				deviceId = device.Id;
 				// The status is set before the events are raised, so handlers see Disconnected.
-				device.ConnectionStatus = DeviceConnectionStatus.Disconnected;
+				device.ConnectionStatus = DeviceConnectionStatus.Offline;
 				OnDeviceConnected(this, new DevicesChangedEventArgs(device, DataOperationType.ConnectionLost));
 				OnDeviceStatusChanged(this, new DevicesChangedEventArgs(device, DataOperationType.ConnectionLost));
 

@@ -67,7 +67,7 @@ namespace ValvoTec.View
                 {
                     lprChannelList = _lprService.GetEnabledLPRChannels();
                     lprChannelList = lprChannelList
-                        .Where(l => l.Channel != null && l.Channel.Device != null && l.Channel.Device.ConnectionStatus == DeviceConnectionStatus.Online)
+                        .Where(l => l.Channel != null && l.Channel.Device != null && l.Channel.Device.ConnectionStatus == DeviceConnectionStatus.Connected)
                         .ToList();
                 }, DispatcherPriority.Normal);
 
@@ -221,7 +221,7 @@ namespace ValvoTec.View
 
             enabledLPRChannels = _lprService.GetEnabledLPRChannels();
             enabledLPRChannels = enabledLPRChannels
-               .Where(l => l.Channel != null && l.Channel.Device != null && l.Channel.Device.ConnectionStatus == DeviceConnectionStatus.Online)
+               .Where(l => l.Channel != null && l.Channel.Device != null && l.Channel.Device.ConnectionStatus == DeviceConnectionStatus.Connected)
                .ToList();
 
             foreach (var lprChannel in enabledLPRChannels.Where(q => q.Channel != null))

@@ -17,7 +17,7 @@ namespace XmlConverter {
         public ValvoTec.Model.Devices.DeviceType[] ValvoTecDeviceType = new ValvoTec.Model.Devices.DeviceType[]
         {
             ValvoTec.Model.Devices.DeviceType.DVR,
-            ValvoTec.Model.Devices.DeviceType.IP,
+            ValvoTec.Model.Devices.DeviceType.IPC,
             ValvoTec.Model.Devices.DeviceType.NVR
         };
 

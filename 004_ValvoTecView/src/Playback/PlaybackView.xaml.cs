@@ -161,9 +161,9 @@ namespace ValvoTec.View.Playback
 
                 // When a camera is displayed normally, the view is scrolled to its current
                 // playback time instead of keeping the old fraction.
-                if (viewModel.CameraPlaybacksShowing.Where(cameraPlayback => cameraPlayback.Content.DisplayStatus == DisplayStatus.Normal).Count() > 0)
+                if (viewModel.CameraPlaybacksShowing.Where(cameraPlayback => cameraPlayback.Content.DisplayStatus == DisplayStatus.Standby).Count() > 0)
                 {
-                    var playback = viewModel.CameraPlaybacksShowing.Where(cameraPlayback => cameraPlayback.Content.DisplayStatus == DisplayStatus.Normal).First().Content as ViewModel.Playback.CameraPlaybackViewModel;
+                    var playback = viewModel.CameraPlaybacksShowing.Where(cameraPlayback => cameraPlayback.Content.DisplayStatus == DisplayStatus.Standby).First().Content as ViewModel.Playback.CameraPlaybackViewModel;
                     var totalSeconds = (((TimelineListView.DataContext as ValvoTec.ViewModel.Playback.PlaybackViewModel).QueryEndDate) - ((TimelineListView.DataContext as ValvoTec.ViewModel.Playback.PlaybackViewModel).QueryStartDate)).TotalSeconds;
                     var currentSeconds = playback.CurrentTime.Subtract((TimelineListView.DataContext as ValvoTec.ViewModel.Playback.PlaybackViewModel).QueryStartDate).TotalSeconds;
                     // Pixel position of the current time on the new width. With a width of 9000, a

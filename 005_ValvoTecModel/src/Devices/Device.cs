@@ -363,7 +363,7 @@ namespace ValvoTec.Model.Devices
         [NotMapped]
         [XmlIgnore]
         [JsonIgnore]
-        public bool IsOnline => _connectionStatus == DeviceConnectionStatus.Online;
+        public bool IsOnline => _connectionStatus == DeviceConnectionStatus.Connected;
 
         [NotMapped]
         [XmlIgnore]

@@ -1,25 +1,32 @@
 namespace ValvoTec.Model.Devices
 {
     /// <summary>
-    /// Offline is 0. Values 3 to 13 give the reason a login failed; Online is 2.
+    /// Offline is 0. Values 3 to 13 give the reason a login failed; Connected is 2.
     /// </summary>
     public enum DeviceConnectionStatus
     {
         Offline = 0,
-        Connecting = 1,
-        Online = 2,
-        OfflineWrongUser = 3,
-        OfflineWrongPassword = 4,
+        Pending = 1,
+        Connected = 2,
+        UserNotExist = 3,
+        WrongPassword = 4,
         OfflineMainConnectionFailed = 5,
-        OfflineTimeout = 6,
-        OfflineAccountLocked = 7,
+        Timeout = 6,
+        Blocked = 7,
         OfflineBlacklist = 8,
         OfflineSystemBusy = 9,
         OfflineSubConnectionFailed = 10,
-        OfflineOverUserMaximum = 11,
-        OfflineAccountLoggedIn = 12,
+        MaxUsersExceeded = 11,
+        AlreadyLoggedIn = 12,
         OfflineAccountNotInitialized = 13,
-        Unsupported = 14,
-        ForceOffline = 15
+        IncompatibleVersion = 14,
+        ForceOffline = 15,
+        DisconnectedWaiting = 16,
+        IncompatibleLanguage = 17,
+        NoPermissions = 18,
+        SDKUnverified = 19,
+        LoggedError = 20,
+        OtherConnected = 21,
+        InvalidCertificate = 22
     }
 }

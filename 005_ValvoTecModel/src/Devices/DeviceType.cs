@@ -12,6 +12,9 @@ namespace ValvoTec.Model.Devices
         NVR = 4,
         iMHDX = 5,
         iNVD = 6,
-        MVD = 7
+        MVD = 7,
+        NVD = 8,
+        IMDX = 9,
+        Channel = 10
     }
 }

@@ -14,15 +14,15 @@ namespace ValvoTec.Model.FaceRecognition
         /// <summary>
         /// Add Group
         /// </summary>
-        NET_FACERECONGNITION_GROUP_ADD,
+        CreateGroup,
         /// <summary>
         /// Modify Group
         /// </summary>
-        NET_FACERECONGNITION_GROUP_MODIFY,
+        EditGroup,
         /// <summary>
         /// Delete Group
         /// </summary>
-        NET_FACERECONGNITION_GROUP_DELETE,
+        DeleteGroup,
     }
 
     /// <summary>

@@ -1,13 +1,14 @@
 namespace ValvoTec.Core.Enums
 {
     /// <summary>
-    /// Ok is zero. The other members say which part of applying the settings failed.
+    /// Success is zero. The other members say which part of applying the settings failed.
     /// </summary>
     public enum DeviceSettingsResult
     {
-        Ok,
-        AllFail,
-        OverlayFail,
-        LocaleFail
+        Success,
+        Error,
+        OverlaySettingsFail,
+        OverlaySetting2Fail,
+        NotSavedLocally
     }
 }

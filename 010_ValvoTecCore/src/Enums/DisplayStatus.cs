@@ -1,12 +1,12 @@
 namespace ValvoTec.Core.Enums
 {
     /// <summary>
-    /// Ok is zero, so a default value reads as a working display.
+    /// Standby is zero, so a default value reads as a working display.
     /// </summary>
     public enum DisplayStatus
     {
-        Ok,
-        Error,
+        Standby,
+        Offline,
         Unauthorized,
         VideoMissing,
         Loading,

@@ -9,6 +9,7 @@ namespace ValvoTec.Core.Enums
         Link_UniqueAccountdevice,
         Unlink_UniqueAccountdevice,
         Export_UniqueAccountdevice,
-        Delete_UniqueAccountdevice
+        Delete_UniqueAccountdevice,
+        SMHUImportDevice
     }
 }

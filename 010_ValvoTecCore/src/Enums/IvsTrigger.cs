@@ -1,13 +1,13 @@
 namespace ValvoTec.Core.Enums
 {
     /// <summary>
-    /// Default is the last member, so it is 3 and not zero.
+    /// All is the last member, so it is 3 and not zero.
     /// </summary>
     public enum IvsTrigger
     {
         Alarm,
         LiveEvents,
         LPR,
-        Default
+        All
     }
 }

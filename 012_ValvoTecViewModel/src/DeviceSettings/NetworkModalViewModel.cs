@@ -801,7 +801,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
             Device = Task.Delay(5000).ContinueWith(t => connectingTask.Result).Result;
             // Taken when the reconnect used no connection or the network, or did not fully
             // succeed. In those cases the device may now answer only at the new address.
-            if (Device.CurrentConnectionType == ConnectionType.None || Device.CurrentConnectionType == ConnectionType.IP || Device.ConnectionStatus != DeviceConnectionStatus.Success)
+            if (Device.CurrentConnectionType == ConnectionType.None || Device.CurrentConnectionType == ConnectionType.IP || Device.ConnectionStatus != DeviceConnectionStatus.Connected)
             {
                 // The stored address is switched to the new IP only when the device was reached by
                 // the address that was just changed. A device reached by some other address keeps
@@ -824,16 +824,16 @@ namespace ValvoTec.ViewModel.DeviceSettings
                     // the list holds the new address even if the status shown is not a success.
                     _deviceService.CreateOrUpdate(Device);
 
-                    if (Device.CurrentConnectionType == ConnectionType.None || Device.CurrentConnectionType == ConnectionType.IP || Device.ConnectionStatus != DeviceConnectionStatus.Success && Device.ConnectionStatus != DeviceConnectionStatus.Pending)
+                    if (Device.CurrentConnectionType == ConnectionType.None || Device.CurrentConnectionType == ConnectionType.IP || Device.ConnectionStatus != DeviceConnectionStatus.Connected && Device.ConnectionStatus != DeviceConnectionStatus.Pending)
                         _viewManager.ShowMessageModal(Labels.CONNECTION_STATUS, Device.ConnectionStatus.ToString());
                     else
                         _viewManager.ShowWarningMessageModal(Labels.SUCCESS_LABEL, Labels.IP_CHANGE_SUCCESS_MESSAGE,
                             b => _viewManager.CloseModal(this));
                 }
-                else if (Device.ConnectionStatus == DeviceConnectionStatus.Success || Device.ConnectionStatus == DeviceConnectionStatus.Pending)
+                else if (Device.ConnectionStatus == DeviceConnectionStatus.Connected || Device.ConnectionStatus == DeviceConnectionStatus.Pending)
                     _viewManager.ShowMessageModal(Labels.ERROR_LABEL, Labels.IP_CHANGE_FAILURE_MESSAGE);
             }
-            else if (Device.ConnectionStatus != DeviceConnectionStatus.Success && Device.ConnectionStatus != DeviceConnectionStatus.Pending)
+            else if (Device.ConnectionStatus != DeviceConnectionStatus.Connected && Device.ConnectionStatus != DeviceConnectionStatus.Pending)
                 _viewManager.ShowWarningMessageModal(Labels.FAILURE_LABEL, Labels.FAILED_TO_ACCESS_DEVICE_MESSAGE);
         }
 

@@ -11,7 +11,7 @@ namespace ValvoTec.ViewModel.Utils
             {
                 case DeviceSettingsResult.Success:
                     return StringResources.Settings_Saved_Successfully;
-                case DeviceSettingsResult.NotSaved:
+                case DeviceSettingsResult.Error:
                     return StringResources.Settings_Failed_To_Save_In_Device;
                 case DeviceSettingsResult.NotSavedLocally:
                     return StringResources.Settings_Failed_To_Save_Locally;

@@ -261,11 +261,11 @@ namespace ValvoTec.ViewModel.Visualization
                             // views and Mixed are listed only under the Wall mount.
                             DefaultHeader = "FisheyeSingleRadial",
                             Command = ChangeFisheyeVisualizationCommand,
-                            CommandParameter = FisheyeVisualization.FisheyeSingleRadialView,
+                            CommandParameter = FisheyeVisualization.Circle,
                             DefaultImage = "vis_wall_radial.png",
                             AlternateImage = "vis_wall_radial2.png",
                             IsAlternatePropertyName = nameof(FisheyeVisualizationId),
-                            IsAlternateValue = FisheyeVisualization.FisheyeSingleRadialView,
+                            IsAlternateValue = FisheyeVisualization.Circle,
                             ImageOnly = true
                         },
                         new MenuItemWrapper()
@@ -337,11 +337,11 @@ namespace ValvoTec.ViewModel.Visualization
                         {
                             DefaultHeader = "FisheyeDualPanoramic",
                             Command = ChangeFisheyeVisualizationCommand,
-                            CommandParameter = FisheyeVisualization.FisheyeDualViewPanoramic,
+                            CommandParameter = FisheyeVisualization.DoublePanoramic,
                             DefaultImage = "vis_ceiling_dual_panoramic.png",
                             AlternateImage = "vis_ceiling_dual_panoramic.png",
                             IsAlternatePropertyName = nameof(FisheyeVisualizationId),
-                            IsAlternateValue = FisheyeVisualization.FisheyeDualViewPanoramic,
+                            IsAlternateValue = FisheyeVisualization.DoublePanoramic,
                             IsVisiblePropertyName = nameof(FisheyeMountType),
                             IsVisibleValue = FisheyeType.Ceiling,
                             ImageOnly = true
@@ -428,11 +428,11 @@ namespace ValvoTec.ViewModel.Visualization
                         {
                             DefaultHeader = "FisheyeDualPanoramic",
                             Command = ChangeFisheyeVisualizationCommand,
-                            CommandParameter = FisheyeVisualization.FisheyeDualViewPanoramic,
+                            CommandParameter = FisheyeVisualization.DoublePanoramic,
                             DefaultImage = "vis_ceiling_dual_panoramic.png",
                             AlternateImage = "vis_ceiling_dual_panoramic.png",
                             IsAlternatePropertyName = nameof(FisheyeVisualizationId),
-                            IsAlternateValue = FisheyeVisualization.FisheyeDualViewPanoramic,
+                            IsAlternateValue = FisheyeVisualization.DoublePanoramic,
                             IsVisiblePropertyName = nameof(FisheyeMountType),
                             IsVisibleValue = FisheyeType.None,
                             ImageOnly = true
@@ -493,11 +493,11 @@ namespace ValvoTec.ViewModel.Visualization
                         {
                             DefaultHeader = "FisheyeSingle180",
                             Command = ChangeFisheyeVisualizationCommand,
-                            CommandParameter = FisheyeVisualization.FisheyeSingleView180,
+                            CommandParameter = FisheyeVisualization.Panoramic,
                             DefaultImage = "vis_wall_single180.png",
                             AlternateImage = "vis_wall_single180.png",
                             IsAlternatePropertyName = nameof(FisheyeVisualizationId),
-                            IsAlternateValue = FisheyeVisualization.FisheyeSingleView180,
+                            IsAlternateValue = FisheyeVisualization.Panoramic,
                             IsVisiblePropertyName = nameof(FisheyeMountType),
                             IsVisibleValue = FisheyeType.Wall,
                             ImageOnly = true

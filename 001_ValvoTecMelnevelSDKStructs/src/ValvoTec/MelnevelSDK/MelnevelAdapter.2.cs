@@ -60,7 +60,7 @@ namespace ValvoTec.MelnevelSDK
             // longer connected. With a null device only the exception is built.
             if (device != null && errorCode == -11611)
             {
-                device.ConnectionStatus = DeviceConnectionStatus.DISCONNECTED;
+                device.ConnectionStatus = DeviceConnectionStatus.Offline;
 
                 if (device.Channels != null && device.Channels.Count > 0)
                 {

@@ -38,17 +38,17 @@ public partial class MelnevelAdapter : ICameraSDK
     {
         { 1, DeviceConnectionStatus.Offline },
         { 2, DeviceConnectionStatus.Connected},
-        { 3, DeviceConnectionStatus.UserNameOrPasswordError},
+        { 3, DeviceConnectionStatus.WrongPassword},
         { 4, DeviceConnectionStatus.UserNotExist},
         { 5, DeviceConnectionStatus.LoggedError},
-        { 6, DeviceConnectionStatus.UserIsLockedByTooMuchErrorPassword},
-        { 7, DeviceConnectionStatus.UserLoggedInByOtherClients},
-        { 8, DeviceConnectionStatus.UserLoggedInByOtherClientsOverLimit},
-        { 9, DeviceConnectionStatus.AdminAlreadyLoggedIn},
+        { 6, DeviceConnectionStatus.Blocked},
+        { 7, DeviceConnectionStatus.AlreadyLoggedIn},
+        { 8, DeviceConnectionStatus.MaxUsersExceeded},
+        { 9, DeviceConnectionStatus.AlreadyLoggedIn},
         { 10, DeviceConnectionStatus.AlreadyLoggedIn},
-        { 11, DeviceConnectionStatus.Logging},
-        { 12, DeviceConnectionStatus.Logging},
-        { 13, DeviceConnectionStatus.Logging},
+        { 11, DeviceConnectionStatus.Pending},
+        { 12, DeviceConnectionStatus.Pending},
+        { 13, DeviceConnectionStatus.Pending},
         { 18, DeviceConnectionStatus.OtherConnected }
     };
     // Serial Functionalities
@@ -74,18 +74,18 @@ public partial class MelnevelAdapter : ICameraSDK
     // Device types
     private static readonly Dictionary<string, DeviceType> ModelDeviceTypesDictionary = new()
     {
-        { "VIP", DeviceType.Analog },
-        { "IPC", DeviceType.Analog },
-        { "VP", DeviceType.Analog },
-        { "MHDX", DeviceType.Hybrid },
-        { "HDCVI", DeviceType.Hybrid },
-        { "HVD", DeviceType.Hybrid },
-        { "HDV", DeviceType.Hybrid },
-        { "VD", DeviceType.Hybrid },
-        { "DVR", DeviceType.Hybrid },
-        { "NVD", DeviceType.IP },
-        { "NVR", DeviceType.IP },
-        { "UNKNOWN", DeviceType.Other }
+        { "VIP", DeviceType.IPC },
+        { "IPC", DeviceType.IPC },
+        { "VP", DeviceType.IPC },
+        { "MHDX", DeviceType.DVR },
+        { "HDCVI", DeviceType.DVR },
+        { "HVD", DeviceType.DVR },
+        { "HDV", DeviceType.DVR },
+        { "VD", DeviceType.DVR },
+        { "DVR", DeviceType.DVR },
+        { "NVD", DeviceType.NVR },
+        { "NVR", DeviceType.NVR },
+        { "UNKNOWN", DeviceType.Unknown }
     };
 
     // Record File Types

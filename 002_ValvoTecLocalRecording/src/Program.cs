@@ -91,8 +91,8 @@ namespace ValvoTec.LocalRecording
 
             builder.RegisterType<DeviceService>().As<IDeviceService>().InstancePerDependency();
             builder.RegisterType<WCFServiceWrapper>().InstancePerDependency();
-            builder.RegisterType<ValvoTec.MelnonexSDK.MelnonexAdapter>().Keyed<ICameraSDK>(ManufacturerType.Callazo).SingleInstance();
-            builder.RegisterType<ValvoTec.MelnonexSDK.MessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Callazo).SingleInstance();
+            builder.RegisterType<ValvoTec.MelnonexSDK.MelnonexAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnonex).SingleInstance();
+            builder.RegisterType<ValvoTec.MelnonexSDK.MessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnonex).SingleInstance();
             builder.RegisterType<ValvoTecConnectionManager>().As<IValvoTecConnectionManager>().SingleInstance();
 
             builder.RegisterType<MelnevelSDK.MelnevelAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnevel).SingleInstance();

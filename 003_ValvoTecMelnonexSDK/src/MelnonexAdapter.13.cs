@@ -604,7 +604,7 @@ namespace ValvoTec.MelnonexSDK
                     // As in the recording parser, "24:00:00" is mapped to "23:59:59" because
                     // DateTime.Parse rejects hour 24.
                     timePeriodString = timePeriodString.Select(s => (s == "24:00:00" ? "23:59:59" : s)).ToArray();
-                    timePeriod.PeriodType = Mdl.PeriodType.Timing;
+                    timePeriod.PeriodType = Mdl.PeriodType.Normal;
                     timePeriod.StartTime = DateTime.Parse(timePeriodString[0]);
                     timePeriod.EndTime = DateTime.Parse(timePeriodString[1]);
                     schedule.TimePeriods.Add(timePeriod);

@@ -437,10 +437,10 @@ namespace ValvoTec.MelnonexSDK
         {
             { 0, RecordFileType.All },
             { 1, RecordFileType.Alarm },
-            { 2, RecordFileType.Motion },
+            { 2, RecordFileType.Detect },
             { 5, RecordFileType.Regular },
             { 11, RecordFileType.Regular },
-            { 19, RecordFileType.IntelBox },
+            { 19, RecordFileType.Event },
         };
 
         #endregion

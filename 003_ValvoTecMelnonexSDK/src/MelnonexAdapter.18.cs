@@ -282,7 +282,7 @@ namespace ValvoTec.MelnonexSDK
                     config.nsubDisconnetTime = 0;
                     config.nWaittime = 8000;
                     break;
-                case NetworkCapacityOptions.Medium:
+                case NetworkCapacityOptions._100M:
                     config.byNetType = 0;
                     config.nConnectTime = 2000;
                     config.nConnectTryNum = 2;

@@ -64,7 +64,7 @@ namespace ValvoTec.MelnonexSDK
                 var stopped = NETClient.StopDownload(download.Key);
                 // The cancellation event is raised whether or not the stop succeeded, so listeners
                 // always see every download end.
-                OnDownloadingVideoChanged(this, new VideoChangedArgs(download.Value, VideoChangedType.DownloadCancelled));
+                OnDownloadingVideoChanged(this, new VideoChangedArgs(download.Value, VideoChangedType.RecordingCancelled));
                 if (!stopped)
                 {
                     logger.Error(NETClient.GetLastError());
@@ -138,7 +138,7 @@ namespace ValvoTec.MelnonexSDK
 
         protected virtual void OnChannelChanged(object sender, ChannelChangedEventArgs e)
         {
-            _logLevelManager.Log(LogArea.Channel, LogLevel.Debug, $"#{e.Channel.Device.Name}|{e.Channel.Device.AddressPortOrSerialNumber}# OnChannelChanged called for device, Channel {e.Channel.Name} with operation {e.DataOperationType} ");
+            _logLevelManager.Log(LogArea.MelnonexAdapter, LogLevel.Debug, $"#{e.Channel.Device.Name}|{e.Channel.Device.AddressPortOrSerialNumber}# OnChannelChanged called for device, Channel {e.Channel.Name} with operation {e.DataOperationType} ");
             ChannelChanged?.Invoke(sender, e);
         }
 

@@ -775,14 +775,14 @@ namespace ValvoTec.MelnonexSDK
         /// </summary>
         public Task<StreamType?> StartVisualization(Channel channel, IntPtr handle, StreamType streamType, FisheyeParameters fisheyeParameters = null, Action videoStartedCallback = null, bool enforceStreamLimit = true)
         {
-            _logLevelManager.Log(LogArea.DeviceCommunication, LogLevel.Debug, string.Format("#{0}|{1}|{2}# StartVisualizationAsync for channel, Display Handle {3}, stream type {4}", channel.Number, channel.Device.Name, channel.Device.AddressPortOrSerialNumber, handle, streamType.ToString()));
+            _logLevelManager.Log(LogArea.CameraSDK, LogLevel.Debug, string.Format("#{0}|{1}|{2}# StartVisualizationAsync for channel, Display Handle {3}, stream type {4}", channel.Number, channel.Device.Name, channel.Device.AddressPortOrSerialNumber, handle, streamType.ToString()));
 
             return _cameraTaskQueue.AppendTask(() => StartVisualizationSync(channel, handle, streamType, fisheyeParameters, videoStartedCallback, enforceStreamLimit), CameraTaskType.StartVisualization, handle);
         }
 
         public Task StopVisualization(Channel channel, IntPtr handle)
         {
-            _logLevelManager.Log(LogArea.DeviceCommunication, LogLevel.Debug,
+            _logLevelManager.Log(LogArea.CameraSDK, LogLevel.Debug,
                               string.Format("#{0}|{1}|{2}# StopVisualizationAsync for channel, Display Handle {3}",
                                channel.Number, channel.Device.Name, channel.Device.AddressPortOrSerialNumber, handle));
             return _cameraTaskQueue.AppendStop(() => StopVisualizationSync(channel, handle), handle);

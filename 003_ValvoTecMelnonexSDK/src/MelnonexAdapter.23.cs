@@ -188,7 +188,7 @@ namespace ValvoTec.MelnonexSDK
 
                 switch (ptzOperation.Command)
                 {
-                    case PtzCommand.ToTheLeft:
+                    case PtzCommand.Left:
                         // When the mouse simulator is switched off, its pan, tilt and zoom events
                         // are swallowed but still count as handled, so the camera does not move
                         // from mouse gestures.
@@ -210,7 +210,7 @@ namespace ValvoTec.MelnonexSDK
                             isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.LEFT_CONTROL, (int)ptzOperation.Velocity, (int)ptzOperation.Velocity, 0, true, IntPtr.Zero);
                         }
                         break;
-                    case PtzCommand.ToTheRight:
+                    case PtzCommand.Right:
                         if (ptzOperation.IsFromMouseSimulator && !_isMouseSimulatorActivated)
                         {
                             isSuccess = true;
@@ -224,7 +224,7 @@ namespace ValvoTec.MelnonexSDK
                             isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.RIGHT_CONTROL, (int)ptzOperation.Velocity, (int)ptzOperation.Velocity, 0, true, IntPtr.Zero);
                         }
                         break;
-                    case PtzCommand.ToTheUp:
+                    case PtzCommand.Up:
                         if (ptzOperation.IsFromMouseSimulator && !_isMouseSimulatorActivated)
                         {
                             isSuccess = true;
@@ -238,7 +238,7 @@ namespace ValvoTec.MelnonexSDK
                             isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.UP_CONTROL, (int)ptzOperation.Velocity, (int)ptzOperation.Velocity, 0, true, IntPtr.Zero);
                         }
                         break;
-                    case PtzCommand.ToTheDown:
+                    case PtzCommand.Down:
                         if (ptzOperation.IsFromMouseSimulator && !_isMouseSimulatorActivated)
                         {
                             isSuccess = true;
@@ -254,7 +254,7 @@ namespace ValvoTec.MelnonexSDK
                         break;
                     // The diagonal commands do not check the mouse simulator switch, so they reach
                     // the camera even when it is off.
-                    case PtzCommand.DiagonalDownLeft:
+                    case PtzCommand.LeftDown:
                         if (ptzOperation.IsStart)
                         {
                             isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.LEFTDOWN, (int)ptzOperation.Velocity, (int)ptzOperation.Velocity, 0, false, IntPtr.Zero);
@@ -266,7 +266,7 @@ namespace ValvoTec.MelnonexSDK
                             isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.LEFTDOWN, -1, -1, 0, true, IntPtr.Zero);
                         }
                         break;
-                    case PtzCommand.DiagonalTopLeft:
+                    case PtzCommand.LeftUp:
                         if (ptzOperation.IsStart)
                         {
                             isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.LEFTTOP, (int)ptzOperation.Velocity, (int)ptzOperation.Velocity, 0, false, IntPtr.Zero);
@@ -276,7 +276,7 @@ namespace ValvoTec.MelnonexSDK
                             isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.LEFTTOP, -1, -1, 0, true, IntPtr.Zero);
                         }
                         break;
-                    case PtzCommand.DiagonalDownRight:
+                    case PtzCommand.RightDown:
                         if (ptzOperation.IsStart)
                         {
                             isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.RIGHTDOWN, (int)ptzOperation.Velocity, (int)ptzOperation.Velocity, 0, false, IntPtr.Zero);
@@ -286,7 +286,7 @@ namespace ValvoTec.MelnonexSDK
                             isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.RIGHTDOWN, -1, -1, 0, true, IntPtr.Zero);
                         }
                         break;
-                    case PtzCommand.DiagonalTopRight:
+                    case PtzCommand.RightUp:
                         if (ptzOperation.IsStart)
                         {
                             isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.RIGHTTOP, (int)ptzOperation.Velocity, (int)ptzOperation.Velocity, 0, false, IntPtr.Zero);
@@ -296,7 +296,7 @@ namespace ValvoTec.MelnonexSDK
                             isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.RIGHTTOP, -1, -1, 0, true, IntPtr.Zero);
                         }
                         break;
-                    case PtzCommand.ZoomIndefiniteIn:
+                    case PtzCommand.ZoomIn:
                         if (ptzOperation.IsFromMouseSimulator && !_isMouseSimulatorActivated)
                         {
                             isSuccess = true;
@@ -310,7 +310,7 @@ namespace ValvoTec.MelnonexSDK
                             isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.ZOOM_ADD_CONTROL, (int)ptzOperation.Velocity, (int)ptzOperation.Velocity, 0, true, IntPtr.Zero);
                         }
                         break;
-                    case PtzCommand.ZoomIndefiniteOut:
+                    case PtzCommand.ZoomOut:
                         if (ptzOperation.IsFromMouseSimulator && !_isMouseSimulatorActivated)
                         {
                             isSuccess = true;
@@ -326,7 +326,7 @@ namespace ValvoTec.MelnonexSDK
                         break;
                     // Focus maps to FOCUS_DEC_CONTROL and Unfocus to FOCUS_ADD_CONTROL. Swapping
                     // them reverses the focus direction the user sees.
-                    case PtzCommand.Focus:
+                    case PtzCommand.FocusNear:
                         if (ptzOperation.IsStart)
                         {
                             isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.FOCUS_DEC_CONTROL, (int)ptzOperation.Velocity, (int)ptzOperation.Velocity, 0, false, IntPtr.Zero);
@@ -336,7 +336,7 @@ namespace ValvoTec.MelnonexSDK
                             isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.FOCUS_DEC_CONTROL, (int)ptzOperation.Velocity, (int)ptzOperation.Velocity, 0, true, IntPtr.Zero);
                         }
                         break;
-                    case PtzCommand.Unfocus:
+                    case PtzCommand.FocusFar:
                         if (ptzOperation.IsStart)
                         {
                             isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.FOCUS_ADD_CONTROL, (int)ptzOperation.Velocity, (int)ptzOperation.Velocity, 0, false, IntPtr.Zero);
@@ -366,15 +366,15 @@ namespace ValvoTec.MelnonexSDK
                             isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.APERTURE_DEC_CONTROL, (int)ptzOperation.Velocity, (int)ptzOperation.Velocity, 0, true, IntPtr.Zero);
                         }
                         break;
-                    case PtzCommand.ChangeToTargetPoint:
+                    case PtzCommand.MoveToPreset:
                         // The preset number goes in the second parameter and the first is 0, so
                         // preset 5 sends (0, 5, 0).
                         isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.POINT_MOVE_CONTROL, 0, (int)ptzOperation.PtzPresetNumber, 0, false, IntPtr.Zero);
                         break;
-                    case PtzCommand.SaveTargetPoint:
+                    case PtzCommand.SetPreset:
                         isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.POINT_SET_CONTROL, 0, (int)ptzOperation.PtzPresetNumber, 0, false, IntPtr.Zero);
                         break;
-                    case PtzCommand.DeleteTargetPoint:
+                    case PtzCommand.RemovePreset:
                         isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.POINT_DEL_CONTROL, 0, (int)ptzOperation.PtzPresetNumber, 0, false, IntPtr.Zero);
                         break;
                     case PtzCommand.StartPanCruise:
@@ -412,15 +412,15 @@ namespace ValvoTec.MelnonexSDK
                     case PtzCommand.StopRecordPatrol:
                         isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.SETMODESTOP, (int)ptzOperation.Pattern, 0, 0, false, IntPtr.Zero);
                         break;
-                    case PtzCommand.AddToTour:
+                    case PtzCommand.AddPresetToTour:
                         // The tour number goes in the first parameter and the preset in the
                         // second, so adding preset 3 to tour 1 sends (1, 3, 0).
                         isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.ADDTOLOOP, (int)ptzOperation.PtzTourNumber, (int)ptzOperation.PtzPresetNumber, 0, false, IntPtr.Zero);
                         break;
-                    case PtzCommand.DeleteTour:
+                    case PtzCommand.RemovePresetFromTour:
                         isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.DELFROMLOOP, (int)ptzOperation.PtzTourNumber, (int)ptzOperation.PtzPresetNumber, 0, false, IntPtr.Zero);
                         break;
-                    case PtzCommand.PatrolNew:
+                    case PtzCommand.PlayPtzTour:
                         // This tour is played by the client through timers rather than by the
                         // device. An unknown tour number leaves any tour that is already running
                         // untouched.
@@ -434,7 +434,7 @@ namespace ValvoTec.MelnonexSDK
                             RunPtzTour(channel);
                         }
                         break;
-                    case PtzCommand.StopPatrolNew:
+                    case PtzCommand.StopPlayPtzTour:
                         // The timer is disposed before the entries are removed, so no pending
                         // callback moves the camera once the tour has stopped.
                         if (ptzPlayingTourTimer.TryGetValue(channel.Id, out Timer timer))
@@ -453,7 +453,7 @@ namespace ValvoTec.MelnonexSDK
                     case PtzCommand.CloseMenu:
                         isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.CLOSEMENU, 0, 0, 0, false, IntPtr.Zero);
                         break;
-                    case PtzCommand.MenuOk:
+                    case PtzCommand.MenuConfirm:
                         isSuccess = NETClient.PTZControl(deviceHandle, channel.Number, EM_EXTPTZ_ControlType.MENUOK, 0, 0, 0, false, IntPtr.Zero);
                         break;
                     case PtzCommand.MenuCancel:

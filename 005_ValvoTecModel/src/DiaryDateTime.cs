@@ -150,13 +150,13 @@ namespace ValvoTec.Model
                 case PeriodType.Normal:
                     this.IsNormalPeriod = value;
                     break;
-                case PeriodType.MotionDetection:
+                case PeriodType.Motion:
                     this.IsMotionDetectionPeriod = value;
                     break;
                 case PeriodType.Alarm:
                     this.IsAlarmPeriod = value;
                     break;
-                case PeriodType.MotionDetectionAndAlarm:
+                case PeriodType.Motion_Alarm:
                     this.IsMotionDetectionAndAlarmPeriod = value;
                     break;
                 case PeriodType.Intelligent:
@@ -178,13 +178,13 @@ namespace ValvoTec.Model
                 case PeriodType.Normal:
                     result = this.IsNormalPeriod;
                     break;
-                case PeriodType.MotionDetection:
+                case PeriodType.Motion:
                     result = this.IsMotionDetectionPeriod;
                     break;
                 case PeriodType.Alarm:
                     result = this.IsAlarmPeriod;
                     break;
-                case PeriodType.MotionDetectionAndAlarm:
+                case PeriodType.Motion_Alarm:
                     result = this.IsMotionDetectionAndAlarmPeriod;
                     break;
                 case PeriodType.Intelligent:

@@ -3,9 +3,9 @@
 /// </summary>
 public enum PictureType
 {
-    Global = 0,
+    EventPicture = 0,
     DetectedObject = 1,
-    Candidate = 2,
+    RegisteredFace = 2,
     DB = 3,
     Face = 4,
     Human = 5,

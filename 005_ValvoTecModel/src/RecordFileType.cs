@@ -7,9 +7,12 @@ namespace ValvoTec.Model
     {
         Regular = 0,
         Alarm = 1,
-        MotionDetection = 2,
-        IVS = 3,
+        Detect = 2,
+        Event = 3,
         POS = 4,
         SmartSearch = 5,
+        All = 6,
+        Manual = 7,
+        Picture = 8,
     }
 }

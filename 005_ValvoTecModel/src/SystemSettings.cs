@@ -717,7 +717,7 @@ namespace ValvoTec.Model
             result.IsStoreAlarmLogDaysOption = false;
             result.SelectedStoreAlarmLogRecordsOption = 10000;
 
-            result.SelectedTimeFormatOption = TimeFormatOptions._24Hours;
+            result.SelectedTimeFormatOption = TimeFormatOptions.HourSystem24;
             result.AlarmRecordingStreamType = StreamType.Main;
 
             result.SelectedFullDiskOption = FullDriveOptions.Overwrite;

@@ -6,6 +6,8 @@ namespace ValvoTec.Model.Devices
     public enum ManufacturerType
     {
         Melnonex,
-        Melnevel
+        Melnevel,
+        Unknown,
+        GuardianAPI
     }
 }

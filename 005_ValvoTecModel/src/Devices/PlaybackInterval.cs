@@ -5,10 +5,10 @@ namespace ValvoTec.Model.Devices
     /// </summary>
     public enum PlaybackInterval
     {
-        ThirtySeconds = 30,
-        OneMinute = 60,
-        ThreeMinutes = 180,
+        Sec30 = 30,
+        Sec60 = 60,
+        Sec180 = 180,
         FiveMinutes = 300,
-        TenMinutes = 600
+        Sec600 = 600
     }
 }

@@ -9,7 +9,7 @@ namespace ValvoTec.Model.Devices
         Regular = 1,
         Alarm = 2,
         MotionDetection = 3,
-        IVS = 4,
+        Ivs = 4,
         POS = 5
     }
 }

@@ -8,6 +8,7 @@ namespace ValvoTec.Model.Permissions
     [Flags]
     public enum SystemPermission : int
     {
+        None = 0,
         Visualization = 1,
         Playback = 2,
         Alarm = 4,

@@ -5,10 +5,10 @@ namespace ValvoTec.Model.Settings
     /// </summary>
     public enum NetworkCapacityOptions
     {
-        Low,
-        _10M,
+        Conservative,
+        Awake,
         _100M,
-        _1000M
+        Fast
     }
 
     public enum IdiomOptions
@@ -41,7 +41,7 @@ namespace ValvoTec.Model.Settings
 
     public enum TimeFormatOptions
     {
-        _12Hours,
-        _24Hours
+        HourSystem12,
+        HourSystem24
     }
 }

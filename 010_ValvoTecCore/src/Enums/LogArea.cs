@@ -5,8 +5,8 @@ namespace ValvoTec.Core.Enums
     /// </summary>
     public enum LogArea 
     {
-        Visualization,
-        Connection,
+        CameraSDK,
+        MelnonexAdapter,
         VideoDiagnosis,
     }
 }

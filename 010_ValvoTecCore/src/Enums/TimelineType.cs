@@ -1,12 +1,14 @@
 namespace ValvoTec.Core.Enums
 {
     /// <summary>
-    /// All covers both Local and External.
+    /// All covers both DevicePlayBack and ExternalServerService.
     /// </summary>
     public enum TimelineType
     {
-        Local,
-        External,
-        All
+        DevicePlayBack,
+        ExternalServerService,
+        All,
+        RecordFile,
+        Object
     }
 }

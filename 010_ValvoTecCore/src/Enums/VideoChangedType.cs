@@ -6,6 +6,6 @@ namespace ValvoTec.Core.Enums
     public enum VideoChangedType
     {
         Changed,
-        Cancelled
+        RecordingCancelled
     }
 }

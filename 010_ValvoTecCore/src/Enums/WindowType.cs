@@ -6,7 +6,7 @@ namespace ValvoTec.Core.Enums
     /// </summary>
     public enum WindowType
     {
-        Import,
+        WindowImportDevice,
         Export,
         Delete
     }

@@ -64,7 +64,7 @@ namespace ValvoTec.Core.Events
                     Video.Channel = (EventInfo as FaceRecognizedModel).Device.Channels.Where(c => c.Number == (EventInfo as FaceRecognizedModel).ChannelNumber).FirstOrDefault();
                     break;
 
-                case LiveEventsType.FaceUnRecognized:
+                case LiveEventsType.FaceUnrecognized:
                     Video.Channel = (EventInfo as FaceUnrecognizedModel).Device.Channels.Where(c => c.Number == (EventInfo as FaceUnrecognizedModel).ChannelNumber).FirstOrDefault();
                     break;
 

@@ -202,9 +202,9 @@ namespace ValvoTec.Core.Service
         Task<List<DateTime>> GetDateListWithRecords(Channel channel, DateTime startDate, DateTime endDate, List<RecordFileType> recordFileTypes, CancellationToken cancellationToken, ConcurrentBag<DateTime> dateList, TimelineType timelineType = TimelineType.All);
         Task<bool> DateSpanHasRecords(Channel channel, DateTime startDate, DateTime endDate, CancellationToken cancellationToken, StreamType streamType);
         /// <summary>
-        /// Defaults to RecordFileType.All and LiveEventsType.None when no event type is given.
+        /// Defaults to RecordFileType.All and LiveEventsType.All when no event type is given.
         /// </summary>
-        Task<bool> StartPlaybackDownloadByTime(Device device, Channel channel, DateTime startDate, DateTime endDate, StreamType streamType, RecordFileType recordFileType = RecordFileType.All, LiveEventsType liveEventType = LiveEventsType.None);
+        Task<bool> StartPlaybackDownloadByTime(Device device, Channel channel, DateTime startDate, DateTime endDate, StreamType streamType, RecordFileType recordFileType = RecordFileType.All, LiveEventsType liveEventType = LiveEventsType.All);
 
         Task<bool> StopPlaybackDownload(Video video);
         #endregion

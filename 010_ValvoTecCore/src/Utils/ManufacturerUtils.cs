@@ -11,12 +11,12 @@ namespace ValvoTec.Core.Utils
         /// </summary>
         private static readonly Dictionary<string, ManufacturerType> ManufacturerModelMap = new Dictionary<string, ManufacturerType>()
         {
-            { "NVD1204", ManufacturerType.MELNONEX },
-            { "NVD 1204", ManufacturerType.MELNONEX },
-            { "NVD1208", ManufacturerType.MELNONEX },
-            { "NVD 1208", ManufacturerType.MELNONEX },
-            { "NVD1216", ManufacturerType.MELNONEX },
-            { "NVD 1216", ManufacturerType.MELNONEX }
+            { "NVD1204", ManufacturerType.Melnonex },
+            { "NVD 1204", ManufacturerType.Melnonex },
+            { "NVD1208", ManufacturerType.Melnonex },
+            { "NVD 1208", ManufacturerType.Melnonex },
+            { "NVD1216", ManufacturerType.Melnonex },
+            { "NVD 1216", ManufacturerType.Melnonex }
         };
         private static int defaultMelnonexPort = 37777;
         private static int defaultMelnevelPort = 34567;
@@ -25,7 +25,7 @@ namespace ValvoTec.Core.Utils
         {
             if (string.IsNullOrEmpty(name))
             {
-                return ManufacturerType.UNKNOWN;
+                return ManufacturerType.Unknown;
             }
 
             if (ManufacturerModelMap.TryGetValue(name, out var type))
@@ -34,7 +34,7 @@ namespace ValvoTec.Core.Utils
             }
             else
             {
-                return ManufacturerType.UNKNOWN;
+                return ManufacturerType.Unknown;
             }
         }
 

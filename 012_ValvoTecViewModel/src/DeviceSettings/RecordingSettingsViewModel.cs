@@ -59,7 +59,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
         /// typeIndex used in the commands. Reordering it changes which row holds which recording
         /// type.
         /// </summary>
-        public static readonly List<PeriodType> PeriodTypeMap = new List<PeriodType>() { PeriodType.Normal, PeriodType.Motion, PeriodType.Alarm, PeriodType.Motion_Alarm, PeriodType.Intellectual };
+        public static readonly List<PeriodType> PeriodTypeMap = new List<PeriodType>() { PeriodType.Normal, PeriodType.Motion, PeriodType.Alarm, PeriodType.Motion_Alarm, PeriodType.Intelligent };
         /// <summary>
         /// Outer index is the day, 0 to 6 for Sunday to Saturday and 7 for holiday. The inner list
         /// always holds 5 rows, one for each PeriodTypeMap entry, as built in the constructor.
@@ -576,7 +576,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
                 case PeriodType.Motion_Alarm:
                     changedTime.IsMotionDetectionAndAlarmPeriod = value;
                     break;
-                case PeriodType.Intellectual:
+                case PeriodType.Intelligent:
                     changedTime.IsIntelligentPeriod = value;
                     break;
             }

@@ -263,7 +263,7 @@ namespace ValvoTec.ViewModel.ImportDevice
                     Port = v.data.service_port,
                     HttpPort = v.data.http_port,
                     WebPort = v.data.web_port,
-                    Manufacturer = ManufacturerType.Hikvision.ToString() == v.data.manufacturer ? ManufacturerType.Hikvision : ManufacturerType.Callazo,
+                    Manufacturer = ManufacturerType.Melnevel.ToString() == v.data.manufacturer ? ManufacturerType.Melnevel : ManufacturerType.Melnonex,
                     Model = v.data.model,
                     SerialNumber = v.serial_number,
                     Password = v.data.password,

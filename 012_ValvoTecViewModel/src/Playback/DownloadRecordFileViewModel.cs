@@ -455,7 +455,7 @@ namespace ValvoTec.ViewModel.Playback
             this._selectedTimelineType = TimelineType.DevicePlayBack;
             // Only these four record types are asked for in every query; other types never show in
             // either list.
-            this._videoRecordFileTypes = new List<RecordFileType> { RecordFileType.General, RecordFileType.Alarm, RecordFileType.Manual, RecordFileType.AIVideo };
+            this._videoRecordFileTypes = new List<RecordFileType> { RecordFileType.Regular, RecordFileType.Alarm, RecordFileType.Manual, RecordFileType.Event };
             // Both flags start true so the view shows neither source as empty before the first
             // load ends.
             this.HasExternalItems = true;

@@ -194,7 +194,7 @@ namespace ValvoTec.ViewModel.Users
             SystemPermissions = new ObservableCollection<CheckItem<SystemPermission>>();
             foreach (SystemPermission permission in Enum.GetValues(typeof(SystemPermission)))
             {
-                if (permission != SystemPermission.Admin)
+                if (permission != SystemPermission.All)
                 {
                     SystemPermissions.Add(new CheckItem<SystemPermission>(permission, true, true));
                 }

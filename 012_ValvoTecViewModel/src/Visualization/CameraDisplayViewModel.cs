@@ -172,7 +172,7 @@ namespace ValvoTec.ViewModel.Visualization
                         {
                             DefaultHeader = "TimelinePlaybackRoll60Min",
                             Command = ChangeInstantPlaybackCommand,
-                            CommandParameter = PlaybackInterval.Sec300
+                            CommandParameter = PlaybackInterval.FiveMinutes
                         },
                         new MenuItemWrapper
                         {

@@ -334,7 +334,7 @@ namespace ValvoTec.MelnevelSDK
 
                     #region 巡航线
 
-                    case PtzCommand.PatrolPath:
+                    case PtzCommand.StartPanCruise:
 
                         hasOperateSucceed =
                                 NetSDKClass.H264_DVR_PTZControlEx(loginHandle, channel.Number,
@@ -342,14 +342,14 @@ namespace ValvoTec.MelnevelSDK
 
                         break;
 
-                    case PtzCommand.PatrolPathStop:
+                    case PtzCommand.StopPanCruise:
 
                         hasOperateSucceed =
                                 NetSDKClass.H264_DVR_PTZControlEx(loginHandle, channel.Number,
                                 PTZ_ControlType.EXTPTZ_STOPPANCRUISE, 0, 0, 0, false);
                         break;
 
-                    case PtzCommand.RecordPath:
+                    case PtzCommand.StartLineScan:
 
                         hasOperateSucceed =
                                 NetSDKClass.H264_DVR_PTZControlEx(loginHandle, channel.Number,
@@ -357,21 +357,21 @@ namespace ValvoTec.MelnevelSDK
 
                         break;
 
-                    case PtzCommand.RecordPathStop:
+                    case PtzCommand.StopLineScan:
 
                         hasOperateSucceed =
                                 NetSDKClass.H264_DVR_PTZControlEx(loginHandle, channel.Number,
                                 PTZ_ControlType.EXTPTZ_CLOSELINESCAN, 0, 0, 0, false);
                         break;
 
-                    case PtzCommand.LeftBoundary:
+                    case PtzCommand.SetLeftBorder:
 
                         hasOperateSucceed =
                                 NetSDKClass.H264_DVR_PTZControlEx(loginHandle, channel.Number,
                                 PTZ_ControlType.EXTPTZ_SETLEFTBORDER, 0, 0, 0, false);
                         break;
 
-                    case PtzCommand.RightBoundary:
+                    case PtzCommand.SetRightBorder:
 
                         hasOperateSucceed =
                                 NetSDKClass.H264_DVR_PTZControlEx(loginHandle, channel.Number,
@@ -382,7 +382,7 @@ namespace ValvoTec.MelnevelSDK
 
                     #region 模式
 
-                    case PtzCommand.Mode:
+                    case PtzCommand.StartPatrol:
 
                         hasOperateSucceed =
                                 NetSDKClass.H264_DVR_PTZControlEx(loginHandle, channel.Number,
@@ -390,14 +390,14 @@ namespace ValvoTec.MelnevelSDK
 
                         break;
 
-                    case PtzCommand.ModeStop:
+                    case PtzCommand.ExitPatrol:
 
                         hasOperateSucceed =
                                 NetSDKClass.H264_DVR_PTZControlEx(loginHandle, channel.Number,
                                 PTZ_ControlType.EXTPTZ_POINT_STOP_LOOP_CONTROL, (long)ptzOperation.Pattern, 0, 0, false);
                         break;
 
-                    case PtzCommand.ModeReset:
+                    case PtzCommand.DeletePatrol:
 
                         hasOperateSucceed =
                                 NetSDKClass.H264_DVR_PTZControlEx(loginHandle, channel.Number,
@@ -499,14 +499,14 @@ namespace ValvoTec.MelnevelSDK
                                 PTZ_ControlType.EXTPTZ_OPERATION_MENU, 1, 0, 0, false);
                         break;
 
-                    case PtzCommand.OpenPtzMenu:
+                    case PtzCommand.OpenMenu:
 
                         hasOperateSucceed =
                                 NetSDKClass.H264_DVR_PTZControlEx(loginHandle, channel.Number,
                                 PTZ_ControlType.EXTPTZ_OPERATION_MENU, 1, 0, 0, false);
                         break;
 
-                    case PtzCommand.ClosePtzMenu:
+                    case PtzCommand.CloseMenu:
 
                         hasOperateSucceed =
                                 NetSDKClass.H264_DVR_PTZControlEx(loginHandle, channel.Number,
@@ -517,7 +517,7 @@ namespace ValvoTec.MelnevelSDK
 
                     #region 虚拟键盘控制鼠标点击物体的活动状态
 
-                    case PtzCommand.StartMouseSimulator:
+                    case PtzCommand.SwitchMouseSimulator:
                         // This flag is shared by every device and channel handled by this adapter,
                         // so toggling it affects all mouse-simulator moves.
                         _isMouseSimulatorActivated = ptzOperation.IsMouseSimulatorActivated;
@@ -528,7 +528,7 @@ namespace ValvoTec.MelnevelSDK
 
                     #region 获取3d定位的活动状态
 
-                    case PtzCommand.StartPtzIn3DMode:
+                    case PtzCommand.Switch3dPosition:
                         // Only records the 3D positioning state and sends nothing to the device.
                         _is3DPositionActivated = ptzOperation.Is3dPositionActivated;
                         hasOperateSucceed = true;

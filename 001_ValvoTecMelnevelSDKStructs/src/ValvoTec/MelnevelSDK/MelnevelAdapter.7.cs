@@ -91,11 +91,11 @@ public partial class MelnevelAdapter : ICameraSDK
     // Record File Types
     private static readonly Dictionary<int, RecordFileType> RecordFileTypeMap = new()
     {
-        {0, RecordFileType.Automatic},
+        {0, RecordFileType.All},
         {1, RecordFileType.Manual},
         {2, RecordFileType.Alarm},
-        {5, RecordFileType.Periodic},
-        {11, RecordFileType.Periodic},
+        {5, RecordFileType.Regular},
+        {11, RecordFileType.Regular},
         {19, RecordFileType.Event},
     };
 

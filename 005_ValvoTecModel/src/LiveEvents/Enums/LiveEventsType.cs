@@ -1,15 +1,17 @@
 namespace ValvoTec.Model.LiveEvents.Enums
 {
     /// <summary>
-    /// Unknown is first, so the default value is Unknown.
+    /// All is first, so the default value is All.
     /// </summary>
     public enum LiveEventsType
     {
-        Unknown,
-        HumanDetection,
+        All,
+        PeopleDetection,
         VehicleDetection,
         FaceRecognized,
         FaceUnrecognized,
-        AccessControl
+        AccessControl,
+        ObjectDetectionStart,
+        ObjectDetectionEnd
     }
 }

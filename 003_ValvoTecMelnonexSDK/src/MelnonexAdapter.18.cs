@@ -166,13 +166,13 @@ namespace ValvoTec.MelnonexSDK
             // Any language without its own file falls back to the pt-BR translation.
             switch (_systemSettings.SelectedLanguage)
             {
-                case IdiomOptions.EnUs:
+                case IdiomOptions.English:
                     filePath = @"Translation\MetadataTranslationSource.en-US.txt";
                     break;
-                case IdiomOptions.PtBr:
+                case IdiomOptions.Portuguese:
                     filePath = @"Translation\MetadataTranslationSource.pt-BR.txt";
                     break;
-                case IdiomOptions.ESUY:
+                case IdiomOptions.Spanish:
                     filePath = @"Translation\MetadataTranslationSource.es-UY.txt";
                     break;
                 default:
@@ -282,7 +282,7 @@ namespace ValvoTec.MelnonexSDK
                     config.nsubDisconnetTime = 0;
                     config.nWaittime = 8000;
                     break;
-                case NetworkCapacityOptions.Medium:
+                case NetworkCapacityOptions._100M:
                     config.byNetType = 0;
                     config.nConnectTime = 2000;
                     config.nConnectTryNum = 2;

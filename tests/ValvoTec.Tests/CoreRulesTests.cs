@@ -15,11 +15,11 @@ namespace ValvoTec.Tests
         {
             var manager = new LogLevelManager();
 
-            manager.SetLogLevel(LogArea.Connection);
+            manager.SetLogLevel(LogArea.MelnonexAdapter);
 
-            Assert.True(manager.GetLogLevel(LogArea.Connection));
-            Assert.False(manager.GetLogLevel(LogArea.Visualization));
-            manager.Log(LogArea.Visualization, NLog.LogLevel.Info, "dropped while the area is off");
+            Assert.True(manager.GetLogLevel(LogArea.MelnonexAdapter));
+            Assert.False(manager.GetLogLevel(LogArea.CameraSDK));
+            manager.Log(LogArea.CameraSDK, NLog.LogLevel.Info, "dropped while the area is off");
         }
 
         [Fact]

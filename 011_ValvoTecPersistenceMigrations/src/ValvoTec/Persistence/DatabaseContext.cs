@@ -22,6 +22,7 @@ using ValvoTec.Persistence.Migrations;
 
 namespace ValvoTec.Persistence
 {
+    [DbConfigurationType(typeof(System.Data.SqlServerCe.SqliteDbConfiguration))]
     public class DatabaseContext : DbContext, IDbContext
     {
         /// <summary>

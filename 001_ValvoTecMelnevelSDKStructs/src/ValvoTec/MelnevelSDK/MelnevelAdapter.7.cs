@@ -38,17 +38,17 @@ public partial class MelnevelAdapter : ICameraSDK
     {
         { 1, DeviceConnectionStatus.Offline },
         { 2, DeviceConnectionStatus.Connected},
-        { 3, DeviceConnectionStatus.UserNameOrPasswordError},
+        { 3, DeviceConnectionStatus.WrongPassword},
         { 4, DeviceConnectionStatus.UserNotExist},
         { 5, DeviceConnectionStatus.LoggedError},
-        { 6, DeviceConnectionStatus.UserIsLockedByTooMuchErrorPassword},
-        { 7, DeviceConnectionStatus.UserLoggedInByOtherClients},
-        { 8, DeviceConnectionStatus.UserLoggedInByOtherClientsOverLimit},
-        { 9, DeviceConnectionStatus.AdminAlreadyLoggedIn},
+        { 6, DeviceConnectionStatus.Blocked},
+        { 7, DeviceConnectionStatus.AlreadyLoggedIn},
+        { 8, DeviceConnectionStatus.MaxUsersExceeded},
+        { 9, DeviceConnectionStatus.AlreadyLoggedIn},
         { 10, DeviceConnectionStatus.AlreadyLoggedIn},
-        { 11, DeviceConnectionStatus.Logging},
-        { 12, DeviceConnectionStatus.Logging},
-        { 13, DeviceConnectionStatus.Logging},
+        { 11, DeviceConnectionStatus.Pending},
+        { 12, DeviceConnectionStatus.Pending},
+        { 13, DeviceConnectionStatus.Pending},
         { 18, DeviceConnectionStatus.OtherConnected }
     };
     // Serial Functionalities
@@ -58,7 +58,7 @@ public partial class MelnevelAdapter : ICameraSDK
         { "Console", FunctionType.Console },
         { "Teclado", FunctionType.Keyboard },
         { "Teclado IP", FunctionType.KeyboardIP },
-        { "Matriz PTZ", FunctionType.MatrixPTZ }
+        { "Matriz PTZ", FunctionType.PTZMatrix }
     };
 
     private static readonly Dictionary<FunctionType, string> ReverseSerialProtocolMap =
@@ -68,24 +68,24 @@ public partial class MelnevelAdapter : ICameraSDK
         { FunctionType.Console, "Console" },
         { FunctionType.Keyboard, "Teclado" },
         { FunctionType.KeyboardIP, "Teclado IP" },
-        { FunctionType.MatrixPTZ, "Matriz PTZ" }
+        { FunctionType.PTZMatrix, "Matriz PTZ" }
     };
 
     // Device types
     private static readonly Dictionary<string, DeviceType> ModelDeviceTypesDictionary = new()
     {
-        { "VIP", DeviceType.Analog },
-        { "IPC", DeviceType.Analog },
-        { "VP", DeviceType.Analog },
-        { "MHDX", DeviceType.Hybrid },
-        { "HDCVI", DeviceType.Hybrid },
-        { "HVD", DeviceType.Hybrid },
-        { "HDV", DeviceType.Hybrid },
-        { "VD", DeviceType.Hybrid },
-        { "DVR", DeviceType.Hybrid },
-        { "NVD", DeviceType.IP },
-        { "NVR", DeviceType.IP },
-        { "UNKNOWN", DeviceType.Other }
+        { "VIP", DeviceType.IPC },
+        { "IPC", DeviceType.IPC },
+        { "VP", DeviceType.IPC },
+        { "MHDX", DeviceType.DVR },
+        { "HDCVI", DeviceType.DVR },
+        { "HVD", DeviceType.DVR },
+        { "HDV", DeviceType.DVR },
+        { "VD", DeviceType.DVR },
+        { "DVR", DeviceType.DVR },
+        { "NVD", DeviceType.NVR },
+        { "NVR", DeviceType.NVR },
+        { "UNKNOWN", DeviceType.Unknown }
     };
 
     // Record File Types
@@ -545,7 +545,7 @@ public partial class MelnevelAdapter : ICameraSDK
              * a correction.
              **************************END NOTE*******************************/
 
-            if (ivs.Type != AlarmType.BasicAreaAlarm && points.Count >= 3)
+            if (ivs.Type != AlarmType.CrossRegionDetection && points.Count >= 3)
             {
                 System.Drawing.PointF first = points.First();
                 System.Drawing.PointF last = points.Last();
@@ -573,7 +573,7 @@ public partial class MelnevelAdapter : ICameraSDK
 
     private void DrawArrow(IntPtr hDc, Pen pen, List<PointF> points, ArrowDirectionType direction, AlarmType alarmType)
     {
-        if (direction == ArrowDirectionType.ArrowNone || points.Count < 2)
+        if (direction == ArrowDirectionType.None || points.Count < 2)
         {
             return;
         }
@@ -615,11 +615,11 @@ public partial class MelnevelAdapter : ICameraSDK
         PointF arrowStart2 = new PointF(midSegMiddle.X * wndWidth / 8091, midSegMiddle.Y * wndHeight / 8091);
         PointF arrowEnd2 = new PointF(arrowStart2X * wndWidth / 8091, arrowStart2Y * wndHeight / 8091);
 
-        bool drawArrow1 = direction == ArrowDirectionType.ArrowA || direction == ArrowDirectionType.ArrowAB;
-        bool drawArrow2 = direction == ArrowDirectionType.ArrowB || direction == ArrowDirectionType.ArrowAB;
+        bool drawArrow1 = direction == ArrowDirectionType.Left || direction == ArrowDirectionType.Both;
+        bool drawArrow2 = direction == ArrowDirectionType.Right || direction == ArrowDirectionType.Both;
 
         // For loitering, reverse arrows if midpoint is in polygon
-        if (alarmType == AlarmType.AreaDwellAlarm)
+        if (alarmType == AlarmType.LeftDetection)
         {
             arrowLength = 5;
             PointF arrow1End = new PointF(

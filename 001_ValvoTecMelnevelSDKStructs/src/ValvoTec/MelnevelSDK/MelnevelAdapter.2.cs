@@ -9,6 +9,7 @@ using ValvoTec.Core.Exceptions;
 using ValvoTec.Core.Logs;
 using ValvoTec.Core.Service;
 using ValvoTec.MelnevelSDK.Structs;
+using ValvoTec.MelnonexSDK;
 using ValvoTec.MelnevelSDK.Wrapper;
 using ValvoTec.Model;
 using ValvoTec.Model.Devices;

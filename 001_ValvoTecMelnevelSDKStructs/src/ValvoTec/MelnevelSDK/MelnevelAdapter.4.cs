@@ -4,6 +4,7 @@ using ValvoTec.Core.Events;
 using ValvoTec.Core.Exceptions;
 using ValvoTec.Core.Utils;
 using ValvoTec.MelnevelSDK.Structs;
+using ValvoTec.MelnonexSDK;
 using ValvoTec.MelnevelSDK.Wrapper;
 using ValvoTec.Model;
 using ValvoTec.Model.Devices;

@@ -393,7 +393,7 @@ namespace ValvoTec.MelnevelSDK
                             var ivsRegionConfigurations = GetIVSRegionConfigurations(sdkClientId, channel.Number);
                             if (ivsRegionConfigurations.Regions.Count > 0)
                             {
-                                ivsRegionConfigurations.PortHandle = playPort;
+                                ivsRegionConfigurations.PortHandle = (int)playPort;
                             }
                         }
 

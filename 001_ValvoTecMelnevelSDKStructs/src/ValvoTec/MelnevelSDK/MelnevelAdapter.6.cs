@@ -6,6 +6,7 @@ using ValvoTec.Core.Helpers;
 using ValvoTec.Core.Utils;
 using ValvoTec.MelnevelSDK.Wrapper;
 using ValvoTec.MelnevelSDK.Structs;
+using ValvoTec.MelnonexSDK;
 using ValvoTec.Model;
 using ValvoTec.Model.Alarms;
 using ValvoTec.Model.Devices;

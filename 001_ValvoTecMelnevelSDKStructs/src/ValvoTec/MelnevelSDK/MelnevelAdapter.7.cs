@@ -16,19 +16,17 @@ using ValvoTec.Model.DeviceSettings.Enums;
 using ValvoTec.Model.Devices;
 using System.Collections.Concurrent;
 using ValvoTec.MelnevelSDK.Structs;
+using ValvoTec.MelnonexSDK;
 using static ValvoTec.Core.Utils.DictionaryUtils;
-using static ValvoTec.Model.Utils.NetConvert;
 using Tuple = System.Tuple;
 using Enum = System.Enum;
 using System.Threading;
 using System.Threading.Tasks;
-using static ValvoTec.Core.Utils.TaskUtils;
 using System.Drawing.Text;
 using System.ComponentModel.Design;
 using System.Net.NetworkInformation;
 using Pen = System.Drawing.Pen;
 using Color = System.Drawing.Color;
-using static ValvoTec.Core.Utils.DrawingUtils;
 
 public partial class MelnevelAdapter : ICameraSDK
 {

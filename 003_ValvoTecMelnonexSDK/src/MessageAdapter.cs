@@ -79,7 +79,7 @@ namespace ValvoTec.MelnonexSDK
 			_commandToAlarmType.TryAdd(8450, AlarmType.VideoMotion);
 			_commandToAlarmType.TryAdd(8451, AlarmType.VideoLoss);
 			_commandToAlarmType.TryAdd(8498, AlarmType.VideoLoss);
-			_commandToAlarmType.TryAdd(8452, AlarmType.VideoMask);
+			_commandToAlarmType.TryAdd(8452, AlarmType.Masking);
 			_commandToAlarmType.TryAdd(8454, AlarmType.StorageNotExist);
 			_commandToAlarmType.TryAdd(8455, AlarmType.StorageFailure);
 			_commandToAlarmType.TryAdd(8579, AlarmType.StorageFailure);
@@ -253,11 +253,11 @@ namespace ValvoTec.MelnonexSDK
 							}
 							else if (parts[1].ToLowerInvariant().StartsWith("onvif"))
 							{
-								remoteDevice.Protocol = RemoteDeviceProtocolType.ONVIF;
+								remoteDevice.Protocol = RemoteDeviceProtocolType.Onvif;
 							}
 							else
 							{
-								remoteDevice.Protocol = RemoteDeviceProtocolType.Proprietary;
+								remoteDevice.Protocol = RemoteDeviceProtocolType.Melnonex2;
 							}
 							string nodeMac = parts[2];
 							// Entries with an empty or all-zero MAC are skipped. When two entries
@@ -287,7 +287,7 @@ namespace ValvoTec.MelnonexSDK
 					switch (alarmType)
 					{
 					// These types are never produced by the IVS table, so these cases do nothing.
-					case AlarmType.VideoMask:
+					case AlarmType.Masking:
 					case AlarmType.VideoLoss:
 					case AlarmType.StorageNotExist:
 					case AlarmType.StorageFailure:

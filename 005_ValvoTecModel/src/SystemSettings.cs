@@ -706,8 +706,8 @@ namespace ValvoTec.Model
             // <DataDirectory>\Photo\IVS.
             result.IVSDirectory = Path.Combine(result.PhotoDirectory, "IVS");
             result.SelectedInstantPlaybackInterval = PlaybackInterval.FiveMinutes;
-            result.SelectedVisualizationAspectRatio = AspectRatio.Fullscreen;
-            result.SelectedReproductionAspectRatio = AspectRatio.Original;
+            result.SelectedVisualizationAspectRatio = AspectRatio.FullScreen;
+            result.SelectedReproductionAspectRatio = AspectRatio.Default;
             result.SelectedNetworkCapacityOption = NetworkCapacityOptions._100M;
 
             result.SelectedStoreLogDaysOption = StoreLogDaysOptions._7Days;
@@ -717,7 +717,7 @@ namespace ValvoTec.Model
             result.IsStoreAlarmLogDaysOption = false;
             result.SelectedStoreAlarmLogRecordsOption = 10000;
 
-            result.SelectedTimeFormatOption = TimeFormatOptions._24Hours;
+            result.SelectedTimeFormatOption = TimeFormatOptions.HourSystem24;
             result.AlarmRecordingStreamType = StreamType.Main;
 
             result.SelectedFullDiskOption = FullDriveOptions.Overwrite;

@@ -135,7 +135,7 @@ namespace ValvoTec.MelnevelSDK
                 {
                     return device;
                 }
-                device.ConnectionStatus = DeviceConnectionStatus.Connecting;
+                device.ConnectionStatus = DeviceConnectionStatus.Pending;
                 string address = device.Address;
                 ushort port = (ushort)device.Port;
                 // P2P devices are reached through a local tunnel port to the device's SDK port.
@@ -155,8 +155,8 @@ namespace ValvoTec.MelnevelSDK
                     {
                         NetSDKClass.H264_DVR_Logout(loginId);
                     }
-                    device.ConnectionStatus = error == (int)SDK_RET_CODE.H264_DVR_PASSWORD_NOT_VALID ? DeviceConnectionStatus.OfflineWrongPassword
-                        : error == (int)SDK_RET_CODE.H264_DVR_LOGIN_USER_NOEXIST ? DeviceConnectionStatus.OfflineWrongUser
+                    device.ConnectionStatus = error == (int)SDK_RET_CODE.H264_DVR_PASSWORD_NOT_VALID ? DeviceConnectionStatus.WrongPassword
+                        : error == (int)SDK_RET_CODE.H264_DVR_LOGIN_USER_NOEXIST ? DeviceConnectionStatus.UserNotExist
                         : DeviceConnectionStatus.OfflineMainConnectionFailed;
                     logger.Error(exception, "Login failed for device {0}:{1}, error {2}", device.Id, device.Name, error);
                     if (fireEvent)
@@ -174,7 +174,7 @@ namespace ValvoTec.MelnevelSDK
                 device.AlarmOutputs = deviceInfo.byAlarmOutPortNum;
                 CreateDeviceChannels(device, device.VideoInputs.Value);
                 _messageAdapter.StartListenMessages(new IntPtr(loginId), device);
-                device.ConnectionStatus = DeviceConnectionStatus.Online;
+                device.ConnectionStatus = DeviceConnectionStatus.Connected;
                 logger.Debug("Connected to device {0}, total tracked devices: {1}", device.Name, _connectedDevices.Count);
                 if (fireEvent)
                 {
@@ -223,7 +223,7 @@ namespace ValvoTec.MelnevelSDK
             }
             device.Channels?.ForEach(channel => channel.IsAlarmTriggered = false);
             logger.Debug("Disconnected from device {0}, total tracked devices: {1}", device.Name, _connectedDevices.Count);
-            OnDeviceConnected(new DevicesChangedEventArgs(device, isConnectionLost ? DataOperationType.LostConnection : DataOperationType.Disconnected));
+            OnDeviceConnected(new DevicesChangedEventArgs(device, isConnectionLost ? DataOperationType.ConnectionLost : DataOperationType.Disconnect));
             return device;
         }
 
@@ -236,7 +236,7 @@ namespace ValvoTec.MelnevelSDK
             if (_connectedDevices.TryGetValue(lLoginID, out Device device))
             {
                 device.ConnectionStatus = DeviceConnectionStatus.Offline;
-                OnDeviceStatusChanged(new DevicesChangedEventArgs(device, DataOperationType.LostConnection));
+                OnDeviceStatusChanged(new DevicesChangedEventArgs(device, DataOperationType.ConnectionLost));
                 Task.Run(() => DisconnectDevice(device, true, true));
             }
             logger.Error("Lost connection to login {0}", lLoginID);

@@ -1,5 +1,6 @@
 using Quartz;
 using ValvoTec.Core.Service;
+using System.Threading.Tasks;
 
 namespace ValvoTec.LocalRecording
 {
@@ -12,12 +13,13 @@ namespace ValvoTec.LocalRecording
             _localRecordingService = localRecordingService;
         }
 
-        public void Execute(IJobExecutionContext context)
+        public Task Execute(IJobExecutionContext context)
         {
             _localRecordingService.UpdateLocalRecordingDrives();
             _localRecordingService.CleanupDrives();
             _localRecordingService.DeleteDriveVideos(true);
             _localRecordingService.RemoveDeletedLocalRecordings();
+            return Task.CompletedTask;
 
         }
     }

@@ -67,7 +67,7 @@ namespace ValvoTec.LocalRecording
             stopTask = null;
         }
 
-        public void Execute(IJobExecutionContext context)
+        public Task Execute(IJobExecutionContext context)
         {
             // The duration is in milliseconds. It is used as a millisecond TimeSpan and as a timer
             // due time.
@@ -81,7 +81,7 @@ namespace ValvoTec.LocalRecording
             {
                 _logger.Warn("Starting channel recording for the first time for the channel id {0}", ChannelId);
                 Start(context);
-                return;
+                return Task.CompletedTask;
             }
             else
             {
@@ -134,6 +134,7 @@ namespace ValvoTec.LocalRecording
             {
                 _logger.Error("Error when try to keep recording channel id {0}: {1}", ChannelId, e.Message);
             }
+            return Task.CompletedTask;
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using ValvoTec.Core.LocalRecording;
 using ValvoTec.Model;
 using ValvoTec.Model.Settings;
 using System.Collections.Generic;
+using System.ServiceModel;
 
 namespace ValvoTec.LocalRecording
 {
@@ -9,6 +10,7 @@ namespace ValvoTec.LocalRecording
     /// WCF endpoint for other processes. Every call is forwarded unchanged to the hosting
     /// WindowsService, so this class holds no state or logic of its own.
     /// </summary>
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
     public class WCFServiceWrapper : ILocalRecordingServiceContract
     {
         WindowsService _parentService;

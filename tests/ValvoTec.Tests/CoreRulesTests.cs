@@ -15,11 +15,11 @@ namespace ValvoTec.Tests
         {
             var manager = new LogLevelManager();
 
-            manager.SetLogLevel(LogArea.Connection);
+            manager.SetLogLevel(LogArea.CameraSDK);
 
-            Assert.True(manager.GetLogLevel(LogArea.Connection));
-            Assert.False(manager.GetLogLevel(LogArea.Visualization));
-            manager.Log(LogArea.Visualization, NLog.LogLevel.Info, "dropped while the area is off");
+            Assert.True(manager.GetLogLevel(LogArea.CameraSDK));
+            Assert.False(manager.GetLogLevel(LogArea.VideoDiagnosis));
+            manager.Log(LogArea.VideoDiagnosis, NLog.LogLevel.Info, "dropped while the area is off");
         }
 
         [Fact]

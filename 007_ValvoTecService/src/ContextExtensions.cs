@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Linq;
+using ValvoTec.Model;
+using ValvoTec.Persistence;
+
+namespace ValvoTec.Service
+{
+    internal static class ContextExtensions
+    {
+        /// <summary>
+        /// Each service keeps a context of its own, so an entity another service loaded is swapped
+        /// for this context's copy of the same row before it is saved beside the service's own
+        /// entities; otherwise it would be inserted again.
+        /// </summary>
+        public static T Tracked<T>(this DatabaseContext context, T entity) where T : class, IPersistenceModel
+        {
+            if (entity == null || entity.Id == 0)
+                return entity;
+            return context.Set<T>().Find(entity.Id) ?? entity;
+        }
+
+        /// <summary>
+        /// Marks the unsaved children of an updated entity as new: attaching an entity this context
+        /// did not load makes its whole graph unchanged.
+        /// </summary>
+        public static void AddNew(this DatabaseContext context, IEnumerable<IPersistenceModel> children)
+        {
+            foreach (var child in children)
+            {
+                if (child.Id == 0)
+                    context.Entry(child).State = EntityState.Added;
+            }
+        }
+
+        /// <summary>
+        /// Drops what a failed save left pending, so the context's next save does not try it again.
+        /// </summary>
+        public static void RejectChanges(this DatabaseContext context)
+        {
+            foreach (var entry in context.ChangeTracker.Entries().ToList())
+            {
+                entry.State = entry.State == EntityState.Added ? EntityState.Detached : EntityState.Unchanged;
+            }
+        }
+    }
+}

@@ -1,0 +1,172 @@
+using NLog;
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Data.Entity.Core.Objects;
+using System.Linq;
+using ValvoTec.Core.Enums;
+using ValvoTec.Core.Events;
+using ValvoTec.Core.Service;
+using ValvoTec.Model;
+using ValvoTec.Model.Layouts;
+using ValvoTec.Persistence;
+
+namespace ValvoTec.Service
+{
+    public class LayoutService : ILayoutService
+    {
+        private static Logger _logger = LogManager.GetCurrentClassLogger();
+        private readonly DatabaseContext _context;
+
+        public event EventHandler<LayoutChangedEventArgs> LayoutChanged;
+
+        public LayoutService(DatabaseContext context)
+        {
+            _context = context;
+        }
+
+        public void CreateOrUpdate(Layout layout)
+        {
+            Save(layout, new IPersistenceModel[0]);
+        }
+
+        public void CreateOrUpdate(LayoutPlaylist layoutPlaylist)
+        {
+            lock (_context.DbLock)
+            {
+                layoutPlaylist.WindowSetups = layoutPlaylist.WindowSetups.Select(w => _context.Tracked(w)).ToList();
+                Save(layoutPlaylist, layoutPlaylist.LayoutCompositions.SelectMany(Children));
+            }
+        }
+
+        public void CreateOrUpdate(LayoutComposition layoutComposition)
+        {
+            Save(layoutComposition, Children(layoutComposition));
+        }
+
+        public void Delete(Layout layout)
+        {
+            Remove(layout);
+        }
+
+        public void Delete(LayoutPlaylist layoutPlaylist)
+        {
+            Remove(layoutPlaylist);
+        }
+
+        public void Delete(LayoutComposition layoutComposition)
+        {
+            Remove(layoutComposition);
+        }
+
+        public void Delete(LayoutChannelIndex layoutChannelIndex)
+        {
+            Remove(layoutChannelIndex);
+        }
+
+        public List<Layout> GetAllLayouts()
+        {
+            lock (_context.DbLock)
+            {
+                return _context.Layout.ToList();
+            }
+        }
+
+        public List<LayoutComposition> GetAllVisualizations()
+        {
+            lock (_context.DbLock)
+            {
+                return _context.LayoutComposition.Include(c => c.LayoutChannelIndexes).Include(c => c.Layout).ToList();
+            }
+        }
+
+        public List<LayoutPlaylist> GetAllLayoutPlaylists()
+        {
+            lock (_context.DbLock)
+            {
+                return _context.LayoutPlaylist.Include(p => p.LayoutCompositions.Select(c => c.LayoutChannelIndexes)).ToList();
+            }
+        }
+
+        public Layout GetLayoutById(long id)
+        {
+            lock (_context.DbLock)
+            {
+                return _context.Layout.Find(id);
+            }
+        }
+
+        public LayoutComposition GetLayoutCompositionByName(string name)
+        {
+            lock (_context.DbLock)
+            {
+                return _context.LayoutComposition.Include(c => c.LayoutChannelIndexes).FirstOrDefault(c => c.Name == name);
+            }
+        }
+
+        public LayoutChannelIndex GetLayoutChannelIndexById(long id)
+        {
+            lock (_context.DbLock)
+            {
+                return _context.LayoutChannelIndex.Find(id);
+            }
+        }
+
+        public void Reload(IPersistenceModel model)
+        {
+            lock (_context.DbLock)
+            {
+                _context.Reload(model);
+            }
+        }
+
+        /// <summary>
+        /// A composition, its channel indexes and its layout.
+        /// </summary>
+        private static IEnumerable<IPersistenceModel> Children(LayoutComposition composition)
+        {
+            return new IPersistenceModel[] { composition, composition.Layout }.Concat(composition.LayoutChannelIndexes).Where(m => m != null);
+        }
+
+        private void Save(IPersistenceModel model, IEnumerable<IPersistenceModel> children)
+        {
+            var operation = model.Id == 0 ? DataOperationType.Create : DataOperationType.Update;
+            lock (_context.DbLock)
+            {
+                try
+                {
+                    _context.AddOrAttach(model);
+                    if (operation == DataOperationType.Update)
+                        _context.AddNew(children.ToList());
+                    _context.SaveChanges();
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error(ex, "Error saving {0}", model.GetType().Name);
+                    _context.RejectChanges();
+                    return;
+                }
+            }
+            LayoutChanged?.Invoke(this, new LayoutChangedEventArgs(model, ObjectContext.GetObjectType(model.GetType()), operation));
+        }
+
+        private void Remove(IPersistenceModel model)
+        {
+            lock (_context.DbLock)
+            {
+                try
+                {
+                    _context.Entry(model).State = EntityState.Deleted;
+                    _context.SaveChanges();
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error(ex, "Error deleting {0}", model.GetType().Name);
+                    _context.RejectChanges();
+                    return;
+                }
+            }
+            LayoutChanged?.Invoke(this, new LayoutChangedEventArgs(model, ObjectContext.GetObjectType(model.GetType()), DataOperationType.Delete));
+        }
+    }
+}

@@ -20,6 +20,7 @@ namespace System.Data.SqlServerCe
         public SqlCeEngine(string connectionString)
         {
             _connectionString = connectionString;
+            SqliteNative.EnsureLoaded();
         }
 
         /// <summary>

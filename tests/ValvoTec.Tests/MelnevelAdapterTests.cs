@@ -1,0 +1,115 @@
+using System;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Autofac;
+using Moq;
+using ValvoTec.Core;
+using ValvoTec.Core.Service;
+using ValvoTec.MelnevelSDK;
+using ValvoTec.Model;
+using ValvoTec.Model.Devices;
+using ValvoTec.P2PSDK;
+using Xunit;
+
+namespace ValvoTec.Tests
+{
+    /// <summary>
+    /// The Melnevel adapter as the programs register it, against the simulated device of
+    /// stubs/SimDevice (127.0.0.1:37777, admin/admin123 unless SIMDEVICE_* say otherwise).
+    /// </summary>
+    public class MelnevelAdapterTests
+    {
+        private static long _nextDeviceId = 9100;
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct SimPtzCommand
+        {
+            public int Channel, Command, Param1, Param2, Param3, Stop;
+        }
+
+        [DllImport("simdevice")] private static extern int sim_ptz_count();
+        [DllImport("simdevice")] private static extern int sim_ptz_get(int index, out SimPtzCommand command);
+
+        private static MelnevelAdapter CreateAdapter()
+        {
+            var builder = new ContainerBuilder();
+            builder.RegisterType<MelnevelAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnevel).SingleInstance();
+            builder.RegisterType<MelnevelMessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnevel).SingleInstance();
+            builder.RegisterType<VVEyeAdapter>().As<IP2PSDK>().SingleInstance();
+            builder.RegisterInstance(new Mock<ICallazoUniqueAccountService>().Object);
+            var adapter = (MelnevelAdapter)builder.Build().ResolveKeyed<ICameraSDK>(ManufacturerType.Melnevel);
+            adapter.InitializeSDK();
+            return adapter;
+        }
+
+        private static Device SimulatedDevice(string password)
+        {
+            return new Device
+            {
+                Id = Interlocked.Increment(ref _nextDeviceId),
+                Name = "simulated",
+                Address = Environment.GetEnvironmentVariable("SIMDEVICE_ADDRESS") ?? "127.0.0.1",
+                Port = int.Parse(Environment.GetEnvironmentVariable("SIMDEVICE_PORT") ?? "37777"),
+                Password = password ?? Environment.GetEnvironmentVariable("SIMDEVICE_PASSWORD") ?? "admin123",
+                Manufacturer = ManufacturerType.Melnevel,
+            };
+        }
+
+        [Fact]
+        public void ConnectDevice_WithTheRightPassword_IsConnectedUntilDisconnected()
+        {
+            var adapter = CreateAdapter();
+            var device = SimulatedDevice(null);
+            int connectedEvents = 0;
+            adapter.DeviceConnected += (sender, e) => connectedEvents++;
+
+            adapter.ConnectDevice(device, device.UserName, device.Password, CancellationToken.None).Wait();
+
+            Assert.Equal(DeviceConnectionStatus.Connected, device.ConnectionStatus);
+            Assert.True(adapter.PingDevice(device.Id));
+            Assert.Equal(int.Parse(Environment.GetEnvironmentVariable("SIMDEVICE_CHANNELS") ?? "4"), device.Channels.Count);
+
+            Assert.Same(device, adapter.DisconnectDevice(device));
+            Assert.Equal(DeviceConnectionStatus.Offline, device.ConnectionStatus);
+            Assert.False(adapter.PingDevice(device.Id));
+            Assert.Equal(2, connectedEvents);
+        }
+
+        [Fact]
+        public void ConnectDevice_WithAWrongPassword_ReportsWrongPasswordAndStaysDisconnected()
+        {
+            var adapter = CreateAdapter();
+            var device = SimulatedDevice("not-the-password");
+
+            adapter.ConnectDevice(device, device.UserName, device.Password, CancellationToken.None).Wait();
+
+            Assert.Equal(DeviceConnectionStatus.WrongPassword, device.ConnectionStatus);
+            Assert.False(adapter.PingDevice(device.Id));
+            Assert.Null(adapter.DisconnectDevice(device));
+        }
+
+        [Fact]
+        public void ExecutePtzOperation_PanLeft_ReachesTheDevice()
+        {
+            var adapter = CreateAdapter();
+            var device = SimulatedDevice(null);
+            adapter.ConnectDevice(device, device.UserName, device.Password, CancellationToken.None).Wait();
+            int before = sim_ptz_count();
+
+            adapter.ExecutePtzOperation(device, device.Channels[1], new PtzOperation { Command = PtzCommand.Left, IsStart = true, Velocity = 5 });
+
+            var received = Enumerable.Range(before, sim_ptz_count() - before).Select(i => sim_ptz_get(i, out SimPtzCommand command) == 1 ? command : default);
+            Assert.Contains(new SimPtzCommand { Channel = 1, Command = 2 /* PAN_LEFT */, Param1 = 5, Stop = 0 }, received);
+            adapter.DisconnectDevice(device);
+        }
+
+        [Fact]
+        public void GetNetworkSettings_IsNotSupportedYet()
+        {
+            var adapter = CreateAdapter();
+
+            Assert.Throws<NotSupportedException>(() => adapter.GetNetworkSettings(SimulatedDevice(null)));
+        }
+    }
+}

@@ -301,7 +301,7 @@ namespace ValvoTec.Stubs.CloudServer
         private void Cloud(HttpListenerRequest request, string[] segments, string method, string body, HttpListenerResponse response)
         {
             var session = request.Cookies["session"]?.Value;
-            var json = string.IsNullOrEmpty(body) ? new JObject() : JObject.Parse(body);
+            var json = body.TrimStart().StartsWith("{") ? JObject.Parse(body) : new JObject();
             var user = segments.Length > 2 && segments[1] == "users" ? Uri.UnescapeDataString(segments[2]) : null;
             var isAccount = string.Equals(user, Account, StringComparison.OrdinalIgnoreCase);
 

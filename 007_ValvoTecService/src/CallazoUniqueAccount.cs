@@ -36,7 +36,7 @@ namespace ValvoTec.Service
                 Acount.event_type = operation;
                 Acount.InstallationId = installationId;
                 Acount.WinVersion = VersionUtils.GetOSInformation();
-                Acount.SimVersion = VersionUtils.ToHumanReadableString(Assembly.GetEntryAssembly().GetName().Version, VersionUtils.IsBeta);
+                Acount.SimVersion = VersionUtils.ToHumanReadableString(Assembly.GetEntryAssembly()?.GetName().Version, VersionUtils.IsBeta);
 
                 await _installationReportIntegrationServices.SendElasticSearch(Acount);
             }
@@ -54,7 +54,7 @@ namespace ValvoTec.Service
                 Acount.event_type = operation;
                 Acount.InstallationId = installationId;
                 Acount.WinVersion = VersionUtils.GetOSInformation();
-                Acount.SimVersion = VersionUtils.ToHumanReadableString(Assembly.GetEntryAssembly().GetName().Version, VersionUtils.IsBeta);
+                Acount.SimVersion = VersionUtils.ToHumanReadableString(Assembly.GetEntryAssembly()?.GetName().Version, VersionUtils.IsBeta);
 
                 await _installationReportIntegrationServices.SendElasticSearch(Acount);
             }

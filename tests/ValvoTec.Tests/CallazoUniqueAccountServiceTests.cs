@@ -26,7 +26,7 @@ namespace ValvoTec.Tests
 
         public CallazoUniqueAccountServiceTests()
         {
-            TestDatabase.Configure();
+            CloudTestDatabase.Configure();
             _guardian = new GuardianService(new IBCloudReportService(new ReportIntegrationService(), new FakeRegistry()));
             _account = new CallazoUniqueAccountService(_guardian, () => new DatabaseContext(), _settings, new ReportIntegrationService(), new FakeRegistry());
             _account.UniqueAccountFeedbackChanged += (s, e) => _feedback.Add(e.FeedbackStatus);

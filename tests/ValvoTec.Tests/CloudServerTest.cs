@@ -117,9 +117,9 @@ namespace ValvoTec.Tests
     {
         public DatabaseFactAttribute()
         {
-            if (TestDatabase.Problem.Value != null)
+            if (CloudTestDatabase.Problem.Value != null)
             {
-                Skip = "The database cannot be made: " + TestDatabase.Problem.Value;
+                Skip = "The database cannot be made: " + CloudTestDatabase.Problem.Value;
             }
         }
     }
@@ -127,7 +127,7 @@ namespace ValvoTec.Tests
     /// <summary>
     /// The database of the tests: one SQLite file through the SQL Server Compact stand-in.
     /// </summary>
-    public static class TestDatabase
+    public static class CloudTestDatabase
     {
         private static readonly object Lock = new object();
         private static bool _configured;

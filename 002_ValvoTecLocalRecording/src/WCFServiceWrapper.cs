@@ -10,7 +10,7 @@ namespace ValvoTec.LocalRecording
     /// WCF endpoint for other processes. Every call is forwarded unchanged to the hosting
     /// WindowsService, so this class holds no state or logic of its own.
     /// </summary>
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
     public class WCFServiceWrapper : ILocalRecordingServiceContract
     {
         WindowsService _parentService;

@@ -34,6 +34,7 @@ namespace ValvoTec.LocalRecording
         private readonly DriveScanner _driveScanner;
         private readonly object _scheduleLock = new object();
         private readonly ReportData _reportData = new ReportData();
+        private readonly ConcurrentDictionary<long, bool> _waitingChannels = new ConcurrentDictionary<long, bool>();
         private IScheduler _scheduler;
         private ServiceHost _serviceHost;
 
@@ -63,15 +64,16 @@ namespace ValvoTec.LocalRecording
             _scheduler.ScheduleJob(JobBuilder.Create<CleanupJob>().WithIdentity("Cleanup").Build(),
                 TriggerBuilder.Create().StartNow().WithSimpleSchedule(s => s.WithIntervalInHours(24).RepeatForever()).Build()).Wait();
             RestartTimers();
-            _scheduler.Start().Wait();
 
-            _driveScanner.windowService = this;
-            _driveScanner.Start();
-
+            // The jobs reach this service through the contract too, so it listens before they run.
             _serviceHost = new ServiceHost(container.Resolve<WCFServiceWrapper>(), LocalRecordingServiceEndpoint.Address);
             _serviceHost.AddServiceEndpoint(typeof(ILocalRecordingServiceContract), LocalRecordingServiceEndpoint.CreateBinding(), "");
             _serviceHost.Open();
             _logger.Info("Local recording service listening on {0}", LocalRecordingServiceEndpoint.Address);
+
+            _scheduler.Start().Wait();
+            _driveScanner.windowService = this;
+            _driveScanner.Start();
         }
 
         public void Stop()
@@ -163,7 +165,7 @@ namespace ValvoTec.LocalRecording
                     IsOnline = channel?.Device?.IsOnline ?? false,
                     PeriodType = period?.PeriodType,
                     HasScheduleNow = period != null,
-                    IsWaiting = _localRecordingService.Refresh(config).IsWaiting
+                    IsWaiting = _waitingChannels.TryGetValue(config.ChannelId, out var isWaiting) && isWaiting
                 };
             }).ToList();
         }
@@ -178,9 +180,12 @@ namespace ValvoTec.LocalRecording
             }
         }
 
+        /// <summary>
+        /// The jobs' waiting flags come here through ILocalRecordingService and the contract.
+        /// </summary>
         public void SetIsWaitingToChannel(long channelId, bool isWaiting)
         {
-            _localRecordingService.SetIsWaitingToChannel(channelId, isWaiting);
+            _waitingChannels[channelId] = isWaiting;
         }
 
         /// <summary>

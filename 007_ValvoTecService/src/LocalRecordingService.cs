@@ -39,8 +39,8 @@ namespace ValvoTec.Service
         /// The Windows service's name and where it listens for ILocalRecordingServiceContract.
         /// </summary>
         public const string ServiceName = "ValvoTecLocalRecording";
-        public const string ServiceAddress = "net.tcp://localhost:8736/ValvoTecLocalRecording";
-        public static Binding ServiceBinding => new NetTcpBinding();
+        public static Uri ServiceAddress => LocalRecordingServiceEndpoint.Address;
+        public static Binding ServiceBinding => LocalRecordingServiceEndpoint.CreateBinding();
 
         private readonly Func<DatabaseContext> _contextFactory;
         private readonly IIndex<ManufacturerType, ICameraSDK> _cameraSDKs;

@@ -1,3 +1,4 @@
+using Autofac;
 using Moq;
 using Quartz;
 using Quartz.Impl;
@@ -5,9 +6,11 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using ValvoTec.Core;
 using ValvoTec.Core.Exceptions;
 using ValvoTec.Core.Service;
 using ValvoTec.LocalRecording;
@@ -15,12 +18,17 @@ using ValvoTec.Model;
 using ValvoTec.Model.Alarms;
 using ValvoTec.Model.Devices;
 using ValvoTec.Model.Settings;
+using ValvoTec.Persistence;
+using ValvoTec.Service;
 using Xunit;
 
 namespace ValvoTec.Tests
 {
+    [Collection("Database")]
     public class LocalRecordingTests
     {
+        private static readonly JobKey RecordingJob = new JobKey("recording");
+
         /// <summary>
         /// Runs a LocalRecordingJob for the channel on a real Quartz scheduler (RAMJobStore), as
         /// WindowsService schedules it: the channel on the job, the duration and the timers on the trigger.
@@ -29,13 +37,62 @@ namespace ValvoTec.Tests
         {
             var scheduler = new StdSchedulerFactory(new NameValueCollection { ["quartz.scheduler.instanceName"] = Guid.NewGuid().ToString() }).GetScheduler().Result;
             scheduler.JobFactory = new LocalRecordingJobFactory(() => devices, () => null, service);
-            var job = JobBuilder.Create<LocalRecordingJob>().Build();
+            var job = JobBuilder.Create<LocalRecordingJob>().WithIdentity(RecordingJob).StoreDurably().Build();
             job.JobDataMap["channel"] = channel;
             job.JobDataMap["streamType"] = StreamType.Main;
-            var trigger = TriggerBuilder.Create().StartNow().UsingJobData(new JobDataMap { ["duration"] = duration, ["timerDict"] = timers }).Build();
-            scheduler.ScheduleJob(job, trigger).Wait();
+            scheduler.ScheduleJob(job, RecordingTrigger(duration, timers)).Wait();
             scheduler.Start().Wait();
             return scheduler;
+        }
+
+        private static ITrigger RecordingTrigger(int duration, ConcurrentDictionary<string, LocalRecordingInfo> timers)
+        {
+            return TriggerBuilder.Create().ForJob(RecordingJob).StartNow().UsingJobData(new JobDataMap { ["duration"] = duration, ["timerDict"] = timers }).Build();
+        }
+
+        /// <summary>
+        /// A device with one channel, and a drive to record to, in the tests' database.
+        /// </summary>
+        private static Channel AddChannelAndDrive(IContainer container, ManufacturerType manufacturer)
+        {
+            var drive = new LocalRecordingDrive { Path = Path.Combine(TestDatabase.Directory, "Recording"), TotalSize = 1L << 40 };
+            var device = new Device { Name = "Recorder " + Guid.NewGuid().ToString("N"), Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = manufacturer };
+            device.Channels.Add(new Channel { Name = "Door", Number = 0 });
+            container.Resolve<IDeviceService>().CreateOrUpdate(device);
+            container.Resolve<ILocalRecordingService>().CreateOrUpdate(drive);
+            return device.Channels[0];
+        }
+
+        [Fact]
+        public void LocalRecordingJob_StartsKeepsAndStopsAChannelRecording()
+        {
+            var adapter = new Mock<ICameraSDK>();
+            adapter.Setup(a => a.StartChannelRecording(It.IsAny<Video>())).Returns<Video>(v => Task.Run(() => File.WriteAllBytes(v.VideoSrc, new byte[4096])));
+            adapter.Setup(a => a.StopChannelRecording(It.IsAny<Video>())).ReturnsAsync(true);
+            var builder = new ContainerBuilder();
+            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency();
+            builder.RegisterInstance(adapter.Object).Keyed<ICameraSDK>(ManufacturerType.Melnonex);
+            builder.RegisterType<DeviceService>().As<IDeviceService>();
+            builder.RegisterType<LocalRecordingService>().As<ILocalRecordingService>().SingleInstance();
+            var container = builder.Build();
+            var channel = AddChannelAndDrive(container, ManufacturerType.Melnonex);
+            var timers = new ConcurrentDictionary<string, LocalRecordingInfo>();
+            var service = container.Resolve<ILocalRecordingService>();
+
+            var scheduler = RunRecordingJob(service, container.Resolve<IDeviceService>(), channel, 3000, timers);
+            Assert.True(SpinWait.SpinUntil(() => timers.Any(), 10000));
+            var first = timers.Single().Value;
+            var video = service.GetLocalRecordingByTime(channel, DateTime.Now.AddMinutes(-1), DateTime.Now).Single();
+            Assert.True(video.IsRecording && File.Exists(video.VideoSrc));
+
+            scheduler.ScheduleJob(RecordingTrigger(3000, timers)).Wait();
+            Assert.True(SpinWait.SpinUntil(() => timers.Values.Any(i => i != first), 10000));
+            Assert.True(SpinWait.SpinUntil(() => timers.IsEmpty, 10000));
+
+            adapter.Verify(a => a.StartChannelRecording(It.IsAny<Video>()), Times.Once);
+            adapter.Verify(a => a.StopChannelRecording(It.IsAny<Video>()), Times.Once);
+            Assert.False(service.GetLocalRecordingByTime(channel, DateTime.Now.AddMinutes(-1), DateTime.Now).Single().IsRecording);
+            scheduler.Shutdown().Wait();
         }
 
         [Fact]

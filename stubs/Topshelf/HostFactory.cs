@@ -100,6 +100,7 @@ namespace Topshelf
             }
             catch (Exception ex)
             {
+                Console.Error.WriteLine(ex);
                 _config.ExceptionHandler(ex);
                 return 1;
             }

@@ -37,6 +37,7 @@ namespace ValvoTec.LocalRecording
         private readonly ConcurrentDictionary<long, bool> _waitingChannels = new ConcurrentDictionary<long, bool>();
         private IScheduler _scheduler;
         private ServiceHost _serviceHost;
+        private List<Device> _devices = new List<Device>();
 
         /// <summary>
         /// The running scheduled recordings, keyed by trigger key; the jobs add and remove entries.
@@ -63,6 +64,10 @@ namespace ValvoTec.LocalRecording
             _scheduler.JobFactory = _jobFactory;
             _scheduler.ScheduleJob(JobBuilder.Create<CleanupJob>().WithIdentity("Cleanup").Build(),
                 TriggerBuilder.Create().StartNow().WithSimpleSchedule(s => s.WithIntervalInHours(24).RepeatForever()).Build()).Wait();
+
+            // The devices of the scheduled channels; one offline now is retried by its jobs.
+            var channelIds = _localRecordingService.GetAllEnabled().Select(c => c.ChannelId).ToList();
+            _devices = _deviceService.ConnectAllAsync(_deviceService.GetAll().Where(d => d.Channels.Any(c => channelIds.Contains(c.Id))).ToList()).Result;
             RestartTimers();
 
             // The jobs reach this service through the contract too, so it listens before they run.
@@ -84,6 +89,7 @@ namespace ValvoTec.LocalRecording
             _scheduler.Shutdown(true).Wait();
             var stops = TimerDictionary.Values.Concat(AlarmTimerDictionary.Values).Select(i => i.StopTask()).Where(t => t != null).ToArray();
             Task.WaitAll(stops, TimeSpan.FromSeconds(30));
+            _deviceService.DisconnectAllDevices(_devices).Wait();
         }
 
         public bool TestConnection()
@@ -162,7 +168,7 @@ namespace ValvoTec.LocalRecording
                     ChannelName = channel?.Name,
                     IsExtra = config.IsExtra,
                     IsRecording = TimerDictionary.Values.Concat(AlarmTimerDictionary.Values).Any(i => i.ChannelId == config.ChannelId),
-                    IsOnline = channel?.Device?.IsOnline ?? false,
+                    IsOnline = _devices.Any(d => d.Id == channel?.DeviceId && d.IsOnline),
                     PeriodType = period?.PeriodType,
                     HasScheduleNow = period != null,
                     IsWaiting = _waitingChannels.TryGetValue(config.ChannelId, out var isWaiting) && isWaiting

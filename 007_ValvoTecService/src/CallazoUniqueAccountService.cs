@@ -383,7 +383,7 @@ namespace ValvoTec.Service
 
         /// <summary>
         /// Writes the service's tokens and account to the settings row, and reloads the settings
-        /// service so readers of the row see them.
+        /// service so readers of the row see them; whether an account is linked is kept there only.
         /// </summary>
         private void SaveTokens(bool validated)
         {
@@ -395,7 +395,6 @@ namespace ValvoTec.Service
                     settings.GuardianToken = _guardianService.Token ?? "";
                     settings.GuardianRefreshToken = _guardianService.RefreshToken ?? "";
                     settings.ValvoTecUserName = _guardianService.AccountLogin ?? "";
-                    settings.ContaCallazoStatus = !string.IsNullOrEmpty(_guardianService.Token);
                     if (validated)
                     {
                         settings.LastValidToken = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
@@ -403,6 +402,7 @@ namespace ValvoTec.Service
                     context.SaveChanges();
                 }
                 _systemSettingsService.ReloadSystemSettings();
+                _systemSettingsService.GetCurrentSettings().ContaCallazoStatus = !string.IsNullOrEmpty(_guardianService.Token);
             }
             catch (Exception ex)
             {

@@ -26,9 +26,8 @@ namespace ValvoTec.Tests
 
         public CallazoUniqueAccountServiceTests()
         {
-            TestDatabase.Configure();
             _guardian = new GuardianService(new IBCloudReportService(new ReportIntegrationService(), new FakeRegistry()));
-            _account = new CallazoUniqueAccountService(_guardian, () => new DatabaseContext(), _settings, new ReportIntegrationService(), new FakeRegistry());
+            _account = new CallazoUniqueAccountService(_guardian, () => TestDatabase.NewContext(), _settings, new ReportIntegrationService(), new FakeRegistry());
             _account.UniqueAccountFeedbackChanged += (s, e) => _feedback.Add(e.FeedbackStatus);
             _account.UniqueAccountStatusChanged += (s, e) => _statuses.Add(e.Status);
         }
@@ -38,13 +37,12 @@ namespace ValvoTec.Tests
             WithSettings(s =>
             {
                 s.GuardianToken = s.GuardianRefreshToken = s.ValvoTecUserName = "";
-                s.ContaCallazoStatus = false;
             });
         }
 
         private static SystemSettings WithSettings(Action<SystemSettings> change = null)
         {
-            using (var context = new DatabaseContext())
+            using (var context = TestDatabase.NewContext())
             {
                 var settings = context.CurrentSystemSettings;
                 change?.Invoke(settings);
@@ -89,7 +87,7 @@ namespace ValvoTec.Tests
             Assert.Equal(new[] { UniqueAccountConnectionStatus.Linked }, _statuses.ToArray());
         }
 
-        [DatabaseFact]
+        [Fact]
         public async Task SigningIn_KeepsTheTokensInTheSettings()
         {
             ClearSettings();
@@ -101,8 +99,8 @@ namespace ValvoTec.Tests
             Assert.Equal(_guardian.Token, settings.GuardianToken);
             Assert.Equal(_guardian.RefreshToken, settings.GuardianRefreshToken);
             Assert.Equal(Account, settings.ValvoTecUserName);
-            Assert.True(settings.ContaCallazoStatus);
             Assert.True(_settings.Reloads > 0);
+            Assert.True(_settings.Current.ContaCallazoStatus);
         }
 
         [Fact]
@@ -142,7 +140,7 @@ namespace ValvoTec.Tests
             Assert.NotEqual(default(DateTime), _account.GetLastCheckedTime());
         }
 
-        [DatabaseFact]
+        [Fact]
         public async Task TokenValidate_ReadsTheTokensFromTheSettings_AndKeepsTheRefreshedOnes()
         {
             ClearSettings();
@@ -156,7 +154,7 @@ namespace ValvoTec.Tests
             Assert.Equal(_guardian.Token, WithSettings().GuardianToken);
         }
 
-        [DatabaseFact]
+        [Fact]
         public async Task TokenValidate_WithoutTokens_IsNotLinked()
         {
             ClearSettings();
@@ -200,13 +198,13 @@ namespace ValvoTec.Tests
             Assert.Contains(UniqueAccountFeedback.SoftwareUpdateRequired, _feedback);
         }
 
-        [DatabaseFact]
+        [Fact]
         public async Task ReconnectAccount_WithTheSavedTokens_IsLinked()
         {
             ClearSettings();
             await SignInWithBrowser(AccountPassword);
             await _account.ExchangeToken(false);
-            var other = new CallazoUniqueAccountService(new GuardianService(null), () => new DatabaseContext(), _settings, new ReportIntegrationService(), new FakeRegistry());
+            var other = new CallazoUniqueAccountService(new GuardianService(null), () => TestDatabase.NewContext(), _settings, new ReportIntegrationService(), new FakeRegistry());
 
             Assert.True(await other.ReconnectAccount());
             Assert.Equal(UniqueAccountConnectionStatus.Linked, other.GetUniqueAccountStatus());
@@ -230,7 +228,7 @@ namespace ValvoTec.Tests
             Assert.NotEqual(HttpStatusCode.OK, await _guardian.Login());
         }
 
-        [DatabaseFact]
+        [Fact]
         public async Task LogoutAccount_EmptiesTheSettings()
         {
             await SignInWithBrowser(AccountPassword);
@@ -241,7 +239,7 @@ namespace ValvoTec.Tests
             var settings = WithSettings();
             Assert.Equal("", settings.GuardianToken);
             Assert.Equal("", settings.GuardianRefreshToken);
-            Assert.False(settings.ContaCallazoStatus);
+            Assert.False(_settings.Current.ContaCallazoStatus);
         }
 
         [Fact]
@@ -258,16 +256,16 @@ namespace ValvoTec.Tests
             Assert.Equal(new[] { UniqueAccountFeedback.AccountLoggedIn, UniqueAccountFeedback.ExportSuccess, UniqueAccountFeedback.ExportSuccess, UniqueAccountFeedback.ExportFailed }, _feedback.ToArray());
         }
 
-        [DatabaseFact]
+        [Fact]
         public async Task ReloadDevices_KeepsTheAccountsDevices_AndRenamesTheLocalOnes()
         {
             await SignInWithBrowser(AccountPassword);
             await _account.ExchangeToken(false);
             var serial = "RL" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
             long id;
-            using (var context = new DatabaseContext())
+            using (var context = TestDatabase.NewContext())
             {
-                var device = new Device { Name = "Local name", SerialNumber = serial, DeviceGroup = context.DefaultGroup };
+                var device = new Device { Name = "Local name", SerialNumber = serial, DeviceGroup = context.DefaultGroup ?? new DeviceGroup { Name = "DefaultGroup" } };
                 device.Channels.Add(new Channel { Name = "Local channel", Number = 1 });
                 context.Device.Add(device);
                 context.SaveChanges();
@@ -278,7 +276,7 @@ namespace ValvoTec.Tests
             Assert.True(await _account.ReloadDevices());
 
             Assert.Equal(2, _account.CurrentDevices().Count);
-            using (var context = new DatabaseContext())
+            using (var context = TestDatabase.NewContext())
             {
                 var device = context.Device.Include(d => d.Channels).Single(d => d.Id == id);
                 Assert.Equal("Cloud name", device.Name);

@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Entity;
-using System.Data.SqlServerCe;
-using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -101,73 +97,14 @@ namespace ValvoTec.Tests
     {
         public int Reloads { get; private set; }
 
-        public SystemSettings GetCurrentSettings() => SystemSettings.GetDefaultSettings();
+        public SystemSettings Current { get; } = new SystemSettings();
+
+        public SystemSettings GetCurrentSettings() => Current;
 
         public void ReloadSystemSettings() => Reloads++;
 
         public string GetInstallationId() => "installation-1";
 
         public Task RememberCloudLogin(string userName, string password) => Task.CompletedTask;
-    }
-
-    /// <summary>
-    /// A test that needs the database; skipped, with the reason, while the database cannot be made.
-    /// </summary>
-    public sealed class DatabaseFactAttribute : FactAttribute
-    {
-        public DatabaseFactAttribute()
-        {
-            if (TestDatabase.Problem.Value != null)
-            {
-                Skip = "The database cannot be made: " + TestDatabase.Problem.Value;
-            }
-        }
-    }
-
-    /// <summary>
-    /// The database of the tests: one SQLite file through the SQL Server Compact stand-in.
-    /// </summary>
-    public static class TestDatabase
-    {
-        private static readonly object Lock = new object();
-        private static bool _configured;
-
-        public static readonly Lazy<string> Problem = new Lazy<string>(() =>
-        {
-            Configure();
-            try
-            {
-                using (var context = new ValvoTec.Persistence.DatabaseContext())
-                {
-                    context.SystemSettings.Any();
-                }
-                return null;
-            }
-            catch (Exception ex)
-            {
-                return ex.GetBaseException().Message;
-            }
-        });
-
-        public static void Configure()
-        {
-            lock (Lock)
-            {
-                if (_configured)
-                {
-                    return;
-                }
-                var folder = Path.Combine(Path.GetTempPath(), "valvotec-tests-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(folder);
-                AppDomain.CurrentDomain.SetData("DataDirectory", folder);
-                // The default settings row names a folder under Program Files, which Windows sets.
-                foreach (var variable in new[] { "ProgramFiles", "ProgramFiles(x86)" })
-                {
-                    Environment.SetEnvironmentVariable(variable, Environment.GetEnvironmentVariable(variable) ?? folder);
-                }
-                DbConfiguration.SetConfiguration(new SqliteDbConfiguration());
-                _configured = true;
-            }
-        }
     }
 }

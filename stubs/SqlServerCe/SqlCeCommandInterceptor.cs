@@ -23,7 +23,40 @@ namespace System.Data.SqlServerCe
                 : SqlCeDialect.ToSqlite(sql);
         }
 
-        public void NonQueryExecuting(DbCommand command, DbCommandInterceptionContext<int> interceptionContext) => Rewrite(command);
+        /// <summary>
+        /// An UPDATE a migration gives as text, of a table or column the database does not have, has
+        /// no values to change (SQL Server Compact's schema had it; a new database never did): it is
+        /// skipped instead of failing.
+        /// </summary>
+        private static bool UpdatesWhatIsMissing(DbCommand command)
+        {
+            var sql = command.CommandText;
+            if (!(command is SQLiteCommand) || !sql.StartsWith(SqlCeDialect.GivenSql, StringComparison.Ordinal)
+                || !sql.Substring(SqlCeDialect.GivenSql.Length).TrimStart().StartsWith("UPDATE", StringComparison.OrdinalIgnoreCase))
+                return false;
+            using (var probe = command.Connection.CreateCommand())
+            {
+                probe.Transaction = command.Transaction;
+                probe.CommandText = "EXPLAIN " + sql;
+                try
+                {
+                    probe.ExecuteReader().Dispose();
+                    return false;
+                }
+                catch (SQLiteException e) when (e.Message.Contains("no such table") || e.Message.Contains("no such column"))
+                {
+                    return true;
+                }
+            }
+        }
+
+        public void NonQueryExecuting(DbCommand command, DbCommandInterceptionContext<int> interceptionContext)
+        {
+            Rewrite(command);
+            if (UpdatesWhatIsMissing(command))
+                interceptionContext.Result = 0;
+        }
+
         public void ReaderExecuting(DbCommand command, DbCommandInterceptionContext<DbDataReader> interceptionContext) => Rewrite(command);
         public void ScalarExecuting(DbCommand command, DbCommandInterceptionContext<object> interceptionContext) => Rewrite(command);
 

@@ -15,6 +15,9 @@ namespace System.Data.SqlServerCe
     /// </summary>
     internal static class SqlCeDialect
     {
+        /// <summary>Starts the SQL a migration gives as text (a comment, so SQLite reads past it).</summary>
+        public const string GivenSql = "-- given SQL\n";
+
         private const string TablesView =
             "(SELECT NULL AS TABLE_CATALOG, NULL AS TABLE_SCHEMA, name COLLATE NOCASE AS TABLE_NAME, 'TABLE' AS TABLE_TYPE " +
             "FROM sqlite_master WHERE type = 'table' AND name NOT LIKE 'sqlite!_%' ESCAPE '!')";

@@ -17,6 +17,9 @@ namespace System.Data.SqlServerCe
     /// <see cref="SqlCeCommandInterceptor"/> expands, when it runs, into the table-rebuild steps for
     /// the table as it is then. A migration that rebuilds or drops tables runs with foreign key
     /// enforcement off, so that dropping the old copy of a table deletes nothing through cascades.
+    /// A column is added the same way, so that adding one the table already has alters it instead;
+    /// and given SQL is marked (<see cref="SqlCeCommandInterceptor"/> skips an UPDATE of a table or
+    /// column that is not there).
     /// </summary>
     public class SqliteMigrationSqlGenerator : MigrationSqlGenerator
     {
@@ -80,7 +83,7 @@ namespace System.Data.SqlServerCe
                         break;
                     case AddPrimaryKeyOperation o: Rebuild(o.Table, "AddPrimaryKey", string.Join(",", o.Columns)); break;
                     case DropPrimaryKeyOperation o: Rebuild(o.Table, "DropPrimaryKey"); break;
-                    case SqlOperation o: Statement(SqlCeDialect.ToSqlite(o.Sql), o.SuppressTransaction); break;
+                    case SqlOperation o: Statement(SqlCeDialect.GivenSql + SqlCeDialect.ToSqlite(o.Sql), o.SuppressTransaction); break;
                     case HistoryOperation o: GenerateHistory(o); break;
                     case UpdateDatabaseOperation _: break;
                     default:
@@ -130,9 +133,10 @@ namespace System.Data.SqlServerCe
             var column = operation.Column;
             // A NOT NULL column needs a default to be added to a table that has rows.
             var definition = ColumnDefinition(column, inlinePrimaryKey: false);
-            if (column.IsNullable == false && column.DefaultValue == null && string.IsNullOrWhiteSpace(column.DefaultValueSql) && !column.IsIdentity)
-                definition += " DEFAULT " + Literal(column.ClrDefaultValue);
-            Statement($"ALTER TABLE {Quote(operation.Table)} ADD COLUMN {Quote(column.Name)} {definition}");
+            var defaultValue = DefaultLiteral(column);
+            if (column.IsNullable == false && defaultValue == null && !column.IsIdentity)
+                definition += " DEFAULT " + (defaultValue = Literal(column.ClrDefaultValue));
+            Rebuild(operation.Table, "AlterColumn", column.Name, definition, defaultValue ?? "");
         }
 
         private void GenerateHistory(HistoryOperation operation)

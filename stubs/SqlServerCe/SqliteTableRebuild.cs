@@ -12,6 +12,8 @@ namespace System.Data.SqlServerCe
     /// <see cref="SqlCeCommandInterceptor"/> expands it, when the command runs, into SQLite's
     /// documented steps (create the new table, copy the rows, drop the old table, rename, recreate
     /// indexes and triggers), from the table as it stands in the database at that moment.
+    /// A change is made to reach the state it names: a column to drop that the table lacks is no
+    /// change, and a column to alter (or add) that it lacks is added with the definition given.
     /// </summary>
     internal static class SqliteTableRebuild
     {
@@ -132,9 +134,8 @@ namespace System.Data.SqlServerCe
 
         private static void Apply(string table, string[] change, List<Column> columns, List<ForeignKey> foreignKeys, ref bool autoIncrement)
         {
-            Column Find(string name) =>
-                columns.FirstOrDefault(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase))
-                ?? throw new InvalidOperationException($"Table '{table}' has no column '{name}'.");
+            Column Get(string name) => columns.FirstOrDefault(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase));
+            Column Find(string name) => Get(name) ?? throw new InvalidOperationException($"Table '{table}' has no column '{name}'.");
             List<string> List(string value) => value.Length == 0 ? new List<string>() : value.Split(',').ToList();
             bool SameColumns(List<string> a, List<string> b) =>
                 a.Count == b.Count && a.Zip(b, (x, y) => string.Equals(x, y, StringComparison.OrdinalIgnoreCase)).All(x => x);
@@ -143,14 +144,18 @@ namespace System.Data.SqlServerCe
             {
                 case "DropColumn":
                 {
-                    var column = Find(change[1]);
+                    var column = Get(change[1]);
+                    if (column == null)
+                        break;
                     columns.Remove(column);
                     foreignKeys.RemoveAll(fk => fk.From.Contains(column.Name, StringComparer.OrdinalIgnoreCase));
                     break;
                 }
                 case "AlterColumn":
                 {
-                    var column = Find(change[1]);
+                    var column = Get(change[1]);
+                    if (column == null)
+                        columns.Add(column = new Column { Name = change[1] });
                     column.Definition = change[2];
                     column.CopyDefault = change.Length > 3 && change[3].Length > 0 && change[2].Contains("NOT NULL") ? change[3] : null;
                     break;

@@ -32,7 +32,7 @@ namespace ValvoTec.Model.LicensePlate
         public List<string> Plates { get; set; }
 
         /// <summary>
-        /// Stored form of Plates, one plate per line. No migration creates this column yet.
+        /// Stored form of Plates, one plate per line.
         /// </summary>
         [XmlIgnore]
         [JsonIgnore]

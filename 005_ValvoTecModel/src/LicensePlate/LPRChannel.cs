@@ -33,7 +33,6 @@ namespace ValvoTec.Model.LicensePlate
 
         /// <summary>
         /// When plate reading was turned on for the channel; events are synchronized from then on.
-        /// No migration creates this column yet.
         /// </summary>
         public DateTime DateEnabled { get; set; }
 

@@ -8,8 +8,7 @@ using ValvoTec.Model.Devices;
 namespace ValvoTec.Model.LicensePlate
 {
     /// <summary>
-    /// A plate read by a channel. Of the members the client uses, OriginalPlate, IsSynchronized,
-    /// IsSynchronizing, AllowedAccess and PlateImage have no column in the migrations yet.
+    /// A plate read by a channel.
     /// </summary>
     public class LPREvent : NotifyPropertyChanged, IPersistenceModel
     {

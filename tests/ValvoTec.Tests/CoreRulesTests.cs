@@ -8,6 +8,7 @@ using Xunit;
 
 namespace ValvoTec.Tests
 {
+    [Collection("DataDirectory")]
     public class CoreRulesTests
     {
         [Fact]

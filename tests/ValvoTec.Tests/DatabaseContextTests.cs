@@ -15,27 +15,12 @@ using Xunit;
 namespace ValvoTec.Tests
 {
     /// <summary>
-    /// A database made from nothing in a temporary DataDirectory, by DatabaseContext's own
-    /// initializer (every migration, then the seed), shared by the tests of this class.
+    /// The tests' database, made from nothing by DatabaseContext's own initializer (every
+    /// migration, then the seed).
     /// </summary>
-    public sealed class NewDatabase : IDisposable
+    public sealed class NewDatabase
     {
-        public string Folder { get; } = Path.Combine(Path.GetTempPath(), "valvotec-db-" + Guid.NewGuid().ToString("N"));
-
-        public NewDatabase()
-        {
-            Directory.CreateDirectory(Folder);
-            AppDomain.CurrentDomain.SetData("DataDirectory", Folder);
-            Environment.SetEnvironmentVariable("ProgramFiles(x86)", "/opt");
-            using (var context = new DatabaseContext())
-                context.Database.Initialize(false);
-        }
-
-        public void Dispose()
-        {
-            SQLiteConnection.ClearAllPools();
-            Directory.Delete(Folder, true);
-        }
+        public string Folder { get; } = TestDatabase.Directory;
     }
 
     [Collection("DataDirectory")]

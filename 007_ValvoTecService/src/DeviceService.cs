@@ -271,7 +271,8 @@ namespace ValvoTec.Service
                     var stored = isNew ? context.Device.Add(new Device()) : context.Device.Include(d => d.Channels).Single(d => d.Id == device.Id);
                     context.Entry(stored).CurrentValues.SetValues(device);
                     var groupId = device.DeviceGroup?.Id ?? 0;
-                    stored.DeviceGroup = context.DeviceGroup.FirstOrDefault(g => g.Id == groupId) ?? context.DefaultGroup;
+                    // A device without a group of its own goes to the default one, made when missing.
+                    stored.DeviceGroup = context.DeviceGroup.FirstOrDefault(g => g.Id == groupId) ?? context.DefaultGroup ?? new DeviceGroup { Name = "DefaultGroup" };
 
                     // Channels no longer on the device go, the others are written over their rows.
                     foreach (var removed in stored.Channels.Where(s => device.Channels.All(c => c.Id != s.Id)).ToList())

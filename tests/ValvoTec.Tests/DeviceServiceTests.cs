@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Autofac;
 using Moq;
 using ValvoTec.Core;
@@ -92,6 +94,55 @@ namespace ValvoTec.Tests
             var error = Assert.Throws<ValidationException>(() => _devices.CreateOrUpdate(second));
             Assert.Equal("Name", error.ValidationErrors.Single().PropertyName);
             Assert.Equal(0, second.Id);
+        }
+
+        [Fact]
+        public void ConnectDevice_StoresTheDeviceAndTheChannelsTheAdapterFound()
+        {
+            long idWhenConnecting = 0;
+            _adapter.Setup(a => a.ConnectDevice(It.IsAny<Device>(), "admin", "admin123", It.IsAny<CancellationToken>(), true))
+                .Returns((Device d, string user, string password, CancellationToken token, bool save) =>
+                {
+                    idWhenConnecting = d.Id;
+                    d.ConnectionStatus = DeviceConnectionStatus.Connected;
+                    d.Channels.AddRange(Enumerable.Range(0, 4).Select(n => new Channel { Name = "Channel " + n, Number = n }));
+                    return Task.FromResult(d);
+                });
+
+            var connected = _devices.ConnectDevice(NewDevice()).Result;
+
+            Assert.NotEqual(0, idWhenConnecting);
+            Assert.Equal(DeviceConnectionStatus.Connected, connected.ConnectionStatus);
+            Assert.Equal(4, _devices.GetById(connected.Id).Channels.Count);
+        }
+
+        [Fact]
+        public void ConnectDevice_LeavesADeviceTheAdapterCannotReachOffline()
+        {
+            _adapter.Setup(a => a.ConnectDevice(It.IsAny<Device>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<CancellationToken>(), true))
+                .Returns((Device d, string user, string password, CancellationToken token, bool save) =>
+                {
+                    d.ConnectionStatus = DeviceConnectionStatus.Pending;
+                    throw new DeviceOfflineException("no answer");
+                });
+
+            var device = _devices.ConnectDevice(NewDevice(37999)).Result;
+
+            Assert.Equal(DeviceConnectionStatus.Offline, device.ConnectionStatus);
+            Assert.NotNull(_devices.GetById(device.Id));
+        }
+
+        [Fact]
+        public void DeviceSettingsService_ReadsAndWritesASettingThroughTheAdapter()
+        {
+            var device = NewDevice();
+            var read = new Model.DeviceSettings.NetworkSettings { DefaultInterface = "eth0" };
+            _adapter.Setup(a => a.GetNetworkSettings(device)).Returns(read);
+            _adapter.Setup(a => a.SetNetworkSettings(device, read)).Returns(true);
+
+            Assert.Same(read, _settings.GetNetworkSettings(device));
+            Assert.True(_settings.SetNetworkSettings(device, read));
+            _adapter.Verify(a => a.SetNetworkSettings(device, read), Times.Once);
         }
 
         [Fact]

@@ -424,13 +424,14 @@ namespace ValvoTec.Service
                     device = context.Device.Find(id);
                     if (device == null)
                         return false;
+                    if (_adapters.TryGetValue(device.Manufacturer, out var sdk))
+                        sdk.DisconnectDevice(device);
                     // Alarm channels point at the device without cascading, so they go first.
                     context.AlarmChannel.RemoveRange(context.AlarmChannel.Where(a => a.DeviceId == id));
                     context.Device.Remove(device);
                     context.SaveChanges();
                 }
 
-                Sdk(device).DisconnectDevice(device);
                 Changed(device, DataOperationType.Delete);
                 return true;
             }
@@ -564,11 +565,11 @@ namespace ValvoTec.Service
 
         public async Task<Device> ConnectDevice(Device device, bool shouldSave = true)
         {
+            // The adapters know devices by id, so a new device is stored before it connects.
+            if (shouldSave && device.Id == 0)
+                CreateOrUpdate(device);
             try
             {
-                // The adapters know devices by id, so a new device is stored before it connects.
-                if (shouldSave && device.Id == 0)
-                    CreateOrUpdate(device);
                 var connected = await Sdk(device).ConnectDevice(device, device.UserName, device.Password, _connectionCancellation.Token, shouldSave);
                 if (shouldSave)
                     CreateOrUpdate(connected);
@@ -822,7 +823,7 @@ namespace ValvoTec.Service
         public Task StartLocalPlayback(IntPtr handle, Video video, Action endCallback, FisheyeParameters fisheyeParameters = null, bool isPlayingBackwards = false, Action<DateTime> UpdateTimeCallback = null, bool isSeeking = false)
         {
             if (!VideoExists(video))
-                throw new LocalVideoPlaybackException();
+                return Task.FromException(new LocalVideoPlaybackException());
             _playbackSdk = Sdk(video);
             return _playbackSdk.StartLocalPlayback(handle, video, endCallback, fisheyeParameters, isPlayingBackwards, UpdateTimeCallback, isSeeking);
         }
@@ -918,9 +919,9 @@ namespace ValvoTec.Service
         {
             try
             {
-                var name = NewFileName(Settings().RecordingDirectory, channel);
-                var path = Path.Combine(Settings().RecordingDirectory, name + ".dav");
-                var video = await Sdk(device).StartPlaybackDownloadByTime(device, channel, startDate, endDate, streamType, path, name);
+                var directory = Settings().RecordingDirectory;
+                var name = NewFileName(directory, channel);
+                var video = await Sdk(device).StartPlaybackDownloadByTime(device, channel, startDate, endDate, streamType, Path.Combine(directory, name + ".dav"), name);
                 if (video == null || !video.IsDownloading)
                     return false;
                 video.Type = ToVideoType(recordFileType, liveEventType);
@@ -1009,7 +1010,8 @@ namespace ValvoTec.Service
         #region Photo
         public Photo CreatePhoto(IntPtr handle, Channel channel, bool isMainStream = true)
         {
-            var photo = Sdk(channel).CreatePhoto(handle, channel, Settings().PhotoDirectory);
+            var directory = Directory.CreateDirectory(Settings().PhotoDirectory).FullName;
+            var photo = Sdk(channel).CreatePhoto(handle, channel, directory);
             return photo != null && SaveSnapshot(photo) ? photo : null;
         }
 
@@ -1018,7 +1020,8 @@ namespace ValvoTec.Service
         /// </summary>
         public async Task<List<Photo>> CreateTriplePhotos(IntPtr handle, Channel channel, bool isMainStream = true)
         {
-            var paths = await Sdk(channel).CreateTriplePhotos(handle, channel, Settings().PhotoDirectory);
+            var directory = Directory.CreateDirectory(Settings().PhotoDirectory).FullName;
+            var paths = await Sdk(channel).CreateTriplePhotos(handle, channel, directory);
             return paths?.Select(path => new Photo
             {
                 Name = Path.GetFileNameWithoutExtension(path),

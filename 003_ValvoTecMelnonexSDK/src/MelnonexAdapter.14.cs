@@ -27,7 +27,6 @@ using ValvoTec.Model.Devices;
 using ValvoTec.Model.DeviceSettings;
 using ValvoTec.Model.DeviceSettings.Enums;
 using ValvoTec.Model.IVS.FaceDetection;
-using Attribute = ValvoTec.Model.AccessControl.Enums.Attribute;
 
 namespace ValvoTec.MelnonexSDK
 {

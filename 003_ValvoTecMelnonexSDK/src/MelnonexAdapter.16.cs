@@ -17,7 +17,6 @@ using ValvoTec.Model.FaceRecognition;
 using ValvoTec.Model.LicensePlate;
 using NetSDKCS;
 using Newtonsoft.Json;
-using CGIType = ValvoTec.MelnonexSDK.Enum.CGIType;
 using DownloadStatus = ValvoTec.Model.LicensePlate.DownloadStatus;
 
 namespace ValvoTec.MelnonexSDK

@@ -25,8 +25,6 @@ using ValvoTec.MelnonexSDK.Wrapper;
 using FilePacket = System.Collections.Generic.Dictionary<long, ValvoTec.MelnonexSDK.Structs.SDK_PACKET_INFOEX>;
 using ValvoTec.Model.IVS;
 using ValvoTec.Model.DeviceSettings.Enums;
-using AreaConfig = ValvoTec.Model.LicensePlate.AreaConfig;
-using VideoInputMode = ValvoTec.Model.Devices.VideoInputMode;
 
 namespace ValvoTec.MelnonexSDK
 {

@@ -68,7 +68,7 @@ namespace ValvoTec.MelnonexSDK
                     }
 
                     // The RAM limit is compared in the same unit that is logged below, MB.
-                    var ramUsage = Utils.CpuRamUsageUtils.GetCurrentRAMUsage();
+                    var ramUsage = ValvoTec.Core.Utils.CpuRamUsageUtils.GetCurrentRAMUsage();
                     if (ramUsage > RAMLimit)
                     {
                         logger.Error("RAM Limit reached. Current RAM: {0} MB", ramUsage);

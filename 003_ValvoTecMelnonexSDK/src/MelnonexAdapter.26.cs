@@ -22,7 +22,6 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using System.Text;
-using IVSRegionProperties = ValvoTec.Model.DeviceSettings.IVSRegionProperties;
 
 namespace ValvoTec.MelnonexSDK
 {

@@ -18,8 +18,6 @@ namespace ValvoTec.MelnonexSDK
 {
     public partial class MelnonexAdapter : ICameraSDK
     {
-        private readonly Logger logger;
-
         /// <summary>
         /// Returns IsValid false when Encode or SnapFormat is missing, when the video standard is
         /// unknown, or when any entry fails to parse.

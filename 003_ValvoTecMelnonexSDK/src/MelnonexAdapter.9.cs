@@ -1,4 +1,4 @@
-using NetSDKCS.EventArgObjects;
+//TMP using NetSDKCS.EventArgObjects;
 using Newtonsoft.Json.Linq;
 using ValvoTec.Core;
 using ValvoTec.Core.Exceptions;
@@ -16,7 +16,6 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
-using Module = ValvoTec.Core.Module;
 
 namespace ValvoTec.MelnonexSDK;
 

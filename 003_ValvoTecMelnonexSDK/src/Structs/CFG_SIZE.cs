@@ -1,0 +1,7 @@
+using NetSDKCS;
+namespace ValvoTec.MelnonexSDK.Structs
+{
+    public struct CFG_SIZE
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace ValvoTec.MelnonexSDK.Structs
+{
+    public enum FISHEYE_OPERATETYPE
+    {
+        FISHEYE_SETPARAM,
+    }
+}

@@ -1,0 +1,15 @@
+namespace ValvoTec.MelnonexSDK.Structs
+{
+    public enum IVSType
+    {
+        CorssLine,
+        CrossRegion,
+        Left,
+        TakenAway,
+        Facedetect,
+        Detection,
+        Motion,
+        AudioAnomaly,
+        Abnormal,
+    }
+}

@@ -1,0 +1,7 @@
+namespace ValvoTec.MelnonexSDK.Structs
+{
+    public enum LOG_LEVEL
+    {
+        LOG_LevelDebug,
+    }
+}

@@ -1,0 +1,17 @@
+using NetSDKCS;
+using System.Runtime.InteropServices;
+namespace ValvoTec.MelnonexSDK.Structs
+{
+    public struct MEDIAFILE_FACE_DETECTION_INFO
+    {
+        public uint dwSize;
+        public bool bDriveNo;
+        public int nCluster;
+        public bool bHint;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
+        public string szFilePath;
+        public uint ch;
+        public NET_TIME starttime;
+        public NET_TIME endtime;
+    }
+}

@@ -1,0 +1,7 @@
+using NetSDKCS;
+namespace ValvoTec.MelnonexSDK.Structs
+{
+    public struct NET_MOTIONDETECT_REGION_INFO
+    {
+    }
+}

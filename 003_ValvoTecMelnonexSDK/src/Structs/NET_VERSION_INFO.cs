@@ -1,0 +1,8 @@
+using NetSDKCS;
+namespace ValvoTec.MelnonexSDK.Structs
+{
+    public struct NET_VERSION_INFO
+    {
+        public uint dwSoftwareBuildDate;
+    }
+}

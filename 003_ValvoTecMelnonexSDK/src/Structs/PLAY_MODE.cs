@@ -1,0 +1,8 @@
+namespace ValvoTec.MelnonexSDK.Structs
+{
+    public enum PLAY_MODE
+    {
+        STREAME_FILE,
+        STREAME_REALTIME,
+    }
+}

@@ -1,0 +1,8 @@
+using NetSDKCS;
+namespace ValvoTec.MelnonexSDK.Structs
+{
+    public enum SCHANDLE
+    {
+        SCERR_NoError,
+    }
+}

@@ -1,0 +1,7 @@
+using NetSDKCS;
+namespace ValvoTec.MelnonexSDK.Structs
+{
+    public struct SDK_PACKET_INFOEX
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using NetSDKCS;
+namespace ValvoTec.MelnonexSDK.Structs
+{
+    public struct USER_MANAGE_INFO_NEW
+    {
+        public uint dwSize;
+    }
+}

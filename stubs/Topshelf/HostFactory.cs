@@ -74,8 +74,9 @@ namespace Topshelf
         }
 
         /// <summary>
-        /// Starts the service, waits for Ctrl+C or SIGTERM, stops it. Returns the exit code: 0, or
-        /// 1 when starting or stopping threw (the exception goes to OnException) or a verb needs Windows.
+        /// Starts the service, waits for Ctrl+C or SIGTERM, stops it and ends the process: exit code
+        /// 0, or 1 when starting or stopping threw (the exception goes to OnException). A verb that
+        /// needs Windows returns 1.
         /// </summary>
         public int Run()
         {
@@ -89,6 +90,7 @@ namespace Topshelf
             var stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
             WaitForSigterm(stop);
+            var exitCode = 0;
             try
             {
                 _config.HostedService.Start();
@@ -96,14 +98,17 @@ namespace Topshelf
                 stop.WaitOne();
                 Console.WriteLine("{0} stopping.", _config.DisplayName ?? _config.ServiceName);
                 _config.HostedService.Stop();
-                return 0;
             }
             catch (Exception ex)
             {
                 Console.Error.WriteLine(ex);
                 _config.ExceptionHandler(ex);
-                return 1;
+                exitCode = 1;
             }
+            // The process ends with the service, as under a service manager: a thread the service
+            // leaves blocked (a device adapter's task queue) would keep Mono from exiting.
+            Environment.Exit(exitCode);
+            return exitCode;
         }
 
         private static void WaitForSigterm(ManualResetEvent stop)

@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using System.Linq;
+using ValvoTec.Model;
+using ValvoTec.Model.Alarms;
+using ValvoTec.Model.Devices;
+using ValvoTec.Service;
+using Xunit;
+
+namespace ValvoTec.Tests
+{
+    [Collection("Database")]
+    public class ExportServiceTests
+    {
+        [Fact]
+        public void ABackupComesBackWithItsDevicesAndAlarms()
+        {
+            var name = "nvr-" + Guid.NewGuid().ToString("N");
+            using (var context = TestDatabase.NewContext())
+            {
+                var group = context.DefaultGroup ?? context.DeviceGroup.Add(new DeviceGroup { Name = "DefaultGroup" });
+                var device = new Device { Name = name, Address = "10.0.0.9", SerialNumber = name, DeviceGroup = group, Password = "dev-pass" };
+                device.Channels.Add(new Channel { Number = 1, Name = "gate" });
+                context.Device.Add(device);
+                var alarm = new Alarm { Name = name, Type = AlarmType.VideoMotion };
+                alarm.AlarmSources.Add(new AlarmSource(device, 1));
+                alarm.Schedules.Add(new Schedule { DayOfWeek = DayOfWeek.Monday, TimePeriods = { new TimePeriod { StartTime = DateTime.Today, EndTime = DateTime.Today.AddHours(1) } } });
+                context.Alarm.Add(alarm);
+                context.SaveChanges();
+            }
+            var service = new ExportService(TestDatabase.NewContext, new SystemSettingsService(TestDatabase.NewContext()));
+            var archive = Path.Combine(TestDatabase.Directory, name + ".zip");
+
+            service.CreateBackupFile("backup-pass", archive, false, false);
+            Assert.True(service.ImportBackupFile("wrong", archive, true).WrongPassword);
+            var results = service.ImportBackupFile("backup-pass", archive, true);
+
+            Assert.True(results.OperationResult);
+            Assert.Empty(results.InvalidAlarms);
+            var imported = service.GetDevices().Single(d => d.Name == name);
+            Assert.Equal("dev-pass", imported.Password);
+            Assert.Equal("gate", imported.Channels.Single().Name);
+            var importedAlarm = service.ExportAlarms().Single(a => a.Name == name);
+            Assert.Equal(imported.Id, importedAlarm.AlarmSources.Single().DeviceId);
+            Assert.Single(importedAlarm.Schedules.Single().TimePeriods);
+        }
+    }
+}

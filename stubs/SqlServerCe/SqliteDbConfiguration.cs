@@ -21,6 +21,7 @@ namespace System.Data.SqlServerCe
 
         public SqliteDbConfiguration()
         {
+            SqliteNative.EnsureLoaded();
             SetProviderFactory(ProviderInvariantName, SQLiteFactory.Instance);
             SetProviderFactoryResolver(new FactoryResolver());
             SetProviderServices(ProviderInvariantName, SqliteProviderServices.Instance);

@@ -8,6 +8,7 @@ using Xunit;
 
 namespace ValvoTec.Tests
 {
+    [Collection("DataDirectory")]
     public class CoreRulesTests
     {
         [Fact]
@@ -15,11 +16,11 @@ namespace ValvoTec.Tests
         {
             var manager = new LogLevelManager();
 
-            manager.SetLogLevel(LogArea.CameraSDK);
+            manager.SetLogLevel(LogArea.MelnonexAdapter);
 
-            Assert.True(manager.GetLogLevel(LogArea.CameraSDK));
-            Assert.False(manager.GetLogLevel(LogArea.VideoDiagnosis));
-            manager.Log(LogArea.VideoDiagnosis, NLog.LogLevel.Info, "dropped while the area is off");
+            Assert.True(manager.GetLogLevel(LogArea.MelnonexAdapter));
+            Assert.False(manager.GetLogLevel(LogArea.CameraSDK));
+            manager.Log(LogArea.CameraSDK, NLog.LogLevel.Info, "dropped while the area is off");
         }
 
         [Fact]

@@ -46,7 +46,7 @@ namespace ValvoTec.MelnonexSDK
                             if (cancellationTokenSource.IsCancellationRequested)
                             {
                                 // 并从 _cancellationDictionary 中移除
-                                Remove(_cancellationDictionary, wrapper.CameraTask);
+                                _cancellationDictionary.Remove(wrapper.CameraTask);
                                 continue;
                             }
                         }
@@ -63,7 +63,7 @@ namespace ValvoTec.MelnonexSDK
                             // and does not reach the catch below.
                             wrapper.CameraTask.RunSynchronously();
                         }
-                        Remove(_cancellationDictionary, wrapper.CameraTask);
+                        _cancellationDictionary.Remove(wrapper.CameraTask);
                     }
                     catch (System.InvalidOperationException)
                     {
@@ -88,7 +88,7 @@ namespace ValvoTec.MelnonexSDK
         /// <param name="handle">换窗口句柄</param>
         /// <param name="timeout">会话超时时间</param>
         /// <returns></returns>
-        public Task<T> AppendTask<T>(Func<T> taskAction, CameraTaskType taskType, IntPtr handle,int timeout = 0)
+        public Task<T> AppendTask<T>(Func<T> taskAction, CameraTaskType taskType, IntPtr handle = default, int timeout = 0)
         {
             var cancellationTokenSource = new CancellationTokenSource();
             // Created cold. Only the consumer loop starts it, so awaiting the returned task waits
@@ -143,7 +143,7 @@ namespace ValvoTec.MelnonexSDK
                         // than waiting for a run that never comes.
                         cancellationTokenSource.Cancel();
                         // 并从 _cancellationDictionary 中移除
-                        Remove(_cancellationDictionary, t.CameraTask);
+                        _cancellationDictionary.Remove(t.CameraTask);
                     }
                 });
             // Queued only after the pending starts for this window are removed. A start the

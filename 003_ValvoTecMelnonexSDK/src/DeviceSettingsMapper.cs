@@ -217,6 +217,20 @@ namespace ValvoTec.MelnonexSDK
         /// </summary>
         public static int VideoCompressionNumberMapCount => Enum.GetNames(typeof(VideoCompressionType)).Length;
 
+        // Compression types of the H.264 profiles and of the device's audio codes 1 (ADPCM) and
+        // other (AAC), as the encode caps report them.
+        public static readonly VideoCompressionType VideoCompressionBaseline = ProfileRankCompressionMap[H264ProfileRank.PROFILE_BASELINE];
+        public static readonly VideoCompressionType VideoCompressionMain = ProfileRankCompressionMap[H264ProfileRank.PROFILE_MAIN];
+        public static readonly VideoCompressionType VideoCompressionHigh = ProfileRankCompressionMap[H264ProfileRank.PROFILE_HIGH];
+        public static readonly AudioCompressionType AudioCompressionAdpcm = AudioCompressionType.ADPCM;
+        public static readonly AudioCompressionType AudioCompressionAac = AudioCompressionType.AAC;
+
+        /// <summary>
+        /// Bit n of an encode mode mask stands for the compression whose number is n.
+        /// </summary>
+        public static readonly Dictionary<int, VideoCompressionType> VideoCompressionNumberMap =
+            Enumerable.Range(0, VideoCompressionNumberMapCount).ToDictionary(n => n, GetVideoCompressionByNumber);
+
         #endregion
 
         #region Métodos

@@ -94,7 +94,7 @@ namespace ValvoTec.MelnonexSDK
                     {
                         encoderProperties.SupportedResolutionAndFps.Add(
                             new Tuple<ImageSizeType, int>(
-                                new ImageSizeType(info.snWidth, info.snHeight, string.Empty),
+                                ImageSizeType.GetByResolution(info.snWidth, info.snHeight, string.Empty),
                                 stream.nFPSMax));
                     });
             }

@@ -4,6 +4,7 @@ using ValvoTec.Core;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.Events;
 using ValvoTec.Core.Utils;
+using ValvoTec.MelnonexSDK.Structs;
 using ValvoTec.Model.Devices;
 using ValvoTec.Model.FaceRecognition;
 using ValvoTec.Model.IVS.FaceDetection;

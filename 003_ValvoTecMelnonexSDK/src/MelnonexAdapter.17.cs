@@ -240,31 +240,11 @@ namespace ValvoTec.MelnonexSDK
                 var userName = credentials.Value.Item1;
                 var password = credentials.Value.Item2;
 
-                // Creation runs off the SDK callback thread, so the native callback returns at
-                // once and does not wait on network login.
-                Task.Run(async () =>
-                {
-                    // The inner task is waited on synchronously inside the outer Task.Run, so the
-                    // outer task holds a pool thread until creation finishes.
-                    var task = Task.Run(() => CreateDeviceService.CreateDevice(ip, wPort, userName, password));
-                    task.Wait();
-
-                    var device = task.Result;
-                    // Nothing happens if creation returned null or reported an error.
-                    if (device == null || !device.Error.IsNullOrEmpty()) return;
-
-                    Device existingDevice = null;
-
-                    existingDevice = DeviceStore.GetBySerialNumber(device.SerialNumber);
-
-                    // A device already stored under the same serial and still active is updated by
-                    // IMEI with status 2. Anything else is updated by the new serial with status
-                    // 1.
-                    if (existingDevice is not null && existingDevice.ActiveStatus)
-                        await AlterDeviceActiveStatus(existingDevice.IMEI, 2);
-                    else
-                        await AlterDeviceActiveStatus(device.SerialNumber, 1);
-                });
+                // The sync runs off the SDK callback thread, so the native callback returns at
+                // once and does not wait on network login. OnDeviceSynced clears isSync again.
+                var registerContext = new RegisterContext { id = id, adapter = this, ip = ip, wPort = wPort };
+                var syncContext = new RegisterSyncContext { userName = userName, password = password, registerContext = registerContext };
+                Task.Run(syncContext.SyncRegisteredDevice);
             }
             else
             {

@@ -17,7 +17,6 @@ using ValvoTec.Model;
 using ValvoTec.Model.Devices;
 using Utils = ValvoTec.Core.Utils;
 using Structs = ValvoTec.MelnonexSDK.Structs;
-using static ValvoTec.MelnonexSDK.Structs.IVSInfo;
 using NLog;
 using System.Net.NetworkInformation;
 

@@ -122,7 +122,7 @@ namespace ValvoTec.MelnonexSDK
                     // TryRemove makes the per-stream start callbacks fire at most once, on the
                     // first frame seen for this real-play handle, even if no play port is mapped
                     // to it.
-                    if (_realPlayVideoStartCallbacksMap.TryRemove(lRealHandle, out ConcurrentBag<Action> callbacks))
+                    if (_realPlayVideoStartCallbacksMap.TryRemove(lRealHandle, out List<Action> callbacks))
                     {
                         foreach (var callback in callbacks)
                         {

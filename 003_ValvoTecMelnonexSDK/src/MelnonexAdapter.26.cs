@@ -417,7 +417,7 @@ namespace ValvoTec.MelnonexSDK
             }
         }
 
-        private sealed partial class EncoderSettingsContext
+        private sealed partial class EncoderPropertiesContext
         {
             public AudioVideoEncoderProperties encoderProperties;
 

@@ -100,7 +100,7 @@ namespace ValvoTec.MelnonexSDK
                         newInfo.nChannelID = remoteDevice.RemoteChannel;
                         newInfo.nUniqueChannel = remoteDevice.LocalChannel;
                         newInfo.stuRemoteDevice.szIp = adapter.NormalizeStringToCharArray(remoteDevice.Address, AudioBit, '\0');
-                        newInfo.stuRemoteDevice.emProtocol = remoteDevice.Protocol;
+                        newInfo.stuRemoteDevice.emProtocol = (DH_DEVICE_PROTOCOL)remoteDevice.Protocol;
                         newInfo.stuRemoteDevice.szUser = adapter.NormalizeStringToCharArray(remoteDevice.Username, 8, '\0');
                         newInfo.stuRemoteDevice.szPwd = adapter.NormalizeStringToCharArray(remoteDevice.Password, 8, '\0');
                         newInfo.stuRemoteDevice.szUserEx = adapter.NormalizeStringToCharArray(remoteDevice.Username, 32, '\0');

@@ -1,4 +1,3 @@
-//TMP using NetSDKCS.EventArgObjects;
 using Newtonsoft.Json.Linq;
 using ValvoTec.Core;
 using ValvoTec.Core.Exceptions;

@@ -121,5 +121,6 @@ namespace ValvoTec.MelnonexSDK
         private int _findTotalCount;
         private double _viewBoxWidth;
         private double _viewBoxHeight;
+        private Timer _timer;
     }
 }

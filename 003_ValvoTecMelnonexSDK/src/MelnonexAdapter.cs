@@ -138,7 +138,7 @@ namespace ValvoTec.MelnonexSDK
 					}
 
 					_messageAdapter.StopListenMessages(loginId);
-					_messageAdapter.StopListenIVS(loginId);
+					_messageAdapter.StopListenIVS(loginId, device, IvsTrigger.All);
 
 					// The awaited variant logs out inline. DisconnectDevice instead runs both
 					// logouts on the thread pool without waiting for them.
@@ -230,7 +230,7 @@ namespace ValvoTec.MelnonexSDK
 					   }
 
 					   _messageAdapter.StopListenMessages(loginId);
-					   _messageAdapter.StopListenIVS(loginId);
+					   _messageAdapter.StopListenIVS(loginId, device, IvsTrigger.All);
 
 					   Task.Run(() => { return NETClient.Logout(loginId); });
 
@@ -274,7 +274,7 @@ namespace ValvoTec.MelnonexSDK
 			}
 		}
 
-		public Task<Device> SyncDevice(Device device, string username, string password, CancellationToken cancellationToken)
+		public Task<Device> SyncDevice(Device device, string username, string password, CancellationToken cancellationToken = default)
 		{
 			Task<Device> task;
 			// a unique async task is always created for a single device, from start to finish, including unique cancellation token

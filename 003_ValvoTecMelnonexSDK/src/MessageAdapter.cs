@@ -932,7 +932,7 @@ namespace ValvoTec.MelnonexSDK
 							{
 								break;
 							}
-							faceRecognitionFaceData.emFeature.Add(feature);
+							faceRecognitionFaceData.emFeature.Add((Model.IVS.FeatureType)feature);
 						}
 						faceRecognitionEvent.FaceData = faceRecognitionFaceData;
 						// Without an in-range object picture, no live or recognition event is

@@ -5,9 +5,9 @@ namespace ValvoTec.MelnonexSDK.Structs
     public struct MEDIAFILE_FACE_DETECTION_INFO
     {
         public uint dwSize;
-        public bool bDriveNo;
+        public uint bDriveNo;
         public int nCluster;
-        public bool bHint;
+        public byte bHint;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
         public string szFilePath;
         public uint ch;

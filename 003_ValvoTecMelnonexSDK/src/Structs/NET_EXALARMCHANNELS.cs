@@ -1,3 +1,5 @@
+using System.Runtime.InteropServices;
+using System;
 using NetSDKCS;
 namespace ValvoTec.MelnonexSDK.Structs
 {
@@ -6,5 +8,7 @@ namespace ValvoTec.MelnonexSDK.Structs
         public uint dwSize;
         public int nExAlarmInCount;
         public int nExAlarmOutCount;
+        public IntPtr pstuExAlarmInInfo;
+        public IntPtr pstuExAlarmOutInfo;
     }
 }

@@ -10,7 +10,7 @@ namespace ValvoTec.MelnonexSDK.Structs
         /// <summary>
         /// Handle used for later paging calls through the matches.
         /// </summary>
-        public long lFindHandle;
+        public System.IntPtr lFindHandle;
         public int nToken;
     }
 }

@@ -30,13 +30,13 @@ namespace ValvoTec.MelnonexSDK.Wrapper
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_SetupChannelName(IntPtr lLoginID, IntPtr pbuf, int nbuflen);
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_GetDevConfig(IntPtr lLoginID, uint dwCommand, int lChannel, IntPtr lpOutBuffer, uint dwOutBufferSize, ref uint lpBytesReturned, int waittime);
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_GetNewDevConfig(IntPtr lLoginID, string szCommand, int nChannelID, IntPtr szOutBuffer, uint dwOutBufferSize, out int error, int waittime);
-        [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_SetNewDevConfig(IntPtr lLoginID, string szCommand, int nChannelID, IntPtr szInBuffer, uint dwInBufferSize, out int error, out int restart, int waittime);
+        [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_SetNewDevConfig(IntPtr lLoginID, string szCommand, int nChannelID, IntPtr szInBuffer, uint dwInBufferSize, ref uint error, ref uint restart, int waittime);
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_ParseData(string szCommand, IntPtr szInBuffer, IntPtr lpOutBuffer, uint dwOutBufferSize, IntPtr pReserved);
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_PacketData(string szCommand, IntPtr lpInBuffer, uint dwInBufferSize, IntPtr szOutBuffer, uint dwOutBufferSize);
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_TransmitInfoForWeb(IntPtr lLoginID, IntPtr szInBuffer, uint dwInBufferSize, IntPtr szOutBuffer, uint dwOutBufferSize, IntPtr pExtData, int waittime);
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_GetDevCaps(IntPtr lLoginID, int nType, IntPtr pInBuf, IntPtr pOutBuf, int nWaitTime);
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_QueryDevState(IntPtr lLoginID, int nType, IntPtr pBuf, int nBufLen, ref int pRetLen, int waittime);
-        [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_QueryRecordStatus(IntPtr lLoginID, int nChannelId, int nRecordFileType, ref NET_TIME tmMonth, IntPtr pchCardid, ref NET_RECORD_STATUS pRecordStatus, int waittime);
+        [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_QueryRecordStatus(IntPtr lLoginID, int nChannelId, int nRecordFileType, NET_TIME tmMonth, IntPtr pchCardid, ref NET_RECORD_STATUS pRecordStatus, int waittime);
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_ControlDeviceEx(IntPtr lLoginID, EM_CtrlType emType, IntPtr pInBuf, IntPtr pOutBuf, int nWaitTime);
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_OperateUserInfoNew(IntPtr lLoginID, int nOperateType, IntPtr opParam, IntPtr subParam, IntPtr pRetParam, int waittime);
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_QueryUserInfoNew(IntPtr lLoginID, IntPtr info, IntPtr pReserved, int waittime);
@@ -49,7 +49,7 @@ namespace ValvoTec.MelnonexSDK.Wrapper
         [DllImport(LIBRARYNETSDK)] public static extern int CLIENT_FindNextFileEx(IntPtr lFindHandle, int nFilecount, IntPtr pMediaFileInfo, int maxlen, IntPtr reserved, int waittime);
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_FindCloseEx(IntPtr lFindHandle);
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_GetTotalFileCount(IntPtr lFindHandle, out int pTotalCount, IntPtr reserved, int waittime);
-        [DllImport(LIBRARYNETSDK)] public static extern IntPtr CLIENT_FindFrameInfo(IntPtr lLoginID, ref NET_IN_FIND_FRAMEINFO_PRAM pInParam, ref NET_OUT_FIND_FRAMEINFO_PRAM pOutParam, int nWaitTime);
+        [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_FindFrameInfo(IntPtr lLoginID, ref NET_IN_FIND_FRAMEINFO_PRAM pInParam, ref NET_OUT_FIND_FRAMEINFO_PRAM pOutParam, int nWaitTime);
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_FindNextFrameInfo(IntPtr lFindHandle, ref NET_IN_FINDNEXT_FRAMEINFO_PRAM pInParam, ref NET_OUT_FINDNEXT_FRAMEINFO_PRAM pOutParam, int nWaitTime);
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_FindFrameInfoClose(IntPtr lFindHandle);
         [DllImport(LIBRARYNETSDK)] public static extern IntPtr CLIENT_DownloadMediaFile(IntPtr lLoginID, EM_FILE_QUERY_TYPE emType, IntPtr lpMediaFileInfo, IntPtr sSavedFileName, fDownLoadPosCallBack cbDownLoadPos, IntPtr dwUserData, IntPtr reserved);
@@ -64,6 +64,8 @@ namespace ValvoTec.MelnonexSDK.Wrapper
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_FindGroupInfo(IntPtr lLoginID, ref NET_IN_FIND_GROUP_INFO pstInParam, ref NET_OUT_FIND_GROUP_INFO pstOutParam, int nWaitTime);
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_StartFindFaceRecognition(IntPtr lLoginID, ref NET_IN_STARTFIND_FACERECONGNITION pstInParam, ref NET_OUT_STARTFIND_FACERECONGNITION pstOutParam, int nWaitTime);
         [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_StopFindFaceInfo(IntPtr lLoginID);
+        [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_CapturePictureEx(IntPtr hPlayHandle, string pchPicFileName, int eFormat);
+        [DllImport(LIBRARYNETSDK)] public static extern bool CLIENT_QueryDeviceLog(IntPtr lLoginID, ref QUERY_DEVICE_LOG_PARAM pQueryParam, IntPtr pLogBuffer, int nLogBufferSize, ref int recLogNum, int waittime);
 
         /// <summary>Initializes the SDK without the data protection prompt.</summary>
         public static bool InitNNOGDPRE(fDisConnect cbDisConnect, IntPtr dwUser, NETSDK_INIT_PARAM? stuInitParam)
@@ -95,6 +97,11 @@ namespace ValvoTec.MelnonexSDK.Wrapper
             deviceInfo = outParam.stuDeviceInfo;
             error = outParam.nError;
             return loginId;
+        }
+
+        public static bool StartFindFaceRecognition(IntPtr lLoginID, ref NET_IN_STARTFIND_FACERECONGNITION pstInParam, ref NET_OUT_STARTFIND_FACERECONGNITION pstOutParam, int nWaitTime)
+        {
+            return CLIENT_StartFindFaceRecognition(lLoginID, ref pstInParam, ref pstOutParam, nWaitTime);
         }
 
         public static bool SetupDeviceTime(IntPtr lLoginID, DateTime dateTime)

@@ -35,8 +35,8 @@ namespace ValvoTec.MelnonexSDK.Wrapper
         [DllImport(LIBRARYPLAY)] public static extern bool PLAY_GetColor(int nPort, uint nRegionNum, ref int pBrightness, ref int pContrast, ref int pSaturation, ref int pHue);
         [DllImport(LIBRARYPLAY)] public static extern bool PLAY_SetColor(int nPort, uint nRegionNum, int nBrightness, int nContrast, int nSaturation, int nHue);
         [DllImport(LIBRARYPLAY)] public static extern bool PLAY_SetDisplayRegion(int nPort, uint nRegionNum, ref NET_RECT pSrcRect, IntPtr hDestWnd, bool bEnable);
-        [DllImport(LIBRARYPLAY)] public static extern int PLAY_GetLastError(int nPort);
-        [DllImport(LIBRARYPLAY)] public static extern int PLAY_GetLastErrorEx();
+        [DllImport(LIBRARYPLAY)] public static extern uint PLAY_GetLastError(int nPort);
+        [DllImport(LIBRARYPLAY)] public static extern uint PLAY_GetLastErrorEx();
         [DllImport(LIBRARYPLAY)] public static extern bool PLAY_GetPictureSize(int nPort, ref int pWidth, ref int pHeight);
         [DllImport(LIBRARYPLAY)] public static extern uint PLAY_GetPlayedTime(int nPort);
         [DllImport(LIBRARYPLAY)] public static extern bool PLAY_SetPlayPos(int nPort, float fRelativePos);
@@ -49,7 +49,7 @@ namespace ValvoTec.MelnonexSDK.Wrapper
         [DllImport(LIBRARYPLAY)] public static extern bool PLAY_CatchPicEx(int nPort, string sFileName, int ePicfomat);
         [DllImport(LIBRARYPLAY)] public static extern bool PLAY_PlaySound(int nPort);
         [DllImport(LIBRARYPLAY)] public static extern bool PLAY_StopSound();
-        [DllImport(LIBRARYPLAY)] public static extern bool PLAY_SetVolume(int nPort, ushort nVolume);
+        [DllImport(LIBRARYPLAY)] public static extern bool PLAY_SetVolume(int nPort, uint nVolume);
         [DllImport(LIBRARYPLAY)] public static extern ushort PLAY_GetVolume(int nPort);
         [DllImport(LIBRARYPLAY)] public static extern bool PLAY_SetCacheMode(int nPort, CACHE_MODE nMode);
         [DllImport(LIBRARYPLAY)] public static extern bool PLAY_SetEngine(int nPort, DecodeType decodeType, RenderType renderType);
@@ -65,8 +65,8 @@ namespace ValvoTec.MelnonexSDK.Wrapper
         [DllImport(LIBRARYPLAY)] public static extern bool PLAY_FisheyeEptzUpdate(int nPort, ref FISHEYE_EPTZPARAM pEptzParam, bool bSecondRegion);
         [DllImport(LIBRARYPLAY)] public static extern bool PLAY_StopAVIConvert(int nPort);
         [DllImport(LIBRARYPLAY)] public static extern IntPtr PLAY_OpenPlayGroup();
-        [DllImport(LIBRARYPLAY)] public static extern bool PLAY_AddToPlayGroup(IntPtr hPlayGroup, int nPort);
-        [DllImport(LIBRARYPLAY)] public static extern bool PLAY_DelFromPlayGroup(IntPtr hPlayGroup, int nPort);
+        [DllImport(LIBRARYPLAY)] public static extern bool PLAY_AddToPlayGroup(IntPtr hPlayGroup, long nPort);
+        [DllImport(LIBRARYPLAY)] public static extern bool PLAY_DelFromPlayGroup(IntPtr hPlayGroup, long nPort);
         [DllImport(LIBRARYPLAY)] public static extern bool PLAY_PausePlayGroup(IntPtr hPlayGroup, bool bPause);
         [DllImport(LIBRARYPLAY)] public static extern bool PLAY_StepPlayGroup(IntPtr hPlayGroup);
         [DllImport(LIBRARYPLAY)] public static extern bool PLAY_SetPlayGroupSpeed(IntPtr hPlayGroup, float fSpeed);

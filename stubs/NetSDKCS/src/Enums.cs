@@ -91,6 +91,7 @@ namespace NetSDKCS
         DISK,
         REBOOT,
         SMTP_TEST_MAIL_EX,
+        TRIGGER_ALARM_OUT,
     }
 
     public enum EM_DEV_EVENT_FACEDETECT_FEATURE_TYPE
@@ -111,13 +112,6 @@ namespace NetSDKCS
         TALK_TRANSFER_MODE,
     }
 
-    public enum FISHEYE_OUTPUTFORMAT
-    {
-        mainShowSize,
-        subMode,
-        h,
-        w,
-    }
 
     public enum FISHEYE_SUBMODE
     {
@@ -188,10 +182,48 @@ namespace NetSDKCS
     public enum EM_LOGIN_SPAC_CAP_TYPE
     {
         EM_LOGIN_SPEC_CAP_SERVER_CONN,
+        TCP,
     }
 
     public enum EM_UPGRADE_TYPE
     {
         EM_UPGRADE_BIN,
+    }
+
+    public enum EM_DEVSTATE
+    {
+        UPGRADE,
+    }
+
+    public enum EM_ALARM_CHANNEL_TYPE
+    {
+        NORMAL,
+    }
+
+    public enum EM_FACEPIC_TYPE
+    {
+        EM_FACEPIC_TYPE_PANORAMIC,
+    }
+
+    public enum EM_DEV_EVENT_FACEDETECT_SEX_TYPE
+    {
+        EM_DEV_EVENT_FACEDETECT_SEX_TYPE_UNKNOWN,
+    }
+
+    public enum EM_OPERATE_FACERECONGNITION_GROUP_TYPE
+    {
+        ADD_GROUP,
+        MODIFY_GROUP,
+        DELETE_GROUP,
+    }
+
+    public enum EM_FACE_DB_TYPE
+    {
+        LOCAL,
+    }
+
+    public enum EM_NEEDED_PIC_RETURN_TYPE
+    {
+        URL,
     }
 }

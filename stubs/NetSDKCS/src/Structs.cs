@@ -37,6 +37,7 @@ namespace NetSDKCS
     {
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
         public string szPlateNumber;
+        public NET_TIME starttime;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
@@ -47,10 +48,12 @@ namespace NetSDKCS
         public byte byFileFlag;
         public int nGroupID;
         public byte byRandomAccess;
-        public byte byLane;
+        public int byLane;
         public int nDirection;
         public int nEventTypeNum;
         public IntPtr pEventTypes;
+        public NET_TIME StartTime;
+        public NET_TIME EndTime;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
@@ -75,7 +78,7 @@ namespace NetSDKCS
     public struct NET_CLIENT_ALARM_CHANNELS_STATE
     {
         public uint dwSize;
-        public int emType;
+        public EM_ALARM_CHANNEL_TYPE emType;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
@@ -86,24 +89,31 @@ namespace NetSDKCS
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct NET_DEVICEINFO_Ex
     {
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 48)]
+        public string sSerialNumber;
         public int nAlarmInPortNum;
         public int nAlarmOutPortNum;
-        public int nChanNum;
         public int nDiskNum;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 48)]
-        public byte[] sSerialNumber;
+        public int nChanNum;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct NET_DEVICE_LOG_ITEM_EX
     {
+        public NET_TIME stuOperateTime;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
+        public string szOperator;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
+        public string szOperation;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 1024)]
+        public string szLogContext;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct NET_DEV_DISKSTATE
     {
-        public bool bDiskNum;
-        public uint dwStatus;
+        public byte bDiskNum;
+        public byte dwStatus;
         public uint dwFreeSpace;
         public uint dwVolume;
     }
@@ -111,11 +121,11 @@ namespace NetSDKCS
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct NET_DHDEV_VERSION_INFO
     {
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
-        public string szDevSerialNo;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 48)]
+        public byte[] szDevSerialNo;
         public uint dwSoftwareBuildDate;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
-        public string szSoftWareVersion;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
+        public byte[] szSoftWareVersion;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
@@ -154,7 +164,8 @@ namespace NetSDKCS
         public uint dwSize;
         public int nMotionRow;
         public int nMotionCol;
-        public byte byRegion;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1024)]
+        public byte[] byRegion;
         public NET_TIME stuTime;
     }
 
@@ -191,7 +202,7 @@ namespace NetSDKCS
         public NET_TIME starttime;
         public NET_TIME endtime;
         public uint driveno;
-        public uint startcluster;
+        public int startcluster;
         public byte nRecordFileType;
         public byte bImportantRecID;
         public byte bHint;
@@ -211,15 +222,19 @@ namespace NetSDKCS
     public struct NET_STREAM_CFG_CAPS
     {
         public uint dwSize;
-        public int nAudioCompressionTypes;
-        public int nResolutionFPSMax;
-        public bool bH264ProfileRank;
-        public int nIndivResolutionNums;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
+        public int[] nAudioCompressionTypes;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
+        public int[] nResolutionFPSMax;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
+        public byte[] bH264ProfileRank;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
+        public int[] nIndivResolutionNums;
         public int nH264ProfileRankNum;
         public int nAudioCompressionTypeNum;
         public int nMinBitRateOptions;
         public int nMaxBitRateOptions;
-        public uint dwEncodeModeMask;
+        public int dwEncodeModeMask;
         public int nResolutionTypeNum;
         public int nFPSMax;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)]
@@ -282,7 +297,8 @@ namespace NetSDKCS
         public uint dwGroupID;
         public uint dwFouctionMask;
         public byte byIsAnonymous;
-        public byte byReserve;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 7)]
+        public byte[] byReserve;
         public uint dwRightNum;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
         public string name;
@@ -352,14 +368,14 @@ namespace NetSDKCS
     {
         public int nPrintStrategy;
         public uint dwSize;
-        public bool bSetFilePath;
+        public int bSetFilePath;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
         public string szLogFilePath;
-        public bool bSetFileSize;
+        public int bSetFileSize;
         public int nFileSize;
-        public bool bSetFileNum;
+        public int bSetFileNum;
         public int nFileNum;
-        public bool bSetPrintStrategy;
+        public int bSetPrintStrategy;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
@@ -430,6 +446,7 @@ namespace NetSDKCS
     {
         public NET_FACERECOGNITION_PERSON_INFOEX stPersonInfo;
         public byte bySimilarity;
+        public NET_TIME stTime;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
@@ -450,7 +467,7 @@ namespace NetSDKCS
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct NET_CFG_CROSSLINE_INFO
     {
-        public bool bRuleEnable;
+        public int bRuleEnable;
         public int nDirection;
         public int nDetectLinePoint;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 20)]
@@ -460,7 +477,7 @@ namespace NetSDKCS
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct NET_CFG_CROSSREGION_INFO
     {
-        public bool bRuleEnable;
+        public int bRuleEnable;
         public int nDirection;
         public int nDetectRegionPoint;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 20)]
@@ -479,7 +496,7 @@ namespace NetSDKCS
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct NET_CFG_FACEDETECT_INFO
     {
-        public bool bRuleEnable;
+        public int bRuleEnable;
         public int nDetectRegionPoint;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 20)]
         public NET_POINT[] stuDetectRegion;
@@ -488,13 +505,13 @@ namespace NetSDKCS
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct NET_CFG_IVS_AUDIO_ABNORMALDETECTION_INFO
     {
-        public bool bRuleEnable;
+        public int bRuleEnable;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct NET_CFG_LEFT_INFO
     {
-        public bool bRuleEnable;
+        public int bRuleEnable;
         public int nDetectRegionPoint;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 20)]
         public NET_POINT[] stuDetectRegion;
@@ -503,7 +520,7 @@ namespace NetSDKCS
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct NET_CFG_MOVE_INFO
     {
-        public bool bRuleEnable;
+        public int bRuleEnable;
         public int nDetectRegionPoint;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 20)]
         public NET_POINT[] stuDetectRegion;
@@ -519,7 +536,7 @@ namespace NetSDKCS
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct NET_CFG_TAKENAWAYDETECTION_INFO
     {
-        public bool bRuleEnable;
+        public int bRuleEnable;
         public int nDetectRegionPoint;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 20)]
         public NET_POINT[] stuDetectRegion;
@@ -528,7 +545,7 @@ namespace NetSDKCS
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct NET_CFG_VIDEOABNORMALDETECTION_INFO
     {
-        public bool bRuleEnable;
+        public int bRuleEnable;
         public int nDetectRegionPoint;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 20)]
         public NET_POINT[] stuDetectRegion;
@@ -571,29 +588,14 @@ namespace NetSDKCS
     public struct NET_DEV_EVENT_CROSSLINE_INFO
     {
         public int nChannelID;
-        public bool bEventAction;
+        public int bEventAction;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct NET_DEV_EVENT_CROSSREGION_INFO
     {
         public int nChannelID;
-        public bool bEventAction;
-    }
-
-    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
-    public struct NET_DEV_EVENT_FACERECOGNITION_INFO
-    {
-        public int nChannelID;
-        public int nEventID;
-        public bool bGlobalScenePic;
-        public int nCandidateNum;
-        public NET_TIME_EX UTC;
-        public NET_MSG_OBJECT stuObject;
-        public NET_FACE_DATA stuFaceData;
-        public NET_PIC_INFO stuGlobalScenePicInfo;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 50)]
-        public NET_CANDIDATE_INFO[] stuCandidates;
+        public int bEventAction;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
@@ -608,7 +610,7 @@ namespace NetSDKCS
     public struct NET_DEV_EVENT_TRAFFICJUNCTION_INFO
     {
         public int nChannelID;
-        public bool bEventAction;
+        public int bEventAction;
         public NET_TIME_EX UTC;
         public NET_MSG_OBJECT stuObject;
         public NET_DEV_EVENT_TRAFFIC_TRAFFICCAR_INFO stTrafficCar;
@@ -649,8 +651,8 @@ namespace NetSDKCS
         public string szUID;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
         public string szCountry;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
-        public string szFacePicInfo;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 48)]
+        public NET_PIC_INFO[] szFacePicInfo;
         public IntPtr pszGroupID;
         public IntPtr pszGroupName;
     }
@@ -666,25 +668,14 @@ namespace NetSDKCS
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
         public string szGroupRemarks;
         public int nGroupSize;
-        public int nFeatureState;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)]
+        public int[] nFeatureState;
         public int nRetChnCount;
-        public int nChannel;
-        public int nSimilarity;
-        public int emFaceDBType;
-    }
-
-    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
-    public struct NET_FACE_DATA
-    {
-        public int emSex;
-        public int nAge;
-        public int emRace;
-        public int emEye;
-        public int emMouth;
-        public int emMask;
-        public int emBeard;
-        public int nAttractive;
-        public int emFeature;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1024)]
+        public int[] nChannel;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1024)]
+        public int[] nSimilarity;
+        public EM_FACE_DB_TYPE emFaceDBType;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
@@ -698,10 +689,10 @@ namespace NetSDKCS
     public struct NET_IN_DOFIND_FACERECONGNITION
     {
         public uint dwSize;
-        public int lFindHandle;
+        public System.IntPtr lFindHandle;
         public int nCount;
         public int nBeginNum;
-        public int emDataType;
+        public EM_NEEDED_PIC_RETURN_TYPE emDataType;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
@@ -717,7 +708,7 @@ namespace NetSDKCS
     {
         public uint dwSize;
         public int nChannelId;
-        public string pchEncodeJson;
+        public System.IntPtr pchEncodeJson;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
@@ -725,8 +716,8 @@ namespace NetSDKCS
     {
         public uint dwSize;
         public int nTokenNum;
-        public uint dwUser;
-        public int nTokens;
+        public System.IntPtr dwUser;
+        public System.IntPtr nTokens;
         public fFaceFindState cbFaceFindState;
     }
 
@@ -757,23 +748,24 @@ namespace NetSDKCS
     public struct NET_IN_OPERATE_FACERECONGNITION_GROUP
     {
         public uint dwSize;
-        public int emOperateType;
+        public EM_OPERATE_FACERECONGNITION_GROUP_TYPE emOperateType;
         public IntPtr pOPerateInfo;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct NET_IN_PLAY_BACK_BY_TIME_INFO
     {
-        public uint dwPosUser;
-        public float fDownLoadDataCallBack;
-        public uint dwDataUser;
-        public int nPlayDirection;
-        public int nWaittime;
-        public bool bReserved;
         public NET_TIME stStartTime;
         public NET_TIME stStopTime;
         public IntPtr hWnd;
         public fDownLoadPosCallBack cbDownLoadPos;
+        public System.IntPtr dwPosUser;
+        public fDataCallBack fDownLoadDataCallBack;
+        public System.IntPtr dwDataUser;
+        public int nPlayDirection;
+        public int nWaittime;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1024)]
+        public byte[] bReserved;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
@@ -816,7 +808,7 @@ namespace NetSDKCS
     public struct NET_MSG_OBJECT
     {
         public int nAction;
-        public bool bPicEnble;
+        public byte bPicEnble;
         public uint dwCurrentSequence;
         public uint dwBeginSequence;
         public uint dwEndSequence;
@@ -869,7 +861,7 @@ namespace NetSDKCS
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct NET_OUT_FIND_FRAMEINFO_PRAM
     {
-        public int lFindHandle;
+        public System.IntPtr lFindHandle;
         public uint dwSize;
     }
 
@@ -891,21 +883,14 @@ namespace NetSDKCS
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct NET_OUT_PLAY_BACK_BY_TIME_INFO
     {
-        public bool bReserved;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1024)]
+        public byte[] bReserved;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct NET_OUT_STARTSERACH_DEVICE
     {
         public uint dwSize;
-    }
-
-    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
-    public struct NET_OUT_VIDEO_DETECT_CAPS
-    {
-        public int nMotionColumns;
-        public int nMotionRows;
-        public NET_SMART_MOTION_CAPS stuSmartMotionCaps;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
@@ -978,11 +963,16 @@ namespace NetSDKCS
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct OPR_RIGHT_NEW
     {
+        public uint dwSize;
+        public uint dwID;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)]
+        public byte[] name;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
     public struct USER_GROUP_INFO_EX2
     {
+        public uint dwSize;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
@@ -1020,8 +1010,8 @@ namespace NetSDKCS
     public struct NET_FACERECOGNITION_PERSON_INFOEX
     {
         public ushort wFacePicNum;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
-        public string szFacePicInfo;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 48)]
+        public NET_PIC_INFO[] szFacePicInfo;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
         public string szUID;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
@@ -1044,6 +1034,8 @@ namespace NetSDKCS
     public struct NET_FACE_FILTER_CONDTION
     {
         public uint dwSize;
+        public NET_TIME stStartTime;
+        public NET_TIME stEndTime;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
@@ -1060,14 +1052,6 @@ namespace NetSDKCS
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
         public string szMac;
         public int nPort;
-    }
-
-    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
-    public struct NET_SMART_MOTION_CAPS
-    {
-        public bool bSupport;
-        public int nSmartTypeNum;
-        public int emSmartMotionType;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
@@ -1122,5 +1106,30 @@ namespace NetSDKCS
         public uint dwSize;
         public NET_DEVICEINFO_Ex stuDeviceInfo;
         public int nError;
+    }
+
+    public static class NetSDK
+    {
+        /// <summary>Wait time in milliseconds of queries that read from the device.</summary>
+        public const int DefaultQueryWaitTime = 3000;
+        /// <summary>Wait time in milliseconds of calls that ask the device to act.</summary>
+        public const int SDKInvokeWaitTime = 5000;
+    }
+
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+    public struct QUERY_DEVICE_LOG_PARAM
+    {
+        public int emLogType;
+        public NET_TIME stuStartTime;
+        public NET_TIME stuEndTime;
+        public int nStartNum;
+        public int nEndNum;
+    }
+
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+    public struct FISHEYE_OUTPUTFORMAT
+    {
+        public FISHEYE_SIZE mainShowSize;
+        public IntPtr subMode;
     }
 }

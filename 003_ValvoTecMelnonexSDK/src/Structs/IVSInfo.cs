@@ -1,7 +1,0 @@
-using NetSDKCS;
-namespace ValvoTec.MelnonexSDK.Structs
-{
-    public static class IVSInfo
-    {
-    }
-}

@@ -1,0 +1,13 @@
+using System;
+using System.Runtime.InteropServices;
+using NetSDKCS;
+using ValvoTec.Model.DeviceSettings.Enums;
+namespace ValvoTec.MelnonexSDK.Structs
+{
+    public struct NET_OUT_VIDEO_DETECT_CAPS
+    {
+        public int nMotionColumns;
+        public int nMotionRows;
+        public NET_SMART_MOTION_CAPS stuSmartMotionCaps;
+    }
+}

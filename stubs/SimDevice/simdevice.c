@@ -361,11 +361,15 @@ static void *stream_run(void *arg)
     return NULL;
 }
 
-long sim_stream_start(long handle, int kind, int channel, int64_t position, int64_t total, sim_data_cb cb, void *user)
+static long stream_start(long handle, int kind, int channel, int64_t position, int64_t total, FILE *file, sim_data_cb cb, void *user)
 {
     sim_get_config();
-    if (!sim_valid(handle) || channel < 0 || channel >= config.channels) return 0;
+    if (!sim_valid(handle) || channel < 0 || channel >= config.channels) {
+        if (file) fclose(file);
+        return 0;
+    }
     stream *st = calloc(1, sizeof *st);
+    st->file = file;
     st->handle = handle;
     st->kind = kind;
     st->channel = channel;
@@ -383,10 +387,23 @@ long sim_stream_start(long handle, int kind, int channel, int64_t position, int6
     pthread_mutex_unlock(&lock);
     if (!st->id || pthread_create(&st->thread, NULL, stream_run, st)) {
         if (st->id) streams[st->id % MAX_STREAMS] = NULL;
+        if (st->file) fclose(st->file);
         free(st);
         return 0;
     }
     return st->id;
+}
+
+long sim_stream_start(long handle, int kind, int channel, int64_t position, int64_t total, sim_data_cb cb, void *user)
+{
+    return stream_start(handle, kind, channel, position, total, NULL, cb, user);
+}
+
+long sim_stream_start_saving(long handle, int kind, int channel, int64_t position, int64_t total, const char *path,
+                             sim_data_cb cb, void *user)
+{
+    FILE *f = path ? fopen(path, "wb") : NULL;
+    return f ? stream_start(handle, kind, channel, position, total, f, cb, user) : 0;
 }
 
 int sim_stream_save(long id, const char *path)

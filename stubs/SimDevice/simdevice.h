@@ -107,6 +107,9 @@ SIM_EXPORT void sim_stream_bytes(int channel, int64_t position, unsigned char *b
    Returns a stream id (> 0) or 0. */
 SIM_EXPORT long sim_stream_start(long handle, int kind, int channel, int64_t position, int64_t total,
                                  sim_data_cb cb, void *user);
+/* Like sim_stream_start, writing every byte to path from the first on. */
+SIM_EXPORT long sim_stream_start_saving(long handle, int kind, int channel, int64_t position, int64_t total,
+                                        const char *path, sim_data_cb cb, void *user);
 SIM_EXPORT int sim_stream_save(long stream, const char *path);
 SIM_EXPORT int sim_stream_stop_save(long stream);
 SIM_EXPORT int sim_stream_pause(long stream, int pause);

@@ -76,9 +76,9 @@ namespace NetSDKCS
 
     public enum EM_RealPlayType
     {
-        Realplay_0,
-        Realplay_1,
-        Realplay,
+        Realplay = 0,
+        Realplay_0 = 2,
+        Realplay_1 = 3,
     }
 
     public enum Fisheye_DewarpType
@@ -87,11 +87,11 @@ namespace NetSDKCS
 
     public enum EM_CtrlType
     {
-        CLOUD_UPGRADE,
-        DISK,
-        REBOOT,
-        SMTP_TEST_MAIL_EX,
-        TRIGGER_ALARM_OUT,
+        REBOOT = 0,
+        TRIGGER_ALARM_OUT = 1,
+        DISK = 2,
+        CLOUD_UPGRADE = 3,
+        SMTP_TEST_MAIL_EX = 4,
     }
 
     public enum EM_DEV_EVENT_FACEDETECT_FEATURE_TYPE
@@ -100,7 +100,7 @@ namespace NetSDKCS
 
     public enum EM_QUERY_RECORD_TYPE
     {
-        ALL,
+        ALL = 0,
     }
 
     public enum EM_USEDEV_MODE
@@ -181,8 +181,8 @@ namespace NetSDKCS
 
     public enum EM_LOGIN_SPAC_CAP_TYPE
     {
-        EM_LOGIN_SPEC_CAP_SERVER_CONN,
-        TCP,
+        TCP = 0,
+        EM_LOGIN_SPEC_CAP_SERVER_CONN = 7,
     }
 
     public enum EM_UPGRADE_TYPE

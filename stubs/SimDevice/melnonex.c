@@ -1,0 +1,766 @@
+/* Stand-in for the Melnonex native libraries dhnetsdk, dhplay and StreamConvertor: their entry points over the simulated device. */
+#include "simdevice.h"
+#include <pthread.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+
+typedef int BOOL;
+typedef long LLONG;
+
+/* Error codes of CLIENT_GetLastError (NetSDKErrorClass). */
+#define NET_NOERROR 0
+#define NET_INVALID_HANDLE ((int)0x80000004)
+#define NET_ILLEGAL_PARAM ((int)0x80000007)
+#define NET_RETURN_DATA_ERROR ((int)0x80000017)
+#define NET_UNSUPPORTED ((int)0x8000004F)
+#define NET_LOGIN_ERROR_PASSWORD ((int)0x80000064)
+#define NET_LOGIN_ERROR_CONNECT ((int)0x80000067)
+/* Login errors as ConnectionStatusMap reads them. */
+#define LOGIN_TIMEOUT 1
+#define LOGIN_WRONG_PASSWORD 5
+
+/* EM_CtrlType, EM_QUERY_RECORD_TYPE values the device acts on. */
+#define CTRL_REBOOT 0
+#define CTRL_TRIGGER_ALARM_OUT 1
+
+typedef struct { unsigned int dwYear, dwMonth, dwDay, dwHour, dwMinute, dwSecond; } NET_TIME;
+
+typedef struct {
+    char sSerialNumber[48];
+    int nAlarmInPortNum, nAlarmOutPortNum, nDiskNum, nChanNum;
+} NET_DEVICEINFO_Ex;
+
+typedef struct {
+    unsigned int dwSize;
+    char szIP[64];
+    int nPort;
+    char szUserName[64];
+    char szPassword[64];
+    int emSpecCap;
+    void *pCapParam;
+} NET_IN_LOGIN_WITH_HIGHLEVEL_SECURITY;
+
+typedef struct {
+    unsigned int dwSize;
+    NET_DEVICEINFO_Ex stuDeviceInfo;
+    int nError;
+} NET_OUT_LOGIN_WITH_HIGHLEVEL_SECURITY;
+
+typedef struct {
+    unsigned int ch;
+    char filename[124];
+    unsigned int framenum, size;
+    NET_TIME starttime, endtime;
+    unsigned int driveno, startcluster;
+    unsigned char nRecordFileType, bImportantRecID, bHint, bRecType;
+} NET_RECORDFILE_INFO;
+
+typedef void (*fDownLoadPosCallBack)(LLONG h, unsigned int total, unsigned int done, void *user);
+typedef int (*fDataCallBack)(LLONG h, unsigned int type, const unsigned char *buf, unsigned int len, void *user);
+typedef void (*fTimeDownLoadPosCallBack)(LLONG h, unsigned int total, unsigned int done, int index, NET_RECORDFILE_INFO info, void *user);
+typedef void (*fRealDataCallBackEx2)(LLONG h, unsigned int type, const unsigned char *buf, unsigned int len, void *param, void *user);
+
+typedef struct {
+    NET_TIME stStartTime, stStopTime;
+    void *hWnd;
+    fDownLoadPosCallBack cbDownLoadPos;
+    void *dwPosUser;
+    fDataCallBack fDownLoadDataCallBack;
+    void *dwDataUser;
+    int nPlayDirection, nWaittime;
+    unsigned char bReserved[1024];
+} NET_IN_PLAY_BACK_BY_TIME_INFO;
+
+typedef struct { unsigned int dwSize; int nAlarmNo; int nAction; } ALARMCTRL_PARAM;
+typedef struct { unsigned char flag[256]; } NET_RECORD_STATUS;
+typedef struct { int emLogType; NET_TIME stuStartTime, stuEndTime; int nStartNum, nEndNum; } QUERY_DEVICE_LOG_PARAM;
+
+/* ---- the SDK's own state: callbacks and the handles of streams, finds, listeners ---- */
+
+static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
+
+typedef struct stream_cb {
+    long id;
+    LLONG login;
+    fRealDataCallBackEx2 real;
+    void *real_user;
+    fDataCallBack data;
+    void *data_user;
+    fDownLoadPosCallBack pos;
+    void *pos_user;
+    fTimeDownLoadPosCallBack time_pos;
+    void *time_user;
+    NET_RECORDFILE_INFO record;
+    int64_t total;
+    struct stream_cb *next;
+} stream_cb;
+static stream_cb *streams;
+static long next_handle = 1;
+
+static stream_cb *find_cb(long id)
+{
+    for (stream_cb *s = streams; s; s = s->next)
+        if (s->id == id) return s;
+    return NULL;
+}
+
+static void drop_cb(long id)
+{
+    pthread_mutex_lock(&lock);
+    for (stream_cb **p = &streams; *p; p = &(*p)->next)
+        if ((*p)->id == id) { stream_cb *s = *p; *p = s->next; free(s); break; }
+    pthread_mutex_unlock(&lock);
+}
+
+static long new_handle(void)
+{
+    pthread_mutex_lock(&lock);
+    long h = next_handle++;
+    pthread_mutex_unlock(&lock);
+    return h;
+}
+
+static BOOL fail(int code) { sim_set_last_error(code); return 0; }
+static BOOL ok(void) { sim_set_last_error(NET_NOERROR); return 1; }
+static BOOL valid(LLONG login) { return sim_valid(login) ? ok() : fail(NET_INVALID_HANDLE); }
+
+static int64_t to_seconds(const NET_TIME *t)
+{
+    sim_time st = { (int)t->dwYear, (int)t->dwMonth, (int)t->dwDay, (int)t->dwHour, (int)t->dwMinute, (int)t->dwSecond };
+    return sim_time_to_seconds(&st);
+}
+
+static NET_TIME from_seconds(int64_t s)
+{
+    sim_time t;
+    sim_seconds_to_time(s, &t);
+    NET_TIME n = { (unsigned)t.year, (unsigned)t.month, (unsigned)t.day, (unsigned)t.hour, (unsigned)t.minute, (unsigned)t.second };
+    return n;
+}
+
+static NET_RECORDFILE_INFO record_info(const sim_record *r)
+{
+    NET_RECORDFILE_INFO info;
+    memset(&info, 0, sizeof info);
+    info.ch = (unsigned)r->channel;
+    snprintf(info.filename, sizeof info.filename, "%.123s", r->name);
+    info.size = (unsigned)(r->size / 1024);
+    info.starttime = from_seconds(r->start);
+    info.endtime = from_seconds(r->end);
+    info.nRecordFileType = (unsigned char)r->type;
+    return info;
+}
+
+/* Data of a stream reaches the caller's callbacks here; len 0 marks the end of a finite stream. */
+static void deliver(long id, const unsigned char *data, int len, void *user)
+{
+    (void)user;
+    pthread_mutex_lock(&lock);
+    stream_cb *s = find_cb(id);
+    stream_cb c = s ? *s : (stream_cb){ 0 };
+    pthread_mutex_unlock(&lock);
+    if (!s) return;
+    int64_t sent = 0, total = 0;
+    sim_stream_progress(id, &sent, &total);
+    if (len > 0) {
+        if (c.real) c.real(id, 0, data, (unsigned)len, NULL, c.real_user);
+        if (c.data) c.data(id, 0, data, (unsigned)len, c.data_user);
+    }
+    unsigned int done = len > 0 ? (unsigned)(sent / 1024) : 0xFFFFFFFFu;
+    if (c.pos) c.pos(id, (unsigned)(c.total / 1024), done, c.pos_user);
+    if (c.time_pos) c.time_pos(id, (unsigned)(c.total / 1024), done, 0, c.record, c.time_user);
+}
+
+/* ---- dhnetsdk: SDK, login ---- */
+
+typedef void (*fDisConnect)(LLONG login, char *ip, int port, void *user);
+static fDisConnect disconnect_cb;
+static void *disconnect_user, *reconnect_cb, *reconnect_user, *message_cb, *message_user, *snap_cb, *snap_user;
+
+BOOL CLIENT_Init(fDisConnect cb, void *user) { disconnect_cb = cb; disconnect_user = user; sim_get_config(); return ok(); }
+BOOL CLIENT_InitEx(fDisConnect cb, void *user, void *param) { (void)param; return CLIENT_Init(cb, user); }
+void CLIENT_Cleanup(void) { }
+void CLIENT_SetAutoReconnect(void *cb, void *user) { reconnect_cb = cb; reconnect_user = user; }
+void CLIENT_SetDVRMessCallBack(void *cb, void *user) { message_cb = cb; message_user = user; }
+void CLIENT_SetNetworkParam(void *param) { (void)param; }
+int CLIENT_GetLastError(void) { return sim_get_last_error(); }
+int CLIENT_GetSDKVersion(void) { return 0x00030001; }
+BOOL CLIENT_LogOpen(void *info) { (void)info; return ok(); }
+BOOL CLIENT_LogClose(void) { return ok(); }
+
+static void fill_device_info(NET_DEVICEINFO_Ex *info)
+{
+    const sim_config *c = sim_get_config();
+    memset(info, 0, sizeof *info);
+    snprintf(info->sSerialNumber, sizeof info->sSerialNumber, "%.47s", c->serial);
+    info->nAlarmInPortNum = c->alarm_in;
+    info->nAlarmOutPortNum = c->alarm_out;
+    info->nDiskNum = c->disks;
+    info->nChanNum = c->channels;
+}
+
+static LLONG login(const char *ip, int port, const char *user, const char *password, NET_DEVICEINFO_Ex *info, int *error)
+{
+    int e = 0;
+    LLONG h = sim_login(ip, port, user, password, LOGIN_WRONG_PASSWORD, LOGIN_TIMEOUT, &e);
+    if (error) *error = e;
+    if (!h) {
+        sim_set_last_error(e == LOGIN_WRONG_PASSWORD ? NET_LOGIN_ERROR_PASSWORD : NET_LOGIN_ERROR_CONNECT);
+        return 0;
+    }
+    if (info) fill_device_info(info);
+    ok();
+    return h;
+}
+
+LLONG CLIENT_LoginEx2(const char *ip, unsigned short port, const char *user, const char *password, int spec, void *cap,
+                      NET_DEVICEINFO_Ex *info, int *error)
+{
+    (void)spec; (void)cap;
+    return login(ip, port, user, password, info, error);
+}
+
+LLONG CLIENT_LoginWithHighLevelSecurity(NET_IN_LOGIN_WITH_HIGHLEVEL_SECURITY *in, NET_OUT_LOGIN_WITH_HIGHLEVEL_SECURITY *out)
+{
+    if (!in || !out) return fail(NET_ILLEGAL_PARAM);
+    return login(in->szIP, in->nPort, in->szUserName, in->szPassword, &out->stuDeviceInfo, &out->nError);
+}
+
+BOOL CLIENT_Logout(LLONG h)
+{
+    return sim_logout(h) ? ok() : fail(NET_INVALID_HANDLE);
+}
+
+/* Registering devices and device searches: the simulated device never registers or announces itself. */
+LLONG CLIENT_ListenServer(const char *ip, unsigned short port, int timeout, void *cb, void *user)
+{
+    (void)port; (void)timeout; (void)cb; (void)user;
+    return ip ? new_handle() : fail(NET_ILLEGAL_PARAM);
+}
+BOOL CLIENT_StopListenServer(LLONG h) { return h ? ok() : fail(NET_INVALID_HANDLE); }
+BOOL CLIENT_StartListenEx(LLONG login) { return valid(login); }
+BOOL CLIENT_StopListen(LLONG login) { return valid(login); }
+LLONG CLIENT_StartSearchDevicesEx(void *in, void *out) { (void)in; (void)out; return new_handle(); }
+BOOL CLIENT_StopSearchDevices(LLONG h) { return h ? ok() : fail(NET_INVALID_HANDLE); }
+BOOL CLIENT_SetDeviceSearchParam(void *param) { (void)param; return ok(); }
+LLONG CLIENT_RealLoadPictureEx(LLONG login, int ch, unsigned int type, BOOL pic, void *cb, void *user, void *reserved)
+{
+    (void)ch; (void)type; (void)pic; (void)cb; (void)user; (void)reserved;
+    return sim_valid(login) ? new_handle() : fail(NET_INVALID_HANDLE);
+}
+BOOL CLIENT_StopLoadPic(LLONG h) { return h ? ok() : fail(NET_INVALID_HANDLE); }
+
+/* ---- configuration ---- */
+
+BOOL CLIENT_GetNewDevConfig(LLONG login, const char *cmd, int ch, char *out, unsigned int size, int *error, int wait)
+{
+    (void)wait;
+    if (error) *error = 0;
+    if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
+    if (!out || size == 0) return fail(NET_ILLEGAL_PARAM);
+    int n = sim_config_get(login, cmd, ch, out, (int)size - 1);
+    if (n < 0 || n >= (int)size) return fail(NET_RETURN_DATA_ERROR);
+    out[n] = 0;
+    return ok();
+}
+
+BOOL CLIENT_SetNewDevConfig(LLONG login, const char *cmd, int ch, const char *in, unsigned int size, int *error, int *restart, int wait)
+{
+    (void)wait;
+    if (error) *error = 0;
+    if (restart) *restart = 0;
+    if (!in) return fail(NET_ILLEGAL_PARAM);
+    return sim_config_set(login, cmd, ch, in, (int)strnlen(in, size)) ? ok() : fail(NET_INVALID_HANDLE);
+}
+
+BOOL CLIENT_QueryNewSystemInfo(LLONG login, const char *cmd, int ch, char *out, unsigned int size, int *error, int wait)
+{
+    return CLIENT_GetNewDevConfig(login, cmd, ch, out, size, error, wait);
+}
+
+/* The device keeps a configuration as the text of its packed bytes (base64). */
+static const char b64[] = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789+/";
+
+BOOL CLIENT_PacketData(const char *cmd, const unsigned char *in, unsigned int size, char *out, unsigned int outsize)
+{
+    (void)cmd;
+    if (!in || !out || (size + 2) / 3 * 4 + 1 > outsize) return fail(NET_ILLEGAL_PARAM);
+    unsigned int o = 0;
+    for (unsigned int i = 0; i < size; i += 3) {
+        unsigned int v = in[i] << 16 | (i + 1 < size ? in[i + 1] << 8 : 0) | (i + 2 < size ? in[i + 2] : 0);
+        out[o++] = b64[v >> 18 & 63];
+        out[o++] = b64[v >> 12 & 63];
+        out[o++] = i + 1 < size ? b64[v >> 6 & 63] : '=';
+        out[o++] = i + 2 < size ? b64[v & 63] : '=';
+    }
+    out[o] = 0;
+    return ok();
+}
+
+BOOL CLIENT_ParseData(const char *cmd, const char *in, unsigned char *out, unsigned int outsize, void *reserved)
+{
+    (void)cmd; (void)reserved;
+    if (!in || !out) return fail(NET_ILLEGAL_PARAM);
+    unsigned int o = 0, bits = 0, v = 0;
+    for (const char *p = in; *p && *p != '='; p++) {
+        const char *q = strchr(b64, *p);
+        if (!q) return fail(NET_RETURN_DATA_ERROR);
+        v = v << 6 | (unsigned)(q - b64);
+        bits += 6;
+        if (bits >= 8) {
+            bits -= 8;
+            if (o < outsize) out[o] = (unsigned char)(v >> bits);
+            o++;
+        }
+    }
+    return o == outsize ? ok() : fail(NET_RETURN_DATA_ERROR);
+}
+
+BOOL CLIENT_GetDevConfig(LLONG login, unsigned int cmd, int ch, void *out, unsigned int size, unsigned int *ret, int wait)
+{
+    (void)wait;
+    char key[32];
+    snprintf(key, sizeof key, "devcfg:%u", cmd);
+    if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
+    int n = sim_config_get(login, key, ch, out, (int)size);
+    if (n < 0 || n > (int)size) return fail(NET_RETURN_DATA_ERROR);
+    if (ret) *ret = (unsigned)n;
+    return ok();
+}
+
+BOOL CLIENT_QueryDevState(LLONG login, int type, void *buf, int len, int *ret, int wait)
+{
+    (void)wait;
+    char key[32];
+    snprintf(key, sizeof key, "state:%d", type);
+    if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
+    int n = sim_config_get(login, key, -1, buf, len);
+    if (n < 0 || n > len) return fail(NET_RETURN_DATA_ERROR);
+    if (ret) *ret = n;
+    return ok();
+}
+
+BOOL CLIENT_SetDeviceMode(LLONG login, int mode, void *value)
+{
+    char key[32];
+    snprintf(key, sizeof key, "mode:%d", mode);
+    return value && sim_config_set(login, key, -1, value, sizeof(int)) ? ok() : fail(sim_valid(login) ? NET_ILLEGAL_PARAM : NET_INVALID_HANDLE);
+}
+
+/* Channel names: 32 bytes per channel. */
+BOOL CLIENT_QueryChannelName(LLONG login, char *buf, int maxlen, int *count, int wait)
+{
+    (void)wait;
+    if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
+    int need = sim_get_config()->channels * 32;
+    if (!buf || maxlen < need) return fail(NET_ILLEGAL_PARAM);
+    memset(buf, 0, (size_t)maxlen);
+    sim_config_get(login, "ChannelName", -1, buf, need);
+    if (count) *count = sim_get_config()->channels;
+    return ok();
+}
+
+BOOL CLIENT_SetupChannelName(LLONG login, const char *buf, int len)
+{
+    if (!buf || len <= 0) return fail(NET_ILLEGAL_PARAM);
+    return sim_config_set(login, "ChannelName", -1, buf, len) ? ok() : fail(NET_INVALID_HANDLE);
+}
+
+BOOL CLIENT_QueryDeviceTime(LLONG login, NET_TIME *t, int wait)
+{
+    (void)wait;
+    sim_time st;
+    if (!t || !sim_time_get(login, &st)) return fail(NET_INVALID_HANDLE);
+    *t = from_seconds(sim_time_to_seconds(&st));
+    return ok();
+}
+
+BOOL CLIENT_SetupDeviceTime(LLONG login, const NET_TIME *t)
+{
+    if (!t) return fail(NET_ILLEGAL_PARAM);
+    sim_time st = { (int)t->dwYear, (int)t->dwMonth, (int)t->dwDay, (int)t->dwHour, (int)t->dwMinute, (int)t->dwSecond };
+    return sim_time_set(login, &st) ? ok() : fail(NET_INVALID_HANDLE);
+}
+
+/* ---- control ---- */
+
+BOOL CLIENT_DHPTZControlEx2(LLONG login, int ch, unsigned int cmd, int p1, int p2, int p3, BOOL stop, void *p4)
+{
+    (void)p4;
+    if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
+    return sim_ptz(login, ch, (int)cmd, p1, p2, p3, stop != 0) ? ok() : fail(NET_ILLEGAL_PARAM);
+}
+
+BOOL CLIENT_ControlDevice(LLONG login, int type, void *param, int wait)
+{
+    (void)wait;
+    if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
+    if (type == CTRL_REBOOT) return ok();
+    if (type == CTRL_TRIGGER_ALARM_OUT) {
+        ALARMCTRL_PARAM *p = param;
+        return p && sim_alarm_out_set(login, p->nAlarmNo, p->nAction) ? ok() : fail(NET_ILLEGAL_PARAM);
+    }
+    return fail(NET_UNSUPPORTED);
+}
+
+/* ---- recordings ---- */
+
+BOOL CLIENT_QueryRecordFile(LLONG login, int ch, int type, const NET_TIME *start, const NET_TIME *end, const char *card,
+                            NET_RECORDFILE_INFO *out, int maxlen, int *count, int wait, BOOL btime)
+{
+    (void)type; (void)card; (void)wait; (void)btime;
+    if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
+    if (!start || !end || !out || !count) return fail(NET_ILLEGAL_PARAM);
+    int max = maxlen / (int)sizeof(NET_RECORDFILE_INFO);
+    sim_record *found = calloc((size_t)(max > 0 ? max : 1), sizeof *found);
+    int n = sim_record_find(login, ch, -1, to_seconds(start), to_seconds(end), found, max);
+    for (int i = 0; i < n; i++) out[i] = record_info(&found[i]);
+    free(found);
+    *count = n < 0 ? 0 : n;
+    return ok();
+}
+
+BOOL CLIENT_QueryRecordStatus(LLONG login, int ch, int type, NET_TIME month, const char *card, NET_RECORD_STATUS *status, int wait)
+{
+    (void)type; (void)card; (void)wait;
+    if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
+    if (!status) return fail(NET_ILLEGAL_PARAM);
+    memset(status, 0, sizeof *status);
+    sim_record r;
+    for (unsigned d = 1; d <= 31; d++) {
+        NET_TIME day = { month.dwYear, month.dwMonth, d, 0, 0, 0 };
+        int64_t from = to_seconds(&day);
+        if (from_seconds(from).dwMonth != month.dwMonth) break;
+        status->flag[d - 1] = sim_record_find(login, ch, -1, from, from + 86400, &r, 1) > 0;
+    }
+    return ok();
+}
+
+BOOL CLIENT_QueryDeviceLog(LLONG login, QUERY_DEVICE_LOG_PARAM *param, void *buf, int len, int *count, int wait)
+{
+    (void)param; (void)buf; (void)len; (void)wait;
+    if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
+    if (count) *count = 0;
+    return ok();
+}
+
+/* ---- streams: live, playback, download ---- */
+
+/* Starts a stream whose callbacks are those of tmpl; file (if any) gets every byte. */
+static LLONG start_stream(LLONG login, int kind, int ch, int64_t position, int64_t total, const char *file, const stream_cb *tmpl)
+{
+    stream_cb *s = calloc(1, sizeof *s);
+    if (tmpl) *s = *tmpl;
+    s->login = login;
+    s->total = total;
+    pthread_mutex_lock(&lock);
+    long id = file ? sim_stream_start_saving(login, kind, ch, position, total, file, deliver, NULL)
+                   : sim_stream_start(login, kind, ch, position, total, deliver, NULL);
+    if (id) {
+        s->id = id;
+        s->next = streams;
+        streams = s;
+    }
+    pthread_mutex_unlock(&lock);
+    if (!id) {
+        free(s);
+        return fail(sim_valid(login) ? NET_ILLEGAL_PARAM : NET_INVALID_HANDLE);
+    }
+    ok();
+    return id;
+}
+
+static BOOL stop_stream(LLONG h)
+{
+    if (!sim_stream_stop(h)) return fail(NET_INVALID_HANDLE);
+    drop_cb(h);
+    return ok();
+}
+
+LLONG CLIENT_RealPlayEx(LLONG login, int ch, void *hwnd, int type)
+{
+    (void)hwnd; (void)type;
+    return start_stream(login, SIM_STREAM_REAL, ch, sim_now() * SIM_BYTES_PER_SECOND, -1, NULL, NULL);
+}
+
+BOOL CLIENT_StopRealPlayEx(LLONG h) { return stop_stream(h); }
+
+BOOL CLIENT_SetRealDataCallBackEx2(LLONG h, fRealDataCallBackEx2 cb, void *user, unsigned int flag)
+{
+    (void)flag;
+    pthread_mutex_lock(&lock);
+    stream_cb *s = find_cb(h);
+    if (s) { s->real = cb; s->real_user = user; }
+    pthread_mutex_unlock(&lock);
+    return s ? ok() : fail(NET_INVALID_HANDLE);
+}
+
+BOOL CLIENT_SaveRealData(LLONG h, const char *file) { return sim_stream_save(h, file) ? ok() : fail(NET_ILLEGAL_PARAM); }
+BOOL CLIENT_StopSaveRealData(LLONG h) { return sim_stream_stop_save(h) ? ok() : fail(NET_INVALID_HANDLE); }
+
+/* A picture of a stream is one second of its bytes from where it is now. */
+BOOL CLIENT_CapturePictureEx(LLONG h, const char *file, int format)
+{
+    (void)format;
+    int64_t sent = 0;
+    if (!sim_stream_progress(h, &sent, NULL)) return fail(NET_INVALID_HANDLE);
+    FILE *f = file ? fopen(file, "wb") : NULL;
+    if (!f) return fail(NET_ILLEGAL_PARAM);
+    unsigned char buf[SIM_BYTES_PER_SECOND];
+    sim_stream_bytes(0, sent, buf, sizeof buf);
+    fwrite(buf, 1, sizeof buf, f);
+    fclose(f);
+    return ok();
+}
+
+LLONG CLIENT_GetStatiscFlux(LLONG login, LLONG h)
+{
+    int64_t sent = 0;
+    if (!sim_valid(login) || !sim_stream_progress(h, &sent, NULL)) return fail(NET_INVALID_HANDLE);
+    return (LLONG)sent;
+}
+
+LLONG CLIENT_PlayBackByTimeEx2(LLONG login, int ch, NET_IN_PLAY_BACK_BY_TIME_INFO *in, void *out)
+{
+    (void)out;
+    if (!in) return fail(NET_ILLEGAL_PARAM);
+    int64_t from = to_seconds(&in->stStartTime), to = to_seconds(&in->stStopTime);
+    if (to <= from) return fail(NET_ILLEGAL_PARAM);
+    stream_cb c = { 0 };
+    c.data = in->fDownLoadDataCallBack; c.data_user = in->dwDataUser;
+    c.pos = in->cbDownLoadPos; c.pos_user = in->dwPosUser;
+    return start_stream(login, SIM_STREAM_PLAYBACK, ch, from * SIM_BYTES_PER_SECOND, (to - from) * SIM_BYTES_PER_SECOND, NULL, &c);
+}
+
+BOOL CLIENT_PausePlayBack(LLONG h, BOOL pause) { return sim_stream_pause(h, pause != 0) ? ok() : fail(NET_INVALID_HANDLE); }
+BOOL CLIENT_StopPlayBack(LLONG h) { return stop_stream(h); }
+BOOL CLIENT_FastPlayBack(LLONG h) { return sim_stream_valid(h) ? ok() : fail(NET_INVALID_HANDLE); }
+BOOL CLIENT_SlowPlayBack(LLONG h) { return sim_stream_valid(h) ? ok() : fail(NET_INVALID_HANDLE); }
+
+static LLONG download(LLONG login, int ch, int64_t from, int64_t to, const char *file, fTimeDownLoadPosCallBack time_pos, fDownLoadPosCallBack pos, void *user)
+{
+    sim_record r;
+    if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
+    if (!file || to <= from || sim_record_find(login, ch, -1, from, to, &r, 1) <= 0) return fail(NET_RETURN_DATA_ERROR);
+    if (from < r.start) from = r.start;
+    stream_cb c = { 0 };
+    c.record = record_info(&r);
+    c.time_pos = time_pos; c.time_user = user;
+    c.pos = pos; c.pos_user = user;
+    return start_stream(login, SIM_STREAM_DOWNLOAD, ch, from * SIM_BYTES_PER_SECOND, (to - from) * SIM_BYTES_PER_SECOND, file, &c);
+}
+
+LLONG CLIENT_DownloadByTimeEx(LLONG login, int ch, int type, const NET_TIME *start, const NET_TIME *end, const char *file,
+                              fTimeDownLoadPosCallBack cb, void *user, fDataCallBack data, void *data_user, void *reserved)
+{
+    (void)type; (void)data; (void)data_user; (void)reserved;
+    if (!start || !end) return fail(NET_ILLEGAL_PARAM);
+    return download(login, ch, to_seconds(start), to_seconds(end), file, cb, NULL, user);
+}
+
+LLONG CLIENT_DownloadByRecordFile(LLONG login, const NET_RECORDFILE_INFO *record, const char *file, fDownLoadPosCallBack cb, void *user)
+{
+    if (!record) return fail(NET_ILLEGAL_PARAM);
+    return download(login, (int)record->ch, to_seconds(&record->starttime), to_seconds(&record->endtime), file, NULL, cb, user);
+}
+
+BOOL CLIENT_StopDownload(LLONG h) { return stop_stream(h); }
+
+/* ---- media files (pictures of events): the simulated device holds none ---- */
+
+LLONG CLIENT_FindFileEx(LLONG login, int type, void *cond, void *reserved, int wait)
+{
+    (void)type; (void)cond; (void)reserved; (void)wait;
+    return sim_valid(login) ? new_handle() : fail(NET_INVALID_HANDLE);
+}
+int CLIENT_FindNextFileEx(LLONG h, int count, void *info, int maxlen, void *reserved, int wait)
+{
+    (void)count; (void)info; (void)maxlen; (void)reserved; (void)wait;
+    return h ? 0 : -1;
+}
+BOOL CLIENT_GetTotalFileCount(LLONG h, int *count, void *reserved, int wait)
+{
+    (void)reserved; (void)wait;
+    if (count) *count = 0;
+    return h ? ok() : fail(NET_INVALID_HANDLE);
+}
+BOOL CLIENT_FindCloseEx(LLONG h) { return h ? ok() : fail(NET_INVALID_HANDLE); }
+LLONG CLIENT_DownloadMediaFile(LLONG login, int type, void *info, const char *file, void *cb, void *user, void *reserved)
+{
+    (void)login; (void)type; (void)info; (void)file; (void)cb; (void)user; (void)reserved;
+    return fail(NET_RETURN_DATA_ERROR);
+}
+BOOL CLIENT_StopDownloadMediaFile(LLONG h) { return stop_stream(h); }
+
+/* ---- functions the simulated device does not have ---- */
+
+#define UNSUPPORTED(name, params) BOOL name params { return fail(NET_UNSUPPORTED); }
+#define UNSUPPORTED_HANDLE(name, params) LLONG name params { return fail(NET_UNSUPPORTED); }
+UNSUPPORTED(CLIENT_TransmitInfoForWeb, (LLONG l, void *a, unsigned b, void *c, unsigned d, void *e, int w))
+UNSUPPORTED(CLIENT_GetDevCaps, (LLONG l, int t, void *a, void *b, int w))
+UNSUPPORTED(CLIENT_ControlDeviceEx, (LLONG l, int t, void *a, void *b, int w))
+UNSUPPORTED(CLIENT_OperateUserInfoNew, (LLONG l, int t, void *a, void *b, void *c, int w))
+UNSUPPORTED(CLIENT_QueryUserInfoNew, (LLONG l, void *a, void *b, int w))
+UNSUPPORTED(CLIENT_MatrixGetCameras, (LLONG l, void *a, void *b, int w))
+UNSUPPORTED(CLIENT_MatrixSetCameras, (LLONG l, void *a, void *b, int w))
+UNSUPPORTED(CLIENT_FindFrameInfo, (LLONG l, void *a, void *b, int w))
+UNSUPPORTED(CLIENT_FindNextFrameInfo, (LLONG h, void *a, void *b, int w))
+UNSUPPORTED(CLIENT_FindFrameInfoClose, (LLONG h))
+UNSUPPORTED(CLIENT_CheckCloudUpgrader, (LLONG l, void *a, void *b, int w))
+UNSUPPORTED_HANDLE(CLIENT_StartUpgradeEx, (LLONG l, int t, const char *f, void *cb, void *u))
+UNSUPPORTED(CLIENT_SendUpgrade, (LLONG h))
+UNSUPPORTED(CLIENT_StopUpgrade, (LLONG h))
+UNSUPPORTED(CLIENT_OperateFaceRecognitionGroup, (LLONG l, void *a, void *b, int w))
+UNSUPPORTED(CLIENT_FindGroupInfo, (LLONG l, void *a, void *b, int w))
+UNSUPPORTED(CLIENT_StartFindFaceRecognition, (LLONG l, void *a, void *b, int w))
+UNSUPPORTED(CLIENT_StopFindFaceInfo, (LLONG l))
+UNSUPPORTED_HANDLE(CLIENT_AttachFaceFindState, (LLONG l, void *a, void *b, int w))
+UNSUPPORTED(CLIENT_DetachFaceFindState, (LLONG h))
+UNSUPPORTED(CLIENT_DoFindFaceRecognition, (void *a, void *b, int w))
+UNSUPPORTED(CLIENT_DownloadRemoteFile, (LLONG l, void *a, void *b, int w))
+UNSUPPORTED(CLIENT_SnapPictureEx, (LLONG l, void *a, void *r))
+UNSUPPORTED_HANDLE(CLIENT_StartTalkEx, (LLONG l, void *cb, void *u))
+UNSUPPORTED(CLIENT_StopTalkEx, (LLONG h))
+UNSUPPORTED(CLIENT_RecordStartEx, (LLONG l))
+UNSUPPORTED(CLIENT_RecordStopEx, (LLONG l))
+int CLIENT_TalkSendData(LLONG h, void *buf, unsigned int len) { (void)h; (void)buf; (void)len; fail(NET_UNSUPPORTED); return -1; }
+void CLIENT_AudioDec(void *buf, unsigned int len) { (void)buf; (void)len; }
+void CLIENT_SetSnapRevCallBack(void *cb, void *user) { snap_cb = cb; snap_user = user; }
+
+/* ---- dhplay: play ports; there is no screen here, so a port keeps what it is given ---- */
+
+#define PLAY_PORTS 500
+typedef struct { int used, open, playing, paused, error; unsigned int volume; int64_t input; float speed; } play_port;
+static play_port ports[PLAY_PORTS];
+static int play_error;
+
+static play_port *port(int n)
+{
+    if (n < 0 || n >= PLAY_PORTS || !ports[n].used) { play_error = 1; return NULL; }
+    return &ports[n];
+}
+#define PORT_OK(n) (port(n) != NULL)
+
+BOOL PLAY_GetFreePort(int *n)
+{
+    pthread_mutex_lock(&lock);
+    for (int i = 1; i < PLAY_PORTS; i++)
+        if (!ports[i].used) {
+            memset(&ports[i], 0, sizeof ports[i]);
+            ports[i].used = 1;
+            ports[i].speed = 1;
+            *n = i;
+            pthread_mutex_unlock(&lock);
+            return 1;
+        }
+    pthread_mutex_unlock(&lock);
+    play_error = 6;
+    return 0;
+}
+BOOL PLAY_ReleasePort(int n) { play_port *p = port(n); if (p) p->used = 0; return p != NULL; }
+BOOL PLAY_SetStreamOpenMode(int n, unsigned int mode) { (void)mode; return PORT_OK(n); }
+BOOL PLAY_OpenStream(int n, void *head, unsigned int size, unsigned int pool) { (void)head; (void)size; (void)pool; play_port *p = port(n); if (p) p->open = 1; return p != NULL; }
+BOOL PLAY_CloseStream(int n) { play_port *p = port(n); if (p) p->open = 0; return p != NULL; }
+BOOL PLAY_InputData(int n, void *buf, unsigned int size) { (void)buf; play_port *p = port(n); if (p && p->open) p->input += size; return p && p->open; }
+BOOL PLAY_Play(int n, void *hwnd) { (void)hwnd; play_port *p = port(n); if (p) p->playing = 1; return p != NULL; }
+BOOL PLAY_Stop(int n) { play_port *p = port(n); if (p) p->playing = 0; return p != NULL; }
+BOOL PLAY_Pause(int n, unsigned int pause) { play_port *p = port(n); if (p) p->paused = pause != 0; return p != NULL; }
+BOOL PLAY_OpenFile(int n, const char *file)
+{
+    play_port *p = port(n);
+    FILE *f = p && file ? fopen(file, "rb") : NULL;
+    if (!f) { play_error = 7; if (p) p->error = 7; return 0; }
+    fclose(f);
+    p->open = 1;
+    return 1;
+}
+BOOL PLAY_CloseFile(int n) { return PLAY_CloseStream(n); }
+BOOL PLAY_GetColor(int n, unsigned int r, int *b, int *c, int *s, int *h) { (void)r; (void)b; (void)c; (void)s; (void)h; return PORT_OK(n); }
+BOOL PLAY_SetColor(int n, unsigned int r, int b, int c, int s, int h) { (void)r; (void)b; (void)c; (void)s; (void)h; return PORT_OK(n); }
+BOOL PLAY_SetDisplayRegion(int n, unsigned int r, void *rect, void *hwnd, BOOL e) { (void)r; (void)rect; (void)hwnd; (void)e; return PORT_OK(n); }
+unsigned int PLAY_GetLastError(int n) { return n >= 0 && n < PLAY_PORTS ? (unsigned)ports[n].error : 1; }
+unsigned int PLAY_GetLastErrorEx(void) { return (unsigned)play_error; }
+BOOL PLAY_GetPictureSize(int n, int *w, int *h) { (void)w; (void)h; if (port(n)) ports[n].error = 16; return 0; }
+unsigned int PLAY_GetPlayedTime(int n) { (void)n; return 0; }
+BOOL PLAY_SetPlayPos(int n, float pos) { return pos >= 0 && pos <= 1 && PORT_OK(n); }
+BOOL PLAY_SetPlaySpeed(int n, float speed) { play_port *p = port(n); if (p) p->speed = speed; return p != NULL; }
+BOOL PLAY_SetPlayDirection(int n, unsigned int d) { (void)d; return PORT_OK(n); }
+BOOL PLAY_OneByOne(int n) { return PORT_OK(n); }
+BOOL PLAY_OneByOneBack(int n) { return PORT_OK(n); }
+BOOL PLAY_QueryInfo(int n, int type, void *buf, int len, int *ret) { (void)type; (void)buf; (void)len; if (ret) *ret = 0; if (port(n)) ports[n].error = 16; return 0; }
+BOOL PLAY_CatchPic(int n, const char *file) { (void)file; if (port(n)) ports[n].error = 16; return 0; }
+BOOL PLAY_CatchPicEx(int n, const char *file, int fmt) { (void)fmt; return PLAY_CatchPic(n, file); }
+BOOL PLAY_PlaySound(int n) { return PORT_OK(n); }
+BOOL PLAY_StopSound(void) { return 1; }
+BOOL PLAY_SetVolume(int n, unsigned int v) { play_port *p = port(n); if (p) p->volume = v; return p != NULL; }
+unsigned short PLAY_GetVolume(int n) { play_port *p = port(n); return p ? (unsigned short)p->volume : 0; }
+BOOL PLAY_SetCacheMode(int n, int mode) { (void)mode; return PORT_OK(n); }
+BOOL PLAY_SetEngine(int n, int decode, int render) { (void)decode; (void)render; return PORT_OK(n); }
+BOOL PLAY_RenderPrivateData(int n, BOOL on, unsigned int r) { (void)on; (void)r; return PORT_OK(n); }
+BOOL PLAY_SetIvsEnable(int n, int type, BOOL on) { (void)type; (void)on; return PORT_OK(n); }
+BOOL PLAY_RigisterDrawFunEx(int n, int region, void *cb, int user) { (void)region; (void)cb; (void)user; return PORT_OK(n); }
+BOOL PLAY_SetDisplayCallBack(int n, void *cb, int user) { (void)cb; (void)user; return PORT_OK(n); }
+BOOL PLAY_SetFileEndCallBack(int n, void *cb, int user) { (void)cb; (void)user; return PORT_OK(n); }
+BOOL PLAY_SetFishEyeInfoCallBack(int n, void *cb, int user) { (void)cb; (void)user; return PORT_OK(n); }
+/* The simulated device's streams are not fisheye streams. */
+BOOL PLAY_StartFisheye(int n) { if (port(n)) ports[n].error = 16; return 0; }
+BOOL PLAY_StopFisheye(int n) { if (port(n)) ports[n].error = 16; return 0; }
+BOOL PLAY_OptFisheyeParams(int n, int op, void *param) { (void)op; (void)param; if (port(n)) ports[n].error = 16; return 0; }
+BOOL PLAY_FisheyeEptzUpdate(int n, void *param, BOOL second) { (void)param; (void)second; if (port(n)) ports[n].error = 16; return 0; }
+BOOL PLAY_StopAVIConvert(int n) { return PORT_OK(n); }
+BOOL PLAY_SetPrintLogLevel(int level) { (void)level; return 1; }
+BOOL PLAY_SetTranslateString(const char *s) { return s != NULL; }
+
+typedef struct { int used; int ports[PLAY_PORTS]; int paused; float speed; int direction; } play_group;
+#define PLAY_GROUPS 16
+static play_group groups[PLAY_GROUPS];
+static play_group *group(void *g)
+{
+    long i = (long)g;
+    return i > 0 && i <= PLAY_GROUPS && groups[i - 1].used ? &groups[i - 1] : NULL;
+}
+void *PLAY_OpenPlayGroup(void)
+{
+    for (long i = 0; i < PLAY_GROUPS; i++)
+        if (!groups[i].used) { memset(&groups[i], 0, sizeof groups[i]); groups[i].used = 1; return (void *)(i + 1); }
+    return NULL;
+}
+BOOL PLAY_AddToPlayGroup(void *g, long n) { play_group *p = group(g); if (p && PORT_OK((int)n)) p->ports[n] = 1; return p && PORT_OK((int)n); }
+BOOL PLAY_DelFromPlayGroup(void *g, long n) { play_group *p = group(g); if (p && n >= 0 && n < PLAY_PORTS) p->ports[n] = 0; return p != NULL; }
+BOOL PLAY_PausePlayGroup(void *g, BOOL pause) { play_group *p = group(g); if (p) p->paused = pause != 0; return p != NULL; }
+BOOL PLAY_StepPlayGroup(void *g) { return group(g) != NULL; }
+BOOL PLAY_SetPlayGroupSpeed(void *g, float speed) { play_group *p = group(g); if (p) p->speed = speed; return p != NULL; }
+BOOL PLAY_SetPlayGroupDirection(void *g, int d) { play_group *p = group(g); if (p) p->direction = d; return p != NULL; }
+BOOL PLAY_ClosePlayGroup(void *g) { play_group *p = group(g); if (p) p->used = 0; return p != NULL; }
+
+/* ---- StreamConvertor: writes the stream it is given into the file ---- */
+
+#define SC_FILES 64
+static FILE *sc_files[SC_FILES];
+
+int SC_OpenFile(int type, const char *file, int len, int *handle)
+{
+    (void)type; (void)len;
+    for (int i = 1; i < SC_FILES; i++)
+        if (!sc_files[i]) {
+            sc_files[i] = file ? fopen(file, "wb") : NULL;
+            if (!sc_files[i]) return -1;
+            *handle = i;
+            return 0;
+        }
+    return -1;
+}
+int SC_InputData(int h, const unsigned char *data, int len)
+{
+    if (h <= 0 || h >= SC_FILES || !sc_files[h] || len < 0) return -1;
+    return fwrite(data, 1, (size_t)len, sc_files[h]) == (size_t)len ? 0 : -1;
+}
+int SC_EndInput(int h) { return h > 0 && h < SC_FILES && sc_files[h] && fflush(sc_files[h]) == 0 ? 0 : -1; }
+int SC_Close(int h)
+{
+    if (h <= 0 || h >= SC_FILES || !sc_files[h]) return -1;
+    fclose(sc_files[h]);
+    sc_files[h] = NULL;
+    return 0;
+}

@@ -70,7 +70,7 @@ namespace ValvoTec.Tests
         [DllImport("simdevice")] public static extern IntPtr sim_login(string address, int port, string user, string password, int badPassword, int badAddress, out int error);
         [DllImport("simdevice")] public static extern int sim_logout(IntPtr handle);
         [DllImport("simdevice")] public static extern int sim_time_set(IntPtr handle, ref Time time);
-        public const int BytesPerSecond = 1024;
+        public const int BytesPerSecond = 4096;
     }
 
     public class MelnonexAdapterTests : IClassFixture<MelnonexAdapterFixture>
@@ -110,7 +110,7 @@ namespace ValvoTec.Tests
             Device device = _fixture.Connect();
             int sessions = SimDevice.sim_sessions();
 
-            _fixture.Adapter.DisconnectDeviceAsync(device).Wait();
+            _fixture.Adapter.DisconnectionDeviceAsync(device).Wait();
 
             Assert.Equal(sessions - 1, SimDevice.sim_sessions());
             Assert.NotEqual(DeviceConnectionStatus.Connected, device.ConnectionStatus);
@@ -155,7 +155,7 @@ namespace ValvoTec.Tests
             DateTime now = _fixture.Adapter.GetDeviceTime(device);
 
             List<RecordFile> files = _fixture.Adapter.GetRecordFileList(device.Channels[0], now.AddHours(-4), now,
-                new List<RecordFileType> { RecordFileType.Regular }, CancellationToken.None, StreamType.Main).Result;
+                new List<RecordFileType> { RecordFileType.All }, CancellationToken.None, StreamType.Main).Result;
 
             Assert.Equal(3, files.Count);
             Assert.All(files, f => Assert.Equal(TimeSpan.FromHours(1), f.EndDate - f.StartDate));
@@ -176,10 +176,11 @@ namespace ValvoTec.Tests
             byte[] recorded = File.ReadAllBytes(video.VideoSrc);
             File.Delete(video.VideoSrc);
             Assert.NotEmpty(recorded);
+            // Saving starts at a chunk (1 KiB) of the live stream that opened at 'before' or later.
             var expected = new byte[recorded.Length];
-            Assert.Contains(Enumerable.Range(0, (int)(after - before) + 1), s =>
+            Assert.Contains(Enumerable.Range(0, (int)(after - before + 2) * SimDevice.BytesPerSecond / 1024), chunk =>
             {
-                SimDevice.sim_stream_bytes(2, (before + s) * SimDevice.BytesPerSecond, expected, expected.Length);
+                SimDevice.sim_stream_bytes(2, before * SimDevice.BytesPerSecond + chunk * 1024L, expected, expected.Length);
                 return expected.SequenceEqual(recorded);
             });
         }

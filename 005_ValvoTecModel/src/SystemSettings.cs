@@ -662,7 +662,8 @@ namespace ValvoTec.Model
             var dataDir = AppDomain.CurrentDomain.GetData("DataDirectory").ToString();
             
             /* This is the solution to get the correct "Program Files (x86)" at runtime, for a 64-bit process or a 32-bit process running on a 64-bit system */
-            var path = IntPtr.Size == 8 || !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("PROCESSOR_ARCHITEW6432")) ? Environment.GetEnvironmentVariable("ProgramFiles(x86)") : Environment.GetEnvironmentVariable("ProgramFiles");
+            // Neither variable is set under Mono on Linux.
+            var path = (IntPtr.Size == 8 || !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("PROCESSOR_ARCHITEW6432")) ? Environment.GetEnvironmentVariable("ProgramFiles(x86)") : Environment.GetEnvironmentVariable("ProgramFiles")) ?? "";
 
             // Both password setters run during initialization and encrypt the empty string with
             // the salt the constructor just created.

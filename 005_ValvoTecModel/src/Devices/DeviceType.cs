@@ -15,6 +15,7 @@ namespace ValvoTec.Model.Devices
         MVD = 7,
         NVD = 8,
         IMDX = 9,
-        Channel = 10
+        Channel = 10,
+        Melnonex = 9000,
     }
 }

@@ -12,8 +12,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using ValvoTec.Core;
 using ValvoTec.Core.Exceptions;
+using ValvoTec.Core.Logging;
 using ValvoTec.Core.Service;
 using ValvoTec.LocalRecording;
+using ValvoTec.MelnonexSDK;
 using ValvoTec.Model;
 using ValvoTec.Model.Alarms;
 using ValvoTec.Model.Devices;
@@ -64,35 +66,44 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
-        public void LocalRecordingJob_StartsKeepsAndStopsAChannelRecording()
+        public void LocalRecordingJob_StartsKeepsAndStopsAChannelRecordingOnTheSimulatedDevice()
         {
-            var adapter = new Mock<ICameraSDK>();
-            adapter.Setup(a => a.StartChannelRecording(It.IsAny<Video>())).Returns<Video>(v => Task.Run(() => File.WriteAllBytes(v.VideoSrc, new byte[4096])));
-            adapter.Setup(a => a.StopChannelRecording(It.IsAny<Video>())).ReturnsAsync(true);
             var builder = new ContainerBuilder();
             builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency();
-            builder.RegisterInstance(adapter.Object).Keyed<ICameraSDK>(ManufacturerType.Melnonex);
+            builder.RegisterType<MelnonexAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnonex).SingleInstance();
+            builder.RegisterType<MessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnonex).SingleInstance();
+            builder.RegisterType<LogLevelManager>().As<ILogLevelManager>().SingleInstance();
+            builder.RegisterInstance(Mock.Of<ISystemSettingsService>(s => s.GetCurrentSettings() == new SystemSettings()));
+            builder.RegisterInstance(Mock.Of<IP2PSDK>());
+            builder.RegisterInstance(Mock.Of<ICallazoUniqueAccountService>());
             builder.RegisterType<DeviceService>().As<IDeviceService>();
             builder.RegisterType<LocalRecordingService>().As<ILocalRecordingService>().SingleInstance();
             var container = builder.Build();
             var channel = AddChannelAndDrive(container, ManufacturerType.Melnonex);
-            var timers = new ConcurrentDictionary<string, LocalRecordingInfo>();
+            var devices = container.Resolve<IDeviceService>();
+            var device = devices.ConnectDevice(devices.GetById(channel.DeviceId), false).Result;
             var service = container.Resolve<ILocalRecordingService>();
+            var timers = new ConcurrentDictionary<string, LocalRecordingInfo>();
+            Func<List<Video>> videos = () => service.GetLocalRecordingByTime(channel, DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
 
-            var scheduler = RunRecordingJob(service, container.Resolve<IDeviceService>(), channel, 3000, timers);
+            var scheduler = RunRecordingJob(service, devices, channel, 4000, timers);
             Assert.True(SpinWait.SpinUntil(() => timers.Any(), 10000));
             var first = timers.Single().Value;
-            var video = service.GetLocalRecordingByTime(channel, DateTime.Now.AddMinutes(-1), DateTime.Now).Single();
-            Assert.True(video.IsRecording && File.Exists(video.VideoSrc));
+            var file = new FileInfo(videos().Single().VideoSrc);
+            Thread.Sleep(1000);
+            var size = new FileInfo(file.FullName).Length;
 
-            scheduler.ScheduleJob(RecordingTrigger(3000, timers)).Wait();
+            scheduler.ScheduleJob(RecordingTrigger(4000, timers)).Wait();
             Assert.True(SpinWait.SpinUntil(() => timers.Values.Any(i => i != first), 10000));
+            Assert.True(SpinWait.SpinUntil(() => new FileInfo(file.FullName).Length > size, 5000));
             Assert.True(SpinWait.SpinUntil(() => timers.IsEmpty, 10000));
 
-            adapter.Verify(a => a.StartChannelRecording(It.IsAny<Video>()), Times.Once);
-            adapter.Verify(a => a.StopChannelRecording(It.IsAny<Video>()), Times.Once);
-            Assert.False(service.GetLocalRecordingByTime(channel, DateTime.Now.AddMinutes(-1), DateTime.Now).Single().IsRecording);
+            var video = videos().Single();
+            Assert.Equal(file.FullName, video.VideoSrc);
+            Assert.False(video.IsRecording);
+            Assert.Equal(new FileInfo(file.FullName).Length, video.TotalSize);
             scheduler.Shutdown().Wait();
+            devices.DisconnectAllDevices(new List<Device> { device }).Wait();
         }
 
         [Fact]

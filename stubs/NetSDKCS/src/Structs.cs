@@ -1,3 +1,4 @@
+// Stand-in for the Melnonex vendor's managed wrapper NetSDKCS, over the simulated device (stubs/SimDevice).
 using System;
 using System.Runtime.InteropServices;
 

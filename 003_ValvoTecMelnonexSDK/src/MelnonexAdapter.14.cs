@@ -27,7 +27,6 @@ using ValvoTec.Model.Devices;
 using ValvoTec.Model.DeviceSettings;
 using ValvoTec.Model.DeviceSettings.Enums;
 using ValvoTec.Model.IVS.FaceDetection;
-using Attribute = ValvoTec.Model.AccessControl.Enums.Attribute;
 
 namespace ValvoTec.MelnonexSDK
 {
@@ -95,7 +94,7 @@ namespace ValvoTec.MelnonexSDK
                     {
                         encoderProperties.SupportedResolutionAndFps.Add(
                             new Tuple<ImageSizeType, int>(
-                                new ImageSizeType(info.snWidth, info.snHeight, string.Empty),
+                                ImageSizeType.GetByResolution(info.snWidth, info.snHeight, string.Empty),
                                 stream.nFPSMax));
                     });
             }

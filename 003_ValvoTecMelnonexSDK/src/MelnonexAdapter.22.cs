@@ -17,7 +17,6 @@ using ValvoTec.Model;
 using ValvoTec.Model.Devices;
 using Utils = ValvoTec.Core.Utils;
 using Structs = ValvoTec.MelnonexSDK.Structs;
-using static ValvoTec.MelnonexSDK.Structs.IVSInfo;
 using NLog;
 using System.Net.NetworkInformation;
 
@@ -68,7 +67,7 @@ namespace ValvoTec.MelnonexSDK
                     }
 
                     // The RAM limit is compared in the same unit that is logged below, MB.
-                    var ramUsage = Utils.CpuRamUsageUtils.GetCurrentRAMUsage();
+                    var ramUsage = ValvoTec.Core.Utils.CpuRamUsageUtils.GetCurrentRAMUsage();
                     if (ramUsage > RAMLimit)
                     {
                         logger.Error("RAM Limit reached. Current RAM: {0} MB", ramUsage);

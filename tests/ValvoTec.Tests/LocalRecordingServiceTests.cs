@@ -1,7 +1,11 @@
+using Autofac.Features.Indexed;
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
+using ValvoTec.Core;
 using ValvoTec.Model;
 using ValvoTec.Model.Devices;
 using ValvoTec.Service;
@@ -10,8 +14,82 @@ using Xunit;
 namespace ValvoTec.Tests
 {
     [Collection("Database")]
-    public class LocalRecordingServiceTests
+    public class LocalRecordingServiceTests : IClassFixture<MelnonexAdapterFixture>
     {
+        private readonly MelnonexAdapterFixture _fixture;
+
+        public LocalRecordingServiceTests(MelnonexAdapterFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        [Fact]
+        public async Task AChannelRecordsToADriveThroughItsDevicesAdapterUntilStopped()
+        {
+            Channel channel;
+            using (var context = TestDatabase.NewContext())
+            {
+                var device = _fixture.NewDevice();
+                device.Name = "sim-" + Guid.NewGuid().ToString("N");
+                device.DeviceGroup = context.DefaultGroup;
+                device.Channels.Add(channel = new Channel { Number = 1, Name = "door" });
+                context.Device.Add(device);
+                context.SaveChanges();
+                await _fixture.Adapter.ConnectDevice(device, device.UserName, device.Password, CancellationToken.None);
+            }
+            var service = new LocalRecordingService(TestDatabase.NewContext, new Index(_fixture.Adapter));
+            var drive = new LocalRecordingDrive { Path = Path.Combine(TestDatabase.Directory, "drive-" + Guid.NewGuid().ToString("N")), TotalSize = LocalRecordingDrive.MinTotalSize };
+            Assert.True(service.CreateOrUpdate(drive));
+
+            Assert.Equal(drive.Id, (await service.HandleStartChannelRecording(channel.Id, StreamType.Main)).Id);
+            Thread.Sleep(500);
+            Assert.Equal(drive.Id, (await service.KeepChannelRecording(channel.Id, StreamType.Main)).Id);
+            await service.HandleStopChannelRecording(channel.Id);
+
+            var video = service.GetLocalRecordingByTime(channel, DateTime.Now.AddMinutes(-1), DateTime.Now).Single();
+            Assert.False(video.IsRecording);
+            Assert.StartsWith(drive.Path, video.VideoSrc);
+            Assert.True(video.TotalSize > 0);
+            Assert.Equal(video.TotalSize, new FileInfo(video.VideoSrc).Length);
+        }
+
+        [Fact]
+        public async Task AChannelOfADeviceNotConnectedDoesNotRecord()
+        {
+            Channel channel;
+            using (var context = TestDatabase.NewContext())
+            {
+                var device = new Device { Name = "offline-" + Guid.NewGuid().ToString("N"), DeviceGroup = context.DefaultGroup, Manufacturer = ManufacturerType.Melnonex };
+                device.Channels.Add(channel = new Channel { Number = 1 });
+                context.Device.Add(device);
+                context.SaveChanges();
+            }
+            var service = new LocalRecordingService(TestDatabase.NewContext, new Index(_fixture.Adapter));
+            Assert.True(service.CreateOrUpdate(new LocalRecordingDrive { Path = Path.Combine(TestDatabase.Directory, "drive-" + Guid.NewGuid().ToString("N")), TotalSize = LocalRecordingDrive.MinTotalSize }));
+
+            await Assert.ThrowsAnyAsync<Exception>(() => service.HandleStartChannelRecording(channel.Id, StreamType.Main));
+            await service.HandleStopChannelRecording(channel.Id);
+
+            Assert.Empty(service.GetLocalRecordingByTime(channel, DateTime.Now.AddMinutes(-1), DateTime.Now));
+        }
+
+        private class Index : IIndex<ManufacturerType, ICameraSDK>
+        {
+            private readonly ICameraSDK _adapter;
+
+            public Index(ICameraSDK adapter)
+            {
+                _adapter = adapter;
+            }
+
+            public ICameraSDK this[ManufacturerType key] => key == ManufacturerType.Melnonex ? _adapter : throw new KeyNotFoundException();
+
+            public bool TryGetValue(ManufacturerType key, out ICameraSDK value)
+            {
+                value = key == ManufacturerType.Melnonex ? _adapter : null;
+                return value != null;
+            }
+        }
         [Fact]
         public async Task FreeingSpaceDeletesTheOldestRecordingsOfADrivePastItsLimit()
         {

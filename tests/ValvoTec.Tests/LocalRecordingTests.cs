@@ -57,7 +57,7 @@ namespace ValvoTec.Tests
         /// </summary>
         private static Channel AddChannelAndDrive(IContainer container, ManufacturerType manufacturer)
         {
-            var drive = new LocalRecordingDrive { Path = Path.Combine(TestDatabase.Directory, "Recording"), TotalSize = 1L << 40 };
+            var drive = new LocalRecordingDrive { Path = Path.Combine(TestDatabase.Directory, "Recording"), TotalSize = LocalRecordingDrive.MinTotalSize };
             var device = new Device { Name = "Recorder " + Guid.NewGuid().ToString("N"), Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = manufacturer };
             device.Channels.Add(new Channel { Name = "Door", Number = 0 });
             container.Resolve<IDeviceService>().CreateOrUpdate(device);

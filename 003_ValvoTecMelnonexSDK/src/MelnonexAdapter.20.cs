@@ -262,7 +262,7 @@ namespace ValvoTec.MelnonexSDK
 
                     // Only Melnonex devices whose model reads "Unknown" get the 10-second lead; every
                     // other device searches from startDate as given.
-                    if (channel.Device.Model == "Unknown" && channel.Device.Type == DeviceType.Melnonex)
+                    if (channel.Device.Model == "Unknown" && channel.Device.Manufacturer == ManufacturerType.Melnonex)
                     {
                         newStartDate = startDate.AddSeconds(-10);
                     }

@@ -76,9 +76,9 @@ namespace NetSDKCS
 
     public enum EM_RealPlayType
     {
-        Realplay_0,
-        Realplay_1,
-        Realplay,
+        Realplay = 0,
+        Realplay_0 = 2,
+        Realplay_1 = 3,
     }
 
     public enum Fisheye_DewarpType
@@ -87,10 +87,11 @@ namespace NetSDKCS
 
     public enum EM_CtrlType
     {
-        CLOUD_UPGRADE,
-        DISK,
-        REBOOT,
-        SMTP_TEST_MAIL_EX,
+        REBOOT = 0,
+        TRIGGER_ALARM_OUT = 1,
+        DISK = 2,
+        CLOUD_UPGRADE = 3,
+        SMTP_TEST_MAIL_EX = 4,
     }
 
     public enum EM_DEV_EVENT_FACEDETECT_FEATURE_TYPE
@@ -99,7 +100,7 @@ namespace NetSDKCS
 
     public enum EM_QUERY_RECORD_TYPE
     {
-        ALL,
+        ALL = 0,
     }
 
     public enum EM_USEDEV_MODE
@@ -111,13 +112,6 @@ namespace NetSDKCS
         TALK_TRANSFER_MODE,
     }
 
-    public enum FISHEYE_OUTPUTFORMAT
-    {
-        mainShowSize,
-        subMode,
-        h,
-        w,
-    }
 
     public enum FISHEYE_SUBMODE
     {
@@ -187,11 +181,49 @@ namespace NetSDKCS
 
     public enum EM_LOGIN_SPAC_CAP_TYPE
     {
-        EM_LOGIN_SPEC_CAP_SERVER_CONN,
+        TCP = 0,
+        EM_LOGIN_SPEC_CAP_SERVER_CONN = 7,
     }
 
     public enum EM_UPGRADE_TYPE
     {
         EM_UPGRADE_BIN,
+    }
+
+    public enum EM_DEVSTATE
+    {
+        UPGRADE,
+    }
+
+    public enum EM_ALARM_CHANNEL_TYPE
+    {
+        NORMAL,
+    }
+
+    public enum EM_FACEPIC_TYPE
+    {
+        EM_FACEPIC_TYPE_PANORAMIC,
+    }
+
+    public enum EM_DEV_EVENT_FACEDETECT_SEX_TYPE
+    {
+        EM_DEV_EVENT_FACEDETECT_SEX_TYPE_UNKNOWN,
+    }
+
+    public enum EM_OPERATE_FACERECONGNITION_GROUP_TYPE
+    {
+        ADD_GROUP,
+        MODIFY_GROUP,
+        DELETE_GROUP,
+    }
+
+    public enum EM_FACE_DB_TYPE
+    {
+        LOCAL,
+    }
+
+    public enum EM_NEEDED_PIC_RETURN_TYPE
+    {
+        URL,
     }
 }

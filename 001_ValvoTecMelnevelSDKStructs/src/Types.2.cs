@@ -129,6 +129,25 @@ namespace ValvoTec.MelnevelSDK.Structs
         E_SDK_CONFIG_ABILITY_TALK,
         E_SDK_CONFIG_COMBINEENCODEMODE,
         E_SDK_CFG_DIGITAL_ENCODE,
+        /// <summary>SDK_SYSTEM_TIME; reading it asks the device clock, H264_DVR_SetSystemDateTime sets it.</summary>
+        E_SDK_CONFIG_SYS_TIME = 10,
+        E_SDK_CONFIG_NET_DNS,
+        E_SDK_CONFIG_NET_DHCP,
+        E_SDK_CONFIG_NET_DDNS,
+        E_SDK_CONFIG_NET_IPFILTER,
+        E_SDK_CONFIG_NET_EMAIL,
+        E_SDK_CONFIG_NET_MULTICAST,
+        E_SDK_CONFIG_NET_RTSP,
+        E_SDK_CONFIG_PTZ,
+        E_SDK_CONFIG_VIDEOCOLOR,
+        E_SDK_CONFIG_VIDEOLOSS,
+        E_SDK_CONFIG_BLINDDETECT,
+        E_SDK_CONFIG_MOTION,
+        E_SDK_CONFIG_ALARM_IN,
+        /// <summary>SDK_AlarmOutConfigAll; nAlarmOutStatus 1 is an output switched on.</summary>
+        E_SDK_CONFIG_ALARM_OUT,
+        E_SDK_CONFIG_VIDEOWIDGET,
+        E_SDK_CONFIG_DIGITAL_CHANNEL,
     }
 
     /// <summary>
@@ -176,13 +195,43 @@ namespace ValvoTec.MelnevelSDK.Structs
     public struct SDK_CONFIG_WORKSHEET { }
     public struct SDK_RECT_S { }
     public struct SDK_TIMESECTION { }
-    public struct SDK_RemoteServerConfig { }
+    /// <summary>
+    /// A server the device reaches (mail, DDNS, multicast, RTSP): name, address, port and login.
+    /// </summary>
+    public struct SDK_RemoteServerConfig
+    {
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)] public char[] ServerName;
+        public CONFIG_IPAddress ip;
+        public int Port;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)] public char[] UserName;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 64)] public char[] Password;
+        public bool Anonymity;
+    }
     public struct SDK_URP_OSC_RULE_PARA_S { }
     public struct SDK_ScanState { }
     public struct SDK_TourState { }
     public struct SDK_URP_PERIMETER_LIMIT_PARA_S { }
     public struct SDK_URP_LINE_S { }
     public struct SDK_CONFIG_VIDEOCOLOR { }
-    public struct SDK_CONFIG_VIDEOWIDGET { }
+    /// <summary>
+    /// The titles and privacy covers one channel lays over its picture; rects are on an 8192 grid.
+    /// </summary>
+    public struct SDK_CONFIG_VIDEOWIDGET
+    {
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)] public SDK_VIDEO_WIDGET[] dstCovers;
+        public SDK_VIDEO_WIDGET ChannelTitle;
+        public SDK_VIDEO_WIDGET TimeTitle;
+        public int iCoverNum;
+    }
+
+    /// <summary>
+    /// The PTZ decoder of one channel: protocol name, decoder address and serial line.
+    /// </summary>
+    public struct SDK_STR_PTZCONFIG
+    {
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)] public char[] sProtocolName;
+        public int ideviceNo;
+        public SDK_COMMATTRI dstComm;
+    }
     public struct SDK_CruiseTrack { }
 }

@@ -9,6 +9,9 @@
 #define CONNECT_DEVICE_ERROR -10031
 #define SDK_NOTFOUND -10050
 #define MAX_HANDLES 256
+/* SDK_CONFIG_TYPE values of 001's Types.2.cs that the device answers itself. */
+#define CONFIG_SYS_TIME 10
+#define CONFIG_ALARM_OUT 24
 #define MAX_PORTS 501
 
 typedef int (*real_data_cb)(long handle, long type, const unsigned char *buf, long len, long user);
@@ -84,7 +87,9 @@ SIM_EXPORT int H264_DVR_SetDVRMessCallBack(void *cb, long user) { return 1; }
 SIM_EXPORT int H264_DVR_SetupAlarmChan(long login) { return sim_valid(login) || fail(INVALID_HANDLE); }
 SIM_EXPORT int H264_DVR_CloseAlarmChan(long login) { return sim_valid(login) || fail(INVALID_HANDLE); }
 
-/* Configs live in the device's store under "netsdk/<command>"; one never set reads as zeros. */
+/* Configs live in the device's store under "netsdk/<command>"; one never set reads as zeros. The
+   time config is the device clock, and the alarm-out config's entries ({type, status} each) carry
+   the outputs' states. */
 SIM_EXPORT int H264_DVR_GetDevConfig(long login, unsigned command, int channel, void *buf, unsigned size,
                                      unsigned *returned, int wait)
 {
@@ -94,6 +99,10 @@ SIM_EXPORT int H264_DVR_GetDevConfig(long login, unsigned command, int channel, 
     memset(buf, 0, size);
     int len = sim_config_get(login, key, channel, buf, (int)size);
     *returned = len < 0 ? size : (unsigned)len;
+    if (command == CONFIG_SYS_TIME && size >= sizeof(system_time))
+        to_system_time(sim_now(), buf);
+    for (int i = 0; command == CONFIG_ALARM_OUT && i < sim_get_config()->alarm_out && (i + 1) * 8 <= (int)size; i++)
+        ((int *)buf)[i * 2 + 1] = sim_alarm_out_get(i);
     return 1;
 }
 
@@ -101,7 +110,15 @@ SIM_EXPORT int H264_DVR_SetDevConfig(long login, unsigned command, int channel, 
 {
     char key[32];
     snprintf(key, sizeof key, "netsdk/%u", command);
+    for (int i = 0; command == CONFIG_ALARM_OUT && i < sim_get_config()->alarm_out && (i + 1) * 8 <= (int)size; i++)
+        sim_alarm_out_set(login, i, ((const int *)buf)[i * 2 + 1]);
     return sim_config_set(login, key, channel, buf, (int)size) || fail(INVALID_HANDLE);
+}
+
+SIM_EXPORT int H264_DVR_SetSystemDateTime(long login, const system_time *t)
+{
+    sim_time st = { t->year, t->month, t->day, t->hour, t->minute, t->second };
+    return sim_time_set(login, &st) || fail(INVALID_HANDLE);
 }
 
 SIM_EXPORT int H264_DVR_PTZControl(long login, int channel, int command, int stop, long speed)
@@ -130,6 +147,8 @@ SIM_EXPORT int H264_DVR_SetRealDataCallBack(long stream, real_data_cb cb, long u
 
 SIM_EXPORT int H264_DVR_DelRealDataCallBack(long stream, real_data_cb cb, long user) { return H264_DVR_SetRealDataCallBack(stream, NULL, 0); }
 SIM_EXPORT int H264_DVR_StopRealPlay(long stream, void *wnd) { data_cbs[stream % MAX_HANDLES] = NULL; return sim_stream_stop(stream) || fail(INVALID_HANDLE); }
+SIM_EXPORT int H264_DVR_StartLocalRecord(long stream, const char *path, long type) { return sim_stream_save(stream, path) || fail(INVALID_HANDLE); }
+SIM_EXPORT int H264_DVR_StopLocalRecord(long stream) { return sim_stream_stop_save(stream) || fail(INVALID_HANDLE); }
 SIM_EXPORT int H264_DVR_PauseRealPlay(long stream, int pause) { return sim_stream_pause(stream, pause) || fail(INVALID_HANDLE); }
 SIM_EXPORT int H264_DVR_StopPlayBack(long stream) { return H264_DVR_StopRealPlay(stream, NULL); }
 
@@ -247,20 +266,49 @@ SIM_EXPORT int H264_PLAY_SetPlayFPS(long port, long fps) { PORT(port); return 1;
 SIM_EXPORT int H264_PLAY_SetPlayPos(long port, float pos) { PORT(port); return 1; }
 
 /* A snapshot is a 640x360 24-bit BMP of the stream bytes at the played position. */
-SIM_EXPORT int H264_PLAY_CatchPic(long port, const char *name, long type)
+enum { BMP_W = 640, BMP_H = 360, BMP_SIZE = 54 + BMP_W * BMP_H * 3 };
+
+static void make_bmp(int channel, int64_t position, unsigned char *bmp)
 {
-    PORT(port);
-    enum { W = 640, H = 360, SIZE = 54 + W * H * 3 };
-    static unsigned char bmp[SIZE];
     unsigned char head[54] = { 'B', 'M' };
-    int v[] = { SIZE, 0, 54, 40, W, H };
+    int v[] = { BMP_SIZE, 0, 54, 40, BMP_W, BMP_H };
     memcpy(head + 2, v, sizeof v);
     head[26] = 1; head[28] = 24;
     memcpy(bmp, head, 54);
-    sim_stream_bytes(0, pp->bytes, bmp + 54, W * H * 3);
+    sim_stream_bytes(channel, position, bmp + 54, BMP_W * BMP_H * 3);
+}
+
+static int write_bmp(const char *name, int channel, int64_t position)
+{
+    static unsigned char bmp[BMP_SIZE];
+    make_bmp(channel, position, bmp);
     FILE *f = fopen(name, "wb");
-    if (!f) return play_fail(7 /* H264_PLAY_OPEN_FILE_ERROR */);
-    fwrite(bmp, 1, SIZE, f);
+    if (!f) return 0;
+    fwrite(bmp, 1, BMP_SIZE, f);
     fclose(f);
+    return 1;
+}
+
+SIM_EXPORT int H264_PLAY_CatchPic(long port, const char *name, long type)
+{
+    PORT(port);
+    return write_bmp(name, 0, pp->bytes) || play_fail(7 /* H264_PLAY_OPEN_FILE_ERROR */);
+}
+
+/* Device-side snapshots: of a real-play stream at its position, or of a channel into a buffer. */
+SIM_EXPORT int H264_DVR_CatchPic(long stream, const char *name)
+{
+    int64_t sent;
+    if (!sim_stream_progress(stream, &sent, NULL)) return fail(INVALID_HANDLE);
+    return write_bmp(name, 0, sent) || fail(SDK_NOTFOUND);
+}
+
+SIM_EXPORT int H264_DVR_CatchPicInBuffer(long login, int channel, unsigned char *buf, int size, int *len)
+{
+    *len = 0;
+    if (!sim_valid(login)) return fail(INVALID_HANDLE);
+    if (size < BMP_SIZE) return fail(SDK_NOTFOUND);
+    make_bmp(channel, 0, buf);
+    *len = BMP_SIZE;
     return 1;
 }

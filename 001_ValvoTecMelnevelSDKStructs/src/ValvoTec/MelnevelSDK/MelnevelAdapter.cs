@@ -482,11 +482,6 @@ namespace ValvoTec.MelnevelSDK
       return null;
     }
 
-    private bool SetDeviceTime(Device device, DateTime dateTime)
-    {
-      return false;
-    }
-
     private List<DiskInfo> QueryDiskInfo(Device device)
     {
       return null;
@@ -637,11 +632,6 @@ namespace ValvoTec.MelnevelSDK
       return null;
     }
 
-    private BitRateOptions GenerateBitRateOptions(int min, int max, bool addExtremes)
-    {
-      return null;
-    }
-
     private bool[] UIntToBoolArray(int intValue, int padding) => null;
 
     private VideoCompressionType? GetCompressionFromToken(JToken videoToken)
@@ -700,9 +690,12 @@ namespace ValvoTec.MelnevelSDK
     {
     }
 
+    /// <summary>
+    /// The value cut or padded to exactly maxLength chars, as a fixed char array of a struct needs.
+    /// </summary>
     private char[] NormalizeStringToCharArray(string value, int maxLength, char pad = '\0')
     {
-      return null;
+      return (value ?? "").PadRight(maxLength, pad).Substring(0, maxLength).ToCharArray();
     }
 
     /// <summary>

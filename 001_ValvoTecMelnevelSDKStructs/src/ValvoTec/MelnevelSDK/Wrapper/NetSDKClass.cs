@@ -42,6 +42,21 @@ namespace ValvoTec.MelnevelSDK.Wrapper
         [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_FindFile")] public static extern long H264_DVR_FindFile(long lLoginID, ref H264_DVR_FINDINFO lpFindInfo, IntPtr lpFileData, int lMaxCount, ref int findcount, int waittime);
         [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_PlayBackByName")] public static extern long H264_DVR_PlayBackByName(long lLoginID, ref H264_DVR_FILE_DATA sPlayBackFile, fDownLoadPosCallBack cbDownLoadPos, fRealDataCallBack fDownLoadDataCallBack, long dwDataUser);
         [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_StopPlayBack")] public static extern bool H264_DVR_StopPlayBack(long lPlayHandle);
+        [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_SetSystemDateTime")] public static extern bool H264_DVR_SetSystemDateTime(long lLoginID, ref SDK_SYSTEM_TIME pSysTime);
+        /// <summary>
+        /// Saves every byte the real-play stream brings from now on to szSaveFileName, until
+        /// H264_DVR_StopLocalRecord.
+        /// </summary>
+        [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_StartLocalRecord")] public static extern bool H264_DVR_StartLocalRecord(long lRealHandle, string szSaveFileName, long type);
+        [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_StopLocalRecord")] public static extern bool H264_DVR_StopLocalRecord(long lRealHandle);
+        /// <summary>
+        /// Saves the picture the real-play stream shows now to a BMP file.
+        /// </summary>
+        [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_CatchPic")] public static extern bool H264_DVR_CatchPic(long lRealHandle, string szFileName);
+        /// <summary>
+        /// Writes a picture of the channel (a BMP) into pBuffer and its length into pPicLen.
+        /// </summary>
+        [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_CatchPicInBuffer")] public static extern bool H264_DVR_CatchPicInBuffer(long lLoginID, int nChannel, byte[] pBuffer, int nBufLen, out int pPicLen);
         [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_SetTalkMode")] public static extern bool H264_DVR_SetTalkMode(long lLoginID, ref SDK_AudioInFormatConfig pTalkMode);
         [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_StartVoiceCom_MR")] public static extern long H264_DVR_StartVoiceCom_MR(long lLoginID, pfAudioDataCallBack pVcb, long dwDataUser);
         [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_VoiceComSendData")] public static extern bool H264_DVR_VoiceComSendData(long lVoiceHandle, IntPtr pSendBuf, long lBufSize);

@@ -148,6 +148,7 @@ namespace ValvoTec.MelnevelSDK.Structs
         E_SDK_CONFIG_ALARM_OUT,
         E_SDK_CONFIG_VIDEOWIDGET,
         E_SDK_CONFIG_DIGITAL_CHANNEL,
+        E_SDK_CONFIG_FACE_DETECT,
     }
 
     /// <summary>

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -8,6 +10,8 @@ using ValvoTec.Core;
 using ValvoTec.Core.Service;
 using ValvoTec.MelnevelSDK;
 using ValvoTec.Model;
+using ValvoTec.Model.DeviceSettings;
+using ValvoTec.Model.DeviceSettings.Enums;
 using ValvoTec.Model.Devices;
 using ValvoTec.P2PSDK;
 using Xunit;
@@ -28,6 +32,15 @@ namespace ValvoTec.Tests
             public int Channel, Command, Param1, Param2, Param3, Stop;
         }
 
+        [StructLayout(LayoutKind.Sequential)]
+        private struct SimTime
+        {
+            public int Year, Month, Day, Hour, Minute, Second;
+        }
+
+        [DllImport("simdevice")] private static extern long sim_login(string address, int port, string user, string password, int badPassword, int badAddress, out int error);
+        [DllImport("simdevice")] private static extern int sim_logout(long handle);
+        [DllImport("simdevice")] private static extern int sim_time_set(long handle, ref SimTime time);
         [DllImport("simdevice")] private static extern int sim_ptz_count();
         [DllImport("simdevice")] private static extern int sim_ptz_get(int index, out SimPtzCommand command);
 
@@ -105,11 +118,76 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
-        public void GetNetworkSettings_IsNotSupportedYet()
+        public void SetEmailSettings_IsWhatGetEmailSettingsReadsBack()
         {
             var adapter = CreateAdapter();
+            var device = SimulatedDevice(null);
+            adapter.ConnectDevice(device, device.UserName, device.Password, CancellationToken.None).Wait();
 
-            Assert.Throws<NotSupportedException>(() => adapter.GetNetworkSettings(SimulatedDevice(null)));
+            Assert.True(adapter.SetEmailSettings(device, new NetworkSettings
+            {
+                IsSmtpEnabled = true, SmtpAddress = new IpAddressRange("smtp.example.org"), SmtpPort = 465, SmtpUser = "mailer", SmtpPass = "secret",
+                SmtpSender = "dvr@example.org", Subject = "Alarm", SmtpRecipients = new List<string> { "a@example.org", "b@example.org" },
+                CryptographyMethod = CryptographyMethodType.Ssl
+            }));
+            var read = adapter.GetEmailSettings(device);
+
+            Assert.True(read.IsValid);
+            Assert.True(read.IsSmtpEnabled);
+            Assert.Equal(("smtp.example.org", 465, "mailer", "secret", "dvr@example.org", "Alarm", CryptographyMethodType.Ssl),
+                (read.SmtpAddress.IpValue, read.SmtpPort, read.SmtpUser, read.SmtpPass, read.SmtpSender, read.Subject, read.CryptographyMethod));
+            Assert.Equal(new[] { "a@example.org", "b@example.org" }, read.SmtpRecipients);
+            adapter.DisconnectDevice(device);
+        }
+
+        [Fact]
+        public void CheckDeviceTime_OfADeviceAnHourAhead_IsWrongUntilSynchronised()
+        {
+            var adapter = CreateAdapter();
+            var device = SimulatedDevice(null);
+            adapter.ConnectDevice(device, device.UserName, device.Password, CancellationToken.None).Wait();
+            long handle = sim_login(device.Address, device.Port, device.UserName, device.Password, -1, -2, out _);
+            DateTime ahead = DateTime.Now.AddHours(1);
+            var time = new SimTime { Year = ahead.Year, Month = ahead.Month, Day = ahead.Day, Hour = ahead.Hour, Minute = ahead.Minute, Second = ahead.Second };
+            sim_time_set(handle, ref time);
+            sim_logout(handle);
+
+            Assert.InRange(adapter.GetDeviceTime(device), ahead.AddMinutes(-1), ahead.AddMinutes(1));
+            Assert.False(adapter.CheckDeviceTime(device, true));
+            Assert.True(adapter.CheckDeviceTime(device, false));
+            Assert.InRange(adapter.GetDeviceTime(device), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
+            adapter.DisconnectDevice(device);
+        }
+
+        [Fact]
+        public void StartChannelRecording_WritesTheChannelStreamToTheFileUntilStopped()
+        {
+            var adapter = CreateAdapter();
+            var device = SimulatedDevice(null);
+            adapter.ConnectDevice(device, device.UserName, device.Password, CancellationToken.None).Wait();
+            var video = new Video { Channel = device.Channels[0], StreamType = StreamType.Main, VideoSrc = Path.GetTempFileName() };
+
+            adapter.StartChannelRecording(video).Wait();
+            Assert.True(video.IsRecording);
+            Thread.Sleep(500);
+            Assert.True(adapter.StopChannelRecording(video).Result);
+            long length = new FileInfo(video.VideoSrc).Length;
+            Thread.Sleep(200);
+
+            Assert.False(video.IsRecording);
+            Assert.True(length > 0);
+            Assert.Equal(length, new FileInfo(video.VideoSrc).Length);
+            File.Delete(video.VideoSrc);
+            adapter.DisconnectDevice(device);
+        }
+
+        [Fact]
+        public void GetSmartAudioSettings_IsNotSupported()
+        {
+            var adapter = CreateAdapter();
+            var device = SimulatedDevice(null);
+
+            Assert.Throws<NotSupportedException>(() => adapter.GetSmartAudioSettings(new Channel { Device = device }));
         }
     }
 }

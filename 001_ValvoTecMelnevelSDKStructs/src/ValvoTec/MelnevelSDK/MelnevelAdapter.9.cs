@@ -719,6 +719,50 @@ namespace ValvoTec.MelnevelSDK
             return SetConfig(channel.Device, SDK_CONFIG_TYPE.E_SDK_CONFIG_MOTION, channel.Number, config);
         }
 
+        public IvsSettings GetSmartFacialSettings(Channel channel)
+        {
+            var settings = new IvsSettings();
+            settings.IsValid = TryGetConfig(channel.Device, SDK_CONFIG_TYPE.E_SDK_CONFIG_FACE_DETECT, channel.Number, out SDK_FaceDetect config);
+            if (settings.IsValid)
+            {
+                SDK_EventHandler e = config.hEvent;
+                settings.IsFacialDetectionEnabled = config.bEnable;
+                settings.IsFacialChannelEnabled = e.bRecordEn;
+                settings.FacialChannelList = MaskToList(e.dwRecord);
+                settings.FacialChannelDelay = e.iRecordLatch;
+                settings.IsFacialAlarmEnabled = e.bAlarmOutEn;
+                settings.FacialAlarmList = MaskToList(e.dwAlarmOut);
+                settings.FacialAlarmDelay = e.iAOLatch;
+                settings.IsFacialPtzEnabled = e.bPtzEn;
+                settings.FacialPtzList = ToPtzItems(e.PtzLink);
+                settings.IsFacialTourEnabled = e.bTourEn;
+                settings.FacialTourList = MaskToList(e.dwTour);
+                settings.IsFacialPhotoEnabled = e.bSnapEn;
+                settings.FacialPhotoList = MaskToList(e.dwSnapShot);
+                settings.IsFacialShowMessageEnabled = e.bShowInfo;
+                settings.IsFacialSendEmailEnabled = e.bMail;
+                settings.IsFacialAlarmUploadEnabled = e.bMessage;
+                settings.IsFacialBuzzerEnabled = e.bBeep;
+                settings.IsFacialSmsEnabled = e.bShortMsg;
+            }
+            return settings;
+        }
+
+        public bool SetSmartFacialSettings(Channel channel, IvsSettings settings)
+        {
+            if (!TryGetConfig(channel.Device, SDK_CONFIG_TYPE.E_SDK_CONFIG_FACE_DETECT, channel.Number, out SDK_FaceDetect config))
+            {
+                return false;
+            }
+            config.bEnable = settings.IsFacialDetectionEnabled;
+            config.hEvent = ToEventHandler(config.hEvent, settings.IsFacialChannelEnabled, settings.FacialChannelList, settings.FacialChannelDelay,
+                settings.IsFacialAlarmEnabled, settings.FacialAlarmList, settings.FacialAlarmDelay, settings.IsFacialPtzEnabled, settings.FacialPtzList,
+                settings.IsFacialTourEnabled, settings.FacialTourList, settings.IsFacialPhotoEnabled, settings.FacialPhotoList,
+                settings.IsFacialShowMessageEnabled, settings.IsFacialSendEmailEnabled, settings.IsFacialAlarmUploadEnabled, settings.IsFacialBuzzerEnabled);
+            config.hEvent.bShortMsg = settings.IsFacialSmsEnabled;
+            return SetConfig(channel.Device, SDK_CONFIG_TYPE.E_SDK_CONFIG_FACE_DETECT, channel.Number, config);
+        }
+
         /// <summary>
         /// Asks the device for one picture of the channel and hands it to callBack; quality, size,
         /// mode and interval are the device's own snapshot settings.
@@ -1025,7 +1069,7 @@ namespace ValvoTec.MelnevelSDK
         {
             var options = new BitRateOptions { Minimum = min, Maximum = max };
             int step = Math.Max(1, (max - min) / 8);
-            options.Options = Enumerable.Range(0, 9).Select(i => Math.Min(max, min + i * step)).Distinct().ToList();
+            options.Options = Enumerable.Range(0, 8).Select(i => min + i * step).Where(i => i < max).Concat(new[] { max }).Distinct().ToList();
             options.Options.Add(0);
             return options;
         }

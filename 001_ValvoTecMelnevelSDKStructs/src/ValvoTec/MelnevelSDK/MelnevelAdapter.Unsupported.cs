@@ -12,16 +12,15 @@ using DeviceSettings = ValvoTec.Model.DeviceSettings;
 namespace ValvoTec.MelnevelSDK
 {
     /// <summary>
-    /// Members of ICameraSDK this adapter does not offer yet. Each throws NotSupportedException, as
-    /// StartDrawFisheyeRegion does, until it is written against the SDK.
+    /// Members of ICameraSDK for which the Melnevel SDK has no call or config: the test mail, audio
+    /// detection, license plates, face pictures and recognition groups, and the auto-register
+    /// server. Each throws NotSupportedException, as StartDrawFisheyeRegion does (README.md lists them).
     /// </summary>
     public partial class MelnevelAdapter : ICameraSDK
     {
         public bool SMTPEmailTest(Device device) => throw new NotSupportedException();
         public DeviceSettings.IvsSettings GetSmartAudioSettings(Channel channel) => throw new NotSupportedException();
         public bool SetSmartAudioSettings(Channel channel, DeviceSettings.IvsSettings settings) => throw new NotSupportedException();
-        public DeviceSettings.IvsSettings GetSmartFacialSettings(Channel channel) => throw new NotSupportedException();
-        public bool SetSmartFacialSettings(Channel channel, DeviceSettings.IvsSettings settings) => throw new NotSupportedException();
         public Task<List<Model.LicensePlate.LPREvent>> GetLPREvents(Channel channel, DateTime startDate, CancellationToken cancellationToken, List<Model.LicensePlate.LPREvent> lprEventIgnoreList = null) => throw new NotSupportedException();
         public Task<List<Model.LicensePlate.LPREvent>> DownloadLPREvents(Channel channel, DateTime startDate, string basePath, List<Model.LicensePlate.LPREvent> lprEventListToDownload, CancellationToken cancellationToken) => throw new NotSupportedException();
         public event EventHandler<EntityChangedEventArgs<Model.IVS.FaceDetection.FaceDetectionEvent>> FaceDetectionDownloadCompleted;

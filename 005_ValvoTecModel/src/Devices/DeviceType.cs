@@ -15,7 +15,6 @@ namespace ValvoTec.Model.Devices
         MVD = 7,
         NVD = 8,
         IMDX = 9,
-        Channel = 10,
-        Melnonex = 9000,
+        Channel = 10
     }
 }

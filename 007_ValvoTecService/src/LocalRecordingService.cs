@@ -11,6 +11,7 @@ using System.ServiceModel.Channels;
 using System.ServiceProcess;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Transactions;
 using ValvoTec.Core;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.LocalRecording;
@@ -145,21 +146,25 @@ namespace ValvoTec.Service
         private static T CallService<T>(Func<ILocalRecordingServiceContract, T> call)
         {
             var factory = new ChannelFactory<ILocalRecordingServiceContract>(ServiceBinding, new EndpointAddress(ServiceAddress));
-            var channel = (IClientChannel)factory.CreateChannel();
+            var ambientTransaction = Transaction.Current;
             try
             {
-                var result = call((ILocalRecordingServiceContract)channel);
-                channel.Close();
+                var channel = factory.CreateChannel();
+                var result = call(channel);
+                ((IClientChannel)channel).Close();
                 return result;
             }
             catch (Exception ex)
             {
                 _logger.Warn("Local recording service not reached: {0}", ex.Message);
-                channel.Abort();
                 return default(T);
             }
             finally
             {
+                // Mono's client leaves a transaction of its own as the thread's ambient one, which
+                // the next database work of the thread would join and never end.
+                Transaction.Current = ambientTransaction;
+                // Aborts the channel too.
                 factory.Abort();
             }
         }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using ValvoTec.Core;
+using ValvoTec.Core.Enums;
 using ValvoTec.Model;
 using ValvoTec.Model.Devices;
 using ValvoTec.Service;
@@ -71,6 +72,17 @@ namespace ValvoTec.Tests
             await service.HandleStopChannelRecording(channel.Id);
 
             Assert.Empty(service.GetLocalRecordingByTime(channel, DateTime.Now.AddMinutes(-1), DateTime.Now));
+        }
+
+        [Fact]
+        public void WithoutItsWindowsServiceTheConnectionIsOffAndNoChannelReported()
+        {
+            var service = new LocalRecordingService(TestDatabase.NewContext, null);
+
+            Assert.False(service.IsConnectionEnabled());
+            Assert.Empty(service.GetServiceStatus());
+            Assert.Equal(ReturnMessageType.Error, service.StartLocalRecordingService());
+            Assert.Null(System.Transactions.Transaction.Current);
         }
 
         private class Index : IIndex<ManufacturerType, ICameraSDK>

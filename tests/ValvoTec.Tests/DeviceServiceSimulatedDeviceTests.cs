@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using Autofac;
 using Moq;
 using ValvoTec.Core;
 using ValvoTec.Core.Service;
 using ValvoTec.MelnevelSDK;
+using ValvoTec.Model.DeviceSettings;
 using ValvoTec.Model.Devices;
 using ValvoTec.P2PSDK;
 using ValvoTec.Persistence;
@@ -72,13 +74,14 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
-        public void DeviceSettingsService_ReadsTheVersionOfTheSimulatedDevice()
+        public void DeviceSettingsService_WritesASettingThatItReadsBack()
         {
             var device = _devices.ConnectDevice(SimulatedDevice()).Result;
 
-            var version = _settings.GetVersionSettings(device);
+            Assert.True(_settings.SetEmailSettings(device, new NetworkSettings { IsSmtpEnabled = true, SmtpAddress = new IpAddressRange("smtp.example.org"), SmtpPort = 587, SmtpRecipients = new List<string> { "a@example.org" } }));
+            var read = _settings.GetEmailSettings(device);
 
-            Assert.Equal(Environment.GetEnvironmentVariable("SIMDEVICE_SERIAL") ?? "SIM0000000001", version.DeviceSerialNumber);
+            Assert.Equal(("smtp.example.org", 587), (read.SmtpAddress.IpValue, read.SmtpPort));
             _devices.DisconnectDevice(device);
         }
     }

@@ -177,8 +177,7 @@ namespace ValvoTec.Service
             {
                 if (!Save(context => SaveConfiguration(context, localRecordingConfiguration)))
                     return false;
-                if (IsConnectionEnabled())
-                    CallService(service => { service.RefreshConfiguration(localRecordingConfiguration.ChannelId); return true; });
+                CallService(service => { service.RefreshConfiguration(localRecordingConfiguration.ChannelId); return true; });
                 return true;
             });
         }

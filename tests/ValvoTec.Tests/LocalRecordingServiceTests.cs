@@ -75,6 +75,35 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public async Task AnEditedCopyOfAConfigurationReplacesItsSchedules()
+        {
+            Channel channel;
+            using (var context = TestDatabase.NewContext())
+            {
+                var device = new Device { Name = "cfg-" + Guid.NewGuid().ToString("N"), DeviceGroup = context.DefaultGroup };
+                device.Channels.Add(channel = new Channel { Number = 1 });
+                context.Device.Add(device);
+                context.SaveChanges();
+            }
+            var service = new LocalRecordingService(TestDatabase.NewContext, null);
+            var configuration = new LocalRecordingConfiguration { ChannelId = channel.Id, IsEnabled = true };
+            configuration.Initialize();
+            int remaining = service.RemainingRecordingLimit();
+
+            Assert.True(await service.CreateOrUpdate(configuration));
+            var copy = new LocalRecordingConfiguration(service.GetByChannelId(channel.Id));
+            copy.Schedules.RemoveRange(1, 6);
+            Assert.True(await service.CreateOrUpdate(copy));
+
+            var stored = service.GetByChannelId(channel.Id);
+            Assert.Equal(channel.Id, stored.Id);
+            Assert.Single(stored.Schedules);
+            Assert.Single(stored.Schedules[0].TimePeriods);
+            Assert.Equal(remaining - 1, service.RemainingRecordingLimit());
+            Assert.True(service.HasEnabled());
+        }
+
+        [Fact]
         public void WithoutItsWindowsServiceTheConnectionIsOffAndNoChannelReported()
         {
             var service = new LocalRecordingService(TestDatabase.NewContext, null);

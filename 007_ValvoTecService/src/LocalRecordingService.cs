@@ -409,10 +409,19 @@ namespace ValvoTec.Service
                 };
                 video.Name = FileUtils.GetFileName(video.VideoSrc);
 
-                // Run keeps an exception the adapter throws at once as deep as one its task ends with.
-                Task.Run(() => _cameraSDKs[channel.Device.Manufacturer].StartChannelRecording(video)).Wait();
-                SaveVideo(video, EntityState.Added);
+                // Known before its file is, so that no cleanup takes the file for one nobody wrote.
                 _recordings[channelId] = video;
+                try
+                {
+                    // Run keeps an exception the adapter throws at once as deep as one its task ends with.
+                    Task.Run(() => _cameraSDKs[channel.Device.Manufacturer].StartChannelRecording(video)).Wait();
+                }
+                catch
+                {
+                    _recordings.TryRemove(channelId, out _);
+                    throw;
+                }
+                SaveVideo(video, EntityState.Added);
                 return drive;
             });
         }
@@ -539,7 +548,7 @@ namespace ValvoTec.Service
         {
             Deletion(() =>
             {
-                var known = new HashSet<string>(RecordingVideos().Select(v => Path.GetFullPath(v.VideoSrc)), StringComparer.OrdinalIgnoreCase);
+                var known = new HashSet<string>(RecordingVideos().Concat(_recordings.Values).Select(v => Path.GetFullPath(v.VideoSrc)), StringComparer.OrdinalIgnoreCase);
                 foreach (var drive in GetAllDbDrives().Where(d => Directory.Exists(d.Path)))
                 {
                     foreach (var file in Directory.GetFiles(drive.Path, "*", SearchOption.AllDirectories).Where(f => !known.Contains(Path.GetFullPath(f))))

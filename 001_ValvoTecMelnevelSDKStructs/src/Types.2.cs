@@ -149,6 +149,8 @@ namespace ValvoTec.MelnevelSDK.Structs
         E_SDK_CONFIG_VIDEOWIDGET,
         E_SDK_CONFIG_DIGITAL_CHANNEL,
         E_SDK_CONFIG_FACE_DETECT,
+        /// <summary>SDK_NetActiveRegConfig; the device's active registration to a register server.</summary>
+        E_SDK_CONFIG_NET_ACTIVEREG,
     }
 
     /// <summary>

@@ -115,6 +115,24 @@ SIM_EXPORT int H264_DVR_SetDevConfig(long login, unsigned command, int channel, 
     return sim_config_set(login, key, channel, buf, (int)size) || fail(INVALID_HANDLE);
 }
 
+/* The register server devices connect to; one listens at a time, under handle 1. The device's own
+   active-registration config is kept like any other config, by its command. */
+static int listening;
+
+SIM_EXPORT long H264_DVR_StartListenServer(const char *ip, unsigned short port)
+{
+    if (listening || port < 1024) return fail(CONNECT_DEVICE_ERROR);
+    listening = 1;
+    return 1;
+}
+
+SIM_EXPORT int H264_DVR_StopListenServer(long handle)
+{
+    if (!listening || handle != 1) return fail(INVALID_HANDLE);
+    listening = 0;
+    return 1;
+}
+
 SIM_EXPORT int H264_DVR_SetSystemDateTime(long login, const system_time *t)
 {
     sim_time st = { t->year, t->month, t->day, t->hour, t->minute, t->second };

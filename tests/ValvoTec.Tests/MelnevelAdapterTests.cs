@@ -182,6 +182,24 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public void SetAutoRegisterDeviceConfig_IsReadBack_AndTheRegisterServerStartsAndStops()
+        {
+            var adapter = CreateAdapter();
+            var device = SimulatedDevice(null);
+            adapter.ConnectDevice(device, device.UserName, device.Password, CancellationToken.None).Wait();
+            var written = new AutoRegisterDeviceModel { RegistersNumber = 1, RegisterID = "reg-7", ServerAddress = "10.0.0.5", ConnectionPort = 9500, IsEnabled = true, ServersNumber = 1 };
+
+            Assert.Equal(Core.Enums.AutoRegisterDeviceConfigStatus.SuccessSettingConfiguration, adapter.SetAutoRegisterDeviceConfig(device.Id, written));
+            var read = adapter.GetAutoRegisterDeviceConfig(device.Id);
+            adapter.SetSystemSettings(new SystemSettings { RegisterServerEnabled = true, RegisterServerIP = "127.0.0.1", RegisterServerPort = 9500 });
+
+            Assert.Equal(new object[] { 1, "reg-7", "10.0.0.5", 9500, true, 1 }, new object[] { read.RegistersNumber, read.RegisterID, read.ServerAddress, read.ConnectionPort, read.IsEnabled, read.ServersNumber });
+            Assert.True(adapter.StartListenRegisterServer());
+            Assert.True(adapter.StopListenRegisterServer());
+            adapter.DisconnectDevice(device);
+        }
+
+        [Fact]
         public void GetSmartAudioSettings_IsNotSupported()
         {
             var adapter = CreateAdapter();

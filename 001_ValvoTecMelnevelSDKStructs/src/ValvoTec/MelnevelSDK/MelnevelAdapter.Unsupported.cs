@@ -13,8 +13,8 @@ namespace ValvoTec.MelnevelSDK
 {
     /// <summary>
     /// Members of ICameraSDK for which the Melnevel SDK has no call or config: the test mail, audio
-    /// detection, license plates, face pictures and recognition groups, and the auto-register
-    /// server. Each throws NotSupportedException, as StartDrawFisheyeRegion does (README.md lists them).
+    /// detection, license plates, face pictures and recognition groups. Each throws
+    /// NotSupportedException, as StartDrawFisheyeRegion does (README.md lists them).
     /// </summary>
     public partial class MelnevelAdapter : ICameraSDK
     {
@@ -30,12 +30,5 @@ namespace ValvoTec.MelnevelSDK
         public Task<bool> DeleteFaceRecognitionGroup(Model.FaceRecognition.FaceRecognitionGroupInfo faceRecognitionGroup, Device device, CancellationToken cancellationToken) => throw new NotSupportedException();
         public Task<IEnumerable<Model.FaceRecognition.FaceRecognitionGroupInfo>> SearchFaceRecognitionGroup(Device device, CancellationToken cancellationToken, string szGroupId = null) => throw new NotSupportedException();
         public Task<List<Model.FaceRecognition.FaceRecognitionCandidateInfo>> SearchFaceByPicture(Channel channel, DateTime startDate, DateTime endDate, int similarity, byte[] imgBuffer) => throw new NotSupportedException();
-        public void UpdateAutoRegisterDeviceList(List<Device> deviceList) => throw new NotSupportedException();
-        public bool StartListenRegisterServer() => throw new NotSupportedException();
-        public bool StopListenRegisterServer() => throw new NotSupportedException();
-        public AutoRegisterDeviceModel GetAutoRegisterDeviceConfig(long deviceId) => throw new NotSupportedException();
-        public Core.Enums.AutoRegisterDeviceConfigStatus SetAutoRegisterDeviceConfig(long deviceId, AutoRegisterDeviceModel deviceInfo) => throw new NotSupportedException();
-        public void DisconnectRegisterDevices() => throw new NotSupportedException();
-        public void UpdateAutoRegisterDeviceList(Device device) => throw new NotSupportedException();
     }
 }

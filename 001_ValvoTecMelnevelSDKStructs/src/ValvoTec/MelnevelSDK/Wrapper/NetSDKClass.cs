@@ -23,6 +23,11 @@ namespace ValvoTec.MelnevelSDK.Wrapper
         [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_SetDVRMessCallBack")] public static extern bool H264_DVR_SetDVRMessCallBack(fMessCallBack cbAlarmcallback, long lUser);
         [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_SetupAlarmChan")] public static extern bool H264_DVR_SetupAlarmChan(long lLoginID);
         [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_CloseAlarmChan")] public static extern bool H264_DVR_CloseAlarmChan(long lLoginID);
+        /// <summary>
+        /// Starts the server that devices register themselves to; returns its handle, or 0.
+        /// </summary>
+        [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_StartListenServer")] public static extern long H264_DVR_StartListenServer(string sServerIP, ushort wPort);
+        [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_StopListenServer")] public static extern bool H264_DVR_StopListenServer(long lListenHandle);
         [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_GetDevConfig")] public static extern bool H264_DVR_GetDevConfig(long lLoginID, uint dwCommand, int nChannelNO, IntPtr lpOutBuffer, uint dwOutBufferSize, out uint lpBytesReturned, int waittime);
         [DllImport("NetSdk.dll", EntryPoint = "H264_DVR_SetDevConfig")] public static extern bool H264_DVR_SetDevConfig(long lLoginID, uint dwCommand, int nChannelNO, IntPtr lpInBuffer, uint dwInBufferSize, int waittime);
         /// <summary>

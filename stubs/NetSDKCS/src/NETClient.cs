@@ -87,24 +87,7 @@ namespace NetSDKCS
         /// <summary>Reads configuration strCommand and parses it into an instance of typeName.</summary>
         public static bool GetNewDevConfig(IntPtr lLoginID, int nChannelID, string strCommand, ref object obj, Type typeName, int waittime)
         {
-            IntPtr buffer = Marshal.AllocHGlobal(ConfigBufferSize);
-            IntPtr result = Marshal.AllocHGlobal(Marshal.SizeOf(typeName));
-            try
-            {
-                Marshal.StructureToPtr(obj, result, false);
-                if (!CLIENT_GetNewDevConfig(lLoginID, strCommand, nChannelID, buffer, ConfigBufferSize, out int _, waittime)
-                    || !CLIENT_ParseData(strCommand, buffer, result, (uint)Marshal.SizeOf(typeName), IntPtr.Zero))
-                {
-                    return false;
-                }
-                obj = Marshal.PtrToStructure(result, typeName);
-                return true;
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(result);
-                Marshal.FreeHGlobal(buffer);
-            }
+            return ReadAndParse(strCommand, ref obj, typeName, buffer => CLIENT_GetNewDevConfig(lLoginID, strCommand, nChannelID, buffer, ConfigBufferSize, out int _, waittime));
         }
 
         /// <summary>Packs obj, an instance of typeName, and writes it as configuration strCommand.</summary>
@@ -128,13 +111,18 @@ namespace NetSDKCS
         /// <summary>Queries system information strCommand and parses it into an instance of typeName.</summary>
         public static bool QueryNewSystemInfo(IntPtr lLoginID, int nChannelID, string strCommand, ref object obj, Type typeName, int waittime)
         {
+            return ReadAndParse(strCommand, ref obj, typeName, buffer => CLIENT_QueryNewSystemInfo(lLoginID, strCommand, nChannelID, buffer, ConfigBufferSize, out int _, waittime));
+        }
+
+        /// <summary>Fills a buffer through read and parses it as strCommand into an instance of typeName.</summary>
+        private static bool ReadAndParse(string strCommand, ref object obj, Type typeName, Func<IntPtr, bool> read)
+        {
             IntPtr buffer = Marshal.AllocHGlobal(ConfigBufferSize);
             IntPtr result = Marshal.AllocHGlobal(Marshal.SizeOf(typeName));
             try
             {
                 Marshal.StructureToPtr(obj, result, false);
-                if (!CLIENT_QueryNewSystemInfo(lLoginID, strCommand, nChannelID, buffer, ConfigBufferSize, out int _, waittime)
-                    || !CLIENT_ParseData(strCommand, buffer, result, (uint)Marshal.SizeOf(typeName), IntPtr.Zero))
+                if (!read(buffer) || !CLIENT_ParseData(strCommand, buffer, result, (uint)Marshal.SizeOf(typeName), IntPtr.Zero))
                 {
                     return false;
                 }

@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using System.Windows.Input;
+using ValvoTec.Core.ViewModel;
+using ValvoTec.ViewModel.Commands;
+
+namespace ValvoTec.ViewModel
+{
+    /// <summary>
+    /// Base of every view model: property change notification and the child view models that close with it.
+    /// </summary>
+    public abstract class ViewModelBase : INotifyPropertyChanged, IViewModelBase
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public List<IViewModelBase> Children { get; } = new List<IViewModelBase>();
+
+        /// <summary>
+        /// Tells if the view may close; by default it may.
+        /// </summary>
+        public virtual Func<bool> OnClosing => () => true;
+
+        public ICommand ClosedCommand => new DelegateCommand(o => OnClosed());
+
+        public virtual void OnClosed()
+        {
+            foreach (IViewModelBase child in Children)
+            {
+                child.OnClosed();
+            }
+        }
+
+        protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}

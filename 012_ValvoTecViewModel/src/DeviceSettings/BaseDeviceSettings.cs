@@ -52,5 +52,17 @@ namespace ValvoTec.ViewModel.DeviceSettings
         {
             Load();
         }
+
+        /// <summary>
+        /// Tells the user whether the device took what was saved; a confirmed save closes the modal
+        /// when the message is dismissed.
+        /// </summary>
+        protected void ReportSave(bool saved, bool close)
+        {
+            if (saved)
+                _viewManager.ShowMessageModal("Success", "Settings_Saved_Successfully", null, ok => { if (close) _viewManager.CloseModal(this, true); });
+            else
+                _viewManager.ShowWarningMessageModal("ErrorTitle", "Settings_Failed_To_Save_In_Device");
+        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using System.Windows.Input;
 using ValvoTec.Core;
 using ValvoTec.Core.Service;
@@ -158,7 +157,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
                 if (close) _viewManager.CloseModal(this, true);
                 return;
             }
-            if (RemoteStorageActive && (string.IsNullOrWhiteSpace(IpAddress) || !IPAddress.TryParse(IpAddress.Trim(), out _)))
+            if (RemoteStorageActive && !NewIpFilterModalViewModel.IsAddress(IpAddress))
             {
                 _viewManager.ShowWarningMessageModal("ERROR", "ERROR_INVALID_FIELD");
                 return;

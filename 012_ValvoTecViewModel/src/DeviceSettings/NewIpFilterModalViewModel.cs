@@ -42,7 +42,11 @@ namespace ValvoTec.ViewModel.DeviceSettings
 
         public ICommand SaveCommand => new DelegateCommand(Save);
 
-        private static bool IsAddress(string text) => !string.IsNullOrWhiteSpace(text) && IPAddress.TryParse(text.Trim(), out _);
+        /// <summary>
+        /// An IPv6 address, or an IPv4 one written whole (TryParse alone takes "10.1" too).
+        /// </summary>
+        public static bool IsAddress(string text) => !string.IsNullOrWhiteSpace(text) && IPAddress.TryParse(text.Trim(), out var address)
+            && (address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6 || text.Trim().Split('.').Length == 4);
 
         private void Save(object obj)
         {

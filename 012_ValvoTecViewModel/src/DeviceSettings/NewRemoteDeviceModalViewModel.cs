@@ -1,4 +1,3 @@
-using System.Net;
 using System.Windows.Input;
 using ValvoTec.Core;
 using ValvoTec.Core.ViewModel;
@@ -36,7 +35,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
 
         private void Save(object obj)
         {
-            if (string.IsNullOrWhiteSpace(NewDevice.Address) || !IPAddress.TryParse(NewDevice.Address.Trim(), out _) || NewDevice.Port <= 0 || NewDevice.Port > 65535)
+            if (!NewIpFilterModalViewModel.IsAddress(NewDevice.Address) || NewDevice.Port <= 0 || NewDevice.Port > 65535)
             {
                 _viewManager.ShowWarningMessageModal("ERROR", "ERROR_INVALID_FIELD");
                 return;

@@ -1,0 +1,267 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Input;
+using Autofac;
+using Moq;
+using ValvoTec.Core;
+using ValvoTec.Core.Enums;
+using ValvoTec.Core.Logging;
+using ValvoTec.Core.Service;
+using ValvoTec.MelnevelSDK;
+using ValvoTec.MelnonexSDK;
+using ValvoTec.Model;
+using ValvoTec.Model.Devices;
+using ValvoTec.Model.DeviceSettings;
+using ValvoTec.Model.DeviceSettings.Enums;
+using ValvoTec.P2PSDK;
+using ValvoTec.Service;
+using ValvoTec.ViewModel.DeviceSettings;
+using Xunit;
+
+namespace ValvoTec.Tests
+{
+    /// <summary>
+    /// The device settings tab and the modals of issue 16 through their view models, over the real
+    /// DeviceSettingsService and the simulated device's Melnonex (and once Melnevel) adapter, with a
+    /// mocked view manager. The device keeps a Melnonex table as the client's JSON; a table the
+    /// device never held reads as unsupported.
+    /// </summary>
+    public class DeviceSettingsModalTests : IDisposable
+    {
+        private static long _nextId = 16000;
+        private readonly IContainer _container;
+        private readonly IDeviceSettingsService _settings;
+        private readonly Mock<IViewManager> _viewManager;
+        private readonly Device _device;
+
+        [DllImport("simdevice")] private static extern int sim_config_set(IntPtr handle, string key, int channel, byte[] data, int len);
+        [DllImport("simdevice")] private static extern int sim_config_get(IntPtr handle, string key, int channel, byte[] buffer, int length);
+
+        public DeviceSettingsModalTests()
+        {
+            PresentationFrameworkShim.Install();
+            _viewManager = new Mock<IViewManager>();
+            var builder = new ContainerBuilder();
+            builder.RegisterType<MelnonexAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnonex).SingleInstance();
+            builder.RegisterType<MessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnonex).SingleInstance();
+            builder.RegisterType<MelnevelAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnevel).SingleInstance();
+            builder.RegisterType<MelnevelMessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnevel).SingleInstance();
+            builder.RegisterType<VVEyeAdapter>().As<IP2PSDK>().SingleInstance();
+            builder.RegisterType<LogLevelManager>().As<ILogLevelManager>().SingleInstance();
+            builder.RegisterInstance(Mock.Of<ISystemSettingsService>(s => s.GetCurrentSettings() == new SystemSettings()));
+            builder.RegisterInstance(Mock.Of<ICallazoUniqueAccountService>());
+            builder.RegisterType<DeviceSettingsService>().As<IDeviceSettingsService>();
+            _container = builder.Build();
+            _settings = _container.Resolve<IDeviceSettingsService>();
+            _device = Connect(ManufacturerType.Melnonex);
+            // A confirmed message runs its callback, as the user closing it does.
+            _viewManager.Setup(v => v.ShowMessageModal(It.IsAny<string>(), It.IsAny<string>(), null, It.IsAny<Action<bool>>(), false, null, null))
+                .Callback<string, string, List<string>, Action<bool>, bool, string, string>((t, m, l, callback, b, m1, m2) => callback?.Invoke(true));
+        }
+
+        public void Dispose() => _container.Dispose();
+
+        private Device Connect(ManufacturerType manufacturer)
+        {
+            var device = new Device { Id = Interlocked.Increment(ref _nextId), Name = "sim", Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = manufacturer };
+            var adapter = _container.ResolveKeyed<ICameraSDK>(manufacturer);
+            if (adapter is MelnevelAdapter melnevel) melnevel.InitializeSDK();
+            return adapter.ConnectDevice(device, device.UserName, device.Password, CancellationToken.None).Result;
+        }
+
+        private static void Seed(string key, string table)
+        {
+            var handle = SimDevice.sim_login("127.0.0.1", 37777, "admin", "admin123", 0, 0, out _);
+            var json = System.Text.Encoding.ASCII.GetBytes("{\"result\":true,\"params\":{\"table\":" + table + "}}");
+            sim_config_set(handle, key, -1, json, json.Length);
+            SimDevice.sim_logout(handle);
+        }
+
+        private static string Held(string key)
+        {
+            var handle = SimDevice.sim_login("127.0.0.1", 37777, "admin", "admin123", 0, 0, out _);
+            var buffer = new byte[32 * 1024];
+            int length = sim_config_get(handle, key, -1, buffer, buffer.Length);
+            SimDevice.sim_logout(handle);
+            return length < 0 ? null : System.Text.Encoding.ASCII.GetString(buffer, 0, length);
+        }
+
+        private static void SeedGeneral()
+        {
+            Seed("General", "{\"MachineName\":\"sim\",\"LocalNo\":8}");
+            Seed("VideoStandard", "\"PAL\"");
+            Seed("MediaGlobal", "{\"PacketLength\":60}");
+            Seed("StorageGroup", "[{\"OverWrite\":true}]");
+        }
+
+        private MaintenanceModalViewModel Maintenance(Device device)
+        {
+            var viewModel = new MaintenanceModalViewModel(_viewManager.Object, _settings) { Device = device };
+            viewModel.Load();
+            return viewModel;
+        }
+
+        private void VerifySaved(Times times) => _viewManager.Verify(v => v.ShowMessageModal("Success", "Settings_Saved_Successfully", null, It.IsAny<Action<bool>>(), false, null, null), times);
+        private void VerifyRefused(Times times) => _viewManager.Verify(v => v.ShowWarningMessageModal(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<Action<bool>>(), false, null, null, "ConfirmButton", true), times);
+
+        [Fact]
+        public void Maintenance_ReadsTheDeviceNameAndSavesAChangedOneThatTheDeviceHolds()
+        {
+            SeedGeneral();
+            var viewModel = Maintenance(_device);
+            Assert.Equal(("sim", 8, VideoSystemType.PAL), (viewModel.DeviceName, viewModel.NumberOfDevices, viewModel.VideoSystemType));
+            viewModel.DeviceName = "recepcao";
+            viewModel.SaveCommand.Execute(null);
+
+            Assert.Contains("\"MachineName\": \"recepcao\"", Held("General"));
+            VerifySaved(Times.Once());
+            _viewManager.Verify(v => v.CloseModal(viewModel, true, false), Times.Once());
+        }
+
+        [Fact]
+        public void Maintenance_ATabTheDeviceDoesNotHoldIsUnsupported_AndARefusedSaveShowsTheFailure()
+        {
+            var viewModel = Maintenance(_device);
+            viewModel.SelectedIndex = MaintenanceModalViewModel.Rs232Tab;
+            viewModel.OnTabChanged.Execute(null);
+            Assert.True(viewModel.IsUnsupported);
+            Assert.False(viewModel.IsSelectedTabEnabled);
+
+            viewModel.ApplyCommand.Execute(null);
+
+            VerifyRefused(Times.Once());
+            VerifySaved(Times.Never());
+        }
+
+        [Fact]
+        public void Maintenance_OnMelnevel_TheGeneralTabIsUnsupportedAndItsSaveIsRefused()
+        {
+            var viewModel = Maintenance(Connect(ManufacturerType.Melnevel));
+            Assert.True(viewModel.IsUnsupported);
+
+            viewModel.SaveCommand.Execute(null);
+
+            VerifyRefused(Times.Once());
+        }
+
+        [Fact]
+        public void Disk_SavesTheRemoteStorage_ButRefusesAnAddressThatIsNotOne()
+        {
+            Seed("NAS", "[{\"Protocol\":\"FTP\",\"Enable\":true,\"Address\":\"10.0.0.5\",\"Port\":21,\"UserName\":\"ftp\",\"Password\":\"x\",\"Directory\":\"/rec\"}]");
+            Seed("RemoteStorageLimit", "[{\"FileLength\":100,\"Interval\":5,\"Channels\":[]}]");
+            var viewModel = new DiskModalViewModel(_viewManager.Object, _settings) { Device = _device, SelectedIndex = DiskModalViewModel.RemoteStorageTab };
+            viewModel.Load();
+            Assert.Equal(("10.0.0.5", "/rec"), (viewModel.IpAddress, viewModel.RemotePath));
+
+            viewModel.IpAddress = "10.0.0.300";
+            viewModel.SaveCommand.Execute(null);
+            VerifyRefused(Times.Once());
+            Assert.Contains("10.0.0.5", Held("NAS"));
+
+            viewModel.IpAddress = "10.0.0.9";
+            viewModel.SaveCommand.Execute(null);
+            Assert.Contains("10.0.0.9", Held("NAS"));
+            VerifySaved(Times.Once());
+        }
+
+        [Fact]
+        public void NewIpFilter_ClosesOnlyWithAnAddressOrRange()
+        {
+            var viewModel = new NewIpFilterModalViewModel(_viewManager.Object) { NewIp = new IpAddressRange("192.168.1") };
+            viewModel.SaveCommand.Execute(null);
+            viewModel.IsRange = true;
+            viewModel.NewIp.InitialIp = "192.168.1.10";
+            viewModel.NewIp.FinalIp = "192.168.1.20";
+            viewModel.SaveCommand.Execute(null);
+
+            VerifyRefused(Times.Once());
+            _viewManager.Verify(v => v.CloseModal(viewModel, true, false), Times.Once());
+        }
+
+        [Fact]
+        public void RecordingTimePlan_GivesThePeriodsAndDaysTyped_AndRefusesOneEndingBeforeItStarts()
+        {
+            var viewModel = new RecordingTimePlanViewModel(_viewManager.Object)
+            {
+                TimePeriods = new List<TimePeriod> { new TimePeriod { StartTime = DateTime.MinValue.AddHours(8), EndTime = DateTime.MinValue.AddHours(12), PeriodType = PeriodType.Alarm } },
+                DayOfWeek = DayOfWeekAndHoliday.Monday,
+            };
+            viewModel.Load();
+            Assert.Equal((TimeSpan.FromHours(8), true), (viewModel.PeriodOneStartTime, viewModel.IsPeriodOneAlarm));
+
+            viewModel.PeriodTwoStartTime = TimeSpan.FromHours(20);
+            viewModel.PeriodTwoEndTime = TimeSpan.FromHours(18);
+            viewModel.ConfirmCommand.Execute(null);
+            VerifyRefused(Times.Once());
+
+            viewModel.PeriodTwoEndTime = TimeSpan.FromDays(1);
+            viewModel.IsFridayChecked = true;
+            viewModel.ConfirmCommand.Execute(null);
+
+            Assert.Equal(new List<DayOfWeekAndHoliday> { DayOfWeekAndHoliday.Monday, DayOfWeekAndHoliday.Friday }, viewModel.SelectedDays);
+            Assert.Equal(new[] { (8, 12, PeriodType.Alarm), (20, 24, PeriodType.Normal) },
+                viewModel.TimePeriods.Select(p => ((int)(p.StartTime - DateTime.MinValue).TotalHours, (int)(p.EndTime - DateTime.MinValue).TotalHours, p.PeriodType)));
+            _viewManager.Verify(v => v.CloseModal(viewModel, true, false), Times.Once());
+        }
+
+        [Fact]
+        public void AlarmPeriod_RefusesASeventhPeriodInADay_AndSavesThePeriodsMarked()
+        {
+            var viewModel = new AlarmPeriodViewModel(_viewManager.Object);
+            viewModel.Load();
+            var monday = viewModel.Days[(int)DayOfWeek.Monday];
+            for (int i = 0; i < 6; i++) monday[i * 4].IsAlarmPeriod = true;
+            Assert.False(viewModel.UpdateDiaryControls(1, 20, 20));
+            monday[30].IsAlarmPeriod = true;
+            Assert.True(viewModel.UpdateDiaryControls(1, 30, 30));
+            Assert.False(monday[30].IsAlarmPeriod);
+            monday[1].IsAlarmPeriod = true;
+            Assert.False(viewModel.UpdateDiaryControls(1, 1, 1));
+
+            viewModel.SaveCommand.Execute(null);
+
+            var periods = viewModel.PeriodList.Single(s => s.DayOfWeek == DayOfWeek.Monday).TimePeriods;
+            Assert.Equal(6, periods.Count);
+            Assert.Equal((TimeSpan.Zero, TimeSpan.FromHours(1)), (periods[0].StartTime.TimeOfDay, periods[0].EndTime.TimeOfDay));
+        }
+
+        [Fact]
+        public void DeviceSettingsUserGroup_RefusesAnEmptyOrTakenName()
+        {
+            var admin = new GroupInfo { Id = 1, GroupName = "admin", PermissionList = new List<PermissionType>() };
+            var account = new AccountSettings { DeviceGroups = new List<GroupInfo> { admin }, PermissionList = new List<PermissionType> { new PermissionType { Name = "Live" } } };
+            var viewModel = new DeviceSettingsUserGroupViewModel(_viewManager.Object) { AccountSettings = account, GroupInfo = new GroupInfo { GroupName = "" } };
+            viewModel.Load();
+            viewModel.SaveCommand.Execute(null);
+            viewModel.GroupInfo.GroupName = "admin";
+            viewModel.SaveCommand.Execute(null);
+            VerifyRefused(Times.Exactly(2));
+
+            viewModel.GroupInfo.GroupName = "operators";
+            viewModel.Permissions.Children[0].IsChecked = true;
+            viewModel.SaveCommand.Execute(null);
+            Assert.Equal("Live", viewModel.GroupInfo.PermissionList.Single().Name);
+            _viewManager.Verify(v => v.CloseModal(viewModel, true, false), Times.Once());
+        }
+
+        [Fact]
+        public void DeviceSettingsTab_OpensTheModalOfTheDeviceAndChannelChosen_AndNoneForADisconnectedDevice()
+        {
+            var viewModel = new DeviceSettingsViewModel(_viewManager.Object);
+            Assert.True(viewModel.NoItemTextVisibility);
+            viewModel.SetSelected(_device, _device.Channels[2]);
+            viewModel.OpenNetworkDeviceSettings.Execute(null);
+            viewModel.OpenEncoderDeviceSettings.Execute(null);
+            _viewManager.Verify(v => v.ShowNetworkDeviceSettings(_device, null));
+            _viewManager.Verify(v => v.ShowEncoderDeviceSettings(_device.Channels[2], null));
+            Assert.True(viewModel.ChannelButtonVisibility && viewModel.NoErrorMessage);
+
+            viewModel.SetSelected(new Device { ConnectionStatus = DeviceConnectionStatus.Offline }, null);
+            Assert.True(viewModel.DisconnectedDeviceVisibility);
+            Assert.False(viewModel.DeviceButtonVisibility);
+        }
+    }
+}

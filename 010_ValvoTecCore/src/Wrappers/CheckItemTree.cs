@@ -91,7 +91,7 @@ namespace ValvoTec.Core.Wrappers
             }
         }
 
-        public CheckItemTree(T content, List<CheckItemTree<T>> children = null, bool isChecked = false, bool isEnabled = true)
+        public CheckItemTree(T content = default(T), List<CheckItemTree<T>> children = null, bool isChecked = false, bool isEnabled = true)
         {
             this.Content = content;
             if (children == null)

@@ -828,7 +828,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
                         _viewManager.ShowMessageModal(Labels.CONNECTION_STATUS, Device.ConnectionStatus.ToString());
                     else
                         _viewManager.ShowWarningMessageModal(Labels.SUCCESS_LABEL, Labels.IP_CHANGE_SUCCESS_MESSAGE,
-                            b => _viewManager.CloseModal(this));
+                            b => _viewManager.CloseModal(this, true));
                 }
                 else if (Device.ConnectionStatus == DeviceConnectionStatus.Connected || Device.ConnectionStatus == DeviceConnectionStatus.Pending)
                     _viewManager.ShowMessageModal(Labels.ERROR_LABEL, Labels.IP_CHANGE_FAILURE_MESSAGE);
@@ -1305,7 +1305,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
             else
                 SaveChanges();
 
-            _viewManager.CloseModal(this);
+            _viewManager.CloseModal(this, true);
         }
 
         private void OnTabChangedAction(object obj)

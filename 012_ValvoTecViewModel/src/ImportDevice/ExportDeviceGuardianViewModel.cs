@@ -13,6 +13,7 @@ using System.Collections.ObjectModel;
 using ValvoTec.Model;
 using ValvoTec.Model.Guardian.Request;
 using Channel = ValvoTec.Model.Guardian.Request.Channel;
+using Data = ValvoTec.Model.Guardian.Request.Data;
 
 namespace ValvoTec.ViewModel.ImportDevice
 {

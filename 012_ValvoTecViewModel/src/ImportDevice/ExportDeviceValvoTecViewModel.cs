@@ -13,6 +13,7 @@ using ValvoTec.Core.ViewModel;
 using ValvoTec.Model.Devices;
 using ValvoTec.Model.Devices.Dto;
 using ValvoTec.Model.Guardian.Request;
+using Data = ValvoTec.Model.Guardian.Request.Data;
 using ValvoTec.Model.Settings;
 using ValvoTec.ViewModel.Commands;
 

@@ -9,6 +9,7 @@ using ValvoTec.Core.ViewModel;
 using ValvoTec.Model;
 using ValvoTec.Model.Devices;
 using ValvoTec.Model.Devices.Dto;
+using ValvoTec.Model.Enums;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -77,6 +78,8 @@ namespace ValvoTec.ViewModel.ImportDevice
                 OnPropertyChanged("ListDeviceDto");
             }
         }
+
+        public ExportTypeEnum ExportType { get; set; }
 
         public List<Device> ListSelectedDevice
         {
@@ -154,7 +157,7 @@ namespace ValvoTec.ViewModel.ImportDevice
 
                                 devices.ForEach(device =>
                                 {
-                                    Result result = new Result()
+                                    Result result = new ResultLocal()
                                     {
                                         version = VersionUtils.Version,
                                         type = device.Type.ToString(),
@@ -164,7 +167,7 @@ namespace ValvoTec.ViewModel.ImportDevice
                                     // Each device password is encrypted with the user's password
                                     // and stored as Base64, so the JSON keeps it protected even
                                     // outside the zip.
-                                    Data data = new Data()
+                                    Data data = new DataLocal()
                                     {
                                         password = Convert.ToBase64String(PasswordUtils.EncryptXmlPassword(device.Password, p)),
                                         http_port = device.WebPort,

@@ -167,7 +167,7 @@ namespace ValvoTec.ViewModel.ImportDevice
 
             return string.Empty;
         }
-        public void ImportDevices()
+        public void Import()
         {
             // RemoveAll runs on the copy made by ToList, so ListDeviceDto itself keeps its "Same"
             // entries. Conflict must be non-null on every item or Equals throws.

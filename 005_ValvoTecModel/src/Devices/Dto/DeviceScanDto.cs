@@ -99,6 +99,7 @@ namespace ValvoTec.Model.Devices.Dto
     }
     public class ResultLocal : Result
     {
+        public string version { get; set; }
         public string modified_unix { get; set; }        
     }
 

@@ -10,6 +10,11 @@ namespace ValvoTec.Model.Guardian.Request
         p2p,
         ddns,
         ipv4,
-        ipv6
+        ipv6,
+        // the names the view models use, each the same value as the wire name it stands for
+        P2P = p2p,
+        Local = ipv4,
+        Gateway = automatic,
+        Ddns = ddns
     }
 }

@@ -57,6 +57,20 @@ namespace ValvoTec.Model.Guardian.Request
         public string manufacturer { get; set; }
         public string browser_type { get; set; }
         public string connection_method { get; set; }
+        public string ipv6 { get; set; }
+
+        /// <summary>
+        /// browser_type and connection_method as their enums; the wire keeps the names.
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public BrowserType browser_typex { get => (BrowserType)System.Enum.Parse(typeof(BrowserType), browser_type); set => browser_type = value.ToString(); }
+
+        [Newtonsoft.Json.JsonIgnore]
+        public Connection connection_methodx
+        {
+            get => (Connection)System.Enum.Parse(typeof(Connection), connection_method);
+            set => connection_method = System.Array.Find(System.Enum.GetNames(typeof(Connection)), n => char.IsLower(n[0]) && System.Enum.Parse(typeof(Connection), n).Equals(value));
+        }
         public string username { get; set; }
         public string password { get; set; }
         /// <summary>

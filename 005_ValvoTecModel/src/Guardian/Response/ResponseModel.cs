@@ -105,6 +105,13 @@ namespace ValvoTec.Model.Guardian.Response
         public Connections connections { get; set; }
         public string browser_type { get; set; }
         public string connection_method { get; set; }
+        public string ipv6 { get; set; }
+
+        /// <summary>
+        /// connection_method as the enum, whatever the case of the name sent.
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public Connection connection_methodx => Enum.TryParse(connection_method, true, out Connection c) ? c : Connection.Automatic;
         public string model { get; set; }
         public List<Channel> channels { get; set; }
         public string password { get; set; }

@@ -1,0 +1,85 @@
+using NLog;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ValvoTec.Core.Service;
+using ValvoTec.Model;
+using ValvoTec.Persistence;
+
+namespace ValvoTec.Service
+{
+    /// <summary>
+    /// The system's event log kept in the local database.
+    /// </summary>
+    public class LogService : ILogService
+    {
+        private static Logger _logger = LogManager.GetCurrentClassLogger();
+        private readonly DatabaseContext _context;
+
+        public LogService(DatabaseContext context)
+        {
+            _context = context;
+        }
+
+        public List<Log> GetLogs()
+        {
+            lock (_context.DbLock)
+            {
+                return _context.Log.OrderByDescending(l => l.DateTime).ToList();
+            }
+        }
+
+        public List<Log> GetLogsWithFilters(DateTime startDate, DateTime endDate, List<EventType> eventsTypeSelected)
+        {
+            lock (_context.DbLock)
+            {
+                return _context.Log
+                    .Where(l => l.DateTime >= startDate && l.DateTime <= endDate && eventsTypeSelected.Contains(l.EventType))
+                    .OrderByDescending(l => l.DateTime)
+                    .ToList();
+            }
+        }
+
+        public void CleanOldLogsByDate(int logDate)
+        {
+            var limit = DateTime.Now.AddDays(-logDate);
+            Clean(_context.Log.Where(l => l.DateTime < limit));
+        }
+
+        /// <summary>
+        /// Keeps the newest recordNumber logs and deletes the older ones.
+        /// </summary>
+        public void CleanOldLogsByRecords(int recordNumber)
+        {
+            lock (_context.DbLock)
+            {
+                var newest = _context.Log.OrderByDescending(l => l.DateTime).ThenByDescending(l => l.Id).Select(l => l.Id).Take(recordNumber).ToList();
+                Clean(_context.Log.Where(l => !newest.Contains(l.Id)));
+            }
+        }
+
+        public bool DeleteAllLogs()
+        {
+            return Clean(_context.Log);
+        }
+
+        private bool Clean(IQueryable<Log> oldLogs)
+        {
+            lock (_context.DbLock)
+            {
+                try
+                {
+                    _context.Log.RemoveRange(oldLogs.ToList());
+                    _context.SaveChanges();
+                    return true;
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error(ex, "Error cleaning old logs");
+                    _context.RejectChanges();
+                    return false;
+                }
+            }
+        }
+    }
+}

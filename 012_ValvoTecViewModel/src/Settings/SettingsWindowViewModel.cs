@@ -1,0 +1,413 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using ValvoTec.Core;
+using ValvoTec.Core.Enums;
+using ValvoTec.Core.Persistence;
+using ValvoTec.Core.Service;
+using ValvoTec.Core.Utils;
+using ValvoTec.Core.ViewModel;
+using ValvoTec.Model;
+using ValvoTec.Model.Alarms;
+using ValvoTec.Model.Devices;
+using ValvoTec.Model.Settings;
+using ValvoTec.ViewModel.Commands;
+using ValvoTec.ViewModel.Utils;
+
+namespace ValvoTec.ViewModel.Settings
+{
+    /// <summary>
+    /// Settings tab. Its fields edit the system settings row the services share; each Save command
+    /// checks every field and writes the row, Reset reads it back from the database.
+    /// </summary>
+    public class SettingsWindowViewModel : TabViewModel, ISettingsWindowViewModel
+    {
+        private readonly ISystemSettingsService _settingsService;
+        private readonly IDbContext _dbContext;
+        private readonly ILocalRecordingService _localRecordingService;
+        private readonly ICallazoCloudService _cloudService;
+        private readonly ICallazoUniqueAccountService _uniqueAccountService;
+        private readonly IEmailService _emailService;
+        private readonly IExportService _exportService;
+        private readonly IBackgroundEventManager _backgroundEventManager;
+        private readonly SystemInformationUtil _systemInformation = new SystemInformationUtil();
+        private bool _loadingPanel;
+        private bool _isLoading;
+        private bool _isEmailTesting;
+        private bool _isValidCloud;
+        private int _selectedTabIndex;
+        private ObservableCollection<LocalRecordingDrive> _drives;
+
+        public event EventHandler FoldersChanged;
+
+        public SettingsWindowViewModel(IViewManager viewManager, ISystemSettingsService settingsService, IDbContext dbContext,
+            ILocalRecordingService localRecordingService, ICallazoCloudService cloudService, ICallazoUniqueAccountService uniqueAccountService,
+            IEmailService emailService, IExportService exportService, IBackgroundEventManager backgroundEventManager) : base(viewManager)
+        {
+            _settingsService = settingsService;
+            _dbContext = dbContext;
+            _localRecordingService = localRecordingService;
+            _cloudService = cloudService;
+            _uniqueAccountService = uniqueAccountService;
+            _emailService = emailService;
+            _exportService = exportService;
+            _backgroundEventManager = backgroundEventManager;
+            _drives = new ObservableCollection<LocalRecordingDrive>(_localRecordingService.GetAllDbDrives());
+            UserNameCloud = S.CloudUsername;
+            PasswordCloud = S.SavedCloudPassword;
+            RememberPasswordCloud = !string.IsNullOrEmpty(S.SavedCloudPassword);
+            RefreshUniqueAccount();
+        }
+
+        private SystemSettings S => _settingsService.GetCurrentSettings();
+
+        private static List<T> All<T>() => Enum.GetValues(typeof(T)).Cast<T>().ToList();
+
+        #region Options
+        public List<DeviceBrowserType> BrowserTypes => All<DeviceBrowserType>();
+        public List<IdiomOptions> IdiomOptions { get; set; } = All<IdiomOptions>();
+        public List<PlaybackInterval> InstantPlayOptions { get; set; } = All<PlaybackInterval>();
+        public List<AspectRatio> AspectRatioOptions { get; set; } = All<AspectRatio>();
+        public List<NetworkCapacityOptions> NetworkCapacityOptions { get; set; } = All<NetworkCapacityOptions>();
+        public List<StoreLogDaysOptions> StoreLogDaysOptions { get; set; } = All<StoreLogDaysOptions>();
+        public List<TimeFormatOptions> TimeFormatOptions { get; set; } = All<TimeFormatOptions>();
+        public List<StreamType> StreamType { get; set; } = All<StreamType>();
+        public List<FullDriveOptions> FullDriveOptions => All<FullDriveOptions>();
+        #endregion
+
+        #region Settings
+        public DeviceBrowserType BrowserTypeSelected { get => S.BrowserTypeSelected; set => S.BrowserTypeSelected = value; }
+        public IdiomOptions SelectedLanguage { get => S.SelectedLanguage; set => S.SelectedLanguage = value; }
+        public PlaybackInterval SelectedInstantPlayOption { get => S.SelectedInstantPlaybackInterval; set => S.SelectedInstantPlaybackInterval = value; }
+        public AspectRatio SelectedVisualizationAspectRatio { get => S.SelectedVisualizationAspectRatio; set => S.SelectedVisualizationAspectRatio = value; }
+        public AspectRatio SelectedReproductionAspectRatio { get => S.SelectedReproductionAspectRatio; set => S.SelectedReproductionAspectRatio = value; }
+        public NetworkCapacityOptions SelectedNetworkCapacityOption { get => S.SelectedNetworkCapacityOption; set => S.SelectedNetworkCapacityOption = value; }
+        public bool IsHardwareAccelerationEnabled { get => S.SelectedDecodeType != DecodeType.DECODE_SW; set => S.SelectedDecodeType = value ? DecodeType.DECODE_HW : DecodeType.DECODE_SW; }
+        public StoreLogDaysOptions SelectedStoreLogDaysOption { get => S.SelectedStoreLogDaysOption; set => S.SelectedStoreLogDaysOption = value; }
+        public TimeFormatOptions SelectedTimeFormatOption { get => S.SelectedTimeFormatOption; set { S.SelectedTimeFormatOption = value; OnPropertyChanged(nameof(IsClockType24)); } }
+        public StreamType SelectedStreamType { get => S.AlarmRecordingStreamType; set => S.AlarmRecordingStreamType = value; }
+        public DateTime SyncTimeHour { get => S.SyncTimeHour; set => S.SyncTimeHour = value; }
+        public bool IsStoreLogDaysOption { get => S.IsStoreLogDaysOption; set => S.IsStoreLogDaysOption = value; }
+        public bool IsVideoBufferEnabled { get => S.EnableVideoBuffer; set => S.EnableVideoBuffer = value; }
+        public int SelectedStoreLogRecordsOption { get => S.SelectedStoreLogRecordsOption; set => S.SelectedStoreLogRecordsOption = value; }
+        public bool IsStoreAlarmLogDaysOption { get => S.IsStoreAlarmLogDaysOption; set => S.IsStoreAlarmLogDaysOption = value; }
+        public int SelectedStoreAlarmLogRecordsOption { get => S.SelectedStoreAlarmLogRecordsOption; set => S.SelectedStoreAlarmLogRecordsOption = value; }
+        public bool IsStoreLPRLogDaysOption { get => S.IsStoreLPRLogDaysOption; set => S.IsStoreLPRLogDaysOption = value; }
+        public int SelectedStoreLPRLogRecordsOption { get => S.SelectedStoreLPRLogRecordsOption; set => S.SelectedStoreLPRLogRecordsOption = value; }
+        public StoreLogDaysOptions SelectedStoreLPRLogDaysOption { get => S.SelectedStoreLPRLogDaysOption; set => S.SelectedStoreLPRLogDaysOption = value; }
+        public bool IsLPRFeatureEnabled { get => S.IsLPRFeatureEnabled; set { S.IsLPRFeatureEnabled = value; OnPropertyChanged(nameof(CanStartLPRSync)); } }
+        public bool ExhibitLastView { get => S.ExhibitLastView; set => S.ExhibitLastView = value; }
+        public bool AutoLogin { get => S.AutoLogin; set => S.AutoLogin = value; }
+        public bool StartWithWindows { get => S.StartWithWindows; set => S.StartWithWindows = value; }
+        public bool SyncTime { get => S.SyncTime; set => S.SyncTime = value; }
+        public bool OpenAudio { get => S.OpenAudio; set => S.OpenAudio = value; }
+        public bool Loop { get => S.Loop; set => S.Loop = value; }
+        public bool IsIVSDrawerRuleEnabled { get => S.IsIVSDrawerRuleEnabled; set => S.IsIVSDrawerRuleEnabled = value; }
+        public bool IsIVSDrawerEventEnabled { get => S.IsIVSDrawerEventEnabled; set => S.IsIVSDrawerEventEnabled = value; }
+        public bool IsNewsShowed { get => S.IsNewsShowed; set => S.IsNewsShowed = value; }
+        public bool OpenOnEMapWhenEventOccur { get => S.OpenOnEMapWhenEventOccur; set => S.OpenOnEMapWhenEventOccur = value; }
+        public bool KeepChannelBarActive { get => S.KeepChannelBarActive; set => S.KeepChannelBarActive = value; }
+        public bool ShowGridChannelMenu { get => S.ShowGridChannelMenu; set => S.ShowGridChannelMenu = value; }
+        public string PhotoDirectory { get => S.PhotoDirectory; set { S.PhotoDirectory = value; OnPropertyChanged(); } }
+        public string RecordingDirectory { get => S.RecordingDirectory; set { S.RecordingDirectory = value; OnPropertyChanged(); } }
+        public string IpUtilityPath { get => S.IpUtilityPath; set { S.IpUtilityPath = value; OnPropertyChanged(); } }
+        public string MaskingsDirectory { get => S.MaskingsDirectory; set { S.MaskingsDirectory = value; OnPropertyChanged(); } }
+        public string MotionDetectionDirectory { get => S.MotionDetectionDirectory; set { S.MotionDetectionDirectory = value; OnPropertyChanged(); } }
+        public string VideoLossDirectory { get => S.VideoLossDirectory; set { S.VideoLossDirectory = value; OnPropertyChanged(); } }
+        public string FullDiskDirectory { get => S.FullDiskDirectory; set { S.FullDiskDirectory = value; OnPropertyChanged(); } }
+        public string DiskErrorDirectory { get => S.DiskErrorDirectory; set { S.DiskErrorDirectory = value; OnPropertyChanged(); } }
+        public string DeviceOfflineDirectory { get => S.DeviceOfflineDirectory; set { S.DeviceOfflineDirectory = value; OnPropertyChanged(); } }
+        public string ExternalDirectory { get => S.ExternalDirectory; set { S.ExternalDirectory = value; OnPropertyChanged(); } }
+        public string LeftDetectionSoundDirectory { get => S.LeftDetectionSoundDirectory; set { S.LeftDetectionSoundDirectory = value; OnPropertyChanged(); } }
+        public string TakenAwayDetectionSoundDirectory { get => S.TakenAwayDetectionSoundDirectory; set { S.TakenAwayDetectionSoundDirectory = value; OnPropertyChanged(); } }
+        public string FaceDetectionSoundDirectory { get => S.FaceDetectionSoundDirectory; set { S.FaceDetectionSoundDirectory = value; OnPropertyChanged(); } }
+        public string CrossLineDetectionSoundDirectory { get => S.CrossLineDetectionSoundDirectory; set { S.CrossLineDetectionSoundDirectory = value; OnPropertyChanged(); } }
+        public string CrossRegionDetectionSoundDirectory { get => S.CrossRegionDetectionSoundDirectory; set { S.CrossRegionDetectionSoundDirectory = value; OnPropertyChanged(); } }
+        public string CameraMovedSoundDirectory { get => S.CameraMovedSoundDirectory; set { S.CameraMovedSoundDirectory = value; OnPropertyChanged(); } }
+        public string AudioDetectionSoundDirectory { get => S.AudioDetectionSoundDirectory; set { S.AudioDetectionSoundDirectory = value; OnPropertyChanged(); } }
+        public int MaxEventRecordingTimeService { get => S.MaxEventRecordingTimeService; set => S.MaxEventRecordingTimeService = value; }
+        public int PostEventRecordingTime { get => S.PostEventRecordingTime; set => S.PostEventRecordingTime = value; }
+        public int DeviceTimeOffline { get => S.DeviceTimeOffline; set => S.DeviceTimeOffline = value; }
+        public string SmtpAddress { get => S.SmtpServer; set => S.SmtpServer = value; }
+        public int SmtpPort { get => S.SmtpPort; set => S.SmtpPort = value; }
+        public string SmtpUser { get => S.Email; set => S.Email = value; }
+        public string SmtpPassword { get => S.EmailPassword; set => S.EmailPassword = value; }
+        public FullDriveOptions SelectedFullDriveOption { get => S.SelectedFullDiskOption; set => S.SelectedFullDiskOption = value; }
+        #endregion
+
+        #region State
+        public bool LoadingPanel { get => _loadingPanel; set { _loadingPanel = value; OnPropertyChanged(); } }
+        public bool IsLoading { get => _isLoading; set { _isLoading = value; OnPropertyChanged(); OnPropertyChanged(nameof(IsNotLoading)); } }
+        public bool IsNotLoading => !IsLoading;
+        public bool IsEmailTesting { get => _isEmailTesting; set { _isEmailTesting = value; OnPropertyChanged(); } }
+        public int SelectedTabIndex { get => _selectedTabIndex; set { _selectedTabIndex = value; OnPropertyChanged(); } }
+        public bool ErrorLogin { get; set; }
+        public UniqueAccountConnectionStatus ConnectionStatus { get => _viewManager.Status; set { _viewManager.Status = value; OnPropertyChanged(); } }
+        public bool IsAuthorized => ConnectionStatus == UniqueAccountConnectionStatus.Linked;
+        public string Install_Id => _settingsService.GetInstallationId();
+        public bool IsClockType24 => S.SelectedTimeFormatOption == Model.Settings.TimeFormatOptions.HourSystem24;
+        public ObservableCollection<LocalRecordingDrive> Drives { get => _drives; set { _drives = value; OnPropertyChanged(); } }
+        public string SystemInfo { get; private set; }
+        public string CPUInfo { get; private set; }
+        public string GPUInfo { get; private set; }
+        public string LocalDrivesInfo { get; private set; }
+        public string SoftwareInfo { get; private set; }
+        public string AudioInfo { get; private set; }
+        public string NetworkInfo { get; private set; }
+        public string SoftwareVersion => VersionUtils.Version;
+        public bool IsServiceRunning => _localRecordingService.IsConnectionEnabled();
+        public bool IsServiceNotRunning => !IsServiceRunning;
+        public bool FirmwareVerification => S.IsBetaTestEnabled;
+        public bool CanStartLPRSync => IsLPRFeatureEnabled && _backgroundEventManager.CanStartLPRSync;
+        public bool HasLPRDevice => _backgroundEventManager.HasLPRDevice;
+        public bool IsValidCloud { get => _isValidCloud; set { _isValidCloud = value; OnPropertyChanged(); } }
+        public string UserNameCloud { get; set; }
+        public string PasswordCloud { get; set; }
+        public bool RememberPasswordCloud { get; set; }
+        public bool UniqueAccountLinked { get; set; }
+        public string IsLabel { get; set; }
+        public string NameUserUniqueAccount { get; set; }
+        public bool IsWin7 => _systemInformation.IsWin7;
+        public string Owner => _systemInformation.Owner.ToString();
+        #endregion
+
+        #region Commands
+        public ICommand EnableHardwareAccelerationCommand => new DelegateCommand(o => IsHardwareAccelerationEnabled = !IsHardwareAccelerationEnabled);
+        public ICommand AddDriveCommand => new DelegateCommand(o => AddDrive(_viewManager.ShowOpenFolderDialog()));
+        public ICommand RemoveDriveCommand => new DelegateCommand(o => RemoveDrive(o as LocalRecordingDrive));
+        public ICommand RefreshDrivesCommand => new DelegateCommand(async o => Drives = new ObservableCollection<LocalRecordingDrive>(await _localRecordingService.UpdateLocalRecordingDrives()));
+        public ICommand SyncNowCommand => new DelegateCommand(o => _viewManager.ScheduleDeviceTimeSync());
+        public ICommand ExportAllCommand => new DelegateCommand(o => ExportAll());
+        public ICommand ImportAllCommand => new DelegateCommand(o => ImportAll());
+        public ICommand ChoosePhotoDirectoryCommand => Folder(v => PhotoDirectory = v);
+        public ICommand ChooseRecordingDirectoryCommand => Folder(v => RecordingDirectory = v);
+        public ICommand ChooseIVSDirectoryCommand => Folder(v => S.IVSDirectory = v);
+        public ICommand ChooseMaskingsDirectoryCommand => Folder(v => MaskingsDirectory = v);
+        public ICommand ChooseMotionDetectionDirectoryCommand => Folder(v => MotionDetectionDirectory = v);
+        public ICommand ChooseVideoLossDirectoryCommand => Folder(v => VideoLossDirectory = v);
+        public ICommand ChooseFullDiskDirectoryCommand => Folder(v => FullDiskDirectory = v);
+        public ICommand ChooseDiskErrorDirectoryCommand => Folder(v => DiskErrorDirectory = v);
+        public ICommand ChooseDeviceOfflineDirectoryCommand => Folder(v => DeviceOfflineDirectory = v);
+        public ICommand ChooseExternalDirectoryCommand => Folder(v => ExternalDirectory = v);
+        public ICommand ChooseIPUtilityExecutableCommand => File(".exe", v => IpUtilityPath = v);
+        public ICommand ChooseLeftDetectionSoundDirectoryCommand => File(".wav", v => LeftDetectionSoundDirectory = v);
+        public ICommand ChooseTakenAwayDetectionSoundDirectoryCommand => File(".wav", v => TakenAwayDetectionSoundDirectory = v);
+        public ICommand ChooseFaceDetectionSoundDirectoryCommand => File(".wav", v => FaceDetectionSoundDirectory = v);
+        public ICommand ChooseCrossLineDetectionSoundDirectoryCommand => File(".wav", v => CrossLineDetectionSoundDirectory = v);
+        public ICommand ChooseCrossRegionDetectionSoundDirectoryCommand => File(".wav", v => CrossRegionDetectionSoundDirectory = v);
+        public ICommand ChooseCameraMovedSoundDirectoryCommand => File(".wav", v => CameraMovedSoundDirectory = v);
+        public ICommand ChooseAudioDetectionSoundDirectoryCommand => File(".wav", v => AudioDetectionSoundDirectory = v);
+        public ICommand ResetBasicSettingsCommand => new DelegateCommand(o => Reset());
+        public ICommand ResetFileSettingsCommand => new DelegateCommand(o => Reset());
+        public ICommand ResetAlarmSettingsCommand => new DelegateCommand(o => Reset());
+        public ICommand ResetEmailSettingsCommand => new DelegateCommand(o => Reset());
+        public ICommand ResetLPRSettingsCommand => new DelegateCommand(o => Reset());
+        public ICommand SaveBasicSettingsCommand => new DelegateCommand(o => { if (Save()) _viewManager.SetStartWithWindows(StartWithWindows); });
+        public ICommand SaveFileSettingsCommand => new DelegateCommand(o => { if (Save()) FoldersChanged?.Invoke(this, EventArgs.Empty); });
+        public ICommand SaveAlarmSettingsCommand => new DelegateCommand(o => Save());
+        public ICommand SaveEmailSettingsCommand => new DelegateCommand(o => Save());
+        public ICommand SaveIVSSettingsCommand => new DelegateCommand(o => Save());
+        public ICommand TestEmailCommand => new DelegateCommand(async o => await TestEmail());
+        public ICommand LicensePlateFeaturesCommand => new DelegateCommand(o => _viewManager.ShowLicensePlateFeaturesModal());
+        public ICommand LPRChannelSyncCommand => new DelegateCommand(o => { if (CanStartLPRSync) _backgroundEventManager.StartSyncLPREvents(); });
+        public ICommand CopyInfoToClipboardCommand => new DelegateCommand(o => System.Windows.Clipboard.SetText(string.Join(Environment.NewLine, SystemInfo, CPUInfo, GPUInfo, LocalDrivesInfo, SoftwareInfo, AudioInfo, NetworkInfo)));
+        public ICommand CopyInstallationIdToClipboard => new DelegateCommand(o => System.Windows.Clipboard.SetText(Install_Id));
+        public ICommand PlaySoundCommand => new DelegateCommand(o => { if (o is string file && System.IO.File.Exists(file)) new System.Media.SoundPlayer(file).Play(); });
+        public ICommand CheckSoftwareUpdateCommand => new DelegateCommand(async o => await _viewManager.CheckSoftwareUpdate(true, true));
+        public ICommand CloudLoginCommand => new DelegateCommand(async o => await CloudLogin());
+        public ICommand CloudLogoutCommand => new DelegateCommand(async o => { IsValidCloud = false; PasswordCloud = null; await _settingsService.RememberCloudLogin(null, null); });
+        public ICommand UniqueAccountLoginCommand => new DelegateCommand(async o => { await _viewManager.ShowLoginUniqueAccountIntegration(); RefreshUniqueAccount(); });
+        public ICommand OpenCallazoPortalCommand => new DelegateCommand(o => _viewManager.OpenLink(ConfigurationSettings("PortalUrl")));
+        public ICommand ModifyCloudCommand => new DelegateCommand(o => _viewManager.ShowModifyPasswordModal());
+        public ICommand RecoverCloudCommand => new DelegateCommand(o => _viewManager.ShowRecoverPasswordModal());
+        public ICommand GetInformations => new DelegateCommand(o => ReadInformations());
+        #endregion
+
+        private ICommand Folder(Action<string> set) => new DelegateCommand(o =>
+        {
+            var folder = _viewManager.ShowOpenFolderDialog();
+            if (!string.IsNullOrEmpty(folder))
+                set(folder);
+        });
+
+        private ICommand File(string extension, Action<string> set) => new DelegateCommand(o =>
+        {
+            var file = _viewManager.ShowOpenFileDialog(extension, extension);
+            if (!string.IsNullOrEmpty(file))
+                set(file);
+        });
+
+        private static string ConfigurationSettings(string key) => System.Configuration.ConfigurationManager.AppSettings[key];
+
+        /// <summary>
+        /// The invalid fields, as message keys: a folder that does not exist, a port out of range,
+        /// a recording time past its limit.
+        /// </summary>
+        public List<string> Validate()
+        {
+            var errors = new List<string>();
+            var folders = new[] { PhotoDirectory, RecordingDirectory, MaskingsDirectory, MotionDetectionDirectory, VideoLossDirectory, FullDiskDirectory, DiskErrorDirectory, DeviceOfflineDirectory, ExternalDirectory };
+            if (folders.Any(f => !string.IsNullOrEmpty(f) && !Directory.Exists(f)))
+                errors.Add("Settings_InvalidFolder");
+            if (SmtpPort < 1 || SmtpPort > IPEndPoint.MaxPort)
+                errors.Add("Settings_InvalidPort");
+            if (MaxEventRecordingTimeService < 0 || MaxEventRecordingTimeService > SystemSettings.MaxEventRecordingTimeLimit || PostEventRecordingTime < 0 || DeviceTimeOffline < 0)
+                errors.Add("Settings_InvalidTime");
+            return errors;
+        }
+
+        /// <summary>
+        /// Writes the settings when every field is valid; otherwise says which are not.
+        /// </summary>
+        public bool Save()
+        {
+            var errors = Validate();
+            if (errors.Count > 0)
+            {
+                _viewManager.ShowErrorModal("Validation", "ValidationErrorMsg", errors);
+                return false;
+            }
+            try
+            {
+                _dbContext.SaveChanges();
+            }
+            catch (Exception)
+            {
+                _viewManager.ShowErrorModal("ErrorTitle", "GeneralSettingsError");
+                return false;
+            }
+            _viewManager.ShowSuccessModal("Success", "Settings_Saved_Successfully");
+            return true;
+        }
+
+        public void Reset()
+        {
+            _settingsService.ReloadSystemSettings();
+            OnPropertyChanged(null);
+        }
+
+        public override void OnClosed()
+        {
+            Reset();
+            base.OnClosed();
+        }
+
+        private void AddDrive(string folder)
+        {
+            if (string.IsNullOrEmpty(folder))
+                return;
+            var drive = new LocalRecordingDrive(new DriveInfo(Path.GetPathRoot(folder))) { Path = folder };
+            if (_localRecordingService.CreateOrUpdate(drive))
+                Drives = new ObservableCollection<LocalRecordingDrive>(_localRecordingService.GetAllDbDrives());
+            else
+                _viewManager.ShowErrorModal("ErrorTitle", "Settings_Failed_To_Save_Locally");
+        }
+
+        private void RemoveDrive(LocalRecordingDrive drive)
+        {
+            if (drive == null)
+                return;
+            _viewManager.ShowConfirmationModal("MODAL_REMOVE_TITLE", "MODAL_SETTINGS_REMOVE_LABEL", confirmed =>
+            {
+                if (confirmed && _localRecordingService.DeleteDrive(drive.Id, false))
+                    Drives.Remove(drive);
+            });
+        }
+
+        private async Task TestEmail()
+        {
+            IsEmailTesting = true;
+            try
+            {
+                await _emailService.TestEmail(new EmailAction { EmailAddress = SmtpUser, Subject = "TEST_EMAIL", Message = "TEST_EMAIL" });
+                _viewManager.ShowSuccessModal("TEST_EMAIL", "TEST_EMAIL_SUCCESS");
+            }
+            catch (Exception)
+            {
+                _viewManager.ShowErrorModal("TEST_EMAIL", "TEST_EMAIL_FAIL");
+            }
+            finally
+            {
+                IsEmailTesting = false;
+            }
+        }
+
+        private async Task CloudLogin()
+        {
+            IsLoading = true;
+            try
+            {
+                IsValidCloud = await _cloudService.CheckUserPassword(UserNameCloud, PasswordCloud);
+                ErrorLogin = !IsValidCloud;
+                OnPropertyChanged(nameof(ErrorLogin));
+                if (IsValidCloud)
+                    await _settingsService.RememberCloudLogin(UserNameCloud, RememberPasswordCloud ? PasswordCloud : null);
+            }
+            finally
+            {
+                IsLoading = false;
+            }
+        }
+
+        private void RefreshUniqueAccount()
+        {
+            UniqueAccountLinked = _uniqueAccountService.GetUniqueAccountStatus() == UniqueAccountConnectionStatus.Linked;
+            NameUserUniqueAccount = UniqueAccountLinked ? _uniqueAccountService.AccountEmail() : null;
+            IsLabel = UniqueAccountLinked ? "Linked" : "NotLinked";
+            OnPropertyChanged(nameof(UniqueAccountLinked));
+            OnPropertyChanged(nameof(NameUserUniqueAccount));
+            OnPropertyChanged(nameof(IsLabel));
+        }
+
+        private void ExportAll()
+        {
+            var path = _viewManager.ShowSaveDialog("ValvoTec", ".zip", "ZIP");
+            if (string.IsNullOrEmpty(path))
+                return;
+            _viewManager.ShowTextfieldModal("ExportDialogBoxTitle", "Password", null, (ok, password) =>
+            {
+                if (!ok)
+                    return;
+                try
+                {
+                    _exportService.CreateBackupFile(password, path, true, true);
+                    _viewManager.ShowSuccessModal("ExportDialogBoxTitle", "ExportSucessful");
+                }
+                catch (Exception)
+                {
+                    _viewManager.ShowErrorModal("ExportDialogBoxTitle", "ExportError");
+                }
+            });
+        }
+
+        private void ImportAll()
+        {
+            var path = _viewManager.ShowOpenFileDialog(".zip", "ZIP");
+            if (string.IsNullOrEmpty(path))
+                return;
+            _viewManager.ShowTextfieldModal("ImportDevicesStatus", "Password", null, (ok, password) =>
+            {
+                if (!ok)
+                    return;
+                var results = _exportService.ImportBackupFile(password, path, true);
+                _viewManager.RestartApplication(true, results == null || !results.OperationResult);
+            });
+        }
+
+        private void ReadInformations()
+        {
+            SystemInfo = _systemInformation.GetOsVersion();
+            CPUInfo = Environment.ProcessorCount + " x " + (Environment.Is64BitOperatingSystem ? "64" : "32") + " bits";
+            LocalDrivesInfo = string.Join(Environment.NewLine, DriveInfo.GetDrives().Where(d => d.IsReady).Select(d => d.Name + " " + d.AvailableFreeSpace / (1 << 30) + "/" + d.TotalSize / (1 << 30) + " GB"));
+            SoftwareInfo = VersionUtils.Version;
+            NetworkInfo = string.Join(Environment.NewLine, Dns.GetHostAddresses(Dns.GetHostName()).Select(a => a.ToString()));
+            GPUInfo = AudioInfo = "";
+            OnPropertyChanged(null);
+        }
+    }
+}

@@ -212,7 +212,7 @@ namespace ValvoTec.Tests
         {
             var viewModel = new AlarmPeriodViewModel(_viewManager.Object);
             viewModel.Load();
-            var monday = viewModel.Days[(int)DayOfWeek.Monday];
+            var monday = viewModel.Days[(int)DayOfWeek.Monday].CustomDateTimes;
             for (int i = 0; i < 6; i++) monday[i * 4].IsAlarmPeriod = true;
             Assert.False(viewModel.UpdateDiaryControls(1, 20, 20));
             monday[30].IsAlarmPeriod = true;

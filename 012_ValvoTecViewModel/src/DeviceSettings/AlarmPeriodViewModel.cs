@@ -26,11 +26,23 @@ namespace ValvoTec.ViewModel.DeviceSettings
         }
 
         /// <summary>
+        /// One day's row of a diary control: its index (the control's Tag) and its cells.
+        /// </summary>
+        public class Day
+        {
+            public int Index { get; set; }
+            public DayOfWeek DayOfWeek => (DayOfWeek)Index;
+            public ObservableCollection<DiaryDateTime> CustomDateTimes { get; set; }
+        }
+
+        /// <summary>
         /// The cells of each day, Sunday first, as the view's diary controls show them.
         /// </summary>
-        public List<ObservableCollection<DiaryDateTime>> Days { get; } = Enumerable.Range(0, 7)
-            .Select(d => new ObservableCollection<DiaryDateTime>(Enumerable.Range(0, CellsPerDay).Select(i => new DiaryDateTime { DateTime = DateTime.MinValue.Add(TimeSpan.FromTicks(Cell.Ticks * i)) })))
-            .ToList();
+        public List<Day> Days { get; } = Enumerable.Range(0, 7).Select(d => new Day
+        {
+            Index = d,
+            CustomDateTimes = new ObservableCollection<DiaryDateTime>(Enumerable.Range(0, CellsPerDay).Select(i => new DiaryDateTime { DateTime = DateTime.MinValue.Add(TimeSpan.FromTicks(Cell.Ticks * i)) })),
+        }).ToList();
 
         /// <summary>
         /// The schedules the modal opens with, and, once saved, those it made.
@@ -55,7 +67,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
                 for (int i = 0; i < CellsPerDay; i++)
                 {
                     var start = TimeSpan.FromTicks(Cell.Ticks * i);
-                    Days[day][i].IsAlarmPeriod = _lastValid[day][i] = periods.Any(p => p.StartTime.TimeOfDay <= start && End(p) > start);
+                    Days[day].CustomDateTimes[i].IsAlarmPeriod = _lastValid[day][i] = periods.Any(p => p.StartTime.TimeOfDay <= start && End(p) > start);
                 }
             }
         }
@@ -70,7 +82,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
         /// </summary>
         public bool UpdateDiaryControls(int day, int initialPoint, int endPoint)
         {
-            var cells = Days[day];
+            var cells = Days[day].CustomDateTimes;
             if (CountPeriods(cells) > MaxPeriodsPerDay)
             {
                 for (int i = 0; i < CellsPerDay; i++) cells[i].IsAlarmPeriod = _lastValid[day][i];
@@ -86,7 +98,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
             for (int day = 0; day < 7; day++)
             {
                 var schedule = new Schedule { DayOfWeek = (DayOfWeek)day, TimePeriods = new List<TimePeriod>() };
-                var cells = Days[day];
+                var cells = Days[day].CustomDateTimes;
                 for (int i = 0; i < CellsPerDay; i++)
                 {
                     if (!cells[i].IsAlarmPeriod || (i > 0 && cells[i - 1].IsAlarmPeriod)) continue;

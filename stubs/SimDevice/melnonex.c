@@ -593,6 +593,50 @@ LLONG CLIENT_DownloadMediaFile(LLONG login, int type, void *info, const char *fi
 }
 BOOL CLIENT_StopDownloadMediaFile(LLONG h) { return stop_stream(h); }
 
+/* ---- firmware upgrade: the file sent is kept whole as the device's "Upgrade" config entry ---- */
+
+static long upgrade_id;
+static LLONG upgrade_login;
+static char upgrade_file[1024];
+
+LLONG CLIENT_StartUpgradeEx(LLONG l, int t, const char *f, void *cb, void *u)
+{
+    (void)t; (void)cb; (void)u;
+    if (!sim_valid(l)) return fail(NET_INVALID_HANDLE);
+    if (!f || strlen(f) >= sizeof upgrade_file) return fail(NET_ILLEGAL_PARAM);
+    long id = new_handle();
+    pthread_mutex_lock(&lock);
+    upgrade_id = id;
+    upgrade_login = l;
+    strcpy(upgrade_file, f);
+    pthread_mutex_unlock(&lock);
+    ok();
+    return id;
+}
+
+BOOL CLIENT_SendUpgrade(LLONG h)
+{
+    if (h == 0 || h != upgrade_id) return fail(NET_INVALID_HANDLE);
+    FILE *file = fopen(upgrade_file, "rb");
+    if (!file) return fail(NET_ILLEGAL_PARAM);
+    fseek(file, 0, SEEK_END);
+    long len = ftell(file);
+    fseek(file, 0, SEEK_SET);
+    unsigned char *data = malloc(len ? len : 1);
+    int read = (int)fread(data, 1, len, file) == len;
+    fclose(file);
+    int stored = read && sim_config_set(upgrade_login, "Upgrade", -1, data, (int)len);
+    free(data);
+    return stored ? ok() : fail(NET_RETURN_DATA_ERROR);
+}
+
+BOOL CLIENT_StopUpgrade(LLONG h)
+{
+    if (h == 0 || h != upgrade_id) return fail(NET_INVALID_HANDLE);
+    upgrade_id = 0;
+    return ok();
+}
+
 /* ---- functions the simulated device does not have ---- */
 
 #define UNSUPPORTED(name, params) BOOL name params { return fail(NET_UNSUPPORTED); }
@@ -608,9 +652,6 @@ UNSUPPORTED(CLIENT_FindFrameInfo, (LLONG l, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_FindNextFrameInfo, (LLONG h, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_FindFrameInfoClose, (LLONG h))
 UNSUPPORTED(CLIENT_CheckCloudUpgrader, (LLONG l, void *a, void *b, int w))
-UNSUPPORTED_HANDLE(CLIENT_StartUpgradeEx, (LLONG l, int t, const char *f, void *cb, void *u))
-UNSUPPORTED(CLIENT_SendUpgrade, (LLONG h))
-UNSUPPORTED(CLIENT_StopUpgrade, (LLONG h))
 UNSUPPORTED(CLIENT_OperateFaceRecognitionGroup, (LLONG l, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_FindGroupInfo, (LLONG l, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_StartFindFaceRecognition, (LLONG l, void *a, void *b, int w))

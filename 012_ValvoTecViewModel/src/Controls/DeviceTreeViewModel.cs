@@ -1,0 +1,331 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Input;
+using ValvoTec.Core;
+using ValvoTec.Core.Exceptions;
+using ValvoTec.Core.Service;
+using ValvoTec.Core.ViewModel.Visualization;
+using ValvoTec.Core.Wrappers;
+using ValvoTec.Model.Devices;
+using ValvoTec.ViewModel.Commands;
+
+namespace ValvoTec.ViewModel.Controls
+{
+    /// <summary>
+    /// The device tree: groups, their devices and the devices' channels (video channels, or alarm
+    /// channels when T is AlarmChannel), with check boxes, and the group and device menu commands.
+    /// </summary>
+    public class DeviceTreeViewModel<T> : ViewModelBase, IDeviceTreeViewModel<T>
+    {
+        private readonly IViewManager _viewManager;
+        private readonly IDeviceService _deviceService;
+        private readonly IDeviceGroupService _deviceGroupService;
+        private ObservableCollection<DeviceGroupWrapper> _deviceGroupList = new ObservableCollection<DeviceGroupWrapper>();
+        private DeviceGroup _selectedDeviceGroup;
+        private Device _selectedDevice;
+        private string _filter;
+
+        public event EventHandler ChannelSelectedChanged;
+
+        public DeviceTreeViewModel(IViewManager viewManager, IDeviceService deviceService, IDeviceGroupService deviceGroupService)
+        {
+            _viewManager = viewManager;
+            _deviceService = deviceService;
+            _deviceGroupService = deviceGroupService;
+            _deviceGroupService.DeviceGroupChanged += OnDeviceGroupChanged;
+        }
+
+        public ICameraDisplayParent DisplayParent { get; set; }
+        public ObservableCollection<DeviceGroupWrapper> DeviceGroupList { get => _deviceGroupList; set { _deviceGroupList = value; OnPropertyChanged(); } }
+        public DeviceGroup SelectedDeviceGroup { get => _selectedDeviceGroup; set { _selectedDeviceGroup = value; OnPropertyChanged(); } }
+        public List<T> SelectedChannels { get; set; } = new List<T>();
+        public List<T> UnselectedChannels { get; set; } = new List<T>();
+        public List<Device> SelectedDevices { get; set; } = new List<Device>();
+        public List<Device> UnselectedDevices { get; set; } = new List<Device>();
+        public bool HideChannels { get; set; }
+        public bool IsAlarmOut => typeof(T) == typeof(AlarmChannel);
+        public bool IsOfflineDisabled { get; set; }
+        public bool IsEmptyDevicesHidden { get; set; }
+        public bool CheckDefault { get; set; }
+
+        /// <summary>
+        /// The device the tree has selected (or drags); the one the move command moves.
+        /// </summary>
+        public Device SelectedDevice { get => _selectedDevice; set { _selectedDevice = value; OnPropertyChanged(); } }
+
+        public ICommand ContextMenuOpeningCommand => new DelegateCommand(o => Select(o));
+        public ICommand ConnectCommand => new DelegateCommand(async o => { foreach (var device in DevicesOf(o)) await _deviceService.ConnectDevice(device); });
+        public ICommand DisconnectCommand => new DelegateCommand(async o => { foreach (var device in DevicesOf(o)) await _deviceService.ManualDisconnectionAsync(device); });
+        public ICommand PlayDeviceCommand => new DelegateCommand(o => Play(o, _deviceService.NextStreamType()));
+        public ICommand MainStreamCommand => new DelegateCommand(o => Play(o, StreamType.Main));
+        public ICommand ExtraStreamCommand => new DelegateCommand(o => Play(o, StreamType.Sub));
+        public ICommand NewGroupCommand => new DelegateCommand(o => (_viewManager as INewGroupModalHost)?.ShowNewGroupModal(created => Reload()));
+        public ICommand ShowAlarmOutputCommand => new DelegateCommand(o => _viewManager.ShowAlarmOutputList(DevicesOf(o).FirstOrDefault()));
+        public ICommand DeleteCommand => new DelegateCommand(o => Delete(o));
+        public ICommand RenameCommand => new DelegateCommand(o => Rename(o));
+        public ICommand SearchCommand => new DelegateCommand(o => { _filter = o as string; Reload(); });
+        public ICommand MoveCommand => new DelegateCommand(o => Move(o as string));
+        public ICommand RenameChannelCommand => new DelegateCommand(o => RenameChannel(o));
+        public ICommand ConfigurationCommand => new DelegateCommand(o =>
+        {
+            var channel = (o as ChannelWrapper)?.Content as Channel ?? o as Channel;
+            var device = channel?.Device ?? DevicesOf(o).FirstOrDefault();
+            if (device != null)
+                _viewManager.AddDeviceSettingsTab(DisplayParent, device, channel);
+        });
+
+        /// <summary>
+        /// Builds the tree again from the stored groups and devices, keeping what was checked; with
+        /// a search text, only the devices and channels whose names have it (or all of a group
+        /// whose name has it).
+        /// </summary>
+        public void Reload()
+        {
+            var devices = _deviceService.GetAll() ?? new List<Device>();
+            var checkedDevices = new HashSet<long>(AllDevices().Where(w => w.IsChecked != false).Select(w => w.Content.Id));
+            var keepChecks = DeviceGroupList.Any();
+            var groups = new List<DeviceGroupWrapper>();
+            foreach (var group in _deviceGroupService.GetAll())
+            {
+                var groupMatches = Matches(group.Name);
+                var wrappers = devices.Where(d => d.DeviceGroup?.Id == group.Id).OrderBy(d => d.Name)
+                    .Select(d => new { Device = d, Channels = HideChannels ? new List<object>() : ChannelsOf(d).Where(c => groupMatches || Matches(d.Name) || Matches(NameOf(c))).ToList() })
+                    .Where(d => groupMatches || Matches(d.Device.Name) || d.Channels.Any())
+                    .Select(d => new DeviceWrapper(d.Device, ChannelWrapper.WrapList(d.Channels, IsAlarmOut), keepChecks ? checkedDevices.Contains(d.Device.Id) : CheckDefault, !IsOfflineDisabled || d.Device.IsOnline))
+                    .ToList();
+                if (IsEmptyDevicesHidden && !wrappers.Any() || !string.IsNullOrEmpty(_filter) && !groupMatches && !wrappers.Any())
+                    continue;
+                groups.Add(new DeviceGroupWrapper(group, wrappers, keepChecks ? (bool?)null : CheckDefault, true, true, _deviceService));
+            }
+            DeviceGroupList = new ObservableCollection<DeviceGroupWrapper>(groups);
+            foreach (var channel in AllChannels())
+                channel.PropertyChanged += OnChannelPropertyChanged;
+            UpdateSelection();
+        }
+
+        private bool Matches(string name) => string.IsNullOrWhiteSpace(_filter) || (name ?? "").IndexOf(_filter, StringComparison.OrdinalIgnoreCase) >= 0;
+
+        private static string NameOf(object channel) => (channel as Channel)?.Name ?? (channel as AlarmChannel)?.Name;
+
+        private List<object> ChannelsOf(Device device)
+        {
+            return (IsAlarmOut ? _deviceService.GetAlarmChannelById(device.Id)?.Cast<object>() : device.Channels?.OrderBy(c => c.Number).Cast<object>())?.ToList() ?? new List<object>();
+        }
+
+        private IEnumerable<DeviceWrapper> AllDevices() => DeviceGroupList.SelectMany(g => g.Devices);
+
+        private IEnumerable<ChannelWrapper> AllChannels() => AllDevices().SelectMany(d => d.Channels);
+
+        private void OnChannelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(ChannelWrapper.IsChecked))
+                UpdateSelection();
+        }
+
+        private void OnDeviceGroupChanged(object sender, EventArgs e)
+        {
+            _viewManager.Invoke(Reload);
+        }
+
+        /// <summary>
+        /// The selected and unselected lists follow the check boxes.
+        /// </summary>
+        private void UpdateSelection()
+        {
+            var channels = AllChannels().ToList();
+            SelectedChannels = channels.Where(c => c.IsChecked && c.IsEnabled).Select(c => c.Content).OfType<T>().ToList();
+            UnselectedChannels = channels.Where(c => !c.IsChecked || !c.IsEnabled).Select(c => c.Content).OfType<T>().ToList();
+            SelectedDevices = AllDevices().Where(d => d.IsChecked != false && d.IsEnabled).Select(d => d.Content).ToList();
+            UnselectedDevices = AllDevices().Where(d => d.IsChecked == false || !d.IsEnabled).Select(d => d.Content).ToList();
+            ChannelSelectedChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The enabled and checked channels of a device's channel rows (the tree's menu opens on
+        /// that device); they become the selected channels.
+        /// </summary>
+        public List<T> GetEnabledAndCheckedChannels(IEnumerable<ChannelWrapper> channels)
+        {
+            SelectedChannels = channels.Where(c => c.IsEnabled && c.IsChecked).Select(c => c.Content).OfType<T>().ToList();
+            ChannelSelectedChanged?.Invoke(this, EventArgs.Empty);
+            return SelectedChannels;
+        }
+
+        public void ChangeDisabledDevices(List<Device> devices)
+        {
+            foreach (var wrapper in AllDevices())
+                wrapper.IsEnabled = !devices.Any(d => d.Id == wrapper.Content.Id);
+            UpdateSelection();
+        }
+
+        public void ChangeDisabledChannels(List<T> channels)
+        {
+            foreach (var wrapper in AllChannels())
+                wrapper.IsEnabled = !channels.Any(c => SameChannel(c, wrapper.Content));
+            UpdateSelection();
+        }
+
+        public void ChangeHiddenChannels(List<T> channels)
+        {
+            foreach (var wrapper in AllChannels())
+                wrapper.IsVisible = !channels.Any(c => SameChannel(c, wrapper.Content));
+        }
+
+        public void SetChannelAsSelected(Device device, Channel channel)
+        {
+            foreach (var wrapper in AllDevices().Where(d => d.Content.Id == device.Id).SelectMany(d => d.Channels).Where(c => SameChannel(channel, c.Content)))
+                wrapper.IsChecked = true;
+            UpdateSelection();
+        }
+
+        public void SetChannelsAsUnchecked(List<Channel> channels)
+        {
+            foreach (var wrapper in AllChannels().Where(w => channels.Any(c => SameChannel(c, w.Content))))
+                wrapper.IsChecked = false;
+            UpdateSelection();
+        }
+
+        public void SetDevicesAsUnchecked(List<Device> devices)
+        {
+            foreach (var wrapper in AllDevices().Where(w => devices.Any(d => d.Id == w.Content.Id)))
+                wrapper.IsChecked = false;
+            UpdateSelection();
+        }
+
+        private static bool SameChannel(object a, object b)
+        {
+            return a is Channel c1 && b is Channel c2 ? c1.Id == c2.Id : a is AlarmChannel a1 && b is AlarmChannel a2 ? a1.Id == a2.Id : Equals(a, b);
+        }
+
+        /// <summary>
+        /// A menu's parameter is a row of the tree or what it holds.
+        /// </summary>
+        private List<Device> DevicesOf(object parameter)
+        {
+            switch (parameter)
+            {
+                case DeviceGroupWrapper group:
+                    return group.Devices.Select(d => d.Content).ToList();
+                case DeviceWrapper device:
+                    return new List<Device> { device.Content };
+                case Device device:
+                    return new List<Device> { device };
+                default:
+                    return SelectedDevice != null ? new List<Device> { SelectedDevice } : SelectedDevices;
+            }
+        }
+
+        private void Select(object parameter)
+        {
+            if (parameter is DeviceGroupWrapper group)
+                SelectedDeviceGroup = group.Content;
+            else if (DevicesOf(parameter).Count == 1)
+                SelectedDevice = DevicesOf(parameter)[0];
+        }
+
+        private void Play(object parameter, StreamType streamType)
+        {
+            if (DisplayParent == null)
+                return;
+            if (parameter is ChannelWrapper channel)
+                DisplayParent.ChangeChannel(channel, streamType);
+            else if (parameter is DeviceWrapper device)
+                DisplayParent.ChangeChannels(device, streamType);
+            else if (parameter is DeviceGroupWrapper group)
+                group.Devices.ToList().ForEach(d => DisplayParent.ChangeChannels(d, streamType));
+        }
+
+        /// <summary>
+        /// A group is deleted with its devices going to the default group; a device is deleted.
+        /// </summary>
+        private void Delete(object parameter)
+        {
+            var group = (parameter as DeviceGroupWrapper)?.Content ?? parameter as DeviceGroup;
+            var devices = group == null ? DevicesOf(parameter) : new List<Device>();
+            var names = group != null ? new List<string> { group.Name } : devices.Select(d => d.Name).ToList();
+            if (!names.Any())
+                return;
+            _viewManager.ShowConfirmationListMessageModal("MODAL_REMOVE_TITLE", "MODAL_SETTINGS_REMOVE_LABEL", names, confirmed =>
+            {
+                if (!confirmed)
+                    return;
+                if (group != null)
+                    _deviceGroupService.Delete(group.Id);
+                else
+                    _deviceService.Delete(devices.Select(d => d.Id).ToList());
+                Reload();
+            });
+        }
+
+        /// <summary>
+        /// The group's name was edited in the tree (or is the parameter with the selected group);
+        /// an empty or taken name is refused and the stored one comes back.
+        /// </summary>
+        private void Rename(object parameter)
+        {
+            var group = (parameter as DeviceGroupWrapper)?.Content ?? parameter as DeviceGroup ?? SelectedDeviceGroup;
+            if (group == null)
+                return;
+            if (parameter is string newName)
+                group.Name = newName;
+            try
+            {
+                if (string.IsNullOrWhiteSpace(group.Name))
+                    throw new ValidationException("EmptyName", null);
+                _deviceGroupService.CreateOrUpdate(group);
+            }
+            catch (ValidationException)
+            {
+                _viewManager.ShowWarningMessageModal("WARNING", "GroupNameInvalid");
+            }
+            Reload();
+        }
+
+        /// <summary>
+        /// Moves the selected device (or the checked ones) into the named group.
+        /// </summary>
+        private void Move(string groupName)
+        {
+            var group = _deviceGroupService.GetDeviceGroupByName(groupName);
+            if (group == null)
+                return;
+            foreach (var device in DevicesOf(null).Where(d => d.DeviceGroup?.Id != group.Id))
+            {
+                device.DeviceGroup = group;
+                _deviceService.CreateOrUpdate(device);
+            }
+            Reload();
+        }
+
+        /// <summary>
+        /// The channel's name was edited in the tree: the device takes it and it is stored; when the
+        /// device refuses, the stored name comes back.
+        /// </summary>
+        private void RenameChannel(object parameter)
+        {
+            var channel = (parameter as ChannelWrapper)?.Content as Channel ?? parameter as Channel;
+            if (channel == null || string.IsNullOrWhiteSpace(channel.Name))
+                return;
+            if (!_deviceService.SetupChannelName(channel, channel.Name))
+                _viewManager.ShowWarningMessageModal("WARNING", "Settings_Failed_To_Save_In_Device");
+            Reload();
+        }
+
+        public override void OnClosed()
+        {
+            _deviceGroupService.DeviceGroupChanged -= OnDeviceGroupChanged;
+            base.OnClosed();
+        }
+    }
+
+    /// <summary>
+    /// What shows the new-group modal (the view manager); IViewManager has no member for it.
+    /// </summary>
+    public interface INewGroupModalHost
+    {
+        void ShowNewGroupModal(Action<bool> onClosed);
+    }
+}

@@ -109,8 +109,7 @@ namespace ValvoTec.Tests
             _viewManager.Verify(v => v.CloseModal(modal, true, false));
             saved(modal.DevicesToConnect);
 
-            WaitUntil(() => tab.DeviceList.Any(i => i.Content.Name == name && i.Content.IsOnline));
-            Assert.Equal(4, _devices.GetAll().Single(d => d.Name == name).Channels.Count);
+            WaitUntil(() => !tab.IsLoading && tab.DeviceList.Any(i => i.Content.Name == name && i.Content.IsOnline && i.Content.Channels.Count == 4));
             Assert.True(tab.OnlineDeviceCounter >= 1);
             _devices.DisconnectDevice(modal.DevicesToConnect[0]);
         }

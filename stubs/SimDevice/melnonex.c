@@ -593,6 +593,48 @@ LLONG CLIENT_DownloadMediaFile(LLONG login, int type, void *info, const char *fi
 }
 BOOL CLIENT_StopDownloadMediaFile(LLONG h) { return stop_stream(h); }
 
+/* ---- face library ---- */
+
+typedef struct {
+    unsigned int dwSize;
+    char szGroupId[128], szGroupName[128], szGroupRemarks[128];
+    int nGroupSize;
+    unsigned int nFeatureState[4];
+    int nRetChnCount;
+    int nChannel[1024], nSimilarity[1024];
+    int emFaceDBType;
+} NET_FACERECONGNITION_GROUP_INFO;
+typedef struct { unsigned int dwSize; char szGroupId[128]; } NET_IN_FIND_GROUP_INFO;
+typedef struct { unsigned int dwSize; int nMaxGroupNum; NET_FACERECONGNITION_GROUP_INFO *pGroupInfos; int nRetGroupNum; } NET_OUT_FIND_GROUP_INFO;
+
+/* The device's face groups come from SIMDEVICE_FACE_GROUPS, "name:size" pairs split by commas
+   (default "Funcionarios:3,Visitantes:1"); group n (from 1) has the id "n". */
+BOOL CLIENT_FindGroupInfo(LLONG login, NET_IN_FIND_GROUP_INFO *in, NET_OUT_FIND_GROUP_INFO *out, int wait)
+{
+    (void)wait;
+    if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
+    if (!in || !out || !out->pGroupInfos) return fail(NET_ILLEGAL_PARAM);
+    const char *env = getenv("SIMDEVICE_FACE_GROUPS");
+    char list[1024];
+    snprintf(list, sizeof list, "%s", env ? env : "Funcionarios:3,Visitantes:1");
+    out->nRetGroupNum = 0;
+    int id = 0;
+    for (char *save = NULL, *item = strtok_r(list, ",", &save); item && out->nRetGroupNum < out->nMaxGroupNum; item = strtok_r(NULL, ",", &save)) {
+        char groupId[16];
+        snprintf(groupId, sizeof groupId, "%d", ++id);
+        if (in->szGroupId[0] && strcmp(in->szGroupId, groupId) != 0) continue;
+        NET_FACERECONGNITION_GROUP_INFO *g = &out->pGroupInfos[out->nRetGroupNum++];
+        memset(g, 0, sizeof *g);
+        g->dwSize = sizeof *g;
+        char *size = strchr(item, ':');
+        if (size) *size++ = 0;
+        snprintf(g->szGroupId, sizeof g->szGroupId, "%s", groupId);
+        snprintf(g->szGroupName, sizeof g->szGroupName, "%s", item);
+        g->nGroupSize = size ? atoi(size) : 0;
+    }
+    return ok();
+}
+
 /* ---- functions the simulated device does not have ---- */
 
 #define UNSUPPORTED(name, params) BOOL name params { return fail(NET_UNSUPPORTED); }
@@ -612,7 +654,6 @@ UNSUPPORTED_HANDLE(CLIENT_StartUpgradeEx, (LLONG l, int t, const char *f, void *
 UNSUPPORTED(CLIENT_SendUpgrade, (LLONG h))
 UNSUPPORTED(CLIENT_StopUpgrade, (LLONG h))
 UNSUPPORTED(CLIENT_OperateFaceRecognitionGroup, (LLONG l, void *a, void *b, int w))
-UNSUPPORTED(CLIENT_FindGroupInfo, (LLONG l, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_StartFindFaceRecognition, (LLONG l, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_StopFindFaceInfo, (LLONG l))
 UNSUPPORTED_HANDLE(CLIENT_AttachFaceFindState, (LLONG l, void *a, void *b, int w))

@@ -669,8 +669,8 @@ namespace NetSDKCS
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 128)]
         public string szGroupRemarks;
         public int nGroupSize;
-        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)]
-        public int[] nFeatureState;
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
+        public uint[] nFeatureState;
         public int nRetChnCount;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1024)]
         public int[] nChannel;

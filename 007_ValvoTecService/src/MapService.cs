@@ -1,0 +1,136 @@
+using NLog;
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.IO;
+using System.Linq;
+using ValvoTec.Core.Enums;
+using ValvoTec.Core.Events;
+using ValvoTec.Core.Service;
+using ValvoTec.Model;
+using ValvoTec.Model.Devices;
+using ValvoTec.Persistence;
+
+namespace ValvoTec.Service
+{
+    /// <summary>
+    /// Maps (an image with channels placed on it, and areas: maps inside a map) in the database.
+    /// </summary>
+    public class MapService : IMapService
+    {
+        private static Logger _logger = LogManager.GetCurrentClassLogger();
+        private static readonly string[] ImageExtensions = { ".jpg", ".jpeg", ".png", ".bmp", ".gif" };
+        private readonly DatabaseContext _context;
+
+        public event EventHandler<MapChangedEventArgs> MapChanged;
+
+        public MapService(DatabaseContext context)
+        {
+            _context = context;
+        }
+
+        public void CreateOrUpdate(Map map)
+        {
+            var operation = map.Id == 0 ? DataOperationType.Create : DataOperationType.Update;
+            if (Save(() =>
+            {
+                map.ParentMap = _context.Tracked(map.ParentMap);
+                _context.AddOrAttach(map);
+            }))
+                MapChanged?.Invoke(this, new MapChangedEventArgs(map, operation));
+        }
+
+        public List<Map> GetAll()
+        {
+            lock (_context.DbLock)
+            {
+                return _context.Map.AsNoTracking().Include(m => m.MapChannels.Select(c => c.Channel.Device)).Include(m => m.Areas).ToList();
+            }
+        }
+
+        public bool IsChannelMapped(Channel channel)
+        {
+            return GetMapChannel(channel) != null;
+        }
+
+        /// <summary>
+        /// The map goes with its channels and its areas.
+        /// </summary>
+        public void Delete(Map map)
+        {
+            if (Save(() => Remove(_context.Map.Include(m => m.Areas).FirstOrDefault(m => m.Id == map.Id))))
+                MapChanged?.Invoke(this, new MapChangedEventArgs(map, DataOperationType.Delete));
+        }
+
+        public bool IsImageValid(string path)
+        {
+            return !string.IsNullOrWhiteSpace(path) && File.Exists(path) && ImageExtensions.Contains(Path.GetExtension(path).ToLowerInvariant()) && new FileInfo(path).Length > 0;
+        }
+
+        public void CreateOrUpdateMapChannel(MapChannel mapChannel)
+        {
+            Save(() =>
+            {
+                mapChannel.MapId = mapChannel.Map?.Id ?? mapChannel.MapId;
+                mapChannel.ChannelId = mapChannel.Channel?.Id ?? mapChannel.ChannelId;
+                mapChannel.Map = null;
+                mapChannel.Channel = null;
+                _context.AddOrAttach(mapChannel);
+            });
+        }
+
+        public void DeleteMapChannel(MapChannel mapChannel)
+        {
+            Save(() =>
+            {
+                var stored = _context.MapChannel.Find(mapChannel.Id);
+                if (stored != null)
+                    _context.MapChannel.Remove(stored);
+            });
+        }
+
+        public MapChannel GetMapChannel(Channel channel)
+        {
+            lock (_context.DbLock)
+            {
+                return _context.MapChannel.AsNoTracking().Include(c => c.Map).FirstOrDefault(c => c.ChannelId == channel.Id);
+            }
+        }
+
+        public MapChannel GetMapChannel(Map map, Channel channel)
+        {
+            lock (_context.DbLock)
+            {
+                return _context.MapChannel.AsNoTracking().FirstOrDefault(c => c.MapId == map.Id && c.ChannelId == channel.Id);
+            }
+        }
+
+        private void Remove(Map map)
+        {
+            if (map == null)
+                return;
+            foreach (var area in _context.Map.Include(m => m.Areas).Where(m => m.ParentMapId == map.Id).ToList())
+                Remove(area);
+            _context.Map.Remove(map);
+        }
+
+        private bool Save(Action change)
+        {
+            lock (_context.DbLock)
+            {
+                try
+                {
+                    change();
+                    _context.SaveChanges();
+                    return true;
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error(ex, "Error saving map data");
+                    _context.RejectChanges();
+                    return false;
+                }
+            }
+        }
+    }
+}

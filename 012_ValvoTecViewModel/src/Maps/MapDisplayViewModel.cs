@@ -1,0 +1,203 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+using ValvoTec.Core;
+using ValvoTec.Core.Service;
+using ValvoTec.Core.ViewModel;
+using ValvoTec.Core.ViewModel.Visualization;
+using ValvoTec.Core.Wrappers;
+using ValvoTec.Model;
+using ValvoTec.Model.Devices;
+using ValvoTec.ViewModel.Commands;
+
+namespace ValvoTec.ViewModel.Maps
+{
+    /// <summary>
+    /// A map in its tab: its channels and areas where they were placed. In edit mode the channels
+    /// chosen in the tree are placed at the point last clicked, and moved items are saved.
+    /// </summary>
+    public class MapDisplayViewModel : TabViewModel, IMapDisplayViewModel
+    {
+        private readonly IMapService _mapService;
+        private Map _map;
+        private ObservableCollection<CheckItem<MapChannel>> _mapChannels = new ObservableCollection<CheckItem<MapChannel>>();
+        private ObservableCollection<CheckItem<Map>> _areas = new ObservableCollection<CheckItem<Map>>();
+        private bool _isViewChecked = true;
+        private Point _point;
+
+        public MapDisplayViewModel(IViewManager viewManager, IMapService mapService, IDeviceTreeViewModel<Channel> deviceTreeViewModel) : base(viewManager)
+        {
+            _mapService = mapService;
+            DeviceTreeViewModel = deviceTreeViewModel;
+        }
+
+        public Map Map
+        {
+            get => _map;
+            set { _map = value; OnPropertyChanged(); Reload(); }
+        }
+
+        public ObservableCollection<CheckItem<MapChannel>> MapChannels
+        {
+            get => _mapChannels;
+            set { _mapChannels = value; OnPropertyChanged(); }
+        }
+
+        public ObservableCollection<CheckItem<Map>> Areas
+        {
+            get => _areas;
+            set { _areas = value; OnPropertyChanged(); }
+        }
+
+        /// <summary>
+        /// True in view mode, false in edit mode.
+        /// </summary>
+        public bool IsViewChecked
+        {
+            get => _isViewChecked;
+            set { _isViewChecked = value; OnPropertyChanged(); }
+        }
+
+        public IDeviceTreeViewModel<Channel> DeviceTreeViewModel { get; }
+
+        public Point Point
+        {
+            get => _point;
+            set { _point = value; OnPropertyChanged(); }
+        }
+
+        public ICommand DeleteSelectedCommand => new DelegateCommand(o =>
+        {
+            foreach (var item in MapChannels.Where(c => c.IsChecked).ToList())
+                DeleteChannel(item);
+            foreach (var item in Areas.Where(a => a.IsChecked).ToList())
+                DeleteArea(item);
+        });
+
+        public ICommand AddDeviceCommand => new DelegateCommand(o => AddChannels(o is Channel channel ? new List<Channel> { channel } : DeviceTreeViewModel?.SelectedChannels));
+
+        public ICommand DeleteDeviceCommand => new DelegateCommand(o =>
+        {
+            if (o is CheckItem<MapChannel> item)
+                DeleteChannel(item);
+        });
+
+        public ICommand ShowCameraCommand => new DelegateCommand(o =>
+        {
+            var channel = (o as CheckItem<MapChannel>)?.Content.Channel ?? MapChannels.FirstOrDefault(c => c.IsChecked)?.Content.Channel;
+            if (channel != null)
+                _viewManager.ShowChannelModal(channel);
+        });
+
+        public ICommand EditMapCommand => new DelegateCommand(o => _viewManager.ShowNewMapModal(Map, saved => { if (saved) Reload(); }));
+
+        public ICommand DeleteMapCommand => new DelegateCommand(o => _viewManager.ShowConfirmationModal("Warning", "DeleteMapConfirmation", confirmed =>
+        {
+            if (!confirmed)
+                return;
+            _mapService.Delete(Map);
+            _viewManager.CloseTab(this);
+        }));
+
+        public ICommand AddAreaCommand => new DelegateCommand(o =>
+            _viewManager.ShowNewMapModal(new Map { ParentMapId = Map.Id, PositionX = Point.X, PositionY = Point.Y }, saved => { if (saved) Reload(); }));
+
+        public ICommand EditAreaCommand => new DelegateCommand(o =>
+        {
+            if (o is CheckItem<Map> area)
+                _viewManager.ShowNewMapModal(area.Content, saved => { if (saved) Reload(); });
+        });
+
+        public ICommand DeleteAreaCommand => new DelegateCommand(o =>
+        {
+            if (o is CheckItem<Map> area)
+                DeleteArea(area);
+        });
+
+        public ICommand GoBackCommand => new DelegateCommand(o =>
+        {
+            if (Map?.ParentMapId != null)
+                Map = _mapService.GetAll().FirstOrDefault(m => m.Id == Map.ParentMapId) ?? Map;
+        });
+
+        public ICommand OpenAreaCommand => new DelegateCommand(o =>
+        {
+            if (o is CheckItem<Map> area)
+                Map = area.Content;
+        });
+
+        public ICommand ClearSelectionCommand => new DelegateCommand(o =>
+        {
+            foreach (var item in MapChannels)
+                item.IsChecked = false;
+            foreach (var item in Areas)
+                item.IsChecked = false;
+        });
+
+        /// <summary>
+        /// Keeps where the channels and areas are now (after being dragged).
+        /// </summary>
+        public ICommand SaveMapChannelCommand => new DelegateCommand(o =>
+        {
+            foreach (var item in MapChannels)
+                _mapService.CreateOrUpdateMapChannel(new MapChannel(item.Content) { Id = item.Content.Id, MapId = Map.Id, ChannelId = item.Content.ChannelId });
+            foreach (var area in Areas)
+                _mapService.CreateOrUpdate(area.Content);
+        });
+
+        public ICommand UpdatePointCommand => new DelegateCommand(o =>
+        {
+            if (o is Point point)
+                Point = point;
+        });
+
+        public ICommand SelectMapChannelCommand => new DelegateCommand(o =>
+        {
+            if (o is CheckItem<MapChannel> item)
+                item.IsChecked = !item.IsChecked;
+        });
+
+        public ICommand SelectAreaCommand => new DelegateCommand(o =>
+        {
+            if (o is CheckItem<Map> item)
+                item.IsChecked = !item.IsChecked;
+        });
+
+        /// <summary>
+        /// A channel already on the map stays where it is.
+        /// </summary>
+        private void AddChannels(List<Channel> channels)
+        {
+            if (Map == null || channels == null)
+                return;
+            foreach (var channel in channels.Where(c => MapChannels.All(m => m.Content.ChannelId != c.Id)))
+            {
+                var mapChannel = new MapChannel { MapId = Map.Id, ChannelId = channel.Id, PositionX = Point.X, PositionY = Point.Y };
+                _mapService.CreateOrUpdateMapChannel(mapChannel);
+                mapChannel.Channel = channel;
+                MapChannels.Add(new CheckItem<MapChannel>(mapChannel));
+            }
+        }
+
+        private void DeleteChannel(CheckItem<MapChannel> item)
+        {
+            _mapService.DeleteMapChannel(item.Content);
+            MapChannels.Remove(item);
+        }
+
+        private void DeleteArea(CheckItem<Map> item)
+        {
+            _mapService.Delete(item.Content);
+            Areas.Remove(item);
+        }
+
+        private void Reload()
+        {
+            var stored = Map == null ? null : _mapService.GetAll().FirstOrDefault(m => m.Id == Map.Id);
+            MapChannels = new ObservableCollection<CheckItem<MapChannel>>((stored?.MapChannels ?? new List<MapChannel>()).Select(c => new CheckItem<MapChannel>(c)));
+            Areas = new ObservableCollection<CheckItem<Map>>((stored?.Areas ?? new List<Map>()).Select(a => new CheckItem<Map>(a)));
+        }
+    }
+}

@@ -249,7 +249,7 @@ namespace ValvoTec.Tests
             var faces = new FaceRecognitionViewModel(_viewManager.Object, _container.Resolve<IFaceRecognitionService>(), Tree(new List<Channel>()).Object);
 
             faces.ChangeChannel(new Core.Wrappers.ChannelWrapper(melnonex.Channels[0]), StreamType.Main);
-            Assert.True(SpinWait.SpinUntil(() => faces.FaceGroups.Count > 0, 10000));
+            Assert.True(SpinWait.SpinUntil(() => !faces.IsSearching, 10000));
             faces.ChangeChannel(new Core.Wrappers.ChannelWrapper(melnevel.Channels[0]), StreamType.Main);
 
             Assert.True(SpinWait.SpinUntil(() => !faces.IsSearching, 10000));

@@ -74,7 +74,6 @@ namespace ValvoTec.ViewModel.FaceRecognition
             }
             search.ContinueWith(t => _viewManager.Invoke(() =>
             {
-                IsSearching = false;
                 var error = t.Exception?.GetBaseException();
                 if (error is NotSupportedException)
                     _viewManager.ShowErrorModal("Error", "FaceRecognitionNotSupported");
@@ -82,6 +81,7 @@ namespace ValvoTec.ViewModel.FaceRecognition
                     _viewManager.ShowErrorModal("Error", "FaceRecognitionSearchError");
                 else
                     FaceGroups = new ObservableCollection<FaceRecognitionGroupInfo>(t.Result);
+                IsSearching = false;
             }));
         }
     }

@@ -30,27 +30,21 @@ namespace ValvoTec.Tests
 
         private static string Unique(string name) => name + Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        private static UserGroup NewGroup(string name)
+        private static UserGroup NewGroup(string name, int administrator = 0)
         {
-            new UserGroupService(TestDatabase.NewContext()).CreateOrUpdate(new UserGroup { Name = name });
+            new UserGroupService(TestDatabase.NewContext()).CreateOrUpdate(new UserGroup { Name = name, Administrator = administrator });
             return new UserGroupService(TestDatabase.NewContext()).GetUserGroupByName(name);
         }
 
         private static void NewUser(string name, UserGroup group) =>
             new UserService(TestDatabase.NewContext()).CreateOrUpdate(new User { UserName = name, Password = "1", UserGroup = group });
 
-        private static User Admin()
-        {
-            var users = new UserService(TestDatabase.NewContext());
-            if (users.GetUserByUsername("admin") == null)
-                users.AddUserAdmin("first");
-            return users.GetUserByUsername("admin");
-        }
-
         private AccountViewModel Account()
         {
             LogManager.Configuration = LogManager.Configuration ?? new LoggingConfiguration();
-            UserState.LoggedUser = Admin();
+            var signedIn = Unique("signed");
+            NewUser(signedIn, NewGroup(Unique("staff")));
+            UserState.LoggedUser = new UserService(TestDatabase.NewContext()).GetUserByUsername(signedIn);
             return new AccountViewModel(_viewManager.Object, new UserService(TestDatabase.NewContext()), new UserGroupService(TestDatabase.NewContext()));
         }
 
@@ -88,16 +82,20 @@ namespace ValvoTec.Tests
         {
             var group = NewGroup(Unique("busy"));
             NewUser(Unique("eva"), group);
+            var admins = NewGroup(Unique("admins"), 1);
+            var admin = Unique("chefe");
+            NewUser(admin, admins);
             var account = Account();
 
-            account.DeleteSingleUserCommand.Execute(account.UserList.First(u => u.Content.UserName == "admin"));
-            account.DeleteSingleUserGroupCommand.Execute(account.UserGroupList.First(g => !g.Content.IsNotAdmin));
+            account.DeleteSingleUserCommand.Execute(account.UserList.First(u => u.Content.UserName == admin));
+            account.DeleteSingleUserGroupCommand.Execute(account.UserGroupList.First(g => g.Content.Name == admins.Name));
             account.DeleteSingleUserGroupCommand.Execute(account.UserGroupList.First(g => g.Content.Name == group.Name));
 
             _viewManager.Verify(v => v.ShowWarningMessageModal(Resource.ErrorDeletedUsersTitle, Resource.AdminUsersCannotBeDeleted, null, false, null, null, "ConfirmButton", true));
             _viewManager.Verify(v => v.ShowWarningMessageModal(Resource.DeleteUserGroupsItem, Resource.AdminUserGroupsCannotBeDeleted, null, false, null, null, "ConfirmButton", true));
             _viewManager.Verify(v => v.ShowWarningMessageModal(Resource.DeleteUserGroupsItem, Resource.UnDeletedUsersWarning, null, false, null, null, "ConfirmButton", true));
-            Assert.NotNull(new UserService(TestDatabase.NewContext()).GetUserByUsername("admin"));
+            Assert.NotNull(new UserService(TestDatabase.NewContext()).GetUserByUsername(admin));
+            Assert.NotNull(new UserGroupService(TestDatabase.NewContext()).GetUserGroupByName(admins.Name));
             Assert.NotNull(new UserGroupService(TestDatabase.NewContext()).GetUserGroupByName(group.Name));
         }
 
@@ -122,11 +120,21 @@ namespace ValvoTec.Tests
         public void UserDetail_SavesTheFirstAdministratorsPassword()
         {
             var detail = UserDetail(new User { UserGroup = NewGroup(Unique("any")) });
+            var first = detail.IsFirstUser();
+            var before = new UserService(TestDatabase.NewContext()).GetUserByUsername("admin")?.Password;
 
             detail.SavedUserPassword("pr1meira");
 
+            var users = new UserService(TestDatabase.NewContext());
+            var admin = users.GetUserByUsername("admin");
             Assert.False(detail.IsFirstUser());
-            Assert.Equal("pr1meira", new UserService(TestDatabase.NewContext()).GetUserByUsername("admin").Password);
+            Assert.Equal(("pr1meira", false), (admin.Password, admin.IsNotAdmin));
+            // the other tests of the database find the administrator as they left it
+            if (first)
+                users.Delete(admin.Id);
+            else
+                detail.SavedUserPassword(before);
+
         }
 
         [Fact]

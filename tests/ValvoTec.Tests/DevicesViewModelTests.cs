@@ -132,18 +132,20 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
-        public void EditingMultipleDevices_WritesTheLoginToEachDevice()
+        public void EditingMultipleDevices_SavesEachDevice_ATakenNameKeepsTheModalOpen()
         {
             var devices = new[] { Saved(NewName()), Saved(NewName()) }.ToList();
             var modal = Resolve<EditingMultipleDevicesModalViewModel>();
             modal.DevicesChecked = devices;
-            modal.UserName = "operator";
-            modal.Port = 37778;
+            devices.ForEach(d => { d.UserName = "operator"; d.Port = 37778; });
 
             modal.SaveCommand.Execute(null);
 
             Assert.All(devices, d => Assert.Equal(("operator", 37778), (_devices.GetById(d.Id).UserName, _devices.GetById(d.Id).Port)));
             _viewManager.Verify(v => v.CloseModal(modal, true, false));
+            devices[1].Name = devices[0].Name;
+            modal.SaveCommand.Execute(null);
+            _viewManager.Verify(v => v.CloseModal(modal, true, false), Times.Once());
         }
 
         [Fact]

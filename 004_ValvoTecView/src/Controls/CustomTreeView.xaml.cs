@@ -8,6 +8,7 @@ using System.Windows.Media;
 using NLog;
 using ValvoTec.Core.Wrappers;
 using ValvoTec.Model.Devices;
+using ValvoTec.ViewModel.Controls;
 
 
 namespace ValvoTec.View.Controls

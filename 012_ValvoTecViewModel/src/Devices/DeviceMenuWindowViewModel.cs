@@ -164,12 +164,12 @@ namespace ValvoTec.ViewModel.Devices
         });
 
         /// <summary>
-        /// Selects the connection the device uses: MainIP, Domain, AlternativeIP or Cloud.
+        /// Selects the connection the device uses: IP, Domain, AlternativeIP or Cloud.
         /// </summary>
         public ICommand SetConnectionFieldCommand => new DelegateCommand(o =>
         {
             var connection = o as string;
-            IsMainIPEnabled = connection == "MainIP";
+            IsMainIPEnabled = connection == "IP";
             IsDomainEnabled = connection == "Domain";
             IsAlternativeIPEnabled = connection == "AlternativeIP";
             IsCallazoCloudEnabled = connection == "Cloud";

@@ -28,6 +28,17 @@ namespace ValvoTec.Model.Devices
 
         LeftCircleWithTwoSecondaries = 10,
 
-        MainwithThreeSecondaries = 11
+        MainwithThreeSecondaries = 11,
+
+        // The camera display's menu names these views too.
+        FisheyeSingleView = 12,
+        FisheyeDualView = 13,
+        FisheyeQuadView = 14,
+        FisheyeSingleViewCorridor = 15,
+        FisheyePanoramicWall = 16,
+        FisheyeQuadViewPanoramic = 17,
+        MixedWall = 18,
+        FisheyeDualView180 = 19,
+        FisheyeQuadView180 = 20
     }
 }

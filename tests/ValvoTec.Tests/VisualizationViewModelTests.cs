@@ -16,6 +16,7 @@ using ValvoTec.MelnonexSDK;
 using ValvoTec.Model;
 using ValvoTec.Model.Devices;
 using ValvoTec.Model.Layouts;
+using ValvoTec.Model.Permissions;
 using ValvoTec.P2PSDK;
 using ValvoTec.Persistence;
 using ValvoTec.Service;
@@ -51,12 +52,9 @@ namespace ValvoTec.Tests
         {
             Assert.NotNull(TestDatabase.Directory);
             PresentationFrameworkShim.Install();
-            // The client runs with a user logged in; the photos carry the user's name.
-            NLog.LogManager.Configuration = NLog.LogManager.Configuration ?? new NLog.Config.LoggingConfiguration();
-            UserState.LoggedUser = new User { UserName = "admin" };
             _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<DispatcherPriority>())).Callback<Action, DispatcherPriority>((action, priority) => action());
             var builder = new ContainerBuilder();
-            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency();
+            builder.Register(c => TestDatabase.NewContext()).AsSelf().InstancePerDependency();
             builder.RegisterType<MelnevelAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnevel).SingleInstance();
             builder.RegisterType<MelnevelMessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnevel).SingleInstance();
             builder.RegisterType<VVEyeAdapter>().As<IP2PSDK>().SingleInstance();
@@ -151,8 +149,13 @@ namespace ValvoTec.Tests
             Eventually(() => Streaming(display));
             Photo shown = null;
             _viewManager.Setup(v => v.ShowPhotoModal(It.IsAny<Photo>(), It.IsAny<bool>())).Callback<Photo, bool>((photo, details) => shown = photo);
+            // The client runs with a user logged in, whose name the photos carry.
+            NLog.LogManager.Configuration = NLog.LogManager.Configuration ?? new NLog.Config.LoggingConfiguration();
+            var loggedUser = UserState.LoggedUser;
+            UserState.LoggedUser = new User { UserName = "admin", SystemPermissions = (SystemPermission)(-1) };
 
             display.ScreenshotCommand.Execute(null);
+            UserState.LoggedUser = loggedUser;
 
             Assert.True(File.Exists(shown.ImageSrc));
             Assert.NotNull(_devices.GetPhotoByName(shown.Name));

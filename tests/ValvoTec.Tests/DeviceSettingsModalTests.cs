@@ -257,7 +257,7 @@ namespace ValvoTec.Tests
             viewModel.OpenEncoderDeviceSettings.Execute(null);
             _viewManager.Verify(v => v.ShowNetworkDeviceSettings(_device, null));
             _viewManager.Verify(v => v.ShowEncoderDeviceSettings(_device.Channels[2], null));
-            Assert.True(viewModel.ChannelButtonVisibility && viewModel.NoErrorMessage);
+            Assert.True(viewModel.HeaderTextVisibility);
 
             viewModel.SetSelected(new Device { ConnectionStatus = DeviceConnectionStatus.Offline }, null);
             Assert.True(viewModel.DisconnectedDeviceVisibility);

@@ -1,4 +1,5 @@
 using System;
+using ValvoTec.ViewModel.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

@@ -1,0 +1,15 @@
+using ValvoTec.View.Styles;
+
+namespace ValvoTec.View.DeviceSettings
+{
+    /// <summary>
+    ///  (004 had no view: the plainest one).
+    /// </summary>
+    public partial class DiskModalView : BaseWindow
+    {
+        public DiskModalView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -96,7 +96,7 @@ namespace ValvoTec.ViewModel.Devices
         public ICommand ManualConnectionCommand => new DelegateCommand(async o => await Connect(new List<Device> { DeviceOf(o) }));
         public ICommand ManualDisconnectionCommand => new DelegateCommand(async o => { await _deviceService.ManualDisconnectionAsync(DeviceOf(o)); _statuses.Remove(DeviceOf(o).Id); ReloadGrids(); });
         public ICommand ManualDisconnectionAllCommand => new DelegateCommand(async o => { await _deviceService.DisconnectAllDevices(); _statuses.Clear(); ReloadGrids(); });
-        public ICommand EditingMultipleDevicesCommand => new DelegateCommand(o => _viewManager.ShowEditingMultipleDevicesModalView(CheckedDevices));
+        public ICommand EditingMultipleDevicesCommand => new DelegateCommand(o => { _viewManager.ShowEditingMultipleDevicesModalView(CheckedDevices); ReloadGrids(); });
 
         private List<Device> CheckedDevices => DeviceList.Where(i => i.IsChecked).Select(i => i.Content).ToList();
 

@@ -18,6 +18,6 @@ namespace ValvoTec.ViewModel.ImportDevice
 
         protected override bool IsIsicImport => true;
 
-        public ICommand ImportCommand => new DelegateCommand(o => Import());
+        public ICommand Import => new DelegateCommand(o => base.Import());
     }
 }

@@ -47,6 +47,13 @@ namespace ValvoTec.Stubs.CloudServer
         public int MaxUploadListSize { get; set; } = 2;
 
         /// <summary>
+        /// The latest release of the client and of its survey, as the release server answers them
+        /// (v1/version/SW/&lt;product&gt;/&lt;environment&gt;/latest); none until set.
+        /// </summary>
+        public JObject LatestRelease { get; set; }
+        public JObject LatestSurvey { get; set; }
+
+        /// <summary>
         /// The account's devices, as the device API shows them.
         /// </summary>
         public List<JObject> Devices { get; } = new List<JObject>();
@@ -188,6 +195,11 @@ namespace ValvoTec.Stubs.CloudServer
             {
                 Reports.Add(new JObject { ["path"] = path, ["body"] = JObject.Parse(body) });
                 Write(response, 201, new JObject());
+            }
+            else if (segments.Length == 6 && path.StartsWith("v1/version/SW/") && segments[5] == "latest" && method == "GET")
+            {
+                var release = segments[3].EndsWith("-PESQUISA") ? LatestSurvey : LatestRelease;
+                Write(response, release == null ? 404 : 200, release ?? new JObject { ["error"] = "No release" });
             }
             else if (path == "report/received" && method == "GET")
             {

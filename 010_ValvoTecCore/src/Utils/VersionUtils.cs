@@ -267,11 +267,11 @@ namespace ValvoTec.Core.Utils
             RestRequest req;
             if (IsBeta)
             {
-                req = new RestRequest(VersionCheckBetaUrl, Method.GET);
+                req = new RestRequest(ReleaseServerUrl(VersionCheckBetaUrl), Method.GET);
             }
             else
             {
-                req = new RestRequest(VersionCheckUrl, Method.GET);
+                req = new RestRequest(ReleaseServerUrl(VersionCheckUrl), Method.GET);
             }
 
             IRestResponse response = await client.ExecuteTaskAsync(req);
@@ -283,10 +283,20 @@ namespace ValvoTec.Core.Utils
             throw new Exception("Error to get string resource.");
         }
 
+        /// <summary>
+        /// The environment variable VALVOTEC_CLOUD_URL, when set, sends the release queries to that
+        /// server instead (a stand-in on this machine), as it does the services' cloud addresses.
+        /// </summary>
+        private static string ReleaseServerUrl(string url)
+        {
+            var server = Environment.GetEnvironmentVariable("VALVOTEC_CLOUD_URL");
+            return string.IsNullOrWhiteSpace(server) ? url : server.TrimEnd('/') + new Uri(url).AbsolutePath;
+        }
+
         public static async Task SetCronosSearch()
         {
             // Picks the beta or production search URL from the compile-time beta flag.
-            string _url = IsBeta ? CronosSearchBetaUrl : CronosSearchUrl;            
+            string _url = ReleaseServerUrl(IsBeta ? CronosSearchBetaUrl : CronosSearchUrl);
 
             RestClient client = new RestClient(_url);
             RestRequest req = new RestRequest(_url, Method.GET);            

@@ -62,6 +62,7 @@ namespace ValvoTec.ViewModel.Settings
             PasswordCloud = S.SavedCloudPassword;
             RememberPasswordCloud = !string.IsNullOrEmpty(S.SavedCloudPassword);
             RefreshUniqueAccount();
+            _readPaths = Paths();
         }
 
         private SystemSettings S => _settingsService.GetCurrentSettings();
@@ -245,14 +246,31 @@ namespace ValvoTec.ViewModel.Settings
         private static string ConfigurationSettings(string key) => System.Configuration.ConfigurationManager.AppSettings[key];
 
         /// <summary>
-        /// The invalid fields, as message keys: a folder that does not exist, a port out of range,
-        /// a recording time past its limit.
+        /// The folders and files the tab edits, as they were read; one changed must exist.
+        /// </summary>
+        private Dictionary<string, string> _readPaths;
+
+        private Dictionary<string, string> Paths() => new Dictionary<string, string>
+        {
+            [nameof(PhotoDirectory)] = PhotoDirectory, [nameof(RecordingDirectory)] = RecordingDirectory, [nameof(IpUtilityPath)] = IpUtilityPath,
+            [nameof(MaskingsDirectory)] = MaskingsDirectory, [nameof(MotionDetectionDirectory)] = MotionDetectionDirectory, [nameof(VideoLossDirectory)] = VideoLossDirectory,
+            [nameof(FullDiskDirectory)] = FullDiskDirectory, [nameof(DiskErrorDirectory)] = DiskErrorDirectory, [nameof(DeviceOfflineDirectory)] = DeviceOfflineDirectory,
+            [nameof(ExternalDirectory)] = ExternalDirectory, [nameof(LeftDetectionSoundDirectory)] = LeftDetectionSoundDirectory,
+            [nameof(TakenAwayDetectionSoundDirectory)] = TakenAwayDetectionSoundDirectory, [nameof(FaceDetectionSoundDirectory)] = FaceDetectionSoundDirectory,
+            [nameof(CrossLineDetectionSoundDirectory)] = CrossLineDetectionSoundDirectory, [nameof(CrossRegionDetectionSoundDirectory)] = CrossRegionDetectionSoundDirectory,
+            [nameof(CameraMovedSoundDirectory)] = CameraMovedSoundDirectory, [nameof(AudioDetectionSoundDirectory)] = AudioDetectionSoundDirectory
+        };
+
+        /// <summary>
+        /// The invalid fields, as message keys: a folder or sound file changed to one that does not
+        /// exist, a port out of range, a recording time past its limit.
         /// </summary>
         public List<string> Validate()
         {
             var errors = new List<string>();
-            var folders = new[] { PhotoDirectory, RecordingDirectory, MaskingsDirectory, MotionDetectionDirectory, VideoLossDirectory, FullDiskDirectory, DiskErrorDirectory, DeviceOfflineDirectory, ExternalDirectory };
-            if (folders.Any(f => !string.IsNullOrEmpty(f) && !Directory.Exists(f)))
+            var changed = Paths().Where(p => p.Value != _readPaths[p.Key]).ToList();
+            var folders = new[] { nameof(PhotoDirectory), nameof(RecordingDirectory) };
+            if (changed.Any(p => folders.Contains(p.Key) ? !Directory.Exists(p.Value) : !System.IO.File.Exists(p.Value)))
                 errors.Add("Settings_InvalidFolder");
             if (SmtpPort < 1 || SmtpPort > IPEndPoint.MaxPort)
                 errors.Add("Settings_InvalidPort");
@@ -281,6 +299,7 @@ namespace ValvoTec.ViewModel.Settings
                 _viewManager.ShowErrorModal("ErrorTitle", "GeneralSettingsError");
                 return false;
             }
+            _readPaths = Paths();
             _viewManager.ShowSuccessModal("Success", "Settings_Saved_Successfully");
             return true;
         }
@@ -288,6 +307,7 @@ namespace ValvoTec.ViewModel.Settings
         public void Reset()
         {
             _settingsService.ReloadSystemSettings();
+            _readPaths = Paths();
             OnPropertyChanged(null);
         }
 

@@ -78,7 +78,9 @@ namespace ValvoTec.Tests
         public void SettingsSavedAreReadBackByTheServicesStartedAgain()
         {
             var folder = Directory.CreateDirectory(Path.Combine(TestDatabase.Directory, "photos-" + Guid.NewGuid().ToString("N"))).FullName;
-            var settings = NewSettings(new DatabaseContextHolder());
+            var db = new DatabaseContextHolder();
+            var settings = NewSettings(db);
+            var (photoDirectory, smtpPort) = (settings.PhotoDirectory, settings.SmtpPort);
             settings.PhotoDirectory = folder;
             settings.SmtpPort = 2525;
             settings.SaveFileSettingsCommand.Execute(null);
@@ -86,6 +88,9 @@ namespace ValvoTec.Tests
             var again = new SystemSettingsService(TestDatabase.NewContext()).GetCurrentSettings();
             Assert.Equal(folder, again.PhotoDirectory);
             Assert.Equal(2525, again.SmtpPort);
+            // The other tests find the settings as they were.
+            (settings.PhotoDirectory, settings.SmtpPort) = (photoDirectory, smtpPort);
+            db.Context.SaveChanges();
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace ValvoTec.ViewModel.Alarms
         }
 
         /// <summary>
-        /// The status the option buttons choose for the selected log.
+        /// The status the option buttons choose for the selected log; a new one is saved at once.
         /// </summary>
         public AlarmLogStatus SelectedStatus
         {
@@ -44,6 +44,8 @@ namespace ValvoTec.ViewModel.Alarms
             set
             {
                 _selectedStatus = value;
+                if (SelectedAlarmLog != null && SelectedAlarmLog.AlarmLogStatus != value)
+                    Save(SelectedAlarmLog.Comment);
                 OnPropertyChanged();
                 OnPropertyChanged(nameof(IsIgnored));
                 OnPropertyChanged(nameof(IsAnalysing));

@@ -174,12 +174,12 @@ namespace ValvoTec.ViewModel.Alarms
         public ICommand BackStepCommand => new DelegateCommand(o => SelectedStep = Math.Max(SelectedStep - 1, 0));
 
         /// <summary>
-        /// Opens the time plan of the day given (a DayOfWeek or its number); the plan confirmed
+        /// Opens the time plan of the day given (a DayOfWeek or its number; today without one); the plan confirmed
         /// goes to every day chosen in it.
         /// </summary>
         public ICommand TimePlanSetupCommand => new DelegateCommand(o =>
         {
-            var day = o is DayOfWeek d ? d : (DayOfWeek)Convert.ToInt32(o ?? 0);
+            var day = o is DayOfWeek d ? d : o == null ? DateTime.Today.DayOfWeek : (DayOfWeek)Convert.ToInt32(o);
             _viewManager.ShowTimePlanSetupModal(day, _schedule[day].ToList(), timePlan =>
             {
                 foreach (var selected in timePlan.SelectedDays ?? new List<DayOfWeek> { day })

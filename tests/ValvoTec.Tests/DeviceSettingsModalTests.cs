@@ -168,6 +168,34 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public void Abnormality_SavesAChangedActionThatTheDeviceHolds()
+        {
+            Seed("StorageNotExist", "{\"Enable\":true,\"EventHandler\":{\"AlarmOutEnable\":false,\"AlarmOutLatch\":10,\"TipEnable\":false,\"MailEnable\":false,\"MessageEnable\":false,\"BeepEnable\":false}}");
+            var viewModel = new AbnormalityViewModel(_viewManager.Object, _settings) { Device = _device };
+            viewModel.Load();
+            Assert.True(viewModel.Settings.IsStorageDetectionEnabled);
+
+            viewModel.Settings.IsStorageBuzzerEnabled = true;
+            viewModel.ApplyCommand.Execute(null);
+
+            Assert.Contains("\"BeepEnable\": true", Held("StorageNotExist"));
+            VerifySaved(Times.Once());
+        }
+
+        [Fact]
+        public void AccountSettings_AUserTheDeviceRefusesShowsTheFailure()
+        {
+            _viewManager.Setup(v => v.ShowDeviceSettingsUserWindow(It.IsAny<AccountSettings>(), It.IsAny<UserInfo>(), It.IsAny<Action<bool, UserInfo>>()))
+                .Callback<AccountSettings, UserInfo, Action<bool, UserInfo>>((a, user, callback) => callback(true, user));
+            var viewModel = new DeviceAccountSettingsViewModel(_viewManager.Object, _settings) { Device = Connect(ManufacturerType.Melnevel) };
+            viewModel.Load();
+
+            viewModel.NewUserCommand.Execute(null);
+
+            VerifyRefused(Times.Once());
+        }
+
+        [Fact]
         public void NewIpFilter_ClosesOnlyWithAnAddressOrRange()
         {
             var viewModel = new NewIpFilterModalViewModel(_viewManager.Object) { NewIp = new IpAddressRange("192.168.1") };

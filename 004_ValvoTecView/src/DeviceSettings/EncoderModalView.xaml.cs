@@ -1,3 +1,4 @@
+using System.Windows.Controls;
 using ValvoTec.View.Styles;
 
 namespace ValvoTec.View.DeviceSettings
@@ -10,6 +11,15 @@ namespace ValvoTec.View.DeviceSettings
         public EncoderModalView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The hidden button's command reads the tab now selected.
+        /// </summary>
+        private void Tabs_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (e.Source is TabControl)
+                TabControlButton.Command?.Execute(null);
         }
     }
 }

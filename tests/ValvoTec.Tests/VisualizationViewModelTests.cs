@@ -10,6 +10,7 @@ using Moq;
 using ValvoTec.Core;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.Service;
+using ValvoTec.Core.Wrappers;
 using ValvoTec.Core.Logging;
 using ValvoTec.MelnevelSDK;
 using ValvoTec.MelnonexSDK;
@@ -220,6 +221,56 @@ namespace ValvoTec.Tests
             _devices.ConnectDevice(device).Wait();
             Eventually(() => Streaming(display));
             display.OnClosed();
+            _devices.DisconnectDevice(device);
+        }
+        [Fact]
+        public void AVisualizationComposedAndSaved_OpensAgainWithItsChannels()
+        {
+            var device = ConnectedDevice();
+            var composer = _container.Resolve<LayoutCompositionViewModel>();
+            composer.LayoutSelectorViewModel.LayoutCommand.Execute(composer.LayoutSelectorViewModel.DefaultLayout.First(l => l.RowSize == 2));
+            var displays = composer.Displays.ToList();
+            composer.ChangeChannels(displays[1], new ChannelWrapper(device.Channels[2]));
+            composer.ChangeChannels(displays[3], new ChannelWrapper(device.Channels[0]));
+            composer.LayoutComposition.Name = "Composed " + Guid.NewGuid().ToString("N");
+
+            composer.SaveCommand.Execute(null);
+            composer.OnClosed();
+
+            _viewManager.Verify(v => v.CloseModal(composer, true, false));
+            var tab = _container.Resolve<VisualizationWindowViewModel>();
+            tab.VisualizationCommand.Execute(tab.Visualizations.Single(v => v.Name == composer.LayoutComposition.Name));
+            Assert.Equal(new long?[] { null, device.Channels[2].Id, null, device.Channels[0].Id }, tab.Displays.Select(d => d.Channel?.Id));
+            tab.OnClosed();
+            _devices.DisconnectDevice(device);
+        }
+
+        [Fact]
+        public void APlaylistMadeInItsTab_SwitchesTheLiveViewBetweenItsVisualizations()
+        {
+            var device = ConnectedDevice();
+            var first = SavedComposition(device, 1);
+            var second = SavedComposition(device, 2);
+            var playlists = _container.Resolve<LayoutPlaylistViewModel>();
+            var name = "Playlist " + Guid.NewGuid().ToString("N");
+            playlists.AddLayoutPlaylist.Execute(name);
+            playlists.AddLayoutComposition.Execute(playlists.Visualizations.Single(v => v.Id == first.Id));
+            playlists.AddLayoutComposition.Execute(playlists.Visualizations.Single(v => v.Id == second.Id));
+            playlists.SaveLayoutComposition.Execute(null);
+            var tab = _container.Resolve<VisualizationWindowViewModel>();
+            tab.PlaylistInterval = TimeSpan.FromMilliseconds(300);
+            var shown = new List<string>();
+            tab.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(tab.CurrentVisualizationName)) lock (shown) shown.Add(tab.CurrentVisualizationName); };
+
+            tab.PlaylistCommand.Execute(tab.LayoutPlaylists.Single(p => p.Name == name));
+
+            Eventually(() => { lock (shown) return shown.Count >= 3; });
+            lock (shown)
+            {
+                Assert.Equal(new[] { first.Name, second.Name }.OrderBy(n => n), shown.Take(2).OrderBy(n => n));
+                Assert.Equal(shown[0], shown[2]);
+            }
+            tab.OnClosed();
             _devices.DisconnectDevice(device);
         }
     }

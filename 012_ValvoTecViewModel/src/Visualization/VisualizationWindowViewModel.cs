@@ -27,7 +27,7 @@ namespace ValvoTec.ViewModel.Visualization
     public class VisualizationWindowViewModel : TabViewModel, IVisualizationWindowViewModel
     {
         private readonly IDeviceService _deviceService;
-        private readonly ILayoutService _layoutService;
+        protected readonly ILayoutService _layoutService;
         private readonly ISystemSettingsService _settingsService;
         private readonly IDeviceSettingsService _deviceSettingsService;
         private readonly ILiveEventManagerService _liveEventManagerService;
@@ -127,7 +127,7 @@ namespace ValvoTec.ViewModel.Visualization
             _layoutService.Delete(composition);
             Visualizations.Remove(composition);
         });
-        public ICommand SaveVisualizationCommand => new DelegateCommand(o => _viewManager.ShowLayoutCompositionModal(CurrentComposition(o as string ?? CurrentVisualizationName), false,
+        public ICommand SaveVisualizationCommand => new DelegateCommand(o => _viewManager.ShowLayoutCompositionModal(StoredComposition(o as string ?? CurrentVisualizationName), false,
             saved => { if (saved) RefreshVisualizations(); }));
         public ICommand EditPlaylistCommand => new DelegateCommand(o => _viewManager.AddLayoutPlaylistTab(this, o as LayoutPlaylist ?? PlayingPlaylist));
         public ICommand EditFavoriteOutputCommand => new DelegateCommand(o => { if (_viewManager.ShowEditFavoriteOutput()) UpdateFavoriteAlarmChannels(); });
@@ -174,15 +174,22 @@ namespace ValvoTec.ViewModel.Visualization
             }
             CurrentVisualizationName = composition.Name;
             LiveEventsEnabled = composition.LiveEventsEnabled;
-            _viewManager.ChangeTabName(composition.Name);
+            ShowName(composition.Name);
         }
 
         /// <summary>
-        /// The grid as a visualization under the given name, the stored one of that name updated.
+        /// The tab takes the visualization's name.
         /// </summary>
-        private LayoutComposition CurrentComposition(string name)
+        protected virtual void ShowName(string name) => _viewManager.ChangeTabName(name);
+
+        private LayoutComposition StoredComposition(string name)
+            => (name == null ? null : _layoutService.GetLayoutCompositionByName(name)) ?? new LayoutComposition { Name = name };
+
+        /// <summary>
+        /// Writes the grid into the composition: its layout and the channel of each cell.
+        /// </summary>
+        protected LayoutComposition CurrentComposition(LayoutComposition composition)
         {
-            var composition = (name == null ? null : _layoutService.GetLayoutCompositionByName(name)) ?? new LayoutComposition { Name = name };
             composition.Layout = Layout;
             composition.Rows = Layout.RowSize;
             composition.Columns = Layout.ColumnSize;
@@ -240,7 +247,7 @@ namespace ValvoTec.ViewModel.Visualization
         public LayoutPlaylist CopyCurrentPlaylist()
         {
             var copy = new LayoutPlaylist { Name = PlayingPlaylist?.Name };
-            copy.LayoutCompositions.AddRange(PlayingPlaylist?.LayoutCompositions ?? new List<LayoutComposition> { CurrentComposition(CurrentVisualizationName) });
+            copy.LayoutCompositions.AddRange(PlayingPlaylist?.LayoutCompositions ?? new List<LayoutComposition> { CurrentComposition(StoredComposition(CurrentVisualizationName)) });
             return copy;
         }
         #endregion

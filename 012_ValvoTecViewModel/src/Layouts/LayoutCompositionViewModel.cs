@@ -1,0 +1,76 @@
+using System.Linq;
+using System.Windows.Input;
+using ValvoTec.Core;
+using ValvoTec.Core.Service;
+using ValvoTec.Core.ViewModel;
+using ValvoTec.Core.ViewModel.Visualization;
+using ValvoTec.Model.Devices;
+using ValvoTec.Model.Layouts;
+using ValvoTec.ViewModel.Commands;
+using ValvoTec.ViewModel.Visualization;
+
+namespace ValvoTec.ViewModel.Layouts
+{
+    /// <summary>
+    /// Composes a visualization: a grid like the live view's, filled from the device tree, saved
+    /// under a name of its own.
+    /// </summary>
+    public class LayoutCompositionViewModel : VisualizationWindowViewModel, ILayoutCompositionViewModel
+    {
+        private LayoutComposition _layoutComposition = new LayoutComposition();
+
+        public LayoutCompositionViewModel(IViewManager viewManager, IDeviceService deviceService, ILayoutService layoutService,
+            ISystemSettingsService settingsService, IDeviceSettingsService deviceSettingsService,
+            ILayoutSelectorViewModel layoutSelectorViewModel, IPtzControlViewModel ptzControlViewModel,
+            IDeviceTreeViewModel<Channel> deviceTreeViewModel = null)
+            : base(viewManager, deviceService, layoutService, settingsService, deviceSettingsService, layoutSelectorViewModel, ptzControlViewModel, deviceTreeViewModel)
+        {
+        }
+
+        public int Duration { get; set; }
+        public bool PrivateComposition { get; set; }
+
+        /// <summary>
+        /// The visualization edited; a stored one opens in the grid.
+        /// </summary>
+        public LayoutComposition LayoutComposition
+        {
+            get => _layoutComposition;
+            set
+            {
+                _layoutComposition = value ?? new LayoutComposition();
+                if (_layoutComposition.Id != 0)
+                    OpenVisualization(_layoutComposition);
+                OnPropertyChanged();
+            }
+        }
+
+        public ICommand CloseCommand => new DelegateCommand(o => _viewManager.CloseModal(this, false, true));
+
+        /// <summary>
+        /// Saves the grid under the composition's name; an empty name or one another visualization
+        /// holds is refused.
+        /// </summary>
+        public ICommand SaveCommand => new DelegateCommand(o =>
+        {
+            var name = LayoutComposition.Name?.Trim();
+            if (string.IsNullOrEmpty(name) || Visualizations.Any(v => v.Name == name && v.Id != LayoutComposition.Id))
+            {
+                _viewManager.ShowWarningMessageModal("WARNING", string.IsNullOrEmpty(name) ? "LayoutCompositionNameEmpty" : "LayoutCompositionNameExists");
+                return;
+            }
+            LayoutComposition.Name = name;
+            var composition = CurrentComposition(LayoutComposition);
+            _layoutService.CreateOrUpdate(composition);
+            LayoutComposition = composition;
+            _viewManager.CloseModal(this, true);
+        });
+
+        /// <summary>
+        /// The composition modal does not rename the tab it was opened from.
+        /// </summary>
+        protected override void ShowName(string name)
+        {
+        }
+    }
+}

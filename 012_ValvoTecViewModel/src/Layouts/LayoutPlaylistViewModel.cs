@@ -1,0 +1,106 @@
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows.Input;
+using ValvoTec.Core;
+using ValvoTec.Core.Service;
+using ValvoTec.Core.ViewModel;
+using ValvoTec.Core.ViewModel.Visualization;
+using ValvoTec.Model.Layouts;
+using ValvoTec.ViewModel.Commands;
+
+namespace ValvoTec.ViewModel.Layouts
+{
+    /// <summary>
+    /// The playlists tab: playlists of visualizations that the live view shows in turn.
+    /// </summary>
+    public class LayoutPlaylistViewModel : TabViewModel, ILayoutPlaylistViewModel
+    {
+        private readonly ILayoutService _layoutService;
+        private LayoutPlaylist _selectedLayoutPlaylist;
+
+        public LayoutPlaylistViewModel(IViewManager viewManager, ILayoutService layoutService) : base(viewManager)
+        {
+            _layoutService = layoutService;
+            LayoutLists = new ObservableCollection<LayoutPlaylist>(_layoutService.GetAllLayoutPlaylists());
+            Visualizations = new ObservableCollection<LayoutComposition>(_layoutService.GetAllVisualizations());
+            SelectedLayoutPlaylist = LayoutLists.FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The live view the tab was opened from, which plays the playlist.
+        /// </summary>
+        public IVisualizationWindowViewModel VisualizationViewModel { get; set; }
+        public ObservableCollection<LayoutPlaylist> LayoutLists { get; set; }
+        /// <summary>
+        /// The visualizations a playlist may take.
+        /// </summary>
+        public ObservableCollection<LayoutComposition> Visualizations { get; }
+        public ObservableCollection<LayoutComposition> LayoutCompositions { get; set; }
+        public LayoutPlaylist SelectedLayoutPlaylist
+        {
+            get => _selectedLayoutPlaylist;
+            set
+            {
+                _selectedLayoutPlaylist = value;
+                LayoutCompositions = new ObservableCollection<LayoutComposition>(value?.LayoutCompositions ?? Enumerable.Empty<LayoutComposition>());
+                OnPropertyChanged(null);
+            }
+        }
+
+        public ICommand PlayLayoutPlaylist => new DelegateCommand(o => _viewManager.ChangeVisualizationPlaylist(VisualizationViewModel, o as LayoutPlaylist ?? SelectedLayoutPlaylist));
+
+        /// <summary>
+        /// Adds a playlist by the name given; an empty or taken name is refused.
+        /// </summary>
+        public ICommand AddLayoutPlaylist => new DelegateCommand(o =>
+        {
+            var name = (o as string)?.Trim();
+            if (string.IsNullOrEmpty(name) || LayoutLists.Any(p => p.Name == name))
+            {
+                _viewManager.ShowWarningMessageModal("WARNING", "LayoutPlaylistNameInvalid");
+                return;
+            }
+            var playlist = new LayoutPlaylist { Name = name };
+            _layoutService.CreateOrUpdate(playlist);
+            LayoutLists.Add(playlist);
+            SelectedLayoutPlaylist = playlist;
+        });
+
+        public ICommand DeleteLayoutPlaylist => new DelegateCommand(o =>
+        {
+            var playlist = o as LayoutPlaylist ?? SelectedLayoutPlaylist;
+            if (playlist == null)
+                return;
+            _layoutService.Delete(playlist);
+            LayoutLists.Remove(playlist);
+            SelectedLayoutPlaylist = LayoutLists.FirstOrDefault();
+        });
+
+        public ICommand AddLayoutComposition => new DelegateCommand(o =>
+        {
+            if (o is LayoutComposition composition && SelectedLayoutPlaylist != null)
+                LayoutCompositions.Add(composition);
+        });
+
+        public ICommand DeleteLayoutComposition => new DelegateCommand(o => { if (o is LayoutComposition composition) LayoutCompositions.Remove(composition); });
+
+        public ICommand EditLayoutComposition => new DelegateCommand(o => _viewManager.ShowLayoutCompositionModal(o as LayoutComposition, false, saved =>
+        {
+            if (!saved)
+                return;
+            Visualizations.Clear();
+            _layoutService.GetAllVisualizations().ForEach(Visualizations.Add);
+        }));
+
+        /// <summary>
+        /// Saves the chosen playlist with its visualizations in their order.
+        /// </summary>
+        public ICommand SaveLayoutComposition => new DelegateCommand(o =>
+        {
+            if (SelectedLayoutPlaylist == null)
+                return;
+            SelectedLayoutPlaylist.LayoutCompositions = LayoutCompositions.ToList();
+            _layoutService.CreateOrUpdate(SelectedLayoutPlaylist);
+        });
+    }
+}

@@ -1,0 +1,75 @@
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows.Input;
+using ValvoTec.Core;
+using ValvoTec.Core.Service;
+using ValvoTec.Core.ViewModel;
+using ValvoTec.Model;
+using ValvoTec.Model.Devices;
+using ValvoTec.ViewModel.Commands;
+
+namespace ValvoTec.ViewModel.Ptz
+{
+    /// <summary>
+    /// The PTZ tours of a channel: a tour's presets in order, saved and sent to the device.
+    /// </summary>
+    public class PtzPlanListViewModel : ModalViewModelBase, IPtzPlanListViewModel
+    {
+        private readonly IDeviceService _deviceService;
+        private PtzTour _selectedPtzTour;
+
+        public PtzPlanListViewModel(IViewManager viewManager, IDeviceService deviceService) : base(viewManager)
+        {
+            _deviceService = deviceService;
+        }
+
+        public ObservableCollection<PtzTour> PtzTourList { get; set; } = new ObservableCollection<PtzTour>();
+        public PtzTour SelectedPtzTour
+        {
+            get => _selectedPtzTour;
+            set
+            {
+                _selectedPtzTour = value;
+                PtzTourName = value?.Name;
+                PtzTourItemList = new ObservableCollection<PtzTourItem>(value?.PresetList?.OrderBy(i => i.Index) ?? Enumerable.Empty<PtzTourItem>());
+                OnPropertyChanged(null);
+            }
+        }
+        public string PtzTourName { get; set; }
+        public ObservableCollection<PtzTourItem> PtzTourItemList { get; set; } = new ObservableCollection<PtzTourItem>();
+        public ObservableCollection<PtzPreset> PtzPresets { get; set; } = new ObservableCollection<PtzPreset>();
+        public Channel SelectedChannel { get; set; }
+        public PtzOperation PtzOperation { get; set; }
+        public bool IsEditing { get; set; }
+
+        public ICommand AddPresetCommand => new DelegateCommand(o =>
+        {
+            if (o is PtzPreset preset)
+                PtzTourItemList.Add(new PtzTourItem { Preset = preset, Index = PtzTourItemList.Count, Time = 10 });
+        });
+
+        public ICommand DeletePresetCommand => new DelegateCommand(o => { if (o is PtzTourItem item) PtzTourItemList.Remove(item); });
+
+        /// <summary>
+        /// Saves the tour (a new one when none is chosen) and gives the device its presets.
+        /// </summary>
+        public ICommand OkCommand => new DelegateCommand(o =>
+        {
+            var tour = SelectedPtzTour ?? new PtzTour { Number = PtzTourList.Select(t => t.Number).DefaultIfEmpty(0).Max() + 1, ChannelId = SelectedChannel.Id };
+            tour.Name = PtzTourName;
+            tour.PresetList = PtzTourItemList.Select((item, index) => { item.Index = index; item.PtzTour = tour; return item; }).ToList();
+            if (!_deviceService.CreateOrUpdate(tour))
+            {
+                _viewManager.ShowErrorModal("ErrorTitle", "PtzTourSaveError");
+                return;
+            }
+            _deviceService.ExecutePtzOperation(SelectedChannel, new PtzOperation(PtzCommand.REMOVE_TOUR) { PtzTourNumber = (ushort)tour.Number });
+            foreach (var item in tour.PresetList)
+                _deviceService.ExecutePtzOperation(SelectedChannel, PtzOperation = new PtzOperation(PtzCommand.AddPresetToTour) { PtzTourNumber = (ushort)tour.Number, PtzPresetNumber = (ushort)item.Preset.Number });
+            if (!PtzTourList.Contains(tour))
+                PtzTourList.Add(tour);
+            SelectedPtzTour = tour;
+            _viewManager.CloseModal(this, true);
+        });
+    }
+}

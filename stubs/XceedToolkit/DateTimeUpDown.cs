@@ -96,7 +96,19 @@ namespace Xceed.Wpf.Toolkit
 
     public class DateTimeUpDown : DateTimeUpDownBase<DateTime?>
     {
-        private static string Pattern => CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern + " " + CultureInfo.CurrentCulture.DateTimeFormat.LongTimePattern;
+        public static readonly DependencyProperty FormatStringProperty = DependencyProperty.Register(nameof(FormatString), typeof(string), typeof(DateTimeUpDown),
+            new PropertyMetadata(null, (d, e) => ((DateTimeUpDown)d).ShowValue()));
+
+        /// <summary>
+        /// The custom date and time pattern of the text; null shows the culture's short date and long time.
+        /// </summary>
+        public string FormatString
+        {
+            get => (string)GetValue(FormatStringProperty);
+            set => SetValue(FormatStringProperty, value);
+        }
+
+        private string Pattern => FormatString ?? CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern + " " + CultureInfo.CurrentCulture.DateTimeFormat.LongTimePattern;
 
         protected override IList<DateTimePart> Parts
         {
@@ -165,7 +177,7 @@ namespace Xceed.Wpf.Toolkit
             {
                 return true;
             }
-            bool parsed = DateTime.TryParse(text, CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime date);
+            bool parsed = DateTime.TryParseExact(text, Pattern, CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime date);
             value = date;
             return parsed;
         }

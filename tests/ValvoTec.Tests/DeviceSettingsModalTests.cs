@@ -72,19 +72,19 @@ namespace ValvoTec.Tests
             return adapter.ConnectDevice(device, device.UserName, device.Password, CancellationToken.None).Result;
         }
 
-        private static void Seed(string key, string table)
+        private static void Seed(string key, string table, int channel = -1)
         {
             var handle = SimDevice.sim_login("127.0.0.1", 37777, "admin", "admin123", 0, 0, out _);
             var json = System.Text.Encoding.ASCII.GetBytes("{\"result\":true,\"params\":{\"table\":" + table + "}}");
-            sim_config_set(handle, key, -1, json, json.Length);
+            sim_config_set(handle, key, channel, json, json.Length);
             SimDevice.sim_logout(handle);
         }
 
-        private static string Held(string key)
+        private static string Held(string key, int channel = -1)
         {
             var handle = SimDevice.sim_login("127.0.0.1", 37777, "admin", "admin123", 0, 0, out _);
             var buffer = new byte[32 * 1024];
-            int length = sim_config_get(handle, key, -1, buffer, buffer.Length);
+            int length = sim_config_get(handle, key, channel, buffer, buffer.Length);
             SimDevice.sim_logout(handle);
             return length < 0 ? null : System.Text.Encoding.ASCII.GetString(buffer, 0, length);
         }
@@ -193,6 +193,26 @@ namespace ValvoTec.Tests
             viewModel.NewUserCommand.Execute(null);
 
             VerifyRefused(Times.Once());
+        }
+
+        [Fact]
+        public void Ivs_SavesTheChannelsAVideoLossRecords_ToTheChannelAndThoseCheckedToCopyTo()
+        {
+            var channel = _device.Channels[0];
+            foreach (var c in _device.Channels)
+                Seed("LossDetect", "{\"Enable\":true,\"EventHandler\":{\"RecordEnable\":true,\"RecordChannels\":[" + channel.Number + "],\"RecordLatch\":10,\"AlarmOutEnable\":false,\"AlarmOutLatch\":10,\"PtzLinkEnable\":false,\"SnapshotEnable\":false,\"TipEnable\":false,\"MailEnable\":false,\"MessageEnable\":false,\"BeepEnable\":false}}", c.Number);
+            var viewModel = new IvsConfigViewModel(_viewManager.Object, _settings) { Channel = channel };
+            viewModel.Load();
+            Assert.True(viewModel.IsVideoLossDetectionEnabled);
+            Assert.Equal(new[] { channel.Number }, viewModel.VideoLossRecordingChannelCheckItemList.Where(c => c.IsChecked).Select(c => c.Content));
+
+            viewModel.VideoLossRecordingChannelCheckItemList[1].IsChecked = true;
+            viewModel.ChannelList[0].IsChecked = true;
+            viewModel.SaveCommand.Execute(null);
+
+            foreach (var number in new[] { channel.Number, viewModel.ChannelList[0].Content.Number })
+                Assert.Matches("\"RecordChannels\": \\[\\s*" + channel.Number + ",\\s*" + _device.Channels[1].Number + "\\s*\\]", Held("LossDetect", number));
+            VerifySaved(Times.Once());
         }
 
         [Fact]

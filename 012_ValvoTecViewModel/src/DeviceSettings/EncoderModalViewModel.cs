@@ -146,7 +146,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
         public override void Load()
         {
             base.Load();
-            ChannelList = new ObservableCollection<CheckItem<Channel>>(Channel.Device.Channels.Where(c => c.Id != Channel.Id).Select(c => new CheckItem<Channel>(c)));
+            ChannelList = new ObservableCollection<CheckItem<Channel>>(Channel.Device.Channels.Where(c => c.Number != Channel.Number).Select(c => new CheckItem<Channel>(c)));
             LoadTab();
         }
 

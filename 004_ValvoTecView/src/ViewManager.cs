@@ -1,242 +1,640 @@
-using Newtonsoft.Json.Linq;
-using NLog.Targets;
+using Autofac;
+using Microsoft.Win32;
+using NLog;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.Events;
 using ValvoTec.Core.Service;
-using ValvoTec.Core.Wrappers;
-using ValvoTec.Core.Wrappers.Playback;
+using ValvoTec.Core.Utils;
 using ValvoTec.Model;
-using ValvoTec.Model.Alarms;
-using ValvoTec.Model.Broadcast;
-using ValvoTec.Model.DeviceSettings;
 using ValvoTec.Model.Devices;
-using ValvoTec.Model.Layouts;
-using ValvoTec.Model.LicensePlate;
+using ValvoTec.Model.Settings;
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Threading;
 using ValvoTec.Core;
 using ValvoTec.Core.ViewModel;
+using ValvoTec.View.Authentication;
 
 namespace ValvoTec.View
 {
+    /// <summary>
+    /// Makes each screen of the client: resolves its view model from the client's container, sets it as
+    /// the view's DataContext and shows it (a tab of the main window, a modal, a window). This file holds
+    /// the core members and the helpers the other parts use: Resolve, ShowModal, AddTab, Localize, Invoke.
+    /// </summary>
     public partial class ViewManager : IViewManager
     {
+        private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
+        private readonly ILifetimeScope _scope;
+        private readonly Dictionary<IModalViewModel, ModalEntry> _modals = new Dictionary<IModalViewModel, ModalEntry>();
+        private readonly List<KeyValuePair<Window, IMainWindowViewModel>> _mainWindows = new List<KeyValuePair<Window, IMainWindowViewModel>>();
+        private ISystemSettingsService _settingsService;
+        private IModalViewModel _loadingModal;
+        private Timer _timeSyncTimer;
+
         public static ViewManager Instance { get; private set; }
 
-        public ViewManager()
+        public ViewManager(ILifetimeScope scope)
         {
             Instance = this;
+            _scope = scope;
         }
+
+        private class ModalEntry
+        {
+            public Window Window;
+            public bool Result;
+        }
+
+        #region Helpers for every area
+
+        /// <summary>
+        /// A view model (or service) from the client's container.
+        /// </summary>
+        internal T Resolve<T>()
+        {
+            return _scope.Resolve<T>();
+        }
+
+        /// <summary>
+        /// Text of a string key in the current culture's Texts CSV file; the key itself when none has it.
+        /// </summary>
+        internal static string Localize(string key, bool shouldLocalize = true)
+        {
+            if (!shouldLocalize || string.IsNullOrEmpty(key))
+            {
+                return key;
+            }
+            return FileUtils.GetLocalizedObjectFromLocalizationFile(key, "Texts", false, CultureInfo.CurrentUICulture) as string ?? key;
+        }
+
+        /// <summary>
+        /// Shows a view as a modal window with the view model as its DataContext (calling its Load first when
+        /// it is a ModalViewModelBase). CloseModal closes it with a result; closing the window itself gives
+        /// false. onClosed gets the result when the window has closed. With wait the call returns when the
+        /// modal is closed, with its result; else it returns at once.
+        /// </summary>
+        internal bool ShowModal(Window view, IModalViewModel viewModel, Action<bool> onClosed = null, bool wait = true)
+        {
+            bool result = false;
+            Invoke(() =>
+            {
+                var entry = new ModalEntry { Window = view };
+                _modals[viewModel] = entry;
+                view.DataContext = viewModel;
+                var owner = _mainWindows.Select(w => w.Key).FirstOrDefault(w => w.IsActive) ?? _mainWindows.Select(w => w.Key).FirstOrDefault(w => w.IsLoaded);
+                if (owner != null && owner != view)
+                {
+                    view.Owner = owner;
+                }
+                (viewModel as ViewModel.ModalViewModelBase)?.Load();
+                view.Closed += (s, e) =>
+                {
+                    _modals.Remove(viewModel);
+                    viewModel.OnClosed();
+                    onClosed?.Invoke(entry.Result);
+                };
+                if (wait)
+                {
+                    view.ShowDialog();
+                    result = entry.Result;
+                }
+                else
+                {
+                    view.Show();
+                }
+            });
+            return result;
+        }
+
+        /// <summary>
+        /// Adds a tab to the main window: the view gets the view model as DataContext, its title is localized
+        /// and the new tab is selected.
+        /// </summary>
+        internal void AddTab(ITabView view, ITabViewModel viewModel)
+        {
+            Invoke(() =>
+            {
+                var main = _mainWindows.FirstOrDefault().Value;
+                view.DataContext = viewModel;
+                var wrapper = new TabContentWrapper(view, viewModel);
+                wrapper.Title = Localize(wrapper.Title);
+                main.TabItems.Add(wrapper);
+                main.IsHomeSelected = false;
+                main.SelectedIndex = main.TabItems.Count - 1;
+            });
+        }
+
+        /// <summary>
+        /// Selects the first open tab whose view model is of the type; false when none is open.
+        /// </summary>
+        internal bool SelectTab(Type type)
+        {
+            foreach (var main in _mainWindows.Select(w => w.Value))
+            {
+                var index = main.TabItems.ToList().FindIndex(t => type.IsInstanceOfType(t.ContentViewModel));
+                if (index >= 0)
+                {
+                    main.IsHomeSelected = false;
+                    main.SelectedIndex = index;
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        #endregion
+
+        public void Invoke(Action invokeCallback, DispatcherPriority priority = DispatcherPriority.Normal)
+        {
+            var dispatcher = Application.Current?.Dispatcher;
+            if (dispatcher == null || dispatcher.CheckAccess())
+            {
+                invokeCallback();
+            }
+            else
+            {
+                dispatcher.Invoke(invokeCallback, priority);
+            }
+        }
+
+        private SystemSettings Settings => (_settingsService ?? (_settingsService = Resolve<ISystemSettingsService>())).GetCurrentSettings();
 
         public void AutoReconnectP2P()
         {
-            throw new NotSupportedException(nameof(AutoReconnectP2P));
+            ConnectAllDevices(null, Resolve<IDeviceService>().GetAll().Where(d => d.IsCallazoCloudEnabled).ToList());
         }
 
         public void AutoDisconnectP2p()
         {
-            throw new NotSupportedException(nameof(AutoDisconnectP2p));
+            Resolve<IDeviceService>().DisconnectAllDevices(Resolve<IDeviceService>().GetAll().Where(d => d.IsCallazoCloudEnabled).ToList());
         }
 
         public ISystemSettingsService GetSystemSettingsService()
         {
-            throw new NotSupportedException(nameof(GetSystemSettingsService));
+            return Resolve<ISystemSettingsService>();
         }
 
         public UniqueAccountConnectionStatus Status { get; set; }
 
+        /// <summary>
+        /// Closes the hosts and the sign-in listener, then ends the process; with willRestart a new instance
+        /// starts first and learns through its arguments whether it follows an import.
+        /// </summary>
         public void ExitApplication(bool willRestart = false, bool postImportReboot = false)
         {
-            throw new NotSupportedException(nameof(ExitApplication));
+            if (willRestart)
+            {
+                Process.Start(Process.GetCurrentProcess().MainModule.FileName, postImportReboot ? App.PostImportRebootArgument : "");
+            }
+            CloseHosts();
+            Resolve<ICallazoUniqueAccountService>().StopListener();
+            Invoke(() => Application.Current.Shutdown());
         }
 
         public void RestartApplication(bool postImportReboot = false, bool importError = false)
         {
-            throw new NotSupportedException(nameof(RestartApplication));
+            Process.Start(Process.GetCurrentProcess().MainModule.FileName,
+                string.Join(" ", new[] { postImportReboot ? App.PostImportRebootArgument : null, importError ? App.ImportErrorArgument : null }.Where(a => a != null)));
+            CloseHosts();
+            Resolve<ICallazoUniqueAccountService>().StopListener();
+            Invoke(() => Application.Current.Shutdown());
         }
 
+        /// <summary>
+        /// With SyncTime on, every device's clock is set from this computer's each day at SyncTimeHour.
+        /// </summary>
         public void ScheduleDeviceTimeSync()
         {
-            throw new NotSupportedException(nameof(ScheduleDeviceTimeSync));
+            _timeSyncTimer?.Dispose();
+            _timeSyncTimer = null;
+            if (!Settings.SyncTime)
+            {
+                return;
+            }
+            var now = DateTime.Now;
+            var next = now.Date + Settings.SyncTimeHour.TimeOfDay;
+            if (next <= now)
+            {
+                next = next.AddDays(1);
+            }
+            _timeSyncTimer = new Timer(_ =>
+            {
+                var settingsService = Resolve<IDeviceSettingsService>();
+                foreach (var device in Resolve<IDeviceService>().GetAll())
+                {
+                    try
+                    {
+                        settingsService.SynchronizeDeviceTime(device);
+                    }
+                    catch (Exception ex)
+                    {
+                        _logger.Error(ex, "Time sync of {0} failed", device.Name);
+                    }
+                }
+            }, null, next - now, TimeSpan.FromDays(1));
         }
 
         public void ShowMainWindow()
         {
-            throw new NotSupportedException(nameof(ShowMainWindow));
+            Invoke(() => ((Window)CreateNewMainWindow()).Show());
         }
 
+        /// <summary>
+        /// A main window with its view model, the home as its first page.
+        /// </summary>
         public object CreateNewMainWindow()
         {
-            throw new NotSupportedException(nameof(CreateNewMainWindow));
+            Window window = null;
+            Invoke(() =>
+            {
+                var viewModel = Resolve<IMainWindowViewModel>();
+                var homeViewModel = Resolve<IHomeViewModel>();
+                viewModel.HomeView = new HomeView { DataContext = homeViewModel };
+                window = new MainWindow { DataContext = viewModel };
+                _mainWindows.Add(new KeyValuePair<Window, IMainWindowViewModel>(window, viewModel));
+                window.Closed += (s, e) => OnCloseWindow(viewModel);
+                if (Application.Current.MainWindow == null || !Application.Current.MainWindow.IsLoaded)
+                {
+                    Application.Current.MainWindow = window;
+                }
+            });
+            return window;
         }
 
+        /// <summary>
+        /// Asks to repair the database, telling its size; on yes it is repaired and the client restarts.
+        /// </summary>
         public void PromptAndRepairDatabase(string messageModel, double databaseSizeInMB)
         {
-            throw new NotSupportedException(nameof(PromptAndRepairDatabase));
+            ShowYesNoModal("DatabaseRepairTitle", messageModel, false, response =>
+            {
+                if (response == ModalResponse.Yes)
+                {
+                    if (FileUtils.RepairDatabase())
+                    {
+                        RestartApplication();
+                    }
+                    else
+                    {
+                        ShowErrorModal("ErrorTitle", "DatabaseRepairError");
+                    }
+                }
+            }, message1: databaseSizeInMB.ToString("0.0") + " MB");
         }
 
         public bool CloseTab(ITabViewModel viewModel)
         {
-            throw new NotSupportedException(nameof(CloseTab));
+            bool closed = false;
+            Invoke(() =>
+            {
+                foreach (var main in _mainWindows.Select(w => w.Value))
+                {
+                    var tab = main.TabItems.FirstOrDefault(t => t.ContentViewModel.TabGuid == viewModel.TabGuid);
+                    if (tab != null && viewModel.OnClosing())
+                    {
+                        main.TabItems.Remove(tab);
+                        viewModel.OnClosed();
+                        main.IsHomeSelected = main.TabItems.Count == 0;
+                        closed = true;
+                    }
+                }
+            });
+            return closed;
         }
 
-        public bool CloseModal(Core.ViewModel.IModalViewModel viewModel, bool result , bool canceled = false)
+        public bool CloseModal(IModalViewModel viewModel, bool result, bool canceled = false)
         {
-            throw new NotSupportedException(nameof(CloseModal));
+            bool closed = false;
+            Invoke(() =>
+            {
+                if (viewModel != null && _modals.TryGetValue(viewModel, out var entry))
+                {
+                    entry.Result = result && !canceled;
+                    entry.Window.Close();
+                    closed = true;
+                }
+            });
+            return closed;
         }
 
-        public WindowState SetRegularWindowState(Core.ViewModel.IRegularViewModelBase viewModel, RegularWindowStateType state)
+        public WindowState SetRegularWindowState(IRegularViewModelBase viewModel, RegularWindowStateType state)
         {
             throw new NotSupportedException(nameof(SetRegularWindowState));
         }
 
-        public void CloseWindow(Core.ViewModel.IMainWindowViewModel viewModel)
+        public void CloseWindow(IMainWindowViewModel viewModel)
         {
-            throw new NotSupportedException(nameof(CloseWindow));
+            Invoke(() => _mainWindows.FirstOrDefault(w => w.Value == viewModel).Key?.Close());
         }
 
-        public void OnCloseWindow(Core.ViewModel.IMainWindowViewModel viewModel)
+        /// <summary>
+        /// A closed main window closes its tabs; the last one ends the client.
+        /// </summary>
+        public void OnCloseWindow(IMainWindowViewModel viewModel)
         {
-            throw new NotSupportedException(nameof(OnCloseWindow));
+            _mainWindows.RemoveAll(w => w.Value == viewModel);
+            foreach (var tab in viewModel.TabItems.ToList())
+            {
+                tab.ContentViewModel.OnClosed();
+            }
+            viewModel.OnClosed();
+            if (_mainWindows.Count == 0)
+            {
+                ExitApplication();
+            }
+        }
+
+        #region Message modals
+
+        /// <summary>
+        /// Fills a message modal: the title and message localized, message1 and message2 after the message,
+        /// the list localized or not.
+        /// </summary>
+        private IMessageModalViewModel NewMessage(ModalType type, string title, string message, List<string> messageList, bool shouldLocalize, bool isMessageBold, string message1, string message2)
+        {
+            var viewModel = Resolve<IMessageModalViewModel>();
+            viewModel.MessageType = type;
+            viewModel.Title = Localize(title);
+            viewModel.Message = string.Join(" ", new[] { Localize(message, shouldLocalize), message1, message2 }.Where(m => !string.IsNullOrEmpty(m)));
+            viewModel.IsRegularMessage = !isMessageBold;
+            viewModel.ConfirmButton = Localize("ConfirmButton");
+            viewModel.YesButton = Localize("YesButton");
+            viewModel.NoButton = Localize("NoButton");
+            viewModel.CancelButton = Localize("CancelButton");
+            foreach (var item in messageList ?? new List<string>())
+            {
+                (shouldLocalize ? viewModel.LocalizeList : viewModel.NotLocalizeList).Add(Localize(item, shouldLocalize));
+            }
+            return viewModel;
+        }
+
+        private bool ShowMessage(IMessageModalViewModel viewModel, Action<bool> callback)
+        {
+            bool result = false;
+            Invoke(() => result = ShowModal(new MessageModalView(), viewModel, callback));
+            return result;
         }
 
         public void ShowMessageModal(string title, string msg, List<string> messageList = null, Action<bool> messageModalCallback = null, bool isMessageBold = false, string message1 = null, string message2 = null)
         {
-            throw new NotSupportedException(nameof(ShowMessageModal));
+            ShowMessage(NewMessage(ModalType.Message, title, msg, messageList, true, isMessageBold, message1, message2), messageModalCallback);
         }
 
-        public void ShowWarningMessageModal(string title, string message, Action<bool> messageModalCallback = null, bool isMessageBold = false, string message1 = null, string message2 = null, string confirmButton = "ConfirmButton",bool isLockModal = true)
+        public void ShowWarningMessageModal(string title, string message, Action<bool> messageModalCallback = null, bool isMessageBold = false, string message1 = null, string message2 = null, string confirmButton = "ConfirmButton", bool isLockModal = true)
         {
-            throw new NotSupportedException(nameof(ShowWarningMessageModal));
+            var viewModel = NewMessage(ModalType.Alert, title, message, null, true, isMessageBold, message1, message2);
+            viewModel.ConfirmButton = Localize(confirmButton);
+            ShowMessage(viewModel, messageModalCallback);
         }
 
         public void ShowWarningMessageModalLocalizeList(string title, string message, List<string> messageList, bool shouldLocalize = true, bool isMessageBold = false, string message1 = null, string message2 = null)
         {
-            throw new NotSupportedException(nameof(ShowWarningMessageModalLocalizeList));
+            var viewModel = NewMessage(ModalType.Alert, title, message, messageList, shouldLocalize, isMessageBold, message1, message2);
+            viewModel.IsBulletVisible = true;
+            ShowMessage(viewModel, null);
         }
 
         public void ShowErrorModal(string title, string message, List<string> messageList = null, bool shouldLocalize = true, bool isMessageBold = false, string confirmButton = "ConfirmButton", string message1 = null, string message2 = null)
         {
-            throw new NotSupportedException(nameof(ShowErrorModal));
+            var viewModel = NewMessage(ModalType.Error, title, message, messageList, shouldLocalize, isMessageBold, message1, message2);
+            viewModel.ConfirmButton = Localize(confirmButton);
+            ShowMessage(viewModel, null);
         }
 
         public bool ShowConfirmationModal(string title, string msg, Action<bool> confirmationCallback, bool isMessageBold = false, string message1 = null, string message2 = null)
         {
-            throw new NotSupportedException(nameof(ShowConfirmationModal));
+            var viewModel = NewMessage(ModalType.Confirmation, title, msg, null, true, isMessageBold, message1, message2);
+            viewModel.IsCancelVisible = true;
+            return ShowMessage(viewModel, confirmationCallback);
         }
 
         public void ShowInvokedConfirmationModal(string title, string msg, Action<bool> confirmationCallback, bool isMessageBold = false, string message1 = null, string message2 = null)
         {
-            throw new NotSupportedException(nameof(ShowInvokedConfirmationModal));
+            Application.Current.Dispatcher.BeginInvoke(new Action(() => ShowConfirmationModal(title, msg, confirmationCallback, isMessageBold, message1, message2)));
         }
 
-        public void ShowConfirmationListMessageModal(string title, string message,List<string> listMessage, Action<bool> confirmationCallback, bool isMessageBold = false, string confirmButton = "ConfirmButton", string message1 = null, string message2 = null)
+        public void ShowConfirmationListMessageModal(string title, string message, List<string> listMessage, Action<bool> confirmationCallback, bool isMessageBold = false, string confirmButton = "ConfirmButton", string message1 = null, string message2 = null)
         {
-            throw new NotSupportedException(nameof(ShowConfirmationListMessageModal));
+            var viewModel = NewMessage(ModalType.Confirmation, title, message, listMessage, false, isMessageBold, message1, message2);
+            viewModel.IsCancelVisible = true;
+            viewModel.IsBulletVisible = true;
+            viewModel.ConfirmButton = Localize(confirmButton);
+            ShowMessage(viewModel, confirmationCallback);
         }
 
         public void ShowYesNoModal(string title, string msg, bool isCancelEnabled, Action<ModalResponse> confirmationCallback, bool isMessageBold = false, string message1 = null, string message2 = null, bool isYesButtonGreenBorder = false)
         {
-            throw new NotSupportedException(nameof(ShowYesNoModal));
+            ShowCustomYesNoModal(title, msg, null, isCancelEnabled, confirmationCallback: confirmationCallback, message1: message1, message2: message2, isMessageBold: isMessageBold, isYesButtonGreenBorder: isYesButtonGreenBorder);
         }
 
-        public void ShowCustomYesNoModal(string title = "InfoTitle", string message = "", List<string> messageList = null , bool isCancelEnabled = false, string yesButton = "YesButton", string noButton = "NoButton", string cancelButton = "CancelButton", Action<ModalResponse> confirmationCallback = null, bool isBulletVisible = false, string message1 = null, string message2 = null, ModalType messageType = ModalType.Confirmation , bool isMessageBold = false, bool isYesButtonGreenBorder = false)
+        public void ShowCustomYesNoModal(string title = "InfoTitle", string message = "", List<string> messageList = null, bool isCancelEnabled = false, string yesButton = "YesButton", string noButton = "NoButton", string cancelButton = "CancelButton", Action<ModalResponse> confirmationCallback = null, bool isBulletVisible = false, string message1 = null, string message2 = null, ModalType messageType = ModalType.Confirmation, bool isMessageBold = false, bool isYesButtonGreenBorder = false)
         {
-            throw new NotSupportedException(nameof(ShowCustomYesNoModal));
+            var viewModel = NewMessage(messageType, title, message, messageList, true, isMessageBold, message1, message2);
+            viewModel.IsNoVisible = true;
+            viewModel.IsCancelVisible = isCancelEnabled;
+            viewModel.IsBulletVisible = isBulletVisible;
+            viewModel.YesButton = Localize(yesButton);
+            viewModel.NoButton = Localize(noButton);
+            viewModel.CancelButton = Localize(cancelButton);
+            ShowMessage(viewModel, r => confirmationCallback?.Invoke(viewModel.YesNoResponse));
         }
+
+        public void ShowDeviceErrorModal(string title, string message, bool isMessageBold = false, string message1 = null, string message2 = null, List<string> messageList = null, bool shouldLocalize = true)
+        {
+            ShowMessage(NewMessage(ModalType.DeviceError, title, message, messageList, shouldLocalize, isMessageBold, message1, message2), null);
+        }
+
+        public void ShowDeviceSuccessModal(string title, string message, bool isMessageBold = false, string message1 = null, string message2 = null, List<string> messageList = null, Action<bool> messageModalCallback = null)
+        {
+            ShowMessage(NewMessage(ModalType.DeviceSuccess, title, message, messageList, true, isMessageBold, message1, message2), messageModalCallback);
+        }
+
+        public void ShowSuccessModal(string title, string message, bool isMessageBold = false, string message1 = null, string message2 = null, List<string> messageList = null, Action<bool> messageModalCallback = null)
+        {
+            ShowMessage(NewMessage(ModalType.Success, title, message, messageList, true, isMessageBold, message1, message2), messageModalCallback);
+        }
+
+        #endregion
+
+        #region Text-field, password, loading and saving modals
 
         public void ShowConfirmationPasswordModal(Action<bool> confirmPasswordCallback)
         {
-            throw new NotSupportedException(nameof(ShowConfirmationPasswordModal));
+            Invoke(() => ShowModal(new ConfirmPasswordWindow(), Resolve<IConfirmPasswordViewModel>(), confirmPasswordCallback));
         }
 
+        /// <summary>
+        /// Shows the saving notice until the task ends; the notice refuses to close, so it is hidden.
+        /// </summary>
         public void ShowSavingMessage(Task savingTask)
         {
-            throw new NotSupportedException(nameof(ShowSavingMessage));
+            Invoke(() =>
+            {
+                var view = new SavingModalView();
+                savingTask.ContinueWith(t => Invoke(view.Hide));
+                if (!savingTask.IsCompleted)
+                {
+                    view.ShowDialog();
+                }
+            });
         }
 
         public void ShowTextfieldModal(string title, string fieldName, string msg = null, Action<bool, string> messageModalCallback = null, bool canEmpty = false, bool isPassword = false)
         {
-            throw new NotSupportedException(nameof(ShowTextfieldModal));
+            var viewModel = Resolve<ITextfieldModalViewModel>();
+            viewModel.Title = Localize(title);
+            viewModel.FieldName = Localize(fieldName);
+            viewModel.Message = Localize(msg);
+            viewModel.CanEmpty = canEmpty;
+            viewModel.IsPassword = isPassword;
+            Invoke(() => ShowModal(new TextfieldModalView(), viewModel, r => messageModalCallback?.Invoke(r, viewModel.Value)));
         }
 
         public void ShowDetailedTextfieldModal(string title, string fieldName, string msg = null, string detail = null, Action<bool, string> messageModalCallback = null, bool canEmpty = false, bool isPassword = false)
         {
-            throw new NotSupportedException(nameof(ShowDetailedTextfieldModal));
+            var viewModel = Resolve<IDetailedTextfieldModalViewModel>();
+            viewModel.Title = Localize(title);
+            viewModel.FieldName = Localize(fieldName);
+            viewModel.Message = Localize(msg);
+            viewModel.Detail = Localize(detail);
+            viewModel.CanEmpty = canEmpty;
+            viewModel.IsPassword = isPassword;
+            Invoke(() => ShowModal(new DetailedTextfieldModalView(), viewModel, r => messageModalCallback?.Invoke(r, viewModel.Value)));
         }
 
+        /// <summary>
+        /// The lock screen: the signed-in user's password again, with no way to close it otherwise.
+        /// </summary>
         public void ShowLockModalWindow()
         {
-            throw new NotSupportedException(nameof(ShowLockModalWindow));
+            var viewModel = Resolve<IConfirmPasswordViewModel>();
+            viewModel.HasClose = false;
+            Invoke(() => ShowModal(new LockModalWindow(), viewModel));
+        }
+
+        public void ShowLoadingModal(string title, string message)
+        {
+            var viewModel = Resolve<ILoadingModalViewModel>();
+            viewModel.Title = Localize(title);
+            viewModel.Message = Localize(message);
+            CloseLoadingModal();
+            _loadingModal = viewModel;
+            ShowModal(new LoadingModalView(), viewModel, wait: false);
+        }
+
+        public void CloseLoadingModal()
+        {
+            CloseModal(_loadingModal, true);
+            _loadingModal = null;
+        }
+
+        #endregion
+
+        #region Files, links and dialogs
+
+        private static bool Open(string target)
+        {
+            try
+            {
+                Process.Start(new ProcessStartInfo { FileName = target, UseShellExecute = true });
+                return true;
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(ex, "Could not open {0}", target);
+                return false;
+            }
         }
 
         public bool ShowFile(string uri)
         {
-            throw new NotSupportedException(nameof(ShowFile));
+            return File.Exists(uri) && Open(uri);
         }
 
         public bool OpenLink(string link)
         {
-            throw new NotSupportedException(nameof(OpenLink));
-        }
-
-        public void StartLinkAccount()
-        {
-            throw new NotSupportedException(nameof(StartLinkAccount));
+            return Open(link);
         }
 
         public void OpenVideo(string uri)
         {
-            throw new NotSupportedException(nameof(OpenVideo));
+            ShowFile(uri);
         }
 
         public void OpenFolderDirectory(string uri)
         {
-            throw new NotSupportedException(nameof(OpenFolderDirectory));
+            if (Directory.Exists(uri))
+            {
+                Open(uri);
+            }
         }
 
+        /// <summary>
+        /// defaultExtension is a dialog filter ("Text (*.devices)|*.devices") or a bare extension.
+        /// </summary>
         public string ShowSaveDialog(string defaultFileName, string defaultExtension, string defaultExtensionText)
         {
-            throw new NotSupportedException(nameof(ShowSaveDialog));
+            var dialog = new SaveFileDialog { FileName = defaultFileName, Filter = Filter(defaultExtension, defaultExtensionText) };
+            return dialog.ShowDialog() == true ? dialog.FileName : null;
         }
 
         public string ShowOpenFileDialog(string defaultExtension = "", string defaultExtensionText = "")
         {
-            throw new NotSupportedException(nameof(ShowOpenFileDialog));
+            var dialog = new OpenFileDialog { Filter = Filter(defaultExtension, defaultExtensionText) };
+            return dialog.ShowDialog() == true ? dialog.FileName : null;
+        }
+
+        private static string Filter(string extension, string text)
+        {
+            if (string.IsNullOrEmpty(extension))
+            {
+                return null;
+            }
+            extension = extension.TrimStart('.');
+            return extension.Contains("|") ? extension : $"{text} (*.{extension})|*.{extension}";
         }
 
         public string ShowOpenFolderDialog()
         {
-            throw new NotSupportedException(nameof(ShowOpenFolderDialog));
+            using (var dialog = new System.Windows.Forms.FolderBrowserDialog())
+            {
+                return dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK ? dialog.SelectedPath : null;
+            }
+        }
+
+        #endregion
+
+        public void StartLinkAccount()
+        {
+            Invoke(() => new UniqueAccountLoginView { DataContext = Resolve<IUniqueAccountCleanViewModel>() }.ShowDialog());
         }
 
         public bool ValidPassword { get; set; }
 
-        public int ScreenWidth { get; set; }
+        public int ScreenWidth => (int)SystemParameters.PrimaryScreenWidth;
 
-        public int ScreenHeight { get; set; }
+        public int ScreenHeight => (int)SystemParameters.PrimaryScreenHeight;
 
-        public bool IsClockType24 { get; set; }
+        public bool IsClockType24 => Settings.SelectedTimeFormatOption == TimeFormatOptions.HourSystem24;
 
-        public string DateFormat { get; set; }
+        public string DateFormat => CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern;
 
-        public string HourSingleFormat { get; set; }
+        public string HourSingleFormat => IsClockType24 ? "HH:mm" : "hh:mm tt";
 
-        public string HourFormat { get; set; }
+        public string HourFormat => IsClockType24 ? "HH:mm:ss" : "hh:mm:ss tt";
 
-        public string DateHourFormat { get; set; }
+        public string DateHourFormat => DateFormat + " " + HourFormat;
 
         public bool IsDragging { get; set; }
-
-        public void Invoke(Action invokeCallback, DispatcherPriority priority = DispatcherPriority.Normal)
-        {
-            throw new NotSupportedException(nameof(Invoke));
-        }
 
         public event EventHandler<TabChangedEventArgs> TabChanged;
 
@@ -244,37 +642,49 @@ namespace ValvoTec.View
 
         public void OnFoldersChanged(object sender, EventArgs e)
         {
-            throw new NotSupportedException(nameof(OnFoldersChanged));
+            FoldersChanged?.Invoke(sender, e);
         }
 
         public void OnTabChanged(object enter, object exit)
         {
-            throw new NotSupportedException(nameof(OnTabChanged));
+            TabChanged?.Invoke(this, new TabChangedEventArgs(enter, exit));
         }
 
+        /// <summary>
+        /// Connects the devices (all when none are given) away from the view's thread, then calls back.
+        /// </summary>
         public void ConnectAllDevices(Action connectionCallback = null, List<Device> devicesToConnect = null)
         {
-            throw new NotSupportedException(nameof(ConnectAllDevices));
+            var deviceService = Resolve<IDeviceService>();
+            Task.Run(async () =>
+            {
+                try
+                {
+                    await deviceService.ConnectAllAsync(devicesToConnect ?? deviceService.GetAll());
+                }
+                catch (Exception ex)
+                {
+                    _logger.Error(ex, "Connecting the devices failed");
+                }
+                connectionCallback?.Invoke();
+            });
         }
 
+        /// <summary>
+        /// The wait cursor until the view's thread is idle again.
+        /// </summary>
         public void SetBusy()
         {
-            throw new NotSupportedException(nameof(SetBusy));
-        }
-
-        public void ShowLoadingModal(string title, string message)
-        {
-            throw new NotSupportedException(nameof(ShowLoadingModal));
-        }
-
-        public void CloseLoadingModal()
-        {
-            throw new NotSupportedException(nameof(CloseLoadingModal));
+            Invoke(() =>
+            {
+                Mouse.OverrideCursor = Cursors.Wait;
+                Application.Current.Dispatcher.BeginInvoke(new Action(() => Mouse.OverrideCursor = null), DispatcherPriority.ApplicationIdle);
+            });
         }
 
         public void SetTabDragging(bool state)
         {
-            throw new NotSupportedException(nameof(SetTabDragging));
+            IsDragging = state;
         }
 
         public Task RegisterTabDraggingTask(Task task)
@@ -284,57 +694,66 @@ namespace ValvoTec.View
 
         public int GetWindowCount()
         {
-            throw new NotSupportedException(nameof(GetWindowCount));
+            return _mainWindows.Count;
         }
 
         public bool IsTabOpen(Type type)
         {
-            throw new NotSupportedException(nameof(IsTabOpen));
+            return _mainWindows.Any(w => w.Value.TabItems.Any(t => type.IsInstanceOfType(t.ContentViewModel)));
         }
 
         public bool CloseFirstTabByType(Type type)
         {
-            throw new NotSupportedException(nameof(CloseFirstTabByType));
+            var tab = _mainWindows.SelectMany(w => w.Value.TabItems).FirstOrDefault(t => type.IsInstanceOfType(t.ContentViewModel));
+            return tab != null && CloseTab(tab.ContentViewModel);
         }
 
+        /// <summary>
+        /// The local password is changed after the web validation: a new password for the signed-in user,
+        /// else the administrator.
+        /// </summary>
         public void ShowModifyLocalPasswordModal()
         {
-            throw new NotSupportedException(nameof(ShowModifyLocalPasswordModal));
+            ShowTextfieldModal("ModifyPasswordTitle", "NewPassword", null, (ok, password) =>
+            {
+                if (!ok)
+                {
+                    return;
+                }
+                var userService = Resolve<IUserService>();
+                var user = userService.GetUserByUsername(UserState.LoggedUser?.UserName ?? "admin");
+                user.Password = password;
+                userService.CreateOrUpdate(user);
+                ShowSuccessModal("InfoTitle", "PasswordChanged");
+            }, isPassword: true);
         }
 
         public void CloseHosts()
         {
-            throw new NotSupportedException(nameof(CloseHosts));
+            Resolve<IValvoTecConnectionManager>().CloseHosts();
         }
 
-        public Task<bool> ShowLoginUniqueAccountIntegration()
+        /// <summary>
+        /// Signs in to the unique account in the browser; on success the account is linked.
+        /// </summary>
+        public async Task<bool> ShowLoginUniqueAccountIntegration()
         {
-            throw new NotSupportedException(nameof(ShowLoginUniqueAccountIntegration));
+            var linked = await GetLoginWebViewModel().Start_Navigation();
+            if (linked)
+            {
+                Status = UniqueAccountConnectionStatus.Linked;
+            }
+            return linked;
         }
 
-        public Core.ViewModel.ILoginWebViewModel GetLoginWebViewModel()
+        public ILoginWebViewModel GetLoginWebViewModel()
         {
-            throw new NotSupportedException(nameof(GetLoginWebViewModel));
+            return Resolve<ILoginWebViewModel>();
         }
 
         public void ShowUniqueAccountNotLinkedWindow()
         {
-            throw new NotSupportedException(nameof(ShowUniqueAccountNotLinkedWindow));
-        }
-
-        public void ShowDeviceErrorModal(string title, string message, bool isMessageBold = false, string message1 = null, string message2 = null, List<string> messageList = null, bool shouldLocalize = true)
-        {
-            throw new NotSupportedException(nameof(ShowDeviceErrorModal));
-        }
-
-        public void ShowDeviceSuccessModal(string title, string message, bool isMessageBold = false, string message1 = null, string message2 = null, List<string> messageList = null, Action<bool> messageModalCallback = null)
-        {
-            throw new NotSupportedException(nameof(ShowDeviceSuccessModal));
-        }
-
-        public void ShowSuccessModal(string title, string message, bool isMessageBold = false, string message1 = null, string message2 = null, List<string> messageList = null, Action<bool> messageModalCallback = null)
-        {
-            throw new NotSupportedException(nameof(ShowSuccessModal));
+            Invoke(() => new UniqueAccountNotLinkedView { DataContext = Resolve<IUniqueAccountCleanViewModel>() }.Show());
         }
     }
 }

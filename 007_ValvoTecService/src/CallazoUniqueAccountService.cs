@@ -9,6 +9,7 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using ValvoTec.Core.Contracts;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.Events;
 using ValvoTec.Core.Service;
@@ -24,7 +25,7 @@ namespace ValvoTec.Service
     /// the grant back to a listener on this machine; the grant becomes tokens kept in the settings
     /// row, validated on a timer, and used to sync the account's devices.
     /// </summary>
-    public class CallazoUniqueAccountService : ICallazoUniqueAccountService
+    public class CallazoUniqueAccountService : ICallazoUniqueAccountService, ILocalUniqueAccountServiceContract
     {
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
         private readonly IGuardianService _guardianService;

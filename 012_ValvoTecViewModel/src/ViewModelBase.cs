@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
+using ValvoTec.Core.Utils;
 using ValvoTec.Core.ViewModel;
 using ValvoTec.ViewModel.Commands;
 
@@ -35,6 +37,23 @@ namespace ValvoTec.ViewModel
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// Text of a string key in the current culture's Texts CSV file; the key itself when none has it.
+        /// </summary>
+        protected static string Localize(string key)
+        {
+            return string.IsNullOrEmpty(key) ? key : FileUtils.GetLocalizedObjectFromLocalizationFile(key, "Texts", false, CultureInfo.CurrentUICulture) as string ?? key;
+        }
+
+        /// <summary>
+        /// A password a command gets: the text itself, or the Password of the password box the view hands on
+        /// (read by name, so no view type reaches the view model).
+        /// </summary>
+        protected static string PasswordOf(object parameter)
+        {
+            return parameter as string ?? parameter?.GetType().GetProperty("Password")?.GetValue(parameter) as string;
         }
     }
 }

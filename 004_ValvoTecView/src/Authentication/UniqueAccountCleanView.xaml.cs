@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
+using ValvoTec.ViewModel.Authentication;
 
 namespace ValvoTec.View.Authentication
 {

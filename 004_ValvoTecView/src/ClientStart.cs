@@ -1,0 +1,119 @@
+using Autofac;
+using NLog;
+using System;
+using System.IO;
+using System.Linq;
+using ValvoTec.Core;
+using ValvoTec.Core.Service;
+using ValvoTec.Core.Utils;
+using ValvoTec.Core.ViewModel;
+using ValvoTec.Persistence;
+
+namespace ValvoTec.View
+{
+    /// <summary>
+    /// The steps of the client's start that need no view, in the order the App runs them.
+    /// </summary>
+    public static class ClientStart
+    {
+        private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
+
+        /// <summary>
+        /// The database's folder, as the recording service and the importer set it, before any context.
+        /// </summary>
+        public static void SetDataDirectory()
+        {
+            string dataDirectoryPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Callazo", "ValvoTec");
+            Directory.CreateDirectory(dataDirectoryPath);
+            AppDomain.CurrentDomain.SetData("DataDirectory", dataDirectoryPath);
+        }
+
+        /// <summary>
+        /// Opens the database; when it cannot be read, or has grown past the warning size, the user is asked
+        /// to repair it. False when it could not be read.
+        /// </summary>
+        public static bool CheckDatabase(IComponentContext context, IViewManager viewManager)
+        {
+            var size = FileUtils.GetDatabaseSizeInMB();
+            try
+            {
+                using (var database = context.Resolve<DatabaseContext>())
+                {
+                    database.Database.Initialize(false);
+                    database.User.Any();
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(ex, "The database could not be read");
+                viewManager.PromptAndRepairDatabase("DatabaseCorruptedMessage", size);
+                return false;
+            }
+            if (size > VersionUtils.WarningDatabaseSizeMB)
+            {
+                viewManager.PromptAndRepairDatabase("DatabaseSizeMessage", size);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// On the first run there is no administrator: its password is asked and the administrator made,
+        /// signed in automatically from then on. True when the administrator exists.
+        /// </summary>
+        public static bool CreateFirstAdministrator(IComponentContext context, IViewManager viewManager)
+        {
+            var userDetail = context.Resolve<IUserDetailViewModel>();
+            if (!userDetail.IsFirstUser())
+            {
+                return true;
+            }
+            var created = false;
+            viewManager.ShowTextfieldModal("FirstAccessTitle", "AdminPasswordLabel", "FirstAccessMessage", (ok, password) =>
+            {
+                if (ok && userDetail.IsFirstUser())
+                {
+                    userDetail.SaveNewAdminFirstUser(password, true);
+                    created = true;
+                }
+            }, false, true);
+            return created;
+        }
+
+        /// <summary>
+        /// With AutoLogin on and a user saved, that user is signed in without the login window.
+        /// </summary>
+        public static bool AutoLogin(IComponentContext context)
+        {
+            var settings = context.Resolve<ISystemSettingsService>().GetCurrentSettings();
+            if (!settings.AutoLogin || settings.SavedUser == null)
+            {
+                return false;
+            }
+            UserState.LoggedUser = context.Resolve<IUserService>().GetUserByUsername(settings.SavedUser.UserName);
+            return UserState.LoggedUser != null;
+        }
+
+        /// <summary>
+        /// The work that runs behind the main window: the alarm and plate events, the devices connected,
+        /// the devices' clocks kept, and this instance hosted.
+        /// </summary>
+        public static void StartBackgroundWork(IComponentContext context, IViewManager viewManager)
+        {
+            context.Resolve<IBackgroundEventManager>();
+            viewManager.ConnectAllDevices();
+            viewManager.ScheduleDeviceTimeSync();
+            context.Resolve<IValvoTecConnectionManager>().StartHost(context.Resolve<ICallazoUniqueAccountService>());
+        }
+
+        /// <summary>
+        /// A unique account linked before is linked again with its saved tokens (which starts their timed
+        /// validation). True when it is linked.
+        /// </summary>
+        public static bool ReconnectUniqueAccount(IComponentContext context)
+        {
+            var uniqueAccount = context.Resolve<ICallazoUniqueAccountService>();
+            return context.Resolve<ISystemSettingsService>().GetCurrentSettings().ContaCallazoStatus
+                && System.Threading.Tasks.Task.Run(() => uniqueAccount.ReconnectAccount()).Result;
+        }
+    }
+}

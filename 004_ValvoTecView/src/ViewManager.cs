@@ -22,6 +22,7 @@ using System.Windows.Threading;
 using ValvoTec.Core;
 using ValvoTec.Core.ViewModel;
 using ValvoTec.View.Authentication;
+using ValvoTec.View.Localization;
 
 namespace ValvoTec.View
 {
@@ -65,7 +66,8 @@ namespace ValvoTec.View
         }
 
         /// <summary>
-        /// Text of a string key in the current culture's Texts CSV file; the key itself when none has it.
+        /// Text of a string key through the views' CSV provider (the current culture's, else pt-BR); the key
+        /// itself when no file has it.
         /// </summary>
         internal static string Localize(string key, bool shouldLocalize = true)
         {
@@ -73,7 +75,7 @@ namespace ValvoTec.View
             {
                 return key;
             }
-            return FileUtils.GetLocalizedObjectFromLocalizationFile(key, "Texts", false, CultureInfo.CurrentUICulture) as string ?? key;
+            return new CSVLocalizationProvider().GetLocalizedObject(key, null, null) as string ?? key;
         }
 
         /// <summary>
@@ -442,7 +444,7 @@ namespace ValvoTec.View
             viewModel.IsNoVisible = true;
             viewModel.IsCancelVisible = isCancelEnabled;
             viewModel.IsBulletVisible = isBulletVisible;
-            viewModel.YesButton = Localize(yesButton);
+            viewModel.YesButton = viewModel.ConfirmButton = Localize(yesButton);
             viewModel.NoButton = Localize(noButton);
             viewModel.CancelButton = Localize(cancelButton);
             ShowMessage(viewModel, r => confirmationCallback?.Invoke(viewModel.YesNoResponse));

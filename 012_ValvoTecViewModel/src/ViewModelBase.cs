@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
+using System.IO;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using ValvoTec.Core.Utils;
@@ -40,11 +41,11 @@ namespace ValvoTec.ViewModel
         }
 
         /// <summary>
-        /// Text of a string key in the current culture's Texts CSV file; the key itself when none has it.
+        /// Text of a string key in the current culture's Localization/Texts CSV file; the key itself when none has it.
         /// </summary>
         protected static string Localize(string key)
         {
-            return string.IsNullOrEmpty(key) ? key : FileUtils.GetLocalizedObjectFromLocalizationFile(key, "Texts", false, CultureInfo.CurrentUICulture) as string ?? key;
+            return string.IsNullOrEmpty(key) ? key : FileUtils.GetLocalizedObjectFromLocalizationFile(key, Path.Combine("Localization", "Texts"), false, CultureInfo.CurrentUICulture) as string ?? key;
         }
 
         /// <summary>

@@ -64,6 +64,7 @@ namespace ValvoTec.Tests
             Assert.IsType<ViewModel.Modals.LoadingModalViewModel>(_container.Resolve<ILoadingModalViewModel>());
             var main = _container.Resolve<IMainWindowViewModel>();
             main.OnClosed();
+            Assert.IsType<BackgroundEventManager>(_container.Resolve<IBackgroundEventManager>());
             Assert.IsType<DeviceService>(_container.Resolve<IDeviceService>());
             Assert.IsType<DeviceSettingsService>(_container.Resolve<IDeviceSettingsService>());
             Assert.Same(_container.Resolve<ICallazoUniqueAccountService>(), _container.Resolve<ICallazoUniqueAccountService>());

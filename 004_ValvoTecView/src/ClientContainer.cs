@@ -34,7 +34,11 @@ namespace ValvoTec.View
                 .AsSelf().AsImplementedInterfaces().InstancePerDependency();
             foreach (var generic in LoadableTypes(viewModels).Where(t => t.IsGenericTypeDefinition && !t.IsAbstract && ImplementsContract(t)))
             {
-                builder.RegisterGeneric(generic).AsSelf().AsImplementedInterfaces().InstancePerDependency();
+                var registration = builder.RegisterGeneric(generic).AsSelf().InstancePerDependency();
+                foreach (var service in generic.GetInterfaces().Where(i => i.IsGenericType && i.ContainsGenericParameters))
+                {
+                    registration.As(service.GetGenericTypeDefinition());
+                }
             }
 
             // Kept for the client's lifetime, as the events and sessions they hold are the client's.

@@ -56,5 +56,16 @@ namespace ValvoTec.ViewModel
         {
             return parameter as string ?? parameter?.GetType().GetProperty("Password")?.GetValue(parameter) as string;
         }
+
+        /// <summary>
+        /// Sets a property's field and tells of the change when the value differs.
+        /// </summary>
+        protected void Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+                return;
+            field = value;
+            OnPropertyChanged(propertyName);
+        }
     }
 }

@@ -24,9 +24,11 @@ namespace ValvoTec.Tests
     /// the view manager mocked: confirmations answer yes, Invoke runs at once.
     /// </summary>
     [Collection("Database")]
-    public class UserViewModelTests
+    public class UserViewModelTests : IDisposable
     {
         private readonly Mock<IViewManager> _viewManager = ViewManagerMock.New();
+
+        public void Dispose() => UserState.LoggedUser = null;
 
         private static string Unique(string name) => name + Guid.NewGuid().ToString("N").Substring(0, 8);
 
@@ -42,9 +44,10 @@ namespace ValvoTec.Tests
         private AccountViewModel Account()
         {
             LogManager.Configuration = LogManager.Configuration ?? new LoggingConfiguration();
-            var signedIn = Unique("signed");
-            NewUser(signedIn, NewGroup(Unique("staff")));
-            UserState.LoggedUser = new UserService(TestDatabase.NewContext()).GetUserByUsername(signedIn);
+            // every permission, so tests running beside these that read the signed-in user see no restriction
+            var signedIn = new User { UserName = Unique("signed"), Password = "1", UserGroup = NewGroup(Unique("staff")), SystemPermissions = SystemPermission.All };
+            new UserService(TestDatabase.NewContext()).CreateOrUpdate(signedIn);
+            UserState.LoggedUser = signedIn;
             return new AccountViewModel(_viewManager.Object, new UserService(TestDatabase.NewContext()), new UserGroupService(TestDatabase.NewContext()));
         }
 

@@ -10,6 +10,7 @@ using ValvoTec.Core;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.Logging;
 using ValvoTec.Core.Service;
+using ValvoTec.Core.ViewModel;
 using ValvoTec.MelnevelSDK;
 using ValvoTec.MelnonexSDK;
 using ValvoTec.Model;
@@ -29,6 +30,7 @@ namespace ValvoTec.Tests
     /// mocked view manager. The device keeps a Melnonex table as the client's JSON; a table the
     /// device never held reads as unsupported.
     /// </summary>
+    [Collection("Database")]
     public class DeviceSettingsModalTests : IDisposable
     {
         private static long _nextId = 16000;
@@ -293,6 +295,23 @@ namespace ValvoTec.Tests
             viewModel.SaveCommand.Execute(null);
             Assert.Equal("Live", viewModel.GroupInfo.PermissionList.Single().Name);
             _viewManager.Verify(v => v.CloseModal(viewModel, true, false), Times.Once());
+        }
+
+        [Fact]
+        public void TheClientContainerMakesEveryScreenTheViewManagerShows()
+        {
+            TestDatabase.NewContext().Dispose();
+            var builder = View.ClientContainer.CreateBuilder();
+            builder.RegisterInstance(_viewManager.Object).As<IViewManager>();
+            using (var container = builder.Build())
+            {
+                Assert.NotNull(container.Resolve<IDeviceSettingsViewModel>().DeviceTreeViewModel);
+                foreach (var type in new[] { typeof(INewIpFilterModalViewModel), typeof(IRecordingTimePlanViewModel), typeof(IMaintenanceModalViewModel), typeof(IDiskModalViewModel),
+                    typeof(IRemoteDeviceModalViewModel), typeof(INewRemoteDeviceModalViewModel), typeof(IDeviceSettingsUserGroupViewModel), typeof(IEncoderModalViewModel),
+                    typeof(IIvsConfigViewModel), typeof(Core.ViewModel.Visualization.IAlarmOutputListViewModel), typeof(AlarmPeriodViewModel), typeof(AbnormalityViewModel),
+                    typeof(DeviceAccountSettingsViewModel), typeof(AlarmSettingsPtzViewModel) })
+                    Assert.IsAssignableFrom(type, container.Resolve(type));
+            }
         }
 
         [Fact]

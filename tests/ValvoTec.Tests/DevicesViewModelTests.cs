@@ -191,6 +191,23 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public void ConnectionValidation_StoresTheAttemptsDeviceAsAllowed_AMissingPasswordIsRefused()
+        {
+            var registerId = NewName();
+            var modal = Resolve<ConnectionValidationViewModel>();
+            modal.UnauthorizedRegister = new Model.UnauthorizedRegisterAttempt(registerId, "10.9.8.7", DateTime.Now, true);
+
+            modal.ValidateDeviceCommand.Execute(null);
+            modal.ConnectionValidationDevice.Password = "admin123";
+            modal.ValidateDeviceCommand.Execute(null);
+
+            _viewManager.Verify(v => v.ShowWarningMessageModal("WARNING", "ERROR_INVALID_FIELD", null, false, null, null, "ConfirmButton", true));
+            var device = _devices.GetByRegisterId(registerId);
+            Assert.Equal((registerId, "10.9.8.7", true, "admin123"), (device.Name, device.Address, device.IsRegisterEnabled, device.Password));
+            _viewManager.Verify(v => v.CloseModal(modal, true, false), Times.Once());
+        }
+
+        [Fact]
         public void FirmwareUpdate_SendsTheFileToTheDevice_AMissingFileIsRefused()
         {
             var device = _devices.ConnectDevice(Saved(NewName())).Result;

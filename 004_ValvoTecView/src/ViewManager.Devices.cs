@@ -1,119 +1,192 @@
-using Newtonsoft.Json.Linq;
-using NLog.Targets;
-using ValvoTec.Core.Enums;
-using ValvoTec.Core.Events;
-using ValvoTec.Core.Service;
-using ValvoTec.Core.Wrappers;
-using ValvoTec.Core.Wrappers.Playback;
-using ValvoTec.Model;
-using ValvoTec.Model.Alarms;
-using ValvoTec.Model.Broadcast;
-using ValvoTec.Model.DeviceSettings;
-using ValvoTec.Model.Devices;
-using ValvoTec.Model.Layouts;
-using ValvoTec.Model.LicensePlate;
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Threading.Tasks;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Threading;
-using ValvoTec.Core;
+using ValvoTec.Core.Enums;
+using ValvoTec.Core.Service;
 using ValvoTec.Core.ViewModel;
+using ValvoTec.Model;
+using ValvoTec.Model.Devices;
+using ValvoTec.View.Controls;
+using ValvoTec.View.Devices;
+using ValvoTec.View.ImportDevice;
+using ValvoTec.ViewModel.Controls;
+using ValvoTec.ViewModel.Devices;
+using ValvoTec.ViewModel.ImportDevice;
 
 namespace ValvoTec.View
 {
-    public partial class ViewManager
+    public partial class ViewManager : INewGroupModalHost
     {
+        private Window _importExportWindow;
+        private IDeviceWindowViewModel _importExportDeviceWindow;
+        private IAutoRegisterService _autoRegisterService;
+
         public void ShowDeleteValvoTecDeviceView()
         {
-            throw new NotSupportedException(nameof(ShowDeleteValvoTecDeviceView));
+            var viewModel = Resolve<DeleteDeviceValvoTecViewModel>();
+            _ = viewModel.Load();
+            ShowImportExportWindow(viewModel, null);
         }
 
-        public void ShowEditingMultipleDevicesModalView(List<Device>devicesChecked)
+        public void ShowEditingMultipleDevicesModalView(List<Device> devicesChecked)
         {
-            throw new NotSupportedException(nameof(ShowEditingMultipleDevicesModalView));
+            var viewModel = Resolve<IEditingMultipleDevicesModalViewModel>();
+            viewModel.DevicesChecked = devicesChecked;
+            ShowModal(new EditingMultipleDevicesModalView(), viewModel);
         }
 
-        public void AddDeviceTab(Core.ViewModel.IHomeViewModel homeViewModel)
+        public void AddDeviceTab(IHomeViewModel homeViewModel)
         {
-            throw new NotSupportedException(nameof(AddDeviceTab));
+            if (!SelectTab(typeof(IDeviceWindowViewModel)))
+            {
+                AddTab(new DeviceWindowView(), Resolve<IDeviceWindowViewModel>());
+            }
         }
 
-        public void OnCloseImportExportWindow(Core.ViewModel.IViewModelBase viewModel, WindowType windowType)
+        /// <summary>
+        /// The device tab that opened the import shows what was imported.
+        /// </summary>
+        public void OnCloseImportExportWindow(IViewModelBase viewModel, WindowType windowType)
         {
-            throw new NotSupportedException(nameof(OnCloseImportExportWindow));
+            viewModel?.OnClosed();
+            _importExportDeviceWindow?.ReloadGrids();
+            _importExportWindow = null;
+            _importExportDeviceWindow = null;
         }
 
-        public void ShowImportExportSourceWindow(Core.ViewModel.IDeviceWindowViewModel deviceWindowViewModel, WindowType windowType)
+        /// <summary>
+        /// The import, export or cloud-delete window, each over the device list window.
+        /// </summary>
+        public void ShowImportExportSourceWindow(IDeviceWindowViewModel deviceWindowViewModel, WindowType windowType)
         {
-            throw new NotSupportedException(nameof(ShowImportExportSourceWindow));
+            switch (windowType)
+            {
+                case WindowType.Export:
+                    ShowImportExportWindow(Resolve<ExportDeviceViewModel>(), deviceWindowViewModel);
+                    break;
+                case WindowType.Delete:
+                    ShowDeleteValvoTecDeviceView();
+                    break;
+                default:
+                    var viewModel = Resolve<ImportDeviceViewModel>();
+                    viewModel.DeviceModel = deviceWindowViewModel;
+                    ShowImportExportWindow(viewModel, deviceWindowViewModel);
+                    break;
+            }
+        }
+
+        private void ShowImportExportWindow(IViewModelBase viewModel, IDeviceWindowViewModel deviceWindowViewModel)
+        {
+            Invoke(() =>
+            {
+                _importExportWindow?.Close();
+                _importExportDeviceWindow = deviceWindowViewModel;
+                _importExportWindow = new ImportDeviceView { DataContext = viewModel };
+                _importExportWindow.ShowDialog();
+            });
         }
 
         public void CloseImportExportWindow()
         {
-            throw new NotSupportedException(nameof(CloseImportExportWindow));
+            Invoke(() => _importExportWindow?.Close());
         }
 
+        /// <summary>
+        /// The callback gets the devices the modal saved, to connect them.
+        /// </summary>
         public void ShowNewDeviceModal(Action<List<Device>> newDeviceCallback, Device selectedDevice)
         {
-            throw new NotSupportedException(nameof(ShowNewDeviceModal));
+            var viewModel = Resolve<IDeviceMenuWindowViewModel>();
+            viewModel.SelectedDevice = selectedDevice;
+            ShowModal(new DeviceMenuWindowView(), viewModel, saved => newDeviceCallback?.Invoke(viewModel.DevicesToConnect));
+        }
+
+        public void ShowNewGroupModal(Action<bool> onClosed)
+        {
+            ShowModal(new NewGroupView(), Resolve<INewGroupViewModel>(), onClosed);
         }
 
         public void ShowInitialLoginImportDevice()
         {
-            throw new NotSupportedException(nameof(ShowInitialLoginImportDevice));
+            ShowImportExportSourceWindow(null, WindowType.WindowImportDevice);
         }
 
         public void ShowXmlImporterWindow(Action<bool, string> xmlImporterCallback)
         {
-            throw new NotSupportedException(nameof(ShowXmlImporterWindow));
+            var viewModel = Resolve<XmlImporterWindowViewModel>();
+            ShowModal(new XmlImporterWindowView(), viewModel, ok => xmlImporterCallback?.Invoke(ok, viewModel.FilePath));
         }
 
+        /// <summary>
+        /// Starts (or stops) the register server as the settings say and tells where it listens;
+        /// true when it listens.
+        /// </summary>
         public bool ConfigureRegisterServer()
         {
-            throw new NotSupportedException(nameof(ConfigureRegisterServer));
+            _autoRegisterService = _autoRegisterService ?? Resolve<IAutoRegisterService>();
+            var listening = _autoRegisterService.UpdateAutoRegisterSettings(Settings);
+            if (listening)
+            {
+                ShowRegisterServerConfiguredModal();
+            }
+            else
+            {
+                ShowWarningMessageModal("WARNING", "RegisterServerNotStarted");
+            }
+            return listening;
         }
 
         public void ShowDeviceRegisterConnectionModal(Device device)
         {
-            throw new NotSupportedException(nameof(ShowDeviceRegisterConnectionModal));
+            var viewModel = Resolve<IDeviceRegisterConnectionModalViewModel>();
+            viewModel.LoadDeviceInfo(device);
+            ShowModal(new DeviceRegisterConnectionModalView(), viewModel);
         }
 
         public void ShowRegisterServerConfiguredModal()
         {
-            throw new NotSupportedException(nameof(ShowRegisterServerConfiguredModal));
+            ShowModal(new RegisterServerConfiguredWindow(), Resolve<IRegisterServerConfiguredViewModel>());
         }
 
-        public void OpenWebInterface(Device device)
+        public async void OpenWebInterface(Device device)
         {
-            throw new NotSupportedException(nameof(OpenWebInterface));
+            var address = await Resolve<IDeviceService>().GetAddressWebInterfaceDevice(device);
+            if (!string.IsNullOrEmpty(address))
+            {
+                OpenLink(address);
+            }
         }
 
         public void ShowFirmwareUpdateModal(Device device)
         {
-            throw new NotSupportedException(nameof(ShowFirmwareUpdateModal));
+            var viewModel = Resolve<IFirmwareUpdateModalViewModel>();
+            viewModel.Device = device;
+            ShowModal(new FirmwareUpdateModalView(), viewModel);
         }
 
-        public Core.ViewModel.IImportDeviceValvoTecViewModel GetImportDeviceValvoTecViewModel()
+        public IImportDeviceValvoTecViewModel GetImportDeviceValvoTecViewModel()
         {
-            throw new NotSupportedException(nameof(GetImportDeviceValvoTecViewModel));
+            return Resolve<ImportDeviceValvoTecViewModel>();
         }
 
-        public void ShowImportIsicDevicesWindow(Core.ViewModel.IDeviceWindowViewModel deviceVM)
+        public void ShowImportIsicDevicesWindow(IDeviceWindowViewModel deviceVM)
         {
-            throw new NotSupportedException(nameof(ShowImportIsicDevicesWindow));
+            var viewModel = Resolve<ImportIsicDevicesViewModel>();
+            viewModel.DeviceModel = deviceVM;
+            _ = viewModel.Load();
+            ShowImportExportWindow(viewModel, deviceVM);
         }
 
-        public void ShowModalValidateConnection( UnauthorizedRegisterAttempt unauthorizedRegister)
+        public void ShowModalValidateConnection(UnauthorizedRegisterAttempt unauthorizedRegister)
         {
-            throw new NotSupportedException(nameof(ShowModalValidateConnection));
+            var viewModel = Resolve<IConnectionValidationViewModel>();
+            viewModel.UnauthorizedRegister = unauthorizedRegister;
+            ShowModal(new ConnectionValidationView(), viewModel);
         }
 
         public void ShowUnauthorizedRegisterDevicesModal()
         {
-            throw new NotSupportedException(nameof(ShowUnauthorizedRegisterDevicesModal));
+            ShowModal(new UnauthorizedRegisterDevicesView(), Resolve<IUnauthorizedRegisterDevicesViewModel>());
         }
 
         public void OpenRegisterTutorial()

@@ -62,6 +62,7 @@ namespace ValvoTec.Tests
             Assert.IsType<ViewModel.Modals.TextfieldModalViewModel>(_container.Resolve<ITextfieldModalViewModel>());
             Assert.IsType<ViewModel.Modals.TextfieldModalViewModel>(_container.Resolve<IDetailedTextfieldModalViewModel>());
             Assert.IsType<ViewModel.Modals.LoadingModalViewModel>(_container.Resolve<ILoadingModalViewModel>());
+            Assert.IsType<ViewModel.Users.UserDetailViewModel>(_container.Resolve<IUserDetailViewModel>());
             var main = _container.Resolve<IMainWindowViewModel>();
             main.OnClosed();
             Assert.IsType<BackgroundEventManager>(_container.Resolve<IBackgroundEventManager>());
@@ -69,6 +70,31 @@ namespace ValvoTec.Tests
             Assert.IsType<DeviceSettingsService>(_container.Resolve<IDeviceSettingsService>());
             Assert.Same(_container.Resolve<ICallazoUniqueAccountService>(), _container.Resolve<ICallazoUniqueAccountService>());
             Assert.True(ClientStart.CheckDatabase(_container, _viewManager.Object));
+        }
+
+        [Fact]
+        public void TheFirstRunCreatesTheAdministratorOnceAndSignsItInFromThen()
+        {
+            var users = new UserService(TestDatabase.NewContext());
+            foreach (var admin in users.GetAll().FindAll(u => u.UserName == "admin"))
+            {
+                users.Delete(admin.Id);
+            }
+            var confirmed = false;
+            _viewManager.Setup(v => v.ShowTextfieldModal(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<Action<bool, string>>(), false, true))
+                .Callback<string, string, string, Action<bool, string>, bool, bool>((title, field, message, callback, canEmpty, isPassword) => callback(confirmed, "first"));
+            UserState.LoggedUser = null;
+
+            Assert.False(ClientStart.CreateFirstAdministrator(_container, _viewManager.Object));
+            Assert.Null(users.GetUserByUsername("admin"));
+            confirmed = true;
+            Assert.True(ClientStart.CreateFirstAdministrator(_container, _viewManager.Object));
+            Assert.True(ClientStart.CreateFirstAdministrator(_container, _viewManager.Object));
+
+            _viewManager.Verify(v => v.ShowTextfieldModal(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<Action<bool, string>>(), false, true), Times.Exactly(2));
+            Assert.Single(new UserService(TestDatabase.NewContext()).GetAll(), u => u.UserName == "admin");
+            Assert.True(ClientStart.AutoLogin(_container));
+            Assert.Equal("admin", UserState.LoggedUser.UserName);
         }
 
         [Fact]

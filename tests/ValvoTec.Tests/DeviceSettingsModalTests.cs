@@ -252,9 +252,25 @@ namespace ValvoTec.Tests
             viewModel.ConfirmCommand.Execute(null);
 
             Assert.Equal(new List<DayOfWeekAndHoliday> { DayOfWeekAndHoliday.Monday, DayOfWeekAndHoliday.Friday }, viewModel.SelectedDays);
-            Assert.Equal(new[] { (8, 12, PeriodType.Alarm), (20, 24, PeriodType.Normal) },
-                viewModel.TimePeriods.Select(p => ((int)(p.StartTime - DateTime.MinValue).TotalHours, (int)(p.EndTime - DateTime.MinValue).TotalHours, p.PeriodType)));
+            Assert.Equal(new[] { ("08:00:00", "12:00:00", PeriodType.Alarm), ("20:00:00", "23:59:59", PeriodType.Normal) },
+                viewModel.TimePeriods.Select(p => (p.StartTime.ToString("HH:mm:ss"), p.EndTime.ToString("HH:mm:ss"), p.PeriodType)));
             _viewManager.Verify(v => v.CloseModal(viewModel, true, false), Times.Once());
+        }
+
+        [Fact]
+        public void RecordingDiaryRow_MarksTheCellsOfItsPeriodsAndGivesThemBack()
+        {
+            var row = new RecordingDiaryControlViewModel
+            {
+                TimePeriods = new List<TimePeriod>
+                {
+                    new TimePeriod { PeriodType = PeriodType.Normal, StartTime = DateTime.Today.AddHours(8), EndTime = DateTime.Today.AddHours(12) },
+                    new TimePeriod { PeriodType = PeriodType.Normal, StartTime = DateTime.Today.AddHours(23), EndTime = DateTime.Today.Add(new TimeSpan(23, 59, 0)) },
+                },
+            };
+
+            Assert.Equal(10, row.CustomDateTimes.Count(c => c.IsNormalPeriod));
+            Assert.Equal(new[] { ("08:00:00", "12:00:00"), ("23:00:00", "23:59:59") }, row.TimePeriods.Select(p => (p.StartTime.ToString("HH:mm:ss"), p.EndTime.ToString("HH:mm:ss"))));
         }
 
         [Fact]
@@ -306,7 +322,7 @@ namespace ValvoTec.Tests
             using (var container = builder.Build())
             {
                 Assert.NotNull(container.Resolve<IDeviceSettingsViewModel>().DeviceTreeViewModel);
-                foreach (var type in new[] { typeof(INewIpFilterModalViewModel), typeof(IRecordingTimePlanViewModel), typeof(IMaintenanceModalViewModel), typeof(IDiskModalViewModel),
+                foreach (var type in new[] { typeof(IRecordingSettingsViewModel), typeof(INewIpFilterModalViewModel), typeof(IRecordingTimePlanViewModel), typeof(IMaintenanceModalViewModel), typeof(IDiskModalViewModel),
                     typeof(IRemoteDeviceModalViewModel), typeof(INewRemoteDeviceModalViewModel), typeof(IDeviceSettingsUserGroupViewModel), typeof(IEncoderModalViewModel),
                     typeof(IIvsConfigViewModel), typeof(Core.ViewModel.Visualization.IAlarmOutputListViewModel), typeof(AlarmPeriodViewModel), typeof(AbnormalityViewModel),
                     typeof(DeviceAccountSettingsViewModel), typeof(AlarmSettingsPtzViewModel) })

@@ -72,7 +72,12 @@ namespace ValvoTec.ViewModel.DeviceSettings
             }
         }
 
-        private static TimeSpan End(TimePeriod period) => period.EndTime.Date > period.StartTime.Date ? TimeSpan.FromDays(1) : period.EndTime.TimeOfDay;
+        /// <summary>
+        /// A time of day as a period holds it; the end of the day is 23:59:59, as the devices take it.
+        /// </summary>
+        internal static DateTime TimeOfDay(TimeSpan time) => DateTime.MinValue.Add(time >= TimeSpan.FromDays(1) ? new TimeSpan(23, 59, 59) : time);
+
+        internal static TimeSpan End(TimePeriod period) => period.EndTime.Date > period.StartTime.Date || period.EndTime.TimeOfDay >= new TimeSpan(23, 59, 0) ? TimeSpan.FromDays(1) : period.EndTime.TimeOfDay;
 
         private static int CountPeriods(IList<DiaryDateTime> cells) => cells.Where((c, i) => c.IsAlarmPeriod && (i == 0 || !cells[i - 1].IsAlarmPeriod)).Count();
 
@@ -109,7 +114,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
                         DayOfWeek = (DayOfWeek)day,
                         PeriodType = PeriodType.Alarm,
                         StartTime = DateTime.MinValue.Add(TimeSpan.FromTicks(Cell.Ticks * i)),
-                        EndTime = DateTime.MinValue.Add(TimeSpan.FromTicks(Cell.Ticks * end)),
+                        EndTime = TimeOfDay(TimeSpan.FromTicks(Cell.Ticks * end)),
                     });
                 }
                 schedules.Add(schedule);

@@ -39,7 +39,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
         public Device SelectedDevice
         {
             get { return _selectedDevice; }
-            set { SetSelected(value, null); }
+            set { SetSelected(value, value == _selectedDevice ? _selectedChannel : null); }
         }
 
         public Channel SelectedChannel

@@ -136,7 +136,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
             for (int i = 0; i < periods.Count; i++)
             {
                 _start[i] = periods[i].StartTime.TimeOfDay;
-                _end[i] = periods[i].EndTime.Date > periods[i].StartTime.Date ? TimeSpan.FromDays(1) : periods[i].EndTime.TimeOfDay;
+                _end[i] = AlarmPeriodViewModel.End(periods[i]);
                 _alarm[i] = periods[i].PeriodType == PeriodType.Alarm;
             }
             OnPropertyChanged(string.Empty);
@@ -152,7 +152,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
             TimePeriods = Enumerable.Range(0, Periods).Where(i => _end[i] > _start[i]).Select(i => new TimePeriod
             {
                 StartTime = DateTime.MinValue.Add(_start[i]),
-                EndTime = DateTime.MinValue.Add(_end[i]),
+                EndTime = AlarmPeriodViewModel.TimeOfDay(_end[i]),
                 PeriodType = _alarm[i] ? PeriodType.Alarm : PeriodType.Normal,
             }).ToList();
             _viewManager.CloseModal(this, true);

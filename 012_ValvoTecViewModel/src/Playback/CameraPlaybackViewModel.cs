@@ -46,6 +46,9 @@ namespace ValvoTec.ViewModel.Playback
         private long _totalSize;
         private ITimelineDataItem _currentTimelineItem;
 
+        /// <summary>Every type of recording.</summary>
+        public static List<RecordFileType> AllTypes => Enum.GetValues(typeof(RecordFileType)).Cast<RecordFileType>().ToList();
+
         public CameraPlaybackViewModel(IDeviceService deviceService) : base(deviceService)
         {
             _clock.Elapsed += (s, e) => Tick();
@@ -54,7 +57,7 @@ namespace ValvoTec.ViewModel.Playback
             FoundTimelineDataItemsList = new List<ITimelineDataItem>();
             RecordFiles = new List<RecordFile>();
             FoundRecordingsList = new List<RecordFile>();
-            RecordFileTypes = new List<RecordFileType> { RecordFileType.All };
+            RecordFileTypes = AllTypes;
             TimelineType = TimelineType.DevicePlayBack;
             StreamType = StreamType.Sub;
         }
@@ -213,7 +216,7 @@ namespace ValvoTec.ViewModel.Playback
         #region Search
         /// <summary>
         /// Takes the channel and the recordings found for it, and keeps on the timeline those of the
-        /// chosen types (All keeps every one).
+        /// chosen types.
         /// </summary>
         public Task FilterRecordings(Channel channel, List<RecordFile> recordFiles, List<ITimelineDataItem> timelineDataItems, List<RecordFileType> recordFileTypes)
         {
@@ -225,11 +228,10 @@ namespace ValvoTec.ViewModel.Playback
             }
             FoundRecordingsList = recordFiles ?? new List<RecordFile>();
             FoundTimelineDataItemsList = timelineDataItems ?? FoundRecordingsList.Select(ToTimelineItem).ToList();
-            RecordFileTypes = recordFileTypes ?? new List<RecordFileType> { RecordFileType.All };
-            bool all = RecordFileTypes.Contains(RecordFileType.All);
-            RecordFiles = FoundRecordingsList.Where(f => all || RecordFileTypes.Contains(f.RecordFileType)).OrderBy(f => f.StartDate).ToList();
+            RecordFileTypes = recordFileTypes ?? AllTypes;
+            RecordFiles = FoundRecordingsList.Where(f => RecordFileTypes.Contains(f.RecordFileType)).OrderBy(f => f.StartDate).ToList();
             TimeLineDataItems.Clear();
-            foreach (var item in FoundTimelineDataItemsList.Where(i => all || RecordFileTypes.Contains(i.RecordFileType)).OrderBy(i => i.StartTime))
+            foreach (var item in FoundTimelineDataItemsList.Where(i => RecordFileTypes.Contains(i.RecordFileType)).OrderBy(i => i.StartTime))
                 TimeLineDataItems.Add(item);
             OnPropertyChanged(nameof(RecordFiles));
             OnPropertyChanged(nameof(TimeLineDataItems));

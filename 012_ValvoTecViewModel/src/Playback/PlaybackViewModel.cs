@@ -244,14 +244,17 @@ namespace ValvoTec.ViewModel.Playback
                 IsLoading = false;
         }
 
-        /// <summary>The types of the filters on; all of them is All.</summary>
+        /// <summary>
+        /// The types of the filters on; regular takes the continuous recordings the adapters report
+        /// as All too.
+        /// </summary>
         public List<RecordFileType> SelectedRecordFileTypes()
         {
             var p = SearchParameters;
             if (p.IncludeAll)
-                return new List<RecordFileType> { RecordFileType.All };
+                return CameraPlaybackViewModel.AllTypes;
             var types = new List<RecordFileType>();
-            if (p.IncludeRegular) types.AddRange(new[] { RecordFileType.Regular, RecordFileType.Manual });
+            if (p.IncludeRegular) types.AddRange(new[] { RecordFileType.Regular, RecordFileType.Manual, RecordFileType.All });
             if (p.IncludeAlarm) types.Add(RecordFileType.Alarm);
             if (p.IncludeMotionDetection) types.Add(RecordFileType.Detect);
             if (p.IncludeIVS) types.Add(RecordFileType.Event);

@@ -1,0 +1,237 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Autofac;
+using Moq;
+using ValvoTec.Core;
+using ValvoTec.Core.Logging;
+using ValvoTec.Core.Service;
+using ValvoTec.Core.ViewModel;
+using ValvoTec.MelnonexSDK;
+using ValvoTec.Model;
+using ValvoTec.Model.Devices;
+using ValvoTec.Persistence;
+using ValvoTec.Service;
+using ValvoTec.ViewModel.Playback;
+using Xunit;
+
+namespace ValvoTec.Tests
+{
+    /// <summary>
+    /// DeviceService over the test database and the Melnonex adapter, connected to the simulated
+    /// device (4 channels, 3 one-hour recordings each in the hours before it started).
+    /// </summary>
+    public class PlaybackFixture : IDisposable
+    {
+        private readonly IContainer _container;
+        public IDeviceService Devices { get; }
+        public Device Device { get; }
+
+        public PlaybackFixture()
+        {
+            Assert.NotNull(TestDatabase.Directory);
+            var builder = new ContainerBuilder();
+            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency();
+            builder.RegisterType<MelnonexAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnonex).SingleInstance();
+            builder.RegisterType<MessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnonex).SingleInstance();
+            builder.RegisterType<LogLevelManager>().As<ILogLevelManager>().SingleInstance();
+            builder.RegisterInstance(Mock.Of<ISystemSettingsService>(s => s.GetCurrentSettings() == new SystemSettings()));
+            builder.RegisterInstance(Mock.Of<IP2PSDK>());
+            builder.RegisterInstance(Mock.Of<ICallazoUniqueAccountService>());
+            builder.RegisterType<DeviceService>().As<IDeviceService>().InstancePerDependency();
+            _container = builder.Build();
+            Devices = _container.Resolve<IDeviceService>();
+            Device = Devices.ConnectDevice(new Device { Name = "Playback " + Guid.NewGuid().ToString("N"), Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = ManufacturerType.Melnonex }).Result;
+        }
+
+        public void Dispose() => _container.Dispose();
+    }
+
+    [Collection("Database")]
+    public class PlaybackViewModelTests : IClassFixture<PlaybackFixture>
+    {
+        private readonly PlaybackFixture _fixture;
+        private readonly Mock<IViewManager> _viewManager = new Mock<IViewManager>();
+        private readonly PlaybackViewModel _playback;
+
+
+        public PlaybackViewModelTests(PlaybackFixture fixture)
+        {
+            _fixture = fixture;
+            PresentationFrameworkShim.Install();
+            _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<System.Windows.Threading.DispatcherPriority>())).Callback<Action, System.Windows.Threading.DispatcherPriority>((a, p) => a());
+            _playback = new PlaybackViewModel(_viewManager.Object, fixture.Devices, new SystemSettingsService(TestDatabase.NewContext()));
+        }
+
+        /// <summary>The tab on one channel over the last hours of the device's clock, its recordings found.</summary>
+        private async Task<CameraPlaybackViewModel> SearchChannel(int index)
+        {
+            var now = DateTime.Now;
+            _playback.QueryStartDate = now.AddHours(-5);
+            _playback.QueryEndDate = now;
+            _playback.SetChannels(new List<Channel> { _fixture.Device.Channels[index] });
+            await _playback.Search();
+            var camera = (CameraPlaybackViewModel)_playback.SelectedCameraPlayback;
+            camera.Handle = new IntPtr(100 + index);
+            return camera;
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+                Thread.Sleep(50);
+        }
+
+        [Fact]
+        public async Task Search_ListsTheRecordingsOfTheSpan_NoneOfADayWithout_AndTheTypesChosen()
+        {
+            var camera = await SearchChannel(0);
+
+            Assert.Equal(3, camera.RecordFiles.Count);
+            Assert.Equal(3, camera.TimeLineDataItems.Count);
+            Assert.All(camera.RecordFiles, f => Assert.Equal(TimeSpan.FromHours(1), f.EndDate - f.StartDate));
+            Assert.Equal(camera.RecordFiles[0].StartDate, camera.CurrentTime);
+
+            // The device's continuous recordings are regular ones: alarm alone hides them.
+            _playback.SearchParameters.IncludeAll = false;
+            _playback.SearchParameters.IncludeAlarm = true;
+            Assert.Empty(camera.TimeLineDataItems);
+            _playback.SearchParameters.IncludeRegular = true;
+            Assert.Equal(3, camera.TimeLineDataItems.Count);
+
+            _playback.QueryStartDate = DateTime.Today.AddDays(-10);
+            _playback.QueryEndDate = DateTime.Today.AddDays(-9);
+            await _playback.Search();
+            Assert.Empty(camera.RecordFiles);
+            Assert.Empty(camera.TimeLineDataItems);
+        }
+
+        [Fact]
+        public async Task Play_MovesTheCurrentTime_AsSeekAndSpeedAsk_AndPauseHoldsIt()
+        {
+            var camera = await SearchChannel(1);
+            var start = camera.CurrentTime;
+
+            _playback.TogglePlayCommand.Execute(null);
+            WaitFor(() => camera.IsPlaying);
+            Thread.Sleep(1000);
+            Assert.True(camera.CurrentTime > start);
+            Assert.True(camera.CurrentTime < start.AddSeconds(3));
+
+            var target = start.AddMinutes(30);
+            _playback.Seek(camera, target);
+            WaitFor(() => !_playback.IsSeekingChannel);
+            Assert.True(camera.IsPlaying);
+            Assert.InRange(camera.CurrentTime, target, target.AddSeconds(1));
+
+            _playback.Speed = 8;
+            var before = camera.CurrentTime;
+            Thread.Sleep(1000);
+            Assert.True(camera.CurrentTime - before > TimeSpan.FromSeconds(5));
+
+            _playback.TogglePlayCommand.Execute(null);
+            Assert.False(camera.IsPlaying);
+            var paused = camera.CurrentTime;
+            Thread.Sleep(600);
+            Assert.Equal(paused, camera.CurrentTime);
+
+            _playback.StopCommand.Execute(null);
+            WaitFor(() => camera.CurrentTime == start);
+            Assert.True(camera.IsStopped);
+            Assert.Equal(start, camera.CurrentTime);
+        }
+
+        /// <summary>The modal as the view manager opens it: the camera and the span, closed by its download command.</summary>
+        private DownloadRecordFileViewModel ShowDownload(bool confirm)
+        {
+            DownloadRecordFileViewModel modal = null;
+            Action<IDownloadRecordFileViewModel> callback = null;
+            _viewManager.Setup(v => v.ShowDownloadRecordFileModal(It.IsAny<ICameraPlaybackViewModel>(), It.IsAny<long>(), It.IsAny<long>(), It.IsAny<Action<IDownloadRecordFileViewModel>>(), false, It.IsAny<StreamType>()))
+                .Callback<ICameraPlaybackViewModel, long, long, Action<IDownloadRecordFileViewModel>, bool, StreamType>((camera, start, end, cb, smart, stream) =>
+                {
+                    modal = new DownloadRecordFileViewModel(_viewManager.Object, _fixture.Devices) { SelectedCameraGridItem = camera, ExportStartDate = start, ExportEndDate = end };
+                    callback = cb;
+                });
+            _viewManager.Setup(v => v.CloseModal(It.IsAny<IModalViewModel>(), true, false)).Callback<IModalViewModel, bool, bool>((m, r, c) => callback((IDownloadRecordFileViewModel)m));
+            _viewManager.Setup(v => v.ShowConfirmationModal(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<Action<bool>>(), false, null, null))
+                .Callback<string, string, Action<bool>, bool, string, string>((t, m, cb, b, m1, m2) => cb(confirm));
+            _playback.ExportVideoCommandButton.Execute(null);
+            modal.DownloadCommand.Execute(null);
+            return modal;
+        }
+
+        [Fact]
+        public async Task Export_DownloadsTheSpanToAFileWithTheDevicesBytes()
+        {
+            var camera = await SearchChannel(2);
+            var start = camera.RecordFiles[1].StartDate.AddMinutes(5);
+            _playback.ExportStartDate = start.Ticks;
+            _playback.ExportEndDate = start.AddSeconds(3).Ticks;
+
+            ShowDownload(true);
+
+            Video video = null;
+            WaitFor(() => (video = _fixture.Devices.GetAllVideos().FirstOrDefault(v => v.ChannelId == camera.Channel.Id && v.StartDateTime == start)) != null
+                && File.Exists(video.VideoSrc) && new FileInfo(video.VideoSrc).Length >= 3 * SimDevice.BytesPerSecond);
+            Assert.NotNull(video);
+            byte[] downloaded = File.ReadAllBytes(video.VideoSrc);
+            var expected = new byte[3 * SimDevice.BytesPerSecond];
+            long seconds = (long)(DateTime.SpecifyKind(start, DateTimeKind.Utc) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+            SimDevice.sim_stream_bytes(camera.Channel.Number, seconds * SimDevice.BytesPerSecond, expected, expected.Length);
+            Assert.Equal(expected, downloaded.Take(expected.Length).ToArray());
+        }
+
+        [Fact]
+        public async Task Export_LongerThanAnHour_AsksFirst_AndDownloadsNothingWhenRefused()
+        {
+            var camera = await SearchChannel(3);
+            var before = _fixture.Devices.GetAllVideos().Count;
+            _playback.ExportStartDate = camera.RecordFiles[0].StartDate.Ticks;
+            _playback.ExportEndDate = camera.RecordFiles[1].EndDate.Ticks;
+
+            ShowDownload(false);
+
+            _viewManager.Verify(v => v.ShowConfirmationModal("Modal_Message_DownloadTimeExceedsOneHour", "Modal_Error_OneHourTitle", It.IsAny<Action<bool>>(), false, null, null));
+            _viewManager.Verify(v => v.CloseModal(It.IsAny<IModalViewModel>(), true, false), Times.Never);
+            Assert.Equal(before, _fixture.Devices.GetAllVideos().Count);
+        }
+    }
+
+    public class CameraSmartSearchViewModelTests
+    {
+        private static MotionDetectionInformation Frame(DateTime time, int row, int column)
+        {
+            var grid = new[] { new byte[2], new byte[2] };
+            grid[row][column] = 1;
+            return new MotionDetectionInformation { EventTime = time, GridRows = 2, GridColumns = 2, GridPosition = grid, RecordFile = new RecordFile { StartDate = time.Date, EndDate = time.Date.AddHours(1) } };
+        }
+
+        [Fact]
+        public async Task SmartSearch_ReturnsTheSpansOfTheMotionTheDeviceReportsInTheChosenCells()
+        {
+            var t0 = DateTime.Today.AddHours(10);
+            var frames = new List<MotionDetectionInformation>
+            {
+                Frame(t0, 0, 0), Frame(t0.AddSeconds(3), 0, 0), Frame(t0.AddMinutes(1), 1, 1),
+                new MotionDetectionInformation { IsRecordFileOnly = true, RecordFile = new RecordFile { StartDate = t0, EndDate = t0.AddHours(1) } }
+            };
+            var devices = new Mock<IDeviceService>();
+            devices.Setup(d => d.GetSmartSearchFrames(It.IsAny<Channel>(), t0.Date, t0.Date.AddDays(1), It.IsAny<CancellationToken>())).ReturnsAsync(frames);
+            var camera = new CameraSmartSearchViewModel(devices.Object) { Channel = new Channel { Name = "CAM 1" }, QueryStartDate = t0.Date, QueryEndDate = t0.Date.AddDays(1), GridRows = 2, GridColumns = 2 };
+
+            Assert.True(await camera.GetSmartSearchFrames());
+            Assert.Equal(new DateTime?[] { t0, t0.AddMinutes(1) }, camera.TimeLineDataItems.Select(i => i.StartTime));
+            Assert.Equal(t0.AddSeconds(4), camera.TimeLineDataItems[0].EndTime);
+
+            camera.SelectedAreas = new List<bool> { false, false, false, true };
+            Assert.True(camera.UpdateTimelineWithSelection());
+            Assert.Equal(new DateTime?[] { t0.AddMinutes(1) }, camera.TimeLineDataItems.Select(i => i.StartTime));
+
+            camera.SelectedAreas = new List<bool> { false, true, false, false };
+            Assert.False(camera.UpdateTimelineWithSelection());
+        }
+    }
+}

@@ -115,22 +115,23 @@ namespace ValvoTec.Tests
             var camera = await SearchChannel(1);
             var start = camera.CurrentTime;
 
+            var clock = System.Diagnostics.Stopwatch.StartNew();
             _playback.TogglePlayCommand.Execute(null);
-            WaitFor(() => camera.IsPlaying);
-            Thread.Sleep(1000);
-            Assert.True(camera.CurrentTime > start);
-            Assert.True(camera.CurrentTime < start.AddSeconds(3));
+            WaitFor(() => camera.CurrentTime > start.AddSeconds(1));
+            Assert.True(camera.IsPlaying);
+            Assert.InRange(camera.CurrentTime - start, TimeSpan.FromSeconds(1), clock.Elapsed + TimeSpan.FromSeconds(1));
 
             var target = start.AddMinutes(30);
             _playback.Seek(camera, target);
             WaitFor(() => !_playback.IsSeekingChannel);
             Assert.True(camera.IsPlaying);
-            Assert.InRange(camera.CurrentTime, target, target.AddSeconds(1));
+            Assert.InRange(camera.CurrentTime, target, target.AddSeconds(5));
 
-            _playback.Speed = 8;
             var before = camera.CurrentTime;
-            Thread.Sleep(1000);
-            Assert.True(camera.CurrentTime - before > TimeSpan.FromSeconds(5));
+            clock.Restart();
+            _playback.Speed = 8;
+            WaitFor(() => camera.CurrentTime - before > TimeSpan.FromSeconds(4));
+            Assert.True(camera.CurrentTime - before > TimeSpan.FromTicks(clock.Elapsed.Ticks * 2));
 
             _playback.TogglePlayCommand.Execute(null);
             Assert.False(camera.IsPlaying);

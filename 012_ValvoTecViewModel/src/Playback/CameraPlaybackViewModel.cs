@@ -147,7 +147,7 @@ namespace ValvoTec.ViewModel.Playback
                 if (value <= 0) return;
                 lock (_clockLock)
                 {
-                    Anchor(CurrentTime);
+                    Anchor(IsPlaying ? ClockNow() : CurrentTime);
                     _speed = value;
                 }
                 OnPropertyChanged();
@@ -332,8 +332,10 @@ namespace ValvoTec.ViewModel.Playback
         private void OnDeviceTime(DateTime time)
         {
             lock (_clockLock)
+            {
                 Anchor(time);
-            CurrentTime = time;
+                CurrentTime = time;
+            }
         }
 
         private void Anchor(DateTime time)
@@ -342,30 +344,34 @@ namespace ValvoTec.ViewModel.Playback
             _clockWall = DateTime.Now;
         }
 
-        /// <summary>Moves the current time by the time passed at the playback's speed.</summary>
+        /// <summary>The time of the playback: the last one known moved by the time passed at its speed.</summary>
+        private DateTime ClockNow()
+        {
+            var passed = TimeSpan.FromTicks((long)((DateTime.Now - _clockWall).Ticks * _speed));
+            return IsPlayingBackwards ? _clockTime - passed : _clockTime + passed;
+        }
+
         private void Tick()
         {
             DateTime time;
             lock (_clockLock)
             {
                 if (!IsPlaying) return;
-                var passed = TimeSpan.FromTicks((long)((DateTime.Now - _clockWall).Ticks * _speed));
-                time = IsPlayingBackwards ? _clockTime - passed : _clockTime + passed;
+                CurrentTime = time = ClockNow();
             }
-            CurrentTime = time;
             if (time >= QueryEndDate || (RecordFiles.Count > 0 && time >= RecordFiles.Last().EndDate) || (IsPlayingBackwards && time <= QueryStartDate))
                 Task.Run(() => Stop(true));
         }
 
         public void Pause()
         {
-            if (!IsPlaying) return;
             lock (_clockLock)
             {
+                if (!IsPlaying) return;
+                CurrentTime = ClockNow();
                 _clock.Stop();
                 IsPlaying = false;
             }
-            Tick();
             _deviceService.PauseOrResumePlayback(Handle, true, Channel);
         }
 
@@ -458,7 +464,7 @@ namespace ValvoTec.ViewModel.Playback
         {
             lock (_clockLock)
             {
-                Anchor(CurrentTime);
+                Anchor(IsPlaying ? ClockNow() : CurrentTime);
                 IsPlayingBackwards = playingBackwards;
             }
             if (!IsStopped)

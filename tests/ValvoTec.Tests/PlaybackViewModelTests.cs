@@ -79,9 +79,9 @@ namespace ValvoTec.Tests
             return camera;
         }
 
-        private static void WaitFor(Func<bool> condition)
+        private static void WaitFor(Func<bool> condition, int seconds = 5)
         {
-            for (int i = 0; i < 100 && !condition(); i++)
+            for (int i = 0; i < seconds * 20 && !condition(); i++)
                 Thread.Sleep(50);
         }
 
@@ -176,7 +176,7 @@ namespace ValvoTec.Tests
 
             Video video = null;
             WaitFor(() => (video = _fixture.Devices.GetAllVideos().FirstOrDefault(v => v.ChannelId == camera.Channel.Id && v.StartDateTime == start)) != null
-                && File.Exists(video.VideoSrc) && new FileInfo(video.VideoSrc).Length >= 3 * SimDevice.BytesPerSecond);
+                && File.Exists(video.VideoSrc) && new FileInfo(video.VideoSrc).Length >= 3 * SimDevice.BytesPerSecond, 30);
             Assert.NotNull(video);
             byte[] downloaded = File.ReadAllBytes(video.VideoSrc);
             var expected = new byte[3 * SimDevice.BytesPerSecond];

@@ -251,10 +251,12 @@ namespace ValvoTec.ViewModel.Playback
             try
             {
                 var found = await _deviceService.GetRecordFileList(Channel, QueryStartDate, QueryEndDate, new List<RecordFileType> { RecordFileType.All }, token, TimelineType, StreamType);
+                // A search that a newer one replaced leaves the newer one's results alone.
+                if (token.IsCancellationRequested) return;
                 await FilterRecordings(Channel, found, null, recordFileTypes);
                 DisplayStatus = DisplayStatus.Standby;
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!token.IsCancellationRequested)
             {
                 logger.Error(ex, "Failed to search the recordings of channel {0}", Channel.Name);
                 await FilterRecordings(Channel, new List<RecordFile>(), null, recordFileTypes);

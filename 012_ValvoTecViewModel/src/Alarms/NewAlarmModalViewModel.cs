@@ -59,8 +59,8 @@ namespace ValvoTec.ViewModel.Alarms
                     Description = value.Description;
                     SelectedAlarmType = value.Type;
                     AlarmActions = new ObservableCollection<BaseAction>(value.Actions);
-                    foreach (var schedule in value.Schedules)
-                        _schedule[schedule.DayOfWeek] = schedule.TimePeriods.ToList();
+                    foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
+                        _schedule[day] = value.Schedules.Where(s => s.DayOfWeek == day).SelectMany(s => s.TimePeriods).ToList();
                     foreach (var source in value.AlarmSources.Where(s => s.Device != null))
                         DeviceTreeViewModel?.SetChannelAsSelected(source.Device, source.IsDevice ? null : source.Device.GetChannelByNumber(source.ChannelNumber));
                     RefreshDiaries();

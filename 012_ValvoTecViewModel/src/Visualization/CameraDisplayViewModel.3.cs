@@ -461,7 +461,7 @@ namespace ValvoTec.ViewModel.Visualization
         /// Adds a visualization of the layout service to the "SetupVisualization" submenu; it opens
         /// in the parent.
         /// </summary>
-        private void CreateMenuItems(LayoutComposition visualization)
+        public void CreateMenuItems(LayoutComposition visualization)
         {
             MenuItemsList.Add(new MenuItemWrapper
             {

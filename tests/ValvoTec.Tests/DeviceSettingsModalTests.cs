@@ -218,6 +218,17 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public void Encoder_AChannelWhoseEncoderTheDeviceDoesNotGiveIsUnsupported()
+        {
+            var viewModel = new EncoderModalViewModel(_viewManager.Object, _settings) { Channel = _device.Channels[0] };
+            viewModel.Load();
+
+            Assert.True(viewModel.IsUnsupported);
+            Assert.False(viewModel.IsAudioVideoEnabled || viewModel.IsSelectedTabEnabled);
+            Assert.Equal(_device.Channels.Count - 1, viewModel.ChannelList.Count);
+        }
+
+        [Fact]
         public void NewIpFilter_ClosesOnlyWithAnAddressOrRange()
         {
             var viewModel = new NewIpFilterModalViewModel(_viewManager.Object) { NewIp = new IpAddressRange("192.168.1") };

@@ -273,5 +273,29 @@ namespace ValvoTec.Tests
             tab.OnClosed();
             _devices.DisconnectDevice(device);
         }
+        [Fact]
+        public void ACompositionOrPlaylistWithoutAName_OrWithATakenOne_IsRefusedAndNotSaved()
+        {
+            var device = ConnectedDevice();
+            var taken = SavedComposition(device, 1);
+            var composer = _container.Resolve<LayoutCompositionViewModel>();
+            foreach (var name in new[] { " ", taken.Name })
+            {
+                composer.LayoutComposition.Name = name;
+                composer.SaveCommand.Execute(null);
+            }
+            composer.OnClosed();
+            var playlists = _container.Resolve<LayoutPlaylistViewModel>();
+            var playlist = "Playlist " + Guid.NewGuid().ToString("N");
+            playlists.AddLayoutPlaylist.Execute(playlist);
+            playlists.AddLayoutPlaylist.Execute(playlist);
+            playlists.AddLayoutPlaylist.Execute("");
+
+            _viewManager.Verify(v => v.ShowWarningMessageModal("WARNING", It.IsAny<string>(), null, false, null, null, "ConfirmButton", true), Times.Exactly(4));
+            _viewManager.Verify(v => v.CloseModal(composer, true, false), Times.Never);
+            Assert.Single(_layouts.GetAllVisualizations(), v => v.Name == taken.Name);
+            Assert.Single(_layouts.GetAllLayoutPlaylists(), p => p.Name == playlist);
+            _devices.DisconnectDevice(device);
+        }
     }
 }

@@ -1660,7 +1660,7 @@ namespace ValvoTec.Service
             return Sdk(device).GetAddressWebInterfaceDeviceByRegister(device, connectionType);
         }
 
-        public List<UnauthorizedRegisterAttempt> GetUnauthorizedRegisterAttempts() => Adapters.SelectMany(s => s.GetUnauthorizedRegisterAttempts()).ToList();
+        public List<UnauthorizedRegisterAttempt> GetUnauthorizedRegisterAttempts() => Adapters.SelectMany(s => s.GetUnauthorizedRegisterAttempts() ?? new List<UnauthorizedRegisterAttempt>()).ToList();
 
         public void ClearUnauthorizedRegisterAttempts()
         {

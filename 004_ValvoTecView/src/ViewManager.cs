@@ -328,11 +328,6 @@ namespace ValvoTec.View
             return closed;
         }
 
-        public WindowState SetRegularWindowState(IRegularViewModelBase viewModel, RegularWindowStateType state)
-        {
-            throw new NotSupportedException(nameof(SetRegularWindowState));
-        }
-
         public void CloseWindow(IMainWindowViewModel viewModel)
         {
             Invoke(() => _mainWindows.FirstOrDefault(w => w.Value == viewModel).Key?.Close());

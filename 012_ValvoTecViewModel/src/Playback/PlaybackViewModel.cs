@@ -52,8 +52,9 @@ namespace ValvoTec.ViewModel.Playback
         #region Properties
         public ObservableCollection<CameraGridItem> CameraGridItems { get; }
 
-        /// <summary>The cells that show a channel's playback.</summary>
-        public IEnumerable<CameraGridItem> CameraPlaybacksShowing => CameraGridItems.Where(i => i.Content is CameraPlaybackViewModel).ToList();
+        /// <summary>The channels' playbacks with their cells (the view reads Content.DisplayStatus).</summary>
+        public IEnumerable<(CameraPlaybackViewModel Content, CameraGridItem Cell)> CameraPlaybacksShowing =>
+            CameraGridItems.Where(i => i.Content is CameraPlaybackViewModel).Select(i => ((CameraPlaybackViewModel)i.Content, i)).ToList();
 
         private IEnumerable<CameraPlaybackViewModel> Cameras => CameraGridItems.Select(i => i.Content).OfType<CameraPlaybackViewModel>();
 

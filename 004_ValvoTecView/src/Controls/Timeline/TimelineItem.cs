@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
@@ -13,7 +14,7 @@ namespace ValvoTec.View.Controls.Timeline
     public class TimelineItem : FrameworkElement
     {
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(nameof(ItemsSource), typeof(IEnumerable<ITimelineDataItem>), typeof(TimelineItem),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender, OnItemsSourceChanged));
 
         public static readonly DependencyProperty StartDateProperty = DependencyProperty.Register(nameof(StartDate), typeof(DateTime), typeof(TimelineItem),
             new FrameworkPropertyMetadata(DateTime.MinValue, FrameworkPropertyMetadataOptions.AffectsRender));
@@ -45,6 +46,24 @@ namespace ValvoTec.View.Controls.Timeline
             get => (DateTime)GetValue(EndDateProperty);
             set => SetValue(EndDateProperty, value);
         }
+
+        /// <summary>
+        /// A collection that reports its changes is drawn again on each change.
+        /// </summary>
+        private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var timelineItem = (TimelineItem)d;
+            if (e.OldValue is INotifyCollectionChanged oldItems)
+            {
+                oldItems.CollectionChanged -= timelineItem.ItemsChanged;
+            }
+            if (e.NewValue is INotifyCollectionChanged newItems)
+            {
+                newItems.CollectionChanged += timelineItem.ItemsChanged;
+            }
+        }
+
+        private void ItemsChanged(object sender, NotifyCollectionChangedEventArgs e) => InvalidateVisual();
 
         protected override void OnRender(DrawingContext drawingContext)
         {

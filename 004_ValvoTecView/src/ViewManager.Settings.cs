@@ -1,139 +1,217 @@
-using Newtonsoft.Json.Linq;
-using NLog.Targets;
-using ValvoTec.Core.Enums;
-using ValvoTec.Core.Events;
-using ValvoTec.Core.Service;
-using ValvoTec.Core.Wrappers;
-using ValvoTec.Core.Wrappers.Playback;
-using ValvoTec.Model;
-using ValvoTec.Model.Alarms;
-using ValvoTec.Model.Broadcast;
-using ValvoTec.Model.DeviceSettings;
-using ValvoTec.Model.Devices;
-using ValvoTec.Model.Layouts;
-using ValvoTec.Model.LicensePlate;
+using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
+using System.Diagnostics;
+using System.IO;
 using System.Threading.Tasks;
-using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Threading;
+using System.Windows.Media.Imaging;
 using ValvoTec.Core;
+using ValvoTec.Core.Service;
 using ValvoTec.Core.ViewModel;
+using ValvoTec.Model;
+using ValvoTec.Model.Broadcast;
+using ValvoTec.Service;
+using ValvoTec.View.Broadcast;
+using ValvoTec.View.Cloud;
+using ValvoTec.View.LocalMedia;
+using ValvoTec.View.LocalRecording;
+using ValvoTec.View.Logs;
+using ValvoTec.View.Notices;
+using ValvoTec.View.Settings;
+using ValvoTec.View.Users;
+using ValvoTec.ViewModel.Notices;
 
 namespace ValvoTec.View
 {
+    /// <summary>
+    /// The settings, users, logs, local recording and media and broadcast tabs, and the notices.
+    /// </summary>
     public partial class ViewManager
     {
-        public Core.ViewModel.ISettingsWindowViewModel GetSettingsModel()
+        private ISettingsWindowViewModel _settingsTab;
+        private SplashScreenView _splashScreen;
+
+        /// <summary>
+        /// Opens the tab, or selects it when one of its kind is open.
+        /// </summary>
+        private void OpenTab<TViewModel>(Func<ITabView> view) where TViewModel : ITabViewModel
         {
-            throw new NotSupportedException(nameof(GetSettingsModel));
+            if (!SelectTab(typeof(TViewModel)))
+                AddTab(view(), Resolve<TViewModel>());
+        }
+
+        public ISettingsWindowViewModel GetSettingsModel()
+        {
+            return IsTabOpen(typeof(ISettingsWindowViewModel)) ? _settingsTab : null;
         }
 
         public void ShowSplashScreen()
         {
-            throw new NotSupportedException(nameof(ShowSplashScreen));
+            Invoke(() =>
+            {
+                _splashScreen = new SplashScreenView { DataContext = Resolve<ISplashScreenViewModel>() };
+                _splashScreen.Show();
+            });
         }
 
         public void CloseSplashScreen()
         {
-            throw new NotSupportedException(nameof(CloseSplashScreen));
+            Invoke(() =>
+            {
+                _splashScreen?.Close();
+                _splashScreen = null;
+            });
         }
 
         public void OpenSettingInControl()
         {
-            throw new NotSupportedException(nameof(OpenSettingInControl));
+            AddSettingsTab(null);
         }
 
-        public void AddUserTab(Core.ViewModel.IHomeViewModel homeViewModel)
+        public void AddUserTab(IHomeViewModel homeViewModel)
         {
-            throw new NotSupportedException(nameof(AddUserTab));
+            OpenTab<IAccountViewModel>(() => new AccountView());
         }
 
-        public void AddLogTab(Core.ViewModel.IHomeViewModel homeViewModel)
+        public void AddLogTab(IHomeViewModel homeViewModel)
         {
-            throw new NotSupportedException(nameof(AddLogTab));
+            OpenTab<ILogWindowViewModel>(() => new LogWindowView());
         }
 
         public void ShowUserGroupWindow(UserGroup userGroup, Action<UserGroup> onCloseCallback)
         {
-            throw new NotSupportedException(nameof(ShowUserGroupWindow));
+            var viewModel = Resolve<IUserGroupViewModel>();
+            viewModel.UserGroup = userGroup;
+            ShowModal(new UserGroupView(), viewModel, ok => { if (ok) onCloseCallback?.Invoke(viewModel.UserGroup); });
         }
 
         public void ShowUserDetailWindow(User user, Action<bool> onCloseCallback = null)
         {
-            throw new NotSupportedException(nameof(ShowUserDetailWindow));
+            var viewModel = Resolve<IUserDetailViewModel>();
+            viewModel.User = user;
+            ShowModal(new UserDetailWindow(), viewModel, onCloseCallback);
         }
 
         public void ShowNewUserGroupModal()
         {
-            throw new NotSupportedException(nameof(ShowNewUserGroupModal));
+            ShowUserGroupWindow(null, null);
         }
 
         public void ShowRecoverPasswordModal(Action<bool> recoverPasswordCallBack = null)
         {
-            throw new NotSupportedException(nameof(ShowRecoverPasswordModal));
+            ShowModal(new CloudRecoverPasswordView(), Resolve<ICloudRecoverPasswordViewModel>(), recoverPasswordCallBack);
         }
 
         public void ShowModifyPasswordModal(Action<bool> modifyPasswordCallBack = null)
         {
-            throw new NotSupportedException(nameof(ShowModifyPasswordModal));
+            ShowModal(new CloudModifyPasswordView(), Resolve<ICloudModifyPasswordViewModel>(), modifyPasswordCallBack);
         }
 
-        public void AddLocalMediaTab(Core.ViewModel.IHomeViewModel homeViewModel)
+        public void AddLocalMediaTab(IHomeViewModel homeViewModel)
         {
-            throw new NotSupportedException(nameof(AddLocalMediaTab));
+            OpenTab<ILocalMediaViewModel>(() => new LocalMediaView());
         }
 
-        public void AddLocalRecordingTab(Core.ViewModel.IHomeViewModel homeViewModel)
+        public void AddLocalRecordingTab(IHomeViewModel homeViewModel)
         {
-            throw new NotSupportedException(nameof(AddLocalRecordingTab));
+            OpenTab<ILocalRecordingViewModel>(() => new LocalRecordingView());
         }
 
+        /// <summary>
+        /// The news of the feed, unless the user saw them already.
+        /// </summary>
         public void HandleTabsNews()
         {
-            throw new NotSupportedException(nameof(HandleTabsNews));
+            if (!Settings.IsNewsShowed)
+                ShowNewsModal();
         }
 
-        public void CheckAvailableSurvey()
+        public async void ShowNewsModal()
         {
-            throw new NotSupportedException(nameof(CheckAvailableSurvey));
+            var viewModel = (NewsModalViewModel)Resolve<INewsModalViewModel>();
+            if (await viewModel.LoadFeed(CloudEndpoints.News))
+                ShowModal(new NewsModalView(), viewModel, wait: false);
         }
 
-        public void ShowNewBroadcastModal(Action<Core.ViewModel.INewBroadcastModalViewModel> newBroadcastCallBack = null, StreamBroadcast selectedBroadcast = null)
+        public async void CheckAvailableSurvey()
         {
-            throw new NotSupportedException(nameof(ShowNewBroadcastModal));
+            var viewModel = (SurveyModalViewModel)Resolve<ISurveyModalViewModel>();
+            if (await viewModel.LoadSurvey())
+                ShowModal(new SurveyModalView(), viewModel, wait: false);
         }
 
-        public void AddSettingsTab(Core.ViewModel.IHomeViewModel homeViewModel, int selectedTabIndex = 0)
+        public void ShowNewBroadcastModal(Action<INewBroadcastModalViewModel> newBroadcastCallBack = null, StreamBroadcast selectedBroadcast = null)
         {
-            throw new NotSupportedException(nameof(AddSettingsTab));
+            var viewModel = Resolve<INewBroadcastModalViewModel>();
+            viewModel.SelectedBroadcast = selectedBroadcast;
+            viewModel.UpdateFormData();
+            ShowModal(new NewBroadcastModalView(), viewModel, ok => { if (ok) newBroadcastCallBack?.Invoke(viewModel); });
         }
 
-        public void OpenRegisterServerConfigTab()
+        public void AddSettingsTab(IHomeViewModel homeViewModel, int selectedTabIndex = 0)
         {
-            throw new NotSupportedException(nameof(OpenRegisterServerConfigTab));
+            if (!SelectTab(typeof(ISettingsWindowViewModel)))
+            {
+                _settingsTab = Resolve<ISettingsWindowViewModel>();
+                _settingsTab.FoldersChanged += OnFoldersChanged;
+                AddTab(new SettingsView(), _settingsTab);
+            }
+            _settingsTab.SelectedTabIndex = selectedTabIndex;
         }
 
-        public void PrintFile(string fileName, string message = null)
-        {
-            throw new NotSupportedException(nameof(PrintFile));
-        }
-
+        /// <summary>
+        /// Starts the client with the user's session, through the Run key of the user's registry.
+        /// </summary>
         public bool SetStartWithWindows(bool startWithWindows)
         {
-            throw new NotSupportedException(nameof(SetStartWithWindows));
+            try
+            {
+                using (var run = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run"))
+                {
+                    if (startWithWindows)
+                        run.SetValue("ValvoTec", "\"" + Process.GetCurrentProcess().MainModule.FileName + "\"");
+                    else
+                        run.DeleteValue("ValvoTec", false);
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(ex, "Error setting the start with the session");
+                return false;
+            }
         }
 
-        public Task CheckSoftwareUpdate(bool showfeed = false, bool disableIgnore = false)
+        /// <summary>
+        /// Offers the release server's newer version; told to show the answer, says there is none.
+        /// </summary>
+        public async Task CheckSoftwareUpdate(bool showfeed = false, bool disableIgnore = false)
         {
-            throw new NotSupportedException(nameof(CheckSoftwareUpdate));
+            var viewModel = (SoftwareUpdateViewModel)Resolve<ISoftwareUpdateViewModel>();
+            if (await Task.Run(() => viewModel.CheckForUpdate(disableIgnore)))
+                ShowModal(new SoftwareUpdateView(), viewModel, wait: false);
+            else if (showfeed)
+                ShowMessageModal("UpdateTitle", "NoUpdateAvailable");
         }
 
+        /// <summary>
+        /// Keeps the system and alarm logs the settings ask for: those of the last days, or the
+        /// newest records.
+        /// </summary>
         public void OnCleanOldLogs()
         {
-            throw new NotSupportedException(nameof(OnCleanOldLogs));
+            var settings = Settings;
+            var logService = Resolve<ILogService>();
+            var alarmLogService = Resolve<IAlarmLogService>();
+            if (settings.IsStoreLogDaysOption)
+                logService.CleanOldLogsByDate((int)settings.SelectedStoreLogDaysOption);
+            else
+                logService.CleanOldLogsByRecords(settings.SelectedStoreLogRecordsOption);
+            if (settings.IsStoreAlarmLogDaysOption)
+                alarmLogService.CleanOldLogsByDate((int)settings.SelectedStoreAlarmLogDaysOption);
+            else
+                alarmLogService.CleanOldLogsByRecords(settings.SelectedStoreAlarmLogRecordsOption);
         }
 
         public void ShowUserImportModal(List<User> importedUsers, Action<bool, List<User>> userImportCallback)
@@ -141,14 +219,31 @@ namespace ValvoTec.View
             throw new NotSupportedException(nameof(ShowUserImportModal));
         }
 
-        public void AddStreamBroadcastTab(Core.ViewModel.IHomeViewModel homeViewModel)
+        public void AddStreamBroadcastTab(IHomeViewModel homeViewModel)
         {
-            throw new NotSupportedException(nameof(AddStreamBroadcastTab));
+            OpenTab<IStreamBroadcastWindowViewModel>(() => new StreamBroadcastWindowView());
         }
 
-        public void ShowNewsModal()
+        public void OpenRegisterServerConfigTab()
         {
-            throw new NotSupportedException(nameof(ShowNewsModal));
+            AddSettingsTab(null, (int)TabTypesEnum.Connection);
+        }
+
+        /// <summary>
+        /// Prints an image file, with the message as the job's name.
+        /// </summary>
+        public void PrintFile(string fileName, string message = null)
+        {
+            Invoke(() =>
+            {
+                var dialog = new PrintDialog();
+                if (!File.Exists(fileName) || dialog.ShowDialog() != true)
+                    return;
+                var image = new Image { Source = new BitmapImage(new Uri(Path.GetFullPath(fileName))), Width = dialog.PrintableAreaWidth, Height = dialog.PrintableAreaHeight };
+                image.Measure(new System.Windows.Size(image.Width, image.Height));
+                image.Arrange(new System.Windows.Rect(0, 0, image.Width, image.Height));
+                dialog.PrintVisual(image, message ?? Path.GetFileName(fileName));
+            });
         }
     }
 }

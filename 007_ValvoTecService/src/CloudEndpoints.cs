@@ -8,7 +8,7 @@ namespace ValvoTec.Service
     /// Base URLs of the cloud servers. The environment variable VALVOTEC_CLOUD_URL, when set,
     /// sends every one of them to that single server instead (a stand-in on this machine).
     /// </summary>
-    internal static class CloudEndpoints
+    public static class CloudEndpoints
     {
         private const string OverrideVariable = "VALVOTEC_CLOUD_URL";
 
@@ -16,6 +16,7 @@ namespace ValvoTec.Service
         public static string Guardian => Resolve("https://guardian-api.example/");
         public static string Cloud => Resolve("https://cloud.example/");
         public static string Report => Resolve("https://report.example/");
+        public static string News => Resolve("https://news.example/") + "feed/";
 
         /// <summary>
         /// OAuth client id of this application at the sign-in server.

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using ValvoTec.Core;
 using ValvoTec.Core.Logging;
+using ValvoTec.Core.Persistence;
 using ValvoTec.Core.Service;
 using ValvoTec.Core.ViewModel;
 using ValvoTec.Model.Devices;
@@ -58,6 +59,10 @@ namespace ValvoTec.View
             builder.RegisterType<MelnevelSDK.MelnevelMessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnevel).SingleInstance();
             builder.RegisterType<P2PSDK.VVEyeAdapter>().As<IP2PSDK>().SingleInstance();
             builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency();
+            // One settings row for the whole client: the settings service and the view models that
+            // save the settings (IDbContext) share one context.
+            builder.RegisterType<DatabaseContext>().As<IDbContext>().SingleInstance();
+            builder.Register(c => new SystemSettingsService((DatabaseContext)c.Resolve<IDbContext>())).As<ISystemSettingsService>().SingleInstance();
             return builder;
         }
 

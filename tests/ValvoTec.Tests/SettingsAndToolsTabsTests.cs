@@ -75,6 +75,26 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public void TheClientsContainerMakesTheseScreensWithOneSettingsRow()
+        {
+            var builder = View.ClientContainer.CreateBuilder();
+            builder.RegisterInstance(_viewManager.Object).As<IViewManager>();
+            using (var container = builder.Build())
+            {
+                Assert.IsType<SettingsWindowViewModel>(container.Resolve<ISettingsWindowViewModel>());
+                Assert.IsType<LogWindowViewModel>(container.Resolve<ILogWindowViewModel>());
+                Assert.IsType<LocalRecordingViewModel>(container.Resolve<ILocalRecordingViewModel>());
+                Assert.IsType<LocalMediaViewModel>(container.Resolve<ILocalMediaViewModel>());
+                Assert.IsType<StreamBroadcastWindowViewModel>(container.Resolve<IStreamBroadcastWindowViewModel>());
+                Assert.IsType<NewBroadcastModalViewModel>(container.Resolve<INewBroadcastModalViewModel>());
+                Assert.IsType<NewsModalViewModel>(container.Resolve<INewsModalViewModel>());
+                Assert.IsType<SurveyModalViewModel>(container.Resolve<ISurveyModalViewModel>());
+                Assert.IsType<SoftwareUpdateViewModel>(container.Resolve<ISoftwareUpdateViewModel>());
+                Assert.Same(container.Resolve<ISystemSettingsService>().GetCurrentSettings(), container.Resolve<ISystemSettingsService>().GetCurrentSettings());
+            }
+        }
+
+        [Fact]
         public void SettingsSavedAreReadBackByTheServicesStartedAgain()
         {
             var folder = Directory.CreateDirectory(Path.Combine(TestDatabase.Directory, "photos-" + Guid.NewGuid().ToString("N"))).FullName;

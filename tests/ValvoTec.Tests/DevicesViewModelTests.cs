@@ -57,7 +57,7 @@ namespace ValvoTec.Tests
 
         public void Dispose()
         {
-            _devices.GetAll().Where(d => d.Name.StartsWith("T-")).ToList().ForEach(d => _devices.Delete(d.Id));
+            _devices.GetAll().Where(d => d.Name?.StartsWith("T-") == true).ToList().ForEach(d => _devices.Delete(d.Id));
             _container.Dispose();
         }
 
@@ -188,6 +188,23 @@ namespace ValvoTec.Tests
 
             Assert.Null(_devices.GetById(device.Id));
             Assert.DoesNotContain(tab.DeviceList, i => i.Content.Id == device.Id);
+        }
+
+        [Fact]
+        public void ConnectionValidation_StoresTheAttemptsDeviceAsAllowed_AMissingPasswordIsRefused()
+        {
+            var registerId = NewName();
+            var modal = Resolve<ConnectionValidationViewModel>();
+            modal.UnauthorizedRegister = new Model.UnauthorizedRegisterAttempt(registerId, "10.9.8.7", DateTime.Now, true);
+
+            modal.ValidateDeviceCommand.Execute(null);
+            modal.ConnectionValidationDevice.Password = "admin123";
+            modal.ValidateDeviceCommand.Execute(null);
+
+            _viewManager.Verify(v => v.ShowWarningMessageModal("WARNING", "ERROR_INVALID_FIELD", null, false, null, null, "ConfirmButton", true));
+            var device = _devices.GetByRegisterId(registerId);
+            Assert.Equal((registerId, "10.9.8.7", true, "admin123"), (device.Name, device.Address, device.IsRegisterEnabled, device.Password));
+            _viewManager.Verify(v => v.CloseModal(modal, true, false), Times.Once());
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace ValvoTec.Tests
         [Fact]
         public void SystemSettings_DefaultsKeepPasswordsEncryptedWithTheirSalt()
         {
-            AppDomain.CurrentDomain.SetData("DataDirectory", "/tmp/valvotec-tests");
+            AppDomain.CurrentDomain.SetData("DataDirectory", TestDatabase.Directory);
             Environment.SetEnvironmentVariable("ProgramFiles(x86)", "/opt");
 
             SystemSettings settings = SystemSettings.GetDefaultSettings();
@@ -44,7 +44,7 @@ namespace ValvoTec.Tests
 
             Assert.Equal("admin123", settings.DefaultDevicePassword);
             Assert.NotEqual(Encoding.UTF8.GetBytes("admin123"), settings.EncryptedDevicePassword);
-            Assert.Equal(System.IO.Path.Combine("/tmp/valvotec-tests", "Photo", "IVS"), settings.IVSDirectory);
+            Assert.Equal(System.IO.Path.Combine(TestDatabase.Directory, "Photo", "IVS"), settings.IVSDirectory);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace ValvoTec.Tests
 
         public MelnonexAdapterFixture()
         {
-            AppDomain.CurrentDomain.SetData("DataDirectory", Path.GetTempPath());
+            AppDomain.CurrentDomain.SetData("DataDirectory", TestDatabase.Directory);
             var builder = new ContainerBuilder();
             builder.RegisterType<MelnonexAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnonex).SingleInstance();
             builder.RegisterType<MessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnonex).SingleInstance();

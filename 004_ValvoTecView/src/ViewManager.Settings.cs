@@ -32,15 +32,6 @@ namespace ValvoTec.View
         private ISettingsWindowViewModel _settingsTab;
         private SplashScreenView _splashScreen;
 
-        /// <summary>
-        /// Opens the tab, or selects it when one of its kind is open.
-        /// </summary>
-        private void OpenTab<TViewModel>(Func<ITabView> view) where TViewModel : ITabViewModel
-        {
-            if (!SelectTab(typeof(TViewModel)))
-                AddTab(view(), Resolve<TViewModel>());
-        }
-
         public ISettingsWindowViewModel GetSettingsModel()
         {
             return IsTabOpen(typeof(ISettingsWindowViewModel)) ? _settingsTab : null;

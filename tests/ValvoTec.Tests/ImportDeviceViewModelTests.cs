@@ -54,7 +54,7 @@ namespace ValvoTec.Tests
 
         void IDisposable.Dispose()
         {
-            _devices.GetAll().Where(d => d.Name.StartsWith("T-")).ToList().ForEach(d => _devices.Delete(d.Id));
+            _devices.GetAll().Where(d => d.Name?.StartsWith("T-") == true).ToList().ForEach(d => _devices.Delete(d.Id));
             _container.Dispose();
             base.Dispose();
         }

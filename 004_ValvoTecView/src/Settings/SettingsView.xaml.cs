@@ -115,6 +115,16 @@ namespace ValvoTec.View.Settings
         /// </summary>
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="SelectionChangedEventArgs"/> instance containing the event data.</param>
+        private void SmtpPassword_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((ISettingsWindowViewModel)DataContext).SmtpPassword = ((PasswordBox)sender).Password;
+        }
+
+        private void PasswordCloud_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((ISettingsWindowViewModel)DataContext).PasswordCloud = ((PasswordBox)sender).Password;
+        }
+
         private void TabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // A hard cast: a null DataContext passes through and is caught below, but a

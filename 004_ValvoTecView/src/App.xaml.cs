@@ -39,7 +39,10 @@ namespace ValvoTec.View
             _container = builder.Build();
             var viewManager = _container.Resolve<ViewManager>();
 
-            if (!ClientStart.CheckDatabase(_container, viewManager) || !ClientStart.CreateFirstAdministrator(_container, viewManager))
+            viewManager.ShowSplashScreen();
+            var databaseReady = ClientStart.CheckDatabase(_container, viewManager);
+            viewManager.CloseSplashScreen();
+            if (!databaseReady || !ClientStart.CreateFirstAdministrator(_container, viewManager))
             {
                 Shutdown();
                 return;

@@ -95,13 +95,20 @@ namespace ValvoTec.View
 
         /// <summary>
         /// The work that runs behind the main window: the alarm and plate events, the devices connected,
-        /// the devices' clocks kept, and this instance hosted.
+        /// the devices' clocks kept, the old logs cleaned, the update, survey and news notices, and this
+        /// instance hosted.
         /// </summary>
         public static void StartBackgroundWork(IComponentContext context, IViewManager viewManager)
         {
             context.Resolve<IBackgroundEventManager>();
             viewManager.ConnectAllDevices();
             viewManager.ScheduleDeviceTimeSync();
+            viewManager.OnCleanOldLogs();
+            viewManager.OnCleanLPROldLogs();
+            viewManager.OnCleanFaceRecognitionOldLogs();
+            viewManager.CheckSoftwareUpdate();
+            viewManager.CheckAvailableSurvey();
+            viewManager.HandleTabsNews();
             context.Resolve<IValvoTecConnectionManager>().StartHost(context.Resolve<ICallazoUniqueAccountService>());
         }
 

@@ -1,3 +1,5 @@
+using NLog;
+using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
@@ -41,6 +43,29 @@ namespace ValvoTec.Service
             foreach (var entry in context.ChangeTracker.Entries().ToList())
             {
                 entry.State = entry.State == EntityState.Added ? EntityState.Detached : EntityState.Unchanged;
+            }
+        }
+
+        /// <summary>
+        /// Makes the change and saves it under the context's lock; a failure is logged with what
+        /// was being saved and leaves nothing pending.
+        /// </summary>
+        public static bool Save(this DatabaseContext context, Action change, Logger logger, string what)
+        {
+            lock (context.DbLock)
+            {
+                try
+                {
+                    change();
+                    context.SaveChanges();
+                    return true;
+                }
+                catch (Exception ex)
+                {
+                    logger.Error(ex, "Error saving " + what);
+                    context.RejectChanges();
+                    return false;
+                }
             }
         }
     }

@@ -332,21 +332,7 @@ namespace ValvoTec.Service
 
         private bool Save(Action change)
         {
-            lock (_context.DbLock)
-            {
-                try
-                {
-                    change();
-                    _context.SaveChanges();
-                    return true;
-                }
-                catch (Exception ex)
-                {
-                    _logger.Error(ex, "Error saving LPR data");
-                    _context.RejectChanges();
-                    return false;
-                }
-            }
+            return _context.Save(change, _logger, "LPR data");
         }
     }
 }

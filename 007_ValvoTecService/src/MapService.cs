@@ -116,21 +116,7 @@ namespace ValvoTec.Service
 
         private bool Save(Action change)
         {
-            lock (_context.DbLock)
-            {
-                try
-                {
-                    change();
-                    _context.SaveChanges();
-                    return true;
-                }
-                catch (Exception ex)
-                {
-                    _logger.Error(ex, "Error saving map data");
-                    _context.RejectChanges();
-                    return false;
-                }
-            }
+            return _context.Save(change, _logger, "map data");
         }
     }
 }

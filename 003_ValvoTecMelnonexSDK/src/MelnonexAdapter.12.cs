@@ -372,7 +372,7 @@ namespace ValvoTec.MelnonexSDK
             USER_MANAGE_INFO_NEW info = default(USER_MANAGE_INFO_NEW);
             var structPtr = Marshal.AllocHGlobal(Marshal.SizeOf(info));
             //Fill in the structure with 0
-            Marshal.StructureToPtr(info, structPtr, true);
+            Marshal.Copy(new byte[Marshal.SizeOf(info)], 0, structPtr, Marshal.SizeOf(info));
             info = (USER_MANAGE_INFO_NEW)Marshal.PtrToStructure(structPtr, info.GetType());
             Marshal.FreeHGlobal(structPtr);
 

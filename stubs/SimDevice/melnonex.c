@@ -679,6 +679,210 @@ BOOL CLIENT_StopUpgrade(LLONG h)
     return ok();
 }
 
+/* ---- device users and groups (CLIENT_QueryUserInfoNew, CLIENT_OperateUserInfoNew) ----
+   The device starts with its configured user in the group "admin", both holding every right it has;
+   users and groups added, changed and deleted stay for the life of the process. Login still checks
+   the configured user and password (sim_login), so a changed password here locks no one out. */
+
+#define NET_LOGIN_ERROR_USER ((int)0x80000065)
+#define MAX_RIGHTS 1024
+#define MAX_GROUPS 20
+#define MAX_USERS 200
+
+typedef struct { unsigned int dwSize, dwID; char name[32]; } OPR_RIGHT_NEW;
+typedef struct {
+    unsigned int dwSize, dwID, dwRightNum;
+    char name[128], memo[32];
+    unsigned int rights[MAX_RIGHTS];
+} USER_GROUP_INFO_NEW;
+typedef struct {
+    unsigned int dwSize, dwID, dwGroupID, dwFouctionMask;
+    unsigned char byIsAnonymous, byReserve[7];
+    unsigned int dwRightNum;
+    char name[128], passWord[128], memo[32];
+    unsigned int rights[MAX_RIGHTS];
+    NET_TIME stuTime;
+} USER_INFO_NEW;
+typedef struct { unsigned int dwSize; } USER_GROUP_INFO_EX2;
+typedef struct {
+    unsigned int dwSize;
+    OPR_RIGHT_NEW rightList[MAX_RIGHTS];
+    USER_GROUP_INFO_NEW groupList[MAX_GROUPS];
+    USER_INFO_NEW userList[MAX_USERS];
+    USER_GROUP_INFO_EX2 groupListEx[MAX_GROUPS];
+} USER_MANAGE_INFO_NEW;
+_Static_assert(sizeof(USER_GROUP_INFO_NEW) == 4268 && sizeof(USER_INFO_NEW) == 4436 && sizeof(USER_MANAGE_INFO_NEW) == 1013604,
+               "the layouts the adapter marshals");
+
+/* EM_USEROPERATE_TYPE as the adapter numbers it. */
+enum { DELETE_GROUP_EX, ADD_USER_EX, MODIFY_USER_EX, MODIFY_USER_PWD_EX, DELETE_USER_EX, ADD_GROUP_EX, MODIFY_GROUP_EX };
+
+static const char *const right_names[] = { "Live", "Playback", "Backup", "Setup", "Device Settings" };
+#define RIGHTS ((int)(sizeof right_names / sizeof right_names[0]))
+static USER_GROUP_INFO_NEW groups_held[MAX_GROUPS];
+static USER_INFO_NEW users_held[MAX_USERS];
+static int groups_count, users_count, accounts_ready;
+
+static void accounts_start(void)
+{
+    if (accounts_ready) return;
+    accounts_ready = 1;
+    const sim_config *c = sim_get_config();
+    USER_GROUP_INFO_NEW *g = &groups_held[groups_count++];
+    USER_INFO_NEW *u = &users_held[users_count++];
+    g->dwID = u->dwID = u->dwGroupID = 1;
+    snprintf(g->name, sizeof g->name, "admin");
+    snprintf(u->name, sizeof u->name, "%.127s", c->user);
+    snprintf(u->passWord, sizeof u->passWord, "%.127s", c->password);
+    for (int i = 0; i < RIGHTS; i++) g->rights[i] = u->rights[i] = (unsigned)i + 1;
+    g->dwRightNum = u->dwRightNum = RIGHTS;
+    u->stuTime = from_seconds(sim_now());
+}
+
+static int group_named(const char *name)
+{
+    for (int i = 0; i < groups_count; i++)
+        if (strncmp(groups_held[i].name, name, sizeof groups_held[i].name) == 0) return i;
+    return -1;
+}
+
+static int group_id(unsigned int id)
+{
+    for (int i = 0; i < groups_count; i++)
+        if (groups_held[i].dwID == id) return i;
+    return -1;
+}
+
+static int user_named(const char *name)
+{
+    for (int i = 0; i < users_count; i++)
+        if (strncmp(users_held[i].name, name, sizeof users_held[i].name) == 0) return i;
+    return -1;
+}
+
+static unsigned int next_id(int group)
+{
+    unsigned int id = 0;
+    int n = group ? groups_count : users_count;
+    for (int i = 0; i < n; i++) {
+        unsigned int held = group ? groups_held[i].dwID : users_held[i].dwID;
+        if (held > id) id = held;
+    }
+    return id + 1;
+}
+
+/* Fields of a group or user as given, the id and (for a user) the password kept. */
+static void group_take(USER_GROUP_INFO_NEW *held, const USER_GROUP_INFO_NEW *in)
+{
+    unsigned int id = held->dwID;
+    *held = *in;
+    held->dwID = id;
+    held->name[sizeof held->name - 1] = held->memo[sizeof held->memo - 1] = 0;
+    if (held->dwRightNum > MAX_RIGHTS) held->dwRightNum = MAX_RIGHTS;
+}
+
+static void user_take(USER_INFO_NEW *held, const USER_INFO_NEW *in)
+{
+    unsigned int id = held->dwID;
+    char password[sizeof held->passWord];
+    memcpy(password, held->passWord, sizeof password);
+    *held = *in;
+    held->dwID = id;
+    memcpy(held->passWord, password, sizeof password);
+    held->name[sizeof held->name - 1] = held->memo[sizeof held->memo - 1] = 0;
+    if (held->dwRightNum > MAX_RIGHTS) held->dwRightNum = MAX_RIGHTS;
+}
+
+static int user_operate(int type, const void *op, const void *sub)
+{
+    const USER_GROUP_INFO_NEW *group = op, *old_group = sub;
+    const USER_INFO_NEW *user = op, *old_user = sub;
+    int i, other;
+    switch (type) {
+    case ADD_GROUP_EX:
+        if (!group->name[0] || group_named(group->name) >= 0 || groups_count == MAX_GROUPS) return NET_ILLEGAL_PARAM;
+        groups_held[groups_count].dwID = next_id(1);
+        group_take(&groups_held[groups_count++], group);
+        return NET_NOERROR;
+    case MODIFY_GROUP_EX:
+        if (!old_group || (i = group_named(old_group->name)) < 0) return NET_ILLEGAL_PARAM;
+        other = group_named(group->name);
+        if (!group->name[0] || (other >= 0 && other != i)) return NET_ILLEGAL_PARAM;
+        group_take(&groups_held[i], group);
+        return NET_NOERROR;
+    case DELETE_GROUP_EX:
+        if ((i = group_named(group->name)) < 0) return NET_ILLEGAL_PARAM;
+        for (int u = 0; u < users_count; u++)
+            if (users_held[u].dwGroupID == groups_held[i].dwID) return NET_ILLEGAL_PARAM;
+        groups_held[i] = groups_held[--groups_count];
+        return NET_NOERROR;
+    case ADD_USER_EX:
+        if (!user->name[0] || !user->passWord[0] || user_named(user->name) >= 0 || group_id(user->dwGroupID) < 0 || users_count == MAX_USERS)
+            return NET_ILLEGAL_PARAM;
+        i = users_count++;
+        users_held[i].dwID = next_id(0);
+        snprintf(users_held[i].passWord, sizeof users_held[i].passWord, "%.127s", user->passWord);
+        user_take(&users_held[i], user);
+        return NET_NOERROR;
+    case MODIFY_USER_EX:
+        if (!old_user || (i = user_named(old_user->name)) < 0) return NET_LOGIN_ERROR_USER;
+        other = user_named(user->name);
+        if (!user->name[0] || (other >= 0 && other != i) || group_id(user->dwGroupID) < 0) return NET_ILLEGAL_PARAM;
+        user_take(&users_held[i], user);
+        return NET_NOERROR;
+    case MODIFY_USER_PWD_EX:
+        if (!old_user || (i = user_named(old_user->name)) < 0) return NET_LOGIN_ERROR_USER;
+        if (strncmp(users_held[i].passWord, old_user->passWord, sizeof old_user->passWord) != 0) return NET_LOGIN_ERROR_PASSWORD;
+        if (!user->passWord[0]) return NET_ILLEGAL_PARAM;
+        snprintf(users_held[i].passWord, sizeof users_held[i].passWord, "%.127s", user->passWord);
+        return NET_NOERROR;
+    case DELETE_USER_EX:
+        if ((i = user_named(user->name)) < 0) return NET_LOGIN_ERROR_USER;
+        users_held[i] = users_held[--users_count];
+        return NET_NOERROR;
+    }
+    return NET_UNSUPPORTED;
+}
+
+BOOL CLIENT_OperateUserInfoNew(LLONG login, int type, void *op, void *sub, void *ret, int wait)
+{
+    (void)ret; (void)wait;
+    if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
+    if (!op) return fail(NET_ILLEGAL_PARAM);
+    pthread_mutex_lock(&lock);
+    accounts_start();
+    int error = user_operate(type, op, sub);
+    pthread_mutex_unlock(&lock);
+    return error == NET_NOERROR ? ok() : fail(error);
+}
+
+BOOL CLIENT_QueryUserInfoNew(LLONG login, USER_MANAGE_INFO_NEW *info, void *reserved, int wait)
+{
+    (void)reserved; (void)wait;
+    if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
+    if (!info) return fail(NET_ILLEGAL_PARAM);
+    memset(info->rightList, 0, sizeof info->rightList);
+    memset(info->groupList, 0, sizeof info->groupList);
+    memset(info->userList, 0, sizeof info->userList);
+    for (int i = 0; i < MAX_RIGHTS; i++) info->rightList[i].dwSize = sizeof info->rightList[i];
+    for (int i = 0; i < RIGHTS; i++) {
+        info->rightList[i].dwID = (unsigned)i + 1;
+        snprintf(info->rightList[i].name, sizeof info->rightList[i].name, "%s", right_names[i]);
+    }
+    pthread_mutex_lock(&lock);
+    accounts_start();
+    for (int i = 0; i < MAX_GROUPS; i++) {
+        if (i < groups_count) info->groupList[i] = groups_held[i];
+        info->groupList[i].dwSize = sizeof info->groupList[i];
+    }
+    for (int i = 0; i < MAX_USERS; i++) {
+        if (i < users_count) info->userList[i] = users_held[i];
+        info->userList[i].dwSize = sizeof info->userList[i];
+    }
+    pthread_mutex_unlock(&lock);
+    return ok();
+}
+
 /* ---- functions the simulated device does not have ---- */
 
 #define UNSUPPORTED(name, params) BOOL name params { return fail(NET_UNSUPPORTED); }
@@ -686,8 +890,6 @@ BOOL CLIENT_StopUpgrade(LLONG h)
 UNSUPPORTED(CLIENT_TransmitInfoForWeb, (LLONG l, void *a, unsigned b, void *c, unsigned d, void *e, int w))
 UNSUPPORTED(CLIENT_GetDevCaps, (LLONG l, int t, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_ControlDeviceEx, (LLONG l, int t, void *a, void *b, int w))
-UNSUPPORTED(CLIENT_OperateUserInfoNew, (LLONG l, int t, void *a, void *b, void *c, int w))
-UNSUPPORTED(CLIENT_QueryUserInfoNew, (LLONG l, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_MatrixGetCameras, (LLONG l, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_MatrixSetCameras, (LLONG l, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_FindFrameInfo, (LLONG l, void *a, void *b, int w))

@@ -262,6 +262,14 @@ BOOL CLIENT_GetNewDevConfig(LLONG login, const char *cmd, int ch, char *out, uns
     int n = sim_config_get(login, cmd, ch, out, (int)size - 1);
     if (n < 0 || n >= (int)size) return fail(NET_RETURN_DATA_ERROR);
     out[n] = 0;
+    /* A JSON table the device holds is answered inside the reply the client reads; the text of packed bytes as it is. */
+    static const char head[] = "{\"result\":true,\"params\":{\"table\":";
+    if ((out[0] && strchr("{[\"", out[0])) || strcmp(out, "true") == 0 || strcmp(out, "false") == 0) {
+        if (n + sizeof head + 2 > size) return fail(NET_RETURN_DATA_ERROR);
+        memmove(out + sizeof head - 1, out, (size_t)n + 1);
+        memcpy(out, head, sizeof head - 1);
+        strcat(out, "}}");
+    }
     return ok();
 }
 
@@ -324,6 +332,8 @@ BOOL CLIENT_GetDevConfig(LLONG login, unsigned int cmd, int ch, void *out, unsig
     snprintf(key, sizeof key, "devcfg:%u", cmd);
     if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
     int n = sim_config_get(login, key, ch, out, (int)size);
+    /* DEV_ENCODER_CFG not set: its nChannels are the device's channels. */
+    if (n < 0 && cmd == 64 && out && size >= sizeof(int)) n = (int)sizeof(int), *(int *)out = sim_get_config()->channels;
     if (n < 0 || n > (int)size) return fail(NET_RETURN_DATA_ERROR);
     if (ret) *ret = (unsigned)n;
     return ok();
@@ -635,6 +645,65 @@ BOOL CLIENT_FindGroupInfo(LLONG login, NET_IN_FIND_GROUP_INFO *in, NET_OUT_FIND_
     return ok();
 }
 
+/* ---- remote cameras of a recorder: the device keeps the camera list it is given ---- */
+
+typedef struct {
+    unsigned int dwSize;
+    int bEnable;
+    char szIp[16], szUser[8], szPwd[8];
+    int nPort, nDefinition, emProtocol;
+    char szDevName[64];
+    int nVideoInputChannels, nAudioInputChannels;
+    char szDevClass[32], szDevType[32];
+    int nHttpPort, nMaxVideoInputCount, nRetVideoInputCount;
+    void *pstuVideoInputs;
+    char szMachineAddress[256], szSerialNo[48];
+    int nRtspPort;
+    char szUserEx[32], szPwdEx[32];
+} DH_REMOTE_DEVICE;
+typedef struct {
+    unsigned int dwSize;
+    char szName[128], szDevID[128], szControlID[128];
+    int nChannelID, nUniqueChannel, bRemoteDevice;
+    DH_REMOTE_DEVICE stuRemoteDevice;
+    int emStreamType, emChannelType;
+} DH_MATRIX_CAMERA_INFO;
+typedef struct { unsigned int dwSize; } DH_IN_MATRIX_CAMERAS;
+typedef struct { unsigned int dwSize; DH_MATRIX_CAMERA_INFO *pstuCameras; int nMaxCameraCount, nRetCameraCount; } DH_OUT_MATRIX_CAMERAS;
+#define MATRIX_CAMERAS "MatrixCameras"
+
+/* Fills up to nMaxCameraCount of the caller's entries; the video inputs of an entry stay the caller's, none filled. */
+BOOL CLIENT_MatrixGetCameras(LLONG login, DH_IN_MATRIX_CAMERAS *in, DH_OUT_MATRIX_CAMERAS *out, int wait)
+{
+    (void)wait;
+    if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
+    if (!in || !out || (out->nMaxCameraCount > 0 && !out->pstuCameras)) return fail(NET_ILLEGAL_PARAM);
+    int len = sim_config_get(login, MATRIX_CAMERAS, -1, NULL, 0);
+    int count = len > 0 ? len / (int)sizeof(DH_MATRIX_CAMERA_INFO) : 0;
+    DH_MATRIX_CAMERA_INFO *held = calloc((size_t)(count ? count : 1), sizeof *held);
+    sim_config_get(login, MATRIX_CAMERAS, -1, held, count * (int)sizeof *held);
+    for (int i = 0; i < count && i < out->nMaxCameraCount; i++) {
+        DH_REMOTE_DEVICE mine = out->pstuCameras[i].stuRemoteDevice;
+        out->pstuCameras[i] = held[i];
+        out->pstuCameras[i].stuRemoteDevice.pstuVideoInputs = mine.pstuVideoInputs;
+        out->pstuCameras[i].stuRemoteDevice.nMaxVideoInputCount = mine.nMaxVideoInputCount;
+        out->pstuCameras[i].stuRemoteDevice.nRetVideoInputCount = 0;
+    }
+    out->nRetCameraCount = count;
+    free(held);
+    return ok();
+}
+
+/* Keeps the cameras the caller hands in the list it reads them into: nRetCameraCount of them, at most nMaxCameraCount. */
+BOOL CLIENT_MatrixSetCameras(LLONG login, DH_IN_MATRIX_CAMERAS *in, DH_OUT_MATRIX_CAMERAS *cameras, int wait)
+{
+    (void)wait;
+    if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
+    int count = cameras ? (cameras->nRetCameraCount < cameras->nMaxCameraCount ? cameras->nRetCameraCount : cameras->nMaxCameraCount) : -1;
+    if (!in || count < 0 || (count > 0 && !cameras->pstuCameras)) return fail(NET_ILLEGAL_PARAM);
+    return sim_config_set(login, MATRIX_CAMERAS, -1, cameras->pstuCameras, count * (int)sizeof(DH_MATRIX_CAMERA_INFO)) ? ok() : fail(NET_INVALID_HANDLE);
+}
+
 /* ---- firmware upgrade: the file sent is kept whole as the device's "Upgrade" config entry ---- */
 
 static long upgrade_id;
@@ -688,8 +757,6 @@ UNSUPPORTED(CLIENT_GetDevCaps, (LLONG l, int t, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_ControlDeviceEx, (LLONG l, int t, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_OperateUserInfoNew, (LLONG l, int t, void *a, void *b, void *c, int w))
 UNSUPPORTED(CLIENT_QueryUserInfoNew, (LLONG l, void *a, void *b, int w))
-UNSUPPORTED(CLIENT_MatrixGetCameras, (LLONG l, void *a, void *b, int w))
-UNSUPPORTED(CLIENT_MatrixSetCameras, (LLONG l, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_FindFrameInfo, (LLONG l, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_FindNextFrameInfo, (LLONG h, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_FindFrameInfoClose, (LLONG h))

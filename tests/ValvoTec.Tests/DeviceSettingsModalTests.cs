@@ -77,7 +77,7 @@ namespace ValvoTec.Tests
         private static void Seed(string key, string table, int channel = -1)
         {
             var handle = SimDevice.sim_login("127.0.0.1", 37777, "admin", "admin123", 0, 0, out _);
-            var json = System.Text.Encoding.ASCII.GetBytes("{\"result\":true,\"params\":{\"table\":" + table + "}}");
+            var json = System.Text.Encoding.ASCII.GetBytes(table);
             sim_config_set(handle, key, channel, json, json.Length);
             SimDevice.sim_logout(handle);
         }
@@ -121,6 +121,7 @@ namespace ValvoTec.Tests
             Assert.Contains("\"MachineName\": \"recepcao\"", Held("General"));
             VerifySaved(Times.Once());
             _viewManager.Verify(v => v.CloseModal(viewModel, true, false), Times.Once());
+            Assert.Equal("recepcao", Maintenance(_device).DeviceName);
         }
 
         [Fact]
@@ -226,6 +227,52 @@ namespace ValvoTec.Tests
             Assert.True(viewModel.IsUnsupported);
             Assert.False(viewModel.IsAudioVideoEnabled || viewModel.IsSelectedTabEnabled);
             Assert.Equal(_device.Channels.Count - 1, viewModel.ChannelList.Count);
+        }
+
+        [Fact]
+        public void Encoder_ReadsTheChannelsStreamsAndSavesAChangedBitRateThatTheDeviceHolds()
+        {
+            var channel = _device.Channels[1];
+            const string format = "{\"AudioEnable\":false,\"VideoEnable\":true,\"Audio\":{\"Compression\":\"AAC\"},\"Video\":{\"Compression\":\"H.264\",\"BitRate\":2048,\"BitRateControl\":\"CBR\",\"Quality\":4,\"FPS\":25,\"Width\":1920,\"Height\":1080}}";
+            Seed("Encode", "{\"MainFormat\":[" + format + "," + format + "," + format + "],\"ExtraFormat\":[" + format + "]}", channel.Number);
+            Seed("VideoWaterMark", "{\"Enable\":false,\"String\":\"\"}", channel.Number);
+            var viewModel = new EncoderModalViewModel(_viewManager.Object, _settings) { Channel = channel };
+            viewModel.Load();
+            Assert.False(viewModel.IsUnsupported);
+            Assert.Equal((2048, 25, 3), (viewModel.SelectedMainStreamAvProperties.BitRate, viewModel.SelectedMainStreamAvProperties.FPS, viewModel.MainStreamAvProperties.Count));
+
+            viewModel.SelectedMainStreamAvProperties.BitRate = 4096;
+            viewModel.SaveCommand.Execute(null);
+
+            Assert.Contains("\"BitRate\": 4096", Held("Encode", channel.Number));
+            VerifySaved(Times.Once());
+        }
+
+        [Fact]
+        public void RemoteDevices_ReadsTheCamerasWithTheirRemoteChannel_AndSavesAChangedListThatTheDeviceHolds()
+        {
+            const string camera = "{\"Enable\":true,\"Name\":\"porta\",\"ProtocolType\":\"Melnonex\",\"Port\":37777,\"UserName\":\"admin\",\"Password\":\"x\",\"DeviceType\":\"IPC\",\"Address\":";
+            // The adapter reads the list as channel 0 and saves it as the whole device's.
+            foreach (var channel in new[] { 0, -1 })
+                Seed("RemoteDevice", "{\"RemoteDevice0\":" + camera + "\"10.0.0.21\"},\"RemoteDevice1\":" + camera + "\"10.0.0.22\"}}", channel);
+            var matrix = new byte[Marshal.SizeOf<MelnonexSDK.Structs.DH_MATRIX_CAMERA_INFO>()];
+            BitConverter.GetBytes(2).CopyTo(matrix, (int)Marshal.OffsetOf<MelnonexSDK.Structs.DH_MATRIX_CAMERA_INFO>("nChannelID"));
+            var handle = SimDevice.sim_login("127.0.0.1", 37777, "admin", "admin123", 0, 0, out _);
+            sim_config_set(handle, "MatrixCameras", -1, matrix, matrix.Length);
+            SimDevice.sim_logout(handle);
+            var viewModel = new RemoteDeviceModalViewModel(_viewManager.Object, _settings) { Device = _device };
+            viewModel.Load();
+            Assert.Equal(new[] { ("10.0.0.21", 2), ("10.0.0.22", 0) }, viewModel.DeviceList.Select(d => (d.Address, d.RemoteChannel)));
+
+            viewModel.DeviceList[0].Address = "10.0.0.31";
+            viewModel.DeviceCheckedList[1].IsChecked = true;
+            viewModel.DeleteCheckedDeviceCommand.Execute(null);
+            viewModel.SaveCommand.Execute(null);
+
+            var held = Held("RemoteDevice");
+            Assert.Matches("\"Address\": \"10.0.0.31\",[^}]*\"RemoteChannel\": 2", held);
+            Assert.DoesNotContain("10.0.0.22", held);
+            VerifySaved(Times.Once());
         }
 
         [Fact]

@@ -86,12 +86,12 @@ namespace ValvoTec.Tests
         }
 
         /// <summary>
-        /// Gives the device a table as its configuration answer holds it.
+        /// Gives the device a table as the adapter writes it.
         /// </summary>
         private static void Seed(string key, int channel, string table)
         {
             var handle = SimDevice.sim_login("127.0.0.1", 37777, "admin", "admin123", 0, 0, out _);
-            var json = Encoding.ASCII.GetBytes("{\"result\":true,\"params\":{\"table\":" + table + "}}");
+            var json = Encoding.ASCII.GetBytes(table);
             sim_config_set(handle, key, channel, json, json.Length);
             SimDevice.sim_logout(handle);
         }

@@ -92,7 +92,8 @@ typedef struct stream_cb {
     fTimeDownLoadPosCallBack time_pos;
     void *time_user;
     NET_RECORDFILE_INFO record;
-    int64_t total;
+    int64_t position, total;
+    int paced;
     struct stream_cb *next;
 } stream_cb;
 static stream_cb *streams;
@@ -152,6 +153,11 @@ static NET_RECORDFILE_INFO record_info(const sim_record *r)
     return info;
 }
 
+/* The chunk being delivered on this thread and its stream position: the time of its bytes (see the player). */
+static __thread const unsigned char *chunk_data;
+static __thread int64_t chunk_position;
+static void pace_playback(int64_t sent);
+
 /* Data of a stream reaches the caller's callbacks here; len 0 marks the end of a finite stream. */
 static void deliver(long id, const unsigned char *data, int len, void *user)
 {
@@ -164,6 +170,9 @@ static void deliver(long id, const unsigned char *data, int len, void *user)
     int64_t sent = 0, total = 0;
     sim_stream_progress(id, &sent, &total);
     if (len > 0) {
+        if (c.paced) pace_playback(sent);
+        chunk_data = data;
+        chunk_position = c.position + sent - len;
         if (c.real) c.real(id, 0, data, (unsigned)len, NULL, c.real_user);
         if (c.data) c.data(id, 0, data, (unsigned)len, c.data_user);
     }
@@ -453,6 +462,7 @@ static LLONG start_stream(LLONG login, int kind, int ch, int64_t position, int64
     stream_cb *s = calloc(1, sizeof *s);
     if (tmpl) *s = *tmpl;
     s->login = login;
+    s->position = position;
     s->total = total;
     pthread_mutex_lock(&lock);
     long id = file ? sim_stream_start_saving(login, kind, ch, position, total, file, deliver, NULL)
@@ -530,6 +540,7 @@ LLONG CLIENT_PlayBackByTimeEx2(LLONG login, int ch, NET_IN_PLAY_BACK_BY_TIME_INF
     stream_cb c = { 0 };
     c.data = in->fDownLoadDataCallBack; c.data_user = in->dwDataUser;
     c.pos = in->cbDownLoadPos; c.pos_user = in->dwPosUser;
+    c.paced = 1;
     return start_stream(login, SIM_STREAM_PLAYBACK, ch, from * SIM_BYTES_PER_SECOND, (to - from) * SIM_BYTES_PER_SECOND, NULL, &c);
 }
 
@@ -690,9 +701,6 @@ UNSUPPORTED(CLIENT_OperateUserInfoNew, (LLONG l, int t, void *a, void *b, void *
 UNSUPPORTED(CLIENT_QueryUserInfoNew, (LLONG l, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_MatrixGetCameras, (LLONG l, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_MatrixSetCameras, (LLONG l, void *a, void *b, int w))
-UNSUPPORTED(CLIENT_FindFrameInfo, (LLONG l, void *a, void *b, int w))
-UNSUPPORTED(CLIENT_FindNextFrameInfo, (LLONG h, void *a, void *b, int w))
-UNSUPPORTED(CLIENT_FindFrameInfoClose, (LLONG h))
 UNSUPPORTED(CLIENT_CheckCloudUpgrader, (LLONG l, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_OperateFaceRecognitionGroup, (LLONG l, void *a, void *b, int w))
 UNSUPPORTED(CLIENT_StartFindFaceRecognition, (LLONG l, void *a, void *b, int w))
@@ -744,19 +752,6 @@ BOOL PLAY_ReleasePort(int n) { play_port *p = port(n); if (p) p->used = 0; retur
 BOOL PLAY_SetStreamOpenMode(int n, unsigned int mode) { (void)mode; return PORT_OK(n); }
 BOOL PLAY_OpenStream(int n, void *head, unsigned int size, unsigned int pool) { (void)head; (void)size; (void)pool; play_port *p = port(n); if (p) p->open = 1; return p != NULL; }
 BOOL PLAY_CloseStream(int n) { play_port *p = port(n); if (p) p->open = 0; return p != NULL; }
-BOOL PLAY_InputData(int n, void *buf, unsigned int size) { (void)buf; play_port *p = port(n); if (p && p->open) p->input += size; return p && p->open; }
-BOOL PLAY_Play(int n, void *hwnd) { (void)hwnd; play_port *p = port(n); if (p) p->playing = 1; return p != NULL; }
-BOOL PLAY_Stop(int n) { play_port *p = port(n); if (p) p->playing = 0; return p != NULL; }
-BOOL PLAY_Pause(int n, unsigned int pause) { play_port *p = port(n); if (p) p->paused = pause != 0; return p != NULL; }
-BOOL PLAY_OpenFile(int n, const char *file)
-{
-    play_port *p = port(n);
-    FILE *f = p && file ? fopen(file, "rb") : NULL;
-    if (!f) { play_error = 7; if (p) p->error = 7; return 0; }
-    fclose(f);
-    p->open = 1;
-    return 1;
-}
 BOOL PLAY_CloseFile(int n) { return PLAY_CloseStream(n); }
 BOOL PLAY_GetColor(int n, unsigned int r, int *b, int *c, int *s, int *h) { (void)r; (void)b; (void)c; (void)s; (void)h; return PORT_OK(n); }
 BOOL PLAY_SetColor(int n, unsigned int r, int b, int c, int s, int h) { (void)r; (void)b; (void)c; (void)s; (void)h; return PORT_OK(n); }
@@ -764,13 +759,9 @@ BOOL PLAY_SetDisplayRegion(int n, unsigned int r, void *rect, void *hwnd, BOOL e
 unsigned int PLAY_GetLastError(int n) { return n >= 0 && n < PLAY_PORTS ? (unsigned)ports[n].error : 1; }
 unsigned int PLAY_GetLastErrorEx(void) { return (unsigned)play_error; }
 BOOL PLAY_GetPictureSize(int n, int *w, int *h) { (void)w; (void)h; if (port(n)) ports[n].error = 16; return 0; }
-unsigned int PLAY_GetPlayedTime(int n) { (void)n; return 0; }
-BOOL PLAY_SetPlayPos(int n, float pos) { return pos >= 0 && pos <= 1 && PORT_OK(n); }
-BOOL PLAY_SetPlaySpeed(int n, float speed) { play_port *p = port(n); if (p) p->speed = speed; return p != NULL; }
 BOOL PLAY_SetPlayDirection(int n, unsigned int d) { (void)d; return PORT_OK(n); }
 BOOL PLAY_OneByOne(int n) { return PORT_OK(n); }
 BOOL PLAY_OneByOneBack(int n) { return PORT_OK(n); }
-BOOL PLAY_QueryInfo(int n, int type, void *buf, int len, int *ret) { (void)type; (void)buf; (void)len; if (ret) *ret = 0; if (port(n)) ports[n].error = 16; return 0; }
 BOOL PLAY_CatchPic(int n, const char *file) { (void)file; if (port(n)) ports[n].error = 16; return 0; }
 BOOL PLAY_CatchPicEx(int n, const char *file, int fmt) { (void)fmt; return PLAY_CatchPic(n, file); }
 BOOL PLAY_PlaySound(int n) { return PORT_OK(n); }
@@ -845,4 +836,222 @@ int SC_Close(int h)
     fclose(sc_files[h]);
     sc_files[h] = NULL;
     return 0;
+}
+
+/* ==== Playback (issue 18): the frame search of motion and the player's clock ==== */
+#include <time.h>
+#include <unistd.h>
+
+/* ---- frame search: the motion frames of a record file ----
+   For every second of the record file asked that a motion recording (type 2) of its channel covers,
+   the device reports one motion frame (wFameType 1) when the mask asks for motion (bit 0). Its motion
+   grid is the 22 by 18 blocks of 32 pixels of its 704x576 picture, and what moves is in the top-left
+   quarter (rows 0-8, columns 0-10); choosing the region is left to the client. */
+
+#define MOTION_ROWS 18
+#define MOTION_COLUMNS 22
+
+typedef struct { unsigned int dwFramTypeMask, dwSize; NET_RECORDFILE_INFO stuRecordInfo; } NET_IN_FIND_FRAMEINFO_PRAM;
+typedef struct { LLONG lFindHandle; unsigned int dwSize; } NET_OUT_FIND_FRAMEINFO_PRAM;
+typedef struct { unsigned int dwSize; int nFramCount; } NET_IN_FINDNEXT_FRAMEINFO_PRAM;
+typedef struct {
+    int nChannelId;
+    unsigned short wRecType, wFameType;
+    void *pFramInfo;
+    unsigned int dwSize;
+    NET_TIME stuStartTime, stuEndTime;
+} NET_FILE_FRAME_INFO;
+typedef struct { unsigned int dwSize; int nMotionRow, nMotionCol; unsigned char byRegion[1024]; NET_TIME stuTime; } NET_MOTION_FRAME_INFO;
+typedef struct { NET_FILE_FRAME_INFO *pFramInfos; int nRetFramCount, nMaxFramCount; unsigned int dwSize; } NET_OUT_FINDNEXT_FRAMEINFO_PRAM;
+
+#define FRAME_FINDS 32
+typedef struct { long id; LLONG login; int channel, motion; int64_t next, end; } frame_find;
+static frame_find frame_finds[FRAME_FINDS];
+
+static frame_find *get_frame_find(LLONG h)
+{
+    for (int i = 0; h && i < FRAME_FINDS; i++)
+        if (frame_finds[i].id == h) return &frame_finds[i];
+    return NULL;
+}
+
+BOOL CLIENT_FindFrameInfo(LLONG login, NET_IN_FIND_FRAMEINFO_PRAM *in, NET_OUT_FIND_FRAMEINFO_PRAM *out, int wait)
+{
+    (void)wait;
+    if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
+    if (!in || !out) return fail(NET_ILLEGAL_PARAM);
+    long id = new_handle();
+    pthread_mutex_lock(&lock);
+    frame_find *f = NULL;
+    for (int i = 0; i < FRAME_FINDS && !f; i++)
+        if (!frame_finds[i].id) f = &frame_finds[i];
+    if (f) *f = (frame_find){ id, login, (int)in->stuRecordInfo.ch, (in->dwFramTypeMask & 1) != 0,
+                              to_seconds(&in->stuRecordInfo.starttime), to_seconds(&in->stuRecordInfo.endtime) };
+    pthread_mutex_unlock(&lock);
+    if (!f) return fail(NET_RETURN_DATA_ERROR);
+    out->lFindHandle = id;
+    return ok();
+}
+
+BOOL CLIENT_FindNextFrameInfo(LLONG h, NET_IN_FINDNEXT_FRAMEINFO_PRAM *in, NET_OUT_FINDNEXT_FRAMEINFO_PRAM *out, int wait)
+{
+    (void)in; (void)wait;
+    pthread_mutex_lock(&lock);
+    frame_find *found = get_frame_find(h), f = found ? *found : (frame_find){ 0 };
+    pthread_mutex_unlock(&lock);
+    if (!found) return fail(NET_INVALID_HANDLE);
+    if (!out || !out->pFramInfos) return fail(NET_ILLEGAL_PARAM);
+    sim_record motion[64];
+    int n = f.motion ? sim_record_find(f.login, f.channel, 2, f.next, f.end, motion, 64) : 0, count = 0;
+    for (; f.next < f.end && count < out->nMaxFramCount; f.next++) {
+        int moving = 0;
+        for (int i = 0; i < n && !moving; i++) moving = motion[i].start <= f.next && f.next < motion[i].end;
+        if (!moving) continue;
+        NET_FILE_FRAME_INFO *frame = &out->pFramInfos[count++];
+        frame->nChannelId = f.channel;
+        frame->wRecType = 2;
+        frame->wFameType = 1;
+        frame->stuStartTime = from_seconds(f.next);
+        frame->stuEndTime = from_seconds(f.next + 1);
+        NET_MOTION_FRAME_INFO *m = frame->pFramInfo;
+        if (!m) continue;
+        memset(m->byRegion, 0, sizeof m->byRegion);
+        m->dwSize = sizeof *m;
+        m->nMotionRow = MOTION_ROWS;
+        m->nMotionCol = MOTION_COLUMNS;
+        for (int r = 0; r < MOTION_ROWS / 2; r++)
+            memset(&m->byRegion[r * 32], 1, MOTION_COLUMNS / 2);
+        m->stuTime = frame->stuStartTime;
+    }
+    out->nRetFramCount = count;
+    pthread_mutex_lock(&lock);
+    if (get_frame_find(h)) get_frame_find(h)->next = f.next;
+    pthread_mutex_unlock(&lock);
+    return ok();
+}
+
+BOOL CLIENT_FindFrameInfoClose(LLONG h)
+{
+    pthread_mutex_lock(&lock);
+    frame_find *f = get_frame_find(h);
+    if (f) f->id = 0;
+    pthread_mutex_unlock(&lock);
+    return f ? ok() : fail(NET_INVALID_HANDLE);
+}
+
+/* A playback is sent at PLAYBACK_PACE times real time: its second n (from 1) leaves n / PLAYBACK_PACE
+   seconds after the stream's first call here (on the stream's own thread). */
+#define PLAYBACK_PACE 16
+static __thread int64_t playback_started;
+static int64_t wall_ms(void);
+
+static void pace_playback(int64_t sent)
+{
+    if (sent <= SIM_BYTES_PER_SECOND) playback_started = wall_ms();
+    int64_t wait = playback_started + sent * 1000 / SIM_BYTES_PER_SECOND / PLAYBACK_PACE - wall_ms();
+    if (wait > 0) usleep((useconds_t)wait * 1000);
+}
+
+/* ---- the player's clock ----
+   A port plays SIM_BYTES_PER_SECOND bytes of what it was given per second of video, at its speed,
+   while it plays and is not paused, never past what it holds. The bytes of a device stream carry
+   their time (their stream position / SIM_BYTES_PER_SECOND, device seconds), so a stream port knows
+   the time it plays (PLAY_QueryInfo type 1, a NET_TIME); a file port knows only its played time. */
+
+typedef struct { int64_t played, wall, start; int timed; } play_clock;   /* milliseconds */
+static play_clock clocks[PLAY_PORTS];
+static pthread_mutex_t clock_lock = PTHREAD_MUTEX_INITIALIZER;
+
+static int64_t wall_ms(void)
+{
+    struct timespec t;
+    clock_gettime(CLOCK_MONOTONIC, &t);
+    return (int64_t)t.tv_sec * 1000 + t.tv_nsec / 1000000;
+}
+
+static int64_t held_ms(const play_port *p) { return p->input * 1000 / SIM_BYTES_PER_SECOND; }
+
+/* Locks the clock of port n, moved to now; NULL (unlocked) when n is no port. */
+static play_clock *clock_now(int n, play_port **p)
+{
+    pthread_mutex_lock(&clock_lock);
+    *p = port(n);
+    if (!*p) { pthread_mutex_unlock(&clock_lock); return NULL; }
+    play_clock *c = &clocks[n];
+    int64_t now = wall_ms();
+    if ((*p)->playing && !(*p)->paused) c->played += (int64_t)((now - c->wall) * (*p)->speed);
+    if (c->played > held_ms(*p)) c->played = held_ms(*p);
+    c->wall = now;
+    return c;
+}
+
+static BOOL clock_done(BOOL result) { pthread_mutex_unlock(&clock_lock); return result; }
+
+BOOL PLAY_InputData(int n, void *buf, unsigned int size)
+{
+    play_port *p;
+    play_clock *c = clock_now(n, &p);
+    if (!c) return 0;
+    if (!p->open) return clock_done(0);
+    if (p->input == 0) *c = (play_clock){ 0, wall_ms(), 0, 0 };
+    if (buf == chunk_data && !c->timed) {
+        c->start = chunk_position * 1000 / SIM_BYTES_PER_SECOND - held_ms(p);
+        c->timed = 1;
+    }
+    p->input += size;
+    return clock_done(1);
+}
+
+BOOL PLAY_OpenFile(int n, const char *file)
+{
+    play_port *p;
+    play_clock *c = clock_now(n, &p);
+    FILE *f = c && file ? fopen(file, "rb") : NULL;
+    if (!f) { play_error = 7; if (p) p->error = 7; return c ? clock_done(0) : 0; }
+    fseek(f, 0, SEEK_END);
+    p->input = ftell(f);
+    fclose(f);
+    *c = (play_clock){ 0, wall_ms(), 0, 0 };
+    p->open = 1;
+    return clock_done(1);
+}
+
+BOOL PLAY_Play(int n, void *hwnd) { (void)hwnd; play_port *p; if (!clock_now(n, &p)) return 0; p->playing = 1; return clock_done(1); }
+BOOL PLAY_Stop(int n) { play_port *p; if (!clock_now(n, &p)) return 0; p->playing = 0; return clock_done(1); }
+BOOL PLAY_Pause(int n, unsigned int pause) { play_port *p; if (!clock_now(n, &p)) return 0; p->paused = pause != 0; return clock_done(1); }
+BOOL PLAY_SetPlaySpeed(int n, float speed) { play_port *p; if (!clock_now(n, &p)) return 0; p->speed = speed; return clock_done(1); }
+
+/* Seconds played. */
+unsigned int PLAY_GetPlayedTime(int n)
+{
+    play_port *p;
+    play_clock *c = clock_now(n, &p);
+    if (!c) return 0;
+    unsigned int played = (unsigned)(c->played / 1000);
+    clock_done(1);
+    return played;
+}
+
+/* pos: the fraction of what the port holds. */
+BOOL PLAY_SetPlayPos(int n, float pos)
+{
+    play_port *p;
+    play_clock *c = clock_now(n, &p);
+    if (!c) return 0;
+    if (pos < 0 || pos > 1) return clock_done(0);
+    c->played = (int64_t)(pos * held_ms(p));
+    return clock_done(1);
+}
+
+BOOL PLAY_QueryInfo(int n, int type, void *buf, int len, int *ret)
+{
+    play_port *p;
+    play_clock *c = clock_now(n, &p);
+    if (ret) *ret = 0;
+    if (!c) return 0;
+    if (type != 1 || !c->timed || p->input == 0 || !buf || len < (int)sizeof(NET_TIME)) { p->error = 16; return clock_done(0); }
+    NET_TIME t = from_seconds((c->start + c->played) / 1000);
+    memcpy(buf, &t, sizeof t);
+    if (ret) *ret = sizeof t;
+    return clock_done(1);
 }

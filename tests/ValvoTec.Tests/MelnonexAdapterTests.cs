@@ -70,6 +70,7 @@ namespace ValvoTec.Tests
         [DllImport("simdevice")] public static extern IntPtr sim_login(string address, int port, string user, string password, int badPassword, int badAddress, out int error);
         [DllImport("simdevice")] public static extern int sim_logout(IntPtr handle);
         [DllImport("simdevice")] public static extern int sim_time_set(IntPtr handle, ref Time time);
+        [DllImport("simdevice")] public static extern int sim_record_add(IntPtr handle, int channel, int type, long start, long end);
         public const int BytesPerSecond = 4096;
     }
 

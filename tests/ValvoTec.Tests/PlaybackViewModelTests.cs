@@ -186,6 +186,36 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public async Task SmartSearch_ReturnsTheSpansOfTheMotionTheDeviceReports_InTheChosenCells()
+        {
+            // Two motion recordings on a day without others; the device reports their seconds as motion
+            // in the top-left quarter of its 22 by 18 grid.
+            var channel = _fixture.Device.Channels[3];
+            var day = DateTime.Today.AddDays(-3);
+            var first = day.AddHours(10);
+            var second = first.AddMinutes(5);
+            Func<DateTime, long> seconds = t => (long)(DateTime.SpecifyKind(t, DateTimeKind.Utc) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+            var login = SimDevice.sim_login("127.0.0.1", 37777, "admin", "admin123", 0, 0, out _);
+            SimDevice.sim_record_add(login, channel.Number, 2, seconds(first), seconds(first) + 30);
+            SimDevice.sim_record_add(login, channel.Number, 2, seconds(second), seconds(second) + 20);
+            SimDevice.sim_logout(login);
+            var camera = new CameraSmartSearchViewModel(_fixture.Devices) { Channel = channel, QueryStartDate = day, QueryEndDate = day.AddDays(1) };
+
+            Assert.True(await camera.GetSmartSearchFrames());
+            Assert.True(await camera.SetGridInfoByFrame());
+            Assert.Equal((18, 22), (camera.GridRows, camera.GridColumns));
+            Assert.Equal(new DateTime?[] { first, second }, camera.TimeLineDataItems.Select(i => i.StartTime));
+            Assert.Equal(new DateTime?[] { first.AddSeconds(30), second.AddSeconds(20) }, camera.TimeLineDataItems.Select(i => i.EndTime));
+
+            camera.SelectedAreas = Enumerable.Range(0, 18 * 22).Select(i => i == 8 * 22 + 10).ToList();
+            Assert.True(camera.UpdateTimelineWithSelection());
+            Assert.Equal(2, camera.TimeLineDataItems.Count);
+
+            camera.SelectedAreas = Enumerable.Range(0, 18 * 22).Select(i => i == 9 * 22 + 10 || i == 8 * 22 + 11).ToList();
+            Assert.False(camera.UpdateTimelineWithSelection());
+        }
+
+        [Fact]
         public async Task Export_LongerThanAnHour_AsksFirst_AndDownloadsNothingWhenRefused()
         {
             var camera = await SearchChannel(3);
@@ -198,41 +228,6 @@ namespace ValvoTec.Tests
             _viewManager.Verify(v => v.ShowConfirmationModal("Modal_Message_DownloadTimeExceedsOneHour", "Modal_Error_OneHourTitle", It.IsAny<Action<bool>>(), false, null, null));
             _viewManager.Verify(v => v.CloseModal(It.IsAny<IModalViewModel>(), true, false), Times.Never);
             Assert.Equal(before, _fixture.Devices.GetAllVideos().Count);
-        }
-    }
-
-    public class CameraSmartSearchViewModelTests
-    {
-        private static MotionDetectionInformation Frame(DateTime time, int row, int column)
-        {
-            var grid = new[] { new byte[2], new byte[2] };
-            grid[row][column] = 1;
-            return new MotionDetectionInformation { EventTime = time, GridRows = 2, GridColumns = 2, GridPosition = grid, RecordFile = new RecordFile { StartDate = time.Date, EndDate = time.Date.AddHours(1) } };
-        }
-
-        [Fact]
-        public async Task SmartSearch_ReturnsTheSpansOfTheMotionTheDeviceReportsInTheChosenCells()
-        {
-            var t0 = DateTime.Today.AddHours(10);
-            var frames = new List<MotionDetectionInformation>
-            {
-                Frame(t0, 0, 0), Frame(t0.AddSeconds(3), 0, 0), Frame(t0.AddMinutes(1), 1, 1),
-                new MotionDetectionInformation { IsRecordFileOnly = true, RecordFile = new RecordFile { StartDate = t0, EndDate = t0.AddHours(1) } }
-            };
-            var devices = new Mock<IDeviceService>();
-            devices.Setup(d => d.GetSmartSearchFrames(It.IsAny<Channel>(), t0.Date, t0.Date.AddDays(1), It.IsAny<CancellationToken>())).ReturnsAsync(frames);
-            var camera = new CameraSmartSearchViewModel(devices.Object) { Channel = new Channel { Name = "CAM 1" }, QueryStartDate = t0.Date, QueryEndDate = t0.Date.AddDays(1), GridRows = 2, GridColumns = 2 };
-
-            Assert.True(await camera.GetSmartSearchFrames());
-            Assert.Equal(new DateTime?[] { t0, t0.AddMinutes(1) }, camera.TimeLineDataItems.Select(i => i.StartTime));
-            Assert.Equal(t0.AddSeconds(4), camera.TimeLineDataItems[0].EndTime);
-
-            camera.SelectedAreas = new List<bool> { false, false, false, true };
-            Assert.True(camera.UpdateTimelineWithSelection());
-            Assert.Equal(new DateTime?[] { t0.AddMinutes(1) }, camera.TimeLineDataItems.Select(i => i.StartTime));
-
-            camera.SelectedAreas = new List<bool> { false, true, false, false };
-            Assert.False(camera.UpdateTimelineWithSelection());
         }
     }
 }

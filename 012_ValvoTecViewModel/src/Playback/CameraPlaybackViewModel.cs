@@ -14,23 +14,18 @@ using ValvoTec.Model;
 using ValvoTec.Model.Devices;
 using ValvoTec.ViewModel.Commands;
 using ValvoTec.ViewModel.Visualization;
-using Timer = System.Timers.Timer;
 
 namespace ValvoTec.ViewModel.Playback
 {
     /// <summary>
     /// One channel of the playback tab: its recordings in the query span, the timeline items of the
     /// chosen types, and the device playback of them (play, pause, speed, seek, step, direction).
-    /// The current time follows the device's time reports and, between them, the clock of the
-    /// playback at its speed.
+    /// The current time follows the device's time reports while it plays.
     /// </summary>
     public class CameraPlaybackViewModel : CameraBaseViewModel, ICameraPlaybackViewModel
     {
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
-        private readonly object _clockLock = new object();
-        private readonly Timer _clock = new Timer(250);
-        private DateTime _clockTime;
-        private DateTime _clockWall;
+        private readonly object _timeLock = new object();
         private Channel _channel;
         private DisplayStatus _displayStatus = DisplayStatus.Standby;
         private DateTime _queryStartDate;
@@ -51,7 +46,6 @@ namespace ValvoTec.ViewModel.Playback
 
         public CameraPlaybackViewModel(IDeviceService deviceService) : base(deviceService)
         {
-            _clock.Elapsed += (s, e) => Tick();
             _deviceService.DownloadingVideoChanged += OnDownloadingVideoChanged;
             TimeLineDataItems = new ObservableCollection<ITimelineDataItem>();
             FoundTimelineDataItemsList = new List<ITimelineDataItem>();
@@ -145,11 +139,7 @@ namespace ValvoTec.ViewModel.Playback
             set
             {
                 if (value <= 0) return;
-                lock (_clockLock)
-                {
-                    Anchor(IsPlaying ? ClockNow() : CurrentTime);
-                    _speed = value;
-                }
+                _speed = value;
                 OnPropertyChanged();
                 OnPropertyChanged(nameof(RelativeSpeed));
                 UpdatePlaybackSpeed();
@@ -317,49 +307,25 @@ namespace ValvoTec.ViewModel.Playback
                 DisplayStatus = DisplayStatus.Offline;
                 return;
             }
-            lock (_clockLock)
+            _speed = speed;
+            lock (_timeLock)
             {
-                _speed = speed;
-                Anchor(time);
+                CurrentTime = time;
+                IsStopped = false;
+                IsPlaying = true;
             }
-            CurrentTime = time;
-            IsStopped = false;
-            IsPlaying = true;
             DisplayStatus = DisplayStatus.Standby;
             if (speed != 1)
                 UpdatePlaybackSpeed();
-            _clock.Start();
         }
 
+        /// <summary>The time the device's player reports; a paused or stopped channel keeps its own.</summary>
         private void OnDeviceTime(DateTime time)
         {
-            lock (_clockLock)
-            {
-                Anchor(time);
-                CurrentTime = time;
-            }
-        }
-
-        private void Anchor(DateTime time)
-        {
-            _clockTime = time;
-            _clockWall = DateTime.Now;
-        }
-
-        /// <summary>The time of the playback: the last one known moved by the time passed at its speed.</summary>
-        private DateTime ClockNow()
-        {
-            var passed = TimeSpan.FromTicks((long)((DateTime.Now - _clockWall).Ticks * _speed));
-            return IsPlayingBackwards ? _clockTime - passed : _clockTime + passed;
-        }
-
-        private void Tick()
-        {
-            DateTime time;
-            lock (_clockLock)
+            lock (_timeLock)
             {
                 if (!IsPlaying) return;
-                CurrentTime = time = ClockNow();
+                CurrentTime = time;
             }
             if (time >= QueryEndDate || (RecordFiles.Count > 0 && time >= RecordFiles.Last().EndDate) || (IsPlayingBackwards && time <= QueryStartDate))
                 Task.Run(() => Stop(true));
@@ -367,11 +333,9 @@ namespace ValvoTec.ViewModel.Playback
 
         public void Pause()
         {
-            lock (_clockLock)
+            lock (_timeLock)
             {
                 if (!IsPlaying) return;
-                CurrentTime = ClockNow();
-                _clock.Stop();
                 IsPlaying = false;
             }
             _deviceService.PauseOrResumePlayback(Handle, true, Channel);
@@ -387,12 +351,8 @@ namespace ValvoTec.ViewModel.Playback
             if (timeToSync.HasValue)
                 CurrentTime = timeToSync.Value;
             _deviceService.PauseOrResumePlayback(Handle, false, Channel);
-            lock (_clockLock)
-            {
-                Anchor(CurrentTime);
+            lock (_timeLock)
                 IsPlaying = true;
-                _clock.Start();
-            }
         }
 
         public async Task Stop(bool keepTime = false, bool mustOnlyStop = false)
@@ -406,9 +366,8 @@ namespace ValvoTec.ViewModel.Playback
 
         private async Task StopDevicePlayback()
         {
-            lock (_clockLock)
+            lock (_timeLock)
             {
-                _clock.Stop();
                 IsPlaying = false;
                 IsStopped = true;
             }
@@ -438,8 +397,6 @@ namespace ValvoTec.ViewModel.Playback
             }
             else
             {
-                lock (_clockLock)
-                    Anchor(Time);
                 CurrentTime = Time;
             }
         }
@@ -464,11 +421,7 @@ namespace ValvoTec.ViewModel.Playback
 
         public void SetPlayBackDirection(bool playingBackwards)
         {
-            lock (_clockLock)
-            {
-                Anchor(IsPlaying ? ClockNow() : CurrentTime);
-                IsPlayingBackwards = playingBackwards;
-            }
+            IsPlayingBackwards = playingBackwards;
             if (!IsStopped)
                 _deviceService.ReversePlayback(Channel, Handle, playingBackwards);
         }
@@ -522,7 +475,6 @@ namespace ValvoTec.ViewModel.Playback
         {
             _deviceService.DownloadingVideoChanged -= OnDownloadingVideoChanged;
             Deactivate();
-            _clock.Dispose();
             base.OnClosed();
         }
         #endregion

@@ -9,7 +9,6 @@ using ValvoTec.Core.Logging;
 using ValvoTec.Core.Service;
 using ValvoTec.Core.ViewModel;
 using ValvoTec.Core.Wrappers;
-using ValvoTec.MelnevelSDK;
 using ValvoTec.MelnonexSDK;
 using ValvoTec.Model;
 using ValvoTec.Model.Devices;
@@ -22,6 +21,40 @@ using Xunit;
 namespace ValvoTec.Tests
 {
     /// <summary>
+    /// One adapter and one connected device for the class: each adapter and device the Melnonex
+    /// adapter connects keeps a thread of the pool for its task queue.
+    /// </summary>
+    public class DeviceUsersFixture : IDisposable
+    {
+        private readonly IContainer _container;
+        public IDeviceSettingsService Settings { get; }
+        public Device Device { get; }
+
+        public DeviceUsersFixture()
+        {
+            PresentationFrameworkShim.Install();
+            var builder = new ContainerBuilder();
+            builder.RegisterType<MelnonexAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnonex).SingleInstance();
+            builder.RegisterType<MessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnonex).SingleInstance();
+            builder.RegisterType<VVEyeAdapter>().As<IP2PSDK>().SingleInstance();
+            builder.RegisterType<LogLevelManager>().As<ILogLevelManager>().SingleInstance();
+            builder.RegisterInstance(Mock.Of<ISystemSettingsService>(s => s.GetCurrentSettings() == new SystemSettings()));
+            builder.RegisterInstance(Mock.Of<ICallazoUniqueAccountService>());
+            builder.RegisterType<DeviceSettingsService>().As<IDeviceSettingsService>();
+            _container = builder.Build();
+            Settings = _container.Resolve<IDeviceSettingsService>();
+            var device = new Device { Id = 16500, Name = "sim", Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = ManufacturerType.Melnonex };
+            Device = _container.ResolveKeyed<ICameraSDK>(ManufacturerType.Melnonex).ConnectDevice(device, device.UserName, device.Password, CancellationToken.None).Result;
+        }
+
+        public void Dispose()
+        {
+            _container.ResolveKeyed<ICameraSDK>(ManufacturerType.Melnonex).DisconnectDeviceAsync(Device).Wait();
+            _container.Dispose();
+        }
+    }
+
+    /// <summary>
     /// A device's own users and groups through the account settings modal and the user and group
     /// modals it opens, over the real DeviceSettingsService and the simulated device's Melnonex
     /// adapter; the mocked view manager runs each modal as ViewManager does (Load, the user's input,
@@ -29,10 +62,8 @@ namespace ValvoTec.Tests
     /// each test names its own.
     /// </summary>
     [Collection("Database")]
-    public class DeviceUsersTests : IDisposable
+    public class DeviceUsersTests : IClassFixture<DeviceUsersFixture>
     {
-        private static long _nextId = 16500;
-        private readonly IContainer _container;
         private readonly IDeviceSettingsService _settings;
         private readonly Mock<IViewManager> _viewManager = new Mock<IViewManager>();
         private readonly Device _device;
@@ -40,24 +71,10 @@ namespace ValvoTec.Tests
         private Action<DeviceSettingsUserViewModel> _fillUser;
         private Action<DeviceSettingsUserGroupViewModel> _fillGroup;
 
-        public DeviceUsersTests()
+        public DeviceUsersTests(DeviceUsersFixture fixture)
         {
-            PresentationFrameworkShim.Install();
-            var builder = new ContainerBuilder();
-            builder.RegisterType<MelnonexAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnonex).SingleInstance();
-            builder.RegisterType<MessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnonex).SingleInstance();
-            builder.RegisterType<MelnevelAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnevel).SingleInstance();
-            builder.RegisterType<MelnevelMessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnevel).SingleInstance();
-            builder.RegisterType<VVEyeAdapter>().As<IP2PSDK>().SingleInstance();
-            builder.RegisterType<LogLevelManager>().As<ILogLevelManager>().SingleInstance();
-            builder.RegisterInstance(Mock.Of<ISystemSettingsService>(s => s.GetCurrentSettings() == new SystemSettings()));
-            builder.RegisterInstance(Mock.Of<ICallazoUniqueAccountService>());
-            builder.RegisterType<DeviceSettingsService>().As<IDeviceSettingsService>();
-            _container = builder.Build();
-            _settings = _container.Resolve<IDeviceSettingsService>();
-            var device = new Device { Id = Interlocked.Increment(ref _nextId), Name = "sim", Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = ManufacturerType.Melnonex };
-            _device = _container.ResolveKeyed<ICameraSDK>(ManufacturerType.Melnonex).ConnectDevice(device, device.UserName, device.Password, CancellationToken.None).Result;
-
+            _settings = fixture.Settings;
+            _device = fixture.Device;
             _viewManager.Setup(v => v.CloseModal(It.IsAny<IModalViewModel>(), true, false)).Callback<IModalViewModel, bool, bool>((m, r, c) => _closed.Add(m)).Returns(true);
             _viewManager.Setup(v => v.ShowConfirmationModal(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<Action<bool>>(), false, null, null))
                 .Callback<string, string, Action<bool>, bool, string, string>((t, m, callback, b, m1, m2) => callback(true)).Returns(true);
@@ -74,8 +91,6 @@ namespace ValvoTec.Tests
                     callback(Show(modal, () => _fillGroup(modal), modal.SaveCommand), modal.GroupInfo);
                 });
         }
-
-        public void Dispose() => _container.Dispose();
 
         /// <summary>
         /// The modal opened, filled and saved: true when it closed itself with OK.

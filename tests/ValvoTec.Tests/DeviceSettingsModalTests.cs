@@ -249,7 +249,7 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
-        public void RemoteDevices_ReadsTheCamerasWithTheirRemoteChannel_AndSavesAChangedListThatTheDeviceHolds()
+        public void RemoteDevices_ReadsTheCamerasWithTheirRemoteChannel_AndSavesAnEditedListThatTheDeviceHolds()
         {
             const string camera = "{\"Enable\":true,\"Name\":\"porta\",\"ProtocolType\":\"Melnonex\",\"Port\":37777,\"UserName\":\"admin\",\"Password\":\"x\",\"DeviceType\":\"IPC\",\"Address\":";
             // The adapter reads the list as channel 0 and saves it as the whole device's.
@@ -264,7 +264,20 @@ namespace ValvoTec.Tests
             viewModel.Load();
             Assert.Equal(new[] { ("10.0.0.21", 2), ("10.0.0.22", 0) }, viewModel.DeviceList.Select(d => (d.Address, d.RemoteChannel)));
 
-            viewModel.DeviceList[0].Address = "10.0.0.31";
+            // The edit modal refuses an address that is not one, and hands the edited camera back when it closes.
+            _viewManager.Setup(v => v.ShowNewRemoteDeviceModal(It.IsAny<RemoteDevice>(), false, It.IsAny<Action<bool, RemoteDevice>>()))
+                .Callback<RemoteDevice, bool, Action<bool, RemoteDevice>>((device, isNew, callback) =>
+                {
+                    var edit = new NewRemoteDeviceModalViewModel(_viewManager.Object) { NewDevice = device };
+                    foreach (var address in new[] { "10.0.0.300", "10.0.0.31" })
+                    {
+                        edit.NewDevice.Address = address;
+                        edit.SaveCommand.Execute(null);
+                    }
+                    callback(true, edit.NewDevice);
+                });
+            viewModel.EditDeviceCommand.Execute(viewModel.DeviceCheckedList[0]);
+            VerifyRefused(Times.Once());
             viewModel.DeviceCheckedList[1].IsChecked = true;
             viewModel.DeleteCheckedDeviceCommand.Execute(null);
             viewModel.SaveCommand.Execute(null);

@@ -18,8 +18,11 @@ using ValvoTec.Model.Devices;
 using ValvoTec.Model.DeviceSettings;
 using ValvoTec.Model.DeviceSettings.Enums;
 using ValvoTec.P2PSDK;
+using ValvoTec.Persistence;
 using ValvoTec.Service;
+using ValvoTec.ViewModel.Controls;
 using ValvoTec.ViewModel.DeviceSettings;
+using ValvoTec.ViewModel.Visualization;
 using Xunit;
 
 namespace ValvoTec.Tests
@@ -41,6 +44,8 @@ namespace ValvoTec.Tests
 
         [DllImport("simdevice")] private static extern int sim_config_set(IntPtr handle, string key, int channel, byte[] data, int len);
         [DllImport("simdevice")] private static extern int sim_config_get(IntPtr handle, string key, int channel, byte[] buffer, int length);
+        [DllImport("simdevice")] private static extern int sim_alarm_out_set(IntPtr handle, int index, int state);
+        [DllImport("simdevice")] private static extern int sim_alarm_out_get(int index);
 
         public DeviceSettingsModalTests()
         {
@@ -56,6 +61,8 @@ namespace ValvoTec.Tests
             builder.RegisterInstance(Mock.Of<ISystemSettingsService>(s => s.GetCurrentSettings() == new SystemSettings()));
             builder.RegisterInstance(Mock.Of<ICallazoUniqueAccountService>());
             builder.RegisterType<DeviceSettingsService>().As<IDeviceSettingsService>();
+            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency();
+            builder.RegisterType<DeviceService>().As<IDeviceService>();
             _container = builder.Build();
             _settings = _container.Resolve<IDeviceSettingsService>();
             _device = Connect(ManufacturerType.Melnonex);
@@ -216,6 +223,61 @@ namespace ValvoTec.Tests
             foreach (var number in new[] { channel.Number, viewModel.ChannelList[0].Content.Number })
                 Assert.Matches("\"RecordChannels\": \\[\\s*" + channel.Number + ",\\s*" + _device.Channels[1].Number + "\\s*\\]", Held("LossDetect", number));
             VerifySaved(Times.Once());
+        }
+
+        [Fact]
+        public void Ivs_SavesAMotionZoneDrawnInItsModalThatTheDeviceHolds()
+        {
+            var channel = _device.Channels[0];
+            Seed("MotionDetect", "{\"Enable\":true,\"Level\":3,\"MotionDetectWindow\":[{\"Id\":0,\"Name\":\"porta\",\"Sensitive\":3,\"Threshold\":5,\"Region\":[" + string.Join(",", Enumerable.Repeat("0", 18))
+                + "]}],\"EventHandler\":{\"Dejitter\":5,\"RecordEnable\":false,\"RecordLatch\":10,\"AlarmOutEnable\":false,\"AlarmOutLatch\":10,\"PtzLinkEnable\":false,\"SnapshotEnable\":false,\"TipEnable\":false,\"MailEnable\":false,\"MessageEnable\":false,\"BeepEnable\":false}}", channel.Number);
+            _viewManager.Setup(v => v.ShowMotionDetectionZoneModal(channel, It.IsAny<List<MotionRegion>>(), 18, 22, It.IsAny<Action<bool, List<MotionRegion>>>()))
+                .Callback<Channel, List<MotionRegion>, int, int, Action<bool, List<MotionRegion>>>((c, regions, rows, columns, callback) =>
+                {
+                    var zone = new VideoDetectionZoneViewModel(_viewManager.Object) { Channel = c, Rows = rows, Columns = columns, MotionRegion = regions };
+                    zone.Load();
+                    // The user drags over the cell of row 2 and screen column 2 (model column 19), and sets the sensitivity.
+                    var grid = (RegionSelectorViewModel)zone.RegionSelectorViewModel;
+                    grid.SelectPoint(2, 19, !grid.GetPoint(2, 19));
+                    grid.RefreshComponent();
+                    zone.Sensitivity = 5;
+                    zone.SaveCommand.Execute(null);
+                    callback(true, zone.MotionRegion);
+                });
+            var viewModel = new IvsConfigViewModel(_viewManager.Object, _settings) { Channel = channel, SelectedIndex = IvsConfigViewModel.MotionTab };
+            viewModel.Load();
+
+            viewModel.MotionDetectionZoneCommand.Execute(null);
+            viewModel.SaveCommand.Execute(null);
+
+            var held = Held("MotionDetect", channel.Number);
+            Assert.Matches("\"Region\": \\[\\s*0,\\s*0,\\s*524288,\\s*0,", held);
+            Assert.Contains("\"Sensitive\": 5", held);
+            VerifySaved(Times.Once());
+        }
+
+        [Fact]
+        public void AlarmOutputList_ShowsTheDevicesStates_AndSwitchesOneThatTheDeviceHolds_OrShowsTheFailure()
+        {
+            var device = Connect(ManufacturerType.Melnevel);
+            var handle = SimDevice.sim_login("127.0.0.1", 37777, "admin", "admin123", 0, 0, out _);
+            sim_alarm_out_set(handle, 0, 0);
+            sim_alarm_out_set(handle, 1, 1);
+            SimDevice.sim_logout(handle);
+            var viewModel = new AlarmOutputListViewModel(_viewManager.Object, _container.Resolve<IDeviceService>()) { Device = device };
+            viewModel.Load();
+            Assert.Equal(new[] { (0, false), (1, true) }, viewModel.Outputs.Select(o => (o.Number, o.State)));
+
+            viewModel.ActionCommand.Execute(viewModel.Outputs[0]);
+            Assert.Equal(1, sim_alarm_out_get(0));
+            Assert.True(viewModel.Outputs[0].State);
+            VerifyRefused(Times.Never());
+
+            // A device that is gone refuses the switch.
+            _container.ResolveKeyed<ICameraSDK>(ManufacturerType.Melnevel).DisconnectDevice(device);
+            viewModel.ActionCommand.Execute(viewModel.Outputs[1]);
+            Assert.Equal(1, sim_alarm_out_get(1));
+            _viewManager.Verify(v => v.ShowWarningMessageModal("ErrorTitle", "Settings_Failed_To_Save_In_Device", null, false, null, null, "ConfirmButton", true), Times.Once());
         }
 
         [Fact]

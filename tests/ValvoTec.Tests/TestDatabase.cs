@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using ValvoTec.Persistence;
 using Xunit;
 
@@ -15,6 +16,10 @@ namespace ValvoTec.Tests
 
         static TestDatabase()
         {
+            // Each Melnonex adapter and each device it connects keeps a pool thread for its task
+            // queue; the run connects many, so the pool starts with room for them.
+            ThreadPool.GetMinThreads(out int workers, out int ports);
+            ThreadPool.SetMinThreads(Math.Max(workers, 64), ports);
             Directory = Path.Combine(Path.GetTempPath(), "valvotec-tests-" + Guid.NewGuid().ToString("N"));
             System.IO.Directory.CreateDirectory(Directory);
             Environment.SetEnvironmentVariable("ProgramFiles(x86)", "/opt");

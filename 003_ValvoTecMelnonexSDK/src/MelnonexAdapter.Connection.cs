@@ -92,15 +92,18 @@ namespace ValvoTec.MelnonexSDK
                 }
                 else
                 {
-                    device.CurrentConnectionType = ConnectionType.IP;
+                    // A cloud device is reached through a local tunnel port to its SDK port, which the disconnect deletes.
+                    device.CurrentConnectionType = device.IsCallazoCloudEnabled ? ConnectionType.P2P : ConnectionType.IP;
+                    string address = device.IsCallazoCloudEnabled ? "127.0.0.1" : device.Address;
+                    ushort port = device.IsCallazoCloudEnabled ? (ushort)_p2pSDK.AddSDKPort(device.Id, device.SerialNumber, (ushort)device.Port, 0) : (ushort)device.Port;
                     if (device.CompatibilityMode)
                     {
-                        loginID = NetSDKClass.Login(device.Address, (ushort)device.Port, username, password,
+                        loginID = NetSDKClass.Login(address, port, username, password,
                             EM_LOGIN_SPAC_CAP_TYPE.TCP, IntPtr.Zero, ref deviceInfo, ref error);
                     }
                     else
                     {
-                        loginID = NetSDKClass.LoginWithHighLevelSecurity(device.Address, (ushort)device.Port, username, password,
+                        loginID = NetSDKClass.LoginWithHighLevelSecurity(address, port, username, password,
                             EM_LOGIN_SPAC_CAP_TYPE.TCP, IntPtr.Zero, ref deviceInfo, ref error);
                     }
                     if (loginID != IntPtr.Zero)

@@ -138,7 +138,11 @@ namespace ValvoTec.MelnevelSDK
                 device.ConnectionStatus = DeviceConnectionStatus.Pending;
                 string address = device.Address;
                 ushort port = (ushort)device.Port;
-                // P2P devices are reached through a local tunnel port to the device's SDK port.
+                // P2P devices (stored as cloud devices) are reached through a local tunnel port to the device's SDK port.
+                if (device.IsCallazoCloudEnabled)
+                {
+                    device.CurrentConnectionType = ConnectionType.P2P;
+                }
                 if (device.CurrentConnectionType == ConnectionType.P2P)
                 {
                     address = "127.0.0.1";

@@ -1484,13 +1484,10 @@ namespace ValvoTec.Service
         /// <summary>
         /// The device as the adapter brings it from its source is stored.
         /// </summary>
-        public async Task<Device> SyncDevice(Device device)
-        {
-            var synced = await Sdk(device).SyncDevice(device, device.UserName, device.Password, _connectionCancellation.Token);
-            if (synced != null)
-                CreateOrUpdate(synced);
-            return synced;
-        }
+        /// <summary>
+        /// Reads the device as it answers the login; nothing is stored until the device is saved.
+        /// </summary>
+        public Task<Device> SyncDevice(Device device) => Sdk(device).SyncDevice(device, device.UserName, device.Password, _connectionCancellation.Token);
 
         public bool StartFirmwareUpgradeFromFile(Device device, string filePath) => Sdk(device).StartFirmwareUpgradeFromFile(device, filePath);
 

@@ -143,18 +143,24 @@ namespace ValvoTec.ViewModel.Devices
 
         private void OnDevicesChanged(object sender, Core.Events.DevicesChangedEventArgs e)
         {
-            if (e.Device != null)
+            // A stored copy (saved or moved to a group) does not know its connection: the known status stays.
+            var stored = e.DataOperationType == DataOperationType.Create || e.DataOperationType == DataOperationType.Update;
+            if (e.Device != null && !(stored && _statuses.ContainsKey(e.Device.Id)))
                 _statuses[e.Device.Id] = e.Device.ConnectionStatus;
             _viewManager.Invoke(ReloadGrids);
         }
 
         /// <summary>
-        /// Devices the new-device modal saved get connected.
+        /// Devices the new-device modal saved get connected; an edited device that is connected logs in
+        /// again with its new address and credentials.
         /// </summary>
         private async void OnDevicesSaved(List<Device> devices)
         {
             if (devices != null && devices.Any())
+            {
+                await Task.Run(() => devices.ForEach(d => _deviceService.DisconnectDevice(d)));
                 await Connect(devices);
+            }
             else
                 ReloadGrids();
         }

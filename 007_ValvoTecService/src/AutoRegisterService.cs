@@ -108,13 +108,16 @@ namespace ValvoTec.Service
 
         /// <summary>
         /// The adapters take the new register server address and port, and the server restarts
-        /// with them (or stays stopped when the settings disable it).
+        /// with them (or stays stopped when the settings disable it); true when it listens.
         /// </summary>
         public bool UpdateAutoRegisterSettings(SystemSettings autoRegisterSettings)
         {
             _adapters.ForEach(a => a.SetSystemSettings(autoRegisterSettings));
             if (!autoRegisterSettings.RegisterServerEnabled)
-                return StopListenRegisterServer();
+            {
+                StopListenRegisterServer();
+                return false;
+            }
             return RestartListenRegisterServer();
         }
 

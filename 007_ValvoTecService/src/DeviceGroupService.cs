@@ -46,16 +46,16 @@ namespace ValvoTec.Service
         }
 
         /// <summary>
-        /// The group's devices go to the default group.
+        /// The group's devices go to the default group, which itself stays.
         /// </summary>
         public void Delete(long id)
         {
             using (var context = _contextFactory())
             {
                 var group = context.DeviceGroup.Include(g => g.Devices).SingleOrDefault(g => g.Id == id);
-                if (group == null)
-                    return;
                 var defaultGroup = context.DefaultGroup;
+                if (group == null || group.Id == defaultGroup?.Id)
+                    return;
                 foreach (var device in group.Devices.ToList())
                     device.DeviceGroup = defaultGroup;
                 context.DeviceGroup.Remove(group);

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Input;
 using ValvoTec.Core;
 using ValvoTec.Core.Service;
@@ -18,6 +19,13 @@ namespace ValvoTec.ViewModel.ImportDevice
 
         protected override bool IsIsicImport => true;
 
-        public ICommand Import => new DelegateCommand(o => base.Import());
+        /// <summary>
+        /// Imports the devices ticked in the list, as the import screen hands them on.
+        /// </summary>
+        public ICommand Import => new DelegateCommand(o =>
+        {
+            DevicesDto = ListDeviceDto.Where(d => d.IsSelectedItem).ToList();
+            base.Import();
+        });
     }
 }

@@ -14,6 +14,14 @@ namespace ValvoTec.View.DeviceSettings
         }
 
         /// <summary>
+        /// The preview is drawn on the panel's window: its handle goes to the view model.
+        /// </summary>
+        private void PreviewHost_Loaded(object sender, System.Windows.RoutedEventArgs e)
+        {
+            (DataContext as ValvoTec.Core.ViewModel.IEncoderModalViewModel)?.HandleReadyCommand.Execute(previewPanel.Handle);
+        }
+
+        /// <summary>
         /// The hidden button's command reads the tab now selected.
         /// </summary>
         private void Tabs_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -29,6 +29,14 @@ namespace ValvoTec.View.DeviceSettings
             InitializeComponent();
         }
 
+        /// <summary>
+        /// The preview is drawn on the panel's window: its handle goes to the view model.
+        /// </summary>
+        private void PreviewHost_Loaded(object sender, System.Windows.RoutedEventArgs e)
+        {
+            (DataContext as ValvoTec.Core.ViewModel.IImageSettingViewModel)?.HandleReadyCommand.Execute(previewPanel.Handle);
+        }
+
         #region capture
         /// <summary>
         /// Always snaps back to the first entry, so the combo box acts only as a holder for the

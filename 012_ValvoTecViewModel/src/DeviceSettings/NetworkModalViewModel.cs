@@ -687,8 +687,8 @@ namespace ValvoTec.ViewModel.DeviceSettings
         }
 
         /// <summary>
-        /// True when the tab at the current index is enabled. Indexes 0 to 4 are checked, so index
-        /// 5 or any other value gives false.
+        /// True when the tab at the current index is enabled. Indexes 0 to 5 are checked, so any
+        /// other value gives false.
         /// </summary>
         public bool IsSelectedTabEnabled
         {
@@ -698,7 +698,8 @@ namespace ValvoTec.ViewModel.DeviceSettings
                     _selectedIndex == 1 && IsNetworkConnectionTabEnabled ||
                     _selectedIndex == 2 && IsNetworkDdnsTabEnabled ||
                     _selectedIndex == 3 && IsNetworkIpFilterTabEnabled ||
-                    _selectedIndex == 4 && IsNetworkSmtpTabEnabled)
+                    _selectedIndex == 4 && IsNetworkSmtpTabEnabled ||
+                    _selectedIndex == 5 && IsNetworkMulticastTabEnabled)
                     return true;
                 return false;
             }
@@ -995,6 +996,12 @@ namespace ValvoTec.ViewModel.DeviceSettings
                     networkSettings.IsSmtpTestEmail = IsSmtpTestEmail;
                     success = _deviceSettingsService.SetEmailSettings(Device, networkSettings);
                     break;
+                case 5:
+                    networkSettings.IsMulticastEnabled = IsMulticastEnabled;
+                    networkSettings.MulticastAddress = MulticastAddress;
+                    networkSettings.MulticastPort = MulticastPort;
+                    success = _deviceSettingsService.SetMulticastSettings(Device, networkSettings);
+                    break;
             }
 
             if (success)
@@ -1046,7 +1053,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
         }
 
         /// <summary>
-        /// Reloads only the current tab from the device. An index outside 0 to 4 reloads every tab.
+        /// Reloads only the current tab from the device. An index outside 0 to 5 reloads every tab.
         /// </summary>
         private void ReloadTabs()
         {
@@ -1066,6 +1073,9 @@ namespace ValvoTec.ViewModel.DeviceSettings
                     return;
                 case 4:
                     LoadEmailTabSettings();
+                    return;
+                case 5:
+                    LoadMulticastSettings();
                     return;
                 default:
                     LoadTabs();
@@ -1234,6 +1244,19 @@ namespace ValvoTec.ViewModel.DeviceSettings
             }
         }
 
+        private void LoadMulticastSettings()
+        {
+            IsNetworkMulticastTabEnabled = false;
+            var settings = _deviceSettingsService?.GetMulticastSettings(Device);
+            IsUnsupported = settings?.IsValid != true;
+            if (IsUnsupported)
+                return;
+            IsMulticastEnabled = settings.IsMulticastEnabled;
+            MulticastAddress = settings.MulticastAddress;
+            MulticastPort = settings.MulticastPort;
+            IsNetworkMulticastTabEnabled = true;
+        }
+
         private void LoadEmailTabSettings()
         {
             _viewManager.SetBusy();
@@ -1390,14 +1413,14 @@ namespace ValvoTec.ViewModel.DeviceSettings
         }
 
         /// <summary>
-        /// A new range goes to the allowed list when IsAllowedIp is set, and to the blocked list
+        /// A new range goes to the list shown: the allowed list at IpFilterIndex 0, the blocked list
         /// otherwise.
         /// </summary>
         private void NewFilteredIpCommandCallback(bool confirmed, IpAddressRange ipRange)
         {
             if (confirmed)
             {
-                if (IsAllowedIp)
+                if (IpFilterIndex == 0)
                 {
                     AllowedIpAddresses.Add(ipRange);
                     OnPropertyChanged(nameof(AllowedIpAddresses));

@@ -63,6 +63,8 @@ namespace ValvoTec.View
 
         public void ShowAlarmSettingsModalView(Device device, Action<bool> okCallback = null)
         {
+            // The modal lists the device's alarm inputs and outputs: they are read from it first.
+            Resolve<Core.Service.IDeviceService>().UpdateAlarmOut(device);
             ShowDeviceSettings<IAlarmSettingsViewModel>(new AlarmSettingsView(), v => ((ViewModel.DeviceSettings.BaseDeviceSettings)v).Device = device, okCallback);
         }
 

@@ -48,7 +48,8 @@ namespace ValvoTec.View
                 return;
             }
             var settings = _container.Resolve<ISystemSettingsService>().GetCurrentSettings();
-            Thread.CurrentThread.CurrentUICulture = UniqueAccountCleanViewModel.CultureOf(settings.SelectedLanguage);
+            // The texts read the UI culture; the tutorial's pictures the default culture.
+            Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture = UniqueAccountCleanViewModel.CultureOf(settings.SelectedLanguage);
             if (!ClientStart.AutoLogin(_container) && !Login())
             {
                 Shutdown();

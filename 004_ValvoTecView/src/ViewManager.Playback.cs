@@ -128,6 +128,9 @@ namespace ValvoTec.View
             Invoke(() =>
             {
                 var view = new View.Playback.SmartSearchRegularView { DataContext = smartSearch };
+                // The picture and the grid drawn on it are the camera's and the region selector's.
+                view.cameraDisplayView.DataContext = smartSearch.CameraSmartSearch;
+                view.photoRegionSelector.DataContext = smartSearch.RegionSelectorViewModel;
                 view.Closed += (s, e) => smartSearch.OnClosed();
                 view.Show();
             });

@@ -1,5 +1,8 @@
 using ValvoTec.Core;
 using ValvoTec.Core.Enums;
+using ValvoTec.Core.ViewModel;
+using ValvoTec.Core.Wrappers;
+using ValvoTec.View.Controls.Timeline;
 using ValvoTec.Model;
 using ValvoTec.View.Controls;
 using System;
@@ -38,6 +41,24 @@ namespace ValvoTec.View.Playback
             TimeGrid.AddHandler(UIElement.PreviewMouseLeftButtonUpEvent, new MouseButtonEventHandler(TimeGrid_MouseUp), true);
             TimeGrid.AddHandler(UIElement.PreviewMouseMoveEvent, new MouseEventHandler(TimeGrid_MouseMove), true);
             TimeGrid.AddHandler(UIElement.PreviewMouseDownEvent, new MouseButtonEventHandler(TimeGrid_MouseDown), true);
+            Loaded += FirstLoaded;
+        }
+
+        /// <summary>The tab's first showing (the tutorial opens then, as the settings ask).</summary>
+        private void FirstLoaded(object sender, RoutedEventArgs e)
+        {
+            Loaded -= FirstLoaded;
+            (DataContext as IPlaybackViewModel)?.OnLoad.Execute(null);
+        }
+
+        /// <summary>Seeks the channel of the row to the time clicked on its recordings.</summary>
+        private void TimelineItem_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            var timeline = (TimelineItem)sender;
+            if (timeline.ActualWidth <= 0 || !((timeline.DataContext as CameraGridItem)?.Content is ICameraPlaybackViewModel camera))
+                return;
+            var ticks = (timeline.EndDate - timeline.StartDate).Ticks * e.GetPosition(timeline).X / timeline.ActualWidth;
+            (DataContext as IPlaybackViewModel)?.Seek(camera, timeline.StartDate.AddTicks((long)ticks));
         }
 
         private void ScrollChanged(object sender, ScrollChangedEventArgs e)

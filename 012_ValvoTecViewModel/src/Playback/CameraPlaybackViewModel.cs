@@ -57,9 +57,6 @@ namespace ValvoTec.ViewModel.Playback
         }
 
         #region Properties
-        /// <summary>The window the view gives the device's player to draw in.</summary>
-        public IntPtr Handle { get; set; }
-
         public Channel Channel
         {
             get => _channel;

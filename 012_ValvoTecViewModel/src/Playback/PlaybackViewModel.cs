@@ -16,6 +16,7 @@ using ValvoTec.Model;
 using ValvoTec.Model.Devices;
 using ValvoTec.Model.Layouts;
 using ValvoTec.ViewModel.Commands;
+using ValvoTec.ViewModel.Helpers;
 
 namespace ValvoTec.ViewModel.Playback
 {
@@ -40,11 +41,14 @@ namespace ValvoTec.ViewModel.Playback
         private int _volumeBeforeMute = 50;
         private float _speed = 1;
 
-        public PlaybackViewModel(IViewManager viewManager, IDeviceService deviceService, ISystemSettingsService systemSettingsService)
+        public PlaybackViewModel(IViewManager viewManager, IDeviceService deviceService, ISystemSettingsService systemSettingsService, ILayoutSelectorViewModel layoutSelectorViewModel = null)
             : base(viewManager)
         {
             _deviceService = deviceService;
             _systemSettingsService = systemSettingsService;
+            LayoutSelectorViewModel = layoutSelectorViewModel;
+            if (LayoutSelectorViewModel != null)
+                LayoutSelectorViewModel.CameraDisplayParent = this;
             CameraGridItems = new ObservableCollection<CameraGridItem>();
             SearchParameters = new PlaybackSearchParameters();
         }
@@ -66,10 +70,11 @@ namespace ValvoTec.ViewModel.Playback
 
         public ICameraPlaybackViewModel SelectedCameraPlayback => SelectedCameraGridItem?.Content as ICameraPlaybackViewModel;
 
+        /// <summary>The grid's shape; the channels take its cells in order, those left over stop.</summary>
         public Layout Layout
         {
             get => _layout;
-            set { _layout = value; OnPropertyChanged(); }
+            set { _layout = value; CameraGridHelper.SetItemsToFitLayout(value, CameraGridItems); OnPropertyChanged(); }
         }
 
         public bool IsFullscreen
@@ -113,7 +118,7 @@ namespace ValvoTec.ViewModel.Playback
 
         public long ExportEndDate { get; set; }
 
-        public ILayoutSelectorViewModel LayoutSelectorViewModel => null;
+        public ILayoutSelectorViewModel LayoutSelectorViewModel { get; }
 
         public bool IsPlayingSync
         {
@@ -233,6 +238,8 @@ namespace ValvoTec.ViewModel.Playback
             var timelineType = SearchParameters.IncludeThisPC && SearchParameters.IncludeDevice ? Core.Enums.TimelineType.All
                 : SearchParameters.IncludeThisPC ? Core.Enums.TimelineType.ExternalServerService : Core.Enums.TimelineType.DevicePlayBack;
             var types = SelectedRecordFileTypes();
+            // A span chosen on the former search's timeline is not one of this search.
+            ExportStartDate = ExportEndDate = 0;
             await Task.WhenAll(Cameras.ToList().Select(camera =>
             {
                 camera.QueryStartDate = QueryStartDate;
@@ -351,13 +358,14 @@ namespace ValvoTec.ViewModel.Playback
         {
             var camera = SelectedCameraPlayback as CameraPlaybackViewModel;
             if (camera?.Channel == null) return;
-            if (ExportEndDate <= ExportStartDate)
+            long start = ExportStartDate, end = ExportEndDate;
+            if (end <= start)
             {
                 var item = camera.CurrentTimelineItem ?? camera.TimeLineDataItems.FirstOrDefault();
-                ExportStartDate = (item?.StartTime ?? camera.CurrentTime).Ticks;
-                ExportEndDate = (item?.EndTime ?? camera.CurrentTime).Ticks;
+                start = (item?.StartTime ?? camera.CurrentTime).Ticks;
+                end = (item?.EndTime ?? camera.CurrentTime).Ticks;
             }
-            _viewManager.ShowDownloadRecordFileModal(camera, ExportStartDate, ExportEndDate, download => _ = Download(camera, download), false, camera.StreamType);
+            _viewManager.ShowDownloadRecordFileModal(camera, start, end, download => _ = Download(camera, download), false, camera.StreamType);
         }
 
         /// <summary>Asks the device for the span the download modal confirmed, into a video of this computer.</summary>

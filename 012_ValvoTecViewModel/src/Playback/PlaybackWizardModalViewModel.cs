@@ -53,8 +53,9 @@ namespace ValvoTec.ViewModel.Playback
         public void ChangeChannels(List<Channel> selectedChannels)
         {
             _selectedChannels = selectedChannels ?? new List<Channel>();
-            if (DeviceTreeViewModel != null)
-                DeviceTreeViewModel.SelectedChannels = _selectedChannels;
+            // The tree's boxes show the channels already chosen; what is checked then is searched.
+            foreach (var channel in DeviceTreeViewModel == null ? new List<Channel>() : _selectedChannels.Where(c => c.Device != null))
+                DeviceTreeViewModel.SetChannelAsSelected(channel.Device, channel);
             OnPropertyChanged(nameof(SelectedChannels));
             LoadHighlightedDates();
         }

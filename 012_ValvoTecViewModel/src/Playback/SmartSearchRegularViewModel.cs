@@ -77,10 +77,23 @@ namespace ValvoTec.ViewModel.Playback
 
         public Visibility MultipleRegionsVisibility => MotionRegion.Count > 1 ? Visibility.Visible : Visibility.Collapsed;
 
+        /// <summary>The grid drawn on the picture: the search's rows and columns, its cells kept in the one region searched.</summary>
         public IRegionSelectorViewModel RegionSelectorViewModel
         {
             get => _regionSelectorViewModel;
-            set { _regionSelectorViewModel = value; OnPropertyChanged(); }
+            set
+            {
+                _regionSelectorViewModel = value;
+                if (value != null)
+                {
+                    if (MotionRegion.Count == 0)
+                        MotionRegion.Add(new MotionRegion());
+                    value.Rows = Rows;
+                    value.Columns = Columns;
+                    value.MotionRegion = MotionRegion;
+                }
+                OnPropertyChanged();
+            }
         }
 
         public List<MotionRegion> MotionRegion { get; set; }

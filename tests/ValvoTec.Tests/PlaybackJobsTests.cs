@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Autofac;
+using Moq;
+using ValvoTec.Core;
+using ValvoTec.Core.Service;
+using ValvoTec.Core.ViewModel;
+using ValvoTec.Core.ViewModel.Visualization;
+using ValvoTec.Core.Wrappers.Playback;
+using ValvoTec.Model;
+using ValvoTec.Model.Devices;
+using ValvoTec.ViewModel.Controls;
+using ValvoTec.ViewModel.Playback;
+using ValvoTec.ViewModel.Visualization;
+using Xunit;
+
+namespace ValvoTec.Tests
+{
+    /// <summary>
+    /// The playback tab as the client's container builds it, on the simulated device (4 channels,
+    /// 3 one-hour recordings each in the hours before it started), with a mocked view manager that
+    /// opens the wizard and the download modal as the real one does.
+    /// </summary>
+    [Collection("Database")]
+    public class PlaybackJobsTests : IDisposable
+    {
+        private readonly Mock<IViewManager> _viewManager = new Mock<IViewManager>();
+        private readonly IContainer _container;
+        private readonly Device _device;
+        private readonly PlaybackViewModel _playback;
+        private PlaybackWizardModalViewModel _wizard;
+        private (long Start, long End) _offered;
+
+        public PlaybackJobsTests()
+        {
+            PresentationFrameworkShim.Install();
+            TestDatabase.NewContext().Dispose();
+            _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<System.Windows.Threading.DispatcherPriority>())).Callback<Action, System.Windows.Threading.DispatcherPriority>((a, p) => a());
+            var builder = View.ClientContainer.CreateBuilder();
+            builder.RegisterInstance(_viewManager.Object).As<IViewManager>();
+            _container = builder.Build();
+            _device = _container.Resolve<IDeviceService>().ConnectDevice(new Device { Name = "Playback jobs " + Guid.NewGuid().ToString("N"), Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = ManufacturerType.Melnonex }).Result;
+            // The wizard with its tree, as ShowPlaybackWizardModal opens it; confirmed, it answers its caller.
+            _viewManager.Setup(v => v.ShowPlaybackWizardModal(It.IsAny<List<Channel>>(), It.IsAny<PlaybackSearchParameters>(), It.IsAny<Action<bool, IPlaybackWizardModalViewModel>>()))
+                .Callback<List<Channel>, PlaybackSearchParameters, Action<bool, IPlaybackWizardModalViewModel>>((channels, parameters, callback) =>
+                {
+                    _wizard = (PlaybackWizardModalViewModel)_container.Resolve<IPlaybackWizardModalViewModel>();
+                    _wizard.DeviceTreeViewModel = _container.Resolve<IDeviceTreeViewModel<Channel>>();
+                    _wizard.PlaybackSearchParameters = parameters;
+                    _wizard.ChangeChannels(channels);
+                    _viewManager.Setup(v => v.CloseModal(_wizard, true, false)).Callback(() => callback(true, _wizard));
+                });
+            _viewManager.Setup(v => v.ShowDownloadRecordFileModal(It.IsAny<ICameraPlaybackViewModel>(), It.IsAny<long>(), It.IsAny<long>(), It.IsAny<Action<IDownloadRecordFileViewModel>>(), false, It.IsAny<StreamType>()))
+                .Callback<ICameraPlaybackViewModel, long, long, Action<IDownloadRecordFileViewModel>, bool, StreamType>((camera, start, end, cb, smart, stream) => _offered = (start, end));
+            _playback = (PlaybackViewModel)_container.Resolve<IPlaybackViewModel>();
+            _playback.QueryStartDate = DateTime.Now.AddHours(-5);
+            _playback.QueryEndDate = DateTime.Now;
+        }
+
+        public void Dispose()
+        {
+            _playback.OnClosed();
+            _container.Dispose();
+        }
+
+        private static void WaitFor(Func<bool> condition, int seconds = 5)
+        {
+            for (int i = 0; i < seconds * 20 && !condition(); i++)
+                Thread.Sleep(50);
+        }
+
+        private CameraPlaybackViewModel Camera(int row) => (CameraPlaybackViewModel)_playback.CameraGridItems[row].Content;
+
+        /// <summary>Selects the row and toggles its play.</summary>
+        private void TogglePlay(int row)
+        {
+            _playback.SelectedCameraGridItem = _playback.CameraGridItems[row];
+            _playback.TogglePlayCommand.Execute(null);
+        }
+
+        [Fact]
+        public async Task TwoChannelsCheckedInTheWizardsTree_PlayEachOnItsOwnWindow_AndPauseOneAtATime()
+        {
+            _playback.OpenWizardCommand.Execute(null);
+            var tree = (DeviceTreeViewModel<Channel>)_wizard.DeviceTreeViewModel;
+            if (!tree.DeviceGroupList.Any())
+                tree.Reload();
+            foreach (var device in tree.DeviceGroupList.SelectMany(g => g.Devices))
+                foreach (var channel in device.Channels)
+                    channel.IsChecked = device.Content.Id == _device.Id && ((Channel)channel.Content).Number < 2;
+            _wizard.ConfirmCommand.Execute(null);
+            await _playback.Search();
+
+            Assert.Equal(new[] { _device.Channels[0].Name, _device.Channels[1].Name }, _playback.CameraGridItems.Select(i => ((CameraPlaybackViewModel)i.Content).ChannelName));
+            Assert.All(_playback.CameraGridItems, i => Assert.Equal(3, ((CameraPlaybackViewModel)i.Content).TimeLineDataItems.Count));
+            // Each cell's view hands its own window to the camera, as CameraDisplayView does.
+            for (int row = 0; row < 2; row++)
+                ((CameraBaseViewModel)Camera(row)).Handle = new IntPtr(2600 + row);
+
+            TogglePlay(0);
+            TogglePlay(1);
+            var started = new[] { Camera(0).RecordFiles[0].StartDate, Camera(1).RecordFiles[0].StartDate };
+            WaitFor(() => Camera(0).CurrentTime > started[0].AddSeconds(1) && Camera(1).CurrentTime > started[1].AddSeconds(1));
+            Assert.True(Camera(0).IsPlaying && Camera(1).IsPlaying);
+            Assert.True(Camera(0).CurrentTime > started[0].AddSeconds(1) && Camera(1).CurrentTime > started[1].AddSeconds(1));
+
+            TogglePlay(0);
+            var paused = Camera(0).CurrentTime;
+            var playing = Camera(1).CurrentTime;
+            WaitFor(() => Camera(1).CurrentTime > playing.AddSeconds(2));
+            Assert.False(Camera(0).IsPlaying);
+            Assert.Equal(paused, Camera(0).CurrentTime);
+            Assert.True(Camera(1).IsPlaying);
+            Assert.True(Camera(1).CurrentTime > playing.AddSeconds(2));
+
+            // In sync, the pause reaches every channel started.
+            _playback.TogglePlaySyncCommand.Execute(null);
+            WaitFor(() => Camera(0).IsPlaying && Camera(1).IsPlaying);
+            Assert.True(Camera(0).IsPlaying && Camera(1).IsPlaying);
+            _playback.TogglePlayCommand.Execute(null);
+            Assert.False(Camera(0).IsPlaying || Camera(1).IsPlaying);
+        }
+
+        [Fact]
+        public async Task ASecondExport_OffersTheSpanOfTheNewSearch()
+        {
+            _playback.SetChannels(new List<Channel> { _device.Channels[2] });
+            await _playback.Search();
+            var first = Camera(0).RecordFiles[0];
+            var second = Camera(0).RecordFiles[1];
+            _playback.ExportVideoCommandButton.Execute(null);
+            Assert.Equal((first.StartDate.Ticks, first.EndDate.Ticks), _offered);
+
+            _playback.QueryStartDate = second.StartDate.AddMinutes(1);
+            await _playback.Search();
+            _playback.ExportVideoCommandButton.Execute(null);
+            Assert.Equal((second.StartDate.Ticks, second.EndDate.Ticks), _offered);
+        }
+    }
+}

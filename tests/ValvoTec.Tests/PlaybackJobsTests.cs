@@ -125,6 +125,36 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public void SmartSearch_FindsTheMotionInTheCellsDrawnOnItsRegionSelector()
+        {
+            // A motion recording whose seconds the device reports in the top-left quarter of its 22 by 18 grid.
+            var channel = _device.Channels[3];
+            var day = DateTime.Today.AddDays(-4);
+            long seconds = (long)(DateTime.SpecifyKind(day.AddHours(11), DateTimeKind.Utc) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
+            var login = SimDevice.sim_login("127.0.0.1", 37777, "admin", "admin123", 0, 0, out _);
+            SimDevice.sim_record_add(login, channel.Number, 2, seconds, seconds + 30);
+            SimDevice.sim_logout(login);
+            // The window's view model as ShowSmartSearchWindow makes it.
+            var smartSearch = _container.Resolve<ISmartSearchRegularViewModel>();
+            smartSearch.SmartSearchParameters = new PlaybackSearchParameters { StartDate = day, EndDate = day.AddDays(1) };
+            smartSearch.RegionSelectorViewModel = _container.Resolve<IRegionSelectorViewModel>();
+            smartSearch.StartChannel(channel, new List<RecordFile>(), null);
+            // A cell drawn as the region selector's mouse-up marks it.
+            var region = (RegionSelectorViewModel)smartSearch.RegionSelectorViewModel;
+            Func<int, int, int> spansFound = (row, column) =>
+            {
+                region.ClearGridSelection();
+                region.SelectPoint(row, column, true);
+                smartSearch.RestartSearchCommand.Execute(null);
+                WaitFor(() => !smartSearch.IsSearching);
+                return smartSearch.CameraSmartSearch.TimeLineDataItems.Count;
+            };
+
+            Assert.Equal(1, spansFound(8, 10));
+            Assert.Equal(0, spansFound(9, 10));
+        }
+
+        [Fact]
         public async Task ASecondExport_OffersTheSpanOfTheNewSearch()
         {
             _playback.SetChannels(new List<Channel> { _device.Channels[2] });

@@ -54,8 +54,9 @@ namespace ValvoTec.ViewModel.Playback
         {
             _selectedChannels = selectedChannels ?? new List<Channel>();
             // The tree's boxes show the channels already chosen; what is checked then is searched.
-            foreach (var channel in DeviceTreeViewModel == null ? new List<Channel>() : _selectedChannels.Where(c => c.Device != null))
-                DeviceTreeViewModel.SetChannelAsSelected(channel.Device, channel);
+            if (DeviceTreeViewModel != null)
+                foreach (var channel in _selectedChannels.Where(c => c.Device != null))
+                    DeviceTreeViewModel.SetChannelAsSelected(channel.Device, channel);
             OnPropertyChanged(nameof(SelectedChannels));
             LoadHighlightedDates();
         }

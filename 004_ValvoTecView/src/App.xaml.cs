@@ -40,9 +40,10 @@ namespace ValvoTec.View
             var viewManager = _container.Resolve<ViewManager>();
 
             viewManager.ShowSplashScreen();
-            var databaseReady = ClientStart.CheckDatabase(_container, viewManager);
+            var databaseReady = ClientStart.CheckDatabase(_container, viewManager, viewManager.SetSplashProgress);
             viewManager.CloseSplashScreen();
-            if (!databaseReady || !ClientStart.CreateFirstAdministrator(_container, viewManager))
+            // a repair restarts the client, which starts again in a new process
+            if (!databaseReady || viewManager.IsRestarting || !ClientStart.CreateFirstAdministrator(_container, viewManager))
             {
                 Shutdown();
                 return;

@@ -30,18 +30,21 @@ namespace ValvoTec.View
 
         /// <summary>
         /// Opens the database; when it cannot be read, or has grown past the warning size, the user is asked
-        /// to repair it. False when it could not be read.
+        /// to repair it. False when it could not be read. progress gets the percentage of the steps done.
         /// </summary>
-        public static bool CheckDatabase(IComponentContext context, IViewManager viewManager)
+        public static bool CheckDatabase(IComponentContext context, IViewManager viewManager, Action<int> progress = null)
         {
             var size = FileUtils.GetDatabaseSizeInMB();
+            progress?.Invoke(10);
             try
             {
                 using (var database = context.Resolve<DatabaseContext>())
                 {
                     database.Database.Initialize(false);
+                    progress?.Invoke(80);
                     database.User.Any();
                 }
+                progress?.Invoke(100);
             }
             catch (Exception ex)
             {
@@ -113,13 +116,13 @@ namespace ValvoTec.View
         }
 
         /// <summary>
-        /// A unique account linked before is linked again with its saved tokens (which starts their timed
-        /// validation). True when it is linked.
+        /// A unique account linked before (its tokens saved in the settings) is linked again with them
+        /// (which starts their timed validation). True when it is linked.
         /// </summary>
         public static bool ReconnectUniqueAccount(IComponentContext context)
         {
             var uniqueAccount = context.Resolve<ICallazoUniqueAccountService>();
-            return context.Resolve<ISystemSettingsService>().GetCurrentSettings().ContaCallazoStatus
+            return !string.IsNullOrEmpty(context.Resolve<ISystemSettingsService>().GetCurrentSettings().GuardianToken)
                 && System.Threading.Tasks.Task.Run(() => uniqueAccount.ReconnectAccount()).Result;
         }
     }

@@ -31,6 +31,7 @@ namespace ValvoTec.View
     {
         private ISettingsWindowViewModel _settingsTab;
         private SplashScreenView _splashScreen;
+        private ISplashScreenViewModel _splashScreenViewModel;
 
         public ISettingsWindowViewModel GetSettingsModel()
         {
@@ -41,8 +42,23 @@ namespace ValvoTec.View
         {
             Invoke(() =>
             {
-                _splashScreen = new SplashScreenView { DataContext = Resolve<ISplashScreenViewModel>() };
+                _splashScreenViewModel = Resolve<ISplashScreenViewModel>();
+                _splashScreen = new SplashScreenView { DataContext = _splashScreenViewModel };
                 _splashScreen.Show();
+            });
+        }
+
+        /// <summary>
+        /// The splash's bar at a step of the start; drawn at once, as the start holds the view's thread.
+        /// </summary>
+        public void SetSplashProgress(int percentage)
+        {
+            Invoke(() =>
+            {
+                if (_splashScreenViewModel == null)
+                    return;
+                _splashScreenViewModel.LoadingPercentage = percentage;
+                System.Windows.Application.Current.Dispatcher.Invoke(() => { }, System.Windows.Threading.DispatcherPriority.Render);
             });
         }
 

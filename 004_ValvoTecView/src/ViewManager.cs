@@ -202,8 +202,14 @@ namespace ValvoTec.View
             Invoke(() => Application.Current.Shutdown());
         }
 
+        /// <summary>
+        /// Set once the client is restarting: what follows in this process is to stop.
+        /// </summary>
+        public bool IsRestarting { get; private set; }
+
         public void RestartApplication(bool postImportReboot = false, bool importError = false)
         {
+            IsRestarting = true;
             Process.Start(Process.GetCurrentProcess().MainModule.FileName,
                 string.Join(" ", new[] { postImportReboot ? App.PostImportRebootArgument : null, importError ? App.ImportErrorArgument : null }.Where(a => a != null)));
             CloseHosts();

@@ -2,6 +2,7 @@ namespace ValvoTec.Persistence.Migrations
 {
     using System.Data.Entity.Migrations;
     using System.Linq;
+    using ValvoTec.Model;
     using ValvoTec.Model.Devices;
 
     /// <summary>
@@ -16,13 +17,19 @@ namespace ValvoTec.Persistence.Migrations
         }
 
         /// <summary>
-        /// Runs after every migration; adds the group that new devices join when it is missing.
+        /// Runs after every migration; adds the group that new devices join and the user group a new
+        /// user starts in (the client's NoneUserGroupName, with no permission) when they are missing.
         /// </summary>
         protected override void Seed(DatabaseContext context)
         {
             if (!context.DeviceGroup.Any(g => g.Name == "DefaultGroup"))
             {
                 context.DeviceGroup.Add(new DeviceGroup { Name = "DefaultGroup" });
+                context.SaveChanges();
+            }
+            if (!context.UserGroup.Any(g => g.Name == "Nenhum"))
+            {
+                context.UserGroup.Add(new UserGroup { Name = "Nenhum" });
                 context.SaveChanges();
             }
         }

@@ -247,7 +247,8 @@ namespace ValvoTec.Tests
             File.WriteAllText(feed, "<?xml version=\"1.0\"?><rss version=\"2.0\"><channel><title>news</title><link>http://127.0.0.1/</link><description>d</description>"
                 + "<item><title>First</title><link>http://127.0.0.1/1</link><description>one</description><pubDate>Mon, 07 Dec 2026 10:00:00 GMT</pubDate></item>"
                 + "<item><title>Second</title><link>http://127.0.0.1/2</link><description>two</description><pubDate>Tue, 08 Dec 2026 10:00:00 GMT</pubDate></item></channel></rss>");
-            var news = new NewsModalViewModel(_viewManager.Object, new RssService());
+            var db = new DatabaseContextHolder();
+            var news = new NewsModalViewModel(_viewManager.Object, new RssService(), db.Settings, db.Context);
 
             Assert.True(await news.LoadFeed(feed));
 

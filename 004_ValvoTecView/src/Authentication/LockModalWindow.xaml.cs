@@ -14,6 +14,8 @@ namespace ValvoTec.View.Authentication
             InitializeComponent();
             this.KeyDown += OnKeyDown;
             Closing += LockModalWindow_Closing;
+            // the password box, which the confirm button hands to its command, takes the keyboard
+            ContentRendered += (s, e) => passwordTextBox.Focus();
         }
 
         /// <summary>

@@ -1,3 +1,5 @@
+using System.Windows;
+using ValvoTec.Core.Wrappers;
 using ValvoTec.View.Styles;
 
 namespace ValvoTec.View.Notices
@@ -10,6 +12,14 @@ namespace ValvoTec.View.Notices
         public NewsModalView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The link opens through the item's own action.
+        /// </summary>
+        private void OnLinkClick(object sender, RoutedEventArgs e)
+        {
+            ((CustomTabItem)((FrameworkContentElement)sender).DataContext).LinkAction?.Invoke();
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Windows;
+using ValvoTec.Core.ViewModel;
 using ValvoTec.View.Styles;
 
 namespace ValvoTec.View.Notices
@@ -10,6 +12,14 @@ namespace ValvoTec.View.Notices
         public SoftwareUpdateView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The release's link opens in the browser.
+        /// </summary>
+        private void OnLinkClick(object sender, RoutedEventArgs e)
+        {
+            ViewManager.Instance.OpenLink(((ISoftwareUpdateViewModel)DataContext).UpdateLink);
         }
     }
 }

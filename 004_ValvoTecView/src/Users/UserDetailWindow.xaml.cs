@@ -2,6 +2,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Controls;
 using ValvoTec.Core.Wrappers;
 using ValvoTec.View.Styles;
+using ValvoTec.ViewModel.Users;
 
 namespace ValvoTec.View.Users {
 
@@ -21,6 +22,21 @@ namespace ValvoTec.View.Users {
 
             if (regex.IsMatch(e.Text))
                 e.Handled = true;
+        }
+
+        /// <summary>
+        /// The password boxes give their text to the view model, which cannot bind them.
+        /// </summary>
+        private void OnPasswordChanged(object sender, System.Windows.RoutedEventArgs e) {
+            var viewModel = (UserDetailViewModel)DataContext;
+            var password = ((PasswordBox)sender).Password;
+
+            if (sender == oldPasswordTextBox)
+                viewModel.OldPassword = password;
+            else if (sender == newPasswordTextBox)
+                viewModel.NewPassword = password;
+            else
+                viewModel.NewPasswordConfirmation = password;
         }
         #endregion
 

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Input;
 using ValvoTec.Core;
+using ValvoTec.Core.Persistence;
 using ValvoTec.Core.Service;
 using ValvoTec.Core.ViewModel;
 using ValvoTec.ViewModel.Commands;
@@ -13,11 +14,15 @@ namespace ValvoTec.ViewModel.Authentication
     public class LoginWindowViewModel : ViewModelBase, ILoginWindowViewModel
     {
         private readonly IUserService _userService;
+        private readonly ISystemSettingsService _systemSettingsService;
+        private readonly IDbContext _dbContext;
         private string _errorMessage;
 
-        public LoginWindowViewModel(IUserService userService, ISystemSettingsService systemSettingsService)
+        public LoginWindowViewModel(IUserService userService, ISystemSettingsService systemSettingsService, IDbContext dbContext)
         {
             _userService = userService;
+            _systemSettingsService = systemSettingsService;
+            _dbContext = dbContext;
             var savedUser = systemSettingsService.GetCurrentSettings().SavedUser;
             RememberPassword = savedUser != null;
             Username = savedUser?.UserName;
@@ -68,7 +73,20 @@ namespace ValvoTec.ViewModel.Authentication
             }
             ErrorMessage = null;
             UserState.LoggedUser = user;
+            RememberUser(user);
             RequestClose?.Invoke(true);
+        }
+
+        /// <summary>
+        /// "Lembrar senha" keeps the user signed in as the one the next start signs in; unticked, the
+        /// next start asks again.
+        /// </summary>
+        private void RememberUser(Model.User user)
+        {
+            var settings = _systemSettingsService.GetCurrentSettings();
+            settings.AutoLogin = RememberPassword;
+            settings.SavedUser = RememberPassword ? _dbContext.User.Find(user.Id) : null;
+            _dbContext.SaveChanges();
         }
     }
 }

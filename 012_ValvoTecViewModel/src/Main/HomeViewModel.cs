@@ -64,7 +64,11 @@ namespace ValvoTec.ViewModel.Main
         public ICommand OpenSettingsWindowCommand => new DelegateCommand(o => _viewManager.AddSettingsTab(this));
         public ICommand OpenChatbotCommand => new DelegateCommand(o => _viewManager.OpenLink(ChatbotUrl));
         public ICommand OpenFAQCommand => new DelegateCommand(o => _viewManager.OpenLink(FaqUrl));
-        public ICommand OpenManualFileCommand => new DelegateCommand(o => _viewManager.ShowFile(ManualFile));
+        public ICommand OpenManualFileCommand => new DelegateCommand(o =>
+        {
+            if (!_viewManager.ShowFile(ManualFile))
+                _viewManager.ShowWarningMessageModal("ManualTitle", "ManualNotFound", message1: ManualFile);
+        });
 
         /// <summary>
         /// The survey is offered while this version has not answered it.

@@ -38,6 +38,7 @@ namespace ValvoTec.ViewModel.Main
             _accessControlService = accessControlService;
             UniqueAccountConnectionStatus = uniqueAccountService.GetUniqueAccountStatus();
             uniqueAccountService.UniqueAccountStatusChanged += OnUniqueAccountStatusChanged;
+            uniqueAccountService.UniqueAccountFeedbackChanged += OnUniqueAccountFeedbackChanged;
             _usageTimer = new Timer(_ => ReadUsage(), null, TimeSpan.Zero, TimeSpan.FromSeconds(5));
         }
 
@@ -50,7 +51,8 @@ namespace ValvoTec.ViewModel.Main
         public bool IsAlarmBlocked { get; set; }
 
         /// <summary>
-        /// Selecting another tab tells the view manager which tab's view model enters and which leaves.
+        /// Selecting another tab tells the view manager which tab's view model enters and which leaves;
+        /// a tab selected leaves the home.
         /// </summary>
         public int SelectedIndex
         {
@@ -60,6 +62,10 @@ namespace ValvoTec.ViewModel.Main
                 var exit = TabAt(_selectedIndex);
                 _selectedIndex = value;
                 OnPropertyChanged();
+                if (value >= 0)
+                {
+                    IsHomeSelected = false;
+                }
                 _viewManager.OnTabChanged(TabAt(value), exit);
             }
         }
@@ -116,7 +122,14 @@ namespace ValvoTec.ViewModel.Main
             }
         }
 
-        public ICommand OpenHomeWindow => new DelegateCommand(o => IsHomeSelected = true);
+        /// <summary>
+        /// No tab stays selected under the home, so any tab's header goes back to it.
+        /// </summary>
+        public ICommand OpenHomeWindow => new DelegateCommand(o =>
+        {
+            IsHomeSelected = true;
+            SelectedIndex = -1;
+        });
         public ICommand ConfigureRegisterCommand => new DelegateCommand(o => _viewManager.ConfigureRegisterServer());
         public ICommand ConfigureInControlCommand => new DelegateCommand(o => _viewManager.OpenSettingInControl());
         public ICommand AccessInControlCommand => new DelegateCommand(o => _viewManager.OpenLink($"http://{_accessControlService.ServerAddress}:{_accessControlService.WebPagePort}"));
@@ -127,12 +140,13 @@ namespace ValvoTec.ViewModel.Main
         public ICommand OpenFileCommand => new DelegateCommand(OpenFile);
         public ICommand OpenFileShortcutCommand => new DelegateCommand(OpenFile);
         public ICommand ChangeDraggingCommand => new DelegateCommand(o => _viewManager.SetTabDragging(o is bool dragging && dragging));
-        public ICommand UniqueAccountLoginCommand => new DelegateCommand(o => _viewManager.StartLinkAccount());
+        public ICommand UniqueAccountLoginCommand => new DelegateCommand(LinkOrUnlinkUniqueAccount);
 
         public override void OnClosed()
         {
             _usageTimer.Dispose();
             _uniqueAccountService.UniqueAccountStatusChanged -= OnUniqueAccountStatusChanged;
+            _uniqueAccountService.UniqueAccountFeedbackChanged -= OnUniqueAccountFeedbackChanged;
             base.OnClosed();
         }
 
@@ -191,6 +205,35 @@ namespace ValvoTec.ViewModel.Main
             {
                 _viewManager.OpenVideo(path);
             }
+        }
+
+        /// <summary>
+        /// An account not linked is linked; a linked one, once confirmed, is unlinked and the devices
+        /// reached through it are disconnected.
+        /// </summary>
+        private void LinkOrUnlinkUniqueAccount(object parameter)
+        {
+            if (UniqueAccountConnectionStatus != UniqueAccountConnectionStatus.Linked)
+            {
+                _viewManager.StartLinkAccount();
+                return;
+            }
+            _viewManager.ShowConfirmationModal("UniqueAccountTitle", "UnlinkUniqueAccountMessage", ok =>
+            {
+                if (ok)
+                {
+                    _uniqueAccountService.LogoutAccount().ContinueWith(t => _viewManager.AutoDisconnectP2p());
+                }
+            }, message1: EmailUserUniqueAccount);
+        }
+
+        /// <summary>
+        /// What the unique account reports (a sign-in refused, a token expired, the account unlinked)
+        /// is shown under its own text key.
+        /// </summary>
+        private void OnUniqueAccountFeedbackChanged(object sender, Core.Events.UniqueAccountFeedbackChangedArgs e)
+        {
+            _viewManager.ShowMessageModal("UniqueAccountTitle", e.FeedbackStatus.ToString());
         }
 
         private void OnUniqueAccountStatusChanged(object sender, Core.Events.UniqueAccountStatusChangeEventArgs e)

@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using ValvoTec.Core;
+using ValvoTec.Core.Persistence;
 using ValvoTec.Core.Service;
 using ValvoTec.Core.ViewModel;
 using ValvoTec.Core.Wrappers;
@@ -9,16 +10,21 @@ using ValvoTec.Core.Wrappers;
 namespace ValvoTec.ViewModel.Notices
 {
     /// <summary>
-    /// The news modal: one tab for each item of the news feed, each with its link.
+    /// The news modal: one tab for each item of the news feed, each with its link; once closed, the
+    /// settings keep that the news was shown.
     /// </summary>
     public class NewsModalViewModel : ModalViewModelBase, INewsModalViewModel
     {
         private readonly IRssService _rssService;
+        private readonly ISystemSettingsService _settingsService;
+        private readonly IDbContext _dbContext;
         private CustomTabItem _tab;
 
-        public NewsModalViewModel(IViewManager viewManager, IRssService rssService) : base(viewManager)
+        public NewsModalViewModel(IViewManager viewManager, IRssService rssService, ISystemSettingsService settingsService, IDbContext dbContext) : base(viewManager)
         {
             _rssService = rssService;
+            _settingsService = settingsService;
+            _dbContext = dbContext;
         }
 
         public BindingList<CustomTabItem> Tabs { get; } = new BindingList<CustomTabItem>();
@@ -59,6 +65,13 @@ namespace ValvoTec.ViewModel.Notices
                 });
             }
             return Tabs.Count > 0;
+        }
+
+        public override void OnClosed()
+        {
+            _settingsService.GetCurrentSettings().IsNewsShowed = true;
+            _dbContext.SaveChanges();
+            base.OnClosed();
         }
     }
 }

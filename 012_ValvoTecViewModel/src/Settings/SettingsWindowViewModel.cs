@@ -103,7 +103,19 @@ namespace ValvoTec.ViewModel.Settings
         public StoreLogDaysOptions SelectedStoreLPRLogDaysOption { get => S.SelectedStoreLPRLogDaysOption; set => S.SelectedStoreLPRLogDaysOption = value; }
         public bool IsLPRFeatureEnabled { get => S.IsLPRFeatureEnabled; set { S.IsLPRFeatureEnabled = value; OnPropertyChanged(nameof(CanStartLPRSync)); } }
         public bool ExhibitLastView { get => S.ExhibitLastView; set => S.ExhibitLastView = value; }
-        public bool AutoLogin { get => S.AutoLogin; set => S.AutoLogin = value; }
+        /// <summary>
+        /// Turned on, the next start signs in the user signed in now (as "Lembrar senha" does).
+        /// </summary>
+        public bool AutoLogin
+        {
+            get => S.AutoLogin;
+            set
+            {
+                S.AutoLogin = value;
+                if (value && UserState.LoggedUser != null)
+                    S.SavedUser = _dbContext.User.Find(UserState.LoggedUser.Id);
+            }
+        }
         public bool StartWithWindows { get => S.StartWithWindows; set => S.StartWithWindows = value; }
         public bool SyncTime { get => S.SyncTime; set => S.SyncTime = value; }
         public bool OpenAudio { get => S.OpenAudio; set => S.OpenAudio = value; }

@@ -66,7 +66,8 @@ namespace ValvoTec.ViewModel.Users
                 }
                 else
                 {
-                    SelectedUserGroup = _User.UserGroup;
+                    // the list's own instance, so the group list shows it selected
+                    SelectedUserGroup = UserGroups.FirstOrDefault(g => g.Id == _User.UserGroup.Id) ?? _User.UserGroup;
                 }
 
                 RefreshPermissions();

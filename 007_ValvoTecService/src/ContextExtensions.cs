@@ -23,6 +23,17 @@ namespace ValvoTec.Service
         }
 
         /// <summary>
+        /// An entity another service loaded, saved here, takes the place of this context's own copy of
+        /// its row (loaded, say, by a check of its name), which could not be tracked beside it.
+        /// </summary>
+        public static void ForgetOwnCopy<T>(this DatabaseContext context, T entity) where T : class, IPersistenceModel
+        {
+            var copy = entity.Id == 0 ? null : context.Set<T>().Local.FirstOrDefault(e => e.Id == entity.Id && e != entity);
+            if (copy != null)
+                context.Entry(copy).State = EntityState.Detached;
+        }
+
+        /// <summary>
         /// Marks the unsaved children of an updated entity as new: attaching an entity this context
         /// did not load makes its whole graph unchanged.
         /// </summary>

@@ -21,11 +21,15 @@ namespace ValvoTec.Service
             _context = context;
         }
 
+        /// <summary>
+        /// Read afresh each time and not kept by this context, so a list shows what others saved since
+        /// and its groups can be saved by another service.
+        /// </summary>
         public List<UserGroup> GetAll()
         {
             lock (_context.DbLock)
             {
-                return _context.UserGroup.Include(g => g.Users).ToList();
+                return _context.UserGroup.AsNoTracking().Include(g => g.Users).ToList();
             }
         }
 
@@ -45,6 +49,7 @@ namespace ValvoTec.Service
         {
             lock (_context.DbLock)
             {
+                _context.ForgetOwnCopy(userGroup);
                 foreach (var permission in userGroup.ChannelRestrictions)
                 {
                     permission.UserGroup = userGroup;

@@ -22,11 +22,15 @@ namespace ValvoTec.Service
             _context = context;
         }
 
+        /// <summary>
+        /// Read afresh each time and not kept by this context, so a list shows what others saved since
+        /// and its users can be saved by another service.
+        /// </summary>
         public List<User> GetAll()
         {
             lock (_context.DbLock)
             {
-                return _context.User.Include(u => u.UserGroup).ToList();
+                return _context.User.AsNoTracking().Include(u => u.UserGroup).ToList();
             }
         }
 
@@ -46,6 +50,7 @@ namespace ValvoTec.Service
         {
             lock (_context.DbLock)
             {
+                _context.ForgetOwnCopy(user);
                 user.UserGroup = _context.Tracked(user.UserGroup);
                 foreach (var permission in user.ChannelRestrictions)
                 {

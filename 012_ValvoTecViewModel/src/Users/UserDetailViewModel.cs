@@ -66,9 +66,10 @@ namespace ValvoTec.ViewModel.Users
                 }
                 else
                 {
-                    // the list's own instance, so the group list shows it selected
-                    SelectedUserGroup = UserGroups.FirstOrDefault(g => g.Id == _User.UserGroup.Id) ?? _User.UserGroup;
+                    SelectedUserGroup = _User.UserGroup;
                 }
+                // the list's own instance, so the group list shows it selected
+                SelectedUserGroup = UserGroups.FirstOrDefault(g => g.Id == SelectedUserGroup.Id) ?? SelectedUserGroup;
 
                 RefreshPermissions();
                 OnPropertyChanged("User");

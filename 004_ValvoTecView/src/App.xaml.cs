@@ -55,6 +55,7 @@ namespace ValvoTec.View
                 Shutdown();
                 return;
             }
+            ClientStart.ShowUniqueAccountFeedback(_container, viewManager);
             if (!ClientStart.ReconnectUniqueAccount(_container) && !settings.CheckDontShow)
             {
                 var uniqueAccount = _container.Resolve<IUniqueAccountCleanViewModel>();

@@ -116,6 +116,16 @@ namespace ValvoTec.View
         }
 
         /// <summary>
+        /// What the unique account reports from then on (a sign-in refused, a token expired, linked,
+        /// unlinked) is shown under its own text key.
+        /// </summary>
+        public static void ShowUniqueAccountFeedback(IComponentContext context, IViewManager viewManager)
+        {
+            context.Resolve<ICallazoUniqueAccountService>().UniqueAccountFeedbackChanged +=
+                (sender, e) => viewManager.ShowMessageModal("UniqueAccountTitle", e.FeedbackStatus.ToString());
+        }
+
+        /// <summary>
         /// A unique account linked before (its tokens saved in the settings) is linked again with them
         /// (which starts their timed validation). True when it is linked.
         /// </summary>

@@ -212,6 +212,7 @@ namespace ValvoTec.Tests
 
             using (var container = ShellJobsTests.NewContainer(viewManager.Object))
             {
+                ClientStart.ShowUniqueAccountFeedback(container, viewManager.Object);
                 Assert.True(ClientStart.ReconnectUniqueAccount(container));
                 var uniqueAccount = container.Resolve<ICallazoUniqueAccountService>();
                 Assert.Equal(UniqueAccountConnectionStatus.Linked, uniqueAccount.GetUniqueAccountStatus());

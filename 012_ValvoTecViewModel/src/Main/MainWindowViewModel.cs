@@ -38,7 +38,6 @@ namespace ValvoTec.ViewModel.Main
             _accessControlService = accessControlService;
             UniqueAccountConnectionStatus = uniqueAccountService.GetUniqueAccountStatus();
             uniqueAccountService.UniqueAccountStatusChanged += OnUniqueAccountStatusChanged;
-            uniqueAccountService.UniqueAccountFeedbackChanged += OnUniqueAccountFeedbackChanged;
             _usageTimer = new Timer(_ => ReadUsage(), null, TimeSpan.Zero, TimeSpan.FromSeconds(5));
         }
 
@@ -146,7 +145,6 @@ namespace ValvoTec.ViewModel.Main
         {
             _usageTimer.Dispose();
             _uniqueAccountService.UniqueAccountStatusChanged -= OnUniqueAccountStatusChanged;
-            _uniqueAccountService.UniqueAccountFeedbackChanged -= OnUniqueAccountFeedbackChanged;
             base.OnClosed();
         }
 
@@ -225,15 +223,6 @@ namespace ValvoTec.ViewModel.Main
                     _uniqueAccountService.LogoutAccount().ContinueWith(t => _viewManager.AutoDisconnectP2p());
                 }
             }, message1: EmailUserUniqueAccount);
-        }
-
-        /// <summary>
-        /// What the unique account reports (a sign-in refused, a token expired, the account unlinked)
-        /// is shown under its own text key.
-        /// </summary>
-        private void OnUniqueAccountFeedbackChanged(object sender, Core.Events.UniqueAccountFeedbackChangedArgs e)
-        {
-            _viewManager.ShowMessageModal("UniqueAccountTitle", e.FeedbackStatus.ToString());
         }
 
         private void OnUniqueAccountStatusChanged(object sender, Core.Events.UniqueAccountStatusChangeEventArgs e)

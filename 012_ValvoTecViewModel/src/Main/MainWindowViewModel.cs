@@ -50,7 +50,8 @@ namespace ValvoTec.ViewModel.Main
         public bool IsAlarmBlocked { get; set; }
 
         /// <summary>
-        /// Selecting another tab tells the view manager which tab's view model enters and which leaves.
+        /// Selecting another tab tells the view manager which tab's view model enters and which leaves;
+        /// a tab selected leaves the home.
         /// </summary>
         public int SelectedIndex
         {
@@ -60,6 +61,10 @@ namespace ValvoTec.ViewModel.Main
                 var exit = TabAt(_selectedIndex);
                 _selectedIndex = value;
                 OnPropertyChanged();
+                if (value >= 0)
+                {
+                    IsHomeSelected = false;
+                }
                 _viewManager.OnTabChanged(TabAt(value), exit);
             }
         }
@@ -116,7 +121,14 @@ namespace ValvoTec.ViewModel.Main
             }
         }
 
-        public ICommand OpenHomeWindow => new DelegateCommand(o => IsHomeSelected = true);
+        /// <summary>
+        /// No tab stays selected under the home, so any tab's header goes back to it.
+        /// </summary>
+        public ICommand OpenHomeWindow => new DelegateCommand(o =>
+        {
+            IsHomeSelected = true;
+            SelectedIndex = -1;
+        });
         public ICommand ConfigureRegisterCommand => new DelegateCommand(o => _viewManager.ConfigureRegisterServer());
         public ICommand ConfigureInControlCommand => new DelegateCommand(o => _viewManager.OpenSettingInControl());
         public ICommand AccessInControlCommand => new DelegateCommand(o => _viewManager.OpenLink($"http://{_accessControlService.ServerAddress}:{_accessControlService.WebPagePort}"));
@@ -127,7 +139,7 @@ namespace ValvoTec.ViewModel.Main
         public ICommand OpenFileCommand => new DelegateCommand(OpenFile);
         public ICommand OpenFileShortcutCommand => new DelegateCommand(OpenFile);
         public ICommand ChangeDraggingCommand => new DelegateCommand(o => _viewManager.SetTabDragging(o is bool dragging && dragging));
-        public ICommand UniqueAccountLoginCommand => new DelegateCommand(o => _viewManager.StartLinkAccount());
+        public ICommand UniqueAccountLoginCommand => new DelegateCommand(LinkOrUnlinkUniqueAccount);
 
         public override void OnClosed()
         {
@@ -191,6 +203,26 @@ namespace ValvoTec.ViewModel.Main
             {
                 _viewManager.OpenVideo(path);
             }
+        }
+
+        /// <summary>
+        /// An account not linked is linked; a linked one, once confirmed, is unlinked and the devices
+        /// reached through it are disconnected.
+        /// </summary>
+        private void LinkOrUnlinkUniqueAccount(object parameter)
+        {
+            if (UniqueAccountConnectionStatus != UniqueAccountConnectionStatus.Linked)
+            {
+                _viewManager.StartLinkAccount();
+                return;
+            }
+            _viewManager.ShowConfirmationModal("UniqueAccountTitle", "UnlinkUniqueAccountMessage", ok =>
+            {
+                if (ok)
+                {
+                    _uniqueAccountService.LogoutAccount().ContinueWith(t => _viewManager.AutoDisconnectP2p());
+                }
+            }, message1: EmailUserUniqueAccount);
         }
 
         private void OnUniqueAccountStatusChanged(object sender, Core.Events.UniqueAccountStatusChangeEventArgs e)

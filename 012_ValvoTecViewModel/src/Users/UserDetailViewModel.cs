@@ -68,6 +68,8 @@ namespace ValvoTec.ViewModel.Users
                 {
                     SelectedUserGroup = _User.UserGroup;
                 }
+                // the list's own instance, so the group list shows it selected
+                SelectedUserGroup = UserGroups.FirstOrDefault(g => g.Id == SelectedUserGroup.Id) ?? SelectedUserGroup;
 
                 RefreshPermissions();
                 OnPropertyChanged("User");

@@ -44,9 +44,8 @@ namespace ValvoTec.View
             try
             {
                 String result = (string)Clipboard.GetData(DataFormats.CommaSeparatedValue);
-                // CreateNew throws if the file already exists; the error is only logged and the
-                // export is skipped.
-                StreamWriter file = new StreamWriter(new FileStream(filename, FileMode.CreateNew, FileAccess.ReadWrite), Encoding.UTF8);
+                // The file chosen in the save dialog is replaced.
+                StreamWriter file = new StreamWriter(new FileStream(filename, FileMode.Create, FileAccess.ReadWrite), Encoding.UTF8);
                 file.WriteLine(result);
                 Clipboard.Clear();
                 file.Close();

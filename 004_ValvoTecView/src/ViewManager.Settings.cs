@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -145,10 +146,35 @@ namespace ValvoTec.View
             if (!SelectTab(typeof(ISettingsWindowViewModel)))
             {
                 _settingsTab = Resolve<ISettingsWindowViewModel>();
+                _settingsTab.FoldersChanged += MoveMediaToFolders;
                 _settingsTab.FoldersChanged += OnFoldersChanged;
                 AddTab(new SettingsView(), _settingsTab);
             }
             _settingsTab.SelectedTabIndex = selectedTabIndex;
+        }
+
+        /// <summary>
+        /// The photos and finished recordings kept elsewhere move into the folders the settings name.
+        /// </summary>
+        private void MoveMediaToFolders(object sender, EventArgs e)
+        {
+            var deviceService = Resolve<IDeviceService>();
+            foreach (var photo in deviceService.GetAllPhotos().Where(p => MoveInto(p.ImageSrc, Settings.PhotoDirectory)))
+                deviceService.UpdateImageSrc(photo);
+            foreach (var video in deviceService.GetAllVideos().Where(v => !v.IsRecording && MoveInto(v.VideoSrc, Settings.RecordingDirectory)))
+                deviceService.UpdateVideoSrc(video);
+        }
+
+        /// <summary>
+        /// Moves the file into the folder, unless it is there already or the folder has one of its name.
+        /// </summary>
+        private static bool MoveInto(string file, string folder)
+        {
+            var target = Path.Combine(folder, Path.GetFileName(file ?? ""));
+            if (!File.Exists(file) || File.Exists(target))
+                return false;
+            File.Move(file, target);
+            return true;
         }
 
         /// <summary>

@@ -993,6 +993,8 @@ namespace ValvoTec.Service
 
         public void StopManualRecording(Video video)
         {
+            // A stored copy of the video (as the media tab lists it) stands for the running recording.
+            video = RecordingVideos.Values.FirstOrDefault(v => v == video || (video.Id != 0 && v.Id == video.Id) || v.VideoSrc == video.VideoSrc) ?? video;
             try
             {
                 Sdk(video).StopManualRecording(video);

@@ -184,7 +184,10 @@ namespace ValvoTec.Service
 
         public bool CreateOrUpdate(List<LocalRecordingConfiguration> listLocalRecordingConfiguration)
         {
-            return Save(context => listLocalRecordingConfiguration.ForEach(c => SaveConfiguration(context, c)));
+            if (!Save(context => listLocalRecordingConfiguration.ForEach(c => SaveConfiguration(context, c))))
+                return false;
+            CallService(service => { listLocalRecordingConfiguration.ForEach(c => service.RefreshConfiguration(c.ChannelId)); return true; });
+            return true;
         }
 
         /// <summary>
@@ -217,7 +220,10 @@ namespace ValvoTec.Service
 
         public bool DeleteConfiguration(long id)
         {
-            return Save(context => context.LocalRecordingConfiguration.Remove(context.LocalRecordingConfiguration.Find(id)));
+            if (!Save(context => context.LocalRecordingConfiguration.Remove(context.LocalRecordingConfiguration.Find(id))))
+                return false;
+            CallService(service => { service.RefreshConfiguration(id); return true; });
+            return true;
         }
 
         public bool DeleteTimePeriod(long id)

@@ -29,12 +29,16 @@ namespace ValvoTec.Service
             }
         }
 
+        /// <summary>
+        /// The end day is searched whole.
+        /// </summary>
         public List<Log> GetLogsWithFilters(DateTime startDate, DateTime endDate, List<EventType> eventsTypeSelected)
         {
+            var end = endDate.Date.AddDays(1);
             lock (_context.DbLock)
             {
                 return _context.Log
-                    .Where(l => l.DateTime >= startDate && l.DateTime <= endDate && eventsTypeSelected.Contains(l.EventType))
+                    .Where(l => l.DateTime >= startDate && l.DateTime < end && eventsTypeSelected.Contains(l.EventType))
                     .OrderByDescending(l => l.DateTime)
                     .ToList();
             }

@@ -63,6 +63,7 @@ namespace ValvoTec.ViewModel.Settings
             RememberPasswordCloud = !string.IsNullOrEmpty(S.SavedCloudPassword);
             RefreshUniqueAccount();
             _readPaths = Paths();
+            _readLanguage = SelectedLanguage;
         }
 
         private SystemSettings S => _settingsService.GetCurrentSettings();
@@ -101,6 +102,7 @@ namespace ValvoTec.ViewModel.Settings
         public bool IsStoreLPRLogDaysOption { get => S.IsStoreLPRLogDaysOption; set => S.IsStoreLPRLogDaysOption = value; }
         public int SelectedStoreLPRLogRecordsOption { get => S.SelectedStoreLPRLogRecordsOption; set => S.SelectedStoreLPRLogRecordsOption = value; }
         public StoreLogDaysOptions SelectedStoreLPRLogDaysOption { get => S.SelectedStoreLPRLogDaysOption; set => S.SelectedStoreLPRLogDaysOption = value; }
+        public StoreLogDaysOptions SelectedStoreAlarmLogDaysOption { get => S.SelectedStoreAlarmLogDaysOption; set => S.SelectedStoreAlarmLogDaysOption = value; }
         public bool IsLPRFeatureEnabled { get => S.IsLPRFeatureEnabled; set { S.IsLPRFeatureEnabled = value; OnPropertyChanged(nameof(CanStartLPRSync)); } }
         public bool ExhibitLastView { get => S.ExhibitLastView; set => S.ExhibitLastView = value; }
         public bool AutoLogin { get => S.AutoLogin; set => S.AutoLogin = value; }
@@ -131,6 +133,14 @@ namespace ValvoTec.ViewModel.Settings
         public string CrossRegionDetectionSoundDirectory { get => S.CrossRegionDetectionSoundDirectory; set { S.CrossRegionDetectionSoundDirectory = value; OnPropertyChanged(); } }
         public string CameraMovedSoundDirectory { get => S.CameraMovedSoundDirectory; set { S.CameraMovedSoundDirectory = value; OnPropertyChanged(); } }
         public string AudioDetectionSoundDirectory { get => S.AudioDetectionSoundDirectory; set { S.AudioDetectionSoundDirectory = value; OnPropertyChanged(); } }
+        public string FaceRecognitionSoundDirectory { get => S.FaceRecognitionSoundDirectory; set { S.FaceRecognitionSoundDirectory = value; OnPropertyChanged(); } }
+        public string FaceRecognizedSoundDirectory { get => S.FaceRecognizedSoundDirectory; set { S.FaceRecognizedSoundDirectory = value; OnPropertyChanged(); } }
+        public string FaceUnrecognizedSoundDirectory { get => S.FaceUnrecognizedSoundDirectory; set { S.FaceUnrecognizedSoundDirectory = value; OnPropertyChanged(); } }
+        public string LPRSoundDirectory { get => S.LPRSoundDirectory; set { S.LPRSoundDirectory = value; OnPropertyChanged(); } }
+        public string LPRAuthorizedSoundDirectory { get => S.LPRAuthorizedSoundDirectory; set { S.LPRAuthorizedSoundDirectory = value; OnPropertyChanged(); } }
+        public string LPRUnauthorizedSoundDirectory { get => S.LPRUnauthorizedSoundDirectory; set { S.LPRUnauthorizedSoundDirectory = value; OnPropertyChanged(); } }
+        public string RegisterServerIP { get => S.RegisterServerIP; set => S.RegisterServerIP = value; }
+        public int RegisterServerPort { get => S.RegisterServerPort; set => S.RegisterServerPort = value; }
         public int MaxEventRecordingTimeService { get => S.MaxEventRecordingTimeService; set => S.MaxEventRecordingTimeService = value; }
         public int PostEventRecordingTime { get => S.PostEventRecordingTime; set => S.PostEventRecordingTime = value; }
         public int DeviceTimeOffline { get => S.DeviceTimeOffline; set => S.DeviceTimeOffline = value; }
@@ -160,6 +170,7 @@ namespace ValvoTec.ViewModel.Settings
         public string SoftwareInfo { get; private set; }
         public string AudioInfo { get; private set; }
         public string NetworkInfo { get; private set; }
+        public Dictionary<string, string> NetworkInterfaces => NetUtils.GetAvailableNetworkInterfacesNameAndIP();
         public string SoftwareVersion => VersionUtils.Version;
         public bool IsServiceRunning => _localRecordingService.IsConnectionEnabled();
         public bool IsServiceNotRunning => !IsServiceRunning;
@@ -188,13 +199,13 @@ namespace ValvoTec.ViewModel.Settings
         public ICommand ChoosePhotoDirectoryCommand => Folder(v => PhotoDirectory = v);
         public ICommand ChooseRecordingDirectoryCommand => Folder(v => RecordingDirectory = v);
         public ICommand ChooseIVSDirectoryCommand => Folder(v => S.IVSDirectory = v);
-        public ICommand ChooseMaskingsDirectoryCommand => Folder(v => MaskingsDirectory = v);
-        public ICommand ChooseMotionDetectionDirectoryCommand => Folder(v => MotionDetectionDirectory = v);
-        public ICommand ChooseVideoLossDirectoryCommand => Folder(v => VideoLossDirectory = v);
-        public ICommand ChooseFullDiskDirectoryCommand => Folder(v => FullDiskDirectory = v);
-        public ICommand ChooseDiskErrorDirectoryCommand => Folder(v => DiskErrorDirectory = v);
-        public ICommand ChooseDeviceOfflineDirectoryCommand => Folder(v => DeviceOfflineDirectory = v);
-        public ICommand ChooseExternalDirectoryCommand => Folder(v => ExternalDirectory = v);
+        public ICommand ChooseMaskingsDirectoryCommand => File(".wav", v => MaskingsDirectory = v);
+        public ICommand ChooseMotionDetectionDirectoryCommand => File(".wav", v => MotionDetectionDirectory = v);
+        public ICommand ChooseVideoLossDirectoryCommand => File(".wav", v => VideoLossDirectory = v);
+        public ICommand ChooseFullDiskDirectoryCommand => File(".wav", v => FullDiskDirectory = v);
+        public ICommand ChooseDiskErrorDirectoryCommand => File(".wav", v => DiskErrorDirectory = v);
+        public ICommand ChooseDeviceOfflineDirectoryCommand => File(".wav", v => DeviceOfflineDirectory = v);
+        public ICommand ChooseExternalDirectoryCommand => File(".wav", v => ExternalDirectory = v);
         public ICommand ChooseIPUtilityExecutableCommand => File(".exe", v => IpUtilityPath = v);
         public ICommand ChooseLeftDetectionSoundDirectoryCommand => File(".wav", v => LeftDetectionSoundDirectory = v);
         public ICommand ChooseTakenAwayDetectionSoundDirectoryCommand => File(".wav", v => TakenAwayDetectionSoundDirectory = v);
@@ -203,12 +214,16 @@ namespace ValvoTec.ViewModel.Settings
         public ICommand ChooseCrossRegionDetectionSoundDirectoryCommand => File(".wav", v => CrossRegionDetectionSoundDirectory = v);
         public ICommand ChooseCameraMovedSoundDirectoryCommand => File(".wav", v => CameraMovedSoundDirectory = v);
         public ICommand ChooseAudioDetectionSoundDirectoryCommand => File(".wav", v => AudioDetectionSoundDirectory = v);
-        public ICommand ResetBasicSettingsCommand => new DelegateCommand(o => Reset());
-        public ICommand ResetFileSettingsCommand => new DelegateCommand(o => Reset());
-        public ICommand ResetAlarmSettingsCommand => new DelegateCommand(o => Reset());
-        public ICommand ResetEmailSettingsCommand => new DelegateCommand(o => Reset());
-        public ICommand ResetLPRSettingsCommand => new DelegateCommand(o => Reset());
-        public ICommand SaveBasicSettingsCommand => new DelegateCommand(o => { if (Save()) _viewManager.SetStartWithWindows(StartWithWindows); });
+        public ICommand ResetBasicSettingsCommand => new DelegateCommand(o => RestoreDefaults(nameof(SystemSettings.SyncTime), nameof(SystemSettings.SyncTimeHour), nameof(SystemSettings.StartWithWindows),
+            nameof(SystemSettings.SelectedLanguage), nameof(SystemSettings.SelectedTimeFormatOption), nameof(SystemSettings.AlarmRecordingStreamType), nameof(SystemSettings.IsStoreLogDaysOption),
+            nameof(SystemSettings.SelectedStoreLogDaysOption), nameof(SystemSettings.SelectedStoreLogRecordsOption), nameof(SystemSettings.IsStoreAlarmLogDaysOption),
+            nameof(SystemSettings.SelectedStoreAlarmLogDaysOption), nameof(SystemSettings.SelectedStoreAlarmLogRecordsOption), nameof(SystemSettings.MaxEventRecordingTimeService),
+            nameof(SystemSettings.PostEventRecordingTime), nameof(SystemSettings.DeviceTimeOffline), nameof(SystemSettings.IsIVSDrawerRuleEnabled), nameof(SystemSettings.IsIVSDrawerEventEnabled)));
+        public ICommand ResetFileSettingsCommand => new DelegateCommand(o => RestoreDefaults(nameof(PhotoDirectory), nameof(RecordingDirectory), nameof(IpUtilityPath), nameof(SystemSettings.SelectedFullDiskOption)));
+        public ICommand ResetAlarmSettingsCommand => new DelegateCommand(o => { S.ChangeSoundLanguageToDefault(SelectedLanguage); OnPropertyChanged(null); });
+        public ICommand ResetEmailSettingsCommand => new DelegateCommand(o => RestoreDefaults(nameof(SystemSettings.SmtpServer), nameof(SystemSettings.SmtpPort), nameof(SystemSettings.Email), nameof(SystemSettings.EmailPassword)));
+        public ICommand ResetLPRSettingsCommand => new DelegateCommand(o => RestoreDefaults(nameof(IsLPRFeatureEnabled), nameof(IsStoreLPRLogDaysOption), nameof(SelectedStoreLPRLogDaysOption), nameof(SelectedStoreLPRLogRecordsOption)));
+        public ICommand SaveBasicSettingsCommand => new DelegateCommand(o => { if (Save()) { _viewManager.SetStartWithWindows(StartWithWindows); _viewManager.ScheduleDeviceTimeSync(); } });
         public ICommand SaveFileSettingsCommand => new DelegateCommand(o => { if (Save()) FoldersChanged?.Invoke(this, EventArgs.Empty); });
         public ICommand SaveAlarmSettingsCommand => new DelegateCommand(o => Save());
         public ICommand SaveEmailSettingsCommand => new DelegateCommand(o => Save());
@@ -249,6 +264,7 @@ namespace ValvoTec.ViewModel.Settings
         /// The folders and files the tab edits, as they were read; one changed must exist.
         /// </summary>
         private Dictionary<string, string> _readPaths;
+        private IdiomOptions _readLanguage;
 
         private Dictionary<string, string> Paths() => new Dictionary<string, string>
         {
@@ -258,7 +274,10 @@ namespace ValvoTec.ViewModel.Settings
             [nameof(ExternalDirectory)] = ExternalDirectory, [nameof(LeftDetectionSoundDirectory)] = LeftDetectionSoundDirectory,
             [nameof(TakenAwayDetectionSoundDirectory)] = TakenAwayDetectionSoundDirectory, [nameof(FaceDetectionSoundDirectory)] = FaceDetectionSoundDirectory,
             [nameof(CrossLineDetectionSoundDirectory)] = CrossLineDetectionSoundDirectory, [nameof(CrossRegionDetectionSoundDirectory)] = CrossRegionDetectionSoundDirectory,
-            [nameof(CameraMovedSoundDirectory)] = CameraMovedSoundDirectory, [nameof(AudioDetectionSoundDirectory)] = AudioDetectionSoundDirectory
+            [nameof(CameraMovedSoundDirectory)] = CameraMovedSoundDirectory, [nameof(AudioDetectionSoundDirectory)] = AudioDetectionSoundDirectory,
+            [nameof(FaceRecognitionSoundDirectory)] = FaceRecognitionSoundDirectory, [nameof(FaceRecognizedSoundDirectory)] = FaceRecognizedSoundDirectory,
+            [nameof(FaceUnrecognizedSoundDirectory)] = FaceUnrecognizedSoundDirectory, [nameof(LPRSoundDirectory)] = LPRSoundDirectory,
+            [nameof(LPRAuthorizedSoundDirectory)] = LPRAuthorizedSoundDirectory, [nameof(LPRUnauthorizedSoundDirectory)] = LPRUnauthorizedSoundDirectory
         };
 
         /// <summary>
@@ -290,6 +309,9 @@ namespace ValvoTec.ViewModel.Settings
                 _viewManager.ShowErrorModal("Validation", "ValidationErrorMsg", errors);
                 return false;
             }
+            // A new language takes its own sound files.
+            if (SelectedLanguage != _readLanguage)
+                S.ChangeSoundLanguageToDefault(SelectedLanguage);
             try
             {
                 _dbContext.SaveChanges();
@@ -300,6 +322,8 @@ namespace ValvoTec.ViewModel.Settings
                 return false;
             }
             _readPaths = Paths();
+            _readLanguage = SelectedLanguage;
+            OnPropertyChanged(null);
             _viewManager.ShowSuccessModal("Success", "Settings_Saved_Successfully");
             return true;
         }
@@ -308,6 +332,18 @@ namespace ValvoTec.ViewModel.Settings
         {
             _settingsService.ReloadSystemSettings();
             _readPaths = Paths();
+            _readLanguage = SelectedLanguage;
+            OnPropertyChanged(null);
+        }
+
+        /// <summary>
+        /// The settings named take the values of a new installation; Save writes them.
+        /// </summary>
+        private void RestoreDefaults(params string[] names)
+        {
+            var defaults = SystemSettings.GetDefaultSettings();
+            foreach (var property in names.Select(n => typeof(SystemSettings).GetProperty(n)))
+                property.SetValue(S, property.GetValue(defaults));
             OnPropertyChanged(null);
         }
 
@@ -421,7 +457,7 @@ namespace ValvoTec.ViewModel.Settings
 
         private void ReadInformations()
         {
-            SystemInfo = _systemInformation.GetOsVersion();
+            SystemInfo = _systemInformation.GetOsVersion() ?? Environment.OSVersion.VersionString;
             CPUInfo = Environment.ProcessorCount + " x " + (Environment.Is64BitOperatingSystem ? "64" : "32") + " bits";
             LocalDrivesInfo = string.Join(Environment.NewLine, DriveInfo.GetDrives().Where(d => d.IsReady).Select(d => d.Name + " " + d.AvailableFreeSpace / (1 << 30) + "/" + d.TotalSize / (1 << 30) + " GB"));
             SoftwareInfo = VersionUtils.Version;

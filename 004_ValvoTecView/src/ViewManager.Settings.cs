@@ -218,17 +218,7 @@ namespace ValvoTec.View
         /// </summary>
         public void OnCleanOldLogs()
         {
-            var settings = Settings;
-            var logService = Resolve<ILogService>();
-            var alarmLogService = Resolve<IAlarmLogService>();
-            if (settings.IsStoreLogDaysOption)
-                logService.CleanOldLogsByDate((int)settings.SelectedStoreLogDaysOption);
-            else
-                logService.CleanOldLogsByRecords(settings.SelectedStoreLogRecordsOption);
-            if (settings.IsStoreAlarmLogDaysOption)
-                alarmLogService.CleanOldLogsByDate((int)settings.SelectedStoreAlarmLogDaysOption);
-            else
-                alarmLogService.CleanOldLogsByRecords(settings.SelectedStoreAlarmLogRecordsOption);
+            LogService.CleanOldLogs(Settings, Resolve<ILogService>(), Resolve<IAlarmLogService>());
         }
 
         public void ShowUserImportModal(List<User> importedUsers, Action<bool, List<User>> userImportCallback)

@@ -62,6 +62,22 @@ namespace ValvoTec.Service
             }
         }
 
+        /// <summary>
+        /// Keeps the system and alarm logs the settings ask for: those of the last days, or the
+        /// newest records.
+        /// </summary>
+        public static void CleanOldLogs(SystemSettings settings, ILogService logService, IAlarmLogService alarmLogService)
+        {
+            if (settings.IsStoreLogDaysOption)
+                logService.CleanOldLogsByDate((int)settings.SelectedStoreLogDaysOption);
+            else
+                logService.CleanOldLogsByRecords(settings.SelectedStoreLogRecordsOption);
+            if (settings.IsStoreAlarmLogDaysOption)
+                alarmLogService.CleanOldLogsByDate((int)settings.SelectedStoreAlarmLogDaysOption);
+            else
+                alarmLogService.CleanOldLogsByRecords(settings.SelectedStoreAlarmLogRecordsOption);
+        }
+
         public bool DeleteAllLogs()
         {
             return Clean(_context.Log);

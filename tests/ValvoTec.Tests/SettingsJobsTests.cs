@@ -1,0 +1,221 @@
+using Autofac;
+using Moq;
+using NLog;
+using NLog.Config;
+using Quartz;
+using Quartz.Impl;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Threading;
+using ValvoTec.Core;
+using ValvoTec.Core.Enums;
+using ValvoTec.Core.Service;
+using ValvoTec.LocalRecording;
+using ValvoTec.Model;
+using ValvoTec.Model.Devices;
+using ValvoTec.Model.Layouts;
+using ValvoTec.Model.Settings;
+using ValvoTec.Service;
+using ValvoTec.ViewModel.LocalMedia;
+using ValvoTec.ViewModel.LocalRecording;
+using ValvoTec.ViewModel.Logs;
+using ValvoTec.ViewModel.Settings;
+using ValvoTec.ViewModel.Visualization;
+using Xunit;
+
+namespace ValvoTec.Tests
+{
+    /// <summary>
+    /// The settings, log, local recording and local media jobs through the view models the client's
+    /// container makes, on the simulated device.
+    /// </summary>
+    [Collection("Database")]
+    public class SettingsJobsTests : IDisposable
+    {
+        private readonly Mock<IViewManager> _viewManager = new Mock<IViewManager>();
+        private readonly IContainer _container;
+        private readonly IDeviceService _devices;
+
+        public SettingsJobsTests()
+        {
+            PresentationFrameworkShim.Install();
+            TestDatabase.NewContext().Dispose();
+            _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<DispatcherPriority>())).Callback<Action, DispatcherPriority>((action, priority) => action());
+            _viewManager.Setup(v => v.ShowConfirmationModal(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<Action<bool>>(), false, null, null))
+                .Callback<string, string, Action<bool>, bool, string, string>((title, message, callback, bold, m1, m2) => callback(true));
+            var builder = View.ClientContainer.CreateBuilder();
+            builder.RegisterInstance(_viewManager.Object).As<IViewManager>();
+            _container = builder.Build();
+            _devices = _container.Resolve<IDeviceService>();
+        }
+
+        public void Dispose() => _container.Dispose();
+
+        private Device ConnectedDevice()
+        {
+            var device = _devices.ConnectDevice(new Device
+            {
+                Name = "Jobs " + Guid.NewGuid().ToString("N"),
+                Address = Environment.GetEnvironmentVariable("SIMDEVICE_ADDRESS") ?? "127.0.0.1",
+                Port = int.Parse(Environment.GetEnvironmentVariable("SIMDEVICE_PORT") ?? "37777"),
+                Password = Environment.GetEnvironmentVariable("SIMDEVICE_PASSWORD") ?? "admin123",
+                Manufacturer = ManufacturerType.Melnonex,
+            }).Result;
+            Assert.Equal(DeviceConnectionStatus.Connected, device.ConnectionStatus);
+            return device;
+        }
+
+        private static void Eventually(Func<bool> condition)
+        {
+            for (var end = DateTime.Now.AddSeconds(20); !condition() && DateTime.Now < end;)
+                Thread.Sleep(50);
+            Assert.True(condition());
+        }
+
+        [Fact]
+        public async Task AScheduleChosenByChannelIsSavedCopiedAndDeleted_AndTheRunningServiceScheduledEachChange()
+        {
+            var device = new Device { Name = "Schedule " + Guid.NewGuid().ToString("N"), Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = ManufacturerType.Melnonex };
+            device.Channels.Add(new Channel { Number = 0, Name = "first" });
+            device.Channels.Add(new Channel { Number = 1, Name = "second" });
+            _devices.CreateOrUpdate(device);
+            var (first, second) = (device.Channels[0], device.Channels[1]);
+            var serviceSide = new LocalRecordingService(TestDatabase.NewContext, _container.Resolve<Autofac.Features.Indexed.IIndex<ManufacturerType, ICameraSDK>>());
+            var settingsService = new SystemSettingsService(TestDatabase.NewContext());
+            var windowsService = new WindowsService(serviceSide, _devices, new LocalRecordingJobFactory(() => _devices, () => settingsService, serviceSide),
+                new DriveScanner(_devices, serviceSide, settingsService));
+            var serviceBuilder = new ContainerBuilder();
+            serviceBuilder.RegisterInstance(windowsService);
+            serviceBuilder.RegisterType<WCFServiceWrapper>();
+            // On a thread of its own, as the service host starts it (Mono's WCF host leaves the
+            // starting thread an ambient transaction).
+            var starting = new Thread(() => windowsService.Start(serviceBuilder.Build()));
+            starting.Start();
+            starting.Join();
+            var scheduler = new StdSchedulerFactory().GetScheduler().Result;
+            Func<Channel, bool> scheduled = channel => scheduler.CheckExists(new JobKey(channel.Id.ToString(), "LocalRecording")).Result;
+            try
+            {
+                var tab = _container.Resolve<LocalRecordingViewModel>();
+                tab.SelectedChannel = first;
+                tab.IsActive = true;
+                Assert.True(await tab.Save());
+
+                tab.DeviceTreeViewModel.SelectedChannels = new List<Channel> { first, second };
+                tab.CopyCommand.Execute(null);
+                tab.SelectedChannel = second;
+
+                Assert.True(tab.IsActive);
+                Assert.Equal(tab.Configuration.Schedules.SelectMany(s => s.TimePeriods).Count(), _container.Resolve<ILocalRecordingService>().GetByChannelId(first.Id).Schedules.SelectMany(s => s.TimePeriods).Count());
+                Assert.True(scheduled(first));
+                Assert.True(scheduled(second));
+
+                tab.DeleteChannelCommand.Execute(null);
+                Assert.Null(_container.Resolve<ILocalRecordingService>().GetByChannelId(second.Id));
+                Assert.False(scheduled(second));
+                Assert.True(scheduled(first));
+            }
+            finally
+            {
+                windowsService.Stop();
+            }
+        }
+
+        [Fact]
+        public void AMelnonexTimeSyncIsALogRowTheLogTabFindsForThatDay()
+        {
+            var configuration = LogManager.Configuration;
+            var loggedUser = UserState.LoggedUser;
+            LogManager.Configuration = new XmlLoggingConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ValvoTec.exe.nlog"));
+            var device = ConnectedDevice();
+            try
+            {
+                UserState.LoggedUser = new User { UserName = "admin" };
+                _devices.SynchronizeDeviceTime(device);
+                LogManager.Flush();
+            }
+            finally
+            {
+                UserState.LoggedUser = loggedUser;
+                LogManager.Configuration = configuration ?? new LoggingConfiguration();
+                _devices.DisconnectDevice(device);
+            }
+
+            var tab = _container.Resolve<LogWindowViewModel>();
+            tab.SystemStartDate = tab.SystemEndDate = DateTime.Today;
+            tab.SearchSystemLogsCommand.Execute(null);
+
+            var log = tab.Logs.Single(l => l.Device == device.Name);
+            Assert.Equal(EventType.TimeSynchronization, log.EventType);
+            Assert.Equal("admin", log.User);
+            Assert.Equal("", log.Channel);
+            Assert.Equal(DateTime.Today, log.DateTime.Date);
+        }
+
+        [Fact]
+        public void ARecordingStartedInTheLiveViewIsStoppedFromLocalMedia()
+        {
+            var device = ConnectedDevice();
+            var composition = new LayoutComposition { Name = "Jobs " + Guid.NewGuid().ToString("N"), Rows = 1, Columns = 1, Layout = new Layout { RowSize = 1, ColumnSize = 1 } };
+            composition.LayoutChannelIndexes.Add(new LayoutChannelIndex { ChannelId = device.Channels[0].Id, Count = 0 });
+            _container.Resolve<ILayoutService>().CreateOrUpdate(composition);
+            var live = _container.Resolve<VisualizationWindowViewModel>();
+            live.VisualizationCommand.Execute(composition);
+            var display = live.Displays.First();
+            display.Handle = new IntPtr(7001);
+            Eventually(() => display.DisplayStatus == DisplayStatus.Standby && display.DisplayedStreamType != null);
+            display.ToggleRecorderCommand.Execute(null);
+            Assert.True(display.IsRecording);
+
+            var media = _container.Resolve<LocalMediaViewModel>();
+            var video = media.Videos.Single(v => v.ChannelId == device.Channels[0].Id && v.IsRecording);
+            Eventually(() => File.Exists(video.VideoSrc) && new FileInfo(video.VideoSrc).Length > 0);
+            media.StopRecordingCommand.Execute(video);
+
+            var size = new FileInfo(video.VideoSrc).Length;
+            Thread.Sleep(1500);
+            Assert.Equal(size, new FileInfo(video.VideoSrc).Length);
+            Assert.False(media.Videos.Single(v => v.Id == video.Id).IsRecording);
+            live.OnClosed();
+            _devices.DisconnectDevice(device);
+        }
+
+        [Fact]
+        public void TheLogKeepingSavedInSettingsDecidesWhatTheCleaningKeeps()
+        {
+            var mark = Guid.NewGuid().ToString("N");
+            using (var context = TestDatabase.NewContext())
+            {
+                context.Log.Add(new Log { DateTime = DateTime.Now.AddDays(-20), EventType = EventType.AddDevice, Observation = "old " + mark });
+                context.Log.Add(new Log { DateTime = DateTime.Now.AddDays(-1), EventType = EventType.AddDevice, Observation = "new " + mark });
+                context.SaveChanges();
+            }
+            var settings = _container.Resolve<SettingsWindowViewModel>();
+            var (byDays, days) = (settings.IsStoreLogDaysOption, settings.SelectedStoreLogDaysOption);
+            Func<List<string>> kept = () => new LogService(TestDatabase.NewContext()).GetLogs().Where(l => l.Observation.EndsWith(mark)).Select(l => l.Observation).ToList();
+            Action clean = () => LogService.CleanOldLogs(_container.Resolve<ISystemSettingsService>().GetCurrentSettings(), _container.Resolve<ILogService>(), _container.Resolve<IAlarmLogService>());
+            try
+            {
+                settings.IsStoreLogDaysOption = true;
+                settings.SelectedStoreLogDaysOption = StoreLogDaysOptions._30Days;
+                Assert.True(settings.Save());
+                clean();
+                Assert.Equal(2, kept().Count);
+
+                settings.SelectedStoreLogDaysOption = StoreLogDaysOptions._15Days;
+                Assert.True(settings.Save());
+                clean();
+                Assert.Equal(new[] { "new " + mark }, kept());
+            }
+            finally
+            {
+                (settings.IsStoreLogDaysOption, settings.SelectedStoreLogDaysOption) = (byDays, days);
+                settings.Save();
+            }
+        }
+    }
+}

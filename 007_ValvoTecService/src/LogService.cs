@@ -29,12 +29,16 @@ namespace ValvoTec.Service
             }
         }
 
+        /// <summary>
+        /// The end day is searched whole.
+        /// </summary>
         public List<Log> GetLogsWithFilters(DateTime startDate, DateTime endDate, List<EventType> eventsTypeSelected)
         {
+            var end = endDate.Date.AddDays(1);
             lock (_context.DbLock)
             {
                 return _context.Log
-                    .Where(l => l.DateTime >= startDate && l.DateTime <= endDate && eventsTypeSelected.Contains(l.EventType))
+                    .Where(l => l.DateTime >= startDate && l.DateTime < end && eventsTypeSelected.Contains(l.EventType))
                     .OrderByDescending(l => l.DateTime)
                     .ToList();
             }
@@ -56,6 +60,22 @@ namespace ValvoTec.Service
                 var newest = _context.Log.OrderByDescending(l => l.DateTime).ThenByDescending(l => l.Id).Select(l => l.Id).Take(recordNumber).ToList();
                 Clean(_context.Log.Where(l => !newest.Contains(l.Id)));
             }
+        }
+
+        /// <summary>
+        /// Keeps the system and alarm logs the settings ask for: those of the last days, or the
+        /// newest records.
+        /// </summary>
+        public static void CleanOldLogs(SystemSettings settings, ILogService logService, IAlarmLogService alarmLogService)
+        {
+            if (settings.IsStoreLogDaysOption)
+                logService.CleanOldLogsByDate((int)settings.SelectedStoreLogDaysOption);
+            else
+                logService.CleanOldLogsByRecords(settings.SelectedStoreLogRecordsOption);
+            if (settings.IsStoreAlarmLogDaysOption)
+                alarmLogService.CleanOldLogsByDate((int)settings.SelectedStoreAlarmLogDaysOption);
+            else
+                alarmLogService.CleanOldLogsByRecords(settings.SelectedStoreAlarmLogRecordsOption);
         }
 
         public bool DeleteAllLogs()

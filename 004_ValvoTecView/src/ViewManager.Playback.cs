@@ -81,7 +81,10 @@ namespace ValvoTec.View
         {
             var wizard = Resolve<IPlaybackWizardModalViewModel>();
             if (wizard is ViewModel.Playback.PlaybackWizardModalViewModel concrete)
+            {
                 concrete.DeviceTreeViewModel = Resolve<Core.ViewModel.Visualization.IDeviceTreeViewModel<Channel>>();
+                concrete.Children.Add(concrete.DeviceTreeViewModel);
+            }
             wizard.PlaybackSearchParameters = playbackSearchParameters ?? new PlaybackSearchParameters();
             wizard.ChangeChannels(selectedChannels);
             Invoke(() => ShowModal(new View.Playback.PlaybackWizardModalView(), wizard, result => modalCallback?.Invoke(result, wizard)));

@@ -53,6 +53,9 @@ namespace ValvoTec.Service
         private static readonly ConcurrentDictionary<Tuple<long, StreamType>, Video> RecordingVideos = new ConcurrentDictionary<Tuple<long, StreamType>, Video>();
         private static readonly ConcurrentDictionary<Video, CancellationTokenSource> Conversions = new ConcurrentDictionary<Video, CancellationTokenSource>();
         private static CancellationTokenSource _connectionCancellation = new CancellationTokenSource();
+        // The devices this service connected, as the adapters hold them: the stored copies take
+        // their connection state and alarm outputs.
+        private static readonly ConcurrentDictionary<long, Device> HeldDevices = new ConcurrentDictionary<long, Device>();
         private static ICameraSDK _playbackSdk;
 
         private readonly Func<DatabaseContext> _contextFactory;
@@ -518,9 +521,30 @@ namespace ValvoTec.Service
         {
             using (var context = Context())
             {
-                return Devices(context).ToList();
+                var devices = Devices(context).ToList();
+                foreach (var device in devices)
+                {
+                    if (HeldDevices.TryGetValue(device.Id, out var held))
+                    {
+                        device.ConnectionStatus = held.ConnectionStatus;
+                        device.ListAlarmOutputs = held.ListAlarmOutputs;
+                    }
+                }
+                return devices;
             }
         }
+
+        /// <summary>
+        /// A connected (or refused) device is the one held, unless the one held is still online.
+        /// </summary>
+        private static Device Hold(Device device)
+        {
+            if (device != null && device.Id != 0)
+                HeldDevices.AddOrUpdate(device.Id, device, (id, held) => held.IsOnline ? held : device);
+            return device;
+        }
+
+        private static void Release(Device device) => HeldDevices.TryRemove(device.Id, out _);
 
         public List<Channel> GetAllChannels()
         {
@@ -573,14 +597,14 @@ namespace ValvoTec.Service
                 var connected = await Sdk(device).ConnectDevice(device, device.UserName, device.Password, _connectionCancellation.Token, shouldSave);
                 if (shouldSave)
                     CreateOrUpdate(connected);
-                return connected;
+                return Hold(connected);
             }
             catch (Exception ex)
             {
                 logger.Error(ex, "Failed to connect device {0}", device.Name);
                 if (device.ConnectionStatus == DeviceConnectionStatus.Pending || device.ConnectionStatus == DeviceConnectionStatus.Connected)
                     device.ConnectionStatus = DeviceConnectionStatus.Offline;
-                return device;
+                return Hold(device);
             }
         }
 
@@ -660,12 +684,16 @@ namespace ValvoTec.Service
             }
         }
 
-        public Device DisconnectDevice(Device device) => Sdk(device).DisconnectDevice(device);
+        public Device DisconnectDevice(Device device)
+        {
+            Release(device);
+            return Sdk(device).DisconnectDevice(device);
+        }
 
         public async Task<List<Device>> ConnectAllAsync(List<Device> devices)
         {
             var connecting = devices.GroupBy(d => d.Manufacturer).Select(g => _adapters[g.Key].ConnectAllAsync(g.ToList(), _connectionCancellation.Token));
-            return (await Task.WhenAll(connecting)).SelectMany(d => d).ToList();
+            return (await Task.WhenAll(connecting)).SelectMany(d => d).Select(Hold).ToList();
         }
 
         /// <summary>
@@ -723,6 +751,7 @@ namespace ValvoTec.Service
         {
             try
             {
+                Release(device);
                 var disconnected = await Sdk(device).DisconnectDeviceAsync(device);
                 device.ConnectionStatus = DeviceConnectionStatus.ForceOffline;
                 return disconnected != null;
@@ -737,6 +766,7 @@ namespace ValvoTec.Service
         public async Task DisconnectAllDevices(List<Device> deviceList = null)
         {
             var devices = deviceList ?? GetAll();
+            devices.ForEach(Release);
             await Task.WhenAll(devices.GroupBy(d => d.Manufacturer).Select(g => _adapters[g.Key].DisconnectAllAsync(g.ToList())));
         }
 
@@ -744,6 +774,7 @@ namespace ValvoTec.Service
         {
             try
             {
+                Release(device);
                 var disconnected = Sdk(device).DisconnectDevice(device);
                 device.ConnectionStatus = DeviceConnectionStatus.ForceOffline;
                 return disconnected != null;

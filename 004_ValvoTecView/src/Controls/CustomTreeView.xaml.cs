@@ -75,7 +75,12 @@ namespace ValvoTec.View.Controls
 
         public bool IsDragable { get; set; }
 
-        public bool IsCheckbox { get; set; }
+        private bool _isCheckbox;
+        public bool IsCheckbox
+        {
+            get => _isCheckbox;
+            set { _isCheckbox = value; OnPropertyChanged(); }
+        }
 
         public bool ContextMenuEnabled { get; set; }
 
@@ -141,11 +146,21 @@ namespace ValvoTec.View.Controls
 
         private void editableTextBox_KeyDown(object sender, KeyEventArgs e)
         {
-            // Return and Escape both just leave edit mode; the Name binding updates on LostFocus,
-            // not per key.
+            // Return saves the typed name through the rename command; Escape puts back the name
+            // shown when editing started.
             if (e.Key == Key.Return || e.Key == Key.Escape)
             {
+                var textBox = (TextBox)sender;
+                if (e.Key == Key.Escape)
+                {
+                    textBox.Text = _oldGroupName;
+                }
+                textBox.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
                 IsInEditMode = false;
+                if (e.Key == Key.Return && textBox.Text != _oldGroupName)
+                {
+                    renameCommand.Command?.Execute(textBox.DataContext);
+                }
             }
         }
 
@@ -174,10 +189,16 @@ namespace ValvoTec.View.Controls
                 ((TextBox)sender).Visibility = Visibility.Collapsed;
                 newChannelNameTextBox.Text = ((TextBox)sender).Text;
                 // The new name is copied before this check, so newChannelNameTextBox gets the
-                // typed text even when it is blank; only the visible box reverts.
-                if (string.IsNullOrWhiteSpace(((TextBox)sender).Text))
+                // typed text even when it is blank; only the visible box reverts, as Escape does.
+                if (string.IsNullOrWhiteSpace(((TextBox)sender).Text) || e.Key == Key.Escape)
                 {
                     ((TextBox)sender).Text = _oldChannelName;
+                }
+                ((TextBox)sender).GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
+                // A changed name is sent to the device and stored through the rename command.
+                if (((TextBox)sender).Text != _oldChannelName)
+                {
+                    renameChannelCommand.Command?.Execute(((TextBox)sender).DataContext);
                 }
             }
         }

@@ -18,6 +18,7 @@ namespace ValvoTec.ViewModel.Alarms
         public AlarmSelectorViewModel(IViewManager viewManager, IDeviceTreeViewModel<AlarmChannel> alarmTreeViewModel) : base(viewManager)
         {
             AlarmTreeViewModel = alarmTreeViewModel;
+            Children.Add(alarmTreeViewModel);
         }
 
         public IDeviceTreeViewModel<AlarmChannel> AlarmTreeViewModel { get; }

@@ -31,6 +31,7 @@ namespace ValvoTec.ViewModel.Alarms
             _emailService = emailService;
             DeviceTreeViewModel = deviceTreeViewModel;
             AlarmTreeViewModel = alarmTreeViewModel;
+            Children.AddRange(new IViewModelBase[] { deviceTreeViewModel, alarmTreeViewModel });
             AlarmActionTypes = Enum.GetValues(typeof(AlarmActionType)).Cast<AlarmActionType>().Where(t => t != AlarmActionType.NoActionSelected).ToList();
         }
 

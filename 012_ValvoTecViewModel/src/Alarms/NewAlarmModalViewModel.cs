@@ -41,6 +41,7 @@ namespace ValvoTec.ViewModel.Alarms
             _alarmService = alarmService;
             DeviceTreeViewModel = deviceTreeViewModel;
             AlarmTreeViewModel = alarmTreeViewModel;
+            Children.AddRange(new IViewModelBase[] { deviceTreeViewModel, alarmTreeViewModel });
             AlarmTypes = Enum.GetValues(typeof(AlarmType)).Cast<AlarmType>().Where(t => t != AlarmType.InspectionLog && t != AlarmType.UserEventLog).ToList();
             foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
                 _schedule[day] = new List<TimePeriod> { new TimePeriod { DayOfWeek = day, PeriodType = PeriodType.Alarm, StartTime = DateTime.Today, EndTime = DateTime.Today.AddDays(1).AddSeconds(-1) } };

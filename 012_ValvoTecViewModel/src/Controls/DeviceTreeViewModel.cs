@@ -27,6 +27,9 @@ namespace ValvoTec.ViewModel.Controls
         private DeviceGroup _selectedDeviceGroup;
         private Device _selectedDevice;
         private string _filter;
+        private bool _checkDefault;
+        private bool _applyingChecks;
+        private List<T> _selectedChannels = new List<T>();
 
         public event EventHandler ChannelSelectedChanged;
 
@@ -36,12 +39,31 @@ namespace ValvoTec.ViewModel.Controls
             _deviceService = deviceService;
             _deviceGroupService = deviceGroupService;
             _deviceGroupService.DeviceGroupChanged += OnDeviceGroupChanged;
+            _deviceService.DevicesChanged += OnDevicesChanged;
+            _deviceService.DeviceStatusChanged += OnDevicesChanged;
+            Reload();
         }
 
         public ICameraDisplayParent DisplayParent { get; set; }
         public ObservableCollection<DeviceGroupWrapper> DeviceGroupList { get => _deviceGroupList; set { _deviceGroupList = value; OnPropertyChanged(); } }
         public DeviceGroup SelectedDeviceGroup { get => _selectedDeviceGroup; set { _selectedDeviceGroup = value; OnPropertyChanged(); } }
-        public List<T> SelectedChannels { get; set; } = new List<T>();
+
+        /// <summary>
+        /// The checked channels; a host's list checks those channels and unchecks the others.
+        /// </summary>
+        public List<T> SelectedChannels
+        {
+            get => _selectedChannels;
+            set
+            {
+                var chosen = value ?? new List<T>();
+                _applyingChecks = true;
+                foreach (var wrapper in AllChannels().ToList())
+                    wrapper.IsChecked = chosen.Any(c => SameChannel(c, wrapper.Content));
+                _applyingChecks = false;
+                UpdateSelection();
+            }
+        }
         public List<T> UnselectedChannels { get; set; } = new List<T>();
         public List<Device> SelectedDevices { get; set; } = new List<Device>();
         public List<Device> UnselectedDevices { get; set; } = new List<Device>();
@@ -49,7 +71,23 @@ namespace ValvoTec.ViewModel.Controls
         public bool IsAlarmOut => typeof(T) == typeof(AlarmChannel);
         public bool IsOfflineDisabled { get; set; }
         public bool IsEmptyDevicesHidden { get; set; }
-        public bool CheckDefault { get; set; }
+
+        /// <summary>
+        /// Whether the tree starts with everything checked; a host setting it checks or unchecks all.
+        /// </summary>
+        public bool CheckDefault
+        {
+            get => _checkDefault;
+            set
+            {
+                _checkDefault = value;
+                _applyingChecks = true;
+                foreach (var group in DeviceGroupList)
+                    group.IsChecked = value;
+                _applyingChecks = false;
+                UpdateSelection();
+            }
+        }
 
         /// <summary>
         /// The device the tree has selected (or drags); the one the move command moves.
@@ -69,6 +107,7 @@ namespace ValvoTec.ViewModel.Controls
         public ICommand SearchCommand => new DelegateCommand(o => { _filter = o as string; Reload(); });
         public ICommand MoveCommand => new DelegateCommand(o => Move(o as string));
         public ICommand RenameChannelCommand => new DelegateCommand(o => RenameChannel(o));
+        public ICommand CheckedChannelCommand => new DelegateCommand(o => UpdateSelection());
         public ICommand ConfigurationCommand => new DelegateCommand(o =>
         {
             var channel = (o as ChannelWrapper)?.Content as Channel ?? o as Channel;
@@ -85,7 +124,11 @@ namespace ValvoTec.ViewModel.Controls
         public void Reload()
         {
             var devices = _deviceService.GetAll() ?? new List<Device>();
+            // A connected device brings its alarm outputs (the stored ones when it has none of its own).
+            foreach (var device in devices.Where(d => d.IsOnline && d.ListAlarmOutputs == null))
+                _deviceService.SetAlarmChannelsOutputsToDevice(device);
             var checkedDevices = new HashSet<long>(AllDevices().Where(w => w.IsChecked != false).Select(w => w.Content.Id));
+            var checkedChannels = AllChannels().Where(c => c.IsChecked).Select(c => c.Content).ToList();
             var keepChecks = DeviceGroupList.Any();
             var groups = new List<DeviceGroupWrapper>();
             foreach (var group in _deviceGroupService.GetAll())
@@ -94,7 +137,8 @@ namespace ValvoTec.ViewModel.Controls
                 var wrappers = devices.Where(d => d.DeviceGroup?.Id == group.Id).OrderBy(d => d.Name)
                     .Select(d => new { Device = d, Channels = HideChannels ? new List<object>() : ChannelsOf(d).Where(c => groupMatches || Matches(d.Name) || Matches(NameOf(c))).ToList() })
                     .Where(d => groupMatches || Matches(d.Device.Name) || d.Channels.Any())
-                    .Select(d => new DeviceWrapper(d.Device, ChannelWrapper.WrapList(d.Channels, IsAlarmOut), keepChecks ? checkedDevices.Contains(d.Device.Id) : CheckDefault, !IsOfflineDisabled || d.Device.IsOnline))
+                    .Select(d => new DeviceWrapper(d.Device, d.Channels.Select(c => new ChannelWrapper(c, keepChecks ? checkedChannels.Any(k => SameChannel(k, c)) : CheckDefault, true, true, IsAlarmOut)).ToList(),
+                        keepChecks ? checkedDevices.Contains(d.Device.Id) : CheckDefault, !IsOfflineDisabled || d.Device.IsOnline))
                     .ToList();
                 if (IsEmptyDevicesHidden && !wrappers.Any() || !string.IsNullOrEmpty(_filter) && !groupMatches && !wrappers.Any())
                     continue;
@@ -121,11 +165,16 @@ namespace ValvoTec.ViewModel.Controls
 
         private void OnChannelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(ChannelWrapper.IsChecked))
+            if (e.PropertyName == nameof(ChannelWrapper.IsChecked) && !_applyingChecks)
                 UpdateSelection();
         }
 
         private void OnDeviceGroupChanged(object sender, EventArgs e)
+        {
+            _viewManager.Invoke(Reload);
+        }
+
+        private void OnDevicesChanged(object sender, Core.Events.DevicesChangedEventArgs e)
         {
             _viewManager.Invoke(Reload);
         }
@@ -136,10 +185,11 @@ namespace ValvoTec.ViewModel.Controls
         private void UpdateSelection()
         {
             var channels = AllChannels().ToList();
-            SelectedChannels = channels.Where(c => c.IsChecked && c.IsEnabled).Select(c => c.Content).OfType<T>().ToList();
+            _selectedChannels = channels.Where(c => c.IsChecked && c.IsEnabled).Select(c => c.Content).OfType<T>().ToList();
             UnselectedChannels = channels.Where(c => !c.IsChecked || !c.IsEnabled).Select(c => c.Content).OfType<T>().ToList();
             SelectedDevices = AllDevices().Where(d => d.IsChecked != false && d.IsEnabled).Select(d => d.Content).ToList();
             UnselectedDevices = AllDevices().Where(d => d.IsChecked == false || !d.IsEnabled).Select(d => d.Content).ToList();
+            OnPropertyChanged(nameof(SelectedChannels));
             ChannelSelectedChanged?.Invoke(this, EventArgs.Empty);
         }
 
@@ -149,9 +199,9 @@ namespace ValvoTec.ViewModel.Controls
         /// </summary>
         public List<T> GetEnabledAndCheckedChannels(IEnumerable<ChannelWrapper> channels)
         {
-            SelectedChannels = channels.Where(c => c.IsEnabled && c.IsChecked).Select(c => c.Content).OfType<T>().ToList();
+            _selectedChannels = channels.Where(c => c.IsEnabled && c.IsChecked).Select(c => c.Content).OfType<T>().ToList();
             ChannelSelectedChanged?.Invoke(this, EventArgs.Empty);
-            return SelectedChannels;
+            return _selectedChannels;
         }
 
         public void ChangeDisabledDevices(List<Device> devices)
@@ -317,6 +367,8 @@ namespace ValvoTec.ViewModel.Controls
         public override void OnClosed()
         {
             _deviceGroupService.DeviceGroupChanged -= OnDeviceGroupChanged;
+            _deviceService.DevicesChanged -= OnDevicesChanged;
+            _deviceService.DeviceStatusChanged -= OnDevicesChanged;
             base.OnClosed();
         }
     }

@@ -33,6 +33,7 @@ namespace ValvoTec.ViewModel.FaceDetection
             if (DeviceTreeViewModel != null)
             {
                 DeviceTreeViewModel.DisplayParent = this;
+                Children.Add(DeviceTreeViewModel);
                 DeviceTreeViewModel.ChannelSelectedChanged += (s, e) => ShowChannel(DeviceTreeViewModel.SelectedChannels?.FirstOrDefault());
             }
             _faceDetectionService.FaceDetectionEventChanged += OnFaceDetectionEventChanged;

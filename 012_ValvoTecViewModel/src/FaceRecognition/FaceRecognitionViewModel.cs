@@ -32,6 +32,7 @@ namespace ValvoTec.ViewModel.FaceRecognition
             if (DeviceTreeViewModel != null)
             {
                 DeviceTreeViewModel.DisplayParent = this;
+                Children.Add(DeviceTreeViewModel);
                 DeviceTreeViewModel.ChannelSelectedChanged += (s, e) => ShowChannel(DeviceTreeViewModel.SelectedChannels?.FirstOrDefault());
             }
         }

@@ -29,11 +29,14 @@ namespace ValvoTec.ViewModel.LicensePlate
             _lprService = lprService;
             DeviceTreeViewModel = deviceTreeViewModel;
             if (DeviceTreeViewModel != null)
+            {
+                Children.Add(DeviceTreeViewModel);
                 DeviceTreeViewModel.ChannelSelectedChanged += (s, e) =>
                 {
                     var channel = DeviceTreeViewModel.SelectedChannels?.FirstOrDefault();
                     SetSelected(channel?.Device, channel);
                 };
+            }
         }
 
         public IDeviceTreeViewModel<Channel> DeviceTreeViewModel { get; }

@@ -41,6 +41,7 @@ namespace ValvoTec.ViewModel.LicensePlate
             if (DeviceTreeViewModel != null)
             {
                 DeviceTreeViewModel.DisplayParent = this;
+                Children.Add(DeviceTreeViewModel);
                 DeviceTreeViewModel.ChannelSelectedChanged += OnChannelSelectedChanged;
             }
             _lprService.LPREventChanged += OnLPREventChanged;

@@ -31,6 +31,7 @@ namespace ValvoTec.ViewModel.Maps
         {
             _mapService = mapService;
             DeviceTreeViewModel = deviceTreeViewModel;
+            Children.Add(deviceTreeViewModel);
         }
 
         public Map Map

@@ -17,6 +17,7 @@ namespace ValvoTec.ViewModel.Visualization
         public SelectChannelModalViewModel(IViewManager viewManager, IDeviceTreeViewModel<Channel> deviceTreeViewModel) : base(viewManager)
         {
             DeviceTreeViewModel = deviceTreeViewModel;
+            Children.Add(deviceTreeViewModel);
         }
 
         public string Title { get; set; } = "SelectChannel";

@@ -52,6 +52,11 @@ namespace ValvoTec.ViewModel.Visualization
             LayoutSelectorViewModel.CameraDisplayParent = this;
             PtzControlViewModel = ptzControlViewModel;
             DeviceTreeViewModel = deviceTreeViewModel;
+            if (DeviceTreeViewModel != null)
+            {
+                DeviceTreeViewModel.DisplayParent = this;
+                Children.Add(DeviceTreeViewModel);
+            }
             Visualizations = new ObservableCollection<LayoutComposition>(_layoutService.GetAllVisualizations());
             LayoutPlaylists = new ObservableCollection<LayoutPlaylist>(_layoutService.GetAllLayoutPlaylists());
             var first = Visualizations.FirstOrDefault(v => v.IsDefault);

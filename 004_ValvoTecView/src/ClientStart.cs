@@ -62,17 +62,20 @@ namespace ValvoTec.View
         /// </summary>
         public static bool CreateFirstAdministrator(IComponentContext context, IViewManager viewManager)
         {
-            var userDetail = context.Resolve<IUserDetailViewModel>();
-            if (!userDetail.IsFirstUser())
+            // The user service, as the user detail's IsFirstUser and SaveNewAdminFirstUser do: that view
+            // model's device tree would start the adapters, whose settings would be read before the
+            // administrator's auto-login is written.
+            var users = context.Resolve<IUserService>();
+            if (users.GetUserByUsername("admin") != null)
             {
                 return true;
             }
             var created = false;
             viewManager.ShowTextfieldModal("FirstAccessTitle", "AdminPasswordLabel", "FirstAccessMessage", (ok, password) =>
             {
-                if (ok && userDetail.IsFirstUser())
+                if (ok && users.GetUserByUsername("admin") == null)
                 {
-                    userDetail.SaveNewAdminFirstUser(password, true);
+                    users.AddUserAdmin(password, true);
                     created = true;
                 }
             }, false, true);

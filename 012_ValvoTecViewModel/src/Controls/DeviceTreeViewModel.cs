@@ -180,15 +180,22 @@ namespace ValvoTec.ViewModel.Controls
         }
 
         /// <summary>
-        /// The selected and unselected lists follow the check boxes.
+        /// The selected and unselected lists follow the check boxes; the hosts hear of it when the
+        /// selection changed (a reload keeps it).
         /// </summary>
         private void UpdateSelection()
         {
             var channels = AllChannels().ToList();
-            _selectedChannels = channels.Where(c => c.IsChecked && c.IsEnabled).Select(c => c.Content).OfType<T>().ToList();
+            var selected = channels.Where(c => c.IsChecked && c.IsEnabled).Select(c => c.Content).OfType<T>().ToList();
+            var selectedDevices = AllDevices().Where(d => d.IsChecked != false && d.IsEnabled).Select(d => d.Content).ToList();
+            var changed = selected.Count != _selectedChannels.Count || selected.Where((c, i) => !SameChannel(c, _selectedChannels[i])).Any()
+                || !selectedDevices.Select(d => d.Id).SequenceEqual(SelectedDevices.Select(d => d.Id));
+            _selectedChannels = selected;
             UnselectedChannels = channels.Where(c => !c.IsChecked || !c.IsEnabled).Select(c => c.Content).OfType<T>().ToList();
-            SelectedDevices = AllDevices().Where(d => d.IsChecked != false && d.IsEnabled).Select(d => d.Content).ToList();
+            SelectedDevices = selectedDevices;
             UnselectedDevices = AllDevices().Where(d => d.IsChecked == false || !d.IsEnabled).Select(d => d.Content).ToList();
+            if (!changed)
+                return;
             OnPropertyChanged(nameof(SelectedChannels));
             ChannelSelectedChanged?.Invoke(this, EventArgs.Empty);
         }

@@ -40,20 +40,23 @@ namespace ValvoTec.View
             var viewManager = _container.Resolve<ViewManager>();
 
             viewManager.ShowSplashScreen();
-            var databaseReady = ClientStart.CheckDatabase(_container, viewManager);
+            var databaseReady = ClientStart.CheckDatabase(_container, viewManager, viewManager.SetSplashProgress);
             viewManager.CloseSplashScreen();
-            if (!databaseReady || !ClientStart.CreateFirstAdministrator(_container, viewManager))
+            // a repair restarts the client, which starts again in a new process
+            if (!databaseReady || viewManager.IsRestarting || !ClientStart.CreateFirstAdministrator(_container, viewManager))
             {
                 Shutdown();
                 return;
             }
             var settings = _container.Resolve<ISystemSettingsService>().GetCurrentSettings();
-            Thread.CurrentThread.CurrentUICulture = UniqueAccountCleanViewModel.CultureOf(settings.SelectedLanguage);
+            // The texts read the UI culture; the tutorial's pictures the default culture.
+            Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture = UniqueAccountCleanViewModel.CultureOf(settings.SelectedLanguage);
             if (!ClientStart.AutoLogin(_container) && !Login())
             {
                 Shutdown();
                 return;
             }
+            ClientStart.ShowUniqueAccountFeedback(_container, viewManager);
             if (!ClientStart.ReconnectUniqueAccount(_container) && !settings.CheckDontShow)
             {
                 var uniqueAccount = _container.Resolve<IUniqueAccountCleanViewModel>();

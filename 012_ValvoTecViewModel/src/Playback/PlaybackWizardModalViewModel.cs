@@ -53,8 +53,10 @@ namespace ValvoTec.ViewModel.Playback
         public void ChangeChannels(List<Channel> selectedChannels)
         {
             _selectedChannels = selectedChannels ?? new List<Channel>();
+            // The tree's boxes show the channels already chosen; what is checked then is searched.
             if (DeviceTreeViewModel != null)
-                DeviceTreeViewModel.SelectedChannels = _selectedChannels;
+                foreach (var channel in _selectedChannels.Where(c => c.Device != null))
+                    DeviceTreeViewModel.SetChannelAsSelected(channel.Device, channel);
             OnPropertyChanged(nameof(SelectedChannels));
             LoadHighlightedDates();
         }

@@ -96,6 +96,8 @@ namespace ValvoTec.MelnevelSDK.Wrapper
             IntPtr buffer = Marshal.AllocHGlobal(size);
             try
             {
+                // Mono's marshalling leaves the bytes after a char array's first NUL as they were.
+                Marshal.Copy(new byte[size], 0, buffer, size);
                 Marshal.StructureToPtr(lpInBuffer, buffer, false);
                 return H264_DVR_SetDevConfig(lLoginID, (uint)dwCommand, nChannelNO, buffer, (uint)size, 5000);
             }

@@ -51,6 +51,7 @@ namespace ValvoTec.View
             builder.RegisterType<AlarmManager>().As<IAlarmManager>().SingleInstance();
             builder.RegisterType<LPRService>().As<ILPRService>().SingleInstance();
             builder.RegisterType<AccessControlService>().As<IAccessControlService>().SingleInstance();
+            builder.RegisterType<LiveEventManagerService>().As<ILiveEventManagerService>().SingleInstance();
             builder.RegisterType<BackgroundEventManager>().As<IBackgroundEventManager>().SingleInstance();
 
             builder.RegisterType<MelnonexSDK.MelnonexAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnonex).SingleInstance();

@@ -1,4 +1,6 @@
 using System.Windows.Controls;
+using System.Windows.Input;
+using ValvoTec.Core.ViewModel;
 
 namespace ValvoTec.View.Controls
 {
@@ -11,5 +13,11 @@ namespace ValvoTec.View.Controls
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// A move or zoom button pressed starts its command; letting it go stops it.
+        /// </summary>
+        private void Arrows_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+            => (DataContext as IPtzControlViewModel)?.IsNotArrowButtonPressedCommand.Execute(null);
     }
 }

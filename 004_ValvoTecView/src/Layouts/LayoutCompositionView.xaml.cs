@@ -1,6 +1,8 @@
 using ValvoTec.View.Styles;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using ValvoTec.View.Visualization;
 
 namespace ValvoTec.View.Layouts
 {
@@ -13,6 +15,10 @@ namespace ValvoTec.View.Layouts
         {
             InitializeComponent();
         }
+
+        private void Cell_PreviewMouseDown(object sender, MouseButtonEventArgs e) => CameraGridCells.Select(DataContext, sender);
+
+        private void Cell_Drop(object sender, DragEventArgs e) => CameraGridCells.Drop(DataContext, sender, e);
 
         private void planTitleTextBox_Loaded(object sender, RoutedEventArgs e)
         {

@@ -1,6 +1,10 @@
+using System.Linq;
 using ValvoTec.Core;
+using ValvoTec.Model.LiveEvents.Enums;
+using ValvoTec.ViewModel.Visualization;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace ValvoTec.View.Visualization
 {
@@ -21,6 +25,53 @@ namespace ValvoTec.View.Visualization
             Title = "VisualizationWindowTitle";
             Index = index;
         }
+
+        /// <summary>
+        /// The side list shows the saved visualizations or the playlists.
+        /// </summary>
+        private void ListKind_Checked(object sender, RoutedEventArgs e)
+        {
+            if (VisualizationsPanel == null || PlaylistsPanel == null)
+                return;
+            VisualizationsPanel.Visibility = VisualizationButton.IsChecked == true ? Visibility.Visible : Visibility.Collapsed;
+            PlaylistsPanel.Visibility = TourButton.IsChecked == true ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        /// <summary>
+        /// Back and Next open the visualization before or after the selected one.
+        /// </summary>
+        private void FavoriteStep_Click(object sender, RoutedEventArgs e)
+        {
+            var index = FavoritesListView.SelectedIndex + (sender == FavoriteBackButton ? -1 : 1);
+            if (index < 0 || index >= FavoritesListView.Items.Count)
+                return;
+            FavoritesListView.SelectedIndex = index;
+            (DataContext as VisualizationWindowViewModel)?.VisualizationCommand.Execute(FavoritesListView.SelectedItem);
+        }
+
+        private void ConfigListView_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (!(DataContext is VisualizationWindowViewModel viewModel) || configListView.SelectedItems.Count > 0)
+                return;
+            configListView.SelectionChanged -= ConfigListView_SelectionChanged;
+            viewModel.SelectedLiveEventsTypes.ForEach(type => configListView.SelectedItems.Add(type));
+            configListView.SelectionChanged += ConfigListView_SelectionChanged;
+        }
+
+        /// <summary>
+        /// The live event types chosen in the list are those the tab receives.
+        /// </summary>
+        private void ConfigListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (!(DataContext is VisualizationWindowViewModel viewModel))
+                return;
+            viewModel.SelectedLiveEventsTypes = configListView.SelectedItems.Cast<LiveEventsType>().ToList();
+            viewModel.SetLiveEventsFilters();
+        }
+
+        private void Cell_PreviewMouseDown(object sender, MouseButtonEventArgs e) => CameraGridCells.Select(DataContext, sender);
+
+        private void Cell_Drop(object sender, DragEventArgs e) => CameraGridCells.Drop(DataContext, sender, e);
 
         /// <summary>
         /// Wired to MouseDown on the tree's border despite its name. While the tree is under 500

@@ -31,16 +31,18 @@ namespace ValvoTec.ViewModel.Layouts
         public bool PrivateComposition { get; set; }
 
         /// <summary>
-        /// The visualization edited; a stored one opens in the grid.
+        /// The visualization edited; a stored one, or an unsaved grid (the live tab's), opens in the grid.
+        /// An unsaved one under a stored visualization's name is saved over that visualization.
         /// </summary>
         public LayoutComposition LayoutComposition
         {
             get => _layoutComposition;
             set
             {
-                _layoutComposition = value ?? new LayoutComposition();
-                if (_layoutComposition.Id != 0)
-                    OpenVisualization(_layoutComposition);
+                var grid = value ?? new LayoutComposition();
+                _layoutComposition = grid.Id == 0 ? Visualizations.FirstOrDefault(v => v.Name != null && v.Name == grid.Name) ?? grid : grid;
+                if (grid.Id != 0 || grid.LayoutChannelIndexes.Count > 0)
+                    OpenVisualization(grid);
                 OnPropertyChanged();
             }
         }

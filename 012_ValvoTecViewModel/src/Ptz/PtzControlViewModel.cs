@@ -87,6 +87,8 @@ namespace ValvoTec.ViewModel.Ptz
         public ICommand LeftDownCommand => Move(PtzCommand.LeftDown);
         public ICommand RightUpCommand => Move(PtzCommand.RightUp);
         public ICommand RightDownCommand => Move(PtzCommand.RightDown);
+        public ICommand ZoomInCommand => Move(PtzCommand.ZoomIn);
+        public ICommand ZoomOutCommand => Move(PtzCommand.ZoomOut);
         /// <summary>
         /// The arrow button is let go: the move it started stops.
         /// </summary>

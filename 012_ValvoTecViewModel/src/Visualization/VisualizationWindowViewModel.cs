@@ -52,6 +52,8 @@ namespace ValvoTec.ViewModel.Visualization
             LayoutSelectorViewModel.CameraDisplayParent = this;
             PtzControlViewModel = ptzControlViewModel;
             DeviceTreeViewModel = deviceTreeViewModel;
+            if (DeviceTreeViewModel != null)
+                DeviceTreeViewModel.DisplayParent = this;
             Visualizations = new ObservableCollection<LayoutComposition>(_layoutService.GetAllVisualizations());
             LayoutPlaylists = new ObservableCollection<LayoutPlaylist>(_layoutService.GetAllLayoutPlaylists());
             var first = Visualizations.FirstOrDefault(v => v.IsDefault);
@@ -97,7 +99,20 @@ namespace ValvoTec.ViewModel.Visualization
         public bool IsPtzShowing { get => _isPtzShowing; set => Set(ref _isPtzShowing, value); }
         public bool IsFocused => _viewManager.GetVisualizationModel() == this;
         public bool IsExpanded { get => _isExpanded; set => Set(ref _isExpanded, value); }
-        public bool LiveEventsEnabled { get => _liveEventsEnabled; set => Set(ref _liveEventsEnabled, value); }
+        public bool LiveEventsEnabled
+        {
+            get => _liveEventsEnabled;
+            set
+            {
+                Set(ref _liveEventsEnabled, value);
+                ConfigureLiveEvents();
+            }
+        }
+        /// <summary>
+        /// The live event types the tab can receive, and those chosen (all by default).
+        /// </summary>
+        public List<LiveEventsType> LiveEventsTypes { get; } = Enum.GetValues(typeof(LiveEventsType)).Cast<LiveEventsType>().ToList();
+        public List<LiveEventsType> SelectedLiveEventsTypes { get; set; } = Enum.GetValues(typeof(LiveEventsType)).Cast<LiveEventsType>().ToList();
         public List<LiveEventsDescription> LiveEventsDescriptionList { get; set; } = new List<LiveEventsDescription>();
         public bool Is3dPositionActivated { get => PtzControlViewModel?.Is3dPositionActivated ?? false; set { if (PtzControlViewModel != null) PtzControlViewModel.Is3dPositionActivated = value; } }
         public bool IsMouseSimulatorActivated => PtzControlViewModel?.IsMouseSimulatorActivated ?? false;
@@ -127,7 +142,10 @@ namespace ValvoTec.ViewModel.Visualization
             _layoutService.Delete(composition);
             Visualizations.Remove(composition);
         });
-        public ICommand SaveVisualizationCommand => new DelegateCommand(o => _viewManager.ShowLayoutCompositionModal(StoredComposition(o as string ?? CurrentVisualizationName), false,
+        /// <summary>
+        /// The composition modal opens with the tab's grid (unsaved, under the visualization's name) and saves it.
+        /// </summary>
+        public ICommand SaveVisualizationCommand => new DelegateCommand(o => _viewManager.ShowLayoutCompositionModal(CurrentComposition(new LayoutComposition { Name = o as string ?? CurrentVisualizationName }), false,
             saved => { if (saved) RefreshVisualizations(); }));
         public ICommand EditPlaylistCommand => new DelegateCommand(o => _viewManager.AddLayoutPlaylistTab(this, o as LayoutPlaylist ?? PlayingPlaylist));
         public ICommand EditFavoriteOutputCommand => new DelegateCommand(o => { if (_viewManager.ShowEditFavoriteOutput()) UpdateFavoriteAlarmChannels(); });
@@ -151,8 +169,19 @@ namespace ValvoTec.ViewModel.Visualization
             OnPropertyChanged(nameof(CameraGridItems));
         }
 
+        /// <summary>
+        /// A new display; the PTZ panel follows the channel of the selected one.
+        /// </summary>
         private CameraDisplayViewModel NewDisplay()
-            => new CameraDisplayViewModel(_viewManager, _deviceService, this, _settingsService, _deviceSettingsService, _layoutService);
+        {
+            var display = new CameraDisplayViewModel(_viewManager, _deviceService, this, _settingsService, _deviceSettingsService, _layoutService);
+            display.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(display.Channel) && SelectedCameraGridItem?.Content == display && PtzControlViewModel != null)
+                    PtzControlViewModel.SelectedChannel = display.Channel;
+            };
+            return display;
+        }
 
         /// <summary>
         /// Opens a saved visualization: its layout and the channel of each cell.
@@ -190,11 +219,16 @@ namespace ValvoTec.ViewModel.Visualization
         /// </summary>
         protected LayoutComposition CurrentComposition(LayoutComposition composition)
         {
-            composition.Layout = Layout;
+            // The composition keeps a layout row of its own: the grid's sizes and merged cells are copied into it.
+            composition.Layout = composition.Layout ?? new Layout();
+            composition.Layout.RowSize = Layout.RowSize;
+            composition.Layout.ColumnSize = Layout.ColumnSize;
+            composition.Layout.RowSeparatorData = Layout.RowSeparatorData;
+            composition.Layout.ColumnSeparatorData = Layout.ColumnSeparatorData;
             composition.Rows = Layout.RowSize;
             composition.Columns = Layout.ColumnSize;
             composition.LiveEventsEnabled = LiveEventsEnabled;
-            foreach (var old in composition.LayoutChannelIndexes.ToList())
+            foreach (var old in composition.LayoutChannelIndexes.Where(i => i.Id != 0).ToList())
                 _layoutService.Delete(old);
             composition.LayoutChannelIndexes = CameraGridItems.Where(i => ((CameraBaseViewModel)i.Content).Channel != null && i.Column != 9)
                 .Select(i => new LayoutChannelIndex
@@ -263,7 +297,10 @@ namespace ValvoTec.ViewModel.Visualization
             => ShowChannels(Displays.FirstOrDefault(d => d.Channel == null), device.Channels.Select(c => c.Content as Channel), streamType);
 
         public void ChangeChannels(ICameraBaseViewModel cameraViewModel, ChannelWrapper channelWrapper)
-            => _ = (cameraViewModel as CameraDisplayViewModel)?.ShowChannel(channelWrapper.Content as Channel);
+        {
+            SelectedCameraGridItem = CameraGridItems.FirstOrDefault(i => i.Content == cameraViewModel) ?? SelectedCameraGridItem;
+            _ = (cameraViewModel as CameraDisplayViewModel)?.ShowChannel(channelWrapper.Content as Channel);
+        }
 
         public void ChangeChannels(ICameraBaseViewModel cameraViewModel, DeviceWrapper device)
             => ShowChannels(cameraViewModel, device.Channels.Select(c => c.Content as Channel), null);
@@ -383,17 +420,29 @@ namespace ValvoTec.ViewModel.Visualization
 
         public void SetLiveEventsFilters()
         {
-            _liveEventManagerService?.SelectLiveEventsReception(LiveEventsEnabled
-                ? Enum.GetValues(typeof(LiveEventsType)).Cast<LiveEventsType>().ToList()
-                : new List<LiveEventsType>());
+            _liveEventManagerService?.SelectLiveEventsReception(LiveEventsEnabled ? SelectedLiveEventsTypes.ToList() : new List<LiveEventsType>());
         }
 
+        /// <summary>
+        /// The display showing the event's device and channel plays back what led to it.
+        /// </summary>
         private void OnLiveEventActivated(object sender, LiveEventArgs e)
         {
-            var channelId = (e.EventInfo as Channel)?.Id ?? e.Video?.ChannelId;
-            var display = Displays.FirstOrDefault(d => d.Channel != null && d.Channel.Id == channelId);
+            var (deviceId, number) = EventSource(e);
+            var display = Displays.FirstOrDefault(d => d.Channel != null && d.Channel.DeviceId == deviceId && d.Channel.Number == number);
             if (display != null)
                 _viewManager.Invoke(() => display.StartLiveEventsInstantPlayback(e.TriggerDate));
+        }
+
+        private static (long? deviceId, int? number) EventSource(LiveEventArgs e)
+        {
+            switch (e.EventInfo)
+            {
+                case ObjectDetectionModel detection: return (detection.Device?.Id, detection.ChannelNumber);
+                case FaceRecognizedModel face: return (face.Device?.Id, face.ChannelNumber);
+                case FaceUnrecognizedModel face: return (face.Device?.Id, face.ChannelNumber);
+                default: return (e.Video?.Channel?.DeviceId, e.Video?.Channel?.Number);
+            }
         }
 
         public void UpdateFavoriteAlarmChannels()

@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Threading;
+using Autofac;
+using Moq;
+using ValvoTec.Core;
+using ValvoTec.Core.Enums;
+using ValvoTec.Core.Events;
+using ValvoTec.Core.Service;
+using ValvoTec.Core.ViewModel;
+using ValvoTec.Core.ViewModel.Visualization;
+using ValvoTec.Core.Wrappers;
+using ValvoTec.MelnevelSDK;
+using ValvoTec.Model.Devices;
+using ValvoTec.Model.Layouts;
+using ValvoTec.Model.LiveEvents;
+using ValvoTec.Model.LiveEvents.Enums;
+using ValvoTec.ViewModel.Layouts;
+using ValvoTec.ViewModel.Visualization;
+using Xunit;
+
+namespace ValvoTec.Tests
+{
+    /// <summary>
+    /// The live view's jobs as a user does them from its controls, through the view models the client's
+    /// container makes (the view manager a mock), over the test database and the simulated device. The
+    /// displays get window handles as their views would give them.
+    /// </summary>
+    [Collection("Database")]
+    public class LiveViewJobsTests : IDisposable
+    {
+        [StructLayout(LayoutKind.Sequential)]
+        private struct SimPtzCommand { public int Channel, Command, Param1, Param2, Param3, Stop; }
+
+        [DllImport("simdevice")] private static extern int sim_ptz_count();
+        [DllImport("simdevice")] private static extern int sim_ptz_get(int index, out SimPtzCommand command);
+
+        private static int _nextHandle = 9000;
+        private readonly IContainer _container;
+        private readonly IDeviceService _devices;
+        private readonly Mock<IViewManager> _viewManager = new Mock<IViewManager>();
+        private readonly List<Device> _connected = new List<Device>();
+
+        public LiveViewJobsTests()
+        {
+            Assert.NotNull(TestDatabase.Directory);
+            PresentationFrameworkShim.Install();
+            _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<DispatcherPriority>())).Callback<Action, DispatcherPriority>((action, priority) => action());
+            var builder = View.ClientContainer.CreateBuilder();
+            builder.RegisterInstance(_viewManager.Object).As<IViewManager>();
+            _container = builder.Build();
+            ((MelnevelAdapter)_container.ResolveKeyed<ICameraSDK>(ManufacturerType.Melnevel)).InitializeSDK();
+            _devices = _container.Resolve<IDeviceService>();
+        }
+
+        public void Dispose()
+        {
+            _connected.ForEach(d => _devices.DisconnectDevice(d));
+            _container.Dispose();
+        }
+
+        private Device ConnectedDevice(ManufacturerType manufacturer = ManufacturerType.Melnevel)
+        {
+            var device = _devices.ConnectDevice(new Device
+            {
+                Name = "Jobs " + Guid.NewGuid().ToString("N"),
+                Address = Environment.GetEnvironmentVariable("SIMDEVICE_ADDRESS") ?? "127.0.0.1",
+                Port = int.Parse(Environment.GetEnvironmentVariable("SIMDEVICE_PORT") ?? "37777"),
+                Password = Environment.GetEnvironmentVariable("SIMDEVICE_PASSWORD") ?? "admin123",
+                Manufacturer = manufacturer,
+            }).Result;
+            Assert.Equal(DeviceConnectionStatus.Connected, device.ConnectionStatus);
+            _connected.Add(device);
+            return device;
+        }
+
+        /// <summary>
+        /// A live tab as the home opens it (the view manager resolves the class), its displays with window handles.
+        /// </summary>
+        private VisualizationWindowViewModel Tab()
+        {
+            var tab = _container.Resolve<VisualizationWindowViewModel>();
+            tab.LayoutSelectorViewModel.LayoutCommand.Execute(tab.LayoutSelectorViewModel.DefaultLayout.First(l => l.RowSize == 2));
+            foreach (var display in tab.Displays)
+                display.Handle = new IntPtr(Interlocked.Increment(ref _nextHandle));
+            return tab;
+        }
+
+        private static void Eventually(Func<bool> condition)
+        {
+            for (var end = DateTime.Now.AddSeconds(20); !condition() && DateTime.Now < end;)
+                Thread.Sleep(50);
+            Assert.True(condition());
+        }
+
+        private static bool Streaming(CameraDisplayViewModel display) => display.DisplayStatus == DisplayStatus.Standby && display.DisplayedStreamType != null;
+
+        [Fact]
+        public void AChannelPlayedFromTheTreeOrDroppedOnACell_PlaysInThatCell()
+        {
+            var device = ConnectedDevice();
+            var tab = Tab();
+            var displays = tab.Displays.ToList();
+
+            tab.DeviceTreeViewModel.PlayDeviceCommand.Execute(new ChannelWrapper(device.Channels[1]));
+            tab.ChangeChannels(displays[2], new ChannelWrapper(device.Channels[3]));
+
+            Eventually(() => Streaming(displays[0]) && Streaming(displays[2]));
+            Assert.Equal(new long?[] { device.Channels[1].Id, null, device.Channels[3].Id, null }, displays.Select(d => d.Channel?.Id));
+            Assert.Same(tab.CameraGridItems.Single(i => i.Content == displays[2]), tab.SelectedCameraGridItem);
+            tab.OnClosed();
+        }
+
+        [Fact]
+        public void ThePtzPanel_MovesAndZoomsTheSelectedCellsChannel_UntilReleased()
+        {
+            var device = ConnectedDevice();
+            var tab = Tab();
+            var displays = tab.Displays.ToList();
+            tab.ChangeChannels(displays[0], new ChannelWrapper(device.Channels[1]));
+            tab.ChangeChannels(displays[1], new ChannelWrapper(device.Channels[2]));
+            tab.SelectedCameraGridItem = tab.CameraGridItems.Single(i => i.Content == displays[0]);
+            Eventually(() => displays[1].Channel != null);
+            int before = sim_ptz_count();
+
+            var ptz = tab.PtzControlViewModel;
+            foreach (var command in new[] { ptz.RightCommand, ((ViewModel.Ptz.PtzControlViewModel)ptz).ZoomInCommand })
+            {
+                command.Execute(null);
+                ptz.IsNotArrowButtonPressedCommand.Execute(null);
+            }
+            // A channel dropped on the selected cell is the one the panel moves.
+            tab.ChangeChannels(displays[0], new ChannelWrapper(device.Channels[3]));
+            ptz.LeftCommand.Execute(null);
+
+            var received = Enumerable.Range(before, sim_ptz_count() - before).Select(i => sim_ptz_get(i, out SimPtzCommand command) == 1 ? command : default).ToList();
+            Assert.Equal(new[] { (1, 3, 0), (1, 3, 1), (1, 9, 0), (1, 9, 1), (3, 2, 0) }, received.Select(c => (c.Channel, c.Command, c.Stop)));
+            tab.OnClosed();
+        }
+
+        [Fact]
+        public void TheTabsGridSaved_ReopensWithItsChannels_AndSavedAgainUnderItsNameReplacesThem()
+        {
+            var device = ConnectedDevice();
+            _viewManager.Setup(v => v.ShowLayoutCompositionModal(It.IsAny<LayoutComposition>(), It.IsAny<bool>(), It.IsAny<Action<bool>>()))
+                .Callback<LayoutComposition, bool, Action<bool>>((composition, isPrivate, saved) =>
+                {
+                    var modal = _container.Resolve<LayoutCompositionViewModel>();
+                    modal.LayoutComposition = composition;
+                    modal.SaveCommand.Execute(null);
+                    modal.OnClosed();
+                    saved(true);
+                });
+            var name = "Saved " + Guid.NewGuid().ToString("N");
+            var tab = Tab();
+            var displays = tab.Displays.ToList();
+            tab.ChangeChannels(displays[1], new ChannelWrapper(device.Channels[2]));
+            tab.ChangeChannels(displays[3], new ChannelWrapper(device.Channels[0]));
+
+            tab.SaveVisualizationCommand.Execute(name);
+            tab.ChangeChannels(displays[0], new ChannelWrapper(device.Channels[3]));
+            var first = Tab();
+            first.VisualizationCommand.Execute(first.Visualizations.Single(v => v.Name == name));
+            tab.SaveVisualizationCommand.Execute(name);
+            var second = Tab();
+            second.VisualizationCommand.Execute(second.Visualizations.Single(v => v.Name == name));
+
+            Assert.Equal(new long?[] { null, device.Channels[2].Id, null, device.Channels[0].Id }, first.Displays.Select(d => d.Channel?.Id));
+            Assert.Equal(new long?[] { device.Channels[3].Id, device.Channels[2].Id, null, device.Channels[0].Id }, second.Displays.Select(d => d.Channel?.Id));
+            Assert.Equal(2, second.Layout.RowSize);
+            new[] { tab, first, second }.ToList().ForEach(t => t.OnClosed());
+        }
+
+        [Fact]
+        public void ALiveEventFromTheAdapter_StartsTheInstantPlaybackOfTheCellShowingItsChannel_OnlyWhileLiveEventsAreOn()
+        {
+            var device = ConnectedDevice(ManufacturerType.Melnonex);
+            var adapter = _container.ResolveKeyed<IMessageAdapter>(ManufacturerType.Melnonex);
+            var send = adapter.GetType().GetMethod("SendLiveEvent", BindingFlags.NonPublic | BindingFlags.Instance);
+            void Detection(int channel) => send.Invoke(adapter, new object[] { new LiveEventArgs(new ObjectDetectionModel(device.Channels[channel].Number, device, DetectionEventType.Crossing), DateTime.Now, LiveEventsType.PeopleDetection), true });
+            var tab = Tab();
+            var displays = tab.Displays.ToList();
+            tab.ChangeChannels(displays[0], new ChannelWrapper(device.Channels[0]));
+            tab.ChangeChannels(displays[1], new ChannelWrapper(device.Channels[1]));
+            Eventually(() => Streaming(displays[0]) && Streaming(displays[1]));
+
+            Detection(1);
+            Assert.False(displays[1].IsInstantPlaybackOn);
+            tab.LiveEventsEnabled = true;
+            Detection(1);
+            Eventually(() => displays[1].IsInstantPlaybackOn);
+            Assert.False(displays[0].IsInstantPlaybackOn);
+            tab.LiveEventsEnabled = false;
+            tab.OnClosed();
+        }
+    }
+}

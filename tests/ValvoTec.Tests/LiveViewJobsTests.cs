@@ -124,7 +124,7 @@ namespace ValvoTec.Tests
             tab.ChangeChannels(displays[0], new ChannelWrapper(device.Channels[1]));
             tab.ChangeChannels(displays[1], new ChannelWrapper(device.Channels[2]));
             tab.SelectedCameraGridItem = tab.CameraGridItems.Single(i => i.Content == displays[0]);
-            Eventually(() => displays[1].Channel != null);
+            Eventually(() => displays[0].Channel != null && displays[1].Channel != null);
             int before = sim_ptz_count();
 
             var ptz = tab.PtzControlViewModel;
@@ -135,6 +135,7 @@ namespace ValvoTec.Tests
             }
             // A channel dropped on the selected cell is the one the panel moves.
             tab.ChangeChannels(displays[0], new ChannelWrapper(device.Channels[3]));
+            Eventually(() => displays[0].Channel == device.Channels[3]);
             ptz.LeftCommand.Execute(null);
 
             var received = Enumerable.Range(before, sim_ptz_count() - before).Select(i => sim_ptz_get(i, out SimPtzCommand command) == 1 ? command : default).ToList();
@@ -173,6 +174,47 @@ namespace ValvoTec.Tests
             Assert.Equal(new long?[] { device.Channels[3].Id, device.Channels[2].Id, null, device.Channels[0].Id }, second.Displays.Select(d => d.Channel?.Id));
             Assert.Equal(2, second.Layout.RowSize);
             new[] { tab, first, second }.ToList().ForEach(t => t.OnClosed());
+        }
+
+        [Fact]
+        public void APlaylist_ShowsEachCompositionForItsOwnDuration()
+        {
+            var device = ConnectedDevice();
+            var names = new List<string>();
+            foreach (var seconds in new[] { 1, 3 })
+            {
+                var composer = _container.Resolve<LayoutCompositionViewModel>();
+                composer.ChangeChannels(composer.Displays.First(), new ChannelWrapper(device.Channels[seconds]));
+                composer.LayoutComposition.Name = "Timed " + Guid.NewGuid().ToString("N");
+                composer.Duration = seconds;
+                composer.SaveCommand.Execute(null);
+                composer.OnClosed();
+                names.Add(composer.LayoutComposition.Name);
+            }
+            var playlists = _container.Resolve<LayoutPlaylistViewModel>();
+            var name = "Timed " + Guid.NewGuid().ToString("N");
+            playlists.AddLayoutPlaylist.Execute(name);
+            names.ForEach(n => playlists.AddLayoutComposition.Execute(playlists.Visualizations.Single(v => v.Name == n)));
+            playlists.SaveLayoutComposition.Execute(null);
+            var tab = Tab();
+            var shown = new List<(string name, DateTime time)>();
+            tab.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(tab.CurrentVisualizationName)) lock (shown) shown.Add((tab.CurrentVisualizationName, DateTime.Now)); };
+
+            tab.PlaylistCommand.Execute(tab.LayoutPlaylists.Single(p => p.Name == name));
+
+            Eventually(() => { lock (shown) return shown.Count >= 3; });
+            tab.PlaylistCommand.Execute(null);
+            lock (shown)
+            {
+                Assert.Equal(names.OrderBy(n => n), shown.Take(2).Select(s => s.name).OrderBy(n => n));
+                Assert.Equal(shown[0].name, shown[2].name);
+                for (int i = 0; i < 2; i++)
+                {
+                    var seconds = names.IndexOf(shown[i].name) == 0 ? 1 : 3;
+                    Assert.InRange((shown[i + 1].time - shown[i].time).TotalSeconds, seconds - 0.2, seconds + 1.5);
+                }
+            }
+            tab.OnClosed();
         }
 
         [Fact]

@@ -28,6 +28,11 @@ namespace ValvoTec.Model.Layouts
 
         public bool IsDefault { get; set; }
 
+        /// <summary>
+        /// Seconds the composition shows when it plays in a playlist.
+        /// </summary>
+        public int Duration { get; set; }
+
         public bool LiveEventsEnabled { get; set; }
 
         public string LiveEventsTypesSelected { get; set; }

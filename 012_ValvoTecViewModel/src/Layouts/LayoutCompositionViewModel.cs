@@ -27,7 +27,10 @@ namespace ValvoTec.ViewModel.Layouts
         {
         }
 
-        public int Duration { get; set; }
+        /// <summary>
+        /// The composition's seconds in a playlist.
+        /// </summary>
+        public int Duration { get => LayoutComposition.Duration; set => LayoutComposition.Duration = value; }
         public bool PrivateComposition { get; set; }
 
         /// <summary>
@@ -44,6 +47,7 @@ namespace ValvoTec.ViewModel.Layouts
                 if (grid.Id != 0 || grid.LayoutChannelIndexes.Count > 0)
                     OpenVisualization(grid);
                 OnPropertyChanged();
+                OnPropertyChanged(nameof(Duration));
             }
         }
 

@@ -37,6 +37,7 @@ namespace ValvoTec.ViewModel.Visualization
         private bool _isFullscreen, _isExpanded, _isPlaying, _isPtzShowing, _liveEventsEnabled;
         private Timer _playlistTimer;
         private int _playlistIndex;
+        private LayoutPlaylist _playingPlaylist;
 
         public VisualizationWindowViewModel(IViewManager viewManager, IDeviceService deviceService, ILayoutService layoutService,
             ISystemSettingsService settingsService, IDeviceSettingsService deviceSettingsService,
@@ -117,11 +118,11 @@ namespace ValvoTec.ViewModel.Visualization
         public bool Is3dPositionActivated { get => PtzControlViewModel?.Is3dPositionActivated ?? false; set { if (PtzControlViewModel != null) PtzControlViewModel.Is3dPositionActivated = value; } }
         public bool IsMouseSimulatorActivated => PtzControlViewModel?.IsMouseSimulatorActivated ?? false;
         public IPtzControlViewModel PtzControlViewModel { get; }
-        public LayoutPlaylist PlayingPlaylist { get; set; }
+        public LayoutPlaylist PlayingPlaylist { get => _playingPlaylist; set => Set(ref _playingPlaylist, value); }
         public ILayoutSelectorViewModel LayoutSelectorViewModel { get; }
         public IDeviceTreeViewModel<Channel> DeviceTreeViewModel { get; }
         /// <summary>
-        /// How long a playlist shows each of its visualizations.
+        /// How long a playlist shows a visualization that has no Duration of its own.
         /// </summary>
         public TimeSpan PlaylistInterval { get; set; } = TimeSpan.FromSeconds(30);
         public ObservableCollection<AlarmChannel> FavoriteAlarmChannels { get; } = new ObservableCollection<AlarmChannel>();
@@ -258,8 +259,18 @@ namespace ValvoTec.ViewModel.Visualization
             PlayingPlaylist = playlist;
             IsPlaying = true;
             _playlistIndex = 0;
-            OpenVisualization(playlist.LayoutCompositions[0]);
-            _playlistTimer = new Timer(o => _viewManager.Invoke(NextPlaylistVisualization), null, PlaylistInterval, PlaylistInterval);
+            ShowPlaylistComposition();
+        }
+
+        /// <summary>
+        /// Opens the playlist's visualization at the index, and the next one when its Duration is over.
+        /// </summary>
+        private void ShowPlaylistComposition()
+        {
+            var composition = PlayingPlaylist.LayoutCompositions[_playlistIndex];
+            OpenVisualization(composition);
+            var duration = composition.Duration > 0 ? TimeSpan.FromSeconds(composition.Duration) : PlaylistInterval;
+            _playlistTimer = new Timer(o => _viewManager.Invoke(NextPlaylistVisualization), null, duration, Timeout.InfiniteTimeSpan);
         }
 
         private void NextPlaylistVisualization()
@@ -267,8 +278,9 @@ namespace ValvoTec.ViewModel.Visualization
             var compositions = PlayingPlaylist?.LayoutCompositions;
             if (!IsPlaying || !(compositions?.Count > 0))
                 return;
+            _playlistTimer?.Dispose();
             _playlistIndex = (_playlistIndex + 1) % compositions.Count;
-            OpenVisualization(compositions[_playlistIndex]);
+            ShowPlaylistComposition();
         }
 
         private void StopPlaylist()

@@ -64,11 +64,14 @@ namespace ValvoTec.Service
             Remove(layoutChannelIndex);
         }
 
+        /// <summary>
+        /// The custom layouts: not the rows the compositions keep of their own.
+        /// </summary>
         public List<Layout> GetAllLayouts()
         {
             lock (_context.DbLock)
             {
-                return _context.Layout.ToList();
+                return _context.Layout.Where(l => !_context.LayoutComposition.Any(c => c.Layout.Id == l.Id)).ToList();
             }
         }
 

@@ -59,6 +59,8 @@ namespace ValvoTec.View.Controls
                         _content = Content;
                         _fullScreenWindow.Owner = System.Windows.Window.GetWindow(this);
                         _fullScreenWindow.Content = _content;
+                        // The grid's bindings read the tab's view model, as they did in the control.
+                        _fullScreenWindow.DataContext = DataContext;
                         _fullScreenWindow.WindowStyle = WindowStyle.None;
                         _fullScreenWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                         // Maximizing once the window handle exists makes the borderless window
@@ -80,8 +82,8 @@ namespace ValvoTec.View.Controls
         }
 
         /// <summary>
-        /// Runs for any close, including one by the user. The content returns, and the next change
-        /// of IsFullscreen to true creates a new window.
+        /// Runs for any close, including one by the user. The content returns, the view model leaves
+        /// full screen, and the next change of IsFullscreen to true creates a new window.
         /// </summary>
         private void FullScreenWindowClosing(object sender, CancelEventArgs e)
         {
@@ -90,6 +92,7 @@ namespace ValvoTec.View.Controls
                 Content = _content;
                 _fullScreenWindow.Content = null;
                 _fullScreenWindow = null;
+                (DataContext as Core.ViewModel.Visualization.ICameraDisplayParent)?.ExitFullscreen();
             }
         }
     }

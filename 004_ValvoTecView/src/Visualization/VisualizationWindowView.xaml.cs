@@ -69,6 +69,15 @@ namespace ValvoTec.View.Visualization
             viewModel.SetLiveEventsFilters();
         }
 
+        /// <summary>
+        /// The instant playback goes to the point of its interval the slider is let go at.
+        /// </summary>
+        private void InstantPlaybackSeek_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            if (sender is Slider slider && slider.DataContext is CameraDisplayViewModel display)
+                display.SeekBarCommand.Execute(display.TimelineStartDate.AddSeconds((display.TimelineEndDate - display.TimelineStartDate).TotalSeconds * slider.Value / slider.Maximum));
+        }
+
         private void Cell_PreviewMouseDown(object sender, MouseButtonEventArgs e) => CameraGridCells.Select(DataContext, sender);
 
         private void Cell_Drop(object sender, DragEventArgs e) => CameraGridCells.Drop(DataContext, sender, e);

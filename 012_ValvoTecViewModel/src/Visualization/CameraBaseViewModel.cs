@@ -24,7 +24,22 @@ namespace ValvoTec.ViewModel.Visualization
             _deviceService = deviceService;
         }
 
-        public Channel Channel { get => _channel; set => Set(ref _channel, value); }
+        public Channel Channel
+        {
+            get => _channel;
+            set
+            {
+                Set(ref _channel, value);
+                OnPropertyChanged(nameof(DeviceName));
+                OnPropertyChanged(nameof(ChannelName));
+            }
+        }
+
+        /// <summary>
+        /// The names the display shows of its channel.
+        /// </summary>
+        public string DeviceName => Channel?.Device?.Name;
+        public string ChannelName => Channel?.Name;
 
         public DisplayStatus DisplayStatus { get => _displayStatus; set => Set(ref _displayStatus, value); }
 

@@ -692,7 +692,7 @@ namespace ValvoTec.ViewModel.Visualization
                 DefaultHeader = "FullScreenOn",
                 AlternateHeader = "FullScreenOff",
                 Command = FullscreenCommand,
-                IsAlternatePropertyName = nameof(Fullscreen),
+                IsAlternatePropertyName = nameof(ICameraDisplayParent.IsFullscreen),
                 IsAlternateValue = true
             };
             // This item is appended after SetAspectRatioIsAlternate, so that pass does not touch

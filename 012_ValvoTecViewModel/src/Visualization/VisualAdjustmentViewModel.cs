@@ -16,6 +16,7 @@ namespace ValvoTec.ViewModel.Visualization
     {
         private readonly IDeviceService _deviceService;
         private VisualEffect _effect = new VisualEffect(0, 0, 0, 0);
+        private VisualEffect _loaded;
 
         public VisualAdjustmentViewModel(IViewManager viewManager, IDeviceService deviceService) : base(viewManager)
         {
@@ -35,9 +36,22 @@ namespace ValvoTec.ViewModel.Visualization
             Load();
         });
 
+        public ICommand ConfirmCommand => new DelegateCommand(o => _viewManager.CloseModal(this, true));
+
+        /// <summary>
+        /// The picture goes back to what it was when the modal opened.
+        /// </summary>
+        public ICommand CancelCommand => new DelegateCommand(o =>
+        {
+            if (_loaded != null)
+                _deviceService.SetVideoEffect(Channel, Handle, _loaded);
+            _viewManager.CloseModal(this, false, true);
+        });
+
         public override void Load()
         {
             _effect = _deviceService.GetVideoEffect(Channel, Handle) ?? _effect;
+            _loaded = _loaded ?? new VisualEffect(_effect.Brightness, _effect.Contrast, _effect.Hue, _effect.Saturation);
             OnPropertyChanged(null);
         }
 

@@ -57,6 +57,7 @@ namespace ValvoTec.ViewModel.Visualization
                 DeviceTreeViewModel.DisplayParent = this;
             Visualizations = new ObservableCollection<LayoutComposition>(_layoutService.GetAllVisualizations());
             LayoutPlaylists = new ObservableCollection<LayoutPlaylist>(_layoutService.GetAllLayoutPlaylists());
+            UpdateFavoriteAlarmChannels();
             var first = Visualizations.FirstOrDefault(v => v.IsDefault);
             if (first != null)
                 OpenVisualization(first);
@@ -210,7 +211,7 @@ namespace ValvoTec.ViewModel.Visualization
         /// <summary>
         /// The tab takes the visualization's name.
         /// </summary>
-        protected virtual void ShowName(string name) => _viewManager.ChangeTabName(name);
+        protected virtual void ShowName(string name) => _viewManager.ChangeTabNamePlano(name, this);
 
         private LayoutComposition StoredComposition(string name)
             => (name == null ? null : _layoutService.GetLayoutCompositionByName(name)) ?? new LayoutComposition { Name = name };

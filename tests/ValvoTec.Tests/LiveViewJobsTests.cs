@@ -173,7 +173,24 @@ namespace ValvoTec.Tests
             Assert.Equal(new long?[] { null, device.Channels[2].Id, null, device.Channels[0].Id }, first.Displays.Select(d => d.Channel?.Id));
             Assert.Equal(new long?[] { device.Channels[3].Id, device.Channels[2].Id, null, device.Channels[0].Id }, second.Displays.Select(d => d.Channel?.Id));
             Assert.Equal(2, second.Layout.RowSize);
+            // The composition's own layout row is no custom layout of the layout selector.
+            var layouts = _container.Resolve<ILayoutService>();
+            Assert.DoesNotContain(layouts.GetAllLayouts(), l => l.Id == layouts.GetAllVisualizations().Single(v => v.Name == name).Layout.Id);
             new[] { tab, first, second }.ToList().ForEach(t => t.OnClosed());
+        }
+
+        [Fact]
+        public void AFavouriteOutputSaved_IsListedWhenATabOpens()
+        {
+            var device = ConnectedDevice();
+            _devices.CreateOrUpdate(new AlarmChannel { DeviceId = device.Id, Number = 1, IsOutput = true, Name = "siren" });
+            var edit = _container.Resolve<EditFavoriteOutputViewModel>();
+            var output = edit.AlarmChannels.First(c => c.DeviceId == device.Id);
+            edit.AlarmChannelsSelected.Add(output);
+
+            edit.SaveFavoriteOutputsCommand.Execute(null);
+
+            Assert.Contains(Tab().FavoriteAlarmChannels, c => c.Id == output.Id);
         }
 
         [Fact]

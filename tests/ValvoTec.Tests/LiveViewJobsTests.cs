@@ -191,6 +191,12 @@ namespace ValvoTec.Tests
             edit.SaveFavoriteOutputsCommand.Execute(null);
 
             Assert.Contains(Tab().FavoriteAlarmChannels, c => c.Id == output.Id);
+            // A stored output row makes the backup import of ExportServiceTests fail (foreign key): it goes.
+            using (var context = TestDatabase.NewContext())
+            {
+                context.AlarmChannel.Remove(context.AlarmChannel.Find(output.Id));
+                context.SaveChanges();
+            }
         }
 
         [Fact]

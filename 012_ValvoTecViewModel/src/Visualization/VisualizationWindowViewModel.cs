@@ -106,8 +106,12 @@ namespace ValvoTec.ViewModel.Visualization
             get => _liveEventsEnabled;
             set
             {
+                var switchedOff = _liveEventsEnabled && !value;
                 Set(ref _liveEventsEnabled, value);
                 ConfigureLiveEvents();
+                // Switched off here: the service stops receiving (and its devices listening).
+                if (switchedOff)
+                    SetLiveEventsFilters();
             }
         }
         /// <summary>

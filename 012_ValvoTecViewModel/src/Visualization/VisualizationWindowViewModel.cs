@@ -37,6 +37,7 @@ namespace ValvoTec.ViewModel.Visualization
         private bool _isFullscreen, _isExpanded, _isPlaying, _isPtzShowing, _liveEventsEnabled;
         private Timer _playlistTimer;
         private int _playlistIndex;
+        private LayoutPlaylist _playingPlaylist;
 
         public VisualizationWindowViewModel(IViewManager viewManager, IDeviceService deviceService, ILayoutService layoutService,
             ISystemSettingsService settingsService, IDeviceSettingsService deviceSettingsService,
@@ -59,6 +60,7 @@ namespace ValvoTec.ViewModel.Visualization
             }
             Visualizations = new ObservableCollection<LayoutComposition>(_layoutService.GetAllVisualizations());
             LayoutPlaylists = new ObservableCollection<LayoutPlaylist>(_layoutService.GetAllLayoutPlaylists());
+            UpdateFavoriteAlarmChannels();
             var first = Visualizations.FirstOrDefault(v => v.IsDefault);
             if (first != null)
                 OpenVisualization(first);
@@ -102,16 +104,33 @@ namespace ValvoTec.ViewModel.Visualization
         public bool IsPtzShowing { get => _isPtzShowing; set => Set(ref _isPtzShowing, value); }
         public bool IsFocused => _viewManager.GetVisualizationModel() == this;
         public bool IsExpanded { get => _isExpanded; set => Set(ref _isExpanded, value); }
-        public bool LiveEventsEnabled { get => _liveEventsEnabled; set => Set(ref _liveEventsEnabled, value); }
+        public bool LiveEventsEnabled
+        {
+            get => _liveEventsEnabled;
+            set
+            {
+                var switchedOff = _liveEventsEnabled && !value;
+                Set(ref _liveEventsEnabled, value);
+                ConfigureLiveEvents();
+                // Switched off here: the service stops receiving (and its devices listening).
+                if (switchedOff)
+                    SetLiveEventsFilters();
+            }
+        }
+        /// <summary>
+        /// The live event types the tab can receive, and those chosen (all by default).
+        /// </summary>
+        public List<LiveEventsType> LiveEventsTypes { get; } = Enum.GetValues(typeof(LiveEventsType)).Cast<LiveEventsType>().ToList();
+        public List<LiveEventsType> SelectedLiveEventsTypes { get; set; } = Enum.GetValues(typeof(LiveEventsType)).Cast<LiveEventsType>().ToList();
         public List<LiveEventsDescription> LiveEventsDescriptionList { get; set; } = new List<LiveEventsDescription>();
         public bool Is3dPositionActivated { get => PtzControlViewModel?.Is3dPositionActivated ?? false; set { if (PtzControlViewModel != null) PtzControlViewModel.Is3dPositionActivated = value; } }
         public bool IsMouseSimulatorActivated => PtzControlViewModel?.IsMouseSimulatorActivated ?? false;
         public IPtzControlViewModel PtzControlViewModel { get; }
-        public LayoutPlaylist PlayingPlaylist { get; set; }
+        public LayoutPlaylist PlayingPlaylist { get => _playingPlaylist; set => Set(ref _playingPlaylist, value); }
         public ILayoutSelectorViewModel LayoutSelectorViewModel { get; }
         public IDeviceTreeViewModel<Channel> DeviceTreeViewModel { get; }
         /// <summary>
-        /// How long a playlist shows each of its visualizations.
+        /// How long a playlist shows a visualization that has no Duration of its own.
         /// </summary>
         public TimeSpan PlaylistInterval { get; set; } = TimeSpan.FromSeconds(30);
         public ObservableCollection<AlarmChannel> FavoriteAlarmChannels { get; } = new ObservableCollection<AlarmChannel>();
@@ -132,7 +151,10 @@ namespace ValvoTec.ViewModel.Visualization
             _layoutService.Delete(composition);
             Visualizations.Remove(composition);
         });
-        public ICommand SaveVisualizationCommand => new DelegateCommand(o => _viewManager.ShowLayoutCompositionModal(StoredComposition(o as string ?? CurrentVisualizationName), false,
+        /// <summary>
+        /// The composition modal opens with the tab's grid (unsaved, under the visualization's name) and saves it.
+        /// </summary>
+        public ICommand SaveVisualizationCommand => new DelegateCommand(o => _viewManager.ShowLayoutCompositionModal(CurrentComposition(new LayoutComposition { Name = o as string ?? CurrentVisualizationName }), false,
             saved => { if (saved) RefreshVisualizations(); }));
         public ICommand EditPlaylistCommand => new DelegateCommand(o => _viewManager.AddLayoutPlaylistTab(this, o as LayoutPlaylist ?? PlayingPlaylist));
         public ICommand EditFavoriteOutputCommand => new DelegateCommand(o => { if (_viewManager.ShowEditFavoriteOutput()) UpdateFavoriteAlarmChannels(); });
@@ -156,8 +178,19 @@ namespace ValvoTec.ViewModel.Visualization
             OnPropertyChanged(nameof(CameraGridItems));
         }
 
+        /// <summary>
+        /// A new display; the PTZ panel follows the channel of the selected one.
+        /// </summary>
         private CameraDisplayViewModel NewDisplay()
-            => new CameraDisplayViewModel(_viewManager, _deviceService, this, _settingsService, _deviceSettingsService, _layoutService);
+        {
+            var display = new CameraDisplayViewModel(_viewManager, _deviceService, this, _settingsService, _deviceSettingsService, _layoutService);
+            display.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(display.Channel) && SelectedCameraGridItem?.Content == display && PtzControlViewModel != null)
+                    PtzControlViewModel.SelectedChannel = display.Channel;
+            };
+            return display;
+        }
 
         /// <summary>
         /// Opens a saved visualization: its layout and the channel of each cell.
@@ -185,7 +218,7 @@ namespace ValvoTec.ViewModel.Visualization
         /// <summary>
         /// The tab takes the visualization's name.
         /// </summary>
-        protected virtual void ShowName(string name) => _viewManager.ChangeTabName(name);
+        protected virtual void ShowName(string name) => _viewManager.ChangeTabNamePlano(name, this);
 
         private LayoutComposition StoredComposition(string name)
             => (name == null ? null : _layoutService.GetLayoutCompositionByName(name)) ?? new LayoutComposition { Name = name };
@@ -195,11 +228,16 @@ namespace ValvoTec.ViewModel.Visualization
         /// </summary>
         protected LayoutComposition CurrentComposition(LayoutComposition composition)
         {
-            composition.Layout = Layout;
+            // The composition keeps a layout row of its own: the grid's sizes and merged cells are copied into it.
+            composition.Layout = composition.Layout ?? new Layout();
+            composition.Layout.RowSize = Layout.RowSize;
+            composition.Layout.ColumnSize = Layout.ColumnSize;
+            composition.Layout.RowSeparatorData = Layout.RowSeparatorData;
+            composition.Layout.ColumnSeparatorData = Layout.ColumnSeparatorData;
             composition.Rows = Layout.RowSize;
             composition.Columns = Layout.ColumnSize;
             composition.LiveEventsEnabled = LiveEventsEnabled;
-            foreach (var old in composition.LayoutChannelIndexes.ToList())
+            foreach (var old in composition.LayoutChannelIndexes.Where(i => i.Id != 0).ToList())
                 _layoutService.Delete(old);
             composition.LayoutChannelIndexes = CameraGridItems.Where(i => ((CameraBaseViewModel)i.Content).Channel != null && i.Column != 9)
                 .Select(i => new LayoutChannelIndex
@@ -229,8 +267,18 @@ namespace ValvoTec.ViewModel.Visualization
             PlayingPlaylist = playlist;
             IsPlaying = true;
             _playlistIndex = 0;
-            OpenVisualization(playlist.LayoutCompositions[0]);
-            _playlistTimer = new Timer(o => _viewManager.Invoke(NextPlaylistVisualization), null, PlaylistInterval, PlaylistInterval);
+            ShowPlaylistComposition();
+        }
+
+        /// <summary>
+        /// Opens the playlist's visualization at the index, and the next one when its Duration is over.
+        /// </summary>
+        private void ShowPlaylistComposition()
+        {
+            var composition = PlayingPlaylist.LayoutCompositions[_playlistIndex];
+            OpenVisualization(composition);
+            var duration = composition.Duration > 0 ? TimeSpan.FromSeconds(composition.Duration) : PlaylistInterval;
+            _playlistTimer = new Timer(o => _viewManager.Invoke(NextPlaylistVisualization), null, duration, Timeout.InfiniteTimeSpan);
         }
 
         private void NextPlaylistVisualization()
@@ -238,8 +286,9 @@ namespace ValvoTec.ViewModel.Visualization
             var compositions = PlayingPlaylist?.LayoutCompositions;
             if (!IsPlaying || !(compositions?.Count > 0))
                 return;
+            _playlistTimer?.Dispose();
             _playlistIndex = (_playlistIndex + 1) % compositions.Count;
-            OpenVisualization(compositions[_playlistIndex]);
+            ShowPlaylistComposition();
         }
 
         private void StopPlaylist()
@@ -268,7 +317,10 @@ namespace ValvoTec.ViewModel.Visualization
             => ShowChannels(Displays.FirstOrDefault(d => d.Channel == null), device.Channels.Select(c => c.Content as Channel), streamType);
 
         public void ChangeChannels(ICameraBaseViewModel cameraViewModel, ChannelWrapper channelWrapper)
-            => _ = (cameraViewModel as CameraDisplayViewModel)?.ShowChannel(channelWrapper.Content as Channel);
+        {
+            SelectedCameraGridItem = CameraGridItems.FirstOrDefault(i => i.Content == cameraViewModel) ?? SelectedCameraGridItem;
+            _ = (cameraViewModel as CameraDisplayViewModel)?.ShowChannel(channelWrapper.Content as Channel);
+        }
 
         public void ChangeChannels(ICameraBaseViewModel cameraViewModel, DeviceWrapper device)
             => ShowChannels(cameraViewModel, device.Channels.Select(c => c.Content as Channel), null);
@@ -388,17 +440,29 @@ namespace ValvoTec.ViewModel.Visualization
 
         public void SetLiveEventsFilters()
         {
-            _liveEventManagerService?.SelectLiveEventsReception(LiveEventsEnabled
-                ? Enum.GetValues(typeof(LiveEventsType)).Cast<LiveEventsType>().ToList()
-                : new List<LiveEventsType>());
+            _liveEventManagerService?.SelectLiveEventsReception(LiveEventsEnabled ? SelectedLiveEventsTypes.ToList() : new List<LiveEventsType>());
         }
 
+        /// <summary>
+        /// The display showing the event's device and channel plays back what led to it.
+        /// </summary>
         private void OnLiveEventActivated(object sender, LiveEventArgs e)
         {
-            var channelId = (e.EventInfo as Channel)?.Id ?? e.Video?.ChannelId;
-            var display = Displays.FirstOrDefault(d => d.Channel != null && d.Channel.Id == channelId);
+            var (deviceId, number) = EventSource(e);
+            var display = Displays.FirstOrDefault(d => d.Channel != null && d.Channel.DeviceId == deviceId && d.Channel.Number == number);
             if (display != null)
                 _viewManager.Invoke(() => display.StartLiveEventsInstantPlayback(e.TriggerDate));
+        }
+
+        private static (long? deviceId, int? number) EventSource(LiveEventArgs e)
+        {
+            switch (e.EventInfo)
+            {
+                case ObjectDetectionModel detection: return (detection.Device?.Id, detection.ChannelNumber);
+                case FaceRecognizedModel face: return (face.Device?.Id, face.ChannelNumber);
+                case FaceUnrecognizedModel face: return (face.Device?.Id, face.ChannelNumber);
+                default: return (e.Video?.Channel?.DeviceId, e.Video?.Channel?.Number);
+            }
         }
 
         public void UpdateFavoriteAlarmChannels()

@@ -1,13 +1,18 @@
 using ValvoTec.Core;
 using ValvoTec.Core.Events;
 using ValvoTec.Core.Service;
+using ValvoTec.Core.Utils;
+using ValvoTec.Model.Alarms;
 using ValvoTec.Model.Devices;
 using ValvoTec.Model.LicensePlate;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Media;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Threading;
 
 namespace ValvoTec.View
@@ -15,7 +20,8 @@ namespace ValvoTec.View
     /// <summary>
     /// Tracks background licence plate event syncs per channel: one cancellation source per
     /// channel, a count of events still to download per channel id, and a stall timer per channel
-    /// id that stops the sync when no progress arrives in time.
+    /// id that stops the sync when no progress arrives in time. It also does, in the client, what an
+    /// alarm's actions and the settings ask when the alarm starts.
     /// </summary>
     public class BackgroundEventManager : IBackgroundEventManager
     {
@@ -31,14 +37,28 @@ namespace ValvoTec.View
         private ConcurrentDictionary<long, int> _synchronizingLPRDict = new ConcurrentDictionary<long, int>();
         private Dictionary<long, Timer> _lprTimerDict = new Dictionary<long, Timer>();
         private object _lprTimerLock = new object();
+        private IAlarmService _alarmService;
+        private IDeviceService _deviceService;
+        private IMapService _mapService;
+        private ISystemSettingsService _settingsService;
+        private SoundPlayer _soundPlayer;
         #endregion Fields
 
         #region Constructors
         public BackgroundEventManager(
             IViewManager viewmanager,
             ILPRService lprService,
-            IAlarmManager alarmManager)
+            IAlarmManager alarmManager,
+            IAlarmService alarmService,
+            IDeviceService deviceService,
+            IMapService mapService,
+            ISystemSettingsService settingsService)
         {
+            _alarmService = alarmService;
+            _deviceService = deviceService;
+            _mapService = mapService;
+            _settingsService = settingsService;
+            alarmManager.AlarmActivated += OnAlarmActivated;
             _viewManager = viewmanager;
             _lprService = lprService;
             _channelToCancelationToken = new ConcurrentDictionary<Channel, CancellationTokenSource>();
@@ -320,6 +340,82 @@ namespace ValvoTec.View
                     LPRSyncChanged?.Invoke(this, new EventArgs());
                 }
             }
+        }
+
+        /// <summary>
+        /// An alarm that starts plays its sound when the settings let alarms sound (the action's
+        /// file, else the one the settings keep for its type; with Loop, again and again until its
+        /// message is closed), shows its message, opens its channels and, with
+        /// OpenOnEMapWhenEventOccur, the maps its source channels are on. The device thread that
+        /// raised the alarm does not wait for these.
+        /// </summary>
+        private void OnAlarmActivated(object sender, AlarmTriggeredArgs e)
+        {
+            if (!e.IsActive)
+            {
+                return;
+            }
+            Task.Run(() =>
+            {
+                var alarm = _alarmService.GetById(e.AlarmId);
+                if (alarm == null)
+                {
+                    return;
+                }
+                var settings = _settingsService.GetCurrentSettings();
+                var sound = settings.OpenAudio ? alarm.Actions.OfType<PlaySoundAction>().FirstOrDefault() : null;
+                var message = alarm.Actions.OfType<CustomMessageAction>().FirstOrDefault();
+                if (sound != null)
+                {
+                    PlaySound(string.IsNullOrEmpty(sound.SoundPath) ? AlarmTypeUtils.AlarmTypeToSound(alarm.Type, settings) : sound.SoundPath, settings.Loop);
+                }
+                if (message != null || (sound != null && settings.Loop))
+                {
+                    _viewManager.ShowMessageModal(alarm.Name, message?.CustomMessage ?? alarm.Name, null, closed => StopSound());
+                }
+                foreach (var open in alarm.Actions.OfType<DeviceAction>().Where(a => a.AlarmActionType == AlarmActionType.OpenChannel))
+                {
+                    var channel = _deviceService.GetById(open.DeviceId)?.GetChannelByNumber(open.ChannelNumber);
+                    if (channel != null)
+                    {
+                        _viewManager.ShowChannelModal(channel);
+                    }
+                }
+                if (settings.OpenOnEMapWhenEventOccur)
+                {
+                    var maps = alarm.AlarmSources.Where(a => !a.IsDevice)
+                        .Select(a => _deviceService.GetById(a.DeviceId)?.GetChannelByNumber(a.ChannelNumber)).Where(c => c != null)
+                        .Select(c => _mapService.GetMapChannel(c)?.Map).Where(m => m != null);
+                    foreach (var map in maps.GroupBy(m => m.Id).Select(g => g.First()).ToList())
+                    {
+                        _viewManager.OpenMap(map);
+                    }
+                }
+            });
+        }
+
+        private void PlaySound(string path, bool loop)
+        {
+            if (string.IsNullOrEmpty(path) || !File.Exists(path))
+            {
+                return;
+            }
+            StopSound();
+            _soundPlayer = new SoundPlayer(path);
+            if (loop)
+            {
+                _soundPlayer.PlayLooping();
+            }
+            else
+            {
+                _soundPlayer.Play();
+            }
+        }
+
+        private void StopSound()
+        {
+            _soundPlayer?.Stop();
+            _soundPlayer = null;
         }
 
         private void OnLPREventChanged(object sender, IdEventArgs e)

@@ -65,7 +65,11 @@ namespace ValvoTec.Service
         {
             lock (_context.DbLock)
             {
-                return _context.AlarmLog.Include(a => a.Device).FirstOrDefault(a => a.Id == id);
+                // A log this context loaded before is read again: the AlarmManager ends it elsewhere.
+                var log = _context.AlarmLog.Include(a => a.Device).FirstOrDefault(a => a.Id == id);
+                if (log != null)
+                    _context.Reload(log);
+                return log;
             }
         }
 

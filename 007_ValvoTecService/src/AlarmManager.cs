@@ -102,30 +102,22 @@ namespace ValvoTec.Service
                 try
                 {
                     foreach (var source in alarm.AlarmSources)
-                    {
-                        source.Alarm = alarm;
                         source.Device = _context.Tracked(source.Device);
-                    }
-                    foreach (var action in alarm.Actions)
-                    {
-                        action.Alarm = alarm;
-                        if (action is DeviceAction deviceAction)
-                            deviceAction.Device = _context.Tracked(deviceAction.Device);
-                    }
+                    foreach (var action in alarm.Actions.OfType<DeviceAction>())
+                        action.Device = _context.Tracked(action.Device);
 
-                    var periods = alarm.Schedules.SelectMany(s => s.TimePeriods).ToList();
-                    if (alarm.Id != 0)
+                    if (alarm.Id == 0)
+                        _context.Alarm.Add(alarm);
+                    else
                     {
-                        // What was taken out of the alarm is deleted.
-                        RemoveMissing(_context.AlarmSource.Where(s => s.AlarmId == alarm.Id), alarm.AlarmSources);
-                        RemoveMissing(_context.Action.Where(a => a.AlarmId == alarm.Id), alarm.Actions);
-                        RemoveMissing(_context.TimePeriod.Where(p => p.Schedule.AlarmId == alarm.Id), periods);
-                        RemoveMissing(_context.Schedule.Where(s => s.AlarmId == alarm.Id), alarm.Schedules);
+                        // The stored rows, loaded here, take the edited values: what was taken out
+                        // of the alarm is deleted, what is new is added.
+                        var stored = _context.Alarm.Include(a => a.AlarmSources).Include(a => a.Actions).Include(a => a.Schedules.Select(s => s.TimePeriods)).Single(a => a.Id == alarm.Id);
+                        _context.Entry(stored).CurrentValues.SetValues(alarm);
+                        Merge(stored.AlarmSources, alarm.AlarmSources, (kept, edited) => { }, s => s.Alarm = stored);
+                        Merge(stored.Actions, alarm.Actions, (kept, edited) => { }, a => a.Alarm = stored);
+                        Merge(stored.Schedules, alarm.Schedules, (kept, edited) => Merge(kept.TimePeriods, edited.TimePeriods, (p, e) => { }, p => p.Schedule = kept), s => { });
                     }
-
-                    _context.AddOrAttach(alarm);
-                    if (alarm.Id != 0)
-                        _context.AddNew(alarm.AlarmSources.Cast<IPersistenceModel>().Concat(alarm.Actions).Concat(alarm.Schedules).Concat(periods).ToList());
                     Save();
                 }
                 catch (Exception ex)
@@ -134,16 +126,26 @@ namespace ValvoTec.Service
                     _context.RejectChanges();
                     return false;
                 }
+                finally
+                {
+                    // The next save loads the rows as they are then.
+                    foreach (var entry in _context.ChangeTracker.Entries().Where(e => e.Entity is Alarm || e.Entity is AlarmSource || e.Entity is BaseAction || e.Entity is Schedule || e.Entity is TimePeriod).ToList())
+                        entry.State = EntityState.Detached;
+                }
             }
             InvalidateAlarmCache(alarm.Id);
             return true;
         }
 
+        /// <summary>
+        /// An active alarm is ended on the caller's thread: the screens that show its log update
+        /// there, while a caller waiting for the result would hold them up.
+        /// </summary>
         public Task<bool> DeleteAlarm(Alarm alarm)
         {
+            Deactivate(alarm);
             return Task.Run(() =>
             {
-                Deactivate(alarm);
                 lock (_context.DbLock)
                 {
                     try
@@ -237,10 +239,12 @@ namespace ValvoTec.Service
                 LPRChannel lprChannel;
                 lock (_context.DbLock)
                 {
-                    lprChannel = _context.LPRChannel.Include(l => l.Channel.Device).FirstOrDefault(l => l.Id == lprEvent.ChannelId);
+                    // The device's analyzer gives the device's id and the channel's number.
+                    lprChannel = _context.LPRChannel.Include(l => l.Channel.Device).FirstOrDefault(l => l.Channel.DeviceId == lprEvent.ChannelId && l.Channel.Number == e.ChannelNumber);
                     if (lprChannel == null || !_systemSettingsService.GetCurrentSettings().IsLPRFeatureEnabled)
                         return;
                     lprEvent.Channel = lprChannel.Channel;
+                    lprEvent.ChannelId = lprChannel.Id;
                     lprEvent.AllowedAccess = lprChannel.GetAccessFromPlate(lprEvent.Plate);
                     lprEvent.DownloadStatus = DownloadStatus.Downloading;
                     _context.LPREvent.Add(lprEvent);
@@ -495,10 +499,22 @@ namespace ValvoTec.Service
             }
         }
 
-        private void RemoveMissing<T>(IQueryable<T> stored, IEnumerable<T> kept) where T : class, IPersistenceModel
+        private void Merge<T>(List<T> stored, List<T> edited, Action<T, T> mergeChildren, Action<T> adopt) where T : class, IPersistenceModel
         {
-            var keptIds = kept.Select(k => k.Id).ToList();
-            _context.Set<T>().RemoveRange(stored.ToList().Where(s => !keptIds.Contains(s.Id)));
+            foreach (var gone in stored.Where(s => edited.All(e => e.Id != s.Id)).ToList())
+                _context.Entry(gone).State = EntityState.Deleted;
+            foreach (var item in edited)
+            {
+                var kept = item.Id == 0 ? null : stored.FirstOrDefault(s => s.Id == item.Id);
+                if (kept == null)
+                {
+                    adopt(item);
+                    stored.Add(item);
+                    continue;
+                }
+                _context.Entry(kept).CurrentValues.SetValues(item);
+                mergeChildren(kept, item);
+            }
         }
         #endregion
     }

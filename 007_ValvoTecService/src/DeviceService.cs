@@ -573,6 +573,16 @@ namespace ValvoTec.Service
                 var connected = await Sdk(device).ConnectDevice(device, device.UserName, device.Password, _connectionCancellation.Token, shouldSave);
                 if (shouldSave)
                     CreateOrUpdate(connected);
+                if (shouldSave && connected.ConnectionStatus == DeviceConnectionStatus.Connected)
+                {
+                    // Its alarm inputs and outputs are the sources and actions of alarms; with the
+                    // plate feature on, its plates and faces are listened to.
+                    UpdateAlarmInputAsync(connected);
+                    UpdateAlarmOutputAsync(connected);
+                    using (var context = Context())
+                        if (context.CurrentSystemSettings.IsLPRFeatureEnabled)
+                            StartListenIVS(connected, IvsTrigger.All);
+                }
                 return connected;
             }
             catch (Exception ex)

@@ -32,12 +32,16 @@ namespace ValvoTec.Service
         public void CreateOrUpdate(Map map)
         {
             var operation = map.Id == 0 ? DataOperationType.Create : DataOperationType.Update;
+            Map row = null;
             if (Save(() =>
             {
-                map.ParentMap = _context.Tracked(map.ParentMap);
-                _context.AddOrAttach(map);
+                map.ParentMapId = map.ParentMap?.Id ?? map.ParentMapId;
+                row = Store(map);
             }))
+            {
+                map.Id = row.Id;
                 MapChanged?.Invoke(this, new MapChangedEventArgs(map, operation));
+            }
         }
 
         public List<Map> GetAll()
@@ -69,14 +73,14 @@ namespace ValvoTec.Service
 
         public void CreateOrUpdateMapChannel(MapChannel mapChannel)
         {
-            Save(() =>
+            MapChannel row = null;
+            if (Save(() =>
             {
                 mapChannel.MapId = mapChannel.Map?.Id ?? mapChannel.MapId;
                 mapChannel.ChannelId = mapChannel.Channel?.Id ?? mapChannel.ChannelId;
-                mapChannel.Map = null;
-                mapChannel.Channel = null;
-                _context.AddOrAttach(mapChannel);
-            });
+                row = Store(mapChannel);
+            }))
+                mapChannel.Id = row.Id;
         }
 
         public void DeleteMapChannel(MapChannel mapChannel)
@@ -112,6 +116,18 @@ namespace ValvoTec.Service
             foreach (var area in _context.Map.Include(m => m.Areas).Where(m => m.ParentMapId == map.Id).ToList())
                 Remove(area);
             _context.Map.Remove(map);
+        }
+
+        /// <summary>
+        /// The row this context keeps takes the values the screens' copy holds, so no second copy
+        /// of it, nor of the channels and devices it shows, is attached.
+        /// </summary>
+        private T Store<T>(T entity) where T : class, IPersistenceModel
+        {
+            var set = _context.Set<T>();
+            var row = (entity.Id == 0 ? null : set.Find(entity.Id)) ?? set.Add(set.Create());
+            _context.Entry(row).CurrentValues.SetValues(entity);
+            return row;
         }
 
         private bool Save(Action change)

@@ -234,7 +234,7 @@ namespace ValvoTec.Tests
             var raised = new List<AlarmType>();
             _alarmManager.AlarmActivated += (s, e) => raised.Add(e.AlarmType);
 
-            _messages.Raise(m => m.LPRAlarmEvent += null, _messages.Object, new LPREventArgs(new LPREvent { ChannelId = channel.Id, Plate = "ABC1D23", Date = DateTime.Now }, AlarmType.TrafficJunction, null, channel.Number));
+            _messages.Raise(m => m.LPRAlarmEvent += null, _messages.Object, new LPREventArgs(new LPREvent { ChannelId = device.Id, Plate = "ABC1D23", Date = DateTime.Now }, AlarmType.TrafficJunction, null, channel.Number));
 
             _viewManager.Verify(v => v.ShowWarningMessageModal("Warning", "PlateAlreadyListed", null, false, null, null, "ConfirmButton", true));
             Assert.Equal(new[] { "ABC1D23" }, lpr.GetLPRChannelByChannelId(channel.Id).Blacklist.Plates);

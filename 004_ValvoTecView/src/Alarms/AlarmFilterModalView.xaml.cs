@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ValvoTec.View.Helpers;
 using ValvoTec.View.Styles;
+using ValvoTec.ViewModel.Alarms;
 
 namespace ValvoTec.View.Alarms
 {
@@ -16,6 +19,23 @@ namespace ValvoTec.View.Alarms
         public AlarmFilterModalView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The items chosen in a list narrow the filter; none chosen in the status or type list
+        /// leaves all of them.
+        /// </summary>
+        private void FilterList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (!(DataContext is AlarmFilterModalViewModel viewModel))
+                return;
+            var chosen = ((ListBox)sender).SelectedItems.Cast<KeyValuePair<string, object>>().ToDictionary(k => k.Key, k => k.Value);
+            if (sender == StatusList)
+                viewModel.StatusSelected = chosen.Count > 0 ? chosen : new Dictionary<string, object>(viewModel.Status);
+            else if (sender == TypesList)
+                viewModel.TypesSelected = chosen.Count > 0 ? chosen : new Dictionary<string, object>(viewModel.Types);
+            else
+                viewModel.DevicesSelected = chosen;
         }
 
         private void EndDate_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using ValvoTec.Core;
@@ -26,13 +27,13 @@ namespace ValvoTec.ViewModel.Alarms
             set { _selectedAlarm = value; OnPropertyChanged(); }
         }
 
-        public ICommand NewAlarmCommand => new DelegateCommand(o => _viewManager.ShowNewAlarmModal());
+        public ICommand NewAlarmCommand => new DelegateCommand(o => _viewManager.ShowNewAlarmModal(modal => Reload()));
 
         public ICommand EditAlarmCommand => new DelegateCommand(o =>
         {
             var alarm = o as Alarm ?? SelectedAlarm;
             if (alarm != null)
-                _viewManager.ShowNewAlarmModal(null, alarm);
+                _viewManager.ShowNewAlarmModal(modal => Reload(), alarm);
         });
 
         public ICommand DeleteAlarmCommand => new DelegateCommand(o =>
@@ -54,8 +55,18 @@ namespace ValvoTec.ViewModel.Alarms
             var alarm = o as Alarm ?? SelectedAlarm;
             if (alarm == null)
                 return;
-            alarm.Status = alarm.Status == AlarmStatus.Enabled ? AlarmStatus.Disabled : AlarmStatus.Enabled;
+            var status = alarm.Status;
+            alarm.Status = status == AlarmStatus.Enabled ? AlarmStatus.Disabled : AlarmStatus.Enabled;
+            // The service tells of a save only when it succeeded.
+            var saved = false;
+            EventHandler<AlarmsChangedEventArgs> onSaved = (s, e) => saved = true;
+            _alarmService.AlarmsChanged += onSaved;
             _alarmService.PerformOperationAndLogEvents(alarm, DataOperationType.Update, EventType.EditAlarm);
+            _alarmService.AlarmsChanged -= onSaved;
+            if (saved)
+                return;
+            alarm.Status = status;
+            _viewManager.ShowErrorModal("Error", "SaveAlarmError");
         });
 
         public AlarmConfigurationViewModel(IViewManager viewManager, IAlarmService alarmService) : base(viewManager)

@@ -221,6 +221,11 @@ namespace ValvoTec.ViewModel.Alarms
             // option lists unchanged.
             this.StatusSelected = new Dictionary<string, object>(this.Status);
             this.TypesSelected = new Dictionary<string, object>(this.Types);
+            // The devices that have logs; none selected is all of them.
+            foreach (var device in alarmLogService.GetAll().Where(l => l.Device != null).Select(l => l.Device).GroupBy(d => d.Id).Select(g => g.First()))
+            {
+                this.Devices[device.Name ?? device.Id.ToString()] = device.Id;
+            }
         }
         #endregion
 
@@ -294,7 +299,8 @@ namespace ValvoTec.ViewModel.Alarms
             // Results are fetched and stored before the modal closes, so the caller can read
             // FilteredAlarmLogs once CloseModal returns. If the service throws, the modal stays
             // open.
-            this.FilteredAlarmLogs = this._alarmLogService.GetByFilters(GetSelectedStatus(), GetSelectedTypes(), StartDate, EndDate);
+            this.FilteredAlarmLogs = this._alarmLogService.GetByFilters(GetSelectedStatus(), GetSelectedTypes(), StartDate, EndDate)
+                .Where(l => this.DevicesSelected.Count == 0 || this.DevicesSelected.Values.Contains(l.DeviceId)).ToList();
             this._viewManager.CloseModal(this, true, false);
         }
         #endregion

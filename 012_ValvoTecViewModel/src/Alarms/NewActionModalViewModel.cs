@@ -88,10 +88,19 @@ namespace ValvoTec.ViewModel.Alarms
                 _viewManager.CloseModal(this, true);
         });
 
-        public ICommand TestEmailCommand => new DelegateCommand(o =>
+        public ICommand TestEmailCommand => new DelegateCommand(async o =>
         {
-            if (Action is EmailAction email)
-                _emailService.TestEmail(email);
+            if (!(Action is EmailAction email))
+                return;
+            try
+            {
+                await _emailService.TestEmail(email);
+                _viewManager.ShowSuccessModal("TEST_EMAIL", "TEST_EMAIL_SUCCESS");
+            }
+            catch (Exception)
+            {
+                _viewManager.ShowErrorModal("TEST_EMAIL", "TEST_EMAIL_FAIL");
+            }
         });
 
         private static BaseAction NewAction(AlarmActionType type)
@@ -112,7 +121,7 @@ namespace ValvoTec.ViewModel.Alarms
 
         /// <summary>
         /// An action on devices needs a channel (an alarm output to run an alarm); an e-mail needs
-        /// an address.
+        /// an address, a message its text.
         /// </summary>
         private bool Add()
         {
@@ -130,7 +139,7 @@ namespace ValvoTec.ViewModel.Alarms
             {
                 made = new List<BaseAction> { Action };
             }
-            if (!made.Any() || (Action is EmailAction email && string.IsNullOrWhiteSpace(email.EmailAddress)))
+            if (!made.Any() || (Action is EmailAction email && string.IsNullOrWhiteSpace(email.EmailAddress)) || (Action is CustomMessageAction message && string.IsNullOrWhiteSpace(message.CustomMessage)))
             {
                 _viewManager.ShowWarningMessageModal("Warning", "ActionIncomplete");
                 return false;

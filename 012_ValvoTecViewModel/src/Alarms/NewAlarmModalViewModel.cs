@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Input;
 using ValvoTec.Core;
 using ValvoTec.Core.Enums;
+using ValvoTec.Core.Events;
 using ValvoTec.Core.Service;
 using ValvoTec.Core.ViewModel;
 using ValvoTec.Core.ViewModel.Visualization;
@@ -263,9 +264,14 @@ namespace ValvoTec.ViewModel.Alarms
             alarm.Actions = AlarmActions.ToList();
             alarm.Schedules = _schedule.Where(s => s.Value.Any()).Select(s => new Schedule { DayOfWeek = s.Key, TimePeriods = s.Value.Select(p => new TimePeriod { DayOfWeek = s.Key, PeriodType = p.PeriodType, StartTime = p.StartTime, EndTime = p.EndTime }).ToList() }).ToList();
             var isNew = alarm.Id == 0;
+            // The service tells of a save only when it succeeded.
+            var saved = false;
+            EventHandler<AlarmsChangedEventArgs> onSaved = (s, e) => saved = true;
+            _alarmService.AlarmsChanged += onSaved;
             _alarmService.PerformOperationAndLogEvents(alarm, isNew ? DataOperationType.Create : DataOperationType.Update, isNew ? EventType.AddAlarm : EventType.EditAlarm);
+            _alarmService.AlarmsChanged -= onSaved;
             IsSaving = false;
-            if (alarm.Id == 0)
+            if (!saved)
             {
                 _viewManager.ShowErrorModal("Error", "SaveAlarmError");
                 return;

@@ -22,6 +22,7 @@ namespace ValvoTec.ViewModel.Main
         private readonly IUserService _userService;
         private readonly ICallazoUniqueAccountService _uniqueAccountService;
         private readonly IAccessControlService _accessControlService;
+        private readonly IAlarmManager _alarmManager;
         private readonly Timer _usageTimer;
         private int _selectedIndex = -1;
         private bool _isHomeSelected = true;
@@ -30,8 +31,9 @@ namespace ValvoTec.ViewModel.Main
         private double _cpuUsage;
         private UniqueAccountConnectionStatus _uniqueAccountConnectionStatus;
 
-        public MainWindowViewModel(IViewManager viewManager, IUserService userService, ICallazoUniqueAccountService uniqueAccountService, IAccessControlService accessControlService)
+        public MainWindowViewModel(IViewManager viewManager, IUserService userService, ICallazoUniqueAccountService uniqueAccountService, IAccessControlService accessControlService, IAlarmManager alarmManager)
         {
+            _alarmManager = alarmManager;
             _viewManager = viewManager;
             _userService = userService;
             _uniqueAccountService = uniqueAccountService;
@@ -47,7 +49,7 @@ namespace ValvoTec.ViewModel.Main
         public object HomeView { get; set; }
         public string EmailUserUniqueAccount { get; set; }
         public string NameUserUniqueAccount { get; set; }
-        public bool IsAlarmBlocked { get; set; }
+        public bool IsAlarmBlocked { get => _alarmManager.IsAlarmBlocked; set => _alarmManager.IsAlarmBlocked = value; }
 
         /// <summary>
         /// Selecting another tab tells the view manager which tab's view model enters and which leaves.

@@ -76,17 +76,40 @@ namespace ValvoTec.ViewModel.Maps
                 DeleteArea(item);
         });
 
-        public ICommand AddDeviceCommand => new DelegateCommand(o => AddChannels(o is Channel channel ? new List<Channel> { channel } : DeviceTreeViewModel?.SelectedChannels));
+        /// <summary>
+        /// Places the channels dropped (or chosen in the tree) at the point; a camera or area icon
+        /// dropped on the map is moved there and saved.
+        /// </summary>
+        public ICommand AddDeviceCommand => new DelegateCommand(o =>
+        {
+            if (o is MapChannel moved)
+            {
+                moved.PositionX = Point.X;
+                moved.PositionY = Point.Y;
+                _mapService.CreateOrUpdateMapChannel(moved);
+            }
+            else if (o is Map area)
+            {
+                area.PositionX = Point.X;
+                area.PositionY = Point.Y;
+                _mapService.CreateOrUpdate(area);
+            }
+            else
+                AddChannels(o is Channel channel ? new List<Channel> { channel } : DeviceTreeViewModel?.SelectedChannels);
+        });
 
+        /// <summary>
+        /// The camera given, else those selected.
+        /// </summary>
         public ICommand DeleteDeviceCommand => new DelegateCommand(o =>
         {
-            if (o is CheckItem<MapChannel> item)
+            foreach (var item in o is CheckItem<MapChannel> given ? new List<CheckItem<MapChannel>> { given } : MapChannels.Where(c => c.IsChecked).ToList())
                 DeleteChannel(item);
         });
 
         public ICommand ShowCameraCommand => new DelegateCommand(o =>
         {
-            var channel = (o as CheckItem<MapChannel>)?.Content.Channel ?? MapChannels.FirstOrDefault(c => c.IsChecked)?.Content.Channel;
+            var channel = (o as CheckItem<MapChannel>)?.Content.Channel ?? (o as MapChannel)?.Channel ?? MapChannels.FirstOrDefault(c => c.IsChecked)?.Content.Channel;
             if (channel != null)
                 _viewManager.ShowChannelModal(channel);
         });
@@ -104,15 +127,22 @@ namespace ValvoTec.ViewModel.Maps
         public ICommand AddAreaCommand => new DelegateCommand(o =>
             _viewManager.ShowNewMapModal(new Map { ParentMapId = Map.Id, PositionX = Point.X, PositionY = Point.Y }, saved => { if (saved) Reload(); }));
 
+        /// <summary>
+        /// The area given, else the one selected.
+        /// </summary>
         public ICommand EditAreaCommand => new DelegateCommand(o =>
         {
-            if (o is CheckItem<Map> area)
+            var area = o as CheckItem<Map> ?? Areas.FirstOrDefault(a => a.IsChecked);
+            if (area != null)
                 _viewManager.ShowNewMapModal(area.Content, saved => { if (saved) Reload(); });
         });
 
+        /// <summary>
+        /// The area given, else those selected.
+        /// </summary>
         public ICommand DeleteAreaCommand => new DelegateCommand(o =>
         {
-            if (o is CheckItem<Map> area)
+            foreach (var area in o is CheckItem<Map> given ? new List<CheckItem<Map>> { given } : Areas.Where(a => a.IsChecked).ToList())
                 DeleteArea(area);
         });
 
@@ -124,8 +154,9 @@ namespace ValvoTec.ViewModel.Maps
 
         public ICommand OpenAreaCommand => new DelegateCommand(o =>
         {
-            if (o is CheckItem<Map> area)
-                Map = area.Content;
+            var area = (o as CheckItem<Map>)?.Content ?? o as Map;
+            if (area != null)
+                Map = area;
         });
 
         public ICommand ClearSelectionCommand => new DelegateCommand(o =>

@@ -31,12 +31,12 @@ namespace ValvoTec.ViewModel.Maps
             set { _maps = value; OnPropertyChanged(); }
         }
 
-        public ICommand AddMapCommand => new DelegateCommand(o => _viewManager.ShowNewMapModal(new Map()));
+        public ICommand AddMapCommand => new DelegateCommand(o => _viewManager.ShowNewMapModal(new Map(), saved => Reload()));
 
         public ICommand EditMapCommand => new DelegateCommand(o =>
         {
             if (o is Map map)
-                _viewManager.ShowNewMapModal(map);
+                _viewManager.ShowNewMapModal(map, saved => Reload());
         });
 
         public ICommand DeleteMapCommand => new DelegateCommand(o =>

@@ -1,5 +1,7 @@
+using System;
 using System.Windows.Input;
 using ValvoTec.Core;
+using ValvoTec.Core.Events;
 using ValvoTec.Core.Service;
 using ValvoTec.Core.ViewModel;
 using ValvoTec.Model;
@@ -50,7 +52,17 @@ namespace ValvoTec.ViewModel.Maps
                 _viewManager.ShowWarningMessageModal("Warning", "InvalidImage");
                 return;
             }
+            // The service tells of a save only when it succeeded.
+            var saved = false;
+            EventHandler<MapChangedEventArgs> onSaved = (s, e) => saved = true;
+            _mapService.MapChanged += onSaved;
             _mapService.CreateOrUpdate(Map);
+            _mapService.MapChanged -= onSaved;
+            if (!saved)
+            {
+                _viewManager.ShowErrorModal("Error", "SaveError");
+                return;
+            }
             _viewManager.CloseModal(this, true);
         });
     }

@@ -116,19 +116,20 @@ namespace ValvoTec.Service
                         _context.Entry(stored).CurrentValues.SetValues(alarm);
                         Merge(stored.AlarmSources, alarm.AlarmSources, (kept, edited) => { }, s => s.Alarm = stored);
                         Merge(stored.Actions, alarm.Actions, (kept, edited) => { }, a => a.Alarm = stored);
+                        foreach (var period in stored.Schedules.Where(s => alarm.Schedules.All(e => e.Id != s.Id)).SelectMany(s => s.TimePeriods).ToList())
+                            _context.Entry(period).State = EntityState.Deleted;
                         Merge(stored.Schedules, alarm.Schedules, (kept, edited) => Merge(kept.TimePeriods, edited.TimePeriods, (p, e) => { }, p => p.Schedule = kept), s => { });
                     }
-                    Save();
+                    _context.SaveChanges();
                 }
                 catch (Exception ex)
                 {
                     _logger.Error(ex, "Error saving alarm {0}", alarm.Name);
-                    _context.RejectChanges();
                     return false;
                 }
                 finally
                 {
-                    // The next save loads the rows as they are then.
+                    // Nothing is left pending, and the next save loads the rows as they are then.
                     foreach (var entry in _context.ChangeTracker.Entries().Where(e => e.Entity is Alarm || e.Entity is AlarmSource || e.Entity is BaseAction || e.Entity is Schedule || e.Entity is TimePeriod).ToList())
                         entry.State = EntityState.Detached;
                 }

@@ -15,5 +15,16 @@ namespace ValvoTec.View.LicensePlate
 		{
 			InitializeComponent();
 		}
+
+		/// <summary>
+		/// Enter adds the plate typed, as the Adicionar button does.
+		/// </summary>
+		private void PlateText_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+		{
+			if (e.Key == System.Windows.Input.Key.Enter && DataContext is Core.ViewModel.INewAccessListViewModel viewModel)
+			{
+				viewModel.AddPlateCommand.Execute(PlateText.Text);
+			}
+		}
 	}
 }

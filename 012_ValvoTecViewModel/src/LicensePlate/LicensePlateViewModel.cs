@@ -44,6 +44,7 @@ namespace ValvoTec.ViewModel.LicensePlate
                 DeviceTreeViewModel.ChannelSelectedChanged += OnChannelSelectedChanged;
             }
             _lprService.LPREventChanged += OnLPREventChanged;
+            _alarmManager.LPREventChanged += OnDevicePlate;
         }
 
         public IDeviceTreeViewModel<Channel> DeviceTreeViewModel { get; }
@@ -130,6 +131,7 @@ namespace ValvoTec.ViewModel.LicensePlate
         public override void OnClosed()
         {
             _lprService.LPREventChanged -= OnLPREventChanged;
+            _alarmManager.LPREventChanged -= OnDevicePlate;
             base.OnClosed();
         }
 
@@ -146,6 +148,15 @@ namespace ValvoTec.ViewModel.LicensePlate
         private void OnLPREventChanged(object sender, EntityChangedEventArgs<LPREvent> e)
         {
             if (SelectedChannel != null && e.Entity.ChannelId == SelectedChannel.Id)
+                _viewManager.Invoke(Reload);
+        }
+
+        /// <summary>
+        /// A plate a device sent, kept by the AlarmManager with its picture.
+        /// </summary>
+        private void OnDevicePlate(object sender, IdEventArgs e)
+        {
+            if (SelectedChannel != null && _lprService.GetEventById(e.Id)?.ChannelId == SelectedChannel.Id)
                 _viewManager.Invoke(Reload);
         }
 

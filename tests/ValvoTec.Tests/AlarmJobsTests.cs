@@ -1,0 +1,210 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Threading;
+using Autofac;
+using Moq;
+using ValvoTec.Core;
+using ValvoTec.Core.Enums;
+using ValvoTec.Core.Events;
+using ValvoTec.Core.Service;
+using ValvoTec.Core.ViewModel;
+using ValvoTec.Model;
+using ValvoTec.Model.Alarms;
+using ValvoTec.Model.Devices;
+using ValvoTec.Model.LicensePlate;
+using ValvoTec.ViewModel.Alarms;
+using ValvoTec.ViewModel.LicensePlate;
+using ValvoTec.ViewModel.Maps;
+using Xunit;
+
+namespace ValvoTec.Tests
+{
+    /// <summary>
+    /// The alarm, map and plate jobs through the screens the client's container makes, on the
+    /// simulated device and the test database. The view manager is a mock that runs the modals the
+    /// screens open at once; the device's events come through a message adapter the test raises.
+    /// </summary>
+    [Collection("Database")]
+    public class AlarmJobsTests : IDisposable
+    {
+        [DllImport("simdevice")] private static extern int sim_alarm_out_get(int index);
+
+        private readonly IContainer _container;
+        private readonly Mock<IViewManager> _viewManager = new Mock<IViewManager>();
+        private readonly Mock<IMessageAdapter> _messages = new Mock<IMessageAdapter>();
+        private readonly SystemSettings _settings = new SystemSettings { IsLPRFeatureEnabled = true, OpenAudio = true, Loop = true, PhotoDirectory = TestDatabase.Directory, IVSDirectory = TestDatabase.Directory };
+
+        public AlarmJobsTests()
+        {
+            TestDatabase.NewContext().Dispose();
+            PresentationFrameworkShim.Install();
+            var builder = View.ClientContainer.CreateBuilder();
+            builder.RegisterInstance(_viewManager.Object).As<IViewManager>();
+            builder.RegisterInstance(_messages.Object).Keyed<IMessageAdapter>(ManufacturerType.Melnonex);
+            builder.RegisterInstance(Mock.Of<ISystemSettingsService>(s => s.GetCurrentSettings() == _settings));
+            _container = builder.Build();
+            _viewManager.Setup(v => v.Invoke(It.IsAny<System.Action>(), It.IsAny<DispatcherPriority>())).Callback<System.Action, DispatcherPriority>((a, p) => a());
+        }
+
+        public void Dispose()
+        {
+            _container.Resolve<IAlarmManager>().Dispose();
+            _container.Dispose();
+        }
+
+        private Device Connect()
+        {
+            var device = new Device { Name = "sim-" + Guid.NewGuid().ToString("N"), Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = ManufacturerType.Melnonex };
+            device = _container.Resolve<IDeviceService>().ConnectDevice(device).Result;
+            Assert.Equal(DeviceConnectionStatus.Connected, device.ConnectionStatus);
+            return device;
+        }
+
+        private static Schedule AllDay() => new Schedule { DayOfWeek = DateTime.Now.DayOfWeek, TimePeriods = { new TimePeriod { StartTime = DateTime.Today, EndTime = DateTime.Today.AddDays(1).AddSeconds(-1) } } };
+
+        [Fact]
+        public void AnAlarmEditedAndSwitchedOff_StaysSoAfterAReload_AndNoLongerFires()
+        {
+            var device = Connect();
+            var name = "gate " + Guid.NewGuid().ToString("N");
+            var channel = device.Channels[0];
+            _viewManager.Setup(v => v.ShowNewAlarmModal(It.IsAny<Action<INewAlarmModalViewModel>>(), It.IsAny<Alarm>())).Callback<Action<INewAlarmModalViewModel>, Alarm>((done, alarm) =>
+            {
+                var modal = (NewAlarmModalViewModel)_container.Resolve<INewAlarmModalViewModel>();
+                if (alarm != null)
+                    modal.SelectedAlarm = alarm;
+                modal.Name = alarm == null ? name : alarm.Name + " edited";
+                modal.SelectedAlarmType = AlarmType.VideoMotion;
+                modal.DeviceTreeViewModel.SelectedChannels = new List<Channel> { channel };
+                modal.ConfirmCommand.Execute(null);
+                done(modal);
+            });
+            var tab = _container.Resolve<AlarmConfigurationViewModel>();
+
+            tab.NewAlarmCommand.Execute(null);
+            var made = tab.Alarms.Single(a => a.Name == name);
+            channel = device.Channels[1];
+            tab.EditAlarmCommand.Execute(made);
+            var edited = tab.Alarms.Single(a => a.Id == made.Id);
+            tab.ChangeStatusCommand.Execute(edited);
+
+            _viewManager.Verify(v => v.ShowErrorModal(It.IsAny<string>(), It.IsAny<string>(), null, true, false, "ConfirmButton", null, null), Times.Never);
+            var reloaded = _container.Resolve<AlarmConfigurationViewModel>().Alarms.Single(a => a.Id == made.Id);
+            Assert.Equal(name + " edited", reloaded.Name);
+            Assert.Equal(AlarmStatus.Disabled, reloaded.Status);
+            Assert.Equal(new[] { 1 }, reloaded.AlarmSources.Select(s => s.ChannelNumber));
+            _messages.Raise(m => m.AlarmEvent += null, _messages.Object, new AlarmEventArgs(true, device, AlarmType.VideoMotion, 1));
+            Assert.DoesNotContain(made.Id, _container.Resolve<IAlarmManager>().ActiveAlarmIds);
+        }
+
+        [Fact]
+        public void ADeviceAlarm_RunsItsOutputOnTheDevice_AndPlaysItsSoundAndShowsItsMessage()
+        {
+            var device = Connect();
+            var deviceService = _container.Resolve<IDeviceService>();
+            Assert.True(SpinWait.SpinUntil(() => deviceService.GetAlarmChannelById(device.Id).Any(a => a.IsOutput) && deviceService.GetAlarmChannelById(device.Id).Any(a => !a.IsOutput), 10000));
+            var output = deviceService.GetAlarmChannelById(device.Id).Where(a => a.IsOutput).OrderBy(a => a.Number).Last();
+            output.Device = device;
+            _container.ResolveKeyed<ICameraSDK>(ManufacturerType.Melnonex).SetAlarmOut(output, false);
+            _container.Resolve<IBackgroundEventManager>();
+            var alarms = _container.Resolve<IAlarmService>();
+            var siren = new Alarm { Name = "siren " + Guid.NewGuid().ToString("N"), Type = AlarmType.VideoMotion, Status = AlarmStatus.Enabled, AlarmSources = { new AlarmSource(device, 0) }, Schedules = { AllDay() },
+                Actions = { new DeviceAction { AlarmActionType = AlarmActionType.RunAlarm, Device = device, DeviceId = device.Id, ChannelNumber = output.Number }, new PlaySoundAction() } };
+            var notice = new Alarm { Name = "notice " + Guid.NewGuid().ToString("N"), Type = AlarmType.VideoMotion, Status = AlarmStatus.Enabled, AlarmSources = { new AlarmSource(device, 0) }, Schedules = { AllDay() },
+                Actions = { new CustomMessageAction { CustomMessage = "Portão aberto" } } };
+            Assert.True(alarms.CreateOrUpdate(siren) && alarms.CreateOrUpdate(notice));
+
+            _messages.Raise(m => m.AlarmEvent += null, _messages.Object, new AlarmEventArgs(true, device, AlarmType.VideoMotion, 0));
+
+            Assert.Equal(1, sim_alarm_out_get(output.Number));
+            // The looping sound plays until its alarm's pop-up is closed.
+            Assert.True(SpinWait.SpinUntil(() => _viewManager.Invocations.Any(i => i.Method.Name == nameof(IViewManager.ShowMessageModal) && (string)i.Arguments[1] == siren.Name), 10000));
+            Assert.True(SpinWait.SpinUntil(() => _viewManager.Invocations.Any(i => i.Method.Name == nameof(IViewManager.ShowMessageModal) && (string)i.Arguments[1] == "Portão aberto"), 10000));
+        }
+
+        [Fact]
+        public void AMapWithTwoCamerasOfOneDevice_IsEditedAndSaved_WithAnIconMovedAndTurned()
+        {
+            var device = Connect();
+            var image = Path.Combine(TestDatabase.Directory, "yard.png");
+            File.WriteAllBytes(image, new byte[] { 0x89, 0x50, 0x4E, 0x47 });
+            var name = "yard " + Guid.NewGuid().ToString("N");
+            _viewManager.Setup(v => v.ShowOpenImageDialog(It.IsAny<Action<bool, string>>())).Callback<Action<bool, string>>(done => done(true, image));
+            NewMapModalViewModel modal = null;
+            _viewManager.Setup(v => v.ShowNewMapModal(It.IsAny<Map>(), It.IsAny<Action<bool>>())).Callback<Map, Action<bool>>((map, done) =>
+            {
+                modal = (NewMapModalViewModel)_container.Resolve<INewMapModalViewModel>();
+                modal.Map = map;
+                modal.Map.MapName = map.Id == 0 ? name : name + " edited";
+                modal.ChooseImagePathCommand.Execute(null);
+                modal.SaveCommand.Execute(null);
+                done(true);
+            });
+            var maps = _container.Resolve<MapViewModel>();
+            maps.AddMapCommand.Execute(null);
+            var display = (MapDisplayViewModel)_container.Resolve<IMapDisplayViewModel>();
+            display.Map = maps.Maps.Single(m => m.MapName == name);
+            display.IsViewChecked = false;
+            display.DeviceTreeViewModel.SelectedChannels = new List<Channel> { device.Channels[0], device.Channels[1] };
+            display.UpdatePointCommand.Execute(new Point(10, 10));
+            display.AddDeviceCommand.Execute(null);
+
+            var moved = display.MapChannels.Single(c => c.Content.ChannelId == device.Channels[1].Id).Content;
+            display.UpdatePointCommand.Execute(new Point(200, 80));
+            display.AddDeviceCommand.Execute(moved);
+            moved.Angle = 90;
+            display.SaveMapChannelCommand.Execute(null);
+            maps.EditMapCommand.Execute(maps.Maps.Single(m => m.MapName == name));
+            display.ShowCameraCommand.Execute(moved);
+
+            _viewManager.Verify(v => v.CloseModal(modal, true, false));
+            _viewManager.Verify(v => v.ShowChannelModal(It.Is<Channel>(c => c.Id == device.Channels[1].Id)));
+            var reopened = (MapDisplayViewModel)_container.Resolve<IMapDisplayViewModel>();
+            reopened.Map = _container.Resolve<MapViewModel>().Maps.Single(m => m.MapName == name + " edited");
+            var placed = reopened.MapChannels.Select(c => c.Content).Single(c => c.ChannelId == device.Channels[1].Id);
+            Assert.Equal(new[] { 200.0, 80.0, 90.0 }, new[] { placed.PositionX, placed.PositionY, placed.Angle });
+            Assert.Equal(2, reopened.MapChannels.Count);
+        }
+
+        [Fact]
+        public void APlateTheDeviceSends_ReachesItsChannelsLog_AndConnectingListensForPlates()
+        {
+            using (var context = TestDatabase.NewContext())
+            {
+                context.CurrentSystemSettings.IsLPRFeatureEnabled = true;
+                context.SaveChanges();
+            }
+            Device device;
+            try
+            {
+                device = Connect();
+            }
+            finally
+            {
+                using (var context = TestDatabase.NewContext())
+                {
+                    context.CurrentSystemSettings.IsLPRFeatureEnabled = false;
+                    context.SaveChanges();
+                }
+            }
+            var channel = device.Channels[2];
+            var features = (LicensePlateFeaturesViewModel)_container.Resolve<ILicensePlateFeaturesViewModel>();
+            features.SetSelected(device, channel);
+            features.ChangeLPREnabledStateCommand.Execute(null);
+            var plates = (LicensePlateViewModel)_container.Resolve<ILicensePlateViewModel>();
+            plates.ChangeChannel(new Core.Wrappers.ChannelWrapper(channel), StreamType.Main);
+
+            // The device's analyzer names the device and the channel's number.
+            _messages.Raise(m => m.LPRAlarmEvent += null, _messages.Object, new LPREventArgs(new LPREvent { ChannelId = device.Id, Plate = "QRS4T56", Date = DateTime.Now }, AlarmType.TrafficJunction, null, channel.Number));
+
+            _messages.Verify(m => m.StartListenIVS(It.IsAny<IntPtr>(), It.Is<Device>(d => d.Id == device.Id), IvsTrigger.All, It.IsAny<CancellationToken?>()));
+            Assert.Contains(plates.FilteredLPREventList, e => e.Plate == "QRS4T56" && e.ChannelId == channel.Id);
+        }
+    }
+}

@@ -34,6 +34,7 @@ namespace ValvoTec.ViewModel.Main
         public MainWindowViewModel(IViewManager viewManager, IUserService userService, ICallazoUniqueAccountService uniqueAccountService, IAccessControlService accessControlService, IAlarmManager alarmManager)
         {
             _alarmManager = alarmManager;
+            alarmManager.AlarmBlockedChanged += (s, e) => OnPropertyChanged(nameof(IsAlarmBlocked));
             _viewManager = viewManager;
             _userService = userService;
             _uniqueAccountService = uniqueAccountService;

@@ -286,6 +286,8 @@ namespace ValvoTec.Service
                 context.Map.RemoveRange(context.Map);
                 context.LPRChannel.RemoveRange(context.LPRChannel);
                 context.LPRAccessList.RemoveRange(context.LPRAccessList);
+                // Alarm channels point at their device without cascading, so they go first.
+                context.AlarmChannel.RemoveRange(context.AlarmChannel);
                 context.Device.RemoveRange(context.Device);
                 context.DeviceGroup.RemoveRange(context.DeviceGroup.Where(g => g.Name != "DefaultGroup"));
                 context.SaveChanges();

@@ -369,10 +369,6 @@ namespace ValvoTec.View
                 {
                     PlaySound(string.IsNullOrEmpty(sound.SoundPath) ? AlarmTypeUtils.AlarmTypeToSound(alarm.Type, settings) : sound.SoundPath, settings.Loop);
                 }
-                if (message != null || (sound != null && settings.Loop))
-                {
-                    _viewManager.ShowMessageModal(alarm.Name, message?.CustomMessage ?? alarm.Name, null, closed => StopSound());
-                }
                 foreach (var open in alarm.Actions.OfType<DeviceAction>().Where(a => a.AlarmActionType == AlarmActionType.OpenChannel))
                 {
                     var channel = _deviceService.GetById(open.DeviceId)?.GetChannelByNumber(open.ChannelNumber);
@@ -390,6 +386,11 @@ namespace ValvoTec.View
                     {
                         _viewManager.OpenMap(map);
                     }
+                }
+                // Last, as the pop-up waits to be closed.
+                if (message != null || (sound != null && settings.Loop))
+                {
+                    _viewManager.ShowMessageModal(alarm.Name, message?.CustomMessage ?? alarm.Name, null, closed => StopSound());
                 }
             });
         }

@@ -580,8 +580,10 @@ namespace ValvoTec.Service
                     UpdateAlarmInputAsync(connected);
                     UpdateAlarmOutputAsync(connected);
                     using (var context = Context())
+                    {
                         if (context.CurrentSystemSettings.IsLPRFeatureEnabled)
                             StartListenIVS(connected, IvsTrigger.All);
+                    }
                 }
                 return connected;
             }

@@ -117,7 +117,9 @@ namespace ValvoTec.View.Maps
         {
             var targetPosition = _draggingPanel != null ? new Point(_draggingPanel.Margin.Left, _draggingPanel.Margin.Top) : e.GetPosition(MapImage as IInputElement);
             UpdatePointButton.Command.Execute(targetPosition);
-            AddDeviceButton.Command.Execute(e.Data.GetData("device"));
+            // The tree drags a channel in its wrapper; the map takes the channel.
+            var dropped = e.Data.GetData("device");
+            AddDeviceButton.Command.Execute(dropped is ChannelWrapper wrapper ? wrapper.Content : dropped);
             _draggingPanel = null;
 
             if (EditModeButton.IsChecked == true)

@@ -4,7 +4,9 @@ using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Threading;
 using ValvoTec.Core;
 using ValvoTec.Core.Service;
 using ValvoTec.Core.ViewModel;
@@ -57,7 +59,12 @@ namespace ValvoTec.View
                 return;
             }
             ClientStart.ShowUniqueAccountFeedback(_container, viewManager);
-            if (!ClientStart.ReconnectUniqueAccount(_container) && !settings.CheckDontShow)
+            // waited for with this thread free, which shows what the account reports meanwhile (an expired token)
+            var reconnect = Task.Run(() => ClientStart.ReconnectUniqueAccount(_container));
+            var frame = new DispatcherFrame();
+            reconnect.ContinueWith(t => frame.Continue = false);
+            Dispatcher.PushFrame(frame);
+            if (!reconnect.Result && !settings.CheckDontShow)
             {
                 var uniqueAccount = _container.Resolve<IUniqueAccountCleanViewModel>();
                 uniqueAccount.UserName = UserState.LoggedUser.UserName;

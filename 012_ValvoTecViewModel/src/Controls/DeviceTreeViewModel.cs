@@ -30,6 +30,8 @@ namespace ValvoTec.ViewModel.Controls
         private bool _checkDefault;
         private bool _applyingChecks;
         private List<T> _selectedChannels = new List<T>();
+        private List<T> _unselectedChannels = new List<T>();
+        private List<Device> _unselectedDevices = new List<Device>();
 
         public event EventHandler ChannelSelectedChanged;
 
@@ -64,9 +66,39 @@ namespace ValvoTec.ViewModel.Controls
                 UpdateSelection();
             }
         }
-        public List<T> UnselectedChannels { get; set; } = new List<T>();
+        /// <summary>
+        /// The unchecked channels; a host's list (the user permissions) unchecks those channels and checks the others.
+        /// </summary>
+        public List<T> UnselectedChannels
+        {
+            get => _unselectedChannels;
+            set
+            {
+                var unchosen = value ?? new List<T>();
+                _applyingChecks = true;
+                foreach (var wrapper in AllChannels().ToList())
+                    wrapper.IsChecked = !unchosen.Any(c => SameChannel(c, wrapper.Content));
+                _applyingChecks = false;
+                UpdateSelection();
+            }
+        }
         public List<Device> SelectedDevices { get; set; } = new List<Device>();
-        public List<Device> UnselectedDevices { get; set; } = new List<Device>();
+        /// <summary>
+        /// The unchecked devices; a host's list unchecks those devices (with their channels) and checks the others.
+        /// </summary>
+        public List<Device> UnselectedDevices
+        {
+            get => _unselectedDevices;
+            set
+            {
+                var unchosen = value ?? new List<Device>();
+                _applyingChecks = true;
+                foreach (var wrapper in AllDevices().ToList())
+                    wrapper.IsChecked = !unchosen.Any(d => d.Id == wrapper.Content.Id);
+                _applyingChecks = false;
+                UpdateSelection();
+            }
+        }
         public bool HideChannels { get; set; }
         public bool IsAlarmOut => typeof(T) == typeof(AlarmChannel);
         public bool IsOfflineDisabled { get; set; }
@@ -191,9 +223,9 @@ namespace ValvoTec.ViewModel.Controls
             var changed = selected.Count != _selectedChannels.Count || selected.Where((c, i) => !SameChannel(c, _selectedChannels[i])).Any()
                 || !selectedDevices.Select(d => d.Id).SequenceEqual(SelectedDevices.Select(d => d.Id));
             _selectedChannels = selected;
-            UnselectedChannels = channels.Where(c => !c.IsChecked || !c.IsEnabled).Select(c => c.Content).OfType<T>().ToList();
+            _unselectedChannels = channels.Where(c => !c.IsChecked || !c.IsEnabled).Select(c => c.Content).OfType<T>().ToList();
             SelectedDevices = selectedDevices;
-            UnselectedDevices = AllDevices().Where(d => d.IsChecked == false || !d.IsEnabled).Select(d => d.Content).ToList();
+            _unselectedDevices = AllDevices().Where(d => d.IsChecked == false || !d.IsEnabled).Select(d => d.Content).ToList();
             if (!changed)
                 return;
             OnPropertyChanged(nameof(SelectedChannels));

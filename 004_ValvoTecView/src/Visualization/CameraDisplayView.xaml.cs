@@ -1,5 +1,8 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
 using ValvoTec.ViewModel.Visualization;
 
 namespace ValvoTec.View.Visualization
@@ -13,6 +16,25 @@ namespace ValvoTec.View.Visualization
         {
             InitializeComponent();
             DataContextChanged += (sender, e) => StreamHost_Loaded(sender, null);
+            streamPanel.MouseDown += StreamPanel_MouseDown;
+        }
+
+        /// <summary>
+        /// The panel is a window of its own, whose clicks WPF never sees: a press on it is passed on
+        /// as the cell's (which selects the cell), and a right press opens the cell's menu.
+        /// </summary>
+        private void StreamPanel_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+        {
+            var right = e.Button == System.Windows.Forms.MouseButtons.Right;
+            RaiseEvent(new MouseButtonEventArgs(Mouse.PrimaryDevice, Environment.TickCount, right ? MouseButton.Right : MouseButton.Left) { RoutedEvent = Mouse.PreviewMouseDownEvent });
+            DependencyObject node = this;
+            while (right && node != null && (node as FrameworkElement)?.ContextMenu == null)
+                node = VisualTreeHelper.GetParent(node);
+            if (right && node is FrameworkElement cell)
+            {
+                cell.ContextMenu.PlacementTarget = cell;
+                cell.ContextMenu.IsOpen = true;
+            }
         }
 
         /// <summary>

@@ -86,8 +86,6 @@ namespace ValvoTec.Tests
         {
             _playback.OpenWizardCommand.Execute(null);
             var tree = (DeviceTreeViewModel<Channel>)_wizard.DeviceTreeViewModel;
-            if (!tree.DeviceGroupList.Any())
-                tree.Reload();
             foreach (var device in tree.DeviceGroupList.SelectMany(g => g.Devices))
                 foreach (var channel in device.Channels)
                     channel.IsChecked = device.Content.Id == _device.Id && ((Channel)channel.Content).Number < 2;

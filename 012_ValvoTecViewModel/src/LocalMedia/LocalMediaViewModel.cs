@@ -70,7 +70,9 @@ namespace ValvoTec.ViewModel.LocalMedia
         public ICommand OpenFolderCommand => new DelegateCommand(o =>
         {
             var settings = _settingsService.GetCurrentSettings();
-            _viewManager.OpenFolderDirectory(CheckedItem == LocalMediaSelector.Videos ? settings.RecordingDirectory : settings.PhotoDirectory);
+            // The plates' pictures are kept in the photo folder's LPR folder.
+            _viewManager.OpenFolderDirectory(CheckedItem == LocalMediaSelector.Videos ? settings.RecordingDirectory
+                : CheckedItem == LocalMediaSelector.Plates ? Path.Combine(settings.PhotoDirectory, "LPR") : settings.PhotoDirectory);
         });
 
         public void UncheckAllVideos()

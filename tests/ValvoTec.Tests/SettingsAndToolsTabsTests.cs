@@ -51,7 +51,7 @@ namespace ValvoTec.Tests
         private SettingsWindowViewModel NewSettings(DatabaseContextHolder db)
         {
             return new SettingsWindowViewModel(_viewManager.Object, db.Settings, db.Context, new LocalRecordingService(TestDatabase.NewContext, Adapters),
-                Mock.Of<ICallazoCloudService>(), Mock.Of<ICallazoUniqueAccountService>(), Mock.Of<IEmailService>(), Mock.Of<IExportService>(), Mock.Of<IBackgroundEventManager>());
+                Mock.Of<ICallazoCloudService>(), Mock.Of<ICallazoUniqueAccountService>(), Mock.Of<IEmailService>(), Mock.Of<IExportService>(), Mock.Of<IBackgroundEventManager>(), Mock.Of<IDeviceService>());
         }
 
         private class DatabaseContextHolder

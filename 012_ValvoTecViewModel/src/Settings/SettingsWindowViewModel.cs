@@ -35,6 +35,7 @@ namespace ValvoTec.ViewModel.Settings
         private readonly IEmailService _emailService;
         private readonly IExportService _exportService;
         private readonly IBackgroundEventManager _backgroundEventManager;
+        private readonly IDeviceService _deviceService;
         private readonly SystemInformationUtil _systemInformation = new SystemInformationUtil();
         private bool _loadingPanel;
         private bool _isLoading;
@@ -47,7 +48,7 @@ namespace ValvoTec.ViewModel.Settings
 
         public SettingsWindowViewModel(IViewManager viewManager, ISystemSettingsService settingsService, IDbContext dbContext,
             ILocalRecordingService localRecordingService, ICallazoCloudService cloudService, ICallazoUniqueAccountService uniqueAccountService,
-            IEmailService emailService, IExportService exportService, IBackgroundEventManager backgroundEventManager) : base(viewManager)
+            IEmailService emailService, IExportService exportService, IBackgroundEventManager backgroundEventManager, IDeviceService deviceService) : base(viewManager)
         {
             _settingsService = settingsService;
             _dbContext = dbContext;
@@ -57,6 +58,7 @@ namespace ValvoTec.ViewModel.Settings
             _emailService = emailService;
             _exportService = exportService;
             _backgroundEventManager = backgroundEventManager;
+            _deviceService = deviceService;
             _drives = new ObservableCollection<LocalRecordingDrive>(_localRecordingService.GetAllDbDrives());
             UserNameCloud = S.CloudUsername;
             PasswordCloud = S.SavedCloudPassword;
@@ -205,7 +207,7 @@ namespace ValvoTec.ViewModel.Settings
         public ICommand AddDriveCommand => new DelegateCommand(o => AddDrive(_viewManager.ShowOpenFolderDialog()));
         public ICommand RemoveDriveCommand => new DelegateCommand(o => RemoveDrive(o as LocalRecordingDrive));
         public ICommand RefreshDrivesCommand => new DelegateCommand(async o => Drives = new ObservableCollection<LocalRecordingDrive>(await _localRecordingService.UpdateLocalRecordingDrives()));
-        public ICommand SyncNowCommand => new DelegateCommand(o => _viewManager.ScheduleDeviceTimeSync());
+        public ICommand SyncNowCommand => new DelegateCommand(o => Task.Run(() => _deviceService.SynchronizeDeviceTime()));
         public ICommand ExportAllCommand => new DelegateCommand(o => ExportAll());
         public ICommand ImportAllCommand => new DelegateCommand(o => ImportAll());
         public ICommand ChoosePhotoDirectoryCommand => Folder(v => PhotoDirectory = v);

@@ -72,7 +72,8 @@ namespace ValvoTec.Tests
 
             export.ListDeviceDto.Single(d => d.SerialNumber == serial).IsSelectedItem = true;
             export.ExportCommand.Execute(null);
-            for (var i = 0; i < 100 && !Server.Devices.Any(d => (string)d["serial_number"] == serial); i++)
+            // The message comes after the server has the device.
+            for (var i = 0; i < 100 && _viewManager.Invocations.All(c => c.Method.Name != nameof(IViewManager.ShowWarningMessageModal)); i++)
                 Thread.Sleep(100);
 
             var sent = Server.Devices.Single(d => (string)d["serial_number"] == serial)["data"];

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -32,6 +34,7 @@ namespace ValvoTec.Tests
         private readonly Device _device;
         private readonly PlaybackViewModel _playback;
         private PlaybackWizardModalViewModel _wizard;
+        private ISmartSearchRegularViewModel _smartSearch;
         private (long Start, long End) _offered;
 
         public PlaybackJobsTests()
@@ -53,6 +56,15 @@ namespace ValvoTec.Tests
                     _wizard.ChangeChannels(channels);
                     _viewManager.Setup(v => v.CloseModal(_wizard, true, false)).Callback(() => callback(true, _wizard));
                 });
+            // The smart search window as ShowSmartSearchWindow opens it.
+            _viewManager.Setup(v => v.ShowSmartSearchWindow(It.IsAny<Channel>(), It.IsAny<List<RecordFile>>(), It.IsAny<PlaybackSearchParameters>(), It.IsAny<ObservableCollection<ITimelineDataItem>>(), It.IsAny<IPlaybackViewModel>()))
+                .Callback<Channel, List<RecordFile>, PlaybackSearchParameters, ObservableCollection<ITimelineDataItem>, IPlaybackViewModel>((channel, files, parameters, items, tab) =>
+                {
+                    _smartSearch = _container.Resolve<ISmartSearchRegularViewModel>();
+                    _smartSearch.Parent = tab;
+                    _smartSearch.SmartSearchParameters = parameters;
+                    _smartSearch.StartChannel(channel, files, items);
+                });
             _viewManager.Setup(v => v.ShowDownloadRecordFileModal(It.IsAny<ICameraPlaybackViewModel>(), It.IsAny<long>(), It.IsAny<long>(), It.IsAny<Action<IDownloadRecordFileViewModel>>(), false, It.IsAny<StreamType>()))
                 .Callback<ICameraPlaybackViewModel, long, long, Action<IDownloadRecordFileViewModel>, bool, StreamType>((camera, start, end, cb, smart, stream) => _offered = (start, end));
             _playback = (PlaybackViewModel)_container.Resolve<IPlaybackViewModel>();
@@ -62,6 +74,7 @@ namespace ValvoTec.Tests
 
         public void Dispose()
         {
+            _smartSearch?.OnClosed();
             _playback.OnClosed();
             _container.Dispose();
         }
@@ -166,6 +179,75 @@ namespace ValvoTec.Tests
             await _playback.Search();
             _playback.ExportVideoCommandButton.Execute(null);
             Assert.Equal((second.StartDate.Ticks, second.EndDate.Ticks), _offered);
+        }
+
+        [Fact]
+        public async Task TheSmartSearch_PlaysTheChannelTheTabPlays_AndTheTabPlaysAgainAfter()
+        {
+            _playback.SetChannels(new List<Channel> { _device.Channels[1] });
+            await _playback.Search();
+            ((CameraBaseViewModel)Camera(0)).Handle = new IntPtr(2610);
+            TogglePlay(0);
+            WaitFor(() => Camera(0).IsPlaying);
+            _playback.SmartSearchCommand.Execute(null);
+            var found = (CameraSmartSearchViewModel)_smartSearch.CameraSmartSearch;
+            found.Handle = new IntPtr(2611);
+            var item = found.TimeLineDataItems[1];
+
+            _smartSearch.PlaySelectedItemCommand.Execute(item);
+            WaitFor(() => found.CurrentTime > item.StartTime.Value.AddSeconds(1));
+            Assert.True(found.IsPlaying && found.CurrentTime > item.StartTime.Value.AddSeconds(1));
+
+            TogglePlay(0);
+            WaitFor(() => Camera(0).IsPlaying);
+            var resumed = Camera(0).CurrentTime;
+            WaitFor(() => Camera(0).CurrentTime > resumed.AddSeconds(1));
+            Assert.True(Camera(0).IsPlaying && Camera(0).CurrentTime > resumed.AddSeconds(1));
+        }
+
+        [Fact]
+        public async Task ASeekWhilePaused_IsWherePlayResumes()
+        {
+            _playback.SetChannels(new List<Channel> { _device.Channels[0] });
+            await _playback.Search();
+            ((CameraBaseViewModel)Camera(0)).Handle = new IntPtr(2620);
+            TogglePlay(0);
+            WaitFor(() => Camera(0).IsPlaying);
+            TogglePlay(0);
+            var target = Camera(0).RecordFiles[1].StartDate.AddMinutes(10);
+
+            _playback.Seek(Camera(0), target);
+            WaitFor(() => !_playback.IsSeekingChannel);
+            TogglePlay(0);
+            WaitFor(() => Camera(0).CurrentTime > target.AddSeconds(1));
+            Assert.InRange(Camera(0).CurrentTime, target.AddSeconds(1), target.AddMinutes(1));
+        }
+
+        [Fact]
+        public async Task ARecordingOfThisComputer_PlaysFromItsFile()
+        {
+            var channel = _device.Channels[2];
+            var file = Path.GetTempFileName();
+            File.WriteAllBytes(file, new byte[4096 * 60]);
+            using (var context = TestDatabase.NewContext())
+            {
+                context.Video.Add(new Video { Name = "playback-" + Guid.NewGuid().ToString("N"), ChannelId = channel.Id, StartDateTime = DateTime.Now.AddHours(-2), EndDateTime = DateTime.Now.AddHours(-2).AddMinutes(1), VideoSrc = file });
+                context.SaveChanges();
+            }
+            _playback.SearchParameters.IncludeThisPC = true;
+            _playback.SearchParameters.IncludeDevice = false;
+            _playback.SetChannels(new List<Channel> { channel });
+            await _playback.Search();
+            ((CameraBaseViewModel)Camera(0)).Handle = new IntPtr(2630);
+            var video = Camera(0).RecordFiles.Single().Video;
+
+            TogglePlay(0);
+            WaitFor(() => Camera(0).IsPlaying);
+            Assert.True(Camera(0).IsPlaying && video.Channel.IsPlayingBack);
+            _playback.StopCommand.Execute(null);
+            WaitFor(() => !video.Channel.IsPlayingBack);
+            Assert.False(video.Channel.IsPlayingBack);
+            File.Delete(file);
         }
     }
 }

@@ -25,6 +25,8 @@ namespace ValvoTec.ViewModel.Playback
     public class CameraPlaybackViewModel : CameraBaseViewModel, ICameraPlaybackViewModel
     {
         private static readonly Logger logger = LogManager.GetCurrentClassLogger();
+        /// <summary>The camera playing each channel (by id): the device plays a channel once, so a new playback takes it from the one before.</summary>
+        private static readonly Dictionary<long, CameraPlaybackViewModel> Playing = new Dictionary<long, CameraPlaybackViewModel>();
         private readonly object _timeLock = new object();
         private Channel _channel;
         private DisplayStatus _displayStatus = DisplayStatus.Standby;
@@ -36,6 +38,8 @@ namespace ValvoTec.ViewModel.Playback
         private bool _isPlayingBackwards;
         private bool _isDownloading;
         private float _speed = 1;
+        private float _deviceSpeed = 1;
+        private Video _localVideo;
         private int _volume = 50;
         private int _downloadedSize;
         private long _totalSize;
@@ -293,10 +297,25 @@ namespace ValvoTec.ViewModel.Playback
                 time = RecordFiles.FirstOrDefault(f => f.StartDate > time)?.StartDate ?? RecordFiles[0].StartDate;
             if (!IsStopped)
                 await StopDevicePlayback();
+            CameraPlaybackViewModel holder;
+            lock (Playing)
+                Playing.TryGetValue(Channel.Id, out holder);
+            if (holder != null && holder != this)
+                await holder.Stop(true);
             DisplayStatus = DisplayStatus.Loading;
+            // A recording of this computer is played from its file, the others from the device.
+            var video = RecordFiles.FirstOrDefault(f => f.StartDate <= time && f.EndDate >= time)?.Video;
             try
             {
-                await _deviceService.StartExternalPlayback(Handle, Channel, time, IsPlayingBackwards ? RecordFiles[0].StartDate : QueryEndDate, RecordFiles, null, IsPlayingBackwards, StreamType, OnDeviceTime);
+                if (video != null)
+                {
+                    await _deviceService.StartLocalPlayback(Handle, video, () => Task.Run(() => Stop(true)), null, IsPlayingBackwards, OnDeviceTime);
+                    _localVideo = video;
+                    _deviceService.SetLocalPlaybackTime(Handle, video, time);
+                    _deviceService.PlayLocalPlayback(Handle, video);
+                }
+                else
+                    await _deviceService.StartExternalPlayback(Handle, Channel, time, IsPlayingBackwards ? RecordFiles[0].StartDate : QueryEndDate, RecordFiles, null, IsPlayingBackwards, StreamType, OnDeviceTime);
             }
             catch (Exception ex)
             {
@@ -305,6 +324,9 @@ namespace ValvoTec.ViewModel.Playback
                 return;
             }
             _speed = speed;
+            _deviceSpeed = 1;
+            lock (Playing)
+                Playing[Channel.Id] = this;
             lock (_timeLock)
             {
                 CurrentTime = time;
@@ -314,6 +336,7 @@ namespace ValvoTec.ViewModel.Playback
             DisplayStatus = DisplayStatus.Standby;
             if (speed != 1)
                 UpdatePlaybackSpeed();
+            ApplyVolume();
         }
 
         /// <summary>The time the device's player reports; a paused or stopped channel keeps its own.</summary>
@@ -335,7 +358,8 @@ namespace ValvoTec.ViewModel.Playback
                 if (!IsPlaying) return;
                 IsPlaying = false;
             }
-            _deviceService.PauseOrResumePlayback(Handle, true, Channel);
+            if (_localVideo != null) _deviceService.PauseOrResumeLocalPlayback(Handle, true, _localVideo);
+            else _deviceService.PauseOrResumePlayback(Handle, true, Channel);
         }
 
         public void Resume(DateTime? timeToSync = null)
@@ -347,7 +371,8 @@ namespace ValvoTec.ViewModel.Playback
             }
             if (timeToSync.HasValue)
                 CurrentTime = timeToSync.Value;
-            _deviceService.PauseOrResumePlayback(Handle, false, Channel);
+            if (_localVideo != null) _deviceService.PauseOrResumeLocalPlayback(Handle, false, _localVideo);
+            else _deviceService.PauseOrResumePlayback(Handle, false, Channel);
             lock (_timeLock)
                 IsPlaying = true;
         }
@@ -368,9 +393,17 @@ namespace ValvoTec.ViewModel.Playback
                 IsPlaying = false;
                 IsStopped = true;
             }
+            lock (Playing)
+                if (Channel != null && Playing.TryGetValue(Channel.Id, out var holder) && holder == this)
+                    Playing.Remove(Channel.Id);
             try
             {
-                await _deviceService.StopExternalPlayback(Channel, Handle);
+                var video = _localVideo;
+                _localVideo = null;
+                if (video != null)
+                    await _deviceService.StopLocalPlayback(Handle, video);
+                else
+                    await _deviceService.StopExternalPlayback(Channel, Handle);
             }
             catch (Exception ex)
             {
@@ -379,18 +412,20 @@ namespace ValvoTec.ViewModel.Playback
         }
 
         /// <summary>
-        /// Moves the playback to the time: a playing channel plays again from there, a paused or
-        /// stopped one only takes the time. A time before the query start is refused when
-        /// testCorrectPlaybackTime asks it.
+        /// Moves the playback to the time: a playing channel plays again from there, a paused one
+        /// waits there, paused, and a stopped one only takes the time. A time before the query
+        /// start is refused when testCorrectPlaybackTime asks it.
         /// </summary>
         public async Task Seek(DateTime Time, bool testCorrectPlaybackTime = true)
         {
             if (testCorrectPlaybackTime && (Time < QueryStartDate || Time > QueryEndDate))
                 return;
-            if (IsPlaying)
+            if (!IsStopped)
             {
+                bool paused = !IsPlaying;
                 var inner = await StartPlayback(Time, Speed);
                 await inner;
+                if (paused) Pause();
             }
             else
             {
@@ -414,6 +449,27 @@ namespace ValvoTec.ViewModel.Playback
         {
             _volume = Math.Max(0, Math.Min(100, volume));
             OnPropertyChanged(nameof(Volume));
+            ApplyVolume();
+        }
+
+        /// <summary>The playing channel's sound at the volume, as the live cell's audio; none at 0.</summary>
+        private void ApplyVolume()
+        {
+            if (IsStopped || Channel == null) return;
+            try
+            {
+                if (_volume == 0)
+                {
+                    _deviceService.StopAudio(Channel);
+                    return;
+                }
+                _deviceService.StartAudio(Handle, Channel);
+                _deviceService.SetVolume(Channel, Handle, _volume);
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex, "Failed to set the sound of channel {0}", Channel.Name);
+            }
         }
 
         public void SetPlayBackDirection(bool playingBackwards)
@@ -424,14 +480,18 @@ namespace ValvoTec.ViewModel.Playback
         }
 
         /// <summary>
-        /// Tells the device the speed: faster than normal is direction 1, slower -1.
+        /// Tells the device the speed: one step (direction 1 faster, -1 slower) a doubling from the
+        /// speed it plays at.
         /// </summary>
         public void UpdatePlaybackSpeed(bool repeatSetSpeed = false)
         {
             if (IsStopped || Channel == null) return;
             try
             {
-                _deviceService.SetExternalPlaybackSpeed(Channel, Handle, Speed, Speed > 1 ? 1 : Speed < 1 ? -1 : 0, repeatSetSpeed);
+                int steps = (int)Math.Round(Math.Log(Speed / _deviceSpeed, 2));
+                for (int i = 0; i < Math.Abs(steps); i++)
+                    _deviceService.SetExternalPlaybackSpeed(Channel, Handle, Speed, Math.Sign(steps), false);
+                _deviceSpeed = Speed;
             }
             catch (Exception ex)
             {

@@ -95,6 +95,8 @@ namespace ValvoTec.ViewModel.Playback
                 OnPropertyChanged();
                 OnPropertyChanged(nameof(QueryStartDate));
                 OnPropertyChanged(nameof(QueryEndDate));
+                OnPropertyChanged(nameof(TimelineStartDate));
+                OnPropertyChanged(nameof(TimelineEndDate));
             }
         }
 

@@ -160,6 +160,8 @@ namespace ValvoTec.ViewModel.Playback
             CameraSmartSearch.QueryEndDate = QueryEndDate;
             CameraSmartSearch.ApplyNewSearchParameters(Channel);
             _ = CameraSmartSearch.SetTimelineFromRecordingList();
+            OnPropertyChanged(nameof(TimelineStartDate));
+            OnPropertyChanged(nameof(TimelineEndDate));
         });
         public ICommand PlaySelectedItemCommand => new DelegateCommand(o => { if (o is ITimelineDataItem item) _ = CameraSmartSearch.CameraPlaySelectedItem(item); });
         public ICommand PlaySelectedFaceCommand => new DelegateCommand(o => { if (o is ITimelineDataItem item) _ = CameraSmartSearch.CameraPlaySelectedItem(item); });

@@ -61,6 +61,8 @@ namespace ValvoTec.View.Playback
             (DataContext as IPlaybackViewModel)?.Seek(camera, timeline.StartDate.AddTicks((long)ticks));
         }
 
+        private void Cell_PreviewMouseDown(object sender, MouseButtonEventArgs e) => Visualization.CameraGridCells.Select(DataContext, sender);
+
         private void ScrollChanged(object sender, ScrollChangedEventArgs e)
         {
             // Offsets are whole item indexes here; repeated events for the same row are ignored so

@@ -252,6 +252,14 @@ namespace ValvoTec.View.Playback
             SetButtonTooltip(((Image)sender).Parent, isInPlaying ? "PausePlayback" : "BeginPlayback");
         }
 
+        /// <summary>The picture of the face searched, chosen from a file.</summary>
+        private void ChooseFaceImage_Click(object sender, RoutedEventArgs e)
+        {
+            var path = ViewManager.Instance.ShowOpenFileDialog(".jpg", "JPEG");
+            if (path != null && DataContext is ISmartSearchRegularViewModel smartSearch)
+                smartSearch.Path = path;
+        }
+
         private void PhotoRegionSelector_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             if ((bool)e.NewValue && cameraDisplayView.DataContext != null)

@@ -74,6 +74,19 @@ namespace ValvoTec.ViewModel.Playback
             return MotionFrameInfoList.Count > 0;
         }
 
+        /// <summary>Asks the device for the faces like the picture's in the span, at the similarity (0-100); true when it finds any.</summary>
+        public async Task<bool> GetFaceSearchFrames(byte[] picture, int similarity)
+        {
+            ClearMotionDetectionLists();
+            var faces = await _deviceService.SearchFaceByPicture(Channel, QueryStartDate, QueryEndDate, similarity, picture) ?? new List<Model.FaceRecognition.FaceRecognitionCandidateInfo>();
+            FaceTimelineDataItems = faces.OrderBy(f => f.Time).Select(f => (ITimelineDataItem)new TimelineDataType { StartTime = f.Time, EndTime = f.Time.AddSeconds(1), Name = ChannelName, RecordFileType = RecordFileType.SmartSearch }).ToList();
+            FilteredTimelineDataItemsList = FaceTimelineDataItems;
+            TimeLineDataItems.Clear();
+            foreach (var item in FaceTimelineDataItems)
+                TimeLineDataItems.Add(item);
+            return FaceTimelineDataItems.Count > 0;
+        }
+
         /// <summary>The spans of the frames whose motion touches a chosen cell.</summary>
         public void SetTimelineFromMotionList<T>(List<T> motionInfoList)
         {

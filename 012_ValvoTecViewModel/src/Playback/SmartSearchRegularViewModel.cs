@@ -28,6 +28,7 @@ namespace ValvoTec.ViewModel.Playback
         private bool _isDrawing;
         private bool _isSearching;
         private int _windowState;
+        private string _path;
 
         public SmartSearchRegularViewModel(IViewManager viewManager, IDeviceService deviceService)
         {
@@ -112,7 +113,14 @@ namespace ValvoTec.ViewModel.Playback
         public int Assertivity { get; set; }
         public bool IsMotionToggleSelected { get; set; }
         public bool IsFaceToggleSelected { get; set; }
-        public string Path { get; set; }
+
+        /// <summary>The file of the face searched (the face search runs when the Face toggle is on).</summary>
+        public string Path
+        {
+            get => _path;
+            set { _path = value; OnPropertyChanged(); }
+        }
+
         public PlaybackSearchParameters SmartSearchParameters { get; set; }
         public bool IsClockType24 => _viewManager.IsClockType24;
 
@@ -136,7 +144,7 @@ namespace ValvoTec.ViewModel.Playback
         public ICommand ToggleAudioCommand => new DelegateCommand(o => CameraSmartSearch.SetVolume(CameraSmartSearch.Volume > 0 ? 0 : 50));
         public ICommand RedrawMotionPositionGridCommand => new DelegateCommand(o => RedrawMotionGrid());
         public ICommand SetGridDrawingCommand => new DelegateCommand(o => IsDrawing = !IsDrawing);
-        public ICommand DeleteImageCommand => new DelegateCommand(o => CameraSmartSearch.DeleteSnapshot());
+        public ICommand DeleteImageCommand => new DelegateCommand(o => { CameraSmartSearch.DeleteSnapshot(); Path = null; });
         public ICommand RestartSearchCommand => new DelegateCommand(o => Search());
         public ICommand ClearSearchCommand => new DelegateCommand(o =>
         {
@@ -182,7 +190,7 @@ namespace ValvoTec.ViewModel.Playback
             CameraSmartSearch.InitializeRecording();
         }
 
-        /// <summary>Takes the cells drawn and searches the motion in them over the span.</summary>
+        /// <summary>Takes the cells drawn and searches the motion in them over the span; with Face on and a picture, the face instead.</summary>
         private async void Search()
         {
             if (Channel == null) return;
@@ -192,7 +200,8 @@ namespace ValvoTec.ViewModel.Playback
             {
                 CameraSmartSearch.QueryStartDate = QueryStartDate;
                 CameraSmartSearch.QueryEndDate = QueryEndDate;
-                if (!await CameraSmartSearch.GetSmartSearchFrames())
+                bool face = IsFaceToggleSelected && System.IO.File.Exists(Path);
+                if (!await (face ? Camera.GetFaceSearchFrames(System.IO.File.ReadAllBytes(Path), Assertivity) : CameraSmartSearch.GetSmartSearchFrames()))
                     _viewManager.ShowMessageModal("InfoTitle", "SmartSearch_NoMotionFound");
             }
             catch (Exception)

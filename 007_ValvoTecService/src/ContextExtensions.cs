@@ -1,5 +1,6 @@
 using NLog;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
@@ -44,6 +45,38 @@ namespace ValvoTec.Service
                 if (child.Id == 0)
                     context.Entry(child).State = EntityState.Added;
             }
+        }
+
+        /// <summary>
+        /// Runs a query for plain entities: a proxy keeps the rows the query related to it and attaches
+        /// them again with it when it is saved, even once they have left its lists.
+        /// </summary>
+        public static List<T> WithoutProxies<T>(this DatabaseContext context, Func<List<T>> query)
+        {
+            context.Configuration.ProxyCreationEnabled = false;
+            try
+            {
+                return query();
+            }
+            finally
+            {
+                context.Configuration.ProxyCreationEnabled = true;
+            }
+        }
+
+        /// <summary>
+        /// Attaches an updated entity whose child lists hold rows this context does not track (new ones, or
+        /// copies another context loaded, whose own rows are deleted beforehand): they join after it as new
+        /// rows, since attached with it two new ones would share the key 0.
+        /// </summary>
+        public static void AttachWithNewChildren(this DatabaseContext context, IPersistenceModel model, params IList[] children)
+        {
+            var untracked = children.Select(list => list.Cast<object>().Where(c => context.Entry(c).State == EntityState.Detached).ToList()).ToList();
+            for (var i = 0; i < children.Length; i++)
+                untracked[i].ForEach(children[i].Remove);
+            context.AddOrAttach(model);
+            for (var i = 0; i < children.Length; i++)
+                untracked[i].ForEach(c => { children[i].Add(c); context.Entry(c).State = EntityState.Added; });
         }
 
         /// <summary>

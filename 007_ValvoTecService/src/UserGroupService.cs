@@ -23,13 +23,15 @@ namespace ValvoTec.Service
 
         /// <summary>
         /// Read afresh each time and not kept by this context, so a list shows what others saved since
-        /// and its groups can be saved by another service.
+        /// and its groups can be saved by another service; with their restrictions' channels and devices,
+        /// as plain objects that load nothing more.
         /// </summary>
         public List<UserGroup> GetAll()
         {
             lock (_context.DbLock)
             {
-                return _context.UserGroup.AsNoTracking().Include(g => g.Users).ToList();
+                return _context.WithoutProxies(() => _context.UserGroup.AsNoTracking().Include(g => g.Users)
+                    .Include(g => g.ChannelRestrictions.Select(p => p.Channel)).Include(g => g.ChannelRestrictionsTemplate.Select(p => p.Device)).ToList());
             }
         }
 
@@ -63,19 +65,15 @@ namespace ValvoTec.Service
 
                 if (userGroup.Id != 0)
                 {
-                    // Restrictions left out of the new lists are deleted.
+                    // Restrictions left out of the new lists are deleted, and so are the rows of those
+                    // another context loaded (they are added again below).
                     _context.UserGroupChannelPermission.RemoveRange(_context.UserGroupChannelPermission.Where(p => p.UserGroup.Id == userGroup.Id).ToList()
                         .Where(p => !userGroup.ChannelRestrictions.Contains(p)));
                     _context.UserGroupChannelPermissionTemplate.RemoveRange(_context.UserGroupChannelPermissionTemplate.Where(p => p.UserGroup.Id == userGroup.Id).ToList()
                         .Where(p => !userGroup.ChannelRestrictionsTemplate.Contains(p)));
                 }
 
-                _context.AddOrAttach(userGroup);
-                if (userGroup.Id != 0)
-                {
-                    _context.AddNew(userGroup.ChannelRestrictions);
-                    _context.AddNew(userGroup.ChannelRestrictionsTemplate);
-                }
+                _context.AttachWithNewChildren(userGroup, userGroup.ChannelRestrictions, userGroup.ChannelRestrictionsTemplate);
 
                 try
                 {

@@ -24,13 +24,15 @@ namespace ValvoTec.Service
 
         /// <summary>
         /// Read afresh each time and not kept by this context, so a list shows what others saved since
-        /// and its users can be saved by another service.
+        /// and its users can be saved by another service; with their restrictions' channels and devices,
+        /// as plain objects that load nothing more.
         /// </summary>
         public List<User> GetAll()
         {
             lock (_context.DbLock)
             {
-                return _context.User.AsNoTracking().Include(u => u.UserGroup).ToList();
+                return _context.WithoutProxies(() => _context.User.AsNoTracking().Include(u => u.UserGroup)
+                    .Include(u => u.ChannelRestrictions.Select(p => p.Channel)).Include(u => u.ChannelRestrictionsTemplate.Select(p => p.Device)).ToList());
             }
         }
 
@@ -65,19 +67,15 @@ namespace ValvoTec.Service
 
                 if (user.Id != 0)
                 {
-                    // Restrictions left out of the new lists are deleted.
+                    // Restrictions left out of the new lists are deleted, and so are the rows of those
+                    // another context loaded (they are added again below).
                     _context.UserChannelPermission.RemoveRange(_context.UserChannelPermission.Where(p => p.UserId == user.Id).ToList()
                         .Where(p => !user.ChannelRestrictions.Contains(p)));
                     _context.UserChannelPermissionTemplate.RemoveRange(_context.UserChannelPermissionTemplate.Where(p => p.UserId == user.Id).ToList()
                         .Where(p => !user.ChannelRestrictionsTemplate.Contains(p)));
                 }
 
-                _context.AddOrAttach(user);
-                if (user.Id != 0)
-                {
-                    _context.AddNew(user.ChannelRestrictions);
-                    _context.AddNew(user.ChannelRestrictionsTemplate);
-                }
+                _context.AttachWithNewChildren(user, user.ChannelRestrictions, user.ChannelRestrictionsTemplate);
 
                 try
                 {

@@ -9,7 +9,10 @@ using ValvoTec.Core;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.Service;
 using ValvoTec.Core.ViewModel;
+using ValvoTec.Core.ViewModel.Visualization;
+using ValvoTec.Core.Wrappers;
 using ValvoTec.Model;
+using ValvoTec.Model.Devices;
 using ValvoTec.Model.Permissions;
 using ValvoTec.Service;
 using ValvoTec.View;
@@ -29,6 +32,7 @@ namespace ValvoTec.Tests
     {
         private readonly Mock<IViewManager> _viewManager = ViewManagerMock.New();
         private readonly Autofac.IContainer _container;
+        private Device _device;
 
         public ShellJobsTests()
         {
@@ -39,6 +43,11 @@ namespace ValvoTec.Tests
 
         public void Dispose()
         {
+            if (_device != null)
+            {
+                _container.Resolve<IDeviceService>().DisconnectDevice(_device);
+                _container.Resolve<IDeviceService>().Delete(_device.Id);
+            }
             _container.Dispose();
             UserState.LoggedUser = null;
         }
@@ -125,6 +134,70 @@ namespace ValvoTec.Tests
             Assert.Null(new UserGroupService(TestDatabase.NewContext()).GetUserGroupByName(groupName));
             Assert.DoesNotContain(account.UserGroupList, g => g.Content.Name == groupName);
             _viewManager.Verify(v => v.ShowWarningMessageModal(It.IsAny<string>(), It.IsAny<string>(), null, false, null, null, "ConfirmButton", true), Times.Never);
+        }
+
+        /// <summary>
+        /// A simulated device, disconnected and deleted when the test ends.
+        /// </summary>
+        private Device Connected() => _device = _container.Resolve<IDeviceService>().ConnectDevice(new Device { Name = Unique("dvr"), Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = ManufacturerType.Melnonex }).Result;
+
+        private static DeviceWrapper Row(IDeviceTreeViewModel<Channel> tree, Device device) =>
+            tree.DeviceGroupList.SelectMany(g => g.Devices).Single(d => d.Content.Id == device.Id);
+
+        [Fact]
+        public void AnExistingGroupAndUserGetADeviceRestricted_AllItsChannelsAreSaved()
+        {
+            var device = Connected();
+            UserState.LoggedUser = new User { UserName = "operator" };
+            string groupName = Unique("turno"), userName = Unique("bia");
+            var groups = new UserGroupService(TestDatabase.NewContext());
+            groups.CreateOrUpdate(new UserGroup { Name = groupName });
+            new UserService(TestDatabase.NewContext()).CreateOrUpdate(new User { UserName = userName, Password = "1", UserGroup = groups.GetUserGroupByName(groupName) });
+            var account = (AccountViewModel)_container.Resolve<IAccountViewModel>();
+
+            OpenModalsWith(detail => { detail.SelectedPermissionType = ChannelPermissionType.Export; Row(detail.DeviceTreeViewModel, device).IsChecked = false; },
+                group => { group.SelectedPermissionType = ChannelPermissionType.Playback; Row(group.DeviceTreeViewModel, device).IsChecked = false; });
+            account.EditUserGroupCommand.Execute(account.UserGroupList.Single(g => g.Content.Name == groupName));
+            account.EditUserCommand.Execute(account.UserList.Single(u => u.Content.UserName == userName));
+
+            Assert.True(device.Channels.Count > 1);
+            var channels = device.Channels.Select(c => c.Id).OrderBy(i => i);
+            using (var context = TestDatabase.NewContext())
+            {
+                Assert.Equal(channels, context.UserGroupChannelPermission.Where(p => p.UserGroup.Name == groupName && p.Type == ChannelPermissionType.Playback).Select(p => p.ChannelId).OrderBy(i => i));
+                Assert.Equal(channels, context.UserChannelPermission.Where(p => p.User.UserName == userName && p.Type == ChannelPermissionType.Export).Select(p => p.ChannelId).OrderBy(i => i));
+            }
+            _viewManager.Verify(v => v.CloseModal(It.IsAny<IModalViewModel>(), true, false), Times.Exactly(2));
+        }
+
+        [Fact]
+        public void AUserAndGroupWithRestrictions_EditedKeepThem_AndReopenedShowThem()
+        {
+            var device = Connected();
+            UserState.LoggedUser = new User { UserName = "operator" };
+            string groupName = Unique("turno"), userName = Unique("bia");
+            Channel first = device.Channels[0], second = device.Channels[1];
+            var groups = new UserGroupService(TestDatabase.NewContext());
+            groups.CreateOrUpdate(new UserGroup { Name = groupName, ChannelRestrictions = { new UserGroupChannelPermission(null, ChannelPermissionType.Playback, first) } });
+            new UserService(TestDatabase.NewContext()).CreateOrUpdate(new User { UserName = userName, Password = "1", UserGroup = groups.GetUserGroupByName(groupName),
+                ChannelRestrictions = { new UserChannelPermission(null, ChannelPermissionType.Playback, second) } });
+            var account = (AccountViewModel)_container.Resolve<IAccountViewModel>();
+
+            OpenModalsWith(detail => { detail.OldPassword = "1"; detail.NewPassword = detail.NewPasswordConfirmation = "2"; }, group => group.UserGroup.Description = "noite");
+            account.EditUserGroupCommand.Execute(account.UserGroupList.Single(g => g.Content.Name == groupName));
+            account.EditUserCommand.Execute(account.UserList.Single(u => u.Content.UserName == userName));
+            var reopened = (UserDetailViewModel)_container.Resolve<IUserDetailViewModel>();
+            reopened.User = account.UserList.Single(u => u.Content.UserName == userName).Content;
+            reopened.SelectedPermissionType = ChannelPermissionType.Playback;
+            var rows = Row(reopened.DeviceTreeViewModel, device).Channels.ToDictionary(c => ((Channel)c.Content).Id);
+
+            Assert.Equal("2", new UserService(TestDatabase.NewContext()).GetUserByUsername(userName).Password);
+            using (var context = TestDatabase.NewContext())
+            {
+                Assert.Equal(first.Id, context.UserGroupChannelPermission.Single(p => p.UserGroup.Name == groupName).ChannelId);
+                Assert.Equal(second.Id, context.UserChannelPermission.Single(p => p.User.UserName == userName).ChannelId);
+            }
+            Assert.Equal((false, false, true), (rows[first.Id].IsEnabled, rows[second.Id].IsChecked, rows[device.Channels[2].Id].IsChecked));
         }
 
         [Fact]

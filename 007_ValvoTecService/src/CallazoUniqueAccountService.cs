@@ -383,8 +383,9 @@ namespace ValvoTec.Service
         }
 
         /// <summary>
-        /// Writes the service's tokens and account to the settings row, and reloads the settings
-        /// service so readers of the row see them; whether an account is linked is kept there only.
+        /// Writes the service's tokens and account to the settings row, and to the settings service's
+        /// copy of it so readers of the row see them (a reload would throw away the settings being
+        /// edited); whether an account is linked is kept there only.
         /// </summary>
         private void SaveTokens(bool validated)
         {
@@ -392,17 +393,19 @@ namespace ValvoTec.Service
             {
                 using (var context = _contextFactory())
                 {
-                    var settings = context.SystemSettings.FirstOrDefault() ?? context.SystemSettings.Add(SystemSettings.GetDefaultSettings());
-                    settings.GuardianToken = _guardianService.Token ?? "";
-                    settings.GuardianRefreshToken = _guardianService.RefreshToken ?? "";
-                    settings.ValvoTecUserName = _guardianService.AccountLogin ?? "";
-                    if (validated)
+                    var saved = context.SystemSettings.FirstOrDefault() ?? context.SystemSettings.Add(SystemSettings.GetDefaultSettings());
+                    foreach (var settings in new[] { saved, _systemSettingsService.GetCurrentSettings() })
                     {
-                        settings.LastValidToken = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                        settings.GuardianToken = _guardianService.Token ?? "";
+                        settings.GuardianRefreshToken = _guardianService.RefreshToken ?? "";
+                        settings.ValvoTecUserName = _guardianService.AccountLogin ?? "";
+                        if (validated)
+                        {
+                            settings.LastValidToken = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                        }
                     }
                     context.SaveChanges();
                 }
-                _systemSettingsService.ReloadSystemSettings();
                 _systemSettingsService.GetCurrentSettings().ContaCallazoStatus = !string.IsNullOrEmpty(_guardianService.Token);
             }
             catch (Exception ex)

@@ -99,7 +99,7 @@ namespace ValvoTec.Tests
             Assert.Equal(_guardian.Token, settings.GuardianToken);
             Assert.Equal(_guardian.RefreshToken, settings.GuardianRefreshToken);
             Assert.Equal(Account, settings.ValvoTecUserName);
-            Assert.True(_settings.Reloads > 0);
+            Assert.Equal(_guardian.Token, _settings.Current.GuardianToken);
             Assert.True(_settings.Current.ContaCallazoStatus);
         }
 

@@ -14,10 +14,12 @@ using ValvoTec.Core.Wrappers;
 using ValvoTec.Model;
 using ValvoTec.Model.Devices;
 using ValvoTec.Model.Permissions;
+using ValvoTec.Model.Settings;
 using ValvoTec.Service;
 using ValvoTec.View;
 using ValvoTec.ViewModel;
 using ValvoTec.ViewModel.Authentication;
+using ValvoTec.ViewModel.Settings;
 using ValvoTec.ViewModel.Users;
 using Xunit;
 
@@ -266,10 +268,11 @@ namespace ValvoTec.Tests
     /// </summary>
     public class ShellUniqueAccountTests : CloudServerTest
     {
-        [Fact]
-        public async Task TheStartLinksAgainTheAccountLinkedBefore_AndConta_unicaUnlinksIt()
+        /// <summary>
+        /// The run before linked the account: its tokens are in the settings.
+        /// </summary>
+        private async Task LinkedBefore()
         {
-            // the run before linked the account: its tokens are in the settings
             var guardian = new GuardianService(null);
             await guardian.GetRefreshToken(await Grant(RedirectUri));
             using (var context = TestDatabase.NewContext())
@@ -280,6 +283,32 @@ namespace ValvoTec.Tests
                 settings.ValvoTecUserName = Account;
                 context.SaveChanges();
             }
+        }
+
+        [Fact]
+        public async Task TheTimedTokenCheckKeepsTheSettingsBeingEdited()
+        {
+            await LinkedBefore();
+            LogManager.Configuration = LogManager.Configuration ?? new LoggingConfiguration();
+            using (var container = ShellJobsTests.NewContainer(ViewManagerMock.New().Object))
+            {
+                var settings = container.Resolve<SettingsWindowViewModel>();
+                var days = settings.SelectedStoreLogDaysOption;
+                var edited = settings.SelectedStoreLogDaysOption = days == StoreLogDaysOptions._15Days ? StoreLogDaysOptions._30Days : StoreLogDaysOptions._15Days;
+
+                Assert.True(await container.Resolve<ICallazoUniqueAccountService>().TokenValidate());
+                Assert.True(settings.Save());
+
+                Assert.Equal(edited, new SystemSettingsService(TestDatabase.NewContext()).GetCurrentSettings().SelectedStoreLogDaysOption);
+                settings.SelectedStoreLogDaysOption = days;
+                settings.Save();
+            }
+        }
+
+        [Fact]
+        public async Task TheStartLinksAgainTheAccountLinkedBefore_AndConta_unicaUnlinksIt()
+        {
+            await LinkedBefore();
             var viewManager = ViewManagerMock.New();
             LogManager.Configuration = LogManager.Configuration ?? new LoggingConfiguration();
 

@@ -61,6 +61,12 @@ namespace ValvoTec.ViewModel.Users
 
                 if (_User.UserGroup == null)
                 {
+                    // deleted since the start: made again as the start's seed makes it
+                    if (_UserGroupService.GetUserGroupByName(StringResources.NoneUserGroupName) == null)
+                    {
+                        _UserGroupService.CreateOrUpdate(new UserGroup { Name = StringResources.NoneUserGroupName });
+                        UserGroups.Add(_UserGroupService.GetUserGroupByName(StringResources.NoneUserGroupName));
+                    }
                     SelectedUserGroup = _UserGroupService.GetUserGroupByName(StringResources.NoneUserGroupName);
                     _User.UserGroup = SelectedUserGroup;
                 }

@@ -12,6 +12,7 @@ using ValvoTec.Core.Logging;
 using ValvoTec.Core.Service;
 using ValvoTec.MelnonexSDK;
 using ValvoTec.Model.Devices;
+using ValvoTec.Model.DeviceSettings;
 using ValvoTec.Persistence;
 using ValvoTec.Service;
 using ValvoTec.ViewModel.DeviceSettings;
@@ -133,6 +134,34 @@ namespace ValvoTec.Tests
             Assert.Equal(5, (int)held["Level"]);
             Assert.Equal(new[] { ivs.CameraMaskingRecordingChannelCheckItemList[1].Content }, held["EventHandler"]["RecordChannels"].Select(c => (int)c));
             _viewManager.Verify(v => v.ShowMessageModal("Success", "Settings_Saved_Successfully", null, It.IsAny<Action<bool>>(), false, null, null));
+        }
+
+        [Fact]
+        public void IpFilter_AnEntryAddedToTheBlockedList_StaysWhenPermitidosIsShown_AndAplicarStoresIt()
+        {
+            var device = Connected();
+            Seed("AccessFilter", -1, "{\"Enable\":false,\"Type\":\"BannedList\",\"TrustList\":[\"10.0.0.1\"],\"BannedList\":[]}");
+            _viewManager.Setup(v => v.ShowNewIpFilter(It.IsAny<IpAddressRange>(), It.IsAny<Action<bool, IpAddressRange>>()))
+                .Callback<IpAddressRange, Action<bool, IpAddressRange>>((ip, done) => done(true, new IpAddressRange("10.0.0.9")));
+            var network = _container.Resolve<NetworkModalViewModel>();
+            network.Device = device;
+            network.Load();
+            network.SelectedIndex = 3;
+            network.OnTabChanged.Execute(null);
+
+            // The view runs OnTabChanged on each change of its tab controls, the filter's own tabs too.
+            network.IpFilterIndex = 1;
+            network.OnTabChanged.Execute(null);
+            network.NewFilteredIpCommand.Execute(null);
+            network.IsIpFilterActive = true;
+            network.IpFilterIndex = 0;
+            network.OnTabChanged.Execute(null);
+            network.ApplyCommand.Execute(null);
+
+            var held = Held("AccessFilter", -1);
+            Assert.True((bool)held["Enable"]);
+            Assert.Equal(new[] { "10.0.0.9" }, held["BannedList"].Select(i => (string)i));
+            Assert.Equal(new[] { "10.0.0.1" }, held["TrustList"].Select(i => (string)i));
         }
 
         [Fact]

@@ -76,6 +76,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
         private int _multicastPort;
         private int _selectedIndex;
         private int _ipFilterIndex;
+        private int _shownIndex = -1;
         private bool _isNetworkTcpIpTabEnabled;
         private bool _isNetworkConnectionTabEnabled;
         private bool _isNetworkDdnsTabEnabled;
@@ -1331,8 +1332,15 @@ namespace ValvoTec.ViewModel.DeviceSettings
             _viewManager.CloseModal(this, true);
         }
 
+        /// <summary>
+        /// The view runs this for the IP filter's Permitidos/Bloqueados tabs too: the tab is read again
+        /// only when another one was shown, so unsaved edits stay.
+        /// </summary>
         private void OnTabChangedAction(object obj)
         {
+            if (_shownIndex == SelectedIndex)
+                return;
+            _shownIndex = SelectedIndex;
             ReloadTabs();
         }
 

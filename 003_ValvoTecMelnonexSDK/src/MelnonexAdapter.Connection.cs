@@ -92,10 +92,12 @@ namespace ValvoTec.MelnonexSDK
                 }
                 else
                 {
-                    // A cloud device is reached through a local tunnel port to its SDK port, which the disconnect deletes.
-                    device.CurrentConnectionType = device.IsCallazoCloudEnabled ? ConnectionType.P2P : ConnectionType.IP;
-                    string address = device.IsCallazoCloudEnabled ? "127.0.0.1" : device.Address;
-                    ushort port = device.IsCallazoCloudEnabled ? (ushort)_p2pSDK.AddSDKPort(device.Id, device.SerialNumber, (ushort)device.Port, 0) : (ushort)device.Port;
+                    // A cloud device with an address is reached by it; one with only its serial number through a
+                    // local tunnel port to its SDK port, which the disconnect deletes.
+                    var p2p = device.IsCallazoCloudEnabled && (string.IsNullOrEmpty(device.Address) || device.Address == device.SerialNumber);
+                    device.CurrentConnectionType = p2p ? ConnectionType.P2P : ConnectionType.IP;
+                    string address = p2p ? "127.0.0.1" : device.Address;
+                    ushort port = p2p ? (ushort)_p2pSDK.AddSDKPort(device.Id, device.SerialNumber, (ushort)device.Port, 0) : (ushort)device.Port;
                     if (device.CompatibilityMode)
                     {
                         loginID = NetSDKClass.Login(address, port, username, password,

@@ -4,12 +4,14 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Threading;
 using Autofac;
 using Moq;
 using ValvoTec.Core;
 using ValvoTec.Core.Logging;
 using ValvoTec.Core.Service;
+using ValvoTec.Core.ViewModel;
 using ValvoTec.MelnonexSDK;
 using ValvoTec.Model.Devices;
 using ValvoTec.Model.DeviceSettings;
@@ -17,6 +19,7 @@ using ValvoTec.Persistence;
 using ValvoTec.Service;
 using ValvoTec.ViewModel.DeviceSettings;
 using ValvoTec.ViewModel.Devices;
+using ValvoTec.ViewModel.ImportDevice;
 using Xunit;
 
 namespace ValvoTec.Tests
@@ -31,6 +34,7 @@ namespace ValvoTec.Tests
     {
         private readonly IContainer _container;
         private readonly Mock<IViewManager> _viewManager = ViewManagerMock.New();
+        private readonly Mock<IGuardianService> _guardian = new Mock<IGuardianService>();
         private readonly IDeviceService _devices;
         private readonly List<Device> _connected = new List<Device>();
 
@@ -51,9 +55,11 @@ namespace ValvoTec.Tests
             builder.RegisterType<DeviceService>().As<IDeviceService>().SingleInstance();
             builder.RegisterType<DeviceGroupService>().As<IDeviceGroupService>().SingleInstance();
             builder.RegisterType<DeviceSettingsService>().As<IDeviceSettingsService>().SingleInstance();
+            builder.RegisterType<ExportService>().As<IExportService>().SingleInstance();
+            builder.RegisterInstance(_guardian.Object);
             builder.RegisterInstance(_viewManager.Object);
             builder.RegisterAssemblyTypes(typeof(DeviceWindowViewModel).Assembly)
-                .Where(t => t.Namespace == typeof(DeviceWindowViewModel).Namespace || t.Namespace == typeof(IvsConfigViewModel).Namespace).AsSelf();
+                .Where(t => t.Namespace == typeof(DeviceWindowViewModel).Namespace || t.Namespace == typeof(IvsConfigViewModel).Namespace || t.Namespace == typeof(ImportDeviceValvoTecViewModel).Namespace).AsSelf();
             _container = builder.Build();
             _devices = _container.Resolve<IDeviceService>();
         }
@@ -223,6 +229,26 @@ namespace ValvoTec.Tests
             Edit("localhost");
             WaitUntil(() => tab.DeviceList.Single(i => i.Content.Name == name).Content.IsOnline);
             Assert.Equal("localhost", tab.DeviceList.Single(i => i.Content.Name == name).Content.Address);
+        }
+
+        [Fact]
+        public async Task AccountImport_ADeviceWithAnAddress_ConnectsByIt()
+        {
+            var name = NewName();
+            var account = new Model.Guardian.Response.Result { device_id = name, serial_number = "SIM0000000001", type = "NVR",
+                data = new Model.Guardian.Response.Data { name = name, ipv4 = "127.0.0.1", service_port = 37777, username = "admin", password = "admin123" } };
+            _guardian.Setup(g => g.GetVideoDevices(false)).ReturnsAsync(new Model.Guardian.Response.VideoResult { IsSucess = true,
+                response = new Model.Guardian.Response.VideoDevicesResponse { results = new List<Model.Guardian.Response.Result> { account } } });
+            var tab = _container.Resolve<DeviceWindowViewModel>();
+            var import = _container.Resolve<ImportDeviceValvoTecViewModel>();
+            import.DeviceModel = tab;
+            Assert.True(await import.Load());
+            import.Import();
+
+            tab.ManualConnectionCommand.Execute(tab.DeviceList.Single(i => i.Content.Name == name));
+            _connected.Add(tab.DeviceList.Single(i => i.Content.Name == name).Content);
+            WaitUntil(() => !tab.IsLoading && tab.DeviceList.Single(i => i.Content.Name == name).Content.IsOnline);
+            Assert.True(tab.DeviceList.Single(i => i.Content.Name == name).Content.IsCallazoCloudEnabled);
         }
 
         [Fact]

@@ -138,8 +138,8 @@ namespace ValvoTec.MelnevelSDK
                 device.ConnectionStatus = DeviceConnectionStatus.Pending;
                 string address = device.Address;
                 ushort port = (ushort)device.Port;
-                // P2P devices (stored as cloud devices) are reached through a local tunnel port to the device's SDK port.
-                if (device.IsCallazoCloudEnabled)
+                // P2P devices (cloud devices with only their serial number) are reached through a local tunnel port to the device's SDK port.
+                if (device.IsCallazoCloudEnabled && (string.IsNullOrEmpty(device.Address) || device.Address == device.SerialNumber))
                 {
                     device.CurrentConnectionType = ConnectionType.P2P;
                 }

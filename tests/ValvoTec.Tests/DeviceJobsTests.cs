@@ -252,6 +252,26 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public void EditingSeveral_AConnectedDeviceWithANewPassword_LogsInAgainWithIt()
+        {
+            var tab = _container.Resolve<DeviceWindowViewModel>();
+            var name = Connected().Name;
+            WaitUntil(() => tab.DeviceList.Any(i => i.Content.Name == name && i.Content.IsOnline));
+            _viewManager.Setup(v => v.ShowEditingMultipleDevicesModalView(It.IsAny<List<Device>>())).Callback<List<Device>>(devices =>
+            {
+                var modal = _container.Resolve<EditingMultipleDevicesModalViewModel>();
+                modal.DevicesChecked = devices;
+                devices.Single().Password = "wrong";
+                modal.SaveCommand.Execute(null);
+            });
+
+            tab.DeviceList.Single(i => i.Content.Name == name).IsChecked = true;
+            tab.EditingMultipleDevicesCommand.Execute(null);
+
+            WaitUntil(() => !tab.IsLoading && tab.DeviceList.Single(i => i.Content.Name == name).Content.ConnectionStatus == DeviceConnectionStatus.WrongPassword);
+        }
+
+        [Fact]
         public void Synchronize_AFailedLoginIsReported_AndNothingIsStored()
         {
             var name = NewName();

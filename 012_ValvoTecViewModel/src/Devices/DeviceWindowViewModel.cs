@@ -96,7 +96,15 @@ namespace ValvoTec.ViewModel.Devices
         public ICommand ManualConnectionCommand => new DelegateCommand(async o => await Connect(new List<Device> { DeviceOf(o) }));
         public ICommand ManualDisconnectionCommand => new DelegateCommand(async o => { await _deviceService.ManualDisconnectionAsync(DeviceOf(o)); _statuses.Remove(DeviceOf(o).Id); ReloadGrids(); });
         public ICommand ManualDisconnectionAllCommand => new DelegateCommand(async o => { await _deviceService.DisconnectAllDevices(); _statuses.Clear(); ReloadGrids(); });
-        public ICommand EditingMultipleDevicesCommand => new DelegateCommand(o => { _viewManager.ShowEditingMultipleDevicesModalView(CheckedDevices); ReloadGrids(); });
+        public ICommand EditingMultipleDevicesCommand => new DelegateCommand(o =>
+        {
+            // The connected devices whose stored address or credentials the modal changed log in again, as after the single edit.
+            var connected = CheckedDevices.Where(d => d.IsOnline).ToDictionary(d => d.Id, Login);
+            _viewManager.ShowEditingMultipleDevicesModalView(CheckedDevices);
+            OnDevicesSaved(connected.Keys.Select(_deviceService.GetById).Where(d => Login(d) != connected[d.Id]).ToList());
+        });
+
+        private static string Login(Device d) => string.Join("\n", d.Address, d.Port, d.UserName, d.Password);
 
         private List<Device> CheckedDevices => DeviceList.Where(i => i.IsChecked).Select(i => i.Content).ToList();
 

@@ -90,11 +90,11 @@ namespace ValvoTec.ViewModel.Devices
         public ICommand OpenCallazoCloudCommand => new DelegateCommand(o => _viewManager.ShowImportIsicDevicesWindow(this));
         public ICommand SortDeviceListCommand => new DelegateCommand(o => DeviceList = Sorted(DeviceList, o as string));
         public ICommand SortFoundDeviceListCommand => new DelegateCommand(o => FoundDeviceList = Sorted(FoundDeviceList, o as string));
-        public ICommand OpenWebInterfaceDeviceSettings => new DelegateCommand(o => _viewManager.OpenWebInterface(DeviceOf(o)));
+        public ICommand OpenWebInterfaceDeviceSettings => new DelegateCommand(o => { if (Selected(o)) _viewManager.OpenWebInterface(DeviceOf(o)); });
         public ICommand OpenFirmwareVersionModal => new DelegateCommand(o => _viewManager.ShowFirmwareUpdateModal(DeviceOf(o)));
         public ICommand ManualConnectAllCommand => new DelegateCommand(async o => await Connect(_deviceService.GetAll()));
         public ICommand ManualConnectionCommand => new DelegateCommand(async o => await Connect(new List<Device> { DeviceOf(o) }));
-        public ICommand ManualDisconnectionCommand => new DelegateCommand(async o => { await _deviceService.ManualDisconnectionAsync(DeviceOf(o)); _statuses.Remove(DeviceOf(o).Id); ReloadGrids(); });
+        public ICommand ManualDisconnectionCommand => new DelegateCommand(async o => { if (!Selected(o)) return; await _deviceService.ManualDisconnectionAsync(DeviceOf(o)); _statuses.Remove(DeviceOf(o).Id); ReloadGrids(); });
         public ICommand ManualDisconnectionAllCommand => new DelegateCommand(async o => { await _deviceService.DisconnectAllDevices(); _statuses.Clear(); ReloadGrids(); });
         public ICommand EditingMultipleDevicesCommand => new DelegateCommand(o =>
         {
@@ -112,6 +112,17 @@ namespace ValvoTec.ViewModel.Devices
         /// A command's parameter is the device or its row.
         /// </summary>
         private static Device DeviceOf(object parameter) => parameter as Device ?? (parameter as CheckItem)?.Content ?? (parameter as DeviceWrapper)?.Content;
+
+        /// <summary>
+        /// False, with the warning Excluir gives, when no row is selected.
+        /// </summary>
+        private bool Selected(object parameter)
+        {
+            if (DeviceOf(parameter) != null)
+                return true;
+            _viewManager.ShowWarningMessageModal("WARNING", "SelectDevice");
+            return false;
+        }
 
         public void ReloadGrids()
         {

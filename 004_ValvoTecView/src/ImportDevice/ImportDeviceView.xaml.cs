@@ -43,26 +43,32 @@ namespace ValvoTec.View.ImportDevice
             // cancelled here.
             ViewManager.Instance.OnCloseImportExportWindow(this.DataContext as IViewModelBase, WindowType.WindowImportDevice);
         }
+        /// <summary>
+        /// The list of the window's mode: the import, the ISIC import or the export.
+        /// </summary>
+        private IList<DeviceDto> ListDeviceDto => (DataContext as IImportDeviceViewModel)?.ListDeviceDto
+            ?? (DataContext as IImportIsicDevicesViewModel)?.ListDeviceDto ?? (DataContext as IExportDeviceViewModel)?.ListDeviceDto;
+
         private void CheckBoxChangedAll(object sender, RoutedEventArgs e)
         {
-            if (this.DataContext is IImportDeviceViewModel context)
+            if (this.ListDeviceDto is IList<DeviceDto> list)
             {
                 // Ticks every device but does not add them to DevicesDto, so the selected set only
                 // tracks per-row clicks.
-                context.ListDeviceDto.ToList().ForEach(x => x.IsSelectedItem = true);
+                list.ToList().ForEach(x => x.IsSelectedItem = true);
                 // Counts from IsSelectedItem, so with 5 devices all ticked this shows 5/5.
-                ItemQtd.Text = context.ListDeviceDto.Where(x => x.IsSelectedItem).Count().ToString();
-                ItemTodos.Text = context.ListDeviceDto.Count().ToString();
+                ItemQtd.Text = list.Where(x => x.IsSelectedItem).Count().ToString();
+                ItemTodos.Text = list.Count().ToString();
             }
         }
 
         private void CheckBoxUnChangedAll(object sender, RoutedEventArgs e)
         {
-            if (this.DataContext is IImportDeviceViewModel context)
+            if (this.ListDeviceDto is IList<DeviceDto> list)
             {
-                context.ListDeviceDto.ToList().ForEach(x => x.IsSelectedItem = false);
-                ItemQtd.Text = context.ListDeviceDto.Where(x => x.IsSelectedItem).Count().ToString();
-                ItemTodos.Text = context.ListDeviceDto.Count().ToString();
+                list.ToList().ForEach(x => x.IsSelectedItem = false);
+                ItemQtd.Text = list.Where(x => x.IsSelectedItem).Count().ToString();
+                ItemTodos.Text = list.Count().ToString();
             }
         }
         private void CheckBox_Click(object sender, RoutedEventArgs e)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using ValvoTec.Core;
 using ValvoTec.Core.Exceptions;
@@ -142,7 +143,8 @@ namespace ValvoTec.ViewModel.Devices
             IsSynchronizing = true;
             try
             {
-                var synced = await _deviceService.SyncDevice(Fill(new Device()));
+                // The device edited or found keeps its maker; one typed in is taken as Melnonex.
+                var synced = await _deviceService.SyncDevice(Fill(new Device { Manufacturer = SelectedDevice?.Manufacturer ?? ManufacturerType.Melnonex }));
                 IsDeviceSynchronized = synced != null && synced.IsOnline;
                 if (IsDeviceSynchronized)
                 {
@@ -151,6 +153,8 @@ namespace ValvoTec.ViewModel.Devices
                     VideoOutput = synced.VideoOutputs;
                     AlarmInput = synced.AlarmInputs;
                     AlarmOutput = synced.AlarmOutputs;
+                    // The read's session ends here.
+                    await Task.Run(() => _deviceService.DisconnectDevice(synced));
                 }
                 else
                 {

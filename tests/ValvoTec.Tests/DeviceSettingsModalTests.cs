@@ -283,7 +283,7 @@ namespace ValvoTec.Tests
         [Fact]
         public void Encoder_AChannelWhoseEncoderTheDeviceDoesNotGiveIsUnsupported()
         {
-            var viewModel = new EncoderModalViewModel(_viewManager.Object, _settings) { Channel = _device.Channels[0] };
+            var viewModel = new EncoderModalViewModel(_viewManager.Object, _settings, _container.Resolve<IDeviceService>()) { Channel = _device.Channels[0] };
             viewModel.Load();
 
             Assert.True(viewModel.IsUnsupported);
@@ -298,7 +298,7 @@ namespace ValvoTec.Tests
             const string format = "{\"AudioEnable\":false,\"VideoEnable\":true,\"Audio\":{\"Compression\":\"AAC\"},\"Video\":{\"Compression\":\"H.264\",\"BitRate\":2048,\"BitRateControl\":\"CBR\",\"Quality\":4,\"FPS\":25,\"Width\":1920,\"Height\":1080}}";
             Seed("Encode", "{\"MainFormat\":[" + format + "," + format + "," + format + "],\"ExtraFormat\":[" + format + "]}", channel.Number);
             Seed("VideoWaterMark", "{\"Enable\":false,\"String\":\"\"}", channel.Number);
-            var viewModel = new EncoderModalViewModel(_viewManager.Object, _settings) { Channel = channel };
+            var viewModel = new EncoderModalViewModel(_viewManager.Object, _settings, _container.Resolve<IDeviceService>()) { Channel = channel };
             viewModel.Load();
             Assert.False(viewModel.IsUnsupported);
             Assert.Equal((2048, 25, 3), (viewModel.SelectedMainStreamAvProperties.BitRate, viewModel.SelectedMainStreamAvProperties.FPS, viewModel.MainStreamAvProperties.Count));

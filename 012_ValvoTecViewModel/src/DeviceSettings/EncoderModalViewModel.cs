@@ -25,13 +25,15 @@ namespace ValvoTec.ViewModel.DeviceSettings
     {
         public const int AudioVideoTab = 0, PhotoTab = 1, OverlapTab = 2;
         private readonly IDeviceSettingsService _deviceSettingsService;
+        private readonly IDeviceService _deviceService;
         private EncoderDeviceSettings _settings = new EncoderDeviceSettings();
         private EncoderStreamType _mainStreamType;
         private int _selectedIndex;
 
-        public EncoderModalViewModel(IViewManager viewManager, IDeviceSettingsService deviceSettingsService) : base(viewManager, deviceSettingsService)
+        public EncoderModalViewModel(IViewManager viewManager, IDeviceSettingsService deviceSettingsService, IDeviceService deviceService) : base(viewManager, deviceSettingsService)
         {
             _deviceSettingsService = deviceSettingsService;
+            _deviceService = deviceService;
         }
 
         public Channel Channel { get; set; }
@@ -105,9 +107,15 @@ namespace ValvoTec.ViewModel.DeviceSettings
         public ICommand OnTabChanged => new DelegateCommand(o => LoadTab());
 
         /// <summary>
-        /// The view hands the window handle of its preview.
+        /// The view hands the window handle of its preview, where the channel is shown, as in the image settings.
         /// </summary>
-        public ICommand HandleReadyCommand => new DelegateCommand(o => { if (o is IntPtr handle) Handle = handle; });
+        public ICommand HandleReadyCommand => new DelegateCommand(o => { if (o is IntPtr handle) { Handle = handle; _deviceService.StartVisualization(Channel, Handle); } });
+
+        public override void OnClosed()
+        {
+            _deviceService.StopVisualization(Channel, Handle);
+            base.OnClosed();
+        }
 
         private static void Place(TextRectangle rectangle, object point)
         {

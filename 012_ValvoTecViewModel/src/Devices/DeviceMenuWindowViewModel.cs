@@ -143,8 +143,9 @@ namespace ValvoTec.ViewModel.Devices
             IsSynchronizing = true;
             try
             {
-                // The device edited or found keeps its maker; one typed in is taken as Melnonex.
-                var synced = await _deviceService.SyncDevice(Fill(new Device { Manufacturer = SelectedDevice?.Manufacturer ?? ManufacturerType.Melnonex }));
+                // A Melnevel device edited keeps its adapter; any other (typed in, or a found model with no
+                // adapter of its own) is read as Melnonex, as before.
+                var synced = await _deviceService.SyncDevice(Fill(new Device { Manufacturer = SelectedDevice?.Manufacturer == ManufacturerType.Melnevel ? ManufacturerType.Melnevel : ManufacturerType.Melnonex }));
                 IsDeviceSynchronized = synced != null && synced.IsOnline;
                 if (IsDeviceSynchronized)
                 {

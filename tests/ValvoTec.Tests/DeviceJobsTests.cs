@@ -235,6 +235,8 @@ namespace ValvoTec.Tests
         public async Task AccountImport_ADeviceWithAnAddress_ConnectsByIt()
         {
             var name = NewName();
+            // A device other tests stored at the simulated one would make the import skip this one as registered.
+            _devices.GetAll().Where(d => d.IsSame(new Device { Name = name, Address = "127.0.0.1", Port = 37777, SerialNumber = "SIM0000000001" })).ToList().ForEach(d => _devices.Delete(d.Id));
             var account = new Model.Guardian.Response.Result { device_id = name, serial_number = "SIM0000000001", type = "NVR",
                 data = new Model.Guardian.Response.Data { name = name, ipv4 = "127.0.0.1", service_port = 37777, username = "admin", password = "admin123" } };
             _guardian.Setup(g => g.GetVideoDevices(false)).ReturnsAsync(new Model.Guardian.Response.VideoResult { IsSucess = true,

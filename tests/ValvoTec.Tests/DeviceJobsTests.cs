@@ -4,18 +4,22 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Threading;
 using Autofac;
 using Moq;
 using ValvoTec.Core;
 using ValvoTec.Core.Logging;
 using ValvoTec.Core.Service;
+using ValvoTec.Core.ViewModel;
 using ValvoTec.MelnonexSDK;
 using ValvoTec.Model.Devices;
+using ValvoTec.Model.DeviceSettings;
 using ValvoTec.Persistence;
 using ValvoTec.Service;
 using ValvoTec.ViewModel.DeviceSettings;
 using ValvoTec.ViewModel.Devices;
+using ValvoTec.ViewModel.ImportDevice;
 using Xunit;
 
 namespace ValvoTec.Tests
@@ -30,6 +34,7 @@ namespace ValvoTec.Tests
     {
         private readonly IContainer _container;
         private readonly Mock<IViewManager> _viewManager = ViewManagerMock.New();
+        private readonly Mock<IGuardianService> _guardian = new Mock<IGuardianService>();
         private readonly IDeviceService _devices;
         private readonly List<Device> _connected = new List<Device>();
 
@@ -50,9 +55,11 @@ namespace ValvoTec.Tests
             builder.RegisterType<DeviceService>().As<IDeviceService>().SingleInstance();
             builder.RegisterType<DeviceGroupService>().As<IDeviceGroupService>().SingleInstance();
             builder.RegisterType<DeviceSettingsService>().As<IDeviceSettingsService>().SingleInstance();
+            builder.RegisterType<ExportService>().As<IExportService>().SingleInstance();
+            builder.RegisterInstance(_guardian.Object);
             builder.RegisterInstance(_viewManager.Object);
             builder.RegisterAssemblyTypes(typeof(DeviceWindowViewModel).Assembly)
-                .Where(t => t.Namespace == typeof(DeviceWindowViewModel).Namespace || t.Namespace == typeof(IvsConfigViewModel).Namespace).AsSelf();
+                .Where(t => t.Namespace == typeof(DeviceWindowViewModel).Namespace || t.Namespace == typeof(IvsConfigViewModel).Namespace || t.Namespace == typeof(ImportDeviceValvoTecViewModel).Namespace).AsSelf();
             _container = builder.Build();
             _devices = _container.Resolve<IDeviceService>();
         }
@@ -136,6 +143,34 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public void IpFilter_AnEntryAddedToTheBlockedList_StaysWhenPermitidosIsShown_AndAplicarStoresIt()
+        {
+            var device = Connected();
+            Seed("AccessFilter", -1, "{\"Enable\":false,\"Type\":\"BannedList\",\"TrustList\":[\"10.0.0.1\"],\"BannedList\":[]}");
+            _viewManager.Setup(v => v.ShowNewIpFilter(It.IsAny<IpAddressRange>(), It.IsAny<Action<bool, IpAddressRange>>()))
+                .Callback<IpAddressRange, Action<bool, IpAddressRange>>((ip, done) => done(true, new IpAddressRange("10.0.0.9")));
+            var network = _container.Resolve<NetworkModalViewModel>();
+            network.Device = device;
+            network.Load();
+            network.SelectedIndex = 3;
+            network.OnTabChanged.Execute(null);
+
+            // The view runs OnTabChanged on each change of its tab controls, the filter's own tabs too.
+            network.IpFilterIndex = 1;
+            network.OnTabChanged.Execute(null);
+            network.NewFilteredIpCommand.Execute(null);
+            network.IsIpFilterActive = true;
+            network.IpFilterIndex = 0;
+            network.OnTabChanged.Execute(null);
+            network.ApplyCommand.Execute(null);
+
+            var held = Held("AccessFilter", -1);
+            Assert.True((bool)held["Enable"]);
+            Assert.Equal(new[] { "10.0.0.9" }, held["BannedList"].Select(i => (string)i));
+            Assert.Equal(new[] { "10.0.0.1" }, held["TrustList"].Select(i => (string)i));
+        }
+
+        [Fact]
         public void Alarm_TheInputChosenInTheList_IsTheOneSaved()
         {
             var device = Connected();
@@ -194,6 +229,48 @@ namespace ValvoTec.Tests
             Edit("localhost");
             WaitUntil(() => tab.DeviceList.Single(i => i.Content.Name == name).Content.IsOnline);
             Assert.Equal("localhost", tab.DeviceList.Single(i => i.Content.Name == name).Content.Address);
+        }
+
+        [Fact]
+        public async Task AccountImport_ADeviceWithAnAddress_ConnectsByIt()
+        {
+            var name = NewName();
+            // A device other tests stored at the simulated one would make the import skip this one as registered.
+            _devices.GetAll().Where(d => d.IsSame(new Device { Name = name, Address = "127.0.0.1", Port = 37777, SerialNumber = "SIM0000000001" })).ToList().ForEach(d => _devices.Delete(d.Id));
+            var account = new Model.Guardian.Response.Result { device_id = name, serial_number = "SIM0000000001", type = "NVR",
+                data = new Model.Guardian.Response.Data { name = name, ipv4 = "127.0.0.1", service_port = 37777, username = "admin", password = "admin123" } };
+            _guardian.Setup(g => g.GetVideoDevices(false)).ReturnsAsync(new Model.Guardian.Response.VideoResult { IsSucess = true,
+                response = new Model.Guardian.Response.VideoDevicesResponse { results = new List<Model.Guardian.Response.Result> { account } } });
+            var tab = _container.Resolve<DeviceWindowViewModel>();
+            var import = _container.Resolve<ImportDeviceValvoTecViewModel>();
+            import.DeviceModel = tab;
+            Assert.True(await import.Load());
+            import.Import();
+
+            tab.ManualConnectionCommand.Execute(tab.DeviceList.Single(i => i.Content.Name == name));
+            _connected.Add(tab.DeviceList.Single(i => i.Content.Name == name).Content);
+            WaitUntil(() => !tab.IsLoading && tab.DeviceList.Single(i => i.Content.Name == name).Content.IsOnline);
+            Assert.True(tab.DeviceList.Single(i => i.Content.Name == name).Content.IsCallazoCloudEnabled);
+        }
+
+        [Fact]
+        public void EditingSeveral_AConnectedDeviceWithANewPassword_LogsInAgainWithIt()
+        {
+            var tab = _container.Resolve<DeviceWindowViewModel>();
+            var name = Connected().Name;
+            WaitUntil(() => tab.DeviceList.Any(i => i.Content.Name == name && i.Content.IsOnline));
+            _viewManager.Setup(v => v.ShowEditingMultipleDevicesModalView(It.IsAny<List<Device>>())).Callback<List<Device>>(devices =>
+            {
+                var modal = _container.Resolve<EditingMultipleDevicesModalViewModel>();
+                modal.DevicesChecked = devices;
+                devices.Single().Password = "wrong";
+                modal.SaveCommand.Execute(null);
+            });
+
+            tab.DeviceList.Single(i => i.Content.Name == name).IsChecked = true;
+            tab.EditingMultipleDevicesCommand.Execute(null);
+
+            WaitUntil(() => !tab.IsLoading && tab.DeviceList.Single(i => i.Content.Name == name).Content.ConnectionStatus == DeviceConnectionStatus.WrongPassword);
         }
 
         [Fact]

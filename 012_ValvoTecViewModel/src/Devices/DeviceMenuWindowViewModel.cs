@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using ValvoTec.Core;
 using ValvoTec.Core.Exceptions;
@@ -142,7 +143,9 @@ namespace ValvoTec.ViewModel.Devices
             IsSynchronizing = true;
             try
             {
-                var synced = await _deviceService.SyncDevice(Fill(new Device()));
+                // A Melnevel device edited keeps its adapter; any other (typed in, or a found model with no
+                // adapter of its own) is read as Melnonex, as before.
+                var synced = await _deviceService.SyncDevice(Fill(new Device { Manufacturer = SelectedDevice?.Manufacturer == ManufacturerType.Melnevel ? ManufacturerType.Melnevel : ManufacturerType.Melnonex }));
                 IsDeviceSynchronized = synced != null && synced.IsOnline;
                 if (IsDeviceSynchronized)
                 {
@@ -151,6 +154,8 @@ namespace ValvoTec.ViewModel.Devices
                     VideoOutput = synced.VideoOutputs;
                     AlarmInput = synced.AlarmInputs;
                     AlarmOutput = synced.AlarmOutputs;
+                    // The read's session ends here.
+                    await Task.Run(() => _deviceService.DisconnectDevice(synced));
                 }
                 else
                 {

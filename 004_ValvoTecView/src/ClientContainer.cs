@@ -44,6 +44,8 @@ namespace ValvoTec.View
 
             // Kept for the client's lifetime, as the events and sessions they hold are the client's.
             builder.RegisterType<CallazoUniqueAccountService>().As<ICallazoUniqueAccountService>().SingleInstance();
+            // One for the client, so that a group changed in one screen reaches the trees of the others.
+            builder.RegisterType<DeviceGroupService>().As<IDeviceGroupService>().SingleInstance();
             builder.RegisterType<GuardianService>().As<IGuardianService>().SingleInstance();
             builder.RegisterType<LocalRecordingService>().As<ILocalRecordingService>().SingleInstance();
             builder.RegisterType<ValvoTecConnectionManager>().As<IValvoTecConnectionManager>().SingleInstance();

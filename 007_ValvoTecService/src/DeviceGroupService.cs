@@ -26,13 +26,14 @@ namespace ValvoTec.Service
         }
 
         /// <summary>
-        /// A name another group has is refused with a ValidationException on Name.
+        /// A name another group has is refused with a ValidationException on Name, and so is a new
+        /// name for the default group, which is known by its name.
         /// </summary>
         public void CreateOrUpdate(DeviceGroup deviceGroup)
         {
             using (var context = _contextFactory())
             {
-                if (context.DeviceGroup.Any(g => g.Name == deviceGroup.Name && g.Id != deviceGroup.Id))
+                if (context.DeviceGroup.Any(g => g.Name == deviceGroup.Name && g.Id != deviceGroup.Id) || deviceGroup.Id != 0 && deviceGroup.Id == context.DefaultGroup?.Id && deviceGroup.Name != "DefaultGroup")
                 {
                     _logger.Error("Device group name {0} already exists", deviceGroup.Name);
                     throw new ValidationException("DuplicateName", null) { ValidationErrors = new List<ValidationError> { new ValidationError(nameof(DeviceGroup.Name), "DuplicateName") } };

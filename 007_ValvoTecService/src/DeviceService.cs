@@ -73,10 +73,21 @@ namespace ValvoTec.Service
 
         // The adapter events are subscribed only while this service has handlers of its own, so
         // the single adapters do not keep every short-lived service alive.
+        // A stored device's news also reach the other services of the same client (known by its
+        // adapters) that have handlers, so the trees of every screen hear of it.
         public event EventHandler<DevicesChangedEventArgs> DevicesChanged
         {
-            add => AddHandler(ref _devicesChanged, value, s => s.DeviceConnected += OnSdkDeviceConnected);
-            remove => RemoveHandler(ref _devicesChanged, value, s => s.DeviceConnected -= OnSdkDeviceConnected);
+            add { lock (_eventLock) { if (_devicesChanged == null) { _client = Adapters.FirstOrDefault(); DeviceStored += OnDeviceStored; } AddHandler(ref _devicesChanged, value, s => s.DeviceConnected += OnSdkDeviceConnected); } }
+            remove { lock (_eventLock) { RemoveHandler(ref _devicesChanged, value, s => s.DeviceConnected -= OnSdkDeviceConnected); if (_devicesChanged == null) DeviceStored -= OnDeviceStored; } }
+        }
+
+        private static event EventHandler<DevicesChangedEventArgs> DeviceStored;
+        private ICameraSDK _client;
+
+        private void OnDeviceStored(object sender, DevicesChangedEventArgs e)
+        {
+            if (sender != null && sender == _client)
+                _devicesChanged?.Invoke(this, e);
         }
 
         public event EventHandler<DevicesChangedEventArgs> DeviceStatusChanged
@@ -165,9 +176,18 @@ namespace ValvoTec.Service
             }
         }
 
-        private void OnSdkDeviceConnected(object sender, DevicesChangedEventArgs e) => _devicesChanged?.Invoke(this, e);
+        // A device an adapter tells of as connected is held before the news go on, so the trees
+        // that reload on them see it connected (the adapters may tell before the connect returns).
+        private void OnSdkDeviceConnected(object sender, DevicesChangedEventArgs e) => _devicesChanged?.Invoke(this, HoldConnected(e));
 
-        private void OnSdkDeviceStatusChanged(object sender, DevicesChangedEventArgs e) => _deviceStatusChanged?.Invoke(this, e);
+        private void OnSdkDeviceStatusChanged(object sender, DevicesChangedEventArgs e) => _deviceStatusChanged?.Invoke(this, HoldConnected(e));
+
+        private static DevicesChangedEventArgs HoldConnected(DevicesChangedEventArgs e)
+        {
+            if (e.Device?.ConnectionStatus == DeviceConnectionStatus.Connected)
+                Hold(e.Device);
+            return e;
+        }
 
         private void OnSdkChannelChanged(object sender, ChannelChangedEventArgs e) => _channelChanged?.Invoke(this, e);
 
@@ -1555,7 +1575,7 @@ namespace ValvoTec.Service
         }
         #endregion
 
-        public void Changed(Device device, DataOperationType operationType) => _devicesChanged?.Invoke(this, new DevicesChangedEventArgs(device, operationType));
+        public void Changed(Device device, DataOperationType operationType) => DeviceStored?.Invoke(Adapters.FirstOrDefault(), new DevicesChangedEventArgs(device, operationType));
 
         public Task<string> GetAddressWebInterfaceDevice(Device device) => Sdk(device).GetAddressWebInterfaceDevice(device);
 

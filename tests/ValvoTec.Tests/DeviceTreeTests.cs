@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Windows.Threading;
 using Autofac;
 using Moq;
 using NLog;
@@ -10,6 +12,8 @@ using ValvoTec.Core.Service;
 using ValvoTec.Core.ViewModel;
 using ValvoTec.Core.ViewModel.Visualization;
 using ValvoTec.Core.Wrappers;
+using ValvoTec.MelnevelSDK;
+using ValvoTec.Model.Alarms;
 using ValvoTec.Model.Devices;
 using ValvoTec.View;
 using Xunit;
@@ -102,8 +106,102 @@ namespace ValvoTec.Tests
             channel.Name = "Portaria";
             tree.RenameChannelCommand.Execute(Row(tree, _device).Channels[0]);
 
+            // The device is reached off the window thread.
+            for (var i = 0; i < 100 && _devices.GetChannelById(channel.Id).Name != "Portaria"; i++)
+                Thread.Sleep(50);
             Assert.Equal("Portaria", _devices.GetChannelById(channel.Id).Name);
             Assert.Equal("Portaria", ((Channel)Row(tree, _device).Channels[0].Content).Name);
+        }
+
+        [Fact]
+        public void RenamingAChannelOfAnOfflineMelnevelDevice_LeavesTheWindowThreadFreeForTheTreesNews()
+        {
+            ((MelnevelAdapter)_container.ResolveKeyed<ICameraSDK>(ManufacturerType.Melnevel)).InitializeSDK();
+            var device = _devices.ConnectDevice(new Device { Name = "Tree " + Guid.NewGuid().ToString("N").Substring(0, 12), Address = "127.0.0.1", Port = 37777, Password = "admin123", Manufacturer = ManufacturerType.Melnevel }).Result;
+            _devices.DisconnectDevice(device);
+            // The test's thread is the window thread: news from another thread wait until it is free.
+            var window = Thread.CurrentThread;
+            var free = new ManualResetEventSlim();
+            var waitedOnTheWindow = false;
+            _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<DispatcherPriority>())).Callback<Action, DispatcherPriority>((action, priority) =>
+            {
+                if (Thread.CurrentThread != window && !free.Wait(3000))
+                    waitedOnTheWindow = true;
+                action();
+            });
+            var tree = _container.Resolve<IDeviceTreeViewModel<Channel>>();
+            var channel = (Channel)Row(tree, device).Channels[0].Content;
+            try
+            {
+                channel.Name = "Doca";
+                tree.RenameChannelCommand.Execute(Row(tree, device).Channels[0]);
+                free.Set();
+                for (var i = 0; i < 100 && _devices.GetChannelById(channel.Id).Name != "Doca"; i++)
+                    Thread.Sleep(50);
+
+                Assert.False(waitedOnTheWindow);
+                Assert.Equal("Doca", _devices.GetChannelById(channel.Id).Name);
+            }
+            finally
+            {
+                free.Set();
+                _devices.DisconnectDevice(device);
+                _devices.Delete(device.Id);
+            }
+        }
+
+        [Fact]
+        public void TheDefaultGroupKeepsItsName_SoDeletingAGroupMovesItsDevicesThere()
+        {
+            _viewManager.Setup(v => v.ShowConfirmationListMessageModal(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<List<string>>(), It.IsAny<Action<bool>>(), It.IsAny<bool>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>()))
+                .Callback<string, string, List<string>, Action<bool>, bool, string, string, string>((title, message, names, confirmed, bold, button, message1, message2) => confirmed(true));
+            var groups = _container.Resolve<IDeviceGroupService>();
+            var tree = _container.Resolve<IDeviceTreeViewModel<Channel>>();
+            tree.SelectedDeviceGroup = tree.DeviceGroupList.Single(g => g.Content.Name == "DefaultGroup").Content;
+
+            tree.RenameCommand.Execute("Principal");
+            _viewManager.Verify(v => v.ShowWarningMessageModal("WARNING", "GroupNameInvalid", null, false, null, null, "ConfirmButton", true));
+            var group = new DeviceGroup { Name = "Tree " + Guid.NewGuid().ToString("N").Substring(0, 12) };
+            groups.CreateOrUpdate(group);
+            _device.DeviceGroup = group;
+            _devices.CreateOrUpdate(_device);
+            tree.DeleteCommand.Execute(group);
+
+            Assert.Equal("DefaultGroup", _devices.GetById(_device.Id).DeviceGroup.Name);
+        }
+
+        [Fact]
+        public void AReload_KeepsThePickedChannel_AndItsUnsavedSchedule()
+        {
+            var recording = _container.Resolve<ILocalRecordingViewModel>();
+            var row = Row(recording.DeviceTreeViewModel, _device).Channels[1];
+            row.IsSelected = true;
+            recording.SelectedChannel = (Channel)row.Content;
+            recording.IsActive = true;
+
+            recording.DeviceTreeViewModel.SearchCommand.Execute(null);
+            var again = Row(recording.DeviceTreeViewModel, _device).Channels[1];
+            Assert.NotSame(row, again);
+            Assert.True(again.IsSelected);
+            // The view selects the row again and hands its copy to the host.
+            recording.SelectedChannel = (Channel)again.Content;
+            Assert.True(recording.IsActive);
+        }
+
+        [Fact]
+        public void EditingAnAlarm_TicksItsDeviceLevelSource_AndALocalAlarmsInput()
+        {
+            // The connection stores the device's alarm inputs in the background.
+            for (var i = 0; i < 100 && !_devices.GetAlarmChannelById(_device.Id).Any(a => !a.IsOutput && a.Number == 1); i++)
+                Thread.Sleep(50);
+            var disk = _container.Resolve<INewAlarmModalViewModel>();
+            disk.SelectedAlarm = new Alarm { Name = "Disco", Type = AlarmType.FullDisk, AlarmSources = { new AlarmSource(_device) } };
+            Assert.Equal(new[] { _device.Id }, disk.DeviceTreeViewModel.SelectedDevices.Select(d => d.Id));
+
+            var door = _container.Resolve<INewAlarmModalViewModel>();
+            door.SelectedAlarm = new Alarm { Name = "Porta", Type = AlarmType.AlarmLocal, AlarmSources = { new AlarmSource(_device, 1) } };
+            var input = Assert.Single(door.AlarmTreeViewModel.SelectedChannels);
+            Assert.Equal((1, false), (input.Number, input.IsOutput));
         }
     }
 }

@@ -151,13 +151,16 @@ namespace ValvoTec.View.Controls
             if (e.Key == Key.Return || e.Key == Key.Escape)
             {
                 var textBox = (TextBox)sender;
+                // Every group's box opens at once, so _oldGroupName is the last one's: the group's
+                // own name, not yet written by the box, is the one to restore and compare with.
+                var ownName = (textBox.DataContext as DeviceGroupWrapper)?.Content?.Name ?? _oldGroupName;
                 if (e.Key == Key.Escape)
                 {
-                    textBox.Text = _oldGroupName;
+                    textBox.Text = ownName;
                 }
                 textBox.GetBindingExpression(TextBox.TextProperty)?.UpdateSource();
                 IsInEditMode = false;
-                if (e.Key == Key.Return && textBox.Text != _oldGroupName)
+                if (e.Key == Key.Return && textBox.Text != ownName)
                 {
                     renameCommand.Command?.Execute(textBox.DataContext);
                 }
@@ -240,11 +243,20 @@ namespace ValvoTec.View.Controls
 
         private void treeView_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
+            // A reload replaces the rows: the picked one leaves (no new item) and its new copy is
+            // selected again, so the hosts keep their pick and get the copy without a null between.
+            if (e.NewValue == null)
+            {
+                return;
+            }
             // Selection state is cleared before the new item is examined, so a group with no
             // devices, or anything that is not a group, device or channel, leaves SelectedDevice
             // and SelectedChannel null.
-            this.SelectedChannel = null;
-            this.SelectedDevice = null;
+            if (!(e.NewValue is DeviceWrapper) && !(e.NewValue is ChannelWrapper))
+            {
+                this.SelectedChannel = null;
+                this.SelectedDevice = null;
+            }
             this.IsInEditMode = false;
             this.IsChannelInEditMode = false;
             if (this.treeView.SelectedItem is DeviceGroupWrapper)

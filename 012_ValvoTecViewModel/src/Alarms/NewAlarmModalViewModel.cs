@@ -43,6 +43,8 @@ namespace ValvoTec.ViewModel.Alarms
             DeviceTreeViewModel = deviceTreeViewModel;
             AlarmTreeViewModel = alarmTreeViewModel;
             Children.AddRange(new IViewModelBase[] { deviceTreeViewModel, alarmTreeViewModel });
+            if (alarmTreeViewModel is Controls.DeviceTreeViewModel<AlarmChannel> inputs)
+                inputs.IsAlarmIn = true;
             AlarmTypes = Enum.GetValues(typeof(AlarmType)).Cast<AlarmType>().Where(t => t != AlarmType.InspectionLog && t != AlarmType.UserEventLog).ToList();
             foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
                 _schedule[day] = new List<TimePeriod> { new TimePeriod { DayOfWeek = day, PeriodType = PeriodType.Alarm, StartTime = DateTime.Today, EndTime = DateTime.Today.AddDays(1).AddSeconds(-1) } };
@@ -63,8 +65,13 @@ namespace ValvoTec.ViewModel.Alarms
                     AlarmActions = new ObservableCollection<BaseAction>(value.Actions);
                     foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
                         _schedule[day] = value.Schedules.Where(s => s.DayOfWeek == day).SelectMany(s => s.TimePeriods).ToList();
-                    foreach (var source in value.AlarmSources.Where(s => s.Device != null))
-                        DeviceTreeViewModel?.SetChannelAsSelected(source.Device, source.IsDevice ? null : source.Device.GetChannelByNumber(source.ChannelNumber));
+                    // A local alarm's sources are alarm inputs, the others devices or their channels.
+                    if (IsAlarmChannelSource && AlarmTreeViewModel != null)
+                        AlarmTreeViewModel.SelectedChannels = AlarmTreeViewModel.DeviceGroupList.SelectMany(g => g.Devices).SelectMany(d => d.Channels).Select(c => c.Content).OfType<AlarmChannel>()
+                            .Where(a => value.AlarmSources.Any(s => s.Device?.Id == a.DeviceId && s.ChannelNumber == a.Number)).ToList();
+                    else
+                        foreach (var source in value.AlarmSources.Where(s => s.Device != null))
+                            DeviceTreeViewModel?.SetChannelAsSelected(source.Device, source.IsDevice ? null : source.Device.GetChannelByNumber(source.ChannelNumber));
                     RefreshDiaries();
                 }
                 OnPropertyChanged();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using ValvoTec.Core;
 using ValvoTec.Core.Exceptions;
@@ -29,9 +30,11 @@ namespace ValvoTec.ViewModel.Controls
         private string _filter;
         private bool _checkDefault;
         private bool _applyingChecks;
+        private bool _isAlarmIn;
         private List<T> _selectedChannels = new List<T>();
         private List<T> _unselectedChannels = new List<T>();
         private List<Device> _unselectedDevices = new List<Device>();
+        private List<T> _hiddenChannels = new List<T>();
 
         public event EventHandler ChannelSelectedChanged;
 
@@ -101,6 +104,10 @@ namespace ValvoTec.ViewModel.Controls
         }
         public bool HideChannels { get; set; }
         public bool IsAlarmOut => typeof(T) == typeof(AlarmChannel);
+        /// <summary>
+        /// An alarm-channel tree lists the devices' alarm outputs; a host that picks alarm inputs sets this.
+        /// </summary>
+        public bool IsAlarmIn { get => _isAlarmIn; set { _isAlarmIn = value; Reload(); } }
         public bool IsOfflineDisabled { get; set; }
         public bool IsEmptyDevicesHidden { get; set; }
 
@@ -129,16 +136,17 @@ namespace ValvoTec.ViewModel.Controls
         public ICommand ContextMenuOpeningCommand => new DelegateCommand(o => Select(o));
         public ICommand ConnectCommand => new DelegateCommand(async o => { foreach (var device in DevicesOf(o)) await _deviceService.ConnectDevice(device); });
         public ICommand DisconnectCommand => new DelegateCommand(async o => { foreach (var device in DevicesOf(o)) await _deviceService.ManualDisconnectionAsync(device); });
-        public ICommand PlayDeviceCommand => new DelegateCommand(o => Play(o, _deviceService.NextStreamType()));
-        public ICommand MainStreamCommand => new DelegateCommand(o => Play(o, StreamType.Main));
-        public ICommand ExtraStreamCommand => new DelegateCommand(o => Play(o, StreamType.Sub));
+        // The play items act only where the host has cells to play into.
+        public ICommand PlayDeviceCommand => new RelayCommand(o => Play(o, _deviceService.NextStreamType()), o => DisplayParent != null);
+        public ICommand MainStreamCommand => new RelayCommand(o => Play(o, StreamType.Main), o => DisplayParent != null);
+        public ICommand ExtraStreamCommand => new RelayCommand(o => Play(o, StreamType.Sub), o => DisplayParent != null);
         public ICommand NewGroupCommand => new DelegateCommand(o => (_viewManager as INewGroupModalHost)?.ShowNewGroupModal(created => Reload()));
         public ICommand ShowAlarmOutputCommand => new DelegateCommand(o => _viewManager.ShowAlarmOutputList(DevicesOf(o).FirstOrDefault()));
         public ICommand DeleteCommand => new DelegateCommand(o => Delete(o));
         public ICommand RenameCommand => new DelegateCommand(o => Rename(o));
         public ICommand SearchCommand => new DelegateCommand(o => { _filter = o as string; Reload(); });
         public ICommand MoveCommand => new DelegateCommand(o => Move(o as string));
-        public ICommand RenameChannelCommand => new DelegateCommand(o => RenameChannel(o));
+        public ICommand RenameChannelCommand => new DelegateCommand(async o => await RenameChannel(o));
         public ICommand CheckedChannelCommand => new DelegateCommand(o => UpdateSelection());
         public ICommand ConfigurationCommand => new DelegateCommand(o =>
         {
@@ -162,6 +170,11 @@ namespace ValvoTec.ViewModel.Controls
             var checkedDevices = new HashSet<long>(AllDevices().Where(w => w.IsChecked != false).Select(w => w.Content.Id));
             var checkedChannels = AllChannels().Where(c => c.IsChecked).Select(c => c.Content).ToList();
             var keepChecks = DeviceGroupList.Any();
+            // The rows opened and the one picked stay so: the view selects the picked row again.
+            var closedGroups = new HashSet<long>(DeviceGroupList.Where(g => !g.IsExpanded).Select(g => g.Content.Id));
+            var openDevices = new HashSet<long>(AllDevices().Where(d => d.IsExpanded).Select(d => d.Content.Id));
+            var pickedDevice = AllDevices().FirstOrDefault(d => d.IsSelected)?.Content.Id;
+            var pickedChannel = AllChannels().FirstOrDefault(c => c.IsSelected)?.Content;
             var groups = new List<DeviceGroupWrapper>();
             foreach (var group in _deviceGroupService.GetAll())
             {
@@ -169,12 +182,12 @@ namespace ValvoTec.ViewModel.Controls
                 var wrappers = devices.Where(d => d.DeviceGroup?.Id == group.Id).OrderBy(d => d.Name)
                     .Select(d => new { Device = d, Channels = HideChannels ? new List<object>() : ChannelsOf(d).Where(c => groupMatches || Matches(d.Name) || Matches(NameOf(c))).ToList() })
                     .Where(d => groupMatches || Matches(d.Device.Name) || d.Channels.Any())
-                    .Select(d => new DeviceWrapper(d.Device, d.Channels.Select(c => new ChannelWrapper(c, keepChecks ? checkedChannels.Any(k => SameChannel(k, c)) : CheckDefault, true, true, IsAlarmOut)).ToList(),
-                        keepChecks ? checkedDevices.Contains(d.Device.Id) : CheckDefault, !IsOfflineDisabled || d.Device.IsOnline))
+                    .Select(d => new DeviceWrapper(d.Device, d.Channels.Select(c => new ChannelWrapper(c, keepChecks ? checkedChannels.Any(k => SameChannel(k, c)) : CheckDefault, true, !_hiddenChannels.Any(h => SameChannel(h, c)), IsAlarmOut) { IsSelected = pickedChannel != null && SameChannel(pickedChannel, c) }).ToList(),
+                        keepChecks ? checkedDevices.Contains(d.Device.Id) : CheckDefault, !IsOfflineDisabled || d.Device.IsOnline) { IsExpanded = openDevices.Contains(d.Device.Id), IsSelected = pickedDevice == d.Device.Id })
                     .ToList();
                 if (IsEmptyDevicesHidden && !wrappers.Any() || !string.IsNullOrEmpty(_filter) && !groupMatches && !wrappers.Any())
                     continue;
-                groups.Add(new DeviceGroupWrapper(group, wrappers, keepChecks ? (bool?)null : CheckDefault, true, true, _deviceService));
+                groups.Add(new DeviceGroupWrapper(group, wrappers, keepChecks ? (bool?)null : CheckDefault, true, true, _deviceService) { IsExpanded = !closedGroups.Contains(group.Id) });
             }
             DeviceGroupList = new ObservableCollection<DeviceGroupWrapper>(groups);
             foreach (var channel in AllChannels())
@@ -188,7 +201,7 @@ namespace ValvoTec.ViewModel.Controls
 
         private List<object> ChannelsOf(Device device)
         {
-            return (IsAlarmOut ? _deviceService.GetAlarmChannelById(device.Id)?.Cast<object>() : device.Channels?.OrderBy(c => c.Number).Cast<object>())?.ToList() ?? new List<object>();
+            return (IsAlarmOut ? _deviceService.GetAlarmChannelById(device.Id)?.Where(a => a.IsOutput != IsAlarmIn).OrderBy(a => a.Number).Cast<object>() : device.Channels?.OrderBy(c => c.Number).Cast<object>())?.ToList() ?? new List<object>();
         }
 
         private IEnumerable<DeviceWrapper> AllDevices() => DeviceGroupList.SelectMany(g => g.Devices);
@@ -234,13 +247,11 @@ namespace ValvoTec.ViewModel.Controls
 
         /// <summary>
         /// The enabled and checked channels of a device's channel rows (the tree's menu opens on
-        /// that device); they become the selected channels.
+        /// that device); the tree's selection stays as the checks make it.
         /// </summary>
         public List<T> GetEnabledAndCheckedChannels(IEnumerable<ChannelWrapper> channels)
         {
-            _selectedChannels = channels.Where(c => c.IsEnabled && c.IsChecked).Select(c => c.Content).OfType<T>().ToList();
-            ChannelSelectedChanged?.Invoke(this, EventArgs.Empty);
-            return _selectedChannels;
+            return channels.Where(c => c.IsEnabled && c.IsChecked).Select(c => c.Content).OfType<T>().ToList();
         }
 
         public void ChangeDisabledDevices(List<Device> devices)
@@ -259,12 +270,18 @@ namespace ValvoTec.ViewModel.Controls
 
         public void ChangeHiddenChannels(List<T> channels)
         {
+            _hiddenChannels = channels;
             foreach (var wrapper in AllChannels())
                 wrapper.IsVisible = !channels.Any(c => SameChannel(c, wrapper.Content));
         }
 
+        /// <summary>
+        /// Checks the device's channel, or the device itself (with its channels) without one.
+        /// </summary>
         public void SetChannelAsSelected(Device device, Channel channel)
         {
+            foreach (var wrapper in AllDevices().Where(d => d.Content.Id == device.Id && channel == null))
+                wrapper.IsChecked = true;
             foreach (var wrapper in AllDevices().Where(d => d.Content.Id == device.Id).SelectMany(d => d.Channels).Where(c => SameChannel(channel, c.Content)))
                 wrapper.IsChecked = true;
             UpdateSelection();
@@ -391,14 +408,15 @@ namespace ValvoTec.ViewModel.Controls
 
         /// <summary>
         /// The channel's name was edited in the tree: the device takes it and it is stored; when the
-        /// device refuses, the stored name comes back.
+        /// device refuses, the stored name comes back. The device is reached off the window thread:
+        /// one not connected logs in first, and its news come back to the window thread.
         /// </summary>
-        private void RenameChannel(object parameter)
+        private async Task RenameChannel(object parameter)
         {
             var channel = (parameter as ChannelWrapper)?.Content as Channel ?? parameter as Channel;
             if (channel == null || string.IsNullOrWhiteSpace(channel.Name))
                 return;
-            if (!_deviceService.SetupChannelName(channel, channel.Name))
+            if (!await Task.Run(() => _deviceService.SetupChannelName(channel, channel.Name)))
                 _viewManager.ShowWarningMessageModal("WARNING", "Settings_Failed_To_Save_In_Device");
             Reload();
         }

@@ -51,9 +51,12 @@ namespace ValvoTec.ViewModel.LocalRecording
             get => _selectedChannel;
             set
             {
+                // The tree's reload brings a new copy of the same channel: its edited schedule stays.
+                var same = value != null && value.Id == _selectedChannel?.Id;
                 _selectedChannel = value;
                 OnPropertyChanged();
-                LoadConfiguration();
+                if (!same)
+                    LoadConfiguration();
             }
         }
 

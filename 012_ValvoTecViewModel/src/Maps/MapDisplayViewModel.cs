@@ -78,7 +78,7 @@ namespace ValvoTec.ViewModel.Maps
         });
 
         /// <summary>
-        /// Places the channels dropped (or chosen in the tree) at the point; a camera or area icon
+        /// Places the channels dropped (a device's own, or those chosen in the tree) at the point; a camera or area icon
         /// dropped on the map is moved there and saved.
         /// </summary>
         public ICommand AddDeviceCommand => new DelegateCommand(o =>
@@ -96,7 +96,7 @@ namespace ValvoTec.ViewModel.Maps
                 _mapService.CreateOrUpdate(area);
             }
             else
-                AddChannels(o is Channel channel ? new List<Channel> { channel } : DeviceTreeViewModel?.SelectedChannels);
+                AddChannels(o is Channel channel ? new List<Channel> { channel } : (o as DeviceWrapper)?.Content.Channels ?? DeviceTreeViewModel?.SelectedChannels);
         });
 
         /// <summary>

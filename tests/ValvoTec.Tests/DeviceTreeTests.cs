@@ -106,8 +106,8 @@ namespace ValvoTec.Tests
             channel.Name = "Portaria";
             tree.RenameChannelCommand.Execute(Row(tree, _device).Channels[0]);
 
-            // The device is reached off the window thread.
-            for (var i = 0; i < 100 && _devices.GetChannelById(channel.Id).Name != "Portaria"; i++)
+            // The device is reached off the window thread; the tree reloads after.
+            for (var i = 0; i < 100 && (_devices.GetChannelById(channel.Id).Name != "Portaria" || Row(tree, _device).Channels[0].Content == channel); i++)
                 Thread.Sleep(50);
             Assert.Equal("Portaria", _devices.GetChannelById(channel.Id).Name);
             Assert.Equal("Portaria", ((Channel)Row(tree, _device).Channels[0].Content).Name);
@@ -136,7 +136,7 @@ namespace ValvoTec.Tests
                 channel.Name = "Doca";
                 tree.RenameChannelCommand.Execute(Row(tree, device).Channels[0]);
                 free.Set();
-                for (var i = 0; i < 100 && _devices.GetChannelById(channel.Id).Name != "Doca"; i++)
+                for (var i = 0; i < 100 && (_devices.GetChannelById(channel.Id).Name != "Doca" || Row(tree, device).Channels[0].Content == channel); i++)
                     Thread.Sleep(50);
 
                 Assert.False(waitedOnTheWindow);

@@ -78,8 +78,8 @@ namespace ValvoTec.ViewModel.Maps
         });
 
         /// <summary>
-        /// Places the channels dropped (a device's own, or those chosen in the tree) at the point; a camera or area icon
-        /// dropped on the map is moved there and saved.
+        /// Places the channels dropped (a device's own, or those chosen in the tree) at the point; a
+        /// camera or area icon dropped on the map is moved there and saved.
         /// </summary>
         public ICommand AddDeviceCommand => new DelegateCommand(o =>
         {

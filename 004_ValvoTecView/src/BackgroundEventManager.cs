@@ -87,7 +87,7 @@ namespace ValvoTec.View
                 {
                     lprChannelList = _lprService.GetEnabledLPRChannels();
                     lprChannelList = lprChannelList
-                        .Where(l => l.Channel != null && l.Channel.Device != null && l.Channel.Device.ConnectionStatus == DeviceConnectionStatus.Connected)
+                        .Where(l => l.Channel != null && l.Channel.Device != null && IsConnected(l.Channel.Device))
                         .ToList();
                 }, DispatcherPriority.Normal);
 
@@ -101,6 +101,11 @@ namespace ValvoTec.View
         }
 
         public bool IsStartingLPRSync { get; set; }
+
+        /// <summary>
+        /// The stored device has no status; the device service knows the connected ones.
+        /// </summary>
+        private bool IsConnected(Device device) => _deviceService.GetAll().Any(d => d.Id == device.Id && d.ConnectionStatus == DeviceConnectionStatus.Connected);
 
         #endregion properties
 
@@ -241,7 +246,7 @@ namespace ValvoTec.View
 
             enabledLPRChannels = _lprService.GetEnabledLPRChannels();
             enabledLPRChannels = enabledLPRChannels
-               .Where(l => l.Channel != null && l.Channel.Device != null && l.Channel.Device.ConnectionStatus == DeviceConnectionStatus.Connected)
+               .Where(l => l.Channel != null && l.Channel.Device != null && IsConnected(l.Channel.Device))
                .ToList();
 
             foreach (var lprChannel in enabledLPRChannels.Where(q => q.Channel != null))

@@ -246,7 +246,8 @@ namespace ValvoTec.Service
                         return;
                     lprEvent.Channel = lprChannel.Channel;
                     lprEvent.ChannelId = lprChannel.Id;
-                    lprEvent.AllowedAccess = lprChannel.GetAccessFromPlate(lprEvent.Plate);
+                    // The lists as stored now: "Configurar placas" edits them through other contexts.
+                    lprEvent.AllowedAccess = _context.LPRChannel.AsNoTracking().Include(l => l.Blacklist).Include(l => l.Whitelist).First(l => l.Id == lprChannel.Id).GetAccessFromPlate(lprEvent.Plate);
                     lprEvent.DownloadStatus = DownloadStatus.Downloading;
                     _context.LPREvent.Add(lprEvent);
                     Save();

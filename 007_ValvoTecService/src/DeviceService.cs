@@ -702,10 +702,13 @@ namespace ValvoTec.Service
             return Sdk(device).DisconnectDevice(device);
         }
 
+        /// <summary>
+        /// Each device is connected as one connected from a tree: its alarm inputs and outputs
+        /// stored, its plates and faces listened to.
+        /// </summary>
         public async Task<List<Device>> ConnectAllAsync(List<Device> devices)
         {
-            var connecting = devices.GroupBy(d => d.Manufacturer).Select(g => _adapters[g.Key].ConnectAllAsync(g.ToList(), _connectionCancellation.Token));
-            return (await Task.WhenAll(connecting)).SelectMany(d => d).Select(Hold).ToList();
+            return (await Task.WhenAll(devices.Select(d => ConnectDevice(d)))).ToList();
         }
 
         /// <summary>

@@ -21,6 +21,7 @@ using ValvoTec.Model.LicensePlate;
 using ValvoTec.ViewModel.Alarms;
 using ValvoTec.ViewModel.LicensePlate;
 using ValvoTec.ViewModel.Maps;
+using ValvoTec.ViewModel.Settings;
 using Xunit;
 
 namespace ValvoTec.Tests
@@ -58,13 +59,53 @@ namespace ValvoTec.Tests
             _container.Dispose();
         }
 
-        private Device Connect()
+        /// <summary>
+        /// A new simulated device, connected as a tree connects it or, atStart, as the client's start does.
+        /// </summary>
+        private Device Connect(bool atStart = false)
         {
             var device = new Device { Name = "sim-" + Guid.NewGuid().ToString("N"), Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = ManufacturerType.Melnonex };
-            device = _container.Resolve<IDeviceService>().ConnectDevice(device).Result;
+            var devices = _container.Resolve<IDeviceService>();
+            device = atStart ? devices.ConnectAllAsync(new List<Device> { device }).Result.Single() : devices.ConnectDevice(device).Result;
             Assert.Equal(DeviceConnectionStatus.Connected, device.ConnectionStatus);
             return device;
         }
+
+        /// <summary>
+        /// Connected with the plate feature on in the database, as the connect reads it; one of its
+        /// channels then reads plates, shown in the plates tab.
+        /// </summary>
+        private Device ConnectWithPlates(out Channel channel, out LicensePlateViewModel plates, bool atStart = false)
+        {
+            using (var context = TestDatabase.NewContext())
+            {
+                context.CurrentSystemSettings.IsLPRFeatureEnabled = true;
+                context.SaveChanges();
+            }
+            Device device;
+            try
+            {
+                device = Connect(atStart);
+            }
+            finally
+            {
+                using (var context = TestDatabase.NewContext())
+                {
+                    context.CurrentSystemSettings.IsLPRFeatureEnabled = false;
+                    context.SaveChanges();
+                }
+            }
+            channel = device.Channels[2];
+            var features = (LicensePlateFeaturesViewModel)_container.Resolve<ILicensePlateFeaturesViewModel>();
+            features.SetSelected(device, channel);
+            features.ChangeLPREnabledStateCommand.Execute(null);
+            plates = (LicensePlateViewModel)_container.Resolve<ILicensePlateViewModel>();
+            plates.ChangeChannel(new Core.Wrappers.ChannelWrapper(channel), StreamType.Main);
+            return device;
+        }
+
+        private void RaisePlate(Device device, Channel channel, string plate) =>
+            _messages.Raise(m => m.LPRAlarmEvent += null, _messages.Object, new LPREventArgs(new LPREvent { ChannelId = device.Id, Plate = plate, Date = DateTime.Now }, AlarmType.TrafficJunction, null, channel.Number));
 
         private static Schedule AllDay() => new Schedule { DayOfWeek = DateTime.Now.DayOfWeek, TimePeriods = { new TimePeriod { StartTime = DateTime.Today, EndTime = DateTime.Today.AddDays(1).AddSeconds(-1) } } };
 
@@ -175,36 +216,89 @@ namespace ValvoTec.Tests
         [Fact]
         public void APlateTheDeviceSends_ReachesItsChannelsLog_AndConnectingListensForPlates()
         {
-            using (var context = TestDatabase.NewContext())
-            {
-                context.CurrentSystemSettings.IsLPRFeatureEnabled = true;
-                context.SaveChanges();
-            }
-            Device device;
-            try
-            {
-                device = Connect();
-            }
-            finally
-            {
-                using (var context = TestDatabase.NewContext())
-                {
-                    context.CurrentSystemSettings.IsLPRFeatureEnabled = false;
-                    context.SaveChanges();
-                }
-            }
-            var channel = device.Channels[2];
-            var features = (LicensePlateFeaturesViewModel)_container.Resolve<ILicensePlateFeaturesViewModel>();
-            features.SetSelected(device, channel);
-            features.ChangeLPREnabledStateCommand.Execute(null);
-            var plates = (LicensePlateViewModel)_container.Resolve<ILicensePlateViewModel>();
-            plates.ChangeChannel(new Core.Wrappers.ChannelWrapper(channel), StreamType.Main);
+            var device = ConnectWithPlates(out var channel, out var plates);
 
             // The device's analyzer names the device and the channel's number.
-            _messages.Raise(m => m.LPRAlarmEvent += null, _messages.Object, new LPREventArgs(new LPREvent { ChannelId = device.Id, Plate = "QRS4T56", Date = DateTime.Now }, AlarmType.TrafficJunction, null, channel.Number));
+            RaisePlate(device, channel, "QRS4T56");
 
             _messages.Verify(m => m.StartListenIVS(It.IsAny<IntPtr>(), It.Is<Device>(d => d.Id == device.Id), IvsTrigger.All, It.IsAny<CancellationToken?>()));
             Assert.Contains(plates.FilteredLPREventList, e => e.Plate == "QRS4T56" && e.ChannelId == channel.Id);
+        }
+
+        [Fact]
+        public void TheStartsConnectAll_StoresTheAlarmInputsAndOutputs_AndListensForPlates()
+        {
+            var device = ConnectWithPlates(out _, out _, atStart: true);
+
+            var deviceService = _container.Resolve<IDeviceService>();
+            Assert.True(SpinWait.SpinUntil(() => deviceService.GetAlarmChannelById(device.Id).Count == device.AlarmInputs + device.AlarmOutputs, 10000));
+            Assert.Contains(deviceService.GetAlarmChannelById(device.Id), a => a.IsOutput);
+            _messages.Verify(m => m.StartListenIVS(It.IsAny<IntPtr>(), It.Is<Device>(d => d.Id == device.Id), IvsTrigger.All, It.IsAny<CancellationToken?>()));
+        }
+
+        [Fact]
+        public void SyncPlates_SyncsTheConnectedDevicesPlateChannels()
+        {
+            ConnectWithPlates(out _, out _);
+            var events = _container.Resolve<IBackgroundEventManager>();
+            var synced = false;
+            events.LPRSyncChanged += (s, e) => synced = true;
+
+            _container.Resolve<SettingsWindowViewModel>().LPRChannelSyncCommand.Execute(null);
+
+            Assert.True(SpinWait.SpinUntil(() => synced, 10000));
+            _viewManager.Verify(v => v.ShowMessageModal(It.IsAny<string>(), It.IsAny<string>(), null, null, false, null, null), Times.Never);
+            foreach (var lprChannel in _container.Resolve<ILPRService>().GetEnabledLPRChannels())
+                events.StopSyncLPREvents(lprChannel);
+        }
+
+        [Fact]
+        public void AfterFilter_ALogsStatusAndKeepLog_AreSaved()
+        {
+            var device = Connect();
+            var tab = _container.Resolve<AlarmViewModel>();
+            var gate = new Alarm { Name = "gate " + Guid.NewGuid().ToString("N"), Type = AlarmType.VideoLoss, Status = AlarmStatus.Enabled, AlarmSources = { new AlarmSource(device, 2) }, Schedules = { AllDay() } };
+            Assert.True(_container.Resolve<IAlarmService>().CreateOrUpdate(gate));
+            _messages.Raise(m => m.AlarmEvent += null, _messages.Object, new AlarmEventArgs(true, device, AlarmType.VideoLoss, 2));
+            _viewManager.Setup(v => v.ShowAlarmFilterModal(It.IsAny<Action<bool, IAlarmFilterModalViewModel>>())).Callback<Action<bool, IAlarmFilterModalViewModel>>(done =>
+            {
+                var filter = (AlarmFilterModalViewModel)_container.Resolve<IAlarmFilterModalViewModel>();
+                filter.ConfirmCommand.Execute(null);
+                done(true, filter);
+            });
+
+            tab.FilterCommand.Execute(null);
+            tab.SelectedAlarmLog = tab.AlarmLogs.Single(a => a.AlarmName == gate.Name);
+            tab.IsVerified = true;
+            tab.KeepLogCommand.Execute(null);
+
+            _viewManager.Verify(v => v.ShowErrorModal(It.IsAny<string>(), It.IsAny<string>(), null, true, false, "ConfirmButton", null, null), Times.Never);
+            var saved = _container.Resolve<IAlarmLogService>().GetById(tab.SelectedAlarmLog.Id);
+            Assert.Equal(AlarmLogStatus.Verified, saved.AlarmLogStatus);
+            Assert.True(saved.KeepLog);
+        }
+
+        [Fact]
+        public void ABlockedListMadeWhileRunning_BlocksTheNextPlate()
+        {
+            var device = ConnectWithPlates(out var channel, out var plates);
+            var plate = "B" + Guid.NewGuid().ToString("N").Substring(0, 6).ToUpperInvariant();
+            RaisePlate(device, channel, plate);
+            _viewManager.Setup(v => v.ShowLicensePlateAccessList(false, It.IsAny<Action<bool, LPRAccessList>>())).Callback<bool, Action<bool, LPRAccessList>>((isWhitelist, done) =>
+            {
+                var list = (NewAccessListViewModel)_container.Resolve<INewAccessListViewModel>();
+                list.AccessList = new LPRAccessList { ListType = AccessListType.Blacklist, Name = "blocked " + plate };
+                list.AddPlateCommand.Execute(plate);
+                list.SaveCommand.Execute(null);
+                done(true, list.AccessList);
+            });
+            var features = (LicensePlateFeaturesViewModel)_container.Resolve<ILicensePlateFeaturesViewModel>();
+            features.SetSelected(device, channel);
+
+            features.ConfigureBlacklistCommand.Execute(null);
+            RaisePlate(device, channel, plate);
+
+            Assert.Equal(new List<EventAccessStatusType> { EventAccessStatusType.NotConfigured, EventAccessStatusType.AccessBlocked }, plates.FilteredLPREventList.Where(e => e.Plate == plate).OrderBy(e => e.Id).Select(e => e.AllowedAccess).ToList());
         }
     }
 }

@@ -75,7 +75,8 @@ namespace ValvoTec.ViewModel.Alarms
             if (SelectedAlarmLog == null)
                 return;
             SelectedAlarmLog.KeepLog = !SelectedAlarmLog.KeepLog;
-            _alarmLogService.CreateOrUpdate(SelectedAlarmLog);
+            if (!_alarmLogService.CreateOrUpdate(SelectedAlarmLog))
+                _viewManager.ShowErrorModal("Error", "SaveError");
         });
 
         public ICommand ReloadCommand => new DelegateCommand(o => Reload());
@@ -117,9 +118,11 @@ namespace ValvoTec.ViewModel.Alarms
         {
             if (!confirmed || !(filter is AlarmFilterModalViewModel filterModal) || filterModal.FilteredAlarmLogs == null)
                 return;
+            // The filter's logs are its own copies; the tab shows and saves the ones it loaded.
+            var own = _alarmLogService.GetAll().ToDictionary(a => a.Id);
             AlarmLogs.Clear();
             foreach (var log in filterModal.FilteredAlarmLogs)
-                AlarmLogs.Add(log);
+                AlarmLogs.Add(own.TryGetValue(log.Id, out var mine) ? mine : log);
             OnPropertyChanged(nameof(PendingCount));
         }
 

@@ -244,7 +244,15 @@ namespace ValvoTec.ViewModel.Settings
         public ICommand SaveIVSSettingsCommand => new DelegateCommand(o => Save());
         public ICommand TestEmailCommand => new DelegateCommand(async o => await TestEmail());
         public ICommand LicensePlateFeaturesCommand => new DelegateCommand(o => _viewManager.ShowLicensePlateFeaturesModal());
-        public ICommand LPRChannelSyncCommand => new DelegateCommand(o => { if (CanStartLPRSync) _backgroundEventManager.StartSyncLPREvents(); });
+        public ICommand LPRChannelSyncCommand => new DelegateCommand(o =>
+        {
+            if (!HasLPRDevice)
+                _viewManager.ShowMessageModal("LicensePlateWindowTitle", "LPRSyncNoConnectedChannel");
+            else if (!CanStartLPRSync)
+                _viewManager.ShowMessageModal("LicensePlateWindowTitle", "LPRSyncRunning");
+            else
+                _backgroundEventManager.StartSyncLPREvents();
+        });
         public ICommand CopyInfoToClipboardCommand => new DelegateCommand(o => System.Windows.Clipboard.SetText(string.Join(Environment.NewLine, SystemInfo, CPUInfo, GPUInfo, LocalDrivesInfo, SoftwareInfo, AudioInfo, NetworkInfo)));
         public ICommand CopyInstallationIdToClipboard => new DelegateCommand(o => System.Windows.Clipboard.SetText(Install_Id));
         public ICommand PlaySoundCommand => new DelegateCommand(o => { if (o is string file && System.IO.File.Exists(file)) new System.Media.SoundPlayer(file).Play(); });

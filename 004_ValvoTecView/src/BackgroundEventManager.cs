@@ -384,8 +384,10 @@ namespace ValvoTec.View
                 }
                 if (settings.OpenOnEMapWhenEventOccur)
                 {
+                    // A local input's number is no camera's: the maps of its device's cameras are its own.
                     var maps = alarm.AlarmSources.Where(a => !a.IsDevice)
-                        .Select(a => _deviceService.GetById(a.DeviceId)?.GetChannelByNumber(a.ChannelNumber)).Where(c => c != null)
+                        .SelectMany(a => alarm.Type == AlarmType.AlarmLocal ? _deviceService.GetById(a.DeviceId)?.Channels ?? new List<Channel>()
+                            : new List<Channel> { _deviceService.GetById(a.DeviceId)?.GetChannelByNumber(a.ChannelNumber) }).Where(c => c != null)
                         .Select(c => _mapService.GetMapChannel(c)?.Map).Where(m => m != null);
                     foreach (var map in maps.GroupBy(m => m.Id).Select(g => g.First()).ToList())
                     {

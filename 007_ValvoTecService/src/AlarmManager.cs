@@ -237,7 +237,7 @@ namespace ValvoTec.Service
             try
             {
                 var lprEvent = e.LPREvent;
-                LPRChannel lprChannel;
+                LPRChannel lprChannel, stored;
                 lock (_context.DbLock)
                 {
                     // The device's analyzer gives the device's id and the channel's number.
@@ -246,8 +246,9 @@ namespace ValvoTec.Service
                         return;
                     lprEvent.Channel = lprChannel.Channel;
                     lprEvent.ChannelId = lprChannel.Id;
-                    // The lists as stored now: "Configurar placas" edits them through other contexts.
-                    lprEvent.AllowedAccess = _context.LPRChannel.AsNoTracking().Include(l => l.Blacklist).Include(l => l.Whitelist).First(l => l.Id == lprChannel.Id).GetAccessFromPlate(lprEvent.Plate);
+                    // The lists and outputs as stored now: "Configurar placas" edits them through other contexts.
+                    stored = _context.LPRChannel.AsNoTracking().Include(l => l.Blacklist).Include(l => l.Whitelist).Include(l => l.AlarmChannels.Select(a => a.Device)).First(l => l.Id == lprChannel.Id);
+                    lprEvent.AllowedAccess = stored.GetAccessFromPlate(lprEvent.Plate);
                     lprEvent.DownloadStatus = DownloadStatus.Downloading;
                     _context.LPREvent.Add(lprEvent);
                     Save();
@@ -275,6 +276,12 @@ namespace ValvoTec.Service
                 {
                     Activate(alarm, lprChannel.Channel.DeviceId, lprChannel.Channel.Number);
                     Deactivate(alarm);
+                }
+                // The channel's alarm outputs switch on; a button output goes off after its button time.
+                foreach (var output in stored.AlarmChannels.Where(a => a.Device != null))
+                {
+                    if (_cameraSDKs[output.Device.Manufacturer].SetAlarmOut(output, true) && output.OutputType == (int)AlarmOutputTypes.TypeButton)
+                        Task.Delay(TimeSpan.FromSeconds(output.ButtonTime)).ContinueWith(t => _cameraSDKs[output.Device.Manufacturer].SetAlarmOut(output, false));
                 }
             }
             catch (Exception ex)

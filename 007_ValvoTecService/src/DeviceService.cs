@@ -1545,10 +1545,15 @@ namespace ValvoTec.Service
         #endregion
 
         #region License Plate Recognition
+        /// <summary>
+        /// The picture kept with the plate; else the device's, downloaded into a file of the IVS folder.
+        /// </summary>
         public string GetLPRPhotos(LPREvent lprEvent)
         {
+            if (File.Exists(lprEvent.PlateImage))
+                return lprEvent.PlateImage;
             var channel = lprEvent.Channel ?? GetChannelById(lprEvent.ChannelId);
-            return Sdk(channel).GetLPRPhoto(lprEvent, Settings().IVSDirectory);
+            return Sdk(channel).GetLPRPhoto(lprEvent, Core.Utils.FileUtils.GetFilePath(channel, Settings().IVSDirectory, lprEvent.Date, "jpg"));
         }
 
         public string GetFacePhoto(FaceDetectionEvent faceEvent)

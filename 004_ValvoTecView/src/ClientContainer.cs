@@ -48,6 +48,7 @@ namespace ValvoTec.View
             builder.RegisterType<LocalRecordingService>().As<ILocalRecordingService>().SingleInstance();
             builder.RegisterType<ValvoTecConnectionManager>().As<IValvoTecConnectionManager>().SingleInstance();
             builder.RegisterType<LogLevelManager>().As<ILogLevelManager>().SingleInstance();
+            builder.RegisterType<MapService>().As<IMapService>().SingleInstance();
             builder.RegisterType<AlarmManager>().As<IAlarmManager>().SingleInstance();
             builder.RegisterType<LPRService>().As<ILPRService>().SingleInstance();
             builder.RegisterType<AccessControlService>().As<IAccessControlService>().SingleInstance();

@@ -171,6 +171,10 @@ namespace ValvoTec.Service
             var operation = DataOperationType.Update;
             if (!Save(() =>
             {
+                // The chosen outputs as this context's rows, before a Find below (which detects changes)
+                // takes the given copies for new rows.
+                var outputIds = lprChannel.AlarmChannels.Select(a => a.Id).ToList();
+                lprChannel.AlarmChannels = _context.AlarmChannel.Where(a => outputIds.Contains(a.Id)).ToList();
                 lprChannel.Channel = _context.Tracked(lprChannel.Channel);
                 lprChannel.Blacklist = _context.Tracked(lprChannel.Blacklist);
                 lprChannel.Whitelist = _context.Tracked(lprChannel.Whitelist);

@@ -722,10 +722,13 @@ namespace ValvoTec.Service
             return Sdk(device).DisconnectDevice(device);
         }
 
+        /// <summary>
+        /// Each device is connected as one connected from a tree: its alarm inputs and outputs
+        /// stored, its plates and faces listened to.
+        /// </summary>
         public async Task<List<Device>> ConnectAllAsync(List<Device> devices)
         {
-            var connecting = devices.GroupBy(d => d.Manufacturer).Select(g => _adapters[g.Key].ConnectAllAsync(g.ToList(), _connectionCancellation.Token));
-            return (await Task.WhenAll(connecting)).SelectMany(d => d).Select(Hold).ToList();
+            return (await Task.WhenAll(devices.Select(d => ConnectDevice(d)))).ToList();
         }
 
         /// <summary>
@@ -1562,10 +1565,15 @@ namespace ValvoTec.Service
         #endregion
 
         #region License Plate Recognition
+        /// <summary>
+        /// The picture kept with the plate; else the device's, downloaded into a file of the IVS folder.
+        /// </summary>
         public string GetLPRPhotos(LPREvent lprEvent)
         {
+            if (File.Exists(lprEvent.PlateImage))
+                return lprEvent.PlateImage;
             var channel = lprEvent.Channel ?? GetChannelById(lprEvent.ChannelId);
-            return Sdk(channel).GetLPRPhoto(lprEvent, Settings().IVSDirectory);
+            return Sdk(channel).GetLPRPhoto(lprEvent, Core.Utils.FileUtils.GetFilePath(channel, Settings().IVSDirectory, lprEvent.Date, "jpg"));
         }
 
         public string GetFacePhoto(FaceDetectionEvent faceEvent)

@@ -910,7 +910,7 @@ namespace ValvoTec.Service
 
         /// <summary>
         /// Device playback lists come from the device; the recording server's list is made of the
-        /// stored videos of the channel in the span.
+        /// stored videos of the channel in the span. An adapter answers null for a span with no recordings.
         /// </summary>
         public async Task<List<RecordFile>> GetRecordFileList(Channel channel, DateTime startDate, DateTime endDate, List<RecordFileType> recordFileTypes, CancellationToken cancellationToken, TimelineType timelineType = TimelineType.All, StreamType streamType = StreamType.Sub)
         {
@@ -918,7 +918,7 @@ namespace ValvoTec.Service
             if (timelineType != TimelineType.DevicePlayBack)
                 files.AddRange(GetStoredRecordFiles(channel, startDate, endDate, recordFileTypes));
             if (timelineType != TimelineType.ExternalServerService)
-                files.AddRange(await Sdk(channel).GetRecordFileList(channel, startDate, endDate, recordFileTypes, cancellationToken, streamType));
+                files.AddRange(await Sdk(channel).GetRecordFileList(channel, startDate, endDate, recordFileTypes, cancellationToken, streamType) ?? new List<RecordFile>());
             return files;
         }
 

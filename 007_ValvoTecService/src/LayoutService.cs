@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Data.Entity.Core.Objects;
+using System.Data.Entity.Infrastructure;
 using System.Linq;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.Events;
@@ -71,15 +72,20 @@ namespace ValvoTec.Service
         {
             lock (_context.DbLock)
             {
+                RefreshLoaded();
                 return _context.Layout.Where(l => !_context.LayoutComposition.Any(c => c.Layout.Id == l.Id)).ToList();
             }
         }
 
+        /// <summary>
+        /// The stored visualizations: not the entries a playlist keeps of its own.
+        /// </summary>
         public List<LayoutComposition> GetAllVisualizations()
         {
             lock (_context.DbLock)
             {
-                return _context.LayoutComposition.Include(c => c.LayoutChannelIndexes).Include(c => c.Layout).ToList();
+                RefreshLoaded();
+                return _context.LayoutComposition.Where(c => c.LayoutPlaylist == null).Include(c => c.LayoutChannelIndexes).Include(c => c.Layout).ToList();
             }
         }
 
@@ -124,6 +130,17 @@ namespace ValvoTec.Service
         }
 
         /// <summary>
+        /// The layout rows this context loaded take what another context saved since (the modals keep contexts
+        /// of their own); those deleted since are dropped.
+        /// </summary>
+        private void RefreshLoaded()
+        {
+            var loaded = _context.ChangeTracker.Entries().Where(e => e.State == EntityState.Unchanged && (e.Entity is Layout || e.Entity is LayoutComposition || e.Entity is LayoutChannelIndex)).Select(e => e.Entity).ToList();
+            if (loaded.Count > 0)
+                ((IObjectContextAdapter)_context).ObjectContext.Refresh(RefreshMode.StoreWins, loaded);
+        }
+
+        /// <summary>
         /// A composition, its channel indexes and its layout.
         /// </summary>
         private static IEnumerable<IPersistenceModel> Children(LayoutComposition composition)
@@ -159,7 +176,10 @@ namespace ValvoTec.Service
             {
                 try
                 {
-                    _context.Entry(model).State = EntityState.Deleted;
+                    // Removed from its set, the model's cascades reach what the context loaded of it (a playlist's
+                    // entries, a composition's indexes and layout); a deleted state alone would leave them.
+                    var set = _context.Set(ObjectContext.GetObjectType(model.GetType()));
+                    set.Remove(_context.Entry(model).State == EntityState.Detached ? set.Attach(model) : model);
                     _context.SaveChanges();
                 }
                 catch (Exception ex)

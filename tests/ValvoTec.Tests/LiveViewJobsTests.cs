@@ -99,6 +99,37 @@ namespace ValvoTec.Tests
 
         private static bool Streaming(CameraDisplayViewModel display) => display.DisplayStatus == DisplayStatus.Standby && display.DisplayedStreamType != null;
 
+        /// <summary>
+        /// The composition modal, as the view manager shows it, takes the edit and is saved.
+        /// </summary>
+        private void ModalSaves(Action<LayoutCompositionViewModel> edit = null)
+        {
+            _viewManager.Setup(v => v.ShowLayoutCompositionModal(It.IsAny<LayoutComposition>(), It.IsAny<bool>(), It.IsAny<Action<bool>>()))
+                .Callback<LayoutComposition, bool, Action<bool>>((composition, isPrivate, saved) =>
+                {
+                    var modal = _container.Resolve<LayoutCompositionViewModel>();
+                    modal.LayoutComposition = composition;
+                    edit?.Invoke(modal);
+                    modal.SaveCommand.Execute(null);
+                    modal.OnClosed();
+                    saved(true);
+                });
+        }
+
+        /// <summary>
+        /// A visualization composed and saved with the channel in its first cell; its name.
+        /// </summary>
+        private string SavedVisualization(Channel channel, int seconds)
+        {
+            var composer = _container.Resolve<LayoutCompositionViewModel>();
+            composer.ChangeChannels(composer.Displays.First(), new ChannelWrapper(channel));
+            composer.LayoutComposition.Name = "Timed " + Guid.NewGuid().ToString("N");
+            composer.Duration = seconds;
+            composer.SaveCommand.Execute(null);
+            composer.OnClosed();
+            return composer.LayoutComposition.Name;
+        }
+
         [Fact]
         public void AChannelPlayedFromTheTreeOrDroppedOnACell_PlaysInThatCell()
         {
@@ -147,15 +178,7 @@ namespace ValvoTec.Tests
         public void TheTabsGridSaved_ReopensWithItsChannels_AndSavedAgainUnderItsNameReplacesThem()
         {
             var device = ConnectedDevice();
-            _viewManager.Setup(v => v.ShowLayoutCompositionModal(It.IsAny<LayoutComposition>(), It.IsAny<bool>(), It.IsAny<Action<bool>>()))
-                .Callback<LayoutComposition, bool, Action<bool>>((composition, isPrivate, saved) =>
-                {
-                    var modal = _container.Resolve<LayoutCompositionViewModel>();
-                    modal.LayoutComposition = composition;
-                    modal.SaveCommand.Execute(null);
-                    modal.OnClosed();
-                    saved(true);
-                });
+            ModalSaves();
             var name = "Saved " + Guid.NewGuid().ToString("N");
             var tab = Tab();
             var displays = tab.Displays.ToList();
@@ -203,17 +226,7 @@ namespace ValvoTec.Tests
         public void APlaylist_ShowsEachCompositionForItsOwnDuration()
         {
             var device = ConnectedDevice();
-            var names = new List<string>();
-            foreach (var seconds in new[] { 1, 3 })
-            {
-                var composer = _container.Resolve<LayoutCompositionViewModel>();
-                composer.ChangeChannels(composer.Displays.First(), new ChannelWrapper(device.Channels[seconds]));
-                composer.LayoutComposition.Name = "Timed " + Guid.NewGuid().ToString("N");
-                composer.Duration = seconds;
-                composer.SaveCommand.Execute(null);
-                composer.OnClosed();
-                names.Add(composer.LayoutComposition.Name);
-            }
+            var names = new[] { 1, 3 }.Select(seconds => SavedVisualization(device.Channels[seconds], seconds)).ToList();
             var playlists = _container.Resolve<LayoutPlaylistViewModel>();
             var name = "Timed " + Guid.NewGuid().ToString("N");
             playlists.AddLayoutPlaylist.Execute(name);
@@ -260,6 +273,99 @@ namespace ValvoTec.Tests
             Eventually(() => displays[1].IsInstantPlaybackOn);
             Assert.False(displays[0].IsInstantPlaybackOn);
             tab.LiveEventsEnabled = false;
+            tab.OnClosed();
+        }
+
+        [Fact]
+        public void ASequenceHoldsEntriesOfItsOwn_DeletingOneKeepsTheVisualizationAndTheOtherSequences()
+        {
+            var device = ConnectedDevice();
+            var visualization = SavedVisualization(device.Channels[1], 1);
+            var playlists = _container.Resolve<LayoutPlaylistViewModel>();
+            var names = new[] { "Kept " + Guid.NewGuid().ToString("N"), "Deleted " + Guid.NewGuid().ToString("N") };
+            foreach (var name in names)
+            {
+                playlists.AddLayoutPlaylist.Execute(name);
+                playlists.AddLayoutComposition.Execute(playlists.Visualizations.Single(v => v.Name == visualization));
+                playlists.SaveLayoutComposition.Execute(null);
+            }
+
+            playlists.DeleteLayoutPlaylist.Execute(playlists.SelectedLayoutPlaylist);
+
+            var tab = Tab();
+            tab.VisualizationCommand.Execute(tab.Visualizations.Single(v => v.Name == visualization));
+            Assert.Equal(device.Channels[1].Id, tab.Displays.First().Channel?.Id);
+            Assert.Equal(new[] { visualization }, tab.LayoutPlaylists.Single(p => p.Name == names[0]).LayoutCompositions.Select(c => c.Name));
+            Assert.DoesNotContain(tab.LayoutPlaylists, p => p.Name == names[1]);
+            tab.OnClosed();
+        }
+
+        [Fact]
+        public void EditingASequencesEntry_SavesIt()
+        {
+            var device = ConnectedDevice();
+            var visualization = SavedVisualization(device.Channels[1], 1);
+            var playlists = _container.Resolve<LayoutPlaylistViewModel>();
+            var name = "Edited " + Guid.NewGuid().ToString("N");
+            playlists.AddLayoutPlaylist.Execute(name);
+            playlists.AddLayoutComposition.Execute(playlists.Visualizations.Single(v => v.Name == visualization));
+            playlists.SaveLayoutComposition.Execute(null);
+            ModalSaves(modal =>
+            {
+                modal.Duration = 7;
+                modal.ChangeChannels(modal.Displays.First(), new ChannelWrapper(device.Channels[2]));
+            });
+
+            playlists.EditLayoutComposition.Execute(playlists.LayoutCompositions.Single());
+
+            Assert.Equal(7, playlists.LayoutCompositions.Single().Duration);
+            var entry = _container.Resolve<LayoutPlaylistViewModel>().LayoutLists.Single(p => p.Name == name).LayoutCompositions.Single();
+            Assert.Equal((7, device.Channels[2].Id), (entry.Duration, entry.LayoutChannelIndexes.Single().ChannelId));
+        }
+
+        [Fact]
+        public void AVisualizationSavedOver_OpensInTheSameTabAsSaved()
+        {
+            var device = ConnectedDevice();
+            ModalSaves();
+            var name = "Over " + Guid.NewGuid().ToString("N");
+            var tab = Tab();
+            tab.ChangeChannels(tab.Displays.ElementAt(1), new ChannelWrapper(device.Channels[2]));
+            tab.SaveVisualizationCommand.Execute(name);
+            tab.LayoutSelectorViewModel.LayoutCommand.Execute(tab.LayoutSelectorViewModel.DefaultLayout.First(l => l.RowSize == 3));
+            tab.ChangeChannels(tab.Displays.ElementAt(4), new ChannelWrapper(device.Channels[3]));
+            tab.SaveVisualizationCommand.Execute(name);
+
+            tab.VisualizationCommand.Execute(tab.Visualizations.Single(v => v.Name == name));
+
+            Assert.Equal(3, tab.Layout.RowSize);
+            Assert.Equal(new long?[] { null, device.Channels[2].Id, null, null, device.Channels[3].Id }, tab.Displays.Take(5).Select(d => d.Channel?.Id));
+            tab.OnClosed();
+        }
+
+        [Fact]
+        public void AnInstantPlayback_PausedSeeksAndStops_AndStartsAgain()
+        {
+            var device = ConnectedDevice();
+            var login = SimDevice.sim_login("127.0.0.1", 37777, "admin", "admin123", 0, 0, out _);
+            SimDevice.sim_record_add(login, device.Channels[1].Number, 0, SimDevice.sim_now() - 400, SimDevice.sim_now() - 5);
+            SimDevice.sim_logout(login);
+            var tab = Tab();
+            var display = tab.Displays.First();
+            tab.ChangeChannels(display, new ChannelWrapper(device.Channels[1]));
+            Eventually(() => Streaming(display));
+            display.ToggleInstantPlaybackCommand.Execute(null);
+            Eventually(() => display.IsPlaybackPlaying);
+
+            display.ToggleInstantPlaybackPauseCommand.Execute(null);
+            display.SeekBarCommand.Execute(display.TimelineStartDate.AddSeconds(10));
+            Eventually(() => display.IsPlaybackPlaying);
+            display.ToggleInstantPlaybackPauseCommand.Execute(null);
+            display.ToggleInstantPlaybackCommand.Execute(null);
+            Eventually(() => Streaming(display) && !display.IsInstantPlaybackOn);
+            display.ToggleInstantPlaybackCommand.Execute(null);
+
+            Eventually(() => display.IsPlaybackPlaying);
             tab.OnClosed();
         }
     }

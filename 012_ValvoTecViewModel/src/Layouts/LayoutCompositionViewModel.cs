@@ -1,6 +1,8 @@
+using System;
 using System.Linq;
 using System.Windows.Input;
 using ValvoTec.Core;
+using ValvoTec.Core.Events;
 using ValvoTec.Core.Service;
 using ValvoTec.Core.ViewModel;
 using ValvoTec.Core.ViewModel.Visualization;
@@ -35,7 +37,8 @@ namespace ValvoTec.ViewModel.Layouts
 
         /// <summary>
         /// The visualization edited; a stored one, or an unsaved grid (the live tab's), opens in the grid.
-        /// An unsaved one under a stored visualization's name is saved over that visualization.
+        /// An unsaved one under a stored visualization's name is saved over that visualization; a stored one
+        /// (a visualization or a playlist's entry) is edited as this modal's context loaded it.
         /// </summary>
         public LayoutComposition LayoutComposition
         {
@@ -43,7 +46,8 @@ namespace ValvoTec.ViewModel.Layouts
             set
             {
                 var grid = value ?? new LayoutComposition();
-                _layoutComposition = grid.Id == 0 ? Visualizations.FirstOrDefault(v => v.Name != null && v.Name == grid.Name) ?? grid : grid;
+                _layoutComposition = grid.Id == 0 ? Visualizations.FirstOrDefault(v => v.Name != null && v.Name == grid.Name) ?? grid
+                    : Visualizations.Concat(LayoutPlaylists.SelectMany(p => p.LayoutCompositions)).FirstOrDefault(v => v.Id == grid.Id) ?? grid;
                 if (grid.Id != 0 || grid.LayoutChannelIndexes.Count > 0)
                     OpenVisualization(grid);
                 OnPropertyChanged();
@@ -55,19 +59,29 @@ namespace ValvoTec.ViewModel.Layouts
 
         /// <summary>
         /// Saves the grid under the composition's name; an empty name or one another visualization
-        /// holds is refused.
+        /// holds is refused (a playlist's entry keeps the name of the visualization it was made from).
+        /// A save that fails is shown and the modal stays open.
         /// </summary>
         public ICommand SaveCommand => new DelegateCommand(o =>
         {
             var name = LayoutComposition.Name?.Trim();
-            if (string.IsNullOrEmpty(name) || Visualizations.Any(v => v.Name == name && v.Id != LayoutComposition.Id))
+            if (string.IsNullOrEmpty(name) || LayoutComposition.LayoutPlaylist == null && Visualizations.Any(v => v.Name == name && v.Id != LayoutComposition.Id))
             {
                 _viewManager.ShowWarningMessageModal("WARNING", string.IsNullOrEmpty(name) ? "LayoutCompositionNameEmpty" : "LayoutCompositionNameExists");
                 return;
             }
             LayoutComposition.Name = name;
             var composition = CurrentComposition(LayoutComposition);
+            var saved = false;
+            EventHandler<LayoutChangedEventArgs> stored = (sender, e) => saved = true;
+            _layoutService.LayoutChanged += stored;
             _layoutService.CreateOrUpdate(composition);
+            _layoutService.LayoutChanged -= stored;
+            if (!saved)
+            {
+                _viewManager.ShowWarningMessageModal("ErrorTitle", "LayoutCompositionNotSaved");
+                return;
+            }
             LayoutComposition = composition;
             _viewManager.CloseModal(this, true);
         });

@@ -76,10 +76,21 @@ namespace ValvoTec.ViewModel.Layouts
             SelectedLayoutPlaylist = LayoutLists.FirstOrDefault();
         });
 
+        /// <summary>
+        /// Adds an entry of the playlist's own made from the visualization: the visualization stays as it is.
+        /// </summary>
         public ICommand AddLayoutComposition => new DelegateCommand(o =>
         {
             if (o is LayoutComposition composition && SelectedLayoutPlaylist != null)
-                LayoutCompositions.Add(composition);
+                LayoutCompositions.Add(new LayoutComposition
+                {
+                    Name = composition.Name, Rows = composition.Rows, Columns = composition.Columns, Duration = composition.Duration,
+                    LiveEventsEnabled = composition.LiveEventsEnabled, LiveEventsTypesSelected = composition.LiveEventsTypesSelected,
+                    Layout = composition.Layout == null ? null : new Layout { RowSize = composition.Layout.RowSize, ColumnSize = composition.Layout.ColumnSize,
+                        RowSeparatorData = composition.Layout.RowSeparatorData, ColumnSeparatorData = composition.Layout.ColumnSeparatorData },
+                    LayoutChannelIndexes = composition.LayoutChannelIndexes.Select(i => new LayoutChannelIndex { ChannelId = i.ChannelId, Count = i.Count, X = i.X, Y = i.Y,
+                        FisheyeType = i.FisheyeType, FisheyeVisualization = i.FisheyeVisualization }).ToList()
+                });
         });
 
         public ICommand DeleteLayoutComposition => new DelegateCommand(o => { if (o is LayoutComposition composition) LayoutCompositions.Remove(composition); });
@@ -93,12 +104,13 @@ namespace ValvoTec.ViewModel.Layouts
         }));
 
         /// <summary>
-        /// Saves the chosen playlist with its visualizations in their order.
+        /// Saves the chosen playlist with its entries in their order; the entries taken out are deleted.
         /// </summary>
         public ICommand SaveLayoutComposition => new DelegateCommand(o =>
         {
             if (SelectedLayoutPlaylist == null)
                 return;
+            SelectedLayoutPlaylist.LayoutCompositions.Except(LayoutCompositions).ToList().ForEach(_layoutService.Delete);
             SelectedLayoutPlaylist.LayoutCompositions = LayoutCompositions.ToList();
             _layoutService.CreateOrUpdate(SelectedLayoutPlaylist);
         });

@@ -50,6 +50,8 @@ namespace ValvoTec.ViewModel.Visualization
         private AspectRatio _aspectRatio;
         private bool _isRecording, _isAudioActive, _isAudioBidirectionalActive, _isVisibleTimelinePlayback;
         private bool _isInstantPlaybackOn, _isPlaybackPlaying;
+        // A playback of the device's recordings is open in the display, playing or paused.
+        private bool _isPlaybackOpen;
         private FisheyeType _fisheyeMountType;
         private FisheyeVisualization _fisheyeVisualizationId;
         private StreamType? _displayedStreamType;
@@ -394,9 +396,9 @@ namespace ValvoTec.ViewModel.Visualization
         /// </summary>
         private async Task StopInstantPlayback(bool backToLive = true)
         {
-            if (IsPlaybackPlaying)
+            if (_isPlaybackOpen)
                 await _deviceService.StopExternalPlayback(Channel, Handle);
-            IsPlaybackPlaying = IsInstantPlaybackOn = IsAlarmDisplay = false;
+            IsPlaybackPlaying = IsInstantPlaybackOn = IsAlarmDisplay = _isPlaybackOpen = false;
             DrawTimelineComponent(false);
             if (backToLive)
                 await StartVisualization();
@@ -414,7 +416,7 @@ namespace ValvoTec.ViewModel.Visualization
         {
             if (Channel == null || !IsInstantPlaybackOn)
                 return;
-            if (IsPlaybackPlaying)
+            if (_isPlaybackOpen)
                 await _deviceService.StopExternalPlayback(Channel, Handle);
             CurrentTime = time;
             DrawTimelineComponent(true);
@@ -422,12 +424,12 @@ namespace ValvoTec.ViewModel.Visualization
             {
                 await _deviceService.StartExternalPlayback(Handle, Channel, time, TimelineEndDate, RecordFiles,
                     FisheyeMountType == FisheyeType.None ? null : _fisheyeParameters, false, StreamType, t => CurrentTime = t);
-                IsPlaybackPlaying = true;
+                IsPlaybackPlaying = _isPlaybackOpen = true;
             }
             catch (Exception ex)
             {
                 ln.Error(ex, "Failed to play back {0}", Channel.Name);
-                IsPlaybackPlaying = false;
+                IsPlaybackPlaying = _isPlaybackOpen = false;
             }
         }
 

@@ -93,7 +93,11 @@ namespace ValvoTec.Service
         {
             lock (_context.DbLock)
             {
-                return _context.LayoutPlaylist.Include(p => p.LayoutCompositions.Select(c => c.LayoutChannelIndexes)).ToList();
+                RefreshLoaded();
+                var playlists = _context.LayoutPlaylist.Include(p => p.LayoutCompositions.Select(c => c.LayoutChannelIndexes)).ToList();
+                // A playlist's entries in the order they were added to it.
+                playlists.ForEach(p => p.LayoutCompositions.Sort((a, b) => a.Id.CompareTo(b.Id)));
+                return playlists;
             }
         }
 
@@ -135,7 +139,7 @@ namespace ValvoTec.Service
         /// </summary>
         private void RefreshLoaded()
         {
-            var loaded = _context.ChangeTracker.Entries().Where(e => e.State == EntityState.Unchanged && (e.Entity is Layout || e.Entity is LayoutComposition || e.Entity is LayoutChannelIndex)).Select(e => e.Entity).ToList();
+            var loaded = _context.ChangeTracker.Entries().Where(e => e.State == EntityState.Unchanged && (e.Entity is Layout || e.Entity is LayoutComposition || e.Entity is LayoutChannelIndex || e.Entity is LayoutPlaylist)).Select(e => e.Entity).ToList();
             if (loaded.Count > 0)
                 ((IObjectContextAdapter)_context).ObjectContext.Refresh(RefreshMode.StoreWins, loaded);
         }

@@ -16,7 +16,8 @@ namespace ValvoTec.Service
     /// <summary>
     /// The client's live events: those of every message adapter and of the access control, raised again
     /// for the types chosen through SelectLiveEventsReception (none before its first call). While some
-    /// type is chosen, the devices' IVS analyzers listen for live events.
+    /// type is chosen, the devices' IVS analyzers listen for live events, those connecting later too. A device
+    /// listens as its adapter connected it: the adapter keeps one analyzer per device object.
     /// </summary>
     public class LiveEventManagerService : ILiveEventManagerService
     {
@@ -26,6 +27,7 @@ namespace ValvoTec.Service
         private readonly object _lock = new object();
         private List<LiveEventsType> _types = new List<LiveEventsType>();
         private List<Device> _listening = new List<Device>();
+        private readonly Dictionary<long, Device> _connected = new Dictionary<long, Device>();
 
         public event EventHandler<LiveEventArgs> LiveEventActivated;
 
@@ -39,6 +41,7 @@ namespace ValvoTec.Service
                     adapter.LiveEvent += OnLiveEvent;
             }
             _accessControlService.AccessControlLiveEvent += OnLiveEvent;
+            _deviceService.DevicesChanged += OnDeviceConnected;
         }
 
         public void SelectLiveEventsReception(List<LiveEventsType> liveEventsList)
@@ -47,7 +50,7 @@ namespace ValvoTec.Service
             {
                 _types = liveEventsList?.ToList() ?? new List<LiveEventsType>();
                 _listening.ForEach(device => Listen(device, false));
-                _listening = _types.Count > 0 ? _deviceService.GetAll() ?? new List<Device>() : new List<Device>();
+                _listening = _types.Count > 0 ? (_deviceService.GetAll() ?? new List<Device>()).Select(d => _connected.TryGetValue(d.Id, out var connected) ? connected : d).ToList() : new List<Device>();
                 _listening.ForEach(device => Listen(device, true));
             }
         }
@@ -71,6 +74,21 @@ namespace ValvoTec.Service
             catch (Exception ex)
             {
                 _logger.Error(ex, "Live events listening of {0}", device.Name);
+            }
+        }
+
+        private void OnDeviceConnected(object sender, DevicesChangedEventArgs e)
+        {
+            if (e.DataOperationType != DataOperationType.Connected || e.Device == null)
+                return;
+            lock (_lock)
+            {
+                _connected[e.Device.Id] = e.Device;
+                if (_types.Count == 0)
+                    return;
+                _listening.RemoveAll(d => d.Id == e.Device.Id);
+                _listening.Add(e.Device);
+                Listen(e.Device, true);
             }
         }
 

@@ -21,7 +21,8 @@ namespace ValvoTec.View
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            string key = value as string;
+            // An enum value (a cell's status, a live event type) is looked up by its name.
+            string key = value is Enum ? value.ToString() : value as string;
             if (string.IsNullOrEmpty(key))
             {
                 return value;

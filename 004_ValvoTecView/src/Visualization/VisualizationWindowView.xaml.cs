@@ -35,6 +35,9 @@ namespace ValvoTec.View.Visualization
                 return;
             VisualizationsPanel.Visibility = VisualizationButton.IsChecked == true ? Visibility.Visible : Visibility.Collapsed;
             PlaylistsPanel.Visibility = TourButton.IsChecked == true ? Visibility.Visible : Visibility.Collapsed;
+            // The playlists list shows those made or edited since the tab opened.
+            if (TourButton.IsChecked == true)
+                (DataContext as VisualizationWindowViewModel)?.RefreshPlaylists();
         }
 
         /// <summary>

@@ -142,7 +142,19 @@ namespace ValvoTec.ViewModel.Visualization
         /// </summary>
         public ICommand ActionCommand => new DelegateCommand(o =>
             (SelectedCameraGridItem?.Content?.GetType().GetProperty(o as string ?? "")?.GetValue(SelectedCameraGridItem.Content) as ICommand)?.Execute(null));
-        public ICommand PlaylistCommand => new DelegateCommand(o => { if (o is LayoutPlaylist playlist) ChangePlaylist(playlist); else StopPlaylist(); });
+        /// <summary>
+        /// ▶ plays the playlist as it is stored now; no playlist stops the one playing.
+        /// </summary>
+        public ICommand PlaylistCommand => new DelegateCommand(o =>
+        {
+            if (!(o is LayoutPlaylist playlist))
+            {
+                StopPlaylist();
+                return;
+            }
+            RefreshPlaylists();
+            ChangePlaylist(LayoutPlaylists.FirstOrDefault(p => p.Id == playlist.Id) ?? playlist);
+        });
         public ICommand VisualizationCommand => new DelegateCommand(o => { if (o is LayoutComposition composition) OpenVisualization(composition); });
         public ICommand DeleteVisualizationCommand => new DelegateCommand(o =>
         {
@@ -152,10 +164,20 @@ namespace ValvoTec.ViewModel.Visualization
             Visualizations.Remove(composition);
         });
         /// <summary>
-        /// The composition modal opens with the tab's grid (unsaved, under the visualization's name) and saves it.
+        /// The composition modal opens with the tab's grid (unsaved, under the visualization's name) and saves it;
+        /// the tab takes the name it was saved under, over which it saves next time.
         /// </summary>
-        public ICommand SaveVisualizationCommand => new DelegateCommand(o => _viewManager.ShowLayoutCompositionModal(CurrentComposition(new LayoutComposition { Name = o as string ?? CurrentVisualizationName }), false,
-            saved => { if (saved) RefreshVisualizations(); }));
+        public ICommand SaveVisualizationCommand => new DelegateCommand(o =>
+        {
+            var composition = CurrentComposition(new LayoutComposition { Name = o as string ?? CurrentVisualizationName });
+            _viewManager.ShowLayoutCompositionModal(composition, false, saved =>
+            {
+                if (!saved)
+                    return;
+                CurrentVisualizationName = composition.Name;
+                RefreshVisualizations();
+            });
+        });
         public ICommand EditPlaylistCommand => new DelegateCommand(o => _viewManager.AddLayoutPlaylistTab(this, o as LayoutPlaylist ?? PlayingPlaylist));
         public ICommand EditFavoriteOutputCommand => new DelegateCommand(o => { if (_viewManager.ShowEditFavoriteOutput()) UpdateFavoriteAlarmChannels(); });
         #endregion
@@ -173,8 +195,9 @@ namespace ValvoTec.ViewModel.Visualization
                 CameraGridItems.Add(new CameraGridItem(NewDisplay(), 0, 0, 1, 1, index));
             IsExpanded = false;
             CameraGridHelper.SetItemsToFitLayout(Layout, CameraGridItems);
-            if (SelectedCameraGridItem == null)
-                SelectedCameraGridItem = CameraGridItems.FirstOrDefault();
+            // A smaller layout hides the selected cell: the selection goes to the first cell shown.
+            if (SelectedCameraGridItem == null || SelectedCameraGridItem.Column == 9)
+                SelectedCameraGridItem = CameraGridItems.OrderBy(i => i.Index).FirstOrDefault(i => i.Column != 9);
             OnPropertyChanged(nameof(CameraGridItems));
         }
 
@@ -211,6 +234,8 @@ namespace ValvoTec.ViewModel.Visualization
                 _ = displays[index].ShowChannel(channel);
             }
             CurrentVisualizationName = composition.Name;
+            if (!string.IsNullOrEmpty(composition.LiveEventsTypesSelected))
+                SelectedLiveEventsTypes = composition.LiveEventsTypesSelected.Split(',').Select(t => (LiveEventsType)Enum.Parse(typeof(LiveEventsType), t)).ToList();
             LiveEventsEnabled = composition.LiveEventsEnabled;
             ShowName(composition.Name);
         }
@@ -237,6 +262,7 @@ namespace ValvoTec.ViewModel.Visualization
             composition.Rows = Layout.RowSize;
             composition.Columns = Layout.ColumnSize;
             composition.LiveEventsEnabled = LiveEventsEnabled;
+            composition.LiveEventsTypesSelected = string.Join(",", SelectedLiveEventsTypes);
             foreach (var old in composition.LayoutChannelIndexes.Where(i => i.Id != 0).ToList())
                 _layoutService.Delete(old);
             composition.LayoutChannelIndexes = CameraGridItems.Where(i => ((CameraBaseViewModel)i.Content).Channel != null && i.Column != 9)
@@ -256,6 +282,15 @@ namespace ValvoTec.ViewModel.Visualization
         {
             Visualizations.Clear();
             _layoutService.GetAllVisualizations().ForEach(Visualizations.Add);
+        }
+
+        /// <summary>
+        /// The playlists as stored now: those made or edited since the tab opened.
+        /// </summary>
+        public void RefreshPlaylists()
+        {
+            LayoutPlaylists.Clear();
+            _layoutService.GetAllLayoutPlaylists().ForEach(LayoutPlaylists.Add);
         }
 
         #region Playlist

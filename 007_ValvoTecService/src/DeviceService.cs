@@ -136,10 +136,11 @@ namespace ValvoTec.Service
             return context;
         }
 
+        // A channel comes with its PTZ presets, which the PTZ panel shows.
         private static IQueryable<Device> Devices(DatabaseContext context) =>
-            context.Device.Include(d => d.DeviceGroup).Include(d => d.Channels).Include(d => d.ExtraIp);
+            context.Device.Include(d => d.DeviceGroup).Include(d => d.Channels.Select(c => c.PtzPresets)).Include(d => d.ExtraIp);
 
-        private static IQueryable<Channel> Channels(DatabaseContext context) => context.Channel.Include(c => c.Device);
+        private static IQueryable<Channel> Channels(DatabaseContext context) => context.Channel.Include(c => c.Device).Include(c => c.PtzPresets).Include(c => c.PtzTours);
 
         private static IQueryable<Video> Videos(DatabaseContext context) => context.Video.Include(v => v.Channel.Device);
 
@@ -325,6 +326,8 @@ namespace ValvoTec.Service
                         return false;
                     context.Entry(row).CurrentValues.SetValues(channel);
                     row.DeviceId = channel.Device?.Id ?? channel.DeviceId;
+                    // Its new PTZ presets are stored with it.
+                    channel.PtzPresets?.Where(p => p.Id == 0).ToList().ForEach(row.PtzPresets.Add);
                     context.SaveChanges();
                     channel.Id = row.Id;
                     channel.DeviceId = row.DeviceId;

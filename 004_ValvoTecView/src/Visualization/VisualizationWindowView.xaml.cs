@@ -56,7 +56,15 @@ namespace ValvoTec.View.Visualization
         {
             if (!(DataContext is VisualizationWindowViewModel viewModel) || configListView.SelectedItems.Count > 0)
                 return;
+            ShowSelectedLiveEventsTypes(viewModel);
+            // A visualization opened brings the types it was saved with.
+            viewModel.PropertyChanged += (o, args) => { if (args.PropertyName == nameof(viewModel.SelectedLiveEventsTypes)) ShowSelectedLiveEventsTypes(viewModel); };
+        }
+
+        private void ShowSelectedLiveEventsTypes(VisualizationWindowViewModel viewModel)
+        {
             configListView.SelectionChanged -= ConfigListView_SelectionChanged;
+            configListView.SelectedItems.Clear();
             viewModel.SelectedLiveEventsTypes.ForEach(type => configListView.SelectedItems.Add(type));
             configListView.SelectionChanged += ConfigListView_SelectionChanged;
         }

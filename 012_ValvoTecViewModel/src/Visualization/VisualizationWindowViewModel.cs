@@ -235,7 +235,10 @@ namespace ValvoTec.ViewModel.Visualization
             }
             CurrentVisualizationName = composition.Name;
             if (!string.IsNullOrEmpty(composition.LiveEventsTypesSelected))
+            {
                 SelectedLiveEventsTypes = composition.LiveEventsTypesSelected.Split(',').Select(t => (LiveEventsType)Enum.Parse(typeof(LiveEventsType), t)).ToList();
+                OnPropertyChanged(nameof(SelectedLiveEventsTypes));
+            }
             LiveEventsEnabled = composition.LiveEventsEnabled;
             ShowName(composition.Name);
         }

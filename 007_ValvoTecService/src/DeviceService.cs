@@ -147,10 +147,11 @@ namespace ValvoTec.Service
             return context;
         }
 
+        // A channel comes with its PTZ presets, which the PTZ panel shows.
         private static IQueryable<Device> Devices(DatabaseContext context) =>
-            context.Device.Include(d => d.DeviceGroup).Include(d => d.Channels).Include(d => d.ExtraIp);
+            context.Device.Include(d => d.DeviceGroup).Include(d => d.Channels.Select(c => c.PtzPresets)).Include(d => d.ExtraIp);
 
-        private static IQueryable<Channel> Channels(DatabaseContext context) => context.Channel.Include(c => c.Device);
+        private static IQueryable<Channel> Channels(DatabaseContext context) => context.Channel.Include(c => c.Device).Include(c => c.PtzPresets).Include(c => c.PtzTours);
 
         private static IQueryable<Video> Videos(DatabaseContext context) => context.Video.Include(v => v.Channel.Device);
 
@@ -345,6 +346,8 @@ namespace ValvoTec.Service
                         return false;
                     context.Entry(row).CurrentValues.SetValues(channel);
                     row.DeviceId = channel.Device?.Id ?? channel.DeviceId;
+                    // Its new PTZ presets are stored with it.
+                    channel.PtzPresets?.Where(p => p.Id == 0).ToList().ForEach(row.PtzPresets.Add);
                     context.SaveChanges();
                     channel.Id = row.Id;
                     channel.DeviceId = row.DeviceId;
@@ -933,7 +936,7 @@ namespace ValvoTec.Service
 
         /// <summary>
         /// Device playback lists come from the device; the recording server's list is made of the
-        /// stored videos of the channel in the span.
+        /// stored videos of the channel in the span. An adapter answers null for a span with no recordings.
         /// </summary>
         public async Task<List<RecordFile>> GetRecordFileList(Channel channel, DateTime startDate, DateTime endDate, List<RecordFileType> recordFileTypes, CancellationToken cancellationToken, TimelineType timelineType = TimelineType.All, StreamType streamType = StreamType.Sub)
         {
@@ -941,7 +944,7 @@ namespace ValvoTec.Service
             if (timelineType != TimelineType.DevicePlayBack)
                 files.AddRange(GetStoredRecordFiles(channel, startDate, endDate, recordFileTypes));
             if (timelineType != TimelineType.ExternalServerService)
-                files.AddRange(await Sdk(channel).GetRecordFileList(channel, startDate, endDate, recordFileTypes, cancellationToken, streamType));
+                files.AddRange(await Sdk(channel).GetRecordFileList(channel, startDate, endDate, recordFileTypes, cancellationToken, streamType) ?? new List<RecordFile>());
             return files;
         }
 

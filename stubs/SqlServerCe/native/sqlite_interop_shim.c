@@ -78,8 +78,19 @@ EXPORT const char *SI075258fe7332f5c9(void) { return "1.0.115.5"; }
 EXPORT const char *SIab3ed5feb3c43f0c(void) { return "libSQLite.Interop.so shim over system libsqlite3"; }
 EXPORT int SIada7f27769d7f95b(const char *name) { (void)name; return 0; }
 EXPORT const char *SIc2d8715ee8c9e908(int n) { (void)n; return 0; }
-/* sqlite3_close_interop */
-EXPORT int SIa1d7e21a548b910c(sqlite3 *db) { return sqlite3_close_v2(db); }
+/* sqlite3_close_interop: a connection closed while a statement of it is still stepping (a reader
+ * not reset) would live on as a zombie, holding its read lock until that statement is finalized,
+ * and every other connection's commit would wait on it; so its statements are reset and an open
+ * transaction rolled back first, as System.Data.SQLite does itself before it closes a plain sqlite3. */
+EXPORT int SIa1d7e21a548b910c(sqlite3 *db)
+{
+  sqlite3_stmt *s;
+  for (s = sqlite3_next_stmt(db, 0); s; s = sqlite3_next_stmt(db, s))
+    sqlite3_reset(s);
+  if (!sqlite3_get_autocommit(db))
+    sqlite3_exec(db, "ROLLBACK", 0, 0, 0);
+  return sqlite3_close_v2(db);
+}
 /* sqlite3_create_function_interop: needCollSeq is not supported (no collation reaches the function) */
 EXPORT int SIb391996b7b633820(sqlite3 *db, const char *name, int nArg, int eTextRep, void *pUser,
                                void (*xFunc)(sqlite3_context *, int, sqlite3_value **),

@@ -58,7 +58,8 @@ namespace ValvoTec.Tests
                 context.CurrentSystemSettings.GuardianRefreshToken = guardian.RefreshToken;
                 context.SaveChanges();
             }
-            var devices = new DeviceService(TestDatabase.NewContext, null);
+            // No adapters: the device is only stored.
+            var devices = new DeviceService(TestDatabase.NewContext, Mock.Of<Autofac.Features.Indexed.IIndex<ManufacturerType, ICameraSDK>>());
             var serial = "SN" + Guid.NewGuid().ToString("N").Substring(0, 10).ToUpperInvariant();
             devices.CreateOrUpdate(new Device { Name = "E-" + serial, SerialNumber = serial, Address = "10.9.8.7", Port = 37777, Password = "pw", ConnectionMethod = DeviceConnectionMethod.Ip, DeviceGroup = new DeviceGroup { Name = "G-" + serial } });
             var login = new Mock<ILoginWebViewModel>();

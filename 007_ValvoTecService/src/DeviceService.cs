@@ -1698,9 +1698,12 @@ namespace ValvoTec.Service
             }
         }
 
-        public void StartListenIVS(Device device, IvsTrigger trigger) => Sdk(device).StartListenIVS(device, trigger);
+        // The adapter keeps one analyzer per device object: a stored copy listens as the connected device held.
+        public void StartListenIVS(Device device, IvsTrigger trigger) => Sdk(device).StartListenIVS(Connected(device), trigger);
 
-        public void StopListenIVS(Device device, IvsTrigger liveEvents) => Sdk(device).StopListenIVS(device, liveEvents);
+        public void StopListenIVS(Device device, IvsTrigger liveEvents) => Sdk(device).StopListenIVS(Connected(device), liveEvents);
+
+        private static Device Connected(Device device) => HeldDevices.TryGetValue(device.Id, out var held) && held.IsOnline ? held : device;
 
         public bool OpenPlaybackGroup(Device device) => Sdk(device).OpenPlaybackGroup();
 

@@ -309,7 +309,6 @@ namespace ValvoTec.Tests
             var name = "Edited " + Guid.NewGuid().ToString("N");
             playlists.AddLayoutPlaylist.Execute(name);
             playlists.AddLayoutComposition.Execute(playlists.Visualizations.Single(v => v.Name == visualization));
-            playlists.SaveLayoutComposition.Execute(null);
             ModalSaves(modal =>
             {
                 modal.Duration = 7;
@@ -319,8 +318,10 @@ namespace ValvoTec.Tests
             playlists.EditLayoutComposition.Execute(playlists.LayoutCompositions.Single());
 
             Assert.Equal(7, playlists.LayoutCompositions.Single().Duration);
-            var entry = _container.Resolve<LayoutPlaylistViewModel>().LayoutLists.Single(p => p.Name == name).LayoutCompositions.Single();
+            var stored = _container.Resolve<LayoutPlaylistViewModel>();
+            var entry = stored.LayoutLists.Single(p => p.Name == name).LayoutCompositions.Single();
             Assert.Equal((7, device.Channels[2].Id), (entry.Duration, entry.LayoutChannelIndexes.Single().ChannelId));
+            Assert.Equal(1, stored.Visualizations.Single(v => v.Name == visualization).Duration);
         }
 
         [Fact]

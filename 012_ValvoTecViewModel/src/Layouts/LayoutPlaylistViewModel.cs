@@ -95,13 +95,24 @@ namespace ValvoTec.ViewModel.Layouts
 
         public ICommand DeleteLayoutComposition => new DelegateCommand(o => { if (o is LayoutComposition composition) LayoutCompositions.Remove(composition); });
 
-        public ICommand EditLayoutComposition => new DelegateCommand(o => _viewManager.ShowLayoutCompositionModal(o as LayoutComposition, false, saved =>
+        public ICommand EditLayoutComposition => new DelegateCommand(o => _viewManager.ShowLayoutCompositionModal(Stored(o as LayoutComposition), false, saved =>
         {
             if (!saved)
                 return;
             Visualizations.Clear();
             _layoutService.GetAllVisualizations().ForEach(Visualizations.Add);
         }));
+
+        /// <summary>
+        /// The entry to edit as stored: one added since the last save is stored first, else the modal would edit
+        /// the visualization of its name.
+        /// </summary>
+        private LayoutComposition Stored(LayoutComposition entry)
+        {
+            if (entry?.Id == 0)
+                SaveLayoutComposition.Execute(null);
+            return entry;
+        }
 
         /// <summary>
         /// Saves the chosen playlist with its entries in their order; the entries taken out are deleted.

@@ -365,7 +365,12 @@ namespace ValvoTec.LocalRecording
         /// </summary>
         private Task<LocalRecordingDrive> StartChannelRecording(long channelId)
         {
-            return _localRecordingService.HandleStartChannelRecording(channelId, _streamType).ContinueWith(t =>
+            // A device not logged in yet (scheduled after the service started, or offline then) is
+            // logged in first; one that does not answer is retried as offline.
+            var device = _deviceService.GetAll().FirstOrDefault(d => d.Id == _deviceId);
+            var login = device == null || device.IsOnline ? Task.FromResult(device) : _deviceService.ConnectDevice(device, false);
+            return login.ContinueWith(l => l.Result == null || l.Result.IsOnline ? _localRecordingService.HandleStartChannelRecording(channelId, _streamType)
+                : Task.FromException<LocalRecordingDrive>(new AggregateException(new DeviceOfflineException(l.Result.Name)))).Unwrap().ContinueWith(t =>
             {
                 LocalRecordingInfo timerInfo = null;
                 _timerDictionary.TryGetValue(_timerId, out timerInfo);

@@ -115,7 +115,7 @@ namespace ValvoTec.Tests
                 .Returns(Task.FromResult(new LocalRecordingDrive { Id = 1 }));
             var timers = new ConcurrentDictionary<string, LocalRecordingInfo>();
 
-            var scheduler = RunRecordingJob(service.Object, new Mock<IDeviceService>().Object, new Channel { Id = 7, DeviceId = 3 }, 12000, timers);
+            var scheduler = RunRecordingJob(service.Object, Mock.Of<IDeviceService>(d => d.GetAll() == new List<Device>()), new Channel { Id = 7, DeviceId = 3 }, 12000, timers);
 
             Assert.True(SpinWait.SpinUntil(() => timers.Any(), 10000));
             service.Verify(s => s.HandleStartChannelRecording(7, StreamType.Main, It.IsAny<AlarmType?>(), It.IsAny<bool>()), Times.Exactly(2));

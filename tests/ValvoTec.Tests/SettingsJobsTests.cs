@@ -14,12 +14,14 @@ using System.Windows.Threading;
 using ValvoTec.Core;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.Service;
+using ValvoTec.Core.ViewModel;
 using ValvoTec.LocalRecording;
 using ValvoTec.Model;
 using ValvoTec.Model.Devices;
 using ValvoTec.Model.Layouts;
 using ValvoTec.Model.Settings;
 using ValvoTec.Service;
+using ValvoTec.ViewModel.Alarms;
 using ValvoTec.ViewModel.LocalMedia;
 using ValvoTec.ViewModel.LocalRecording;
 using ValvoTec.ViewModel.Logs;
@@ -69,6 +71,39 @@ namespace ValvoTec.Tests
             return device;
         }
 
+        /// <summary>
+        /// The local recording service running beside the client, over the simulated device.
+        /// </summary>
+        private WindowsService StartService()
+        {
+            var serviceSide = new LocalRecordingService(TestDatabase.NewContext, _container.Resolve<Autofac.Features.Indexed.IIndex<ManufacturerType, ICameraSDK>>());
+            var settingsService = new SystemSettingsService(TestDatabase.NewContext());
+            var windowsService = new WindowsService(serviceSide, _devices, new LocalRecordingJobFactory(() => _devices, () => settingsService, serviceSide),
+                new DriveScanner(_devices, serviceSide, settingsService));
+            var serviceBuilder = new ContainerBuilder();
+            serviceBuilder.RegisterInstance(windowsService);
+            serviceBuilder.RegisterType<WCFServiceWrapper>();
+            serviceSide.CreateOrUpdate(new LocalRecordingDrive { Path = Path.Combine(TestDatabase.Directory, "Recording"), TotalSize = LocalRecordingDrive.MinTotalSize });
+            // On a thread of its own, as the service host starts it (Mono's WCF host leaves the
+            // starting thread an ambient transaction).
+            var starting = new Thread(() => windowsService.Start(serviceBuilder.Build()));
+            starting.Start();
+            starting.Join();
+            return windowsService;
+        }
+
+        /// <summary>
+        /// The file the service records for the channel grows.
+        /// </summary>
+        private void AssertRecorded(Channel channel)
+        {
+            Func<Video> video = () => _container.Resolve<ILocalRecordingService>().GetLocalRecordingByTime(channel, DateTime.Now.AddMinutes(-2), DateTime.Now.AddMinutes(1)).FirstOrDefault(v => v.IsRecording);
+            Eventually(() => video() != null && File.Exists(video().VideoSrc));
+            var file = new FileInfo(video().VideoSrc);
+            var size = file.Length;
+            Eventually(() => new FileInfo(file.FullName).Length > size);
+        }
+
         private static void Eventually(Func<bool> condition)
         {
             for (var end = DateTime.Now.AddSeconds(20); !condition() && DateTime.Now < end;)
@@ -84,18 +119,7 @@ namespace ValvoTec.Tests
             device.Channels.Add(new Channel { Number = 1, Name = "second" });
             _devices.CreateOrUpdate(device);
             var (first, second) = (device.Channels[0], device.Channels[1]);
-            var serviceSide = new LocalRecordingService(TestDatabase.NewContext, _container.Resolve<Autofac.Features.Indexed.IIndex<ManufacturerType, ICameraSDK>>());
-            var settingsService = new SystemSettingsService(TestDatabase.NewContext());
-            var windowsService = new WindowsService(serviceSide, _devices, new LocalRecordingJobFactory(() => _devices, () => settingsService, serviceSide),
-                new DriveScanner(_devices, serviceSide, settingsService));
-            var serviceBuilder = new ContainerBuilder();
-            serviceBuilder.RegisterInstance(windowsService);
-            serviceBuilder.RegisterType<WCFServiceWrapper>();
-            // On a thread of its own, as the service host starts it (Mono's WCF host leaves the
-            // starting thread an ambient transaction).
-            var starting = new Thread(() => windowsService.Start(serviceBuilder.Build()));
-            starting.Start();
-            starting.Join();
+            var windowsService = StartService();
             var scheduler = new StdSchedulerFactory().GetScheduler().Result;
             Func<Channel, bool> scheduled = channel => scheduler.CheckExists(new JobKey(channel.Id.ToString(), "LocalRecording")).Result;
             try
@@ -118,6 +142,58 @@ namespace ValvoTec.Tests
                 Assert.Null(_container.Resolve<ILocalRecordingService>().GetByChannelId(second.Id));
                 Assert.False(scheduled(second));
                 Assert.True(scheduled(first));
+            }
+            finally
+            {
+                windowsService.Stop();
+            }
+        }
+
+        [Fact]
+        public async Task AScheduleMadeInTheTimePlanModalIsRecordedByTheRunningService()
+        {
+            var channel = ConnectedDevice().Channels.First(c => c.Number == 0);
+            _viewManager.Setup(v => v.ShowTimePlanSetupModal(It.IsAny<DayOfWeek>(), It.IsAny<List<TimePeriod>>(), It.IsAny<Action<ITimePlanSetupModalViewModel>>(), It.IsAny<bool>())).Callback<DayOfWeek, List<TimePeriod>, Action<ITimePlanSetupModalViewModel>, bool>((day, periods, done, isAlarm) =>
+            {
+                var plan = new TimePlanSetupModalViewModel(_viewManager.Object) { IsTypeSelectorVisible = isAlarm, DayOfWeek = day, TimePeriods = periods, IsAllDaysChecked = true };
+                plan.PeriodOneStartTime = TimeSpan.Zero;
+                plan.ConfirmCommand.Execute(null);
+                done(plan);
+            });
+            var windowsService = StartService();
+            try
+            {
+                var tab = _container.Resolve<LocalRecordingViewModel>();
+                tab.SelectedChannel = channel;
+                tab.IsActive = true;
+                tab.TimePlanSetupCommand.Execute(DateTime.Now.DayOfWeek);
+                Assert.True(await tab.Save());
+
+                AssertRecorded(channel);
+            }
+            finally
+            {
+                windowsService.Stop();
+            }
+        }
+
+        [Fact]
+        public async Task TheRunningServiceRecordsADeviceThatWasOfflineOnceItAnswers()
+        {
+            var device = new Device { Name = "Offline " + Guid.NewGuid().ToString("N"), Address = "127.0.0.1", Port = 1, UserName = "admin", Password = "admin123", Manufacturer = ManufacturerType.Melnonex };
+            device.Channels.Add(new Channel { Number = 0, Name = "door" });
+            _devices.CreateOrUpdate(device);
+            var windowsService = StartService();
+            try
+            {
+                var tab = _container.Resolve<LocalRecordingViewModel>();
+                tab.SelectedChannel = device.Channels[0];
+                tab.IsActive = true;
+                Assert.True(await tab.Save());
+                device.Port = 37777;
+                _devices.CreateOrUpdate(device);
+
+                AssertRecorded(device.Channels[0]);
             }
             finally
             {

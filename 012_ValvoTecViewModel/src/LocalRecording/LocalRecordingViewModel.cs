@@ -151,7 +151,7 @@ namespace ValvoTec.ViewModel.LocalRecording
                     schedule.TimePeriods = Configuration.CloneTimePeriods(plan.TimePeriods, schedule);
                 }
                 OnPropertyChanged(nameof(Configuration));
-            });
+            }, true);
         }
 
         private void CopyToCheckedChannels()

@@ -170,14 +170,15 @@ namespace ValvoTec.View
         }
 
         /// <summary>
-        /// The photos and finished recordings kept elsewhere move into the folders the settings name.
+        /// The photos and finished recordings and downloads kept elsewhere move into the folders the
+        /// settings name; the local recording service's recordings stay on its drives.
         /// </summary>
         private void MoveMediaToFolders(object sender, EventArgs e)
         {
             var deviceService = Resolve<IDeviceService>();
             foreach (var photo in deviceService.GetAllPhotos().Where(p => MoveInto(p.ImageSrc, Settings.PhotoDirectory)))
                 deviceService.UpdateImageSrc(photo);
-            foreach (var video in deviceService.GetAllVideos().Where(v => !v.IsRecording && MoveInto(v.VideoSrc, Settings.RecordingDirectory)))
+            foreach (var video in deviceService.GetAllVideos().Where(v => v.IsLocalMedia && !v.IsRecording && !v.IsDownloading && MoveInto(v.VideoSrc, Settings.RecordingDirectory)))
                 deviceService.UpdateVideoSrc(video);
         }
 

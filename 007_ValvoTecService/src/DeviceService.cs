@@ -969,7 +969,7 @@ namespace ValvoTec.Service
                     return false;
                 video.Type = ToVideoType(recordFileType, liveEventType);
                 video.StreamType = streamType;
-                video.IsLocalMedia = false;
+                video.IsLocalMedia = true;
                 CreateOrUpdate(video);
                 OnDeviceMessage(channel, DeviceMessageType.PlaybackDownloadChanged);
                 return true;

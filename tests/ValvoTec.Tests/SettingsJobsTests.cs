@@ -202,6 +202,38 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public void SalvarMovesMediaOnlyWhenAFolderChanged()
+        {
+            var settings = _container.Resolve<SettingsWindowViewModel>();
+            var moves = 0;
+            settings.FoldersChanged += (sender, e) => moves++;
+            settings.SaveFileSettingsCommand.Execute(null);
+            Assert.Equal(0, moves);
+
+            settings.RecordingDirectory = Directory.CreateDirectory(Path.Combine(TestDatabase.Directory, Guid.NewGuid().ToString("N"))).FullName;
+            settings.SaveFileSettingsCommand.Execute(null);
+            settings.SaveFileSettingsCommand.Execute(null);
+            Assert.Equal(1, moves);
+        }
+
+        [Fact]
+        public void APlaybackDownloadIsKeptInLocalMediaByTheServicesCleanup()
+        {
+            var device = ConnectedDevice();
+            var start = DateTime.Now.AddHours(-2);
+            Assert.True(_devices.StartPlaybackDownloadByTime(device, device.Channels[0], start, start.AddSeconds(30), StreamType.Main).Result);
+            Func<Video> download = () => _container.Resolve<LocalMediaViewModel>().Videos.SingleOrDefault(v => v.ChannelId == device.Channels[0].Id);
+            Eventually(() => File.Exists(download().VideoSrc));
+
+            var serviceSide = new LocalRecordingService(TestDatabase.NewContext, _container.Resolve<Autofac.Features.Indexed.IIndex<ManufacturerType, ICameraSDK>>());
+            new CleanupJob(serviceSide).Execute(null).Wait();
+
+            Assert.True(File.Exists(download()?.VideoSrc));
+            _devices.StopPlaybackDownload(download()).Wait();
+            _devices.DisconnectDevice(device);
+        }
+
+        [Fact]
         public void AMelnonexTimeSyncIsALogRowTheLogTabFindsForThatDay()
         {
             var configuration = LogManager.Configuration;

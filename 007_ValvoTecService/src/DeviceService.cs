@@ -68,7 +68,9 @@ namespace ValvoTec.Service
         private EventHandler<VideoChangedArgs> _downloadingVideoChanged;
         private EventHandler _convertingVideoChanged;
 
-        public event EventHandler<DeviceMessageEventArgs> DeviceMessage;
+        // Shared by every instance, as each view that listens holds a service of its own.
+        private static EventHandler<DeviceMessageEventArgs> _deviceMessage;
+        public event EventHandler<DeviceMessageEventArgs> DeviceMessage { add => _deviceMessage += value; remove => _deviceMessage -= value; }
         public event EventHandler<ChannelStreamChangedEventArgs> ChannelStreamChanged;
 
         // The adapter events are subscribed only while this service has handlers of its own, so
@@ -173,7 +175,7 @@ namespace ValvoTec.Service
 
         private void OnSdkConvertingVideoChanged(object sender, EventArgs e) => _convertingVideoChanged?.Invoke(this, e);
 
-        private void OnDeviceMessage(Channel channel, DeviceMessageType type) => DeviceMessage?.Invoke(this, new DeviceMessageEventArgs(channel, type));
+        private void OnDeviceMessage(Channel channel, DeviceMessageType type) => _deviceMessage?.Invoke(this, new DeviceMessageEventArgs(channel, type));
 
         private SystemSettings Settings()
         {
@@ -1044,6 +1046,7 @@ namespace ValvoTec.Service
                 RecordingVideos.TryRemove(Tuple.Create(video.Channel?.Id ?? video.ChannelId ?? 0, video.StreamType), out _);
                 video.IsRecording = false;
                 CreateOrUpdate(video);
+                OnDeviceMessage(video.Channel, DeviceMessageType.ManualRecordingStopped);
             }
             catch (Exception ex)
             {

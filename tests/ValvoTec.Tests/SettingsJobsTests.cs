@@ -288,6 +288,7 @@ namespace ValvoTec.Tests
             Thread.Sleep(1500);
             Assert.Equal(size, new FileInfo(video.VideoSrc).Length);
             Assert.False(media.Videos.Single(v => v.Id == video.Id).IsRecording);
+            Assert.False(display.IsRecording);
             live.OnClosed();
             _devices.DisconnectDevice(device);
         }

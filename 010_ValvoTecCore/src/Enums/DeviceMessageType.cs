@@ -7,6 +7,7 @@ namespace ValvoTec.Core.Enums
     {
         BidirectionalAudioChanged,
         SnapshotChanged,
-        PlaybackDownloadChanged
+        PlaybackDownloadChanged,
+        ManualRecordingStopped
     }
 }

@@ -134,7 +134,8 @@ namespace ValvoTec.ViewModel.Logs
             try
             {
                 var device = SelectedDevice;
-                var items = await Task.Run(() => _deviceService.GetDeviceLogByDate(device, DeviceStartDate, DeviceEndDate, DeviceLogType.AllLogs));
+                // The end day is searched whole, to its last second.
+                var items = await Task.Run(() => _deviceService.GetDeviceLogByDate(device, DeviceStartDate, DeviceEndDate.Date.AddDays(1).AddSeconds(-1), DeviceLogType.AllLogs));
                 DeviceLogs = new ObservableCollection<DeviceLogItem>((items ?? new List<DeviceLogItem>()).Where(i => Holds(i.Detail, DeviceObservation)));
             }
             finally

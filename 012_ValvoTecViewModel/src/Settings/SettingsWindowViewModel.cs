@@ -63,6 +63,9 @@ namespace ValvoTec.ViewModel.Settings
             UserNameCloud = S.CloudUsername;
             PasswordCloud = S.SavedCloudPassword;
             RememberPasswordCloud = !string.IsNullOrEmpty(S.SavedCloudPassword);
+            // A remembered account shows its state as Login checks it.
+            if (RememberPasswordCloud)
+                CloudLoginCommand.Execute(null);
             RefreshUniqueAccount();
             _readPaths = Paths();
             _readLanguage = SelectedLanguage;
@@ -323,9 +326,9 @@ namespace ValvoTec.ViewModel.Settings
                 _viewManager.ShowErrorModal("Validation", "ValidationErrorMsg", errors);
                 return false;
             }
-            // A new language takes its own sound files.
+            // A new language moves the sound paths that follow it.
             if (SelectedLanguage != _readLanguage)
-                S.ChangeSoundLanguageToDefault(SelectedLanguage);
+                S.UpdateSoundFilePathsForSelectedLanguage();
             try
             {
                 _dbContext.SaveChanges();
@@ -465,7 +468,10 @@ namespace ValvoTec.ViewModel.Settings
                 if (!ok)
                     return;
                 var results = _exportService.ImportBackupFile(password, path, true);
-                _viewManager.RestartApplication(true, results == null || !results.OperationResult);
+                if (results != null && results.WrongPassword)
+                    _viewManager.ShowErrorModal("ImportDevicesStatus", "ErrorPassword");
+                else
+                    _viewManager.RestartApplication(true, results == null || !results.OperationResult);
             });
         }
 

@@ -537,6 +537,9 @@ namespace ValvoTec.ViewModel.Visualization
         {
             if (e.DeviceMessageType == DeviceMessageType.BidirectionalAudioChanged && e.Channel?.Id == Channel?.Id)
                 IsAudioBidirectionalActive = e.Channel.IsAudioBidirectionalOn;
+            // A recording of its channel stopped elsewhere (local media's "Parar") is no longer shown.
+            if (e.DeviceMessageType == DeviceMessageType.ManualRecordingStopped && e.Channel?.Id == Channel?.Id)
+                IsRecording = false;
         }
 
         /// <summary>

@@ -157,6 +157,8 @@ namespace ValvoTec.LocalRecording
 
         public List<LocalRecordingChannelStatus> GetServiceStatus()
         {
+            // The devices logged in at the start and those the jobs logged in since.
+            var online = _deviceService.GetAll().Where(d => d.IsOnline).Select(d => d.Id).ToList();
             return _localRecordingService.GetAllEnabled().Select(config =>
             {
                 var channel = _deviceService.GetChannelById(config.ChannelId);
@@ -168,7 +170,7 @@ namespace ValvoTec.LocalRecording
                     ChannelName = channel?.Name,
                     IsExtra = config.IsExtra,
                     IsRecording = TimerDictionary.Values.Concat(AlarmTimerDictionary.Values).Any(i => i.ChannelId == config.ChannelId),
-                    IsOnline = _devices.Any(d => d.Id == channel?.DeviceId && d.IsOnline),
+                    IsOnline = online.Contains(channel?.DeviceId ?? 0),
                     PeriodType = period?.PeriodType,
                     HasScheduleNow = period != null,
                     IsWaiting = _waitingChannels.TryGetValue(config.ChannelId, out var isWaiting) && isWaiting

@@ -152,7 +152,8 @@ namespace ValvoTec.Tests
         [Fact]
         public async Task AScheduleMadeInTheTimePlanModalIsRecordedByTheRunningService()
         {
-            var channel = ConnectedDevice().Channels.First(c => c.Number == 0);
+            var device = ConnectedDevice();
+            var channel = device.Channels.First(c => c.Number == 0);
             _viewManager.Setup(v => v.ShowTimePlanSetupModal(It.IsAny<DayOfWeek>(), It.IsAny<List<TimePeriod>>(), It.IsAny<Action<ITimePlanSetupModalViewModel>>(), It.IsAny<bool>())).Callback<DayOfWeek, List<TimePeriod>, Action<ITimePlanSetupModalViewModel>, bool>((day, periods, done, isAlarm) =>
             {
                 var plan = new TimePlanSetupModalViewModel(_viewManager.Object) { IsTypeSelectorVisible = isAlarm, DayOfWeek = day, TimePeriods = periods, IsAllDaysChecked = true };
@@ -174,6 +175,7 @@ namespace ValvoTec.Tests
             finally
             {
                 windowsService.Stop();
+                _devices.DisconnectDevice(device);
             }
         }
 
@@ -198,6 +200,7 @@ namespace ValvoTec.Tests
             finally
             {
                 windowsService.Stop();
+                _devices.DisconnectDevice(device);
             }
         }
 

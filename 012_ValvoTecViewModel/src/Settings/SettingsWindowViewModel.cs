@@ -63,6 +63,9 @@ namespace ValvoTec.ViewModel.Settings
             UserNameCloud = S.CloudUsername;
             PasswordCloud = S.SavedCloudPassword;
             RememberPasswordCloud = !string.IsNullOrEmpty(S.SavedCloudPassword);
+            // A remembered account shows its state as Login checks it.
+            if (RememberPasswordCloud)
+                CloudLoginCommand.Execute(null);
             RefreshUniqueAccount();
             _readPaths = Paths();
             _readLanguage = SelectedLanguage;
@@ -238,7 +241,7 @@ namespace ValvoTec.ViewModel.Settings
         public ICommand ResetEmailSettingsCommand => new DelegateCommand(o => RestoreDefaults(nameof(SystemSettings.SmtpServer), nameof(SystemSettings.SmtpPort), nameof(SystemSettings.Email), nameof(SystemSettings.EmailPassword)));
         public ICommand ResetLPRSettingsCommand => new DelegateCommand(o => RestoreDefaults(nameof(IsLPRFeatureEnabled), nameof(IsStoreLPRLogDaysOption), nameof(SelectedStoreLPRLogDaysOption), nameof(SelectedStoreLPRLogRecordsOption)));
         public ICommand SaveBasicSettingsCommand => new DelegateCommand(o => { if (Save()) { _viewManager.SetStartWithWindows(StartWithWindows); _viewManager.ScheduleDeviceTimeSync(); } });
-        public ICommand SaveFileSettingsCommand => new DelegateCommand(o => { if (Save()) FoldersChanged?.Invoke(this, EventArgs.Empty); });
+        public ICommand SaveFileSettingsCommand => new DelegateCommand(o => { var moved = PhotoDirectory != _readPaths[nameof(PhotoDirectory)] || RecordingDirectory != _readPaths[nameof(RecordingDirectory)]; if (Save() && moved) FoldersChanged?.Invoke(this, EventArgs.Empty); });
         public ICommand SaveAlarmSettingsCommand => new DelegateCommand(o => Save());
         public ICommand SaveEmailSettingsCommand => new DelegateCommand(o => Save());
         public ICommand SaveIVSSettingsCommand => new DelegateCommand(o => Save());
@@ -331,9 +334,9 @@ namespace ValvoTec.ViewModel.Settings
                 _viewManager.ShowErrorModal("Validation", "ValidationErrorMsg", errors);
                 return false;
             }
-            // A new language takes its own sound files.
+            // A new language moves the sound paths that follow it.
             if (SelectedLanguage != _readLanguage)
-                S.ChangeSoundLanguageToDefault(SelectedLanguage);
+                S.UpdateSoundFilePathsForSelectedLanguage();
             try
             {
                 _dbContext.SaveChanges();
@@ -473,7 +476,10 @@ namespace ValvoTec.ViewModel.Settings
                 if (!ok)
                     return;
                 var results = _exportService.ImportBackupFile(password, path, true);
-                _viewManager.RestartApplication(true, results == null || !results.OperationResult);
+                if (results != null && results.WrongPassword)
+                    _viewManager.ShowErrorModal("ImportDevicesStatus", "ErrorPassword");
+                else
+                    _viewManager.RestartApplication(true, results == null || !results.OperationResult);
             });
         }
 

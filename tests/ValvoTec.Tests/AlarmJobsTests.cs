@@ -228,8 +228,10 @@ namespace ValvoTec.Tests
         [Fact]
         public void TheStartsConnectAll_StoresTheAlarmInputsAndOutputs_AndListensForPlates()
         {
+            var tree = _container.Resolve<Core.ViewModel.Visualization.IDeviceTreeViewModel<Channel>>();
             var device = ConnectWithPlates(out _, out _, atStart: true);
 
+            Assert.True(SpinWait.SpinUntil(() => tree.DeviceGroupList.SelectMany(g => g.Devices).Any(d => d.Content.Id == device.Id && d.Content.IsOnline), 10000));
             var deviceService = _container.Resolve<IDeviceService>();
             Assert.True(SpinWait.SpinUntil(() => deviceService.GetAlarmChannelById(device.Id).Count == device.AlarmInputs + device.AlarmOutputs, 10000));
             Assert.Contains(deviceService.GetAlarmChannelById(device.Id), a => a.IsOutput);

@@ -246,7 +246,7 @@ namespace ValvoTec.ViewModel.Settings
         public ICommand LicensePlateFeaturesCommand => new DelegateCommand(o => _viewManager.ShowLicensePlateFeaturesModal());
         public ICommand LPRChannelSyncCommand => new DelegateCommand(o =>
         {
-            if (!HasLPRDevice)
+            if (!IsLPRFeatureEnabled || !HasLPRDevice)
                 _viewManager.ShowMessageModal("LicensePlateWindowTitle", "LPRSyncNoConnectedChannel");
             else if (!CanStartLPRSync)
                 _viewManager.ShowMessageModal("LicensePlateWindowTitle", "LPRSyncRunning");

@@ -191,6 +191,8 @@ namespace ValvoTec.Tests
             var reopened = (UserDetailViewModel)_container.Resolve<IUserDetailViewModel>();
             reopened.User = account.UserList.Single(u => u.Content.UserName == userName).Content;
             reopened.SelectedPermissionType = ChannelPermissionType.Playback;
+            // A device stored meanwhile (the start's connect-all stores each) reloads the open tree.
+            _container.Resolve<IDeviceService>().CreateOrUpdate(device);
             var rows = Row(reopened.DeviceTreeViewModel, device).Channels.ToDictionary(c => ((Channel)c.Content).Id);
 
             Assert.Equal("2", new UserService(TestDatabase.NewContext()).GetUserByUsername(userName).Password);

@@ -35,6 +35,8 @@ namespace ValvoTec.ViewModel.Controls
         private List<T> _unselectedChannels = new List<T>();
         private List<Device> _unselectedDevices = new List<Device>();
         private List<T> _hiddenChannels = new List<T>();
+        private List<T> _disabledChannels = new List<T>();
+        private List<Device> _disabledDevices = new List<Device>();
 
         public event EventHandler ChannelSelectedChanged;
 
@@ -182,8 +184,8 @@ namespace ValvoTec.ViewModel.Controls
                 var wrappers = devices.Where(d => d.DeviceGroup?.Id == group.Id).OrderBy(d => d.Name)
                     .Select(d => new { Device = d, Channels = HideChannels ? new List<object>() : ChannelsOf(d).Where(c => groupMatches || Matches(d.Name) || Matches(NameOf(c))).ToList() })
                     .Where(d => groupMatches || Matches(d.Device.Name) || d.Channels.Any())
-                    .Select(d => new DeviceWrapper(d.Device, d.Channels.Select(c => new ChannelWrapper(c, keepChecks ? checkedChannels.Any(k => SameChannel(k, c)) : CheckDefault, true, !_hiddenChannels.Any(h => SameChannel(h, c)), IsAlarmOut) { IsSelected = pickedChannel != null && SameChannel(pickedChannel, c) }).ToList(),
-                        keepChecks ? checkedDevices.Contains(d.Device.Id) : CheckDefault, !IsOfflineDisabled || d.Device.IsOnline) { IsExpanded = openDevices.Contains(d.Device.Id), IsSelected = pickedDevice == d.Device.Id })
+                    .Select(d => new DeviceWrapper(d.Device, d.Channels.Select(c => new ChannelWrapper(c, keepChecks ? checkedChannels.Any(k => SameChannel(k, c)) : CheckDefault, !_disabledChannels.Any(k => SameChannel(k, c)), !_hiddenChannels.Any(h => SameChannel(h, c)), IsAlarmOut) { IsSelected = pickedChannel != null && SameChannel(pickedChannel, c) }).ToList(),
+                        keepChecks ? checkedDevices.Contains(d.Device.Id) : CheckDefault, (!IsOfflineDisabled || d.Device.IsOnline) && !_disabledDevices.Any(k => k.Id == d.Device.Id)) { IsExpanded = openDevices.Contains(d.Device.Id), IsSelected = pickedDevice == d.Device.Id })
                     .ToList();
                 if (IsEmptyDevicesHidden && !wrappers.Any() || !string.IsNullOrEmpty(_filter) && !groupMatches && !wrappers.Any())
                     continue;
@@ -256,6 +258,7 @@ namespace ValvoTec.ViewModel.Controls
 
         public void ChangeDisabledDevices(List<Device> devices)
         {
+            _disabledDevices = devices;
             foreach (var wrapper in AllDevices())
                 wrapper.IsEnabled = !devices.Any(d => d.Id == wrapper.Content.Id);
             UpdateSelection();
@@ -263,6 +266,7 @@ namespace ValvoTec.ViewModel.Controls
 
         public void ChangeDisabledChannels(List<T> channels)
         {
+            _disabledChannels = channels;
             foreach (var wrapper in AllChannels())
                 wrapper.IsEnabled = !channels.Any(c => SameChannel(c, wrapper.Content));
             UpdateSelection();

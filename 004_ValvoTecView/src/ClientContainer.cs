@@ -62,7 +62,10 @@ namespace ValvoTec.View
             builder.RegisterType<MelnevelSDK.MelnevelAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnevel).SingleInstance();
             builder.RegisterType<MelnevelSDK.MelnevelMessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnevel).SingleInstance();
             builder.RegisterType<P2PSDK.VVEyeAdapter>().As<IP2PSDK>().SingleInstance();
-            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency();
+            // Each context is disposed by whoever asked for it, not by the container: the container
+            // would hold them all for its lifetime and, at its end, close one under a query another
+            // thread is still running, whose connection then kept the database locked.
+            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency().ExternallyOwned();
             // One settings row for the whole client: the settings service and the view models that
             // save the settings (IDbContext) share one context.
             builder.RegisterType<DatabaseContext>().As<IDbContext>().SingleInstance();

@@ -89,7 +89,9 @@ namespace ValvoTec.LocalRecording
             _scheduler.Shutdown(true).Wait();
             var stops = TimerDictionary.Values.Concat(AlarmTimerDictionary.Values).Select(i => i.StopTask()).Where(t => t != null).ToArray();
             Task.WaitAll(stops, TimeSpan.FromSeconds(30));
-            _deviceService.DisconnectAllDevices(_devices).Wait();
+            // The devices connected at the start and those the jobs logged in since, for the channels scheduled now.
+            var channelIds = _localRecordingService.GetAllEnabled().Select(c => c.ChannelId).ToList();
+            _deviceService.DisconnectAllDevices(_devices.Concat(_deviceService.GetAll().Where(d => d.Channels.Any(c => channelIds.Contains(c.Id)))).ToList()).Wait();
         }
 
         public bool TestConnection()

@@ -37,6 +37,7 @@ namespace ValvoTec.Tests
         [DllImport("simdevice")] private static extern int sim_alarm_out_get(int index);
 
         private readonly IContainer _container;
+        private readonly List<Device> _connected = new List<Device>();
         private readonly Mock<IViewManager> _viewManager = new Mock<IViewManager>();
         private readonly Mock<IMessageAdapter> _messages = new Mock<IMessageAdapter>();
         private readonly SystemSettings _settings = new SystemSettings { IsLPRFeatureEnabled = true, OpenAudio = true, Loop = true, PhotoDirectory = TestDatabase.Directory, IVSDirectory = TestDatabase.Directory };
@@ -56,6 +57,7 @@ namespace ValvoTec.Tests
         public void Dispose()
         {
             _container.Resolve<IAlarmManager>().Dispose();
+            _connected.ForEach(d => _container.Resolve<IDeviceService>().DisconnectDevice(d));
             _container.Dispose();
         }
 
@@ -67,6 +69,7 @@ namespace ValvoTec.Tests
             var device = new Device { Name = "sim-" + Guid.NewGuid().ToString("N"), Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = ManufacturerType.Melnonex };
             var devices = _container.Resolve<IDeviceService>();
             device = atStart ? devices.ConnectAllAsync(new List<Device> { device }).Result.Single() : devices.ConnectDevice(device).Result;
+            _connected.Add(device);
             Assert.Equal(DeviceConnectionStatus.Connected, device.ConnectionStatus);
             return device;
         }

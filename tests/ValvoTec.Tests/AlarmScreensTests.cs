@@ -42,6 +42,7 @@ namespace ValvoTec.Tests
         [DllImport("simdevice")] private static extern int sim_alarm_out_get(int index);
 
         private readonly IContainer _container;
+        private readonly List<Device> _connected = new List<Device>();
         private readonly Mock<IMessageAdapter> _messages = new Mock<IMessageAdapter>();
         private readonly Mock<IViewManager> _viewManager = new Mock<IViewManager>();
         private readonly AlarmManager _alarmManager;
@@ -52,7 +53,7 @@ namespace ValvoTec.Tests
             Assert.NotNull(TestDatabase.Directory);
             PresentationFrameworkShim.Install();
             var builder = new ContainerBuilder();
-            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency();
+            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency().ExternallyOwned();
             builder.RegisterType<MelnonexAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnonex).SingleInstance();
             builder.RegisterType<MessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnonex).SingleInstance();
             builder.RegisterType<MelnevelAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnevel).SingleInstance();
@@ -73,6 +74,7 @@ namespace ValvoTec.Tests
         public void Dispose()
         {
             _alarmManager.Dispose();
+            _connected.ForEach(d => _container.Resolve<IDeviceService>().DisconnectDevice(d));
             _container.Dispose();
         }
 
@@ -80,6 +82,7 @@ namespace ValvoTec.Tests
         {
             var device = new Device { Name = "sim-" + Guid.NewGuid().ToString("N"), Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = manufacturer };
             device = _container.Resolve<IDeviceService>().ConnectDevice(device).Result;
+            _connected.Add(device);
             Assert.Equal(DeviceConnectionStatus.Connected, device.ConnectionStatus);
             return device;
         }

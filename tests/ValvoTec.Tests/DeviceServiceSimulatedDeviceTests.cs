@@ -30,7 +30,7 @@ namespace ValvoTec.Tests
         {
             Assert.NotNull(TestDatabase.Directory);
             var builder = new ContainerBuilder();
-            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency();
+            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency().ExternallyOwned();
             builder.RegisterType<MelnevelAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnevel).SingleInstance();
             builder.RegisterType<MelnevelMessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnevel).SingleInstance();
             builder.RegisterType<VVEyeAdapter>().As<IP2PSDK>().SingleInstance();

@@ -31,7 +31,7 @@ namespace ValvoTec.Tests
         {
             Assert.NotNull(TestDatabase.Directory);
             var builder = new ContainerBuilder();
-            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency();
+            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency().ExternallyOwned();
             builder.RegisterInstance(_adapter.Object).Keyed<ICameraSDK>(ManufacturerType.Melnevel);
             builder.RegisterInstance(new Mock<IMessageAdapter>().Object).Keyed<IMessageAdapter>(ManufacturerType.Melnevel);
             builder.RegisterType<DeviceService>().As<IDeviceService>().InstancePerDependency();

@@ -41,6 +41,7 @@ namespace ValvoTec.Tests
         private readonly IDeviceSettingsService _settings;
         private readonly Mock<IViewManager> _viewManager;
         private readonly Device _device;
+        private readonly List<Device> _connected = new List<Device>();
 
         [DllImport("simdevice")] private static extern int sim_config_set(IntPtr handle, string key, int channel, byte[] data, int len);
         [DllImport("simdevice")] private static extern int sim_config_get(IntPtr handle, string key, int channel, byte[] buffer, int length);
@@ -61,7 +62,7 @@ namespace ValvoTec.Tests
             builder.RegisterInstance(Mock.Of<ISystemSettingsService>(s => s.GetCurrentSettings() == new SystemSettings()));
             builder.RegisterInstance(Mock.Of<ICallazoUniqueAccountService>());
             builder.RegisterType<DeviceSettingsService>().As<IDeviceSettingsService>();
-            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency();
+            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency().ExternallyOwned();
             builder.RegisterType<DeviceService>().As<IDeviceService>();
             _container = builder.Build();
             _settings = _container.Resolve<IDeviceSettingsService>();
@@ -71,13 +72,18 @@ namespace ValvoTec.Tests
                 .Callback<string, string, List<string>, Action<bool>, bool, string, string>((t, m, l, callback, b, m1, m2) => callback?.Invoke(true));
         }
 
-        public void Dispose() => _container.Dispose();
+        public void Dispose()
+        {
+            _connected.ForEach(d => _container.ResolveKeyed<ICameraSDK>(d.Manufacturer).DisconnectDevice(d));
+            _container.Dispose();
+        }
 
         private Device Connect(ManufacturerType manufacturer)
         {
             var device = new Device { Id = Interlocked.Increment(ref _nextId), Name = "sim", Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = manufacturer };
             var adapter = _container.ResolveKeyed<ICameraSDK>(manufacturer);
             if (adapter is MelnevelAdapter melnevel) melnevel.InitializeSDK();
+            _connected.Add(device);
             return adapter.ConnectDevice(device, device.UserName, device.Password, CancellationToken.None).Result;
         }
 

@@ -36,7 +36,7 @@ namespace ValvoTec.Tests
             Assert.NotNull(TestDatabase.Directory);
             PresentationFrameworkShim.Install();
             var builder = new ContainerBuilder();
-            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency();
+            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency().ExternallyOwned();
             builder.RegisterType<SystemSettingsService>().As<ISystemSettingsService>().SingleInstance();
             builder.RegisterType<MelnonexAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnonex).SingleInstance();
             builder.RegisterType<MessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnonex).SingleInstance();

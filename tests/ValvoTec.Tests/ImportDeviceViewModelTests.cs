@@ -37,7 +37,7 @@ namespace ValvoTec.Tests
             Assert.NotNull(TestDatabase.Directory);
             PresentationFrameworkShim.Install();
             var builder = new ContainerBuilder();
-            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency();
+            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency().ExternallyOwned();
             builder.RegisterType<SystemSettingsService>().As<ISystemSettingsService>().SingleInstance();
             builder.RegisterType<DeviceService>().As<IDeviceService>().SingleInstance();
             builder.RegisterType<ExportService>().As<IExportService>().SingleInstance();

@@ -69,7 +69,7 @@ namespace ValvoTec.Tests
         public void LocalRecordingJob_StartsKeepsAndStopsAChannelRecordingOnTheSimulatedDevice()
         {
             var builder = new ContainerBuilder();
-            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency();
+            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency().ExternallyOwned();
             builder.RegisterType<MelnonexAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnonex).SingleInstance();
             builder.RegisterType<MessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnonex).SingleInstance();
             builder.RegisterType<LogLevelManager>().As<ILogLevelManager>().SingleInstance();

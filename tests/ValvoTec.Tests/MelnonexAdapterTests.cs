@@ -23,10 +23,11 @@ namespace ValvoTec.Tests
     /// The Melnonex adapter as the programs register it, driving the simulated device (stubs/SimDevice)
     /// at its default settings: 127.0.0.1:37777, admin/admin123, 4 channels, 3 recordings per channel.
     /// </summary>
-    public class MelnonexAdapterFixture
+    public class MelnonexAdapterFixture : IDisposable
     {
         public ICameraSDK Adapter { get; }
         private long _nextId = 1;
+        private readonly List<Device> _connected = new List<Device>();
 
         public MelnonexAdapterFixture()
         {
@@ -49,8 +50,11 @@ namespace ValvoTec.Tests
         public Device Connect()
         {
             var device = NewDevice();
+            _connected.Add(device);
             return Adapter.ConnectDevice(device, device.UserName, device.Password, CancellationToken.None).Result;
         }
+
+        public void Dispose() => _connected.ForEach(d => Adapter.DisconnectDevice(d));
     }
 
     /// <summary>Reads the simulated device's own state.</summary>

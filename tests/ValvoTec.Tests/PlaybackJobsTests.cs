@@ -76,6 +76,7 @@ namespace ValvoTec.Tests
         {
             _smartSearch?.OnClosed();
             _playback.OnClosed();
+            _container.Resolve<IDeviceService>().DisconnectDevice(_device);
             _container.Dispose();
         }
 

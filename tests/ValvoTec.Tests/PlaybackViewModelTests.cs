@@ -34,7 +34,7 @@ namespace ValvoTec.Tests
         {
             Assert.NotNull(TestDatabase.Directory);
             var builder = new ContainerBuilder();
-            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency();
+            builder.RegisterType<DatabaseContext>().AsSelf().InstancePerDependency().ExternallyOwned();
             builder.RegisterType<MelnonexAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnonex).SingleInstance();
             builder.RegisterType<MessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnonex).SingleInstance();
             builder.RegisterType<LogLevelManager>().As<ILogLevelManager>().SingleInstance();
@@ -47,7 +47,11 @@ namespace ValvoTec.Tests
             Device = Devices.ConnectDevice(new Device { Name = "Playback " + Guid.NewGuid().ToString("N"), Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = ManufacturerType.Melnonex }).Result;
         }
 
-        public void Dispose() => _container.Dispose();
+        public void Dispose()
+        {
+            Devices.DisconnectDevice(Device);
+            _container.Dispose();
+        }
     }
 
     [Collection("Database")]

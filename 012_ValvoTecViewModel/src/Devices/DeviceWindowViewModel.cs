@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -34,7 +35,8 @@ namespace ValvoTec.ViewModel.Devices
         private bool _isLoading;
         private ObservableCollection<CheckItem> _foundDeviceList = new ObservableCollection<CheckItem>();
         private ObservableCollection<CheckItem> _deviceList = new ObservableCollection<CheckItem>();
-        private readonly Dictionary<long, DeviceConnectionStatus> _statuses = new Dictionary<long, DeviceConnectionStatus>();
+        // Written by the adapters' news on their threads as well as by the window's.
+        private readonly ConcurrentDictionary<long, DeviceConnectionStatus> _statuses = new ConcurrentDictionary<long, DeviceConnectionStatus>();
 
         public DeviceWindowViewModel(IViewManager viewManager, IDeviceService deviceService, IDeviceGroupService deviceGroupService, ISystemSettingsService settingsService)
             : base(viewManager)
@@ -94,7 +96,7 @@ namespace ValvoTec.ViewModel.Devices
         public ICommand OpenFirmwareVersionModal => new DelegateCommand(o => _viewManager.ShowFirmwareUpdateModal(DeviceOf(o)));
         public ICommand ManualConnectAllCommand => new DelegateCommand(async o => await Connect(_deviceService.GetAll()));
         public ICommand ManualConnectionCommand => new DelegateCommand(async o => await Connect(new List<Device> { DeviceOf(o) }));
-        public ICommand ManualDisconnectionCommand => new DelegateCommand(async o => { if (!Selected(o)) return; await _deviceService.ManualDisconnectionAsync(DeviceOf(o)); _statuses.Remove(DeviceOf(o).Id); ReloadGrids(); });
+        public ICommand ManualDisconnectionCommand => new DelegateCommand(async o => { if (!Selected(o)) return; await _deviceService.ManualDisconnectionAsync(DeviceOf(o)); _statuses.TryRemove(DeviceOf(o).Id, out _); ReloadGrids(); });
         public ICommand ManualDisconnectionAllCommand => new DelegateCommand(async o => { await _deviceService.DisconnectAllDevices(); _statuses.Clear(); ReloadGrids(); });
         public ICommand EditingMultipleDevicesCommand => new DelegateCommand(o =>
         {

@@ -32,6 +32,7 @@ namespace ValvoTec.MelnonexSDK
             // A single consumer loop takes wrappers in queue order and runs them one at a time.
             // Only an InvalidOperationException ends the loop; any other exception is logged and
             // the next wrapper is taken.
+            // It runs on a thread of its own: blocked there for the queue's life, it would hold a pool thread.
             Task.Factory.StartNew(() =>
             {
                 while (true)
@@ -76,7 +77,7 @@ namespace ValvoTec.MelnonexSDK
                         logger.Error(ex, "Error while executing camera task.");
                     }
                 }
-            });
+            }, TaskCreationOptions.LongRunning);
         }
 
         /// <summary>

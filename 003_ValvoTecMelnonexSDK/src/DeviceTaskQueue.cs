@@ -25,6 +25,7 @@ namespace ValvoTec.MelnonexSDK
         {
             _queue = new BlockingRemovableQueue<DeviceTaskWrapper>();
             // The loop blocks on Take and ends only when Take throws InvalidOperationException.
+            // It runs on a thread of its own: blocked there for the queue's life, it would hold a pool thread.
             Task.Factory.StartNew(() =>
             {
                 while (true)
@@ -64,7 +65,7 @@ namespace ValvoTec.MelnonexSDK
                         logger.Error(ex, "Error while executing device queued task.");
                     }
                 }
-            });
+            }, TaskCreationOptions.LongRunning);
         }
         public Task<T> AppendTask<T>(Func<T> taskAction, DeviceTaskType taskType, int timeout = 0)
         {

@@ -65,9 +65,8 @@ namespace ValvoTec.LocalRecording
             _scheduler.ScheduleJob(JobBuilder.Create<CleanupJob>().WithIdentity("Cleanup").Build(),
                 TriggerBuilder.Create().StartNow().WithSimpleSchedule(s => s.WithIntervalInHours(24).RepeatForever()).Build()).Wait();
 
-            // The devices of the scheduled channels; one offline now is retried by its jobs.
-            var channelIds = _localRecordingService.GetAllEnabled().Select(c => c.ChannelId).ToList();
-            _devices = _deviceService.ConnectAllAsync(_deviceService.GetAll().Where(d => d.Channels.Any(c => channelIds.Contains(c.Id))).ToList()).Result;
+            // One offline now is retried by its jobs.
+            _devices = _deviceService.ConnectAllAsync(ScheduledDevices()).Result;
             RestartTimers();
 
             // The jobs reach this service through the contract too, so it listens before they run.
@@ -89,9 +88,17 @@ namespace ValvoTec.LocalRecording
             _scheduler.Shutdown(true).Wait();
             var stops = TimerDictionary.Values.Concat(AlarmTimerDictionary.Values).Select(i => i.StopTask()).Where(t => t != null).ToArray();
             Task.WaitAll(stops, TimeSpan.FromSeconds(30));
-            // The devices connected at the start and those the jobs logged in since, for the channels scheduled now.
+            // The devices connected at the start and those the jobs logged in since.
+            _deviceService.DisconnectAllDevices(_devices.Concat(ScheduledDevices()).ToList()).Wait();
+        }
+
+        /// <summary>
+        /// The devices of the channels scheduled now.
+        /// </summary>
+        private List<Device> ScheduledDevices()
+        {
             var channelIds = _localRecordingService.GetAllEnabled().Select(c => c.ChannelId).ToList();
-            _deviceService.DisconnectAllDevices(_devices.Concat(_deviceService.GetAll().Where(d => d.Channels.Any(c => channelIds.Contains(c.Id)))).ToList()).Wait();
+            return _deviceService.GetAll().Where(d => d.Channels.Any(c => channelIds.Contains(c.Id))).ToList();
         }
 
         public bool TestConnection()

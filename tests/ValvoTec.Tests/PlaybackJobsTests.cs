@@ -182,14 +182,22 @@ namespace ValvoTec.Tests
             Assert.Equal((second.StartDate.Ticks, second.EndDate.Ticks), _offered);
         }
 
+        /// <summary>
+        /// The channel searched alone and playing in the first cell, drawn on the given window.
+        /// </summary>
+        private async Task PlayAlone(Channel channel, int handle)
+        {
+            _playback.SetChannels(new List<Channel> { channel });
+            await _playback.Search();
+            ((CameraBaseViewModel)Camera(0)).Handle = new IntPtr(handle);
+            TogglePlay(0);
+            WaitFor(() => Camera(0).IsPlaying);
+        }
+
         [Fact]
         public async Task TheSmartSearch_PlaysTheChannelTheTabPlays_AndTheTabPlaysAgainAfter()
         {
-            _playback.SetChannels(new List<Channel> { _device.Channels[1] });
-            await _playback.Search();
-            ((CameraBaseViewModel)Camera(0)).Handle = new IntPtr(2610);
-            TogglePlay(0);
-            WaitFor(() => Camera(0).IsPlaying);
+            await PlayAlone(_device.Channels[1], 2610);
             _playback.SmartSearchCommand.Execute(null);
             var found = (CameraSmartSearchViewModel)_smartSearch.CameraSmartSearch;
             found.Handle = new IntPtr(2611);
@@ -209,11 +217,7 @@ namespace ValvoTec.Tests
         [Fact]
         public async Task ASeekWhilePaused_IsWherePlayResumes()
         {
-            _playback.SetChannels(new List<Channel> { _device.Channels[0] });
-            await _playback.Search();
-            ((CameraBaseViewModel)Camera(0)).Handle = new IntPtr(2620);
-            TogglePlay(0);
-            WaitFor(() => Camera(0).IsPlaying);
+            await PlayAlone(_device.Channels[0], 2620);
             TogglePlay(0);
             var target = Camera(0).RecordFiles[1].StartDate.AddMinutes(10);
 

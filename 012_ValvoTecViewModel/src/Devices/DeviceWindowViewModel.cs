@@ -93,7 +93,7 @@ namespace ValvoTec.ViewModel.Devices
         public ICommand SortDeviceListCommand => new DelegateCommand(o => DeviceList = Sorted(DeviceList, o as string));
         public ICommand SortFoundDeviceListCommand => new DelegateCommand(o => FoundDeviceList = Sorted(FoundDeviceList, o as string));
         public ICommand OpenWebInterfaceDeviceSettings => new DelegateCommand(o => { if (Selected(o)) _viewManager.OpenWebInterface(DeviceOf(o)); });
-        public ICommand OpenFirmwareVersionModal => new DelegateCommand(o => _viewManager.ShowFirmwareUpdateModal(DeviceOf(o)));
+        public ICommand OpenFirmwareVersionModal => new DelegateCommand(o => { if (Selected(o)) _viewManager.ShowFirmwareUpdateModal(DeviceOf(o)); });
         public ICommand ManualConnectAllCommand => new DelegateCommand(async o => await Connect(_deviceService.GetAll()));
         public ICommand ManualConnectionCommand => new DelegateCommand(async o => await Connect(new List<Device> { DeviceOf(o) }));
         public ICommand ManualDisconnectionCommand => new DelegateCommand(async o => { if (!Selected(o)) return; await _deviceService.ManualDisconnectionAsync(DeviceOf(o)); _statuses.TryRemove(DeviceOf(o).Id, out _); ReloadGrids(); });

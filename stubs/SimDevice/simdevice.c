@@ -1,6 +1,7 @@
 /* Stand-in for the network video device that the vendors' SDKs (dhnetsdk, dhplay, StreamConvertor, NetSdk, H264Play, libt2u) reach: one simulated device. */
 #define _GNU_SOURCE
 #include "simdevice.h"
+#include <dlfcn.h>
 #include <pthread.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -75,6 +76,45 @@ static void add_record(int channel, int type, int64_t start, int64_t end)
              channel, t.year, t.month, t.day, t.hour, t.minute, t.second);
 }
 
+static void put_entry(const char *key, int channel, const void *data, int len);
+
+/* The tables a device of its kind holds from its start: simdevice.tables beside this library, a line
+   "<key> <where> <table>" each, where is a channel number (-1: the device's) or channel or alarm_in for
+   one table each of those; $ADDRESS, $PORT and $CHANNEL in a table are the device's. */
+static void load_tables(void)
+{
+    Dl_info so;
+    char path[4096], line[16384], text[16384], key[64], where[16];
+    if (!dladdr((void *)load_tables, &so) || !so.dli_fname) return;
+    snprintf(path, sizeof path, "%s", so.dli_fname);
+    char *name = strrchr(path, '/');
+    name = name ? name + 1 : path;
+    snprintf(name, sizeof path - (size_t)(name - path), "simdevice.tables");
+    FILE *f = fopen(path, "r");
+    while (f && fgets(line, sizeof line, f)) {
+        int at = 0;
+        if (line[0] == '#' || sscanf(line, "%63s %15s %n", key, where, &at) < 2) continue;
+        line[strcspn(line, "\r\n")] = 0;
+        int count = !strcmp(where, "channel") ? config.channels : !strcmp(where, "alarm_in") ? config.alarm_in : -1;
+        for (int c = count < 0 ? atoi(where) : 0; count < 0 ? c == atoi(where) : c < count; c++) {
+            char number[16], port[16];
+            snprintf(number, sizeof number, "%d", c);
+            snprintf(port, sizeof port, "%d", config.port);
+            const char *names[] = { "$ADDRESS", "$PORT", "$CHANNEL" }, *values[] = { config.address, port, number };
+            size_t n = 0;
+            for (const char *p = line + at; *p && n < sizeof text - 64; ) {
+                int k = 0;
+                while (k < 3 && strncmp(p, names[k], strlen(names[k]))) k++;
+                if (k < 3) { n += (size_t)snprintf(text + n, sizeof text - n, "%.63s", values[k]); p += strlen(names[k]); }
+                else text[n++] = *p++;
+            }
+            text[n] = 0;
+            put_entry(key, c, text, (int)n);
+        }
+    }
+    if (f) fclose(f);
+}
+
 static void init(void)
 {
     env_str(config.address, sizeof config.address, "SIMDEVICE_ADDRESS", "127.0.0.1");
@@ -91,6 +131,7 @@ static void init(void)
     for (int c = 0; c < config.channels; c++)
         for (int k = config.recordings; k >= 1; k--)
             add_record(c, 0, hour - 3600 * k, hour - 3600 * (k - 1));
+    load_tables();
 }
 
 const sim_config *sim_get_config(void)
@@ -176,10 +217,8 @@ static entry *find_entry(const char *key, int channel)
     return NULL;
 }
 
-int sim_config_set(long handle, const char *key, int channel, const void *data, int len)
+static void put_entry(const char *key, int channel, const void *data, int len)
 {
-    if (!sim_valid(handle) || !key || len < 0) return 0;
-    pthread_mutex_lock(&lock);
     entry *e = find_entry(key, channel);
     if (!e) {
         e = calloc(1, sizeof *e);
@@ -192,6 +231,13 @@ int sim_config_set(long handle, const char *key, int channel, const void *data, 
     e->data = malloc(len ? len : 1);
     if (len) memcpy(e->data, data, len);
     e->len = len;
+}
+
+int sim_config_set(long handle, const char *key, int channel, const void *data, int len)
+{
+    if (!sim_valid(handle) || !key || len < 0) return 0;
+    pthread_mutex_lock(&lock);
+    put_entry(key, channel, data, len);
     pthread_mutex_unlock(&lock);
     return 1;
 }

@@ -71,8 +71,8 @@ SIM_EXPORT int sim_valid(long handle);
 /* Number of logged-in handles. */
 SIM_EXPORT int sim_sessions(void);
 
-/* Config store: a value per (key, channel). set returns 1; get returns the value's length
-   (copying at most buflen bytes) or -1 when nothing was ever set. */
+/* Config store: a value per (key, channel), from the start those of simdevice.tables. set returns 1; get
+   returns the value's length (copying at most buflen bytes) or -1 when the device holds none. */
 SIM_EXPORT int sim_config_set(long handle, const char *key, int channel, const void *data, int len);
 SIM_EXPORT int sim_config_get(long handle, const char *key, int channel, void *buf, int buflen);
 

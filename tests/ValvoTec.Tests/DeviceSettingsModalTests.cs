@@ -289,6 +289,7 @@ namespace ValvoTec.Tests
         [Fact]
         public void Encoder_AChannelWhoseEncoderTheDeviceDoesNotGiveIsUnsupported()
         {
+            Seed("Encode", "{}", _device.Channels[0].Number);
             var viewModel = new EncoderModalViewModel(_viewManager.Object, _settings, _container.Resolve<IDeviceService>()) { Channel = _device.Channels[0] };
             viewModel.Load();
 
@@ -484,6 +485,65 @@ namespace ValvoTec.Tests
             viewModel.SetSelected(new Device { ConnectionStatus = DeviceConnectionStatus.Offline }, null);
             Assert.True(viewModel.DisconnectedDeviceVisibility);
             Assert.False(viewModel.DeviceButtonVisibility);
+        }
+
+        [Fact]
+        public void OnAFreshDevice_TheTabsModalsOpenFilled_AndAnAppliedAlarmIsReadBack()
+        {
+            TestDatabase.NewContext().Dispose();
+            var builder = View.ClientContainer.CreateBuilder();
+            builder.RegisterInstance(_viewManager.Object).As<IViewManager>();
+            using (var container = builder.Build())
+            {
+                var devices = container.Resolve<IDeviceService>();
+                var device = devices.ConnectDevice(new Device { Name = "T43", Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = ManufacturerType.Melnonex }, false).Result;
+                try
+                {
+                    devices.UpdateAlarmOut(device);
+                    var channel = device.Channels.Last();
+                    // Each modal as the view manager opens it, and each tab of it but those left out: the serial port and the face rules, which
+                    // the device has not, and the tables that the saves of Disk_ and Abnormality_ above leave as their reads refuse.
+                    T Opened<T>(Action<T> set, int tabs = 1, params int[] leftOut)
+                    {
+                        var viewModel = container.Resolve<T>();
+                        set(viewModel);
+                        var modal = (ValvoTec.ViewModel.DeviceSettings.BaseDeviceSettings)(object)viewModel;
+                        modal.Load();
+                        modal.FirstLoad();
+                        for (var tab = 0; tab < tabs; tab++)
+                        {
+                            if (tabs == 1 || leftOut.Contains(tab)) continue;
+                            modal.GetType().GetProperty("SelectedIndex").SetValue(modal, tab);
+                            ((ICommand)modal.GetType().GetProperty("OnTabChanged").GetValue(modal)).Execute(null);
+                            Assert.False(modal.IsUnsupported, typeof(T).Name + " tab " + tab);
+                        }
+                        Assert.False(modal.IsUnsupported, typeof(T).Name);
+                        return viewModel;
+                    }
+                    var network = (NetworkModalViewModel)Opened<INetworkModalViewModel>(v => v.Device = device, 6);
+                    Assert.Equal(("127.0.0.1", 37777), (network.IpDevice.IpValue, network.ConnectionTcpPort));
+                    Opened<IEncoderModalViewModel>(v => v.Channel = channel, 3);
+                    Opened<IRecordingSettingsViewModel>(v => v.Channel = channel, 2);
+                    Opened<IDiskModalViewModel>(v => v.Device = device, 2, DiskModalViewModel.RemoteStorageTab);
+                    Opened<IMaintenanceModalViewModel>(v => v.Device = device, 5, MaintenanceModalViewModel.Rs232Tab);
+                    Opened<IRemoteDeviceModalViewModel>(v => v.Device = device);
+                    Opened<IIvsConfigViewModel>(v => v.Channel = channel, 5, IvsConfigViewModel.FacialTab);
+                    Opened<IImageSettingViewModel>(v => v.Channel = channel);
+                    Opened<IPtzControlConfigViewModel>(v => v.Channel = channel);
+                    Opened<AbnormalityViewModel>(v => v.Device = device, 5, AbnormalityViewModel.NonexistentTab);
+                    Opened<DeviceAccountSettingsViewModel>(v => v.Device = device);
+                    var alarm = (AlarmSettingsViewModel)Opened<IAlarmSettingsViewModel>(v => ((ValvoTec.ViewModel.DeviceSettings.BaseDeviceSettings)v).Device = device);
+
+                    alarm.Name = "Portao";
+                    alarm.ApplyCommand.Execute(null);
+
+                    Assert.Equal("Portao", ((AlarmSettingsViewModel)Opened<IAlarmSettingsViewModel>(v => ((ValvoTec.ViewModel.DeviceSettings.BaseDeviceSettings)v).Device = device)).Name);
+                }
+                finally
+                {
+                    devices.DisconnectDevice(device);
+                }
+            }
         }
     }
 }

@@ -129,7 +129,10 @@ namespace ValvoTec.Service
         private IEnumerable<ICameraSDK> Adapters => Enum.GetValues(typeof(ManufacturerType)).Cast<ManufacturerType>()
             .Select(m => _adapters.TryGetValue(m, out var sdk) ? sdk : null).Where(s => s != null).Distinct();
 
-        private ICameraSDK Sdk(Device device) => _adapters[device.Manufacturer];
+        /// <summary>
+        /// A found device whose maker has no adapter of its own answered the Melnonex search: it is read as Melnonex.
+        /// </summary>
+        private ICameraSDK Sdk(Device device) => _adapters.TryGetValue(device.Manufacturer, out var sdk) ? sdk : _adapters[ManufacturerType.Melnonex];
 
         private ICameraSDK Sdk(Channel channel) => Sdk(channel.Device ?? GetChannelById(channel.Id).Device);
 
@@ -452,8 +455,7 @@ namespace ValvoTec.Service
                     device = context.Device.Find(id);
                     if (device == null)
                         return false;
-                    if (_adapters.TryGetValue(device.Manufacturer, out var sdk))
-                        sdk.DisconnectDevice(device);
+                    Sdk(device).DisconnectDevice(device);
                     // Alarm channels point at the device without cascading, so they go first.
                     context.AlarmChannel.RemoveRange(context.AlarmChannel.Where(a => a.DeviceId == id));
                     context.Device.Remove(device);
@@ -807,7 +809,7 @@ namespace ValvoTec.Service
         {
             var devices = deviceList ?? GetAll();
             devices.ForEach(Release);
-            await Task.WhenAll(devices.GroupBy(d => d.Manufacturer).Select(g => _adapters[g.Key].DisconnectAllAsync(g.ToList())));
+            await Task.WhenAll(devices.GroupBy(Sdk).Select(g => g.Key.DisconnectAllAsync(g.ToList())));
         }
 
         public bool ManualDisconnection(Device device)

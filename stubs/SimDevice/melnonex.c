@@ -241,7 +241,21 @@ BOOL CLIENT_Logout(LLONG h)
     return sim_logout(h) ? ok() : fail(NET_INVALID_HANDLE);
 }
 
-/* Registering devices and device searches: the simulated device never registers or announces itself. */
+/* Registering devices and device searches: the simulated device never registers; it answers each device
+   search at once with its address, port, MAC and model (those of its network and web tables). */
+typedef struct {
+    char szDetailType[128], szDeviceType[128];
+    int nHttpPort, iIPVersion;
+    char szIP[128], szMac[128];
+    int nPort;
+} NET_DEVICE_NET_INFO_EX;
+typedef struct {
+    unsigned int dwSize;
+    void *pUserData;
+    char szLocalIp[128];
+    void (*cbSearchDevices)(LLONG h, NET_DEVICE_NET_INFO_EX *info, void *user);
+} NET_IN_STARTSERACH_DEVICE;
+
 LLONG CLIENT_ListenServer(const char *ip, unsigned short port, int timeout, void *cb, void *user)
 {
     (void)port; (void)timeout; (void)cb; (void)user;
@@ -250,7 +264,17 @@ LLONG CLIENT_ListenServer(const char *ip, unsigned short port, int timeout, void
 BOOL CLIENT_StopListenServer(LLONG h) { return h ? ok() : fail(NET_INVALID_HANDLE); }
 BOOL CLIENT_StartListenEx(LLONG login) { return valid(login); }
 BOOL CLIENT_StopListen(LLONG login) { return valid(login); }
-LLONG CLIENT_StartSearchDevicesEx(void *in, void *out) { (void)in; (void)out; return new_handle(); }
+LLONG CLIENT_StartSearchDevicesEx(NET_IN_STARTSERACH_DEVICE *in, void *out)
+{
+    (void)out;
+    if (!in || !in->cbSearchDevices) return fail(NET_ILLEGAL_PARAM);
+    const sim_config *c = sim_get_config();
+    NET_DEVICE_NET_INFO_EX info = { "SIM-NVR", "NVR", 80, 4, "", "02:00:00:00:00:01", c->port };
+    snprintf(info.szIP, sizeof info.szIP, "%s", c->address);
+    LLONG h = new_handle();
+    in->cbSearchDevices(h, &info, in->pUserData);
+    return h;
+}
 BOOL CLIENT_StopSearchDevices(LLONG h) { return h ? ok() : fail(NET_INVALID_HANDLE); }
 BOOL CLIENT_SetDeviceSearchParam(void *param) { (void)param; return ok(); }
 LLONG CLIENT_RealLoadPictureEx(LLONG login, int ch, unsigned int type, BOOL pic, void *cb, void *user, void *reserved)

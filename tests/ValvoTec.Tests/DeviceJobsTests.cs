@@ -286,5 +286,30 @@ namespace ValvoTec.Tests
             Assert.False(modal.IsDeviceSynchronized);
             Assert.DoesNotContain(_devices.GetAll(), d => d.Name == name);
         }
+
+        [Fact]
+        public void DeviceSearch_ListsTheSimulatedDevice_WhichAddedConnects()
+        {
+            // A device other tests stored at the simulated one would leave the search's list as already listed.
+            _devices.GetAll().Where(d => d.Address == "127.0.0.1" && d.Port == 37777).ToList().ForEach(d => _devices.Delete(d.Id));
+            var tab = _container.Resolve<DeviceWindowViewModel>();
+            tab.RefreshCommand.Execute(null);
+            WaitUntil(() => tab.FoundDeviceList.Any());
+            var found = tab.FoundDeviceList.Single();
+            Assert.Equal(("127.0.0.1", 37777, "02:00:00:00:00:01", "NVR"), (found.Content.Address, found.Content.Port, found.Content.MacAddress, found.Content.Model));
+
+            // Its maker (Unknown to ManufacturerUtils) is read as Melnonex.
+            found.IsChecked = true;
+            tab.DefaultUsername = "admin";
+            tab.DefaultPassword = "admin123";
+            tab.AddCommand.Execute(null);
+            WaitUntil(() => !tab.IsLoading && tab.DeviceList.Any(i => i.Content.Address == "127.0.0.1" && i.Content.IsOnline));
+            var added = tab.DeviceList.Single(i => i.Content.Address == "127.0.0.1").Content;
+            _connected.Add(added);
+
+            tab.ManualDisconnectionAllCommand.Execute(null);
+            WaitUntil(() => !tab.DeviceList.Single(i => i.Content.Address == "127.0.0.1").Content.IsOnline);
+            _devices.Delete(added.Id);
+        }
     }
 }

@@ -455,7 +455,8 @@ namespace ValvoTec.Service
                     device = context.Device.Find(id);
                     if (device == null)
                         return false;
-                    Sdk(device).DisconnectDevice(device);
+                    if (_adapters.TryGetValue(device.Manufacturer, out var sdk))
+                        sdk.DisconnectDevice(device);
                     // Alarm channels point at the device without cascading, so they go first.
                     context.AlarmChannel.RemoveRange(context.AlarmChannel.Where(a => a.DeviceId == id));
                     context.Device.Remove(device);

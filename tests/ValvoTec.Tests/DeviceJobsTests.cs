@@ -303,12 +303,13 @@ namespace ValvoTec.Tests
             tab.DefaultUsername = "admin";
             tab.DefaultPassword = "admin123";
             tab.AddCommand.Execute(null);
-            WaitUntil(() => !tab.IsLoading && tab.DeviceList.Any(i => i.Content.Address == "127.0.0.1" && i.Content.IsOnline));
-            var added = tab.DeviceList.Single(i => i.Content.Address == "127.0.0.1").Content;
+            // Named by its model and address, as found devices are.
+            WaitUntil(() => !tab.IsLoading && tab.DeviceList.Any(i => i.Content.Name == "NVR_127.0.0.1" && i.Content.IsOnline));
+            var added = tab.DeviceList.Single(i => i.Content.Name == "NVR_127.0.0.1").Content;
             _connected.Add(added);
 
             tab.ManualDisconnectionAllCommand.Execute(null);
-            WaitUntil(() => !tab.DeviceList.Single(i => i.Content.Address == "127.0.0.1").Content.IsOnline);
+            WaitUntil(() => !tab.DeviceList.Single(i => i.Content.Name == "NVR_127.0.0.1").Content.IsOnline);
             _devices.Delete(added.Id);
         }
     }

@@ -94,7 +94,7 @@ namespace ValvoTec.View
                 AddVisualizationTab(null);
                 visualization = GetVisualizationModel();
             }
-            Invoke(() => visualization?.ChangePlaylist(playlist));
+            Invoke(() => visualization?.PlaylistCommand.Execute(playlist));
         }
 
         public void AddLayoutPlaylistTab(IHomeViewModel homeViewModel)
@@ -118,7 +118,7 @@ namespace ValvoTec.View
             viewModel.LayoutComposition = composition;
             ShowModal(new LayoutCompositionView(), viewModel, saved =>
             {
-                if (saved)
+                if (saved && viewModel.LayoutComposition.LayoutPlaylist == null)
                     ChangeVisualizationContextMenu(viewModel.LayoutComposition);
                 newLayoutCallback?.Invoke(saved);
             });

@@ -20,6 +20,7 @@ namespace ValvoTec.ViewModel.Layouts
     public class LayoutCompositionViewModel : VisualizationWindowViewModel, ILayoutCompositionViewModel
     {
         private LayoutComposition _layoutComposition = new LayoutComposition();
+        private LayoutComposition _unsaved;
 
         public LayoutCompositionViewModel(IViewManager viewManager, IDeviceService deviceService, ILayoutService layoutService,
             ISystemSettingsService settingsService, IDeviceSettingsService deviceSettingsService,
@@ -37,8 +38,9 @@ namespace ValvoTec.ViewModel.Layouts
 
         /// <summary>
         /// The visualization edited; a stored one, or an unsaved grid (the live tab's), opens in the grid.
-        /// An unsaved one under a stored visualization's name is saved over that visualization; a stored one
-        /// (a visualization or a playlist's entry) is edited as this modal's context loaded it.
+        /// An unsaved one under a stored visualization's name is saved over that visualization, or, under a new
+        /// name, as a new one; a stored one (a visualization or a playlist's entry) is opened and edited as this
+        /// modal's context loaded it.
         /// </summary>
         public LayoutComposition LayoutComposition
         {
@@ -48,8 +50,9 @@ namespace ValvoTec.ViewModel.Layouts
                 var grid = value ?? new LayoutComposition();
                 _layoutComposition = grid.Id == 0 ? Visualizations.FirstOrDefault(v => v.Name != null && v.Name == grid.Name) ?? grid
                     : Visualizations.Concat(LayoutPlaylists.SelectMany(p => p.LayoutCompositions)).FirstOrDefault(v => v.Id == grid.Id) ?? grid;
+                _unsaved = grid.Id == 0 && _layoutComposition != grid ? grid : null;
                 if (grid.Id != 0 || grid.LayoutChannelIndexes.Count > 0)
-                    OpenVisualization(grid);
+                    OpenVisualization(grid.Id == 0 ? grid : _layoutComposition);
                 OnPropertyChanged();
                 OnPropertyChanged(nameof(Duration));
             }
@@ -69,6 +72,13 @@ namespace ValvoTec.ViewModel.Layouts
             {
                 _viewManager.ShowWarningMessageModal("WARNING", string.IsNullOrEmpty(name) ? "LayoutCompositionNameEmpty" : "LayoutCompositionNameExists");
                 return;
+            }
+            if (_unsaved != null && name != _unsaved.Name)
+            {
+                // The visualization the grid came from stays as stored; the grid, which its tab holds, takes the new name.
+                _unsaved.Duration = Duration;
+                _layoutService.Reload(LayoutComposition);
+                _layoutComposition = _unsaved;
             }
             LayoutComposition.Name = name;
             var composition = CurrentComposition(LayoutComposition);

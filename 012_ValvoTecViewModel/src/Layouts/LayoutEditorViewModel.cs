@@ -1,3 +1,4 @@
+using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
@@ -36,8 +37,9 @@ namespace ValvoTec.ViewModel.Layouts
         public ObservableCollection<ObservableCollection<bool>> ColumnSeparator { get; set; }
         public ObservableCollection<ObservableCollection<bool>> RowHighlight { get; set; }
         public ObservableCollection<ObservableCollection<bool>> ColumnHighlight { get; set; }
-        public int RowSize { get => _rowSize; set => Set(ref _rowSize, value); }
-        public int ColumnSize { get => _columnSize; set => Set(ref _columnSize, value); }
+        // The separators hold Layout.MaxSize rows and columns: a grid is no larger.
+        public int RowSize { get => _rowSize; set => Set(ref _rowSize, Math.Min(value, Layout.MaxSize)); }
+        public int ColumnSize { get => _columnSize; set => Set(ref _columnSize, Math.Min(value, Layout.MaxSize)); }
 
         public ICommand MouseEnterCommand => new DelegateCommand(o => Mark(o, true, true));
         public ICommand MouseLeaveCommand => new DelegateCommand(o => Mark(o, true, false));

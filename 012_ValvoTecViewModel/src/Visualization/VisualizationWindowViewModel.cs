@@ -352,7 +352,7 @@ namespace ValvoTec.ViewModel.Visualization
         }
 
         public void ChangeChannels(DeviceWrapper device, StreamType streamType)
-            => ShowChannels(Displays.FirstOrDefault(d => d.Channel == null), device.Channels.Select(c => c.Content as Channel), streamType);
+            => ShowChannels(Displays.FirstOrDefault(d => d.Channel == null && CameraGridItems.First(i => i.Content == d).Column != 9), device.Channels.Select(c => c.Content as Channel), streamType);
 
         public void ChangeChannels(ICameraBaseViewModel cameraViewModel, ChannelWrapper channelWrapper)
         {

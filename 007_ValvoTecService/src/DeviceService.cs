@@ -153,7 +153,7 @@ namespace ValvoTec.Service
         private static IQueryable<Device> Devices(DatabaseContext context) =>
             context.Device.Include(d => d.DeviceGroup).Include(d => d.Channels.Select(c => c.PtzPresets)).Include(d => d.ExtraIp);
 
-        private static IQueryable<Channel> Channels(DatabaseContext context) => context.Channel.Include(c => c.Device).Include(c => c.PtzPresets).Include(c => c.PtzTours);
+        private static IQueryable<Channel> Channels(DatabaseContext context) => context.Channel.Include(c => c.Device).Include(c => c.PtzPresets).Include(c => c.PtzTours.Select(t => t.PresetList.Select(i => i.Preset)));
 
         private static IQueryable<Video> Videos(DatabaseContext context) => context.Video.Include(v => v.Channel.Device);
 

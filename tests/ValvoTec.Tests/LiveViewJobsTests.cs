@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -322,6 +323,95 @@ namespace ValvoTec.Tests
             var entry = stored.LayoutLists.Single(p => p.Name == name).LayoutCompositions.Single();
             Assert.Equal((7, device.Channels[2].Id), (entry.Duration, entry.LayoutChannelIndexes.Single().ChannelId));
             Assert.Equal(1, stored.Visualizations.Single(v => v.Name == visualization).Duration);
+        }
+
+        [Fact]
+        public void ASequencesEntryEditedTwice_OpensWithItsChannelsKeepsThem_AndPlaysAsSaved()
+        {
+            var device = ConnectedDevice();
+            var visualization = SavedVisualization(device.Channels[1], 1);
+            var playlists = _container.Resolve<LayoutPlaylistViewModel>();
+            playlists.AddLayoutPlaylist.Execute("Twice " + Guid.NewGuid().ToString("N"));
+            playlists.AddLayoutComposition.Execute(playlists.Visualizations.Single(v => v.Name == visualization));
+            ModalSaves(modal => modal.ChangeChannels(modal.Displays.ElementAt(1), new ChannelWrapper(device.Channels[2])));
+            playlists.EditLayoutComposition.Execute(playlists.LayoutCompositions.Single());
+            long?[] shown = null;
+            ModalSaves(modal => shown = modal.Displays.Take(2).Select(d => d.Channel?.Id).ToArray());
+            playlists.EditLayoutComposition.Execute(playlists.LayoutCompositions.Single());
+            var tab = Tab();
+            _viewManager.Setup(v => v.ChangeVisualizationPlaylist(It.IsAny<object>(), It.IsAny<LayoutPlaylist>()))
+                .Callback<object, LayoutPlaylist>((viewModel, playlist) => ((IVisualizationWindowViewModel)viewModel).PlaylistCommand.Execute(playlist));
+            playlists.VisualizationViewModel = tab;
+
+            playlists.PlayLayoutPlaylist.Execute(playlists.SelectedLayoutPlaylist);
+
+            var saved = new long?[] { device.Channels[1].Id, device.Channels[2].Id };
+            Assert.Equal(saved, shown);
+            Assert.Equal(saved, tab.Displays.Take(2).Select(d => d.Channel?.Id));
+            tab.OnClosed();
+        }
+
+        [Fact]
+        public void ACustomLayoutGivenMoreColumnsThanAGridHolds_IsSavedAndChosenAtTheLargestSize()
+        {
+            var tab = Tab();
+            Layout saved = null;
+            _viewManager.Setup(v => v.ShowLayoutModal(It.IsAny<Action<bool, Layout>>())).Callback<Action<bool, Layout>>(closed =>
+            {
+                var modal = _container.Resolve<ILayoutModalViewModel>();
+                modal.AddLayoutCommand.Execute(null);
+                modal.LayoutEditorViewModel.ColumnSize = 9;
+                modal.SaveCommand.Execute(null);
+                closed(true, saved = modal.Layout);
+            });
+
+            tab.LayoutSelectorViewModel.OpenLayoutModal.Execute(null);
+            tab.LayoutSelectorViewModel.LayoutCommand.Execute(tab.LayoutSelectorViewModel.CustomLayout.Single(l => l.Id == saved.Id));
+
+            Assert.Equal((2, 8), (tab.Layout.RowSize, tab.Layout.ColumnSize));
+            Assert.Equal(16, tab.CameraGridItems.Count(i => i.Column != 9));
+            _container.Resolve<ILayoutService>().Delete(saved);
+            tab.OnClosed();
+        }
+
+        [Fact]
+        public void APtzTourGivenStepsInItsPlan_IsSentToTheDeviceWithThem_AndShowsThemStored()
+        {
+            var device = ConnectedDevice();
+            var tab = Tab();
+            tab.ChangeChannels(tab.Displays.First(), new ChannelWrapper(device.Channels[1]));
+            var ptz = (ViewModel.Ptz.PtzControlViewModel)tab.PtzControlViewModel;
+            Eventually(() => ptz.SelectedChannel != null);
+            foreach (var name in new[] { "door", "gate" })
+            {
+                ptz.PresetName = name;
+                ptz.SavePtzPresetCommand.Execute(null);
+            }
+            IPtzPlanListViewModel plan = null;
+            Action<bool, PtzTour> closed = null;
+            _viewManager.Setup(v => v.ShowPtzPlanListModal(It.IsAny<Channel>(), It.IsAny<ObservableCollection<PtzTour>>(), It.IsAny<PtzTour>(), It.IsAny<ObservableCollection<PtzPreset>>(), It.IsAny<Action<bool, PtzTour>>()))
+                .Callback<Channel, ObservableCollection<PtzTour>, PtzTour, ObservableCollection<PtzPreset>, Action<bool, PtzTour>>((channel, tours, tour, presets, ok) =>
+                {
+                    plan = _container.Resolve<IPtzPlanListViewModel>();
+                    (plan.SelectedChannel, plan.PtzTourList, plan.PtzPresets, plan.SelectedPtzTour, closed) = (channel, tours, presets, tour, ok);
+                });
+            ptz.ShowPtzPlanListCommand.Execute(null);
+            plan.AddPresetCommand.Execute(null);
+            plan.AddPresetCommand.Execute(null);
+            plan.PtzTourItemList[1].Preset = plan.PtzPresets[1];
+            plan.PtzTourName = "round";
+            int before = sim_ptz_count();
+
+            plan.OkCommand.Execute(null);
+            closed(true, plan.SelectedPtzTour);
+
+            var received = Enumerable.Range(before, sim_ptz_count() - before).Select(i => sim_ptz_get(i, out SimPtzCommand command) == 1 ? command : default).ToList();
+            Assert.Equal(new[] { (1, 26, 1, 1), (1, 26, 1, 2) }, received.Select(c => (c.Channel, c.Command, c.Param1, c.Param2)));
+            ptz.SelectedPtzTour = ptz.PtzTourList.Single();
+            ptz.ShowPtzPlanListCommand.Execute(null);
+            Assert.Equal(new[] { "door", "gate" }, plan.PtzTourItemList.Select(i => i.Preset.PresetName));
+            Assert.Same(plan.PtzPresets[1], plan.PtzTourItemList[1].Preset);
+            tab.OnClosed();
         }
 
         [Fact]

@@ -40,9 +40,10 @@ namespace ValvoTec.ViewModel.Ptz
             {
                 Set(ref _selectedChannel, value);
                 SelectedDevice = value?.Device;
-                PtzPresetList = new ObservableCollection<PtzPreset>(value?.PtzPresets ?? new List<PtzPreset>());
-                // The tours as stored: a channel read with its device comes without them.
-                PtzTourList = new ObservableCollection<PtzTour>((value == null ? null : _deviceService.GetChannelById(value.Id)?.PtzTours) ?? new List<PtzTour>());
+                // The tours as stored, with the presets their steps go to: a channel read with its device comes without them.
+                var stored = value == null ? null : _deviceService.GetChannelById(value.Id);
+                PtzPresetList = new ObservableCollection<PtzPreset>(stored?.PtzPresets ?? value?.PtzPresets ?? new List<PtzPreset>());
+                PtzTourList = new ObservableCollection<PtzTour>(stored?.PtzTours ?? new List<PtzTour>());
                 OnPropertyChanged(nameof(PtzPresetList));
                 OnPropertyChanged(nameof(PtzTourList));
                 OnPropertyChanged(nameof(AdvancedCommandsEnabled));

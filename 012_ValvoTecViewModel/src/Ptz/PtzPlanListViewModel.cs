@@ -42,20 +42,25 @@ namespace ValvoTec.ViewModel.Ptz
         public PtzOperation PtzOperation { get; set; }
         public bool IsEditing { get; set; }
 
+        /// <summary>
+        /// Adds a step to the preset given, else to the first one: its row's preset column changes it.
+        /// </summary>
         public ICommand AddPresetCommand => new DelegateCommand(o =>
         {
-            if (o is PtzPreset preset)
+            if ((o as PtzPreset ?? PtzPresets.FirstOrDefault()) is PtzPreset preset)
                 PtzTourItemList.Add(new PtzTourItem { Preset = preset, Index = PtzTourItemList.Count, Time = 10 });
         });
 
         public ICommand DeletePresetCommand => new DelegateCommand(o => { if (o is PtzTourItem item) PtzTourItemList.Remove(item); });
 
         /// <summary>
-        /// Saves the tour (a new one when none is chosen) and gives the device its presets.
+        /// Saves the tour (a new one when none is chosen), its steps taken out deleted, and gives the device its
+        /// presets in place of those it had.
         /// </summary>
         public ICommand OkCommand => new DelegateCommand(o =>
         {
             var tour = SelectedPtzTour ?? new PtzTour { Number = PtzTourList.Select(t => t.Number).DefaultIfEmpty(0).Max() + 1, ChannelId = SelectedChannel.Id };
+            var stored = tour.PresetList.ToList();
             tour.Name = PtzTourName;
             tour.PresetList = PtzTourItemList.Select((item, index) => { item.Index = index; item.PtzTour = tour; return item; }).ToList();
             if (!_deviceService.CreateOrUpdate(tour))
@@ -63,7 +68,10 @@ namespace ValvoTec.ViewModel.Ptz
                 _viewManager.ShowErrorModal("ErrorTitle", "PtzTourSaveError");
                 return;
             }
-            _deviceService.ExecutePtzOperation(SelectedChannel, new PtzOperation(PtzCommand.REMOVE_TOUR) { PtzTourNumber = (ushort)tour.Number });
+            _deviceService.DeleteTourIems(stored.Except(tour.PresetList).Select(i => i.Id).ToList());
+            // The adapters take no REMOVE_TOUR: the steps the device had are taken out one by one.
+            foreach (var item in stored)
+                _deviceService.ExecutePtzOperation(SelectedChannel, new PtzOperation(PtzCommand.RemovePresetFromTour) { PtzTourNumber = (ushort)tour.Number, PtzPresetNumber = (ushort)item.Preset.Number });
             foreach (var item in tour.PresetList)
                 _deviceService.ExecutePtzOperation(SelectedChannel, PtzOperation = new PtzOperation(PtzCommand.AddPresetToTour) { PtzTourNumber = (ushort)tour.Number, PtzPresetNumber = (ushort)item.Preset.Number });
             if (!PtzTourList.Contains(tour))

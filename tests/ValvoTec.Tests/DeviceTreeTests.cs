@@ -16,6 +16,7 @@ using ValvoTec.MelnevelSDK;
 using ValvoTec.Model.Alarms;
 using ValvoTec.Model.Devices;
 using ValvoTec.View;
+using ValvoTec.ViewModel.Devices;
 using Xunit;
 
 namespace ValvoTec.Tests
@@ -171,6 +172,37 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public void ASearch_KeepsTheTicksOfTheRowsItHides_AndClearingItShowsThemAsTheyWere()
+        {
+            var tree = _container.Resolve<IUserDetailViewModel>().DeviceTreeViewModel;
+            tree.CheckDefault = true;
+            var restricted = (Channel)Row(tree, _device).Channels[0].Content;
+            Row(tree, _device).Channels[0].IsChecked = false;
+
+            tree.SearchCommand.Execute(Guid.NewGuid().ToString("N"));
+            Assert.DoesNotContain(tree.DeviceGroupList.SelectMany(g => g.Devices), d => d.Content.Id == _device.Id);
+            // What the user window's Salvar stores: the device's one restriction, no other.
+            Assert.Equal(new[] { restricted.Id }, tree.UnselectedChannels.Where(c => c.DeviceId == _device.Id).Select(c => c.Id));
+            Assert.Equal(_device.Channels.Count - 1, tree.SelectedChannels.Count(c => c.DeviceId == _device.Id));
+
+            tree.SearchCommand.Execute("");
+            Assert.Equal(new[] { false }.Concat(Enumerable.Repeat(true, _device.Channels.Count - 1)), Row(tree, _device).Channels.Select(c => c.IsChecked));
+        }
+
+        [Fact]
+        public void DeleteGroup_WithNoGroupChosen_LeavesTheDevicePickedInTheTree()
+        {
+            _viewManager.Setup(v => v.ShowConfirmationListMessageModal(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<List<string>>(), It.IsAny<Action<bool>>(), It.IsAny<bool>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>()))
+                .Callback<string, string, List<string>, Action<bool>, bool, string, string, string>((title, message, names, confirmed, bold, button, message1, message2) => confirmed(true));
+            var tree = _container.Resolve<DeviceWindowViewModel>().DeviceTree;
+            tree.SelectedDevice = _device;
+
+            tree.DeleteCommand.Execute(tree.SelectedDeviceGroup);
+
+            Assert.NotNull(_devices.GetById(_device.Id));
+        }
+
+        [Fact]
         public void AReload_KeepsThePickedChannel_AndItsUnsavedSchedule()
         {
             var recording = _container.Resolve<ILocalRecordingViewModel>();
@@ -183,7 +215,9 @@ namespace ValvoTec.Tests
             var again = Row(recording.DeviceTreeViewModel, _device).Channels[1];
             Assert.NotSame(row, again);
             Assert.True(again.IsSelected);
-            // The view selects the row again and hands its copy to the host.
+            // The view may first pass no channel (another row selected on the reset), then selects
+            // the row again and hands its copy to the host; a re-picked device row does the same.
+            recording.SelectedChannel = null;
             recording.SelectedChannel = (Channel)again.Content;
             Assert.True(recording.IsActive);
         }

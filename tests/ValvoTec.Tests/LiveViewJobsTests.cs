@@ -169,6 +169,8 @@ namespace ValvoTec.Tests
             Eventually(() => displays[0].Channel == device.Channels[3]);
             ptz.LeftCommand.Execute(null);
 
+            // The panel reaches the device off the window thread, in order.
+            Eventually(() => sim_ptz_count() - before == 5);
             var received = Enumerable.Range(before, sim_ptz_count() - before).Select(i => sim_ptz_get(i, out SimPtzCommand command) == 1 ? command : default).ToList();
             Assert.Equal(new[] { (1, 3, 0), (1, 3, 1), (1, 9, 0), (1, 9, 1), (3, 2, 0) }, received.Select(c => (c.Channel, c.Command, c.Stop)));
             tab.OnClosed();

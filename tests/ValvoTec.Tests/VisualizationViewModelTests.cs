@@ -199,6 +199,7 @@ namespace ValvoTec.Tests
 
             ptz.LeftCommand.Execute(null);
 
+            Eventually(() => sim_ptz_count() > before);
             var received = Enumerable.Range(before, sim_ptz_count() - before).Select(i => sim_ptz_get(i, out SimPtzCommand command) == 1 ? command : default);
             Assert.Contains(received, c => c.Channel == 1 && c.Command == 2 /* PAN_LEFT */ && c.Stop == 0);
             _devices.DisconnectDevice(device);

@@ -37,6 +37,8 @@ namespace ValvoTec.ViewModel.Controls
         private List<T> _hiddenChannels = new List<T>();
         private List<T> _disabledChannels = new List<T>();
         private List<Device> _disabledDevices = new List<Device>();
+        // Every device row, with those the search hides: their ticks stay in the selection.
+        private List<DeviceWrapper> _devices = new List<DeviceWrapper>();
 
         public event EventHandler ChannelSelectedChanged;
 
@@ -161,7 +163,7 @@ namespace ValvoTec.ViewModel.Controls
         /// <summary>
         /// Builds the tree again from the stored groups and devices, keeping what was checked; with
         /// a search text, only the devices and channels whose names have it (or all of a group
-        /// whose name has it).
+        /// whose name has it) are shown, and those it hides keep their ticks.
         /// </summary>
         public void Reload()
         {
@@ -171,21 +173,25 @@ namespace ValvoTec.ViewModel.Controls
                 _deviceService.SetAlarmChannelsOutputsToDevice(device);
             var checkedDevices = new HashSet<long>(AllDevices().Where(w => w.IsChecked != false).Select(w => w.Content.Id));
             var checkedChannels = AllChannels().Where(c => c.IsChecked).Select(c => c.Content).ToList();
-            var keepChecks = DeviceGroupList.Any();
+            var keepChecks = _devices.Any() || DeviceGroupList.Any();
             // The rows opened and the one picked stay so: the view selects the picked row again.
             var closedGroups = new HashSet<long>(DeviceGroupList.Where(g => !g.IsExpanded).Select(g => g.Content.Id));
-            var openDevices = new HashSet<long>(AllDevices().Where(d => d.IsExpanded).Select(d => d.Content.Id));
-            var pickedDevice = AllDevices().FirstOrDefault(d => d.IsSelected)?.Content.Id;
+            var openDevices = new HashSet<long>(ShownDevices().Where(d => d.IsExpanded).Select(d => d.Content.Id));
+            var pickedDevice = ShownDevices().FirstOrDefault(d => d.IsSelected)?.Content.Id;
             var pickedChannel = AllChannels().FirstOrDefault(c => c.IsSelected)?.Content;
             var groups = new List<DeviceGroupWrapper>();
+            _devices = new List<DeviceWrapper>();
             foreach (var group in _deviceGroupService.GetAll())
             {
                 var groupMatches = Matches(group.Name);
-                var wrappers = devices.Where(d => d.DeviceGroup?.Id == group.Id).OrderBy(d => d.Name)
-                    .Select(d => new { Device = d, Channels = HideChannels ? new List<object>() : ChannelsOf(d).Where(c => groupMatches || Matches(d.Name) || Matches(NameOf(c))).ToList() })
-                    .Where(d => groupMatches || Matches(d.Device.Name) || d.Channels.Any())
-                    .Select(d => new DeviceWrapper(d.Device, d.Channels.Select(c => new ChannelWrapper(c, keepChecks ? checkedChannels.Any(k => SameChannel(k, c)) : CheckDefault, !_disabledChannels.Any(k => SameChannel(k, c)), !_hiddenChannels.Any(h => SameChannel(h, c)), IsAlarmOut) { IsSelected = pickedChannel != null && SameChannel(pickedChannel, c) }).ToList(),
-                        keepChecks ? checkedDevices.Contains(d.Device.Id) : CheckDefault, (!IsOfflineDisabled || d.Device.IsOnline) && !_disabledDevices.Any(k => k.Id == d.Device.Id)) { IsExpanded = openDevices.Contains(d.Device.Id), IsSelected = pickedDevice == d.Device.Id })
+                var rows = devices.Where(d => d.DeviceGroup?.Id == group.Id).OrderBy(d => d.Name)
+                    .Select(d => new DeviceWrapper(d, (HideChannels ? new List<object>() : ChannelsOf(d)).Select(c => new ChannelWrapper(c, keepChecks ? checkedChannels.Any(k => SameChannel(k, c)) : CheckDefault, !_disabledChannels.Any(k => SameChannel(k, c)), !_hiddenChannels.Any(h => SameChannel(h, c)), IsAlarmOut) { IsSelected = pickedChannel != null && SameChannel(pickedChannel, c) }).ToList(),
+                        keepChecks ? checkedDevices.Contains(d.Id) : CheckDefault, (!IsOfflineDisabled || d.IsOnline) && !_disabledDevices.Any(k => k.Id == d.Id)) { IsExpanded = openDevices.Contains(d.Id), IsSelected = pickedDevice == d.Id })
+                    .ToList();
+                _devices.AddRange(rows);
+                // A device shown for its channels' names shows those channels, the same rows as in the selection.
+                var wrappers = rows.Where(d => groupMatches || Matches(d.Content.Name) || d.Channels.Any(c => Matches(NameOf(c.Content))))
+                    .Select(d => groupMatches || Matches(d.Content.Name) ? d : new DeviceWrapper(d.Content, d.Channels.Where(c => Matches(NameOf(c.Content))).ToList(), d.IsChecked, d.IsEnabled) { IsExpanded = d.IsExpanded, IsSelected = d.IsSelected })
                     .ToList();
                 if (IsEmptyDevicesHidden && !wrappers.Any() || !string.IsNullOrEmpty(_filter) && !groupMatches && !wrappers.Any())
                     continue;
@@ -206,7 +212,9 @@ namespace ValvoTec.ViewModel.Controls
             return (IsAlarmOut ? _deviceService.GetAlarmChannelById(device.Id)?.Where(a => a.IsOutput != IsAlarmIn).OrderBy(a => a.Number).Cast<object>() : device.Channels?.OrderBy(c => c.Number).Cast<object>())?.ToList() ?? new List<object>();
         }
 
-        private IEnumerable<DeviceWrapper> AllDevices() => DeviceGroupList.SelectMany(g => g.Devices);
+        private IEnumerable<DeviceWrapper> AllDevices() => _devices;
+
+        private IEnumerable<DeviceWrapper> ShownDevices() => DeviceGroupList.SelectMany(g => g.Devices);
 
         private IEnumerable<ChannelWrapper> AllChannels() => AllDevices().SelectMany(d => d.Channels);
 
@@ -259,7 +267,7 @@ namespace ValvoTec.ViewModel.Controls
         public void ChangeDisabledDevices(List<Device> devices)
         {
             _disabledDevices = devices;
-            foreach (var wrapper in AllDevices())
+            foreach (var wrapper in AllDevices().Concat(ShownDevices()))
                 wrapper.IsEnabled = !devices.Any(d => d.Id == wrapper.Content.Id);
             UpdateSelection();
         }
@@ -354,7 +362,8 @@ namespace ValvoTec.ViewModel.Controls
         private void Delete(object parameter)
         {
             var group = (parameter as DeviceGroupWrapper)?.Content ?? parameter as DeviceGroup;
-            var devices = group == null ? DevicesOf(parameter) : new List<Device>();
+            // The group button passes no group while none is chosen: the device picked in the tree stays.
+            var devices = group == null && parameter != null ? DevicesOf(parameter) : new List<Device>();
             var names = group != null ? new List<string> { group.Name } : devices.Select(d => d.Name).ToList();
             if (!names.Any())
                 return;

@@ -23,7 +23,7 @@ namespace ValvoTec.ViewModel.LocalRecording
     {
         private readonly ILocalRecordingService _localRecordingService;
         private Channel _selectedChannel;
-        private LocalRecordingConfiguration _configuration;
+        private LocalRecordingConfiguration _configuration, _edited;
         private bool _isSaving;
         private List<LocalRecordingChannelStatus> _channelStatus = new List<LocalRecordingChannelStatus>();
 
@@ -43,7 +43,7 @@ namespace ValvoTec.ViewModel.LocalRecording
         public LocalRecordingConfiguration Configuration
         {
             get => _configuration;
-            private set { _configuration = value; OnPropertyChanged(); OnPropertyChanged(nameof(IsActive)); }
+            private set { _configuration = value; _edited = value ?? _edited; OnPropertyChanged(); OnPropertyChanged(nameof(IsActive)); }
         }
 
         public Channel SelectedChannel
@@ -51,11 +51,15 @@ namespace ValvoTec.ViewModel.LocalRecording
             get => _selectedChannel;
             set
             {
-                // The tree's reload brings a new copy of the same channel: its edited schedule stays.
-                var same = value != null && value.Id == _selectedChannel?.Id;
+                // The tree's reload brings a new copy of the same channel, and the view may pass no
+                // channel before it (its row picked again, or another row a reload selects): the
+                // schedule edited for that channel stays.
+                var same = value != null && value.Id == _edited?.ChannelId;
                 _selectedChannel = value;
                 OnPropertyChanged();
-                if (!same)
+                if (same)
+                    Configuration = _edited;
+                else
                     LoadConfiguration();
             }
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using ValvoTec.Core;
 using ValvoTec.Core.Enums;
@@ -24,6 +25,7 @@ namespace ValvoTec.ViewModel.Ptz
         private Channel _selectedChannel;
         private bool _isNotShowingOsdMenu = true, _isNotShowingPresetSettings = true, _isScanning, _isShowingPanoramicMode;
         private bool _isRecordingPattern, _isShowingRecordedPattern, _isShowingTour, _isMouseSimulatorActivated, _is3dPositionActivated;
+        private Task _sent = Task.CompletedTask;
 
         public PtzControlViewModel(IViewManager viewManager, IDeviceService deviceService)
         {
@@ -191,12 +193,17 @@ namespace ValvoTec.ViewModel.Ptz
             });
         }
 
-        private void Execute(PtzOperation operation)
+        /// <summary>
+        /// The device is reached off the window thread, one operation after the other: one not
+        /// logged in logs in first, and its news come back to the window thread.
+        /// </summary>
+        private async void Execute(PtzOperation operation)
         {
-            if (SelectedChannel == null)
+            var channel = SelectedChannel;
+            if (channel == null)
                 return;
             PtzOperation = operation;
-            _deviceService.ExecutePtzOperation(SelectedChannel, operation);
+            await (_sent = _sent.ContinueWith(t => _deviceService.ExecutePtzOperation(channel, operation), TaskScheduler.Default));
         }
     }
 }

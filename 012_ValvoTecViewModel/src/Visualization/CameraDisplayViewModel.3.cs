@@ -122,7 +122,7 @@ namespace ValvoTec.ViewModel.Visualization
         public ICommand CloseChannelCommand => new DelegateCommand(async o => await TurnOffRecorderAction(o));
         public ICommand CloseAllChannelsCommand => new DelegateCommand(o => Parent?.CloseAllChannels());
         public ICommand ToggleAudioCommand => new DelegateCommand(o => ToggleAudio());
-        public ICommand ToggleAudioBidirectionalCommand => new DelegateCommand(o => ToggleAudioBidirectional());
+        public ICommand ToggleAudioBidirectionalCommand => new DelegateCommand(async o => await ToggleAudioBidirectional());
         public ICommand ToggleRecorderCommand => new DelegateCommand(o => ToggleRecorder());
         public ICommand ScreenshotCommand => new DelegateCommand(o => Screenshot());
         public ICommand TripleScreenshotCommand => new DelegateCommand(async o => await NextTriplePhotoAction(o));
@@ -306,12 +306,16 @@ namespace ValvoTec.ViewModel.Visualization
             IsAudioActive = !IsAudioActive;
         }
 
-        private void ToggleAudioBidirectional()
+        /// <summary>
+        /// The talk starts off the window thread: a device not logged in logs in first, and its
+        /// news come back to the window thread.
+        /// </summary>
+        private async Task ToggleAudioBidirectional()
         {
             if (IsAudioBidirectionalActive)
                 StopAudioBidirectional();
             else
-                IsAudioBidirectionalActive = _deviceService.StartBidirectionalAudio(Channel, AudioBidirectionalType != AudioBidirectionalAction.ActiveDevice);
+                IsAudioBidirectionalActive = await Task.Run(() => _deviceService.StartBidirectionalAudio(Channel, AudioBidirectionalType != AudioBidirectionalAction.ActiveDevice));
         }
 
         public void StopAudioBidirectional()

@@ -169,7 +169,19 @@ namespace ValvoTec.View
 
             // Provisional count until the service returns the actual new events below.
             _synchronizingLPRDict[lprChannel.Channel.Id] = _lprService.GetLPRTotalEvents(lprChannel.Channel, startDate);
-            _lprService.GetLPREvents(lprChannel.Channel, startDate, ctSource.Token, lprEvents).ContinueWith(getTask =>
+            Task<List<LPREvent>> getEvents;
+            try
+            {
+                getEvents = _lprService.GetLPREvents(lprChannel.Channel, startDate, ctSource.Token, lprEvents);
+            }
+            catch (NotSupportedException)
+            {
+                // A Melnevel device has no search of stored plates: its channel is skipped, as one
+                // whose device is not logged in is.
+                StopSyncLPREvents(lprChannel);
+                return;
+            }
+            getEvents.ContinueWith(getTask =>
                 {
                     // Result rethrows if the task faulted, so a failed fetch ends this
                     // continuation without starting the timer or download.

@@ -91,7 +91,7 @@ namespace ValvoTec.View
         {
             var viewModel = Resolve<IUserGroupViewModel>();
             viewModel.UserGroup = userGroup;
-            ShowModal(new UserGroupView(), viewModel, ok => { if (ok) onCloseCallback?.Invoke(viewModel.UserGroup); });
+            ShowModal(new UserGroupView(), viewModel, ok => onCloseCallback?.Invoke(ok ? viewModel.UserGroup : null));
         }
 
         public void ShowUserDetailWindow(User user, Action<bool> onCloseCallback = null)

@@ -138,6 +138,33 @@ namespace ValvoTec.Tests
             _viewManager.Verify(v => v.ShowWarningMessageModal(It.IsAny<string>(), It.IsAny<string>(), null, false, null, null, "ConfirmButton", true), Times.Never);
         }
 
+        [Fact]
+        public void CancelarInTheGroupWindowLeavesTheGroupAsItWasForTheNextEditar()
+        {
+            UserState.LoggedUser = new User { UserName = "operator" };
+            string groupName = Unique("turno");
+            var account = (AccountViewModel)_container.Resolve<IAccountViewModel>();
+            OpenModalsWith(detail => { }, group => group.UserGroup.Name = groupName);
+            account.NewUserGroupCommand.Execute(null);
+
+            // Renamed, then Cancelar: the view manager calls back with null, as on every close that saved nothing.
+            _viewManager.Setup(v => v.ShowUserGroupWindow(It.IsAny<UserGroup>(), It.IsAny<Action<UserGroup>>()))
+                .Callback<UserGroup, Action<UserGroup>>((group, done) =>
+                {
+                    var modal = (UserGroupViewModel)_container.Resolve<IUserGroupViewModel>();
+                    modal.UserGroup = group;
+                    modal.UserGroup.Name = Unique("cancelado");
+                    modal.CloseCommand.Execute(null);
+                    done(null);
+                });
+            account.EditUserGroupCommand.Execute(account.UserGroupList.Single(g => g.Content.Name == groupName));
+            OpenModalsWith(detail => { }, group => { });
+            account.EditUserGroupCommand.Execute(account.UserGroupList.Single(g => g.Content.Name == groupName));
+
+            Assert.NotNull(new UserGroupService(TestDatabase.NewContext()).GetUserGroupByName(groupName));
+            account.DeleteSingleUserGroupCommand.Execute(account.UserGroupList.Single(g => g.Content.Name == groupName));
+        }
+
         /// <summary>
         /// A simulated device, disconnected and deleted when the test ends.
         /// </summary>

@@ -4,6 +4,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using ValvoTec.Core;
+using ValvoTec.Core.Enums;
+using ValvoTec.Core.Events;
 using ValvoTec.Core.Service;
 using ValvoTec.Core.ViewModel;
 using ValvoTec.Core.ViewModel.Visualization;
@@ -30,6 +32,7 @@ namespace ValvoTec.ViewModel.Maps
         public MapDisplayViewModel(IViewManager viewManager, IMapService mapService, IDeviceTreeViewModel<Channel> deviceTreeViewModel) : base(viewManager)
         {
             _mapService = mapService;
+            _mapService.MapChanged += OnMapChanged;
             DeviceTreeViewModel = deviceTreeViewModel;
             Children.Add(deviceTreeViewModel);
         }
@@ -196,6 +199,22 @@ namespace ValvoTec.ViewModel.Maps
             if (o is CheckItem<Map> item)
                 item.IsChecked = !item.IsChecked;
         });
+
+        public override void OnClosed()
+        {
+            _mapService.MapChanged -= OnMapChanged;
+            base.OnClosed();
+        }
+
+        /// <summary>
+        /// A map deleted elsewhere (the "Mapas" list) closes its tab, as a delete from the tab does;
+        /// so does its area shown here, which goes with it.
+        /// </summary>
+        private void OnMapChanged(object sender, MapChangedEventArgs e)
+        {
+            if (e.DataOperationType == DataOperationType.Delete && Map != null && _mapService.GetAll().All(m => m.Id != Map.Id))
+                _viewManager.CloseTab(this);
+        }
 
         /// <summary>
         /// A channel already on the map stays where it is.

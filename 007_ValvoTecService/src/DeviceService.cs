@@ -829,7 +829,21 @@ namespace ValvoTec.Service
             }
         }
 
-        public void ExecutePtzOperation(Channel channel, PtzOperation ptzOperation) => Sdk(channel).ExecutePtzOperation(channel.Device, channel, ptzOperation);
+        public void ExecutePtzOperation(Channel channel, PtzOperation ptzOperation)
+        {
+            Sdk(channel).ExecutePtzOperation(channel.Device, channel, ptzOperation);
+            if (ptzOperation.Command != PtzCommand.RemovePreset)
+                return;
+            // A preset removed from the camera leaves that channel's stored presets, and the tour steps to it.
+            using (var context = Context())
+            {
+                int number = ptzOperation.PtzPresetNumber;
+                var ids = context.Channel.Where(c => c.Id == channel.Id).SelectMany(c => c.PtzPresets).Where(p => p.Number == number).Select(p => p.Id).ToList();
+                context.Set<PtzTourItem>().RemoveRange(context.Set<PtzTourItem>().Where(i => ids.Contains(i.Preset.Id)));
+                context.PtzPreset.RemoveRange(context.PtzPreset.Where(p => ids.Contains(p.Id)));
+                context.SaveChanges();
+            }
+        }
 
         public bool StartBidirectionalAudio(Channel channel, bool isByChannel = true)
         {

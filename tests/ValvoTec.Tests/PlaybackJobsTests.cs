@@ -151,19 +151,19 @@ namespace ValvoTec.Tests
             smartSearch.SmartSearchParameters = new PlaybackSearchParameters { StartDate = day, EndDate = day.AddDays(1) };
             smartSearch.RegionSelectorViewModel = _container.Resolve<IRegionSelectorViewModel>();
             smartSearch.StartChannel(channel, new List<RecordFile>(), null);
-            // A cell drawn as the region selector's mouse-up marks it.
+            // A screen cell pressed and boxed alone, marked as the region selector's mouse-up marks it.
             var region = (RegionSelectorViewModel)smartSearch.RegionSelectorViewModel;
             Func<int, int, int> spansFound = (row, column) =>
             {
                 region.ClearGridSelection();
-                region.SelectPoint(row, column, true);
+                region.SelectScreenCells(row, column, row, column, row, column);
                 smartSearch.RestartSearchCommand.Execute(null);
                 WaitFor(() => !smartSearch.IsSearching);
                 return smartSearch.CameraSmartSearch.TimeLineDataItems.Count;
             };
 
             Assert.Equal(1, spansFound(8, 10));
-            Assert.Equal(0, spansFound(9, 10));
+            Assert.Equal(0, spansFound(8, 11));
         }
 
         [Fact]

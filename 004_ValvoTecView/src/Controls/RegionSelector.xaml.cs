@@ -73,11 +73,6 @@ namespace ValvoTec.View.Controls
                 var startX = Truncate(mouseDownPos.X / columnRatio);
                 var startY = Truncate(mouseDownPos.Y / rowRatio);
 
-                // Screen columns are mirrored against the model: screen column 2 of 22 is model
-                // column 19. Every cell in the box gets the opposite of this pressed cell's state,
-                // not each the opposite of its own.
-                var isSelected = motionRegion.GetPoint(startY, (motionRegion.Columns - 1) - startX);
-
                 //选择框左上角的横坐标与纵坐标
                 var canvasStartX = Truncate(Canvas.GetLeft(selectionBox) / columnRatio);
                 var canvasStartY = Truncate(Canvas.GetTop(selectionBox) / rowRatio);
@@ -88,20 +83,8 @@ namespace ValvoTec.View.Controls
                 var canvasEndY = Truncate((Canvas.GetTop(selectionBox) + selectionBox.Height) / rowRatio);
 
 
-                #region 遍历选择框内的Point，切换选中状态
-
-                // Both ends are inclusive; j walks down from the mirrored left edge to the
-                // mirrored right edge.
-                for (var i = canvasStartY; i <= canvasEndY; i++)
-                {
-                    for (var j = (motionRegion.Columns - 1) - canvasStartX; j >= ((motionRegion.Columns - 1) - canvasEndX); j--)
-                    {
-                        motionRegion.SelectPoint(i, j, !isSelected);
-                    }
-                }
-                
-                motionRegion.RefreshComponent(); 
-                #endregion
+                // The view model toggles the boxed screen cells, mapped to its own (mirrored) columns.
+                motionRegion.SelectScreenCells(startY, startX, canvasStartY, canvasStartX, canvasEndY, canvasEndX);
 
 
             }

@@ -65,6 +65,30 @@ namespace ValvoTec.ViewModel.Controls
                 region[row][column] = selected;
         }
 
+        /// <summary>
+        /// Toggles the box of screen cells from (startRow, startColumn) to (endRow, endColumn), the
+        /// region selector's mouse-up on the cells pressed and boxed.
+        /// </summary>
+        public void SelectScreenCells(int pressedRow, int pressedColumn, int startRow, int startColumn, int endRow, int endColumn)
+        {
+            // Screen columns are mirrored against the model: screen column 2 of 22 is model
+            // column 19. Every cell in the box gets the opposite of this pressed cell's state,
+            // not each the opposite of its own.
+            var isSelected = GetPoint(pressedRow, (Columns - 1) - pressedColumn);
+
+            // Both ends are inclusive; j walks down from the mirrored left edge to the
+            // mirrored right edge.
+            for (var i = startRow; i <= endRow; i++)
+            {
+                for (var j = (Columns - 1) - startColumn; j >= ((Columns - 1) - endColumn); j--)
+                {
+                    SelectPoint(i, j, !isSelected);
+                }
+            }
+
+            RefreshComponent();
+        }
+
         public void RefreshComponent()
         {
             CountSelectedRegions = MotionRegion.Count(r => r.Region != null && r.Region.Any(row => row.Cast<bool>().Any(b => b)));

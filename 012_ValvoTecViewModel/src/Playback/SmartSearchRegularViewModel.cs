@@ -221,7 +221,9 @@ namespace ValvoTec.ViewModel.Playback
             {
                 Rows = RegionSelectorViewModel.Rows;
                 Columns = RegionSelectorViewModel.Columns;
-                Camera.SelectedAreas = RegionSelectorViewModel.SelectedAreasList.ToList();
+                // The selector counts its columns from the picture's right (its mouse-up mirrors them), the camera from the left.
+                var cells = RegionSelectorViewModel.SelectedAreasList;
+                Camera.SelectedAreas = cells.Select((cell, i) => cells[i - i % Columns + Columns - 1 - i % Columns]).ToList();
             }
             CameraSmartSearch.GridRows = Rows;
             CameraSmartSearch.GridColumns = Columns;

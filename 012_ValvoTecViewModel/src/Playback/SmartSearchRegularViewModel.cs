@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using ValvoTec.Core;
@@ -162,15 +163,7 @@ namespace ValvoTec.ViewModel.Playback
         public ICommand OpenMediaCommand => new DelegateCommand(o => { if (o is ITimelineDataItem item && item.Video != null) _viewManager.OpenSelectedMedia(item.Video); });
         public ICommand FilterCommand => new DelegateCommand(o => CameraSmartSearch.UpdateRecordListContentAsync());
         public ICommand SetMotionDetectionCommand => new DelegateCommand(o => Search());
-        public ICommand ApplyNewSearchCommand => new DelegateCommand(o =>
-        {
-            CameraSmartSearch.QueryStartDate = QueryStartDate;
-            CameraSmartSearch.QueryEndDate = QueryEndDate;
-            CameraSmartSearch.ApplyNewSearchParameters(Channel);
-            _ = CameraSmartSearch.SetTimelineFromRecordingList();
-            OnPropertyChanged(nameof(TimelineStartDate));
-            OnPropertyChanged(nameof(TimelineEndDate));
-        });
+        public ICommand ApplyNewSearchCommand => new DelegateCommand(o => _ = ApplySpan());
         public ICommand PlaySelectedItemCommand => new DelegateCommand(o => { if (o is ITimelineDataItem item) _ = CameraSmartSearch.CameraPlaySelectedItem(item); });
         public ICommand PlaySelectedFaceCommand => new DelegateCommand(o => { if (o is ITimelineDataItem item) _ = CameraSmartSearch.CameraPlaySelectedItem(item); });
         #endregion
@@ -198,8 +191,9 @@ namespace ValvoTec.ViewModel.Playback
             IsSearching = IsLoading = true;
             try
             {
-                CameraSmartSearch.QueryStartDate = QueryStartDate;
-                CameraSmartSearch.QueryEndDate = QueryEndDate;
+                // Dates changed without "Aplicar": the spans found play from the recordings of the span searched.
+                if (QueryStartDate != CameraSmartSearch.QueryStartDate || QueryEndDate != CameraSmartSearch.QueryEndDate)
+                    await ApplySpan();
                 bool face = IsFaceToggleSelected && System.IO.File.Exists(Path);
                 if (!await (face ? Camera.GetFaceSearchFrames(System.IO.File.ReadAllBytes(Path), Assertivity) : CameraSmartSearch.GetSmartSearchFrames()))
                     _viewManager.ShowMessageModal("InfoTitle", "SmartSearch_NoMotionFound");
@@ -212,6 +206,18 @@ namespace ValvoTec.ViewModel.Playback
             {
                 IsSearching = IsLoading = false;
             }
+        }
+
+        /// <summary>Takes the span of the dates: the channel's recordings in it, on the ruler.</summary>
+        private Task ApplySpan()
+        {
+            CameraSmartSearch.QueryStartDate = QueryStartDate;
+            CameraSmartSearch.QueryEndDate = QueryEndDate;
+            CameraSmartSearch.ApplyNewSearchParameters(Channel);
+            var recordings = CameraSmartSearch.SetTimelineFromRecordingList();
+            OnPropertyChanged(nameof(TimelineStartDate));
+            OnPropertyChanged(nameof(TimelineEndDate));
+            return recordings;
         }
 
         /// <summary>Gives the camera the cells chosen on the region selector.</summary>

@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading.Tasks;
+using System.Transactions;
 
 namespace ValvoTec.LocalRecording
 {
@@ -72,7 +73,11 @@ namespace ValvoTec.LocalRecording
             // The jobs reach this service through the contract too, so it listens before they run.
             _serviceHost = new ServiceHost(container.Resolve<WCFServiceWrapper>(), LocalRecordingServiceEndpoint.Address);
             _serviceHost.AddServiceEndpoint(typeof(ILocalRecordingServiceContract), LocalRecordingServiceEndpoint.CreateBinding(), "");
+            var ambientTransaction = Transaction.Current;
             _serviceHost.Open();
+            // Mono's host leaves a completed transaction of its own as the thread's ambient one, in
+            // which the stop, on this thread too, could not read the database.
+            Transaction.Current = ambientTransaction;
             _logger.Info("Local recording service listening on {0}", LocalRecordingServiceEndpoint.Address);
 
             _scheduler.Start().Wait();

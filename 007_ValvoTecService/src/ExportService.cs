@@ -152,14 +152,17 @@ namespace ValvoTec.Service
             }
 
             FileUtils.BackupDatabase(BackupSuffix);
+            var recordings = new List<Video>();
             try
             {
                 if (isReplace)
-                    DeleteSystemData();
+                    recordings = DeleteSystemData();
                 ImportSettings(data.SystemSettings);
+                // Added, the file's channels take new ids; what points to a channel in the file names its old one.
+                var fileChannelIds = data.Devices.SelectMany(d => d.Channels).ToDictionary(c => c, c => c.Id);
                 ImportDevices(data.Devices, password, version).Wait();
                 results.InvalidAlarms = ImportAlarms(data.Alarms, version);
-                ImportChannelData(data, settings);
+                ImportChannelData(data, settings, recordings, fileChannelIds);
                 results.OperationResult = true;
                 FileUtils.DeleteDatabaseBackup(BackupSuffix);
             }
@@ -273,10 +276,16 @@ namespace ValvoTec.Service
             }
         }
 
-        private void DeleteSystemData()
+        /// <summary>
+        /// The local recording service's recordings are in no backup: they are kept, with no channel,
+        /// and returned with the channels and devices they had.
+        /// </summary>
+        private List<Video> DeleteSystemData()
         {
             using (var context = _contextFactory())
             {
+                var recordings = context.Video.AsNoTracking().Include(v => v.Channel.Device).Where(v => !v.IsLocalMedia && v.ChannelId != null).ToList();
+                context.Video.Where(v => !v.IsLocalMedia && v.ChannelId != null).ToList().ForEach(v => v.ChannelId = null);
                 context.Alarm.RemoveRange(context.Alarm);
                 context.LayoutPlaylist.RemoveRange(context.LayoutPlaylist);
                 context.LayoutComposition.RemoveRange(context.LayoutComposition);
@@ -291,6 +300,7 @@ namespace ValvoTec.Service
                 context.Device.RemoveRange(context.Device);
                 context.DeviceGroup.RemoveRange(context.DeviceGroup.Where(g => g.Name != "DefaultGroup"));
                 context.SaveChanges();
+                return recordings;
             }
         }
 
@@ -314,14 +324,15 @@ namespace ValvoTec.Service
 
         /// <summary>
         /// Access lists, drives, user groups, and what points to channels: layouts, maps, LPR,
-        /// local recording, photos and videos.
+        /// local recording, photos and videos; the recordings kept go to the channel of the same number
+        /// of the same device.
         /// </summary>
-        private void ImportChannelData(ExportableSystemData data, SystemSettings settings)
+        private void ImportChannelData(ExportableSystemData data, SystemSettings settings, List<Video> recordings, Dictionary<Model.Devices.Channel, long> fileChannelIds)
         {
             using (var context = _contextFactory())
             {
                 var stored = context.Device.Include(d => d.Channels).ToList();
-                var channelIds = data.Devices.SelectMany(d => d.Channels.Select(c => new { Old = c.Id, New = stored.FirstOrDefault(s => s.IsSame(d))?.GetChannelByNumber(c.Number)?.Id }))
+                var channelIds = data.Devices.SelectMany(d => d.Channels.Select(c => new { Old = fileChannelIds[c], New = stored.FirstOrDefault(s => s.IsSame(d))?.GetChannelByNumber(c.Number)?.Id }))
                     .Where(c => c.New != null).GroupBy(c => c.Old).ToDictionary(c => c.Key, c => c.First().New.Value);
                 bool Known(long channelId) => channelIds.ContainsKey(channelId);
 
@@ -374,6 +385,8 @@ namespace ValvoTec.Service
                     video.VideoSrc = Path.Combine(settings.RecordingDirectory, VideosFolder, Path.GetFileName(video.VideoSrc));
                     context.Video.Add(video);
                 }
+                foreach (var recording in recordings)
+                    context.Video.Find(recording.Id).ChannelId = stored.FirstOrDefault(s => s.IsSame(recording.Channel.Device))?.GetChannelByNumber(recording.Channel.Number)?.Id;
                 context.SaveChanges();
             }
         }

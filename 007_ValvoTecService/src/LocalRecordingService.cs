@@ -489,6 +489,9 @@ namespace ValvoTec.Service
             {
                 context.Channel.Attach(video.Channel);
                 context.Entry(video).State = state;
+                // A stop keeps the row's channel: an imported backup gives a recording the new one.
+                if (state == EntityState.Modified)
+                    context.Entry(video).Property(v => v.ChannelId).IsModified = false;
             });
         }
         #endregion
@@ -548,16 +551,22 @@ namespace ValvoTec.Service
         }
 
         /// <summary>
-        /// Deletes the files on the drives that no recording row knows.
+        /// Deletes the recordings' files (.dav, FileUtils.GetFilePath) on the drives that no video row
+        /// knows, the client's downloads and manual recordings being rows too; any other file is kept.
         /// </summary>
         public void CleanupDrives()
         {
             Deletion(() =>
             {
-                var known = new HashSet<string>(RecordingVideos().Concat(_recordings.Values).Select(v => Path.GetFullPath(v.VideoSrc)), StringComparer.OrdinalIgnoreCase);
+                List<Video> videos;
+                using (var context = NewContext())
+                {
+                    videos = context.Video.Where(v => v.VideoSrc != null).ToList();
+                }
+                var known = new HashSet<string>(videos.Concat(_recordings.Values).Select(v => Path.GetFullPath(v.VideoSrc)), StringComparer.OrdinalIgnoreCase);
                 foreach (var drive in GetAllDbDrives().Where(d => Directory.Exists(d.Path)))
                 {
-                    foreach (var file in Directory.GetFiles(drive.Path, "*", SearchOption.AllDirectories).Where(f => !known.Contains(Path.GetFullPath(f))))
+                    foreach (var file in Directory.GetFiles(drive.Path, "*.dav", SearchOption.AllDirectories).Where(f => !known.Contains(Path.GetFullPath(f))))
                         File.Delete(file);
                 }
             }).Wait();

@@ -205,6 +205,71 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public void ADriveAddedOnAFolderLosesNoOtherFileToTheServicesCleanup()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(TestDatabase.Directory, Guid.NewGuid().ToString("N"))).FullName;
+            _viewManager.Setup(v => v.ShowOpenFolderDialog()).Returns(folder);
+            var settings = _container.Resolve<SettingsWindowViewModel>();
+            settings.AddDriveCommand.Execute(null);
+            var drive = settings.Drives.Single(d => d.Path.StartsWith(folder));
+            var other = Path.Combine(folder, "notes.txt");
+            var inDrive = Path.Combine(drive.Path, "notes.txt");
+            var unused = Path.Combine(Directory.CreateDirectory(Path.Combine(drive.Path, "2020", "01", "01")).FullName, "unused.dav");
+            foreach (var file in new[] { other, inDrive, unused })
+                File.WriteAllText(file, "");
+
+            var windowsService = StartService();
+            try
+            {
+                Eventually(() => !File.Exists(unused));
+                Assert.True(File.Exists(other));
+                Assert.True(File.Exists(inDrive));
+            }
+            finally
+            {
+                windowsService.Stop();
+                settings.RemoveDriveCommand.Execute(drive);
+            }
+        }
+
+        [Fact]
+        public async Task AnImportedBackupKeepsTheServicesRecordingsAndTheRunningServiceRecordsItsSchedules()
+        {
+            var device = ConnectedDevice();
+            var channel = device.Channels.First(c => c.Number == 0);
+            var archive = Path.Combine(TestDatabase.Directory, Guid.NewGuid().ToString("N") + ".zip");
+            _viewManager.Setup(v => v.ShowSaveDialog(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>())).Returns(archive);
+            _viewManager.Setup(v => v.ShowOpenFileDialog(It.IsAny<string>(), It.IsAny<string>())).Returns(archive);
+            _viewManager.Setup(v => v.ShowTextfieldModal(It.IsAny<string>(), It.IsAny<string>(), null, It.IsAny<Action<bool, string>>(), false, false))
+                .Callback<string, string, string, Action<bool, string>, bool, bool>((title, field, message, callback, canEmpty, isPassword) => callback(true, "backup-pass"));
+            var windowsService = StartService();
+            try
+            {
+                var tab = _container.Resolve<LocalRecordingViewModel>();
+                tab.SelectedChannel = channel;
+                tab.IsActive = true;
+                Assert.True(await tab.Save());
+                AssertRecorded(channel);
+                var recording = _container.Resolve<ILocalRecordingService>().GetLocalRecordingByTime(channel, DateTime.Now.AddMinutes(-2), DateTime.Now).First();
+
+                var settings = _container.Resolve<SettingsWindowViewModel>();
+                settings.ExportAllCommand.Execute(null);
+                settings.ImportAllCommand.Execute(null);
+
+                Video kept;
+                using (var context = TestDatabase.NewContext())
+                    kept = context.Video.Find(recording.Id);
+                Assert.True(File.Exists(kept.VideoSrc));
+                AssertRecorded(new Channel { Id = kept.ChannelId.Value });
+            }
+            finally
+            {
+                windowsService.Stop();
+                _devices.DisconnectDevice(device);
+            }
+        }
+
+        [Fact]
         public void SalvarMovesMediaOnlyWhenAFolderChanged()
         {
             var settings = _container.Resolve<SettingsWindowViewModel>();

@@ -236,7 +236,13 @@ namespace ValvoTec.ViewModel.Settings
             nameof(SystemSettings.SelectedStoreLogDaysOption), nameof(SystemSettings.SelectedStoreLogRecordsOption), nameof(SystemSettings.IsStoreAlarmLogDaysOption),
             nameof(SystemSettings.SelectedStoreAlarmLogDaysOption), nameof(SystemSettings.SelectedStoreAlarmLogRecordsOption), nameof(SystemSettings.MaxEventRecordingTimeService),
             nameof(SystemSettings.PostEventRecordingTime), nameof(SystemSettings.DeviceTimeOffline), nameof(SystemSettings.IsIVSDrawerRuleEnabled), nameof(SystemSettings.IsIVSDrawerEventEnabled)));
-        public ICommand ResetFileSettingsCommand => new DelegateCommand(o => RestoreDefaults(nameof(PhotoDirectory), nameof(RecordingDirectory), nameof(IpUtilityPath), nameof(SystemSettings.SelectedFullDiskOption)));
+        public ICommand ResetFileSettingsCommand => new DelegateCommand(o =>
+        {
+            RestoreDefaults(nameof(PhotoDirectory), nameof(RecordingDirectory), nameof(IpUtilityPath), nameof(SystemSettings.SelectedFullDiskOption));
+            // The client makes the default folders at their first use; made now, Salvar takes them.
+            Directory.CreateDirectory(PhotoDirectory);
+            Directory.CreateDirectory(RecordingDirectory);
+        });
         public ICommand ResetAlarmSettingsCommand => new DelegateCommand(o => { S.ChangeSoundLanguageToDefault(SelectedLanguage); OnPropertyChanged(null); });
         public ICommand ResetEmailSettingsCommand => new DelegateCommand(o => RestoreDefaults(nameof(SystemSettings.SmtpServer), nameof(SystemSettings.SmtpPort), nameof(SystemSettings.Email), nameof(SystemSettings.EmailPassword)));
         public ICommand ResetLPRSettingsCommand => new DelegateCommand(o => RestoreDefaults(nameof(IsLPRFeatureEnabled), nameof(IsStoreLPRLogDaysOption), nameof(SelectedStoreLPRLogDaysOption), nameof(SelectedStoreLPRLogRecordsOption)));
@@ -382,7 +388,8 @@ namespace ValvoTec.ViewModel.Settings
         {
             if (string.IsNullOrEmpty(folder))
                 return;
-            var drive = new LocalRecordingDrive(new DriveInfo(Path.GetPathRoot(folder))) { Path = folder };
+            // The recordings go to the folder's Callazo\LocalRecording, as on a disk picked whole, never among its other files.
+            var drive = new LocalRecordingDrive(new DriveInfo(Path.GetPathRoot(folder))) { Path = Path.Combine(folder, "Callazo", "LocalRecording") };
             if (_localRecordingService.CreateOrUpdate(drive))
                 Drives = new ObservableCollection<LocalRecordingDrive>(_localRecordingService.GetAllDbDrives());
             else
@@ -479,7 +486,11 @@ namespace ValvoTec.ViewModel.Settings
                 if (results != null && results.WrongPassword)
                     _viewManager.ShowErrorModal("ImportDevicesStatus", "ErrorPassword");
                 else
+                {
+                    // The running local recording service schedules the imported channels, as after a saved schedule.
+                    _localRecordingService.RestartTimers();
                     _viewManager.RestartApplication(true, results == null || !results.OperationResult);
+                }
             });
         }
 

@@ -332,7 +332,9 @@ namespace ValvoTec.Service
             using (var context = _contextFactory())
             {
                 var stored = context.Device.Include(d => d.Channels).ToList();
-                var channelIds = data.Devices.SelectMany(d => d.Channels.Select(c => new { Old = fileChannelIds[c], New = stored.FirstOrDefault(s => s.IsSame(d))?.GetChannelByNumber(c.Number)?.Id }))
+                // The device of the same name first: others may share an address.
+                Device Match(Device device) => stored.FirstOrDefault(s => s.Name == device.Name) ?? stored.FirstOrDefault(s => s.IsSame(device));
+                var channelIds = data.Devices.SelectMany(d => d.Channels.Select(c => new { Old = fileChannelIds[c], New = Match(d)?.GetChannelByNumber(c.Number)?.Id }))
                     .Where(c => c.New != null).GroupBy(c => c.Old).ToDictionary(c => c.Key, c => c.First().New.Value);
                 bool Known(long channelId) => channelIds.ContainsKey(channelId);
 
@@ -386,7 +388,7 @@ namespace ValvoTec.Service
                     context.Video.Add(video);
                 }
                 foreach (var recording in recordings)
-                    context.Video.Find(recording.Id).ChannelId = stored.FirstOrDefault(s => s.IsSame(recording.Channel.Device))?.GetChannelByNumber(recording.Channel.Number)?.Id;
+                    context.Video.Find(recording.Id).ChannelId = Match(recording.Channel.Device)?.GetChannelByNumber(recording.Channel.Number)?.Id;
                 context.SaveChanges();
             }
         }

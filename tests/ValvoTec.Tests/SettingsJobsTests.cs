@@ -256,11 +256,10 @@ namespace ValvoTec.Tests
                 settings.ExportAllCommand.Execute(null);
                 settings.ImportAllCommand.Execute(null);
 
-                Video kept;
-                using (var context = TestDatabase.NewContext())
-                    kept = context.Video.Find(recording.Id);
-                Assert.True(File.Exists(kept.VideoSrc));
-                AssertRecorded(new Channel { Id = kept.ChannelId.Value });
+                Func<Video> kept = () => { using (var context = TestDatabase.NewContext()) return context.Video.Find(recording.Id); };
+                Eventually(() => !kept().IsRecording);
+                Assert.True(File.Exists(kept().VideoSrc));
+                AssertRecorded(new Channel { Id = kept().ChannelId.Value });
             }
             finally
             {

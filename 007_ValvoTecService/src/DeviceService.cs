@@ -129,10 +129,7 @@ namespace ValvoTec.Service
         private IEnumerable<ICameraSDK> Adapters => Enum.GetValues(typeof(ManufacturerType)).Cast<ManufacturerType>()
             .Select(m => _adapters.TryGetValue(m, out var sdk) ? sdk : null).Where(s => s != null).Distinct();
 
-        /// <summary>
-        /// A found device whose maker has no adapter of its own answered the Melnonex search: it is read as Melnonex.
-        /// </summary>
-        private ICameraSDK Sdk(Device device) => _adapters.TryGetValue(device.Manufacturer, out var sdk) ? sdk : _adapters[ManufacturerType.Melnonex];
+        private ICameraSDK Sdk(Device device) => _adapters[device.Manufacturer];
 
         private ICameraSDK Sdk(Channel channel) => Sdk(channel.Device ?? GetChannelById(channel.Id).Device);
 
@@ -605,8 +602,14 @@ namespace ValvoTec.Service
         #region Device
         public void StartDiscover(Action<Device> foundDeviceCB, Action<Exception> errorCB)
         {
+            // The search is Melnonex's: a found device whose maker has no adapter of its own is read as Melnonex.
             foreach (var sdk in Adapters)
-                sdk.StartDeviceSearch(foundDeviceCB, errorCB);
+                sdk.StartDeviceSearch(found =>
+                {
+                    if (!_adapters.TryGetValue(found.Manufacturer, out _))
+                        found.Manufacturer = ManufacturerType.Melnonex;
+                    foundDeviceCB(found);
+                }, errorCB);
         }
 
         public void StopDiscover()
@@ -810,7 +813,7 @@ namespace ValvoTec.Service
         {
             var devices = deviceList ?? GetAll();
             devices.ForEach(Release);
-            await Task.WhenAll(devices.GroupBy(Sdk).Select(g => g.Key.DisconnectAllAsync(g.ToList())));
+            await Task.WhenAll(devices.GroupBy(d => d.Manufacturer).Select(g => _adapters[g.Key].DisconnectAllAsync(g.ToList())));
         }
 
         public bool ManualDisconnection(Device device)

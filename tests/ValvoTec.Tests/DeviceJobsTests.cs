@@ -49,9 +49,6 @@ namespace ValvoTec.Tests
             builder.RegisterType<SystemSettingsService>().As<ISystemSettingsService>().SingleInstance();
             builder.RegisterType<MelnonexAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnonex).SingleInstance();
             builder.RegisterType<MessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnonex).SingleInstance();
-            // Other tests store Melnevel devices too, which "Desconectar todos" reaches.
-            builder.RegisterType<MelnevelSDK.MelnevelAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnevel).SingleInstance();
-            builder.RegisterType<MelnevelSDK.MelnevelMessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnevel).SingleInstance();
             builder.RegisterType<LogLevelManager>().As<ILogLevelManager>().SingleInstance();
             builder.RegisterInstance(Mock.Of<IP2PSDK>());
             builder.RegisterInstance(Mock.Of<ICallazoUniqueAccountService>());

@@ -813,7 +813,8 @@ namespace ValvoTec.Service
         {
             var devices = deviceList ?? GetAll();
             devices.ForEach(Release);
-            await Task.WhenAll(devices.GroupBy(d => d.Manufacturer).Select(g => _adapters[g.Key].DisconnectAllAsync(g.ToList())));
+            // A device of a maker with no adapter here was connected by none (as in Delete).
+            await Task.WhenAll(devices.Where(d => _adapters.TryGetValue(d.Manufacturer, out _)).GroupBy(d => d.Manufacturer).Select(g => _adapters[g.Key].DisconnectAllAsync(g.ToList())));
         }
 
         public bool ManualDisconnection(Device device)

@@ -137,15 +137,20 @@ namespace ValvoTec.ViewModel.Ptz
             PresetName = null;
             OnPropertyChanged(nameof(PresetName));
         });
-        public ICommand DeletePtzPresetCommand => new DelegateCommand(o =>
+        /// <summary>
+        /// The channel's presets and tours are read again once the device and the store dropped the preset
+        /// (and its tour steps): until then its number stays taken, so a preset saved meanwhile is not dropped with it.
+        /// </summary>
+        public ICommand DeletePtzPresetCommand => new DelegateCommand(async o =>
         {
             var preset = o as PtzPreset ?? SelectedPtzPreset;
-            if (SelectedChannel == null || preset == null)
+            var channel = SelectedChannel;
+            if (channel == null || preset == null)
                 return;
             Send(PtzCommand.RemovePreset, preset: preset.Number);
-            SelectedChannel.PtzPresets.RemoveAll(p => p.Number == preset.Number);
-            _deviceService.CreateOrUpdate(SelectedChannel);
-            PtzPresetList.Remove(preset);
+            await _sent;
+            if (SelectedChannel == channel)
+                SelectedChannel = _deviceService.GetChannelById(channel.Id) ?? channel;
         });
         public ICommand MoveToPresetCommand => new DelegateCommand(o => { if ((o as PtzPreset ?? SelectedPtzPreset) is PtzPreset preset) Send(PtzCommand.MoveToPreset, preset: preset.Number); });
         public ICommand StartStopTourCommand => new DelegateCommand(o =>

@@ -178,7 +178,8 @@ namespace ValvoTec.ViewModel.Controls
             var closedGroups = new HashSet<long>(DeviceGroupList.Where(g => !g.IsExpanded).Select(g => g.Content.Id));
             var openDevices = new HashSet<long>(ShownDevices().Where(d => d.IsExpanded).Select(d => d.Content.Id));
             var pickedDevice = ShownDevices().FirstOrDefault(d => d.IsSelected)?.Content.Id;
-            var pickedChannel = AllChannels().FirstOrDefault(c => c.IsSelected)?.Content;
+            // The pick is read from the rows shown: a row the search hid may still hold an older pick.
+            var pickedChannel = ShownDevices().SelectMany(d => d.Channels).FirstOrDefault(c => c.IsSelected)?.Content;
             var groups = new List<DeviceGroupWrapper>();
             _devices = new List<DeviceWrapper>();
             foreach (var group in _deviceGroupService.GetAll())

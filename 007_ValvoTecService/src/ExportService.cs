@@ -295,6 +295,8 @@ namespace ValvoTec.Service
                 context.Map.RemoveRange(context.Map);
                 context.LPRChannel.RemoveRange(context.LPRChannel);
                 context.LPRAccessList.RemoveRange(context.LPRAccessList);
+                // Saved before the devices go: their delete cascades to the LPR channels first.
+                context.SaveChanges();
                 // Alarm channels point at their device without cascading, so they go first.
                 context.AlarmChannel.RemoveRange(context.AlarmChannel);
                 context.Device.RemoveRange(context.Device);
@@ -387,7 +389,8 @@ namespace ValvoTec.Service
                     video.VideoSrc = Path.Combine(settings.RecordingDirectory, VideosFolder, Path.GetFileName(video.VideoSrc));
                     context.Video.Add(video);
                 }
-                foreach (var recording in recordings)
+                // The running service may have deleted one since (a full drive frees its oldest).
+                foreach (var recording in recordings.Where(r => context.Video.Find(r.Id) != null))
                     context.Video.Find(recording.Id).ChannelId = Match(recording.Channel.Device)?.GetChannelByNumber(recording.Channel.Number)?.Id;
                 context.SaveChanges();
             }

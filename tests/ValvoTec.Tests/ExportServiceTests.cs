@@ -4,6 +4,7 @@ using System.Linq;
 using ValvoTec.Model;
 using ValvoTec.Model.Alarms;
 using ValvoTec.Model.Devices;
+using ValvoTec.Model.LicensePlate;
 using ValvoTec.Service;
 using Xunit;
 
@@ -22,6 +23,7 @@ namespace ValvoTec.Tests
                 var device = new Device { Name = name, Address = "10.0.0.9", SerialNumber = name, DeviceGroup = group, Password = "dev-pass" };
                 device.Channels.Add(new Channel { Number = 1, Name = "gate" });
                 context.Device.Add(device);
+                context.LPRChannel.Add(new LPRChannel { Channel = device.Channels[0], DateEnabled = DateTime.Today, LastProcessedFileDateTime = DateTime.Today, LastProcessedLPREventTime = DateTime.Today });
                 var alarm = new Alarm { Name = name, Type = AlarmType.VideoMotion };
                 alarm.AlarmSources.Add(new AlarmSource(device, 1));
                 alarm.Schedules.Add(new Schedule { DayOfWeek = DayOfWeek.Monday, TimePeriods = { new TimePeriod { StartTime = DateTime.Today, EndTime = DateTime.Today.AddHours(1) } } });
@@ -40,6 +42,8 @@ namespace ValvoTec.Tests
             var imported = service.GetDevices().Single(d => d.Name == name);
             Assert.Equal("dev-pass", imported.Password);
             Assert.Equal("gate", imported.Channels.Single().Name);
+            using (var context = TestDatabase.NewContext())
+                Assert.NotNull(context.LPRChannel.Find(imported.Channels.Single().Id));
             var importedAlarm = service.ExportAlarms().Single(a => a.Name == name);
             Assert.Equal(imported.Id, importedAlarm.AlarmSources.Single().DeviceId);
             Assert.Single(importedAlarm.Schedules.Single().TimePeriods);

@@ -389,9 +389,13 @@ namespace ValvoTec.Service
                     video.VideoSrc = Path.Combine(settings.RecordingDirectory, VideosFolder, Path.GetFileName(video.VideoSrc));
                     context.Video.Add(video);
                 }
-                // The running service may have deleted one since (a full drive frees its oldest).
-                foreach (var recording in recordings.Where(r => context.Video.Find(r.Id) != null))
-                    context.Video.Find(recording.Id).ChannelId = Match(recording.Channel.Device)?.GetChannelByNumber(recording.Channel.Number)?.Id;
+                foreach (var recording in recordings)
+                {
+                    // The running service may have deleted one since (a full drive frees its oldest).
+                    var row = context.Video.Find(recording.Id);
+                    if (row != null)
+                        row.ChannelId = Match(recording.Channel.Device)?.GetChannelByNumber(recording.Channel.Number)?.Id;
+                }
                 context.SaveChanges();
             }
         }

@@ -23,6 +23,11 @@ typedef long LLONG;
 /* EM_CtrlType, EM_QUERY_RECORD_TYPE values the device acts on. */
 #define CTRL_REBOOT 0
 #define CTRL_TRIGGER_ALARM_OUT 1
+#define CTRL_DISK 2
+/* CLIENT_QueryDevState type of the disks; the disk controls (format, read-write, read-only); the size of each disk (MB). */
+#define DEVSTATE_DISK 4
+enum { DISK_FORMAT, DISK_READ_WRITE, DISK_READ_ONLY };
+#define DISK_VOLUME 953869
 
 typedef struct { unsigned int dwYear, dwMonth, dwDay, dwHour, dwMinute, dwSecond; } NET_TIME;
 
@@ -73,6 +78,10 @@ typedef struct {
 } NET_IN_PLAY_BACK_BY_TIME_INFO;
 
 typedef struct { unsigned int dwSize; int nAlarmNo; int nAction; } ALARMCTRL_PARAM;
+/* dwStatus: the disk's state (1 active) in the low nibble, its type (0 read-write, 1 read-only) in the high one. */
+typedef struct { unsigned char bDiskNum, dwStatus; unsigned int dwFreeSpace, dwVolume; } NET_DEV_DISKSTATE;
+typedef struct { unsigned int dwDiskNum; NET_DEV_DISKSTATE stDisks[256]; } NET_HARDDISK_STATE;
+typedef struct { unsigned int dwSize; int nIndex, ctrlType; NET_DEV_DISKSTATE stuDisk; } DISKCTRL_PARAM;
 typedef struct { unsigned char flag[256]; } NET_RECORD_STATUS;
 typedef struct { int emLogType; NET_TIME stuStartTime, stuEndTime; int nStartNum, nEndNum; } QUERY_DEVICE_LOG_PARAM;
 
@@ -306,13 +315,41 @@ BOOL CLIENT_GetNewDevConfig(LLONG login, const char *cmd, int ch, char *out, uns
     return ok();
 }
 
+/* Past the JSON object or list that starts at p. */
+static const char *json_end(const char *p)
+{
+    int depth = 0, quoted = 0;
+    for (; *p; p++) {
+        if (quoted) { if (*p == '\\' && p[1]) p++; else if (*p == '"') quoted = 0; }
+        else if (*p == '"') quoted = 1;
+        else if (*p == '{' || *p == '[') depth++;
+        else if ((*p == '}' || *p == ']') && --depth == 0) return p + 1;
+    }
+    return p;
+}
+
 BOOL CLIENT_SetNewDevConfig(LLONG login, const char *cmd, int ch, const char *in, unsigned int size, int *error, int *restart, int wait)
 {
     (void)wait;
     if (error) *error = 0;
     if (restart) *restart = 0;
     if (!in) return fail(NET_ILLEGAL_PARAM);
-    return sim_config_set(login, cmd, ch, in, (int)strnlen(in, size)) ? ok() : fail(NET_INVALID_HANDLE);
+    int len = (int)strnlen(in, size), held = 32 * 1024;
+    /* A table written as its one entry (an object where the device holds a list of them) sets the list's first entry. */
+    char *list = in[strspn(in, " \t\r\n")] == '{' ? calloc(1, (size_t)held + len + 2) : NULL;
+    int n = list ? sim_config_get(login, cmd, ch, list, held) : -1;
+    if (n > 0 && n < held && list[0] == '[') {
+        const char *first = list + 1 + strspn(list + 1, " \t\r\n"), *rest = *first == '{' ? json_end(first) : first;
+        if (*first == '{' || *first == ']') {
+            memmove(list + 1 + len, rest, strlen(rest) + 1);
+            memcpy(list + 1, in, (size_t)len);
+            in = list;
+            len = (int)strlen(list);
+        }
+    }
+    BOOL set = sim_config_set(login, cmd, ch, in, len) ? ok() : fail(NET_INVALID_HANDLE);
+    free(list);
+    return set;
 }
 
 BOOL CLIENT_QueryNewSystemInfo(LLONG login, const char *cmd, int ch, char *out, unsigned int size, int *error, int wait)
@@ -372,12 +409,26 @@ BOOL CLIENT_GetDevConfig(LLONG login, unsigned int cmd, int ch, void *out, unsig
     return ok();
 }
 
+/* The disks as the device last held them (state 4); from its start SIMDEVICE_DISKS disks, active, read-write and empty. */
+static void disk_state(LLONG login, NET_HARDDISK_STATE *s)
+{
+    if (sim_config_get(login, "state:4", -1, s, sizeof *s) == (int)sizeof *s) return;
+    memset(s, 0, sizeof *s);
+    for (int i = 0; i < sim_get_config()->disks && i < 256; i++, s->dwDiskNum++)
+        s->stDisks[i] = (NET_DEV_DISKSTATE){ (unsigned char)i, 1, DISK_VOLUME, DISK_VOLUME };
+}
+
 BOOL CLIENT_QueryDevState(LLONG login, int type, void *buf, int len, int *ret, int wait)
 {
     (void)wait;
     char key[32];
     snprintf(key, sizeof key, "state:%d", type);
     if (!sim_valid(login)) return fail(NET_INVALID_HANDLE);
+    if (type == DEVSTATE_DISK) {
+        NET_HARDDISK_STATE disks;
+        disk_state(login, &disks);
+        sim_config_set(login, key, -1, &disks, sizeof disks);
+    }
     int n = sim_config_get(login, key, -1, buf, len);
     if (n < 0 || n > len) return fail(NET_RETURN_DATA_ERROR);
     if (ret) *ret = n;
@@ -443,6 +494,18 @@ BOOL CLIENT_ControlDevice(LLONG login, int type, void *param, int wait)
     if (type == CTRL_TRIGGER_ALARM_OUT) {
         ALARMCTRL_PARAM *p = param;
         return p && sim_alarm_out_set(login, p->nAlarmNo, p->nAction) ? ok() : fail(NET_ILLEGAL_PARAM);
+    }
+    if (type == CTRL_DISK) {
+        /* A disk control: formatting empties the disk, the others set its type. */
+        DISKCTRL_PARAM *p = param;
+        NET_HARDDISK_STATE disks;
+        disk_state(login, &disks);
+        if (!p || p->nIndex < 0 || p->nIndex >= (int)disks.dwDiskNum || p->ctrlType < DISK_FORMAT || p->ctrlType > DISK_READ_ONLY)
+            return fail(NET_ILLEGAL_PARAM);
+        NET_DEV_DISKSTATE *d = &disks.stDisks[p->nIndex];
+        if (p->ctrlType == DISK_FORMAT) d->dwFreeSpace = d->dwVolume;
+        else d->dwStatus = (unsigned char)((d->dwStatus & 0x0F) | (p->ctrlType == DISK_READ_ONLY) << 4);
+        return sim_config_set(login, "state:4", -1, &disks, sizeof disks) ? ok() : fail(NET_INVALID_HANDLE);
     }
     return fail(NET_UNSUPPORTED);
 }

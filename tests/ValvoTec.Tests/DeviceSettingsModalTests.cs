@@ -502,7 +502,7 @@ namespace ValvoTec.Tests
                     devices.UpdateAlarmOut(device);
                     var channel = device.Channels.Last();
                     // Each modal as the view manager opens it, and each tab of it but those left out: the serial port and the face rules, which
-                    // the device has not, and the tables that the saves of Disk_ and Abnormality_ above leave as their reads refuse.
+                    // the device has not, and the table that the save of Abnormality_ above leaves as its read refuses.
                     T Opened<T>(Action<T> set, int tabs = 1, params int[] leftOut)
                     {
                         var viewModel = container.Resolve<T>();
@@ -524,13 +524,13 @@ namespace ValvoTec.Tests
                     Assert.Equal(("127.0.0.1", 37777), (network.IpDevice.IpValue, network.ConnectionTcpPort));
                     Opened<IEncoderModalViewModel>(v => v.Channel = channel, 3);
                     Opened<IRecordingSettingsViewModel>(v => v.Channel = channel, 2);
-                    Opened<IDiskModalViewModel>(v => v.Device = device, 2, DiskModalViewModel.RemoteStorageTab);
+                    Opened<IDiskModalViewModel>(v => v.Device = device, 2);
                     Opened<IMaintenanceModalViewModel>(v => v.Device = device, 5, MaintenanceModalViewModel.Rs232Tab);
                     Opened<IRemoteDeviceModalViewModel>(v => v.Device = device);
                     Opened<IIvsConfigViewModel>(v => v.Channel = channel, 5, IvsConfigViewModel.FacialTab);
                     Opened<IImageSettingViewModel>(v => v.Channel = channel);
                     Opened<IPtzControlConfigViewModel>(v => v.Channel = channel);
-                    Opened<AbnormalityViewModel>(v => v.Device = device, 5, AbnormalityViewModel.NonexistentTab);
+                    var abnormality = Opened<AbnormalityViewModel>(v => v.Device = device, 5, AbnormalityViewModel.NonexistentTab);
                     Opened<DeviceAccountSettingsViewModel>(v => v.Device = device);
                     var alarm = (AlarmSettingsViewModel)Opened<IAlarmSettingsViewModel>(v => ((ValvoTec.ViewModel.DeviceSettings.BaseDeviceSettings)v).Device = device);
 
@@ -538,6 +538,34 @@ namespace ValvoTec.Tests
                     alarm.ApplyCommand.Execute(null);
 
                     Assert.Equal("Portao", ((AlarmSettingsViewModel)Opened<IAlarmSettingsViewModel>(v => ((ValvoTec.ViewModel.DeviceSettings.BaseDeviceSettings)v).Device = device)).Name);
+
+                    // A change in the second tab of the abnormalities, saved, is read back.
+                    abnormality.SelectedIndex = AbnormalityViewModel.LowSpaceTab;
+                    abnormality.OnTabChanged.Execute(null);
+                    abnormality.Settings.MinimumFreeSpace = 25;
+                    abnormality.SaveCommand.Execute(null);
+                    Assert.Equal(25, Opened<AbnormalityViewModel>(v => { v.Device = device; v.SelectedIndex = AbnormalityViewModel.LowSpaceTab; }).Settings.MinimumFreeSpace);
+
+                    // The local disks are the device's; "Somente leitura" on one, confirmed, makes it read-only.
+                    _viewManager.Setup(v => v.ShowConfirmationModal(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<Action<bool>>(), false, null, null))
+                        .Callback<string, string, Action<bool>, bool, string, string>((t, m, callback, b, m1, m2) => callback(true));
+                    var disks = (DiskModalViewModel)Opened<IDiskModalViewModel>(v => v.Device = device);
+                    Assert.Equal(new[] { (0, HddType.ReadWrite) }, disks.DiskInfoList.Select(d => (d.Name, d.Type)));
+                    disks.SetDiskReadOnlyModeCommand.Execute(disks.DiskInfoList[0]);
+                    Assert.Equal(HddType.ReadOnly, disks.DiskInfoList.Single().Type);
+
+                    // The remote storage applied twice reads back the second values; the remote devices save is taken.
+                    DiskModalViewModel Remote() => (DiskModalViewModel)Opened<IDiskModalViewModel>(v => { v.Device = device; v.SelectedIndex = DiskModalViewModel.RemoteStorageTab; });
+                    var remote = Remote();
+                    foreach (var size in new[] { 200, 300 })
+                    {
+                        remote.FileSize = size;
+                        remote.ApplyCommand.Execute(null);
+                    }
+                    Assert.Equal(300, Remote().FileSize);
+                    Opened<IRemoteDeviceModalViewModel>(v => v.Device = device).SaveCommand.Execute(null);
+                    VerifyRefused(Times.Never());
+                    VerifySaved(Times.Exactly(4));
                 }
                 finally
                 {

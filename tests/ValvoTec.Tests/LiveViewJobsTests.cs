@@ -148,6 +148,66 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public void AGroupPlayedFromTheTree_PlacesItsDevicesChannelsInSequence_OverAFullGrid()
+        {
+            var group = new DeviceGroup { Name = "Play " + Guid.NewGuid().ToString("N").Substring(0, 12) };
+            _container.Resolve<IDeviceGroupService>().CreateOrUpdate(group);
+            var first = ConnectedDevice();
+            foreach (var device in new[] { first, ConnectedDevice() })
+            {
+                device.DeviceGroup = group;
+                _devices.CreateOrUpdate(device);
+            }
+            var tab = Tab();
+            tab.LayoutSelectorViewModel.LayoutCommand.Execute(tab.LayoutSelectorViewModel.DefaultLayout.First(l => l.RowSize == 3));
+            var displays = tab.Displays.Take(9).ToList();
+            displays.ForEach(d => tab.ChangeChannels(d, new ChannelWrapper(first.Channels[0])));
+            Eventually(() => displays.All(d => d.Channel != null));
+            var played = tab.DeviceTreeViewModel.DeviceGroupList.Single(g => g.Content.Id == group.Id);
+
+            tab.DeviceTreeViewModel.MainStreamCommand.Execute(played);
+
+            var expected = played.Devices.SelectMany(d => d.Channels).Select(c => (long?)((Channel)c.Content).Id).Concat(displays.Select(d => (long?)first.Channels[0].Id)).Take(9).ToList();
+            Eventually(() => expected.SequenceEqual(displays.Select(d => d.Channel?.Id)));
+            tab.OnClosed();
+        }
+
+        [Fact]
+        public void AnEmptyCellsChannelItems_AndItsTours_DoNothing()
+        {
+            var tab = Tab();
+            var display = (CameraDisplayViewModel)tab.SelectedCameraGridItem.Content;
+
+            foreach (var command in new[] { display.ToggleAudioCommand, display.ToggleAudioBidirectionalCommand, display.OpenVisualizationSettingsCommand, display.StartPlaybackOnChannelCommand, tab.PtzControlViewModel.ShowPtzPlanListCommand })
+                command.Execute(null);
+
+            Assert.False(display.IsAudioActive || display.IsAudioBidirectionalActive);
+            _viewManager.Verify(v => v.ShowVisualAjustmentModal(It.IsAny<Channel>(), It.IsAny<IntPtr>()), Times.Never());
+            _viewManager.Verify(v => v.AddPlaybackTab(It.IsAny<object>(), It.IsAny<List<Channel>>()), Times.Never());
+            _viewManager.Verify(v => v.ShowPtzPlanListModal(It.IsAny<Channel>(), It.IsAny<ObservableCollection<PtzTour>>(), It.IsAny<PtzTour>(), It.IsAny<ObservableCollection<PtzPreset>>(), It.IsAny<Action<bool, PtzTour>>()), Times.Never());
+            tab.OnClosed();
+        }
+
+        [Fact]
+        public void AudioDuringATalk_ShowsTheDevicesMessage()
+        {
+            var device = ConnectedDevice();
+            var tab = Tab();
+            var display = tab.Displays.First();
+            tab.ChangeChannels(display, new ChannelWrapper(device.Channels[1]));
+            Eventually(() => Streaming(display));
+            display.ToggleAudioBidirectionalCommand.Execute(null);
+            Eventually(() => display.IsAudioBidirectionalActive);
+
+            display.ToggleAudioCommand.Execute(null);
+
+            Assert.False(display.IsAudioActive);
+            _viewManager.Verify(v => v.ShowWarningMessageModal("ErrorTitle", "AudioActivated", It.IsAny<Action<bool>>(), It.IsAny<bool>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<bool>()));
+            display.ToggleAudioBidirectionalCommand.Execute(null);
+            tab.OnClosed();
+        }
+
+        [Fact]
         public void ThePtzPanel_MovesAndZoomsTheSelectedCellsChannel_UntilReleased()
         {
             var device = ConnectedDevice();
@@ -384,6 +444,9 @@ namespace ValvoTec.Tests
             tab.ChangeChannels(tab.Displays.First(), new ChannelWrapper(device.Channels[1]));
             var ptz = (ViewModel.Ptz.PtzControlViewModel)tab.PtzControlViewModel;
             Eventually(() => ptz.SelectedChannel != null);
+            // A channel renamed in the tree after its cell was filled keeps its name.
+            var renamed = _devices.GetChannelById(device.Channels[1].Id);
+            Assert.True(_devices.SetupChannelName(renamed, renamed.Name = "Renamed " + Guid.NewGuid().ToString("N")));
             foreach (var name in new[] { "door", "gate" })
             {
                 ptz.PresetName = name;
@@ -407,8 +470,11 @@ namespace ValvoTec.Tests
             plan.OkCommand.Execute(null);
             closed(true, plan.SelectedPtzTour);
 
+            // The steps reach the device off the window thread.
+            Eventually(() => sim_ptz_count() - before == 2);
             var received = Enumerable.Range(before, sim_ptz_count() - before).Select(i => sim_ptz_get(i, out SimPtzCommand command) == 1 ? command : default).ToList();
             Assert.Equal(new[] { (1, 26, 1, 1), (1, 26, 1, 2) }, received.Select(c => (c.Channel, c.Command, c.Param1, c.Param2)));
+            Assert.Equal(renamed.Name, _devices.GetChannelById(renamed.Id).Name);
             ptz.SelectedPtzTour = ptz.PtzTourList.Single();
             ptz.ShowPtzPlanListCommand.Execute(null);
             Assert.Equal(new[] { "door", "gate" }, plan.PtzTourItemList.Select(i => i.Preset.PresetName));

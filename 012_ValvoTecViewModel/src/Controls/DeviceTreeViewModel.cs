@@ -353,8 +353,8 @@ namespace ValvoTec.ViewModel.Controls
                 DisplayParent.ChangeChannel(channel, streamType);
             else if (parameter is DeviceWrapper device)
                 DisplayParent.ChangeChannels(device, streamType);
-            else if (parameter is DeviceGroupWrapper group)
-                group.Devices.ToList().ForEach(d => DisplayParent.ChangeChannels(d, streamType));
+            else if (parameter is DeviceGroupWrapper group) // its devices' channels in sequence, as one device's
+                DisplayParent.ChangeChannels(new DeviceWrapper(new Device(), group.Devices.SelectMany(d => d.Channels).ToList()), streamType);
         }
 
         /// <summary>

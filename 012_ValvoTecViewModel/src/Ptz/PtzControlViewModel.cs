@@ -120,19 +120,28 @@ namespace ValvoTec.ViewModel.Ptz
             Send(IsRecordingPattern ? PtzCommand.RecordPatrol : PtzCommand.StopRecordPatrol, pattern: SelectedPattern);
         });
         public ICommand StartStopRecordedPatternCommand => new DelegateCommand(o => Send((IsShowingRecordedPattern = !IsShowingRecordedPattern) ? PtzCommand.StartPatrol : PtzCommand.ExitPatrol, pattern: SelectedPattern));
-        public ICommand ShowPtzPlanListCommand => new DelegateCommand(o => _viewManager.ShowPtzPlanListModal(SelectedChannel, PtzTourList, SelectedPtzTour, PtzPresetList, (saved, tour) =>
+        /// <summary>
+        /// "Rondas...", enabled with AdvancedCommandsEnabled: a tour needs the selected cell's channel.
+        /// </summary>
+        public ICommand ShowPtzPlanListCommand => new DelegateCommand(o =>
         {
-            if (saved)
-                SelectedChannel = _deviceService.GetChannelById(SelectedChannel.Id) ?? SelectedChannel;
-        }));
+            if (AdvancedCommandsEnabled)
+                _viewManager.ShowPtzPlanListModal(SelectedChannel, PtzTourList, SelectedPtzTour, PtzPresetList, (saved, tour) =>
+                {
+                    if (saved)
+                        SelectedChannel = _deviceService.GetChannelById(SelectedChannel.Id) ?? SelectedChannel;
+                });
+        });
         public ICommand SavePtzPresetCommand => new DelegateCommand(o =>
         {
             if (SelectedChannel == null || string.IsNullOrWhiteSpace(PresetName))
                 return;
             var preset = new PtzPreset { Number = PtzPresetList.Select(p => p.Number).DefaultIfEmpty(0).Max() + 1, PresetName = PresetName };
             Send(PtzCommand.SetPreset, preset: preset.Number);
-            SelectedChannel.PtzPresets.Add(preset);
-            _deviceService.CreateOrUpdate(SelectedChannel);
+            // The preset goes to the channel as stored: the cell's copy may be older (renamed in the tree since).
+            var stored = _deviceService.GetChannelById(SelectedChannel.Id) ?? SelectedChannel;
+            stored.PtzPresets.Add(preset);
+            _deviceService.CreateOrUpdate(stored);
             PtzPresetList.Add(preset);
             PresetName = null;
             OnPropertyChanged(nameof(PresetName));

@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using ValvoTec.Core;
 using ValvoTec.Core.Service;
@@ -55,9 +56,10 @@ namespace ValvoTec.ViewModel.Ptz
 
         /// <summary>
         /// Saves the tour (a new one when none is chosen), its steps taken out deleted, and gives the device its
-        /// presets in place of those it had.
+        /// presets in place of those it had, off the window thread as the PTZ panel does: a device not logged in
+        /// logs in first, and its news come back to the window thread.
         /// </summary>
-        public ICommand OkCommand => new DelegateCommand(o =>
+        public ICommand OkCommand => new DelegateCommand(async o =>
         {
             var tour = SelectedPtzTour ?? new PtzTour { Number = PtzTourList.Select(t => t.Number).DefaultIfEmpty(0).Max() + 1, ChannelId = SelectedChannel.Id };
             var stored = tour.PresetList.ToList();
@@ -69,15 +71,18 @@ namespace ValvoTec.ViewModel.Ptz
                 return;
             }
             _deviceService.DeleteTourIems(stored.Except(tour.PresetList).Select(i => i.Id).ToList());
-            // The adapters take no REMOVE_TOUR: the steps the device had are taken out one by one.
-            foreach (var item in stored)
-                _deviceService.ExecutePtzOperation(SelectedChannel, new PtzOperation(PtzCommand.RemovePresetFromTour) { PtzTourNumber = (ushort)tour.Number, PtzPresetNumber = (ushort)item.Preset.Number });
-            foreach (var item in tour.PresetList)
-                _deviceService.ExecutePtzOperation(SelectedChannel, PtzOperation = new PtzOperation(PtzCommand.AddPresetToTour) { PtzTourNumber = (ushort)tour.Number, PtzPresetNumber = (ushort)item.Preset.Number });
             if (!PtzTourList.Contains(tour))
                 PtzTourList.Add(tour);
             SelectedPtzTour = tour;
             _viewManager.CloseModal(this, true);
+            await Task.Run(() =>
+            {
+                // The adapters take no REMOVE_TOUR: the steps the device had are taken out one by one.
+                foreach (var item in stored)
+                    _deviceService.ExecutePtzOperation(SelectedChannel, new PtzOperation(PtzCommand.RemovePresetFromTour) { PtzTourNumber = (ushort)tour.Number, PtzPresetNumber = (ushort)item.Preset.Number });
+                foreach (var item in tour.PresetList)
+                    _deviceService.ExecutePtzOperation(SelectedChannel, PtzOperation = new PtzOperation(PtzCommand.AddPresetToTour) { PtzTourNumber = (ushort)tour.Number, PtzPresetNumber = (ushort)item.Preset.Number });
+            });
         });
     }
 }

@@ -52,6 +52,8 @@ namespace ValvoTec.ViewModel.Visualization
         private bool _isInstantPlaybackOn, _isPlaybackPlaying;
         // A playback of the device's recordings is open in the display, playing or paused.
         private bool _isPlaybackOpen;
+        // A talk is starting on some display (clicks come on the window thread).
+        private static bool _talkStarting;
         private FisheyeType _fisheyeMountType;
         private FisheyeVisualization _fisheyeVisualizationId;
         private StreamType? _displayedStreamType;
@@ -135,7 +137,7 @@ namespace ValvoTec.ViewModel.Visualization
         });
         public ICommand SeekBarCommand => new DelegateCommand(o => { if (o is DateTime time) TimelineContructionPipelineClass(time, isOnlySeekAction: true); });
         public ICommand FastGoToCommand => new DelegateCommand(o => TimelineContructionPipelineClass(CurrentTime.AddSeconds(Convert.ToDouble(o)), isOnlySeekAction: true));
-        public ICommand StartPlaybackOnChannelCommand => new DelegateCommand(o => _viewManager.AddPlaybackTab(Parent, new List<Channel> { Channel }));
+        public ICommand StartPlaybackOnChannelCommand => new DelegateCommand(o => { if (Channel != null) _viewManager.AddPlaybackTab(Parent, new List<Channel> { Channel }); });
         public ICommand ChangeFisheyeCommand => new DelegateCommand(o => { if (o is FisheyeType type) ChangeFisheye(type, FisheyeVisualizationId); });
         public ICommand ChangeFisheyeVisualizationCommand => new DelegateCommand(o => { if (o is FisheyeVisualization visualization) ChangeFisheye(FisheyeMountType, visualization); });
         public ICommand ChangeAspectRatioCommand => new DelegateCommand(o =>
@@ -147,7 +149,7 @@ namespace ValvoTec.ViewModel.Visualization
         });
         public ICommand ChangeStreamTypeCommand => new DelegateCommand(async o => await ChangeStreamType((o as object[])?[0] as StreamType?));
         public ICommand ResetStreamTypeCommand => new DelegateCommand(async o => await ChangeStreamType(null));
-        public ICommand OpenVisualizationSettingsCommand => new DelegateCommand(o => _viewManager.ShowVisualAjustmentModal(Channel, Handle));
+        public ICommand OpenVisualizationSettingsCommand => new DelegateCommand(o => { if (Channel != null) _viewManager.ShowVisualAjustmentModal(Channel, Handle); });
         public ICommand OpenDeviceSettingsCommand => new DelegateCommand(o => _viewManager.AddDeviceSettingsTab(Parent, Channel?.Device, Channel));
         public ICommand FullscreenCommand => new DelegateCommand(o => Fullscreen());
         public ICommand ExitFullscreenCommand => new DelegateCommand(o => Parent?.ExitFullscreen());
@@ -297,25 +299,54 @@ namespace ValvoTec.ViewModel.Visualization
             _deviceService.StartFishEye(Channel, Handle, _fisheyeParameters);
         }
 
+        /// <summary>
+        /// A device's refusal (its message key, such as "AudioActivated" while a talk is open) is shown.
+        /// </summary>
         private void ToggleAudio()
         {
-            if (IsAudioActive)
-                _deviceService.StopAudio(Channel);
-            else
-                _deviceService.StartAudio(Handle, Channel);
-            IsAudioActive = !IsAudioActive;
+            if (Channel == null)
+                return;
+            try
+            {
+                if (IsAudioActive)
+                    _deviceService.StopAudio(Channel);
+                else
+                    _deviceService.StartAudio(Handle, Channel);
+                IsAudioActive = !IsAudioActive;
+            }
+            catch (DeviceException ex)
+            {
+                _viewManager.ShowWarningMessageModal("ErrorTitle", ex.Message);
+            }
         }
 
         /// <summary>
         /// The talk starts off the window thread: a device not logged in logs in first, and its
-        /// news come back to the window thread.
+        /// news come back to the window thread. The adapters hold one talk each, so a talk click
+        /// while one starts does nothing; a device's refusal is shown.
         /// </summary>
         private async Task ToggleAudioBidirectional()
         {
+            if (Channel == null || _talkStarting)
+                return;
             if (IsAudioBidirectionalActive)
+            {
                 StopAudioBidirectional();
-            else
+                return;
+            }
+            _talkStarting = true;
+            try
+            {
                 IsAudioBidirectionalActive = await Task.Run(() => _deviceService.StartBidirectionalAudio(Channel, AudioBidirectionalType != AudioBidirectionalAction.ActiveDevice));
+            }
+            catch (DeviceException ex)
+            {
+                _viewManager.ShowWarningMessageModal("ErrorTitle", ex.Message);
+            }
+            finally
+            {
+                _talkStarting = false;
+            }
         }
 
         public void StopAudioBidirectional()

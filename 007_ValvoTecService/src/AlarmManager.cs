@@ -196,6 +196,7 @@ namespace ValvoTec.Service
                     adapter.SMDEvent += OnAlarmEvent;
                     adapter.LPRAlarmEvent += OnLPRAlarmEvent;
                     adapter.FaceDetectionEvent += OnFaceDetectionEvent;
+                    adapter.FaceRecognitionEvent += OnFaceRecognitionEvent;
                 }
                 else
                 {
@@ -203,6 +204,7 @@ namespace ValvoTec.Service
                     adapter.SMDEvent -= OnAlarmEvent;
                     adapter.LPRAlarmEvent -= OnLPRAlarmEvent;
                     adapter.FaceDetectionEvent -= OnFaceDetectionEvent;
+                    adapter.FaceRecognitionEvent -= OnFaceRecognitionEvent;
                 }
             }
         }
@@ -321,6 +323,29 @@ namespace ValvoTec.Service
             catch (Exception ex)
             {
                 _logger.Error(ex, "Error handling the face detection event");
+            }
+        }
+
+        /// <summary>
+        /// A recognition raises its own alarms and those of a face recognized (a candidate found) or
+        /// not, as the live events tell them.
+        /// </summary>
+        private void OnFaceRecognitionEvent(object sender, FaceRecognitionEventArgs e)
+        {
+            try
+            {
+                var channel = e.FaceRecognitionEvent.Channel;
+                var recognized = e.FaceRecognitionEvent.Candidate?.FaceRecognitionPerson != null;
+                var types = new[] { e.AlarmType, recognized ? AlarmType.FaceRecognized : AlarmType.FaceUnrecognized };
+                foreach (var alarm in types.SelectMany(t => Matching(t, channel.DeviceId, channel.Number)))
+                {
+                    Activate(alarm, channel.DeviceId, channel.Number);
+                    Deactivate(alarm);
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(ex, "Error handling the face recognition event");
             }
         }
 

@@ -139,9 +139,10 @@ namespace ValvoTec.Service
                     stream.Position = 0;
                     data = (ExportableSystemData)Serializer.Deserialize(stream);
                     version = new Version(data.Version ?? VersionUtils.ExportFileVersion);
+                    // Into the backup's folders, which the import stores and the rows are made from.
                     foreach (var entry in zip.Where(e => !e.IsDirectory && e.FileName != DataEntry))
                     {
-                        entry.ExtractWithPassword(entry.FileName.StartsWith(PhotosFolder) ? settings.PhotoDirectory : settings.RecordingDirectory, ExtractExistingFileAction.DoNotOverwrite, password);
+                        entry.ExtractWithPassword(entry.FileName.StartsWith(PhotosFolder) ? data.SystemSettings.PhotoDirectory : data.SystemSettings.RecordingDirectory, ExtractExistingFileAction.DoNotOverwrite, password);
                     }
                 }
             }

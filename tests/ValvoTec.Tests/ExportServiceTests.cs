@@ -17,6 +17,8 @@ namespace ValvoTec.Tests
         public void ABackupComesBackWithItsDevicesAndAlarms()
         {
             var name = "nvr-" + Guid.NewGuid().ToString("N");
+            var photo = Path.Combine(TestDatabase.Directory, name + ".jpg");
+            File.WriteAllText(photo, "jpg");
             using (var context = TestDatabase.NewContext())
             {
                 var group = context.DefaultGroup ?? context.DeviceGroup.Add(new DeviceGroup { Name = "DefaultGroup" });
@@ -28,13 +30,17 @@ namespace ValvoTec.Tests
                 alarm.AlarmSources.Add(new AlarmSource(device, 1));
                 alarm.Schedules.Add(new Schedule { DayOfWeek = DayOfWeek.Monday, TimePeriods = { new TimePeriod { StartTime = DateTime.Today, EndTime = DateTime.Today.AddHours(1) } } });
                 context.Alarm.Add(alarm);
+                context.Photo.Add(new Photo { Channel = device.Channels[0], ImageSrc = photo, Name = name, CreatedAt = DateTime.Now });
                 context.SaveChanges();
             }
-            var service = new ExportService(TestDatabase.NewContext, new SystemSettingsService(TestDatabase.NewContext()));
+            var settings = new SystemSettingsService(TestDatabase.NewContext());
+            var service = new ExportService(TestDatabase.NewContext, settings);
             var archive = Path.Combine(TestDatabase.Directory, name + ".zip");
 
-            service.CreateBackupFile("backup-pass", archive, false, false);
+            service.CreateBackupFile("backup-pass", archive, true, false);
             Assert.True(service.ImportBackupFile("wrong", archive, true).WrongPassword);
+            // imported under another photo folder than the one the backup brings back
+            settings.GetCurrentSettings().PhotoDirectory = Path.Combine(TestDatabase.Directory, name);
             var results = service.ImportBackupFile("backup-pass", archive, true);
 
             Assert.True(results.OperationResult);
@@ -47,6 +53,9 @@ namespace ValvoTec.Tests
             var importedAlarm = service.ExportAlarms().Single(a => a.Name == name);
             Assert.Equal(imported.Id, importedAlarm.AlarmSources.Single().DeviceId);
             Assert.Single(importedAlarm.Schedules.Single().TimePeriods);
+            var channelId = imported.Channels.Single().Id;
+            using (var context = TestDatabase.NewContext())
+                Assert.True(File.Exists(context.Photo.Single(p => p.ChannelId == channelId).ImageSrc));
         }
     }
 }

@@ -74,7 +74,7 @@ namespace ValvoTec.Tests
         /// <summary>
         /// The local recording service running beside the client, over the simulated device.
         /// </summary>
-        private WindowsService StartService()
+        private WindowsService StartService(bool withDrive = true)
         {
             var serviceSide = new LocalRecordingService(TestDatabase.NewContext, _container.Resolve<Autofac.Features.Indexed.IIndex<ManufacturerType, ICameraSDK>>());
             var settingsService = new SystemSettingsService(TestDatabase.NewContext());
@@ -83,7 +83,8 @@ namespace ValvoTec.Tests
             var serviceBuilder = new ContainerBuilder();
             serviceBuilder.RegisterInstance(windowsService);
             serviceBuilder.RegisterType<WCFServiceWrapper>();
-            serviceSide.CreateOrUpdate(new LocalRecordingDrive { Path = Path.Combine(TestDatabase.Directory, "Recording"), TotalSize = LocalRecordingDrive.MinTotalSize });
+            if (withDrive)
+                serviceSide.CreateOrUpdate(new LocalRecordingDrive { Path = Path.Combine(TestDatabase.Directory, "Recording"), TotalSize = LocalRecordingDrive.MinTotalSize });
             // On a thread of its own, as the service host starts it (Mono's WCF host leaves the
             // starting thread an ambient transaction).
             var starting = new Thread(() => windowsService.Start(serviceBuilder.Build()));
@@ -205,22 +206,43 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
-        public void ADriveAddedOnAFolderLosesNoOtherFileToTheServicesCleanup()
+        public async Task ADriveAddedOnAFolderLosesNoOtherFileToTheServicesCleanup_AndStartsTheScheduleThatWaitedForIt()
         {
+            var device = ConnectedDevice();
+            var channel = device.Channels.First(c => c.Number == 0);
             var folder = Directory.CreateDirectory(Path.Combine(TestDatabase.Directory, Guid.NewGuid().ToString("N"))).FullName;
             _viewManager.Setup(v => v.ShowOpenFolderDialog()).Returns(folder);
             var settings = _container.Resolve<SettingsWindowViewModel>();
-            settings.AddDriveCommand.Execute(null);
-            var drive = settings.Drives.Single(d => d.Path.StartsWith(folder));
+            var tab = _container.Resolve<LocalRecordingViewModel>();
+            // "+" records into the folder's Callazo\LocalRecording
+            var drivePath = Path.Combine(folder, "Callazo", "LocalRecording");
             var other = Path.Combine(folder, "notes.txt");
-            var inDrive = Path.Combine(drive.Path, "notes.txt");
-            var unused = Path.Combine(Directory.CreateDirectory(Path.Combine(drive.Path, "2020", "01", "01")).FullName, "unused.dav");
+            var inDrive = Path.Combine(drivePath, "notes.txt");
+            var unused = Path.Combine(Directory.CreateDirectory(Path.Combine(drivePath, "2020", "01", "01")).FullName, "unused.dav");
             foreach (var file in new[] { other, inDrive, unused })
                 File.WriteAllText(file, "");
+            using (var context = TestDatabase.NewContext())
+            {
+                context.LocalRecordingDrive.RemoveRange(context.LocalRecordingDrive);
+                context.SaveChanges();
+            }
 
-            var windowsService = StartService();
+            var windowsService = StartService(false);
             try
             {
+                tab.SelectedChannel = channel;
+                tab.IsActive = true;
+                Assert.True(await tab.Save());
+                // the service tried the schedule and, with no drive, gave up
+                Thread.Sleep(1000);
+                Assert.DoesNotContain(_container.Resolve<ILocalRecordingService>().GetLocalRecordingByTime(channel, DateTime.Now.AddMinutes(-2), DateTime.Now), v => v.IsRecording);
+
+                settings.AddDriveCommand.Execute(null);
+                Assert.Equal(drivePath, settings.Drives.Single().Path);
+                AssertRecorded(channel);
+
+                // the service's own cleanup, now with the drive
+                await new StdSchedulerFactory().GetScheduler().Result.TriggerJob(new JobKey("Cleanup"));
                 Eventually(() => !File.Exists(unused));
                 Assert.True(File.Exists(other));
                 Assert.True(File.Exists(inDrive));
@@ -228,7 +250,9 @@ namespace ValvoTec.Tests
             finally
             {
                 windowsService.Stop();
-                settings.RemoveDriveCommand.Execute(drive);
+                tab.DeleteChannelCommand.Execute(null);
+                settings.RemoveDriveCommand.Execute(settings.Drives.SingleOrDefault());
+                _devices.DisconnectDevice(device);
             }
         }
 

@@ -120,10 +120,18 @@ namespace ValvoTec.Tests
             Assert.Equal((groupName, SystemPermission.Playback, "s3nha"), (user.UserGroup.Name, user.SystemPermissions, user.Password));
             Assert.Contains(account.UserList, u => u.Content.UserName == userName);
 
-            OpenModalsWith(detail => Tick(detail.SystemPermissions, SystemPermission.Visualization),
+            // signed in as that user, who renames themself: the lock still takes their password
+            UserState.LoggedUser = user;
+            var renamed = Unique("bea");
+            OpenModalsWith(detail => { Tick(detail.SystemPermissions, SystemPermission.Visualization); detail.User.UserName = renamed; },
                 group => Tick(group.SystemPermissions, SystemPermission.Visualization, SystemPermission.Alarm));
             account.EditUserGroupCommand.Execute(account.UserGroupList.Single(g => g.Content.Name == groupName));
             account.EditUserCommand.Execute(account.UserList.Single(u => u.Content.UserName == userName));
+            userName = renamed;
+            var lockScreen = _container.Resolve<IConfirmPasswordViewModel>();
+            lockScreen.ConfirmCommand.Execute("s3nha");
+            Assert.False(lockScreen.InvalidPassword);
+            UserState.LoggedUser = new User { UserName = "operator" };
 
             Assert.Equal(SystemPermission.Visualization | SystemPermission.Alarm, new UserGroupService(TestDatabase.NewContext()).GetUserGroupByName(groupName).SystemPermissions);
             user = new UserService(TestDatabase.NewContext()).GetUserByUsername(userName);

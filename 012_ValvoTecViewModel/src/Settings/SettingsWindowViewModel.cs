@@ -391,7 +391,11 @@ namespace ValvoTec.ViewModel.Settings
             // The recordings go to the folder's Callazo\LocalRecording, as on a disk picked whole, never among its other files.
             var drive = new LocalRecordingDrive(new DriveInfo(Path.GetPathRoot(folder))) { Path = Path.Combine(folder, "Callazo", "LocalRecording") };
             if (_localRecordingService.CreateOrUpdate(drive))
+            {
                 Drives = new ObservableCollection<LocalRecordingDrive>(_localRecordingService.GetAllDbDrives());
+                // The running local recording service starts the schedules that waited for a drive, as after a saved schedule.
+                _localRecordingService.RestartTimers();
+            }
             else
                 _viewManager.ShowErrorModal("ErrorTitle", "Settings_Failed_To_Save_Locally");
         }

@@ -303,6 +303,9 @@ namespace ValvoTec.ViewModel.Users
                 user.ChannelRestrictionsTemplate = devicePermissions;
 
                 _UserService.CreateOrUpdate(user);
+                // The signed-in user follows its saved name and password (the lock asks by name).
+                if (UserState.LoggedUser?.Id == user.Id)
+                    UserState.LoggedUser = user;
                 _viewManager.CloseModal(this, true, false);
             }
             catch (ValidationException exception)

@@ -484,7 +484,9 @@ namespace ValvoTec.MelnonexSDK
 
             foreach (RecordFileType recordFileType in recordFileTypes)
             {
-                // First throws when a requested RecordFileType has no entry in RecordFileTypeMap.
+                // A type with no native one (Manual, POS, Picture, SmartSearch) is none the device records.
+                if (!RecordFileTypeMap.ContainsValue(recordFileType))
+                    continue;
                 int key = RecordFileTypeMap.First(k => k.Value == recordFileType).Key;
                 // Only these native types can be requested; anything else is logged and ignored.
                 if (recordFileTypesToInclude.ContainsKey(key))

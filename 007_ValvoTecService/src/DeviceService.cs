@@ -1013,13 +1013,18 @@ namespace ValvoTec.Service
             {
                 var directory = Settings().RecordingDirectory;
                 var name = NewFileName(directory, channel);
-                var video = await Sdk(device).StartPlaybackDownloadByTime(device, channel, startDate, endDate, streamType, Path.Combine(directory, name + ".dav"), name);
+                var sdk = Sdk(device);
+                var video = await sdk.StartPlaybackDownloadByTime(device, channel, startDate, endDate, streamType, Path.Combine(directory, name + ".dav"), name);
                 if (video == null || !video.IsDownloading)
                     return false;
                 video.Type = ToVideoType(recordFileType, liveEventType);
                 video.StreamType = streamType;
                 video.IsLocalMedia = true;
                 CreateOrUpdate(video);
+                // Its end is stored whether or not a tab still listens to the downloads.
+                EventHandler<VideoChangedArgs> ended = null;
+                ended = (s, e) => { if (e.Video == video && !video.IsDownloading) { sdk.DownloadingVideoChanged -= ended; CreateOrUpdate(video); } };
+                sdk.DownloadingVideoChanged += ended;
                 OnDeviceMessage(channel, DeviceMessageType.PlaybackDownloadChanged);
                 return true;
             }

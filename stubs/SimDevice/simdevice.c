@@ -128,9 +128,12 @@ static void init(void)
     config.disks = env_int("SIMDEVICE_DISKS", 1);
     config.recordings = env_int("SIMDEVICE_RECORDINGS", 3);
     int64_t hour = sim_now() / 3600 * 3600;
-    for (int c = 0; c < config.channels; c++)
+    for (int c = 0; c < config.channels; c++) {
+        /* A device that records on motion too: a five-minute motion recording a day before it started. */
+        add_record(c, 2, hour - 86400, hour - 86400 + 300);
         for (int k = config.recordings; k >= 1; k--)
             add_record(c, 0, hour - 3600 * k, hour - 3600 * (k - 1));
+    }
     load_tables();
 }
 

@@ -23,7 +23,8 @@ namespace ValvoTec.Tests
 {
     /// <summary>
     /// The playback tab as the client's container builds it, on the simulated device (4 channels,
-    /// 3 one-hour recordings each in the hours before it started), with a mocked view manager that
+    /// 3 one-hour recordings each in the hours before it started and a five-minute motion recording
+    /// a day before), with a mocked view manager that
     /// opens the wizard and the download modal as the real one does.
     /// </summary>
     [Collection("Database")]
@@ -36,6 +37,7 @@ namespace ValvoTec.Tests
         private PlaybackWizardModalViewModel _wizard;
         private ISmartSearchRegularViewModel _smartSearch;
         private (long Start, long End) _offered;
+        private Action _confirmDownload;
 
         public PlaybackJobsTests()
         {
@@ -66,7 +68,11 @@ namespace ValvoTec.Tests
                     _smartSearch.StartChannel(channel, files, items);
                 });
             _viewManager.Setup(v => v.ShowDownloadRecordFileModal(It.IsAny<ICameraPlaybackViewModel>(), It.IsAny<long>(), It.IsAny<long>(), It.IsAny<Action<IDownloadRecordFileViewModel>>(), false, It.IsAny<StreamType>()))
-                .Callback<ICameraPlaybackViewModel, long, long, Action<IDownloadRecordFileViewModel>, bool, StreamType>((camera, start, end, cb, smart, stream) => _offered = (start, end));
+                .Callback<ICameraPlaybackViewModel, long, long, Action<IDownloadRecordFileViewModel>, bool, StreamType>((camera, start, end, cb, smart, stream) =>
+                {
+                    _offered = (start, end);
+                    _confirmDownload = () => cb(new DownloadRecordFileViewModel(_viewManager.Object, _container.Resolve<IDeviceService>()) { ExportStartDate = start, ExportEndDate = end });
+                });
             _playback = (PlaybackViewModel)_container.Resolve<IPlaybackViewModel>();
             _playback.QueryStartDate = DateTime.Now.AddHours(-5);
             _playback.QueryEndDate = DateTime.Now;
@@ -137,37 +143,45 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
-        public void SmartSearch_FindsTheMotionInTheCellsDrawnOnItsRegionSelector()
+        public async Task OnlyMotionChosen_TheTabListsTheMotionRecording_WhoseSpanTheSmartSearchFindsInTheCellsDrawnAndPlays()
         {
-            // A motion recording whose seconds the device reports in the top-left quarter of its 22 by 18 grid.
-            var channel = _device.Channels[3];
-            var day = DateTime.Today.AddDays(-4);
-            long seconds = (long)(DateTime.SpecifyKind(day.AddHours(11), DateTimeKind.Utc) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
-            var login = SimDevice.sim_login("127.0.0.1", 37777, "admin", "admin123", 0, 0, out _);
-            SimDevice.sim_record_add(login, channel.Number, 2, seconds, seconds + 30);
-            SimDevice.sim_logout(login);
-            // The window's view model as ShowSmartSearchWindow makes it.
-            var smartSearch = _container.Resolve<ISmartSearchRegularViewModel>();
-            smartSearch.SmartSearchParameters = new PlaybackSearchParameters { StartDate = day, EndDate = day.AddDays(1) };
-            smartSearch.RegionSelectorViewModel = _container.Resolve<IRegionSelectorViewModel>();
-            smartSearch.StartChannel(channel, new List<RecordFile>(), null);
+            _playback.QueryStartDate = DateTime.Now.AddHours(-26);
+            _playback.SearchParameters.IncludeAll = false;
+            _playback.SearchParameters.IncludeMotionDetection = true;
+            _playback.SetChannels(new List<Channel> { _device.Channels[3] });
+            await _playback.Search();
+            var motion = Camera(0).RecordFiles.Single();
+            Assert.Equal(RecordFileType.Detect, motion.RecordFileType);
+            Assert.Equal(TimeSpan.FromMinutes(5), motion.EndDate - motion.StartDate);
+
+            // The device reports the motion recording's seconds in the top-left quarter of its 22 by 18 grid.
+            _playback.SmartSearchCommand.Execute(null);
+            _smartSearch.RegionSelectorViewModel = _container.Resolve<IRegionSelectorViewModel>();
             // A screen cell pressed and boxed alone, marked as the region selector's mouse-up marks it.
-            var region = (RegionSelectorViewModel)smartSearch.RegionSelectorViewModel;
+            var region = (RegionSelectorViewModel)_smartSearch.RegionSelectorViewModel;
             Func<int, int, int> spansFound = (row, column) =>
             {
                 region.ClearGridSelection();
                 region.SelectScreenCells(row, column, row, column, row, column);
-                smartSearch.RestartSearchCommand.Execute(null);
-                WaitFor(() => !smartSearch.IsSearching);
-                return smartSearch.CameraSmartSearch.TimeLineDataItems.Count;
+                _smartSearch.RestartSearchCommand.Execute(null);
+                WaitFor(() => !_smartSearch.IsSearching, 15);
+                return _smartSearch.CameraSmartSearch.TimeLineDataItems.Count;
             };
-
-            Assert.Equal(1, spansFound(8, 10));
             Assert.Equal(0, spansFound(8, 11));
+            Assert.Equal(1, spansFound(8, 10));
+
+            var found = (CameraSmartSearchViewModel)_smartSearch.CameraSmartSearch;
+            found.Handle = new IntPtr(2640);
+            var span = found.TimeLineDataItems.Single();
+            Assert.Equal(motion.StartDate, span.StartTime);
+            _smartSearch.PlaySelectedItemCommand.Execute(span);
+            WaitFor(() => found.CurrentTime > span.StartTime.Value.AddSeconds(1));
+            Assert.True(found.IsPlaying);
+            Assert.InRange(found.CurrentTime, span.StartTime.Value.AddSeconds(1), span.EndTime.Value);
         }
 
         [Fact]
-        public async Task ASecondExport_OffersTheSpanOfTheNewSearch()
+        public async Task ASecondExport_OffersTheSpanOfTheNewSearch_AndItsDownloadIsStoredEndedThoughTheTabClosedFirst()
         {
             _playback.SetChannels(new List<Channel> { _device.Channels[2] });
             await _playback.Search();
@@ -180,6 +194,17 @@ namespace ValvoTec.Tests
             await _playback.Search();
             _playback.ExportVideoCommandButton.Execute(null);
             Assert.Equal((second.StartDate.Ticks, second.EndDate.Ticks), _offered);
+
+            // Its download, whose tab closes before it ends, is stored ended.
+            var devices = _container.Resolve<IDeviceService>();
+            var channelId = Camera(0).Channel.Id;
+            Func<Video> download = () => devices.GetAllVideos().SingleOrDefault(v => v.ChannelId == channelId && v.StartDateTime == second.StartDate);
+            _confirmDownload();
+            WaitFor(() => download() != null);
+            _playback.OnClosed();
+            Assert.True(download().IsDownloading);
+            WaitFor(() => !download().IsDownloading, 20);
+            Assert.False(download().IsDownloading);
         }
 
         /// <summary>

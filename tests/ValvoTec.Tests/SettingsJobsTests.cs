@@ -349,6 +349,13 @@ namespace ValvoTec.Tests
             var media = _container.Resolve<LocalMediaViewModel>();
             var video = media.Videos.Single(v => v.ChannelId == device.Channels[0].Id && v.IsRecording);
             Eventually(() => File.Exists(video.VideoSrc) && new FileInfo(video.VideoSrc).Length > 0);
+            // A recording of the local recording service on the channel is left to the service.
+            var serviceRecording = new Video { Name = "service-" + Guid.NewGuid().ToString("N"), ChannelId = device.Channels[0].Id, StartDateTime = DateTime.Now, EndDateTime = DateTime.Now, IsRecording = true, IsLocalMedia = false };
+            _devices.CreateOrUpdate(serviceRecording);
+            media.Search();
+            media.StopRecordingCommand.Execute(media.Videos.Single(v => v.Id == serviceRecording.Id));
+            Assert.True(media.Videos.Single(v => v.Id == serviceRecording.Id).IsRecording);
+            Assert.True(display.IsRecording);
             media.StopRecordingCommand.Execute(video);
 
             var size = new FileInfo(video.VideoSrc).Length;

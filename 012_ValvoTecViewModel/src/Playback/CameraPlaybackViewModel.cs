@@ -232,8 +232,8 @@ namespace ValvoTec.ViewModel.Playback
         }
 
         /// <summary>
-        /// Asks the device (and this computer, by the timeline type) for the channel's recordings in
-        /// the query span and filters them.
+        /// Asks the device (and this computer, by the timeline type) for the channel's recordings of
+        /// the types given in the query span and filters them.
         /// </summary>
         public async Task Search(List<RecordFileType> recordFileTypes, CancellationToken token)
         {
@@ -241,7 +241,7 @@ namespace ValvoTec.ViewModel.Playback
             DisplayStatus = DisplayStatus.Loading;
             try
             {
-                var found = await _deviceService.GetRecordFileList(Channel, QueryStartDate, QueryEndDate, new List<RecordFileType> { RecordFileType.All }, token, TimelineType, StreamType);
+                var found = await _deviceService.GetRecordFileList(Channel, QueryStartDate, QueryEndDate, recordFileTypes, token, TimelineType, StreamType);
                 // A search that a newer one replaced leaves the newer one's results alone.
                 if (token.IsCancellationRequested) return;
                 await FilterRecordings(Channel, found, null, recordFileTypes);

@@ -139,10 +139,13 @@ namespace ValvoTec.Service
                     stream.Position = 0;
                     data = (ExportableSystemData)Serializer.Deserialize(stream);
                     version = new Version(data.Version ?? VersionUtils.ExportFileVersion);
-                    // Into the backup's folders, which the import stores and the rows are made from.
+                    // Into the backup's folders, which the import stores and the rows are made from; where this
+                    // computer cannot make one (another's drive), into the current one, as the import goes on.
+                    string Folder(string backup, string current) { try { Directory.CreateDirectory(backup); return backup; } catch (Exception) { return current; } }
+                    var (photos, videos) = (Folder(data.SystemSettings.PhotoDirectory, settings.PhotoDirectory), Folder(data.SystemSettings.RecordingDirectory, settings.RecordingDirectory));
                     foreach (var entry in zip.Where(e => !e.IsDirectory && e.FileName != DataEntry))
                     {
-                        entry.ExtractWithPassword(entry.FileName.StartsWith(PhotosFolder) ? data.SystemSettings.PhotoDirectory : data.SystemSettings.RecordingDirectory, ExtractExistingFileAction.DoNotOverwrite, password);
+                        entry.ExtractWithPassword(entry.FileName.StartsWith(PhotosFolder) ? photos : videos, ExtractExistingFileAction.DoNotOverwrite, password);
                     }
                 }
             }

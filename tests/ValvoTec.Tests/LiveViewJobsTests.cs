@@ -170,6 +170,10 @@ namespace ValvoTec.Tests
             var expected = played.Devices.SelectMany(d => d.Channels).Select(c => (long?)((Channel)c.Content).Id).Concat(displays.Select(d => (long?)first.Channels[0].Id)).Take(9).ToList();
             Eventually(() => expected.SequenceEqual(displays.Select(d => d.Channel?.Id)));
             tab.OnClosed();
+            // A tab of one cell (the plates') shows the first of them.
+            var plates = (ViewModel.LicensePlate.LicensePlateViewModel)_container.Resolve<ILicensePlateViewModel>();
+            plates.DeviceTreeViewModel.MainStreamCommand.Execute(plates.DeviceTreeViewModel.DeviceGroupList.Single(g => g.Content.Id == group.Id));
+            Assert.Equal(expected[0], plates.SelectedChannel?.Id);
         }
 
         [Fact]

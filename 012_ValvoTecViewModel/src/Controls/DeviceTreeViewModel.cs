@@ -353,8 +353,13 @@ namespace ValvoTec.ViewModel.Controls
                 DisplayParent.ChangeChannel(channel, streamType);
             else if (parameter is DeviceWrapper device)
                 DisplayParent.ChangeChannels(device, streamType);
-            else if (parameter is DeviceGroupWrapper group) // its devices' channels in sequence, as one device's
-                DisplayParent.ChangeChannels(new DeviceWrapper(new Device(), group.Devices.SelectMany(d => d.Channels).ToList()), streamType);
+            else if (parameter is DeviceGroupWrapper group && group.Devices.FirstOrDefault() is DeviceWrapper first)
+            {
+                // Its devices' channels in sequence, as one device's (the first device's where one cell shows one).
+                var channels = new DeviceWrapper(first.Content, group.Devices.SelectMany(d => d.Channels).ToList());
+                DisplayParent.ChangeChannels(channels, streamType);
+                channels.Channels = null; // the tree's channel rows keep no handler of it
+            }
         }
 
         /// <summary>

@@ -451,11 +451,13 @@ namespace ValvoTec.Tests
             // A channel renamed in the tree after its cell was filled keeps its name.
             var renamed = _devices.GetChannelById(device.Channels[1].Id);
             Assert.True(_devices.SetupChannelName(renamed, renamed.Name = "Renamed " + Guid.NewGuid().ToString("N")));
+            var start = sim_ptz_count();
             foreach (var name in new[] { "door", "gate" })
             {
                 ptz.PresetName = name;
                 ptz.SavePtzPresetCommand.Execute(null);
             }
+            Eventually(() => sim_ptz_count() - start == 2); // the presets reach the device off the window thread first
             IPtzPlanListViewModel plan = null;
             Action<bool, PtzTour> closed = null;
             _viewManager.Setup(v => v.ShowPtzPlanListModal(It.IsAny<Channel>(), It.IsAny<ObservableCollection<PtzTour>>(), It.IsAny<PtzTour>(), It.IsAny<ObservableCollection<PtzPreset>>(), It.IsAny<Action<bool, PtzTour>>()))

@@ -170,6 +170,10 @@ namespace ValvoTec.Tests
             var expected = played.Devices.SelectMany(d => d.Channels).Select(c => (long?)((Channel)c.Content).Id).Concat(displays.Select(d => (long?)first.Channels[0].Id)).Take(9).ToList();
             Eventually(() => expected.SequenceEqual(displays.Select(d => d.Channel?.Id)));
             tab.OnClosed();
+            // A tab of one cell (the plates') shows the first of them.
+            var plates = (ViewModel.LicensePlate.LicensePlateViewModel)_container.Resolve<ILicensePlateViewModel>();
+            plates.DeviceTreeViewModel.MainStreamCommand.Execute(plates.DeviceTreeViewModel.DeviceGroupList.Single(g => g.Content.Id == group.Id));
+            Assert.Equal(expected[0], plates.SelectedChannel?.Id);
         }
 
         [Fact]
@@ -447,11 +451,13 @@ namespace ValvoTec.Tests
             // A channel renamed in the tree after its cell was filled keeps its name.
             var renamed = _devices.GetChannelById(device.Channels[1].Id);
             Assert.True(_devices.SetupChannelName(renamed, renamed.Name = "Renamed " + Guid.NewGuid().ToString("N")));
+            var start = sim_ptz_count();
             foreach (var name in new[] { "door", "gate" })
             {
                 ptz.PresetName = name;
                 ptz.SavePtzPresetCommand.Execute(null);
             }
+            Eventually(() => sim_ptz_count() - start == 2); // the presets reach the device off the window thread first
             IPtzPlanListViewModel plan = null;
             Action<bool, PtzTour> closed = null;
             _viewManager.Setup(v => v.ShowPtzPlanListModal(It.IsAny<Channel>(), It.IsAny<ObservableCollection<PtzTour>>(), It.IsAny<PtzTour>(), It.IsAny<ObservableCollection<PtzPreset>>(), It.IsAny<Action<bool, PtzTour>>()))

@@ -569,7 +569,9 @@ namespace ValvoTec.Service
             return device;
         }
 
-        private static void Release(Device device) => HeldDevices.TryRemove(device.Id, out _);
+        // The device held, when online, is the one disconnected: the adapters tell of its connection on the
+        // thread pool, maybe after the disconnection, and then tell of its new state instead of holding it again.
+        private static Device Release(Device device) => HeldDevices.TryRemove(device.Id, out var held) && held.IsOnline ? held : device;
 
         public List<Channel> GetAllChannels()
         {
@@ -729,8 +731,7 @@ namespace ValvoTec.Service
 
         public Device DisconnectDevice(Device device)
         {
-            Release(device);
-            return Sdk(device).DisconnectDevice(device);
+            return Sdk(device).DisconnectDevice(Release(device));
         }
 
         /// <summary>
@@ -797,8 +798,7 @@ namespace ValvoTec.Service
         {
             try
             {
-                Release(device);
-                var disconnected = await Sdk(device).DisconnectDeviceAsync(device);
+                var disconnected = await Sdk(device).DisconnectDeviceAsync(Release(device));
                 device.ConnectionStatus = DeviceConnectionStatus.ForceOffline;
                 return disconnected != null;
             }
@@ -811,8 +811,7 @@ namespace ValvoTec.Service
 
         public async Task DisconnectAllDevices(List<Device> deviceList = null)
         {
-            var devices = deviceList ?? GetAll();
-            devices.ForEach(Release);
+            var devices = (deviceList ?? GetAll()).Select(Release).ToList();
             // A device of a maker with no adapter here was connected by none (as in Delete).
             await Task.WhenAll(devices.Where(d => _adapters.TryGetValue(d.Manufacturer, out _)).GroupBy(d => d.Manufacturer).Select(g => _adapters[g.Key].DisconnectAllAsync(g.ToList())));
         }
@@ -821,8 +820,7 @@ namespace ValvoTec.Service
         {
             try
             {
-                Release(device);
-                var disconnected = Sdk(device).DisconnectDevice(device);
+                var disconnected = Sdk(device).DisconnectDevice(Release(device));
                 device.ConnectionStatus = DeviceConnectionStatus.ForceOffline;
                 return disconnected != null;
             }

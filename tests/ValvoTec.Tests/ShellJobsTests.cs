@@ -351,7 +351,8 @@ namespace ValvoTec.Tests
                 var main = container.Resolve<IMainWindowViewModel>();
                 Assert.Equal(Account, main.EmailUserUniqueAccount);
                 main.UniqueAccountLoginCommand.Execute(null);
-                for (var i = 0; i < 100 && uniqueAccount.GetUniqueAccountStatus() == UniqueAccountConnectionStatus.Linked; i++)
+                // The unlink ends by disconnecting the account's devices, after its status and its message.
+                for (var i = 0; i < 100 && viewManager.Invocations.All(c => c.Method.Name != nameof(IViewManager.AutoDisconnectP2p)); i++)
                     await Task.Delay(50);
                 main.OnClosed();
 

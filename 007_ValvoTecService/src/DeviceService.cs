@@ -1021,9 +1021,10 @@ namespace ValvoTec.Service
                 video.StreamType = streamType;
                 video.IsLocalMedia = true;
                 CreateOrUpdate(video);
-                // Its end is stored whether or not a tab still listens to the downloads.
+                // Its end is stored whether or not a tab still listens to the downloads; a stop from
+                // local media tells of the end with the stored copy of the video, of the same file.
                 EventHandler<VideoChangedArgs> ended = null;
-                ended = (s, e) => { if (e.Video == video && !video.IsDownloading) { sdk.DownloadingVideoChanged -= ended; CreateOrUpdate(video); } };
+                ended = (s, e) => { if (e.Video?.VideoSrc == video.VideoSrc && !e.Video.IsDownloading) { sdk.DownloadingVideoChanged -= ended; CreateOrUpdate(e.Video); } };
                 sdk.DownloadingVideoChanged += ended;
                 OnDeviceMessage(channel, DeviceMessageType.PlaybackDownloadChanged);
                 return true;

@@ -160,6 +160,22 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public void GetRecordFileList_OfSeveralTypes_ListsTheRecordingsOfEach()
+        {
+            var adapter = CreateAdapter();
+            var device = SimulatedDevice(null);
+            adapter.ConnectDevice(device, device.UserName, device.Password, CancellationToken.None).Wait();
+
+            // The device holds 3 regular recordings in the hours before it started and a motion one a day before.
+            var files = adapter.GetRecordFileList(device.Channels[0], DateTime.Now.AddHours(-26), DateTime.Now,
+                new List<RecordFileType> { RecordFileType.Regular, RecordFileType.Alarm, RecordFileType.Detect }, CancellationToken.None, StreamType.Main).Result;
+
+            Assert.Equal(3, files.Count(f => f.RecordFileType == RecordFileType.Regular));
+            Assert.Single(files, f => f.RecordFileType == RecordFileType.Detect);
+            adapter.DisconnectDevice(device);
+        }
+
+        [Fact]
         public void StartChannelRecording_WritesTheChannelStreamToTheFileUntilStopped()
         {
             var adapter = CreateAdapter();

@@ -542,8 +542,8 @@ namespace ValvoTec.MelnevelSDK
                                     // The device may report more matches than fit in the buffer.
                                     // Only the 64 slots actually written are read back.
                                     var returnCount = nRecordFileCount <= 64 ? nRecordFileCount : 64;
-                                    // offset from last record
-                                    for (int i = allResultsList.Count == 0 ? 0 : 1; i < returnCount; i++)
+                                    // offset from last record: a later page of this type's search starts with it
+                                    for (int i = currentStartDate == startDate ? 0 : 1; i < returnCount; i++)
                                     {
                                         // Record i sits i struct-sizes past the start of the
                                         // unmanaged buffer.

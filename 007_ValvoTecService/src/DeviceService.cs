@@ -1013,7 +1013,8 @@ namespace ValvoTec.Service
                 var name = NewFileName(directory, channel);
                 var sdk = Sdk(device);
                 var video = await sdk.StartPlaybackDownloadByTime(device, channel, startDate, endDate, streamType, Path.Combine(directory, name + ".dav"), name);
-                if (video == null || !video.IsDownloading)
+                // A short download can end before the adapter hands it back: that is no failed start.
+                if (video == null || !video.IsDownloading && !video.IsDownloadComplete)
                     return false;
                 video.Type = ToVideoType(recordFileType, liveEventType);
                 video.StreamType = streamType;
@@ -1024,6 +1025,8 @@ namespace ValvoTec.Service
                 EventHandler<VideoChangedArgs> ended = null;
                 ended = (s, e) => { if (e.Video?.VideoSrc == video.VideoSrc && !e.Video.IsDownloading) { sdk.DownloadingVideoChanged -= ended; CreateOrUpdate(e.Video); } };
                 sdk.DownloadingVideoChanged += ended;
+                if (!video.IsDownloading)
+                    ended(sdk, new VideoChangedArgs(video, VideoChangedType.Changed));
                 OnDeviceMessage(channel, DeviceMessageType.PlaybackDownloadChanged);
                 return true;
             }

@@ -513,6 +513,8 @@ namespace ValvoTec.Tests
         {
             var device = ConnectedDevice();
             var login = SimDevice.sim_login("127.0.0.1", 37777, "admin", "admin123", 0, 0, out _);
+            // Two recordings that overlap, as the device's own one of the hour and this one do just after the hour.
+            SimDevice.sim_record_add(login, device.Channels[1].Number, 0, SimDevice.sim_now() - 3600, SimDevice.sim_now() - 10);
             SimDevice.sim_record_add(login, device.Channels[1].Number, 0, SimDevice.sim_now() - 400, SimDevice.sim_now() - 5);
             SimDevice.sim_logout(login);
             var tab = Tab();

@@ -557,11 +557,13 @@ namespace ValvoTec.MelnevelSDK
                                     if (returnCount > 0)
                                     {
                                         // The next page starts where the last collected record
-                                        // begins. The end date stays fixed, so every page narrows
-                                        // the window toward endDate.
+                                        // begins. The end date stays fixed.
                                         currentStartDate = this.SystemToDateTime(allResultsList.Last().Item1.stBeginTime);
                                     }
-                                } while (nRecordFileCount == 64 || nRecordFileCount > 1);
+                                    // Only a full buffer asks for a next page: a page from the last
+                                    // begin holds again the recordings that overlap it, so two that
+                                    // overlap kept the search going forever.
+                                } while (nRecordFileCount >= 64);
                             }
                         }
                     }

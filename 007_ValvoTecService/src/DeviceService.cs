@@ -181,9 +181,15 @@ namespace ValvoTec.Service
 
         // A device an adapter tells of as connected is held before the news go on, so the trees
         // that reload on them see it connected (the adapters may tell before the connect returns).
-        private void OnSdkDeviceConnected(object sender, DevicesChangedEventArgs e) => _devicesChanged?.Invoke(this, HoldConnected(e));
+        private void OnSdkDeviceConnected(object sender, DevicesChangedEventArgs e) { if (!Superseded(e)) _devicesChanged?.Invoke(this, HoldConnected(e)); }
 
-        private void OnSdkDeviceStatusChanged(object sender, DevicesChangedEventArgs e) => _deviceStatusChanged?.Invoke(this, HoldConnected(e));
+        private void OnSdkDeviceStatusChanged(object sender, DevicesChangedEventArgs e) { if (!Superseded(e)) _deviceStatusChanged?.Invoke(this, HoldConnected(e)); }
+
+        // The adapters tell on the thread pool, in any order: the news of a copy's disconnection or failed login
+        // that comes after another copy of the device connected is old and goes on to no one.
+        private static bool Superseded(DevicesChangedEventArgs e)
+            => (e.DataOperationType == DataOperationType.Disconnect || e.DataOperationType == DataOperationType.Offline || e.DataOperationType == DataOperationType.AuthError)
+                && e.Device != null && HeldDevices.TryGetValue(e.Device.Id, out var held) && !ReferenceEquals(held, e.Device) && held.IsOnline;
 
         private static DevicesChangedEventArgs HoldConnected(DevicesChangedEventArgs e)
         {

@@ -55,7 +55,7 @@ namespace ValvoTec.Tests
             PresentationFrameworkShim.Install();
             _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<DispatcherPriority>())).Callback<Action, DispatcherPriority>((action, priority) => action());
             var builder = new ContainerBuilder();
-            builder.Register(c => TestDatabase.NewContext()).AsSelf().InstancePerDependency();
+            builder.Register(c => TestDatabase.NewContext()).AsSelf().InstancePerDependency().ExternallyOwned();
             builder.RegisterType<MelnevelAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnevel).SingleInstance();
             builder.RegisterType<MelnevelMessageAdapter>().Keyed<IMessageAdapter>(ManufacturerType.Melnevel).SingleInstance();
             builder.RegisterType<VVEyeAdapter>().As<IP2PSDK>().SingleInstance();

@@ -50,7 +50,7 @@ namespace ValvoTec.Tests
             builder.RegisterAssemblyTypes(typeof(DeviceWindowViewModel).Assembly).Where(t => t.Namespace == typeof(DeviceWindowViewModel).Namespace || t == typeof(NewGroupViewModel)).AsSelf();
             _container = builder.Build();
             _devices = _container.Resolve<IDeviceService>();
-            _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<DispatcherPriority>())).Callback<Action, DispatcherPriority>((a, p) => a());
+            _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<DispatcherPriority>())).Callback<Action, DispatcherPriority>((a, p) => { lock (_viewManager) a(); });
             _viewManager.Setup(v => v.ShowConfirmationListMessageModal(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<List<string>>(), It.IsAny<Action<bool>>(), It.IsAny<bool>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>()))
                 .Callback<string, string, List<string>, Action<bool>, bool, string, string, string>((t, m, l, confirm, b, c, m1, m2) => confirm(true));
         }

@@ -50,7 +50,7 @@ namespace ValvoTec.Tests
         {
             Assert.NotNull(TestDatabase.Directory);
             PresentationFrameworkShim.Install();
-            _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<DispatcherPriority>())).Callback<Action, DispatcherPriority>((action, priority) => action());
+            _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<DispatcherPriority>())).Callback<Action, DispatcherPriority>((action, priority) => { lock (_viewManager) action(); });
             var builder = View.ClientContainer.CreateBuilder();
             builder.RegisterInstance(_viewManager.Object).As<IViewManager>();
             _container = builder.Build();

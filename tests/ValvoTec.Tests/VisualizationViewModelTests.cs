@@ -53,7 +53,7 @@ namespace ValvoTec.Tests
         {
             Assert.NotNull(TestDatabase.Directory);
             PresentationFrameworkShim.Install();
-            _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<DispatcherPriority>())).Callback<Action, DispatcherPriority>((action, priority) => action());
+            _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<DispatcherPriority>())).Callback<Action, DispatcherPriority>((action, priority) => { lock (_viewManager) action(); });
             var builder = new ContainerBuilder();
             builder.Register(c => TestDatabase.NewContext()).AsSelf().InstancePerDependency().ExternallyOwned();
             builder.RegisterType<MelnevelAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnevel).SingleInstance();

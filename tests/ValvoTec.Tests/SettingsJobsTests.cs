@@ -130,9 +130,14 @@ namespace ValvoTec.Tests
                 tab.IsActive = true;
                 Assert.True(await tab.Save());
 
-                tab.DeviceTreeViewModel.SelectedChannels = new List<Channel> { first, second };
-                tab.CopyCommand.Execute(null);
-                tab.SelectedChannel = second;
+                // The clicks run on the window thread, between the tree reloads that the first channel's
+                // connection (by its job) sends there, not in the middle of one.
+                lock (_viewManager)
+                {
+                    tab.DeviceTreeViewModel.SelectedChannels = new List<Channel> { first, second };
+                    tab.CopyCommand.Execute(null);
+                    tab.SelectedChannel = second;
+                }
 
                 Assert.True(tab.IsActive);
                 Assert.Equal(tab.Configuration.Schedules.SelectMany(s => s.TimePeriods).Count(), _container.Resolve<ILocalRecordingService>().GetByChannelId(first.Id).Schedules.SelectMany(s => s.TimePeriods).Count());

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
-using System.Windows.Threading;
 using Autofac;
 using Moq;
 using ValvoTec.Core;
@@ -50,7 +49,7 @@ namespace ValvoTec.Tests
             builder.RegisterAssemblyTypes(typeof(DeviceWindowViewModel).Assembly).Where(t => t.Namespace == typeof(DeviceWindowViewModel).Namespace || t == typeof(NewGroupViewModel)).AsSelf();
             _container = builder.Build();
             _devices = _container.Resolve<IDeviceService>();
-            _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<DispatcherPriority>())).Callback<Action, DispatcherPriority>((a, p) => { lock (_viewManager) a(); });
+            ViewManagerMock.InvokeOneAtATime(_viewManager);
             _viewManager.Setup(v => v.ShowConfirmationListMessageModal(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<List<string>>(), It.IsAny<Action<bool>>(), It.IsAny<bool>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>()))
                 .Callback<string, string, List<string>, Action<bool>, bool, string, string, string>((t, m, l, confirm, b, c, m1, m2) => confirm(true));
         }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
-using System.Windows.Threading;
 using Autofac;
 using Moq;
 using ValvoTec.Core;
@@ -50,7 +49,7 @@ namespace ValvoTec.Tests
         {
             Assert.NotNull(TestDatabase.Directory);
             PresentationFrameworkShim.Install();
-            _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<DispatcherPriority>())).Callback<Action, DispatcherPriority>((action, priority) => { lock (_viewManager) action(); });
+            ViewManagerMock.InvokeOneAtATime(_viewManager);
             var builder = View.ClientContainer.CreateBuilder();
             builder.RegisterInstance(_viewManager.Object).As<IViewManager>();
             _container = builder.Build();

@@ -43,7 +43,7 @@ namespace ValvoTec.Tests
         {
             PresentationFrameworkShim.Install();
             TestDatabase.NewContext().Dispose();
-            _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<System.Windows.Threading.DispatcherPriority>())).Callback<Action, System.Windows.Threading.DispatcherPriority>((a, p) => { lock (_viewManager) a(); });
+            ViewManagerMock.InvokeOneAtATime(_viewManager);
             var builder = View.ClientContainer.CreateBuilder();
             builder.RegisterInstance(_viewManager.Object).As<IViewManager>();
             _container = builder.Build();

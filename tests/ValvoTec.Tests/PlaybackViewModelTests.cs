@@ -66,7 +66,7 @@ namespace ValvoTec.Tests
         {
             _fixture = fixture;
             PresentationFrameworkShim.Install();
-            _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<System.Windows.Threading.DispatcherPriority>())).Callback<Action, System.Windows.Threading.DispatcherPriority>((a, p) => { lock (_viewManager) a(); });
+            ViewManagerMock.InvokeOneAtATime(_viewManager);
             _playback = new PlaybackViewModel(_viewManager.Object, fixture.Devices, new SystemSettingsService(TestDatabase.NewContext()));
         }
 

@@ -10,7 +10,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows.Threading;
 using ValvoTec.Core;
 using ValvoTec.Core.Enums;
 using ValvoTec.Core.Service;
@@ -46,7 +45,7 @@ namespace ValvoTec.Tests
         {
             PresentationFrameworkShim.Install();
             TestDatabase.NewContext().Dispose();
-            _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<DispatcherPriority>())).Callback<Action, DispatcherPriority>((action, priority) => { lock (_viewManager) action(); });
+            ViewManagerMock.InvokeOneAtATime(_viewManager);
             _viewManager.Setup(v => v.ShowConfirmationModal(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<Action<bool>>(), false, null, null))
                 .Callback<string, string, Action<bool>, bool, string, string>((title, message, callback, bold, m1, m2) => callback(true));
             var builder = View.ClientContainer.CreateBuilder();

@@ -217,10 +217,19 @@ namespace ValvoTec.Tests
             viewManager.Setup(v => v.ShowConfirmationModal(It.IsAny<string>(), It.IsAny<string>(), It.IsAny<Action<bool>>(), It.IsAny<bool>(), It.IsAny<string>(), It.IsAny<string>()))
                 .Callback<string, string, Action<bool>, bool, string, string>((title, message, callback, bold, message1, message2) => callback(true))
                 .Returns(true);
-            // One at a time, as the window's dispatcher runs them: reloads from news on several threads do not interleave.
+            InvokeOneAtATime(viewManager);
+            return viewManager;
+        }
+
+        /// <summary>
+        /// Invoke runs the action at once, one at a time, as the window's dispatcher runs them: reloads
+        /// from news on several threads do not interleave. A test's own clicks lock the mock to run
+        /// between them.
+        /// </summary>
+        public static void InvokeOneAtATime(Mock<IViewManager> viewManager)
+        {
             viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<System.Windows.Threading.DispatcherPriority>()))
                 .Callback<Action, System.Windows.Threading.DispatcherPriority>((action, priority) => { lock (viewManager) action(); });
-            return viewManager;
         }
     }
 }

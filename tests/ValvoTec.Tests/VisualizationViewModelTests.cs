@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
-using System.Windows.Threading;
 using Autofac;
 using Moq;
 using ValvoTec.Core;
@@ -53,7 +52,7 @@ namespace ValvoTec.Tests
         {
             Assert.NotNull(TestDatabase.Directory);
             PresentationFrameworkShim.Install();
-            _viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<DispatcherPriority>())).Callback<Action, DispatcherPriority>((action, priority) => { lock (_viewManager) action(); });
+            ViewManagerMock.InvokeOneAtATime(_viewManager);
             var builder = new ContainerBuilder();
             builder.Register(c => TestDatabase.NewContext()).AsSelf().InstancePerDependency().ExternallyOwned();
             builder.RegisterType<MelnevelAdapter>().Keyed<ICameraSDK>(ManufacturerType.Melnevel).SingleInstance();

@@ -558,17 +558,16 @@ namespace ValvoTec.Service
         {
             Deletion(() =>
             {
+                // Listed before the known files are read: a recording that starts in between is known by then.
+                var files = GetAllDbDrives().Where(d => Directory.Exists(d.Path)).SelectMany(d => Directory.GetFiles(d.Path, "*.dav", SearchOption.AllDirectories)).ToList();
                 List<Video> videos;
                 using (var context = NewContext())
                 {
                     videos = context.Video.Where(v => v.VideoSrc != null).ToList();
                 }
                 var known = new HashSet<string>(videos.Concat(_recordings.Values).Select(v => Path.GetFullPath(v.VideoSrc)), StringComparer.OrdinalIgnoreCase);
-                foreach (var drive in GetAllDbDrives().Where(d => Directory.Exists(d.Path)))
-                {
-                    foreach (var file in Directory.GetFiles(drive.Path, "*.dav", SearchOption.AllDirectories).Where(f => !known.Contains(Path.GetFullPath(f))))
-                        File.Delete(file);
-                }
+                foreach (var file in files.Where(f => !known.Contains(Path.GetFullPath(f))))
+                    File.Delete(file);
             }).Wait();
         }
 

@@ -488,6 +488,31 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public void RondaOnACellPlayedFromTheTree_SendsTheStoredToursStepsToTheDevice()
+        {
+            var device = ConnectedDevice();
+            var stored = _devices.GetChannelById(device.Channels[1].Id);
+            stored.PtzPresets.Add(new PtzPreset { Number = 4, PresetName = "door" });
+            _devices.CreateOrUpdate(stored);
+            var preset = _devices.GetChannelById(stored.Id).PtzPresets.Single();
+            Assert.True(_devices.CreateOrUpdate(new PtzTour { Number = 1, Name = "round", ChannelId = stored.Id, PresetList = { new PtzTourItem { Index = 0, Time = 60, Preset = preset } } }));
+            var tab = Tab();
+            var ptz = (ViewModel.Ptz.PtzControlViewModel)tab.PtzControlViewModel;
+            tab.DeviceTreeViewModel.PlayDeviceCommand.Execute(tab.DeviceTreeViewModel.DeviceGroupList.SelectMany(g => g.Devices).Single(d => d.Content.Id == device.Id).Channels[1]);
+            Eventually(() => ptz.SelectedChannel != null);
+            int before = sim_ptz_count();
+
+            ptz.SelectedPtzTour = ptz.PtzTourList.Single();
+            ptz.StartStopTourCommand.Execute(null);
+
+            Eventually(() => sim_ptz_count() > before);
+            Assert.True(sim_ptz_get(before, out SimPtzCommand step) == 1);
+            Assert.Equal((1, 19, 4), (step.Channel, step.Command, step.Param1));
+            ptz.StartStopTourCommand.Execute(null);
+            tab.OnClosed();
+        }
+
+        [Fact]
         public void AVisualizationSavedOver_OpensInTheSameTabAsSaved()
         {
             var device = ConnectedDevice();

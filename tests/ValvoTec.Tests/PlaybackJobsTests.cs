@@ -214,6 +214,8 @@ namespace ValvoTec.Tests
         {
             _playback.SetChannels(new List<Channel> { channel });
             await _playback.Search();
+            // The search may end on the adapter's queue thread, which the waits below would hold from the play they queue.
+            await Task.Yield();
             ((CameraBaseViewModel)Camera(0)).Handle = new IntPtr(handle);
             TogglePlay(0);
             WaitFor(() => Camera(0).IsPlaying);
@@ -277,6 +279,33 @@ namespace ValvoTec.Tests
             _playback.StopCommand.Execute(null);
             WaitFor(() => !video.Channel.IsPlayingBack);
             Assert.False(video.Channel.IsPlayingBack);
+            File.Delete(file);
+        }
+
+        [Fact]
+        public async Task BothSourcesSearched_ADeviceRecordingPlaysPastARecordingOfThisComputerInsideIt()
+        {
+            var channel = _device.Channels[0];
+            _playback.SetChannels(new List<Channel> { channel });
+            await _playback.Search();
+            var clipEnd = Camera(0).RecordFiles.Last().StartDate.AddMinutes(2);
+            var file = Path.GetTempFileName();
+            using (var context = TestDatabase.NewContext())
+            {
+                context.Video.Add(new Video { Name = "inside-" + Guid.NewGuid().ToString("N"), ChannelId = channel.Id, StartDateTime = clipEnd.AddMinutes(-1), EndDateTime = clipEnd, VideoSrc = file });
+                context.SaveChanges();
+            }
+            _playback.SearchParameters.IncludeThisPC = true;
+            await PlayAlone(channel, 2650);
+            Assert.NotNull(Camera(0).RecordFiles.Last().Video);
+
+            // A click just before the clip's end plays the device's recording, which goes on past it.
+            TogglePlay(0);
+            _playback.Seek(Camera(0), clipEnd.AddSeconds(-1));
+            WaitFor(() => !_playback.IsSeekingChannel);
+            TogglePlay(0);
+            WaitFor(() => Camera(0).CurrentTime > clipEnd.AddSeconds(1), 15);
+            Assert.True(Camera(0).IsPlaying && Camera(0).CurrentTime > clipEnd.AddSeconds(1));
             File.Delete(file);
         }
     }

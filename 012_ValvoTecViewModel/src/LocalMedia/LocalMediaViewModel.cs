@@ -63,8 +63,8 @@ namespace ValvoTec.ViewModel.LocalMedia
         public ICommand StopDataExportCommand => new DelegateCommand(o => { Export(); IsExporting = false; });
         public ICommand OpenFileCommand => new DelegateCommand(o => OpenFile(o));
         public ICommand PrintCommand => new DelegateCommand(o => Print(o));
-        // The local recording service's recordings (not local media) are its own to stop.
-        public ICommand StopRecordingCommand => new DelegateCommand(o => { if (o is Video video && video.IsLocalMedia) _deviceService.StopManualRecording(video); Search(); });
+        // The local recording service's recordings (not local media) and an alarm's (stopped when the alarm ends) are their own to stop.
+        public ICommand StopRecordingCommand => new DelegateCommand(o => { if (o is Video video && video.IsLocalMedia && video.Type != VideoType.Alarm) _deviceService.StopManualRecording(video); Search(); });
         public ICommand CancelRecordingCommand => new DelegateCommand(o => { if (o is Video video) _deviceService.StopAndDeleteRecording(video); Search(); });
         public ICommand StopPlaybackDownloadCommand => new DelegateCommand(async o => { if (o is Video video) await _deviceService.StopPlaybackDownload(video); Search(); });
         public ICommand ChangeScreenWidthCommand => new DelegateCommand(o => NumberOfColumns = Math.Max(1, (int)(Convert.ToDouble(o) / 250)));

@@ -347,7 +347,7 @@ namespace ValvoTec.ViewModel.Playback
                 if (!IsPlaying) return;
                 CurrentTime = time;
             }
-            if (time >= QueryEndDate || (RecordFiles.Count > 0 && time >= RecordFiles.Last().EndDate) || (IsPlayingBackwards && time <= QueryStartDate))
+            if (time >= QueryEndDate || (RecordFiles.Count > 0 && time >= RecordFiles.Max(f => f.EndDate)) || (IsPlayingBackwards && time <= QueryStartDate))
                 Task.Run(() => Stop(true));
         }
 

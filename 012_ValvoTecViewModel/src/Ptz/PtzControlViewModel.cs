@@ -46,6 +46,9 @@ namespace ValvoTec.ViewModel.Ptz
                 var stored = value == null ? null : _deviceService.GetChannelById(value.Id);
                 PtzPresetList = new ObservableCollection<PtzPreset>(stored?.PtzPresets ?? value?.PtzPresets ?? new List<PtzPreset>());
                 PtzTourList = new ObservableCollection<PtzTour>(stored?.PtzTours ?? new List<PtzTour>());
+                // "Ronda" hands the cell's channel to the device, which looks the tour up on it.
+                if (stored != null)
+                    value.PtzTours = stored.PtzTours;
                 OnPropertyChanged(nameof(PtzPresetList));
                 OnPropertyChanged(nameof(PtzTourList));
                 OnPropertyChanged(nameof(AdvancedCommandsEnabled));

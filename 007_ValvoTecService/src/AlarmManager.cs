@@ -210,13 +210,14 @@ namespace ValvoTec.Service
         }
 
         /// <summary>
-        /// An event without duration starts and ends its alarms at once.
+        /// An event without duration starts and ends its alarms at once; an event's end ends the alarms it
+        /// started, also when they were blocked, switched off or left their plan since.
         /// </summary>
         private void OnAlarmEvent(object sender, AlarmEventArgs e)
         {
             try
             {
-                foreach (var alarm in Matching(e.AlarmType, e.Device.Id, e.ChannelNumber).Where(a => e.AlarmId == 0 || a.Id == e.AlarmId))
+                foreach (var alarm in Matching(e.AlarmType, e.Device.Id, e.ChannelNumber, !e.IsActive && e.HasDuration).Where(a => e.AlarmId == 0 || a.Id == e.AlarmId))
                 {
                     if (e.IsActive || !e.HasDuration)
                         Activate(alarm, e.Device.Id, e.ChannelNumber);
@@ -386,12 +387,12 @@ namespace ValvoTec.Service
             return _alarms;
         }
 
-        private List<Alarm> Matching(AlarmType type, long deviceId, int channelNumber)
+        private List<Alarm> Matching(AlarmType type, long deviceId, int channelNumber, bool isEnding = false)
         {
-            if (IsAlarmBlocked)
+            if (IsAlarmBlocked && !isEnding)
                 return new List<Alarm>();
             var now = DateTime.Now;
-            return Alarms().Where(a => a.Status == AlarmStatus.Enabled && a.Type == type && a.IsScheduledAt(now)
+            return Alarms().Where(a => (isEnding || a.Status == AlarmStatus.Enabled && a.IsScheduledAt(now)) && a.Type == type
                 && a.AlarmSources.Any(s => s.DeviceId == deviceId && (s.IsDevice || s.ChannelNumber == channelNumber))).ToList();
         }
 

@@ -73,7 +73,7 @@ namespace ValvoTec.Service
                     Videos = backupVideos ? context.Video.Where(v => v.IsLocalMedia).ToList() : new List<Video>()
                 };
 
-                using (var zip = new ZipFile { Password = exportPassword, Encryption = EncryptionAlgorithm.WinZipAes256 })
+                using (var zip = new ZipFile { Password = exportPassword, Encryption = EncryptionAlgorithm.WinZipAes256, UseZip64WhenSaving = Zip64Option.AsNecessary })
                 {
                     var xml = new MemoryStream();
                     Serializer.Serialize(xml, data);

@@ -148,6 +148,31 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public void AnAlarmEndedWhileAlarmsAreBlocked_HasItsLogClosed_AndItsNextStartAfterTheBlockMakesANewLog()
+        {
+            var device = Connect();
+            var door = new Alarm { Name = "door " + Guid.NewGuid().ToString("N"), Type = AlarmType.VideoMotion, Status = AlarmStatus.Enabled, AlarmSources = { new AlarmSource(device, 3) }, Schedules = { AllDay() } };
+            Assert.True(_container.Resolve<IAlarmService>().CreateOrUpdate(door));
+            var main = _container.Resolve<IMainWindowViewModel>();
+            Action<bool> raise = active => _messages.Raise(m => m.AlarmEvent += null, _messages.Object, new AlarmEventArgs(active, device, AlarmType.VideoMotion, 3));
+
+            raise(true);
+            Thread.Sleep(20);
+            main.IsAlarmBlocked = true;
+            raise(false);
+            Assert.DoesNotContain(door.Id, _container.Resolve<IAlarmManager>().ActiveAlarmIds);
+            main.IsAlarmBlocked = false;
+            raise(true);
+
+            using (var context = TestDatabase.NewContext())
+            {
+                var logs = context.AlarmLog.Where(l => l.AlarmId == door.Id).OrderBy(l => l.Id).ToList();
+                Assert.Equal(2, logs.Count);
+                Assert.True(logs[0].EndDateTime > logs[0].StartDateTime);
+            }
+        }
+
+        [Fact]
         public void ADeviceAlarm_RunsItsOutputOnTheDevice_AndPlaysItsSoundAndShowsItsMessage()
         {
             var device = Connect();

@@ -312,6 +312,23 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public void ADrivesSizeSetInTheListAndSaved_IsReadBackFromTheDatabase()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(TestDatabase.Directory, Guid.NewGuid().ToString("N"))).FullName;
+            _viewManager.Setup(v => v.ShowOpenFolderDialog()).Returns(folder);
+            var settings = _container.Resolve<SettingsWindowViewModel>();
+            settings.AddDriveCommand.Execute(null);
+            var drive = settings.Drives.Single(d => d.Path.StartsWith(folder));
+
+            drive.TotalSize = 20L << 30;
+            settings.SaveFileSettingsCommand.Execute(null);
+
+            using (var context = TestDatabase.NewContext())
+                Assert.Equal(20L << 30, context.LocalRecordingDrive.Find(drive.Id).TotalSize);
+            settings.RemoveDriveCommand.Execute(drive);
+        }
+
+        [Fact]
         public void APlaybackDownloadIsKeptInLocalMediaByTheServicesCleanup()
         {
             var device = ConnectedDevice();

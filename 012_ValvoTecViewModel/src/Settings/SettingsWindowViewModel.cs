@@ -247,7 +247,15 @@ namespace ValvoTec.ViewModel.Settings
         public ICommand ResetEmailSettingsCommand => new DelegateCommand(o => RestoreDefaults(nameof(SystemSettings.SmtpServer), nameof(SystemSettings.SmtpPort), nameof(SystemSettings.Email), nameof(SystemSettings.EmailPassword)));
         public ICommand ResetLPRSettingsCommand => new DelegateCommand(o => RestoreDefaults(nameof(IsLPRFeatureEnabled), nameof(IsStoreLPRLogDaysOption), nameof(SelectedStoreLPRLogDaysOption), nameof(SelectedStoreLPRLogRecordsOption)));
         public ICommand SaveBasicSettingsCommand => new DelegateCommand(o => { if (Save()) { _viewManager.SetStartWithWindows(StartWithWindows); _viewManager.ScheduleDeviceTimeSync(); } });
-        public ICommand SaveFileSettingsCommand => new DelegateCommand(o => { var moved = PhotoDirectory != _readPaths[nameof(PhotoDirectory)] || RecordingDirectory != _readPaths[nameof(RecordingDirectory)]; if (Save() && moved) FoldersChanged?.Invoke(this, EventArgs.Empty); });
+        public ICommand SaveFileSettingsCommand => new DelegateCommand(o =>
+        {
+            var moved = PhotoDirectory != _readPaths[nameof(PhotoDirectory)] || RecordingDirectory != _readPaths[nameof(RecordingDirectory)];
+            // The drives keep the sizes given them in the list, which the local recording service fills up to.
+            if (!Drives.All(_localRecordingService.CreateOrUpdate))
+                _viewManager.ShowErrorModal("ErrorTitle", "Settings_Failed_To_Save_Locally");
+            else if (Save() && moved)
+                FoldersChanged?.Invoke(this, EventArgs.Empty);
+        });
         public ICommand SaveAlarmSettingsCommand => new DelegateCommand(o => Save());
         public ICommand SaveEmailSettingsCommand => new DelegateCommand(o => Save());
         public ICommand SaveIVSSettingsCommand => new DelegateCommand(o => Save());

@@ -22,6 +22,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
         private int _selectedIndex;
         private int _channelNumber;
         private DayOfWeek _periodDayOfWeek;
+        private DiskInfo _selectedDisk;
 
         public DiskModalViewModel(IViewManager viewManager, IDeviceSettingsService deviceSettingsService) : base(viewManager, deviceSettingsService)
         {
@@ -43,7 +44,11 @@ namespace ValvoTec.ViewModel.DeviceSettings
         /// <summary>
         /// The disk the disk commands act on (the command parameter, else this).
         /// </summary>
-        public DiskInfo SelectedDisk { get; set; }
+        public DiskInfo SelectedDisk
+        {
+            get => _selectedDisk;
+            set { _selectedDisk = value; OnPropertyChanged(string.Empty); }
+        }
 
         public List<int> ChannelNumberList => Enumerable.Range(0, RecordingSchedules?.Count ?? 0).ToList();
 

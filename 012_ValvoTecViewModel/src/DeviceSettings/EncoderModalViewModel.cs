@@ -29,6 +29,8 @@ namespace ValvoTec.ViewModel.DeviceSettings
         private EncoderDeviceSettings _settings = new EncoderDeviceSettings();
         private EncoderStreamType _mainStreamType;
         private int _selectedIndex;
+        private AudioVideoEncoderProperties _selectedMainStreamAvProperties;
+        private PhotoEncoderProperties _selectedPhotoProperty;
 
         public EncoderModalViewModel(IViewManager viewManager, IDeviceSettingsService deviceSettingsService, IDeviceService deviceService) : base(viewManager, deviceSettingsService)
         {
@@ -53,7 +55,11 @@ namespace ValvoTec.ViewModel.DeviceSettings
         }
 
         public List<AudioVideoEncoderProperties> MainStreamAvProperties { get; set; }
-        public AudioVideoEncoderProperties SelectedMainStreamAvProperties { get; set; }
+        public AudioVideoEncoderProperties SelectedMainStreamAvProperties
+        {
+            get => _selectedMainStreamAvProperties;
+            set { _selectedMainStreamAvProperties = value; OnPropertyChanged(string.Empty); }
+        }
         public AudioVideoEncoderProperties ExtraStreamAvProperties { get; set; }
         public BitRateOptions MainBitRateOptions { get; set; }
         public BitRateOptions ExtraBitRateOptions { get; set; }
@@ -70,7 +76,11 @@ namespace ValvoTec.ViewModel.DeviceSettings
         }
 
         public List<PhotoEncoderProperties> PhotoProperties { get; set; }
-        public PhotoEncoderProperties SelectedPhotoProperty { get; set; }
+        public PhotoEncoderProperties SelectedPhotoProperty
+        {
+            get => _selectedPhotoProperty;
+            set { _selectedPhotoProperty = value; OnPropertyChanged(string.Empty); }
+        }
         public string ChannelName { get; set; }
         public bool MaskingEnabled { get; set; }
         public int VisibleMaskings { get; set; }

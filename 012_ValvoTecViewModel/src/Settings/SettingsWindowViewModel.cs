@@ -250,10 +250,12 @@ namespace ValvoTec.ViewModel.Settings
         public ICommand SaveFileSettingsCommand => new DelegateCommand(o =>
         {
             var moved = PhotoDirectory != _readPaths[nameof(PhotoDirectory)] || RecordingDirectory != _readPaths[nameof(RecordingDirectory)];
+            if (!Save())
+                return;
             // The drives keep the sizes given them in the list, which the local recording service fills up to.
-            if (!Drives.All(_localRecordingService.CreateOrUpdate))
+            if (Drives.Select(_localRecordingService.CreateOrUpdate).ToList().Contains(false))
                 _viewManager.ShowErrorModal("ErrorTitle", "Settings_Failed_To_Save_Locally");
-            else if (Save() && moved)
+            if (moved)
                 FoldersChanged?.Invoke(this, EventArgs.Empty);
         });
         public ICommand SaveAlarmSettingsCommand => new DelegateCommand(o => Save());

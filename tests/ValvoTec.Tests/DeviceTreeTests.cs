@@ -128,13 +128,14 @@ namespace ValvoTec.Tests
             {
                 if (Thread.CurrentThread != window && !free.Wait(3000))
                     waitedOnTheWindow = true;
-                action();
+                lock (_viewManager) action();
             });
             var tree = _container.Resolve<IDeviceTreeViewModel<Channel>>();
             var channel = (Channel)Row(tree, device).Channels[0].Content;
             try
             {
                 channel.Name = "Doca";
+                SynchronizationContext.SetSynchronizationContext(new ViewManagerMock.WindowContext(_viewManager));
                 tree.RenameChannelCommand.Execute(Row(tree, device).Channels[0]);
                 free.Set();
                 for (var i = 0; i < 100 && (_devices.GetChannelById(channel.Id).Name != "Doca" || Row(tree, device).Channels[0].Content == channel); i++)
@@ -146,6 +147,7 @@ namespace ValvoTec.Tests
             finally
             {
                 free.Set();
+                SynchronizationContext.SetSynchronizationContext(null);
                 _devices.DisconnectDevice(device);
                 _devices.Delete(device.Id);
             }

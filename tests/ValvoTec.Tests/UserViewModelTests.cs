@@ -231,5 +231,17 @@ namespace ValvoTec.Tests
             viewManager.Setup(v => v.Invoke(It.IsAny<Action>(), It.IsAny<System.Windows.Threading.DispatcherPriority>()))
                 .Callback<Action, System.Windows.Threading.DispatcherPriority>((action, priority) => { lock (viewManager) action(); });
         }
+
+        /// <summary>
+        /// The window's thread for a click that awaits: what follows the await runs under the mock's lock,
+        /// one at a time with Invoke's news, as both run on the window's dispatcher.
+        /// </summary>
+        public sealed class WindowContext : System.Threading.SynchronizationContext
+        {
+            private readonly Mock<IViewManager> _viewManager;
+            public WindowContext(Mock<IViewManager> viewManager) => _viewManager = viewManager;
+            public override void Post(System.Threading.SendOrPostCallback callback, object state) =>
+                System.Threading.ThreadPool.QueueUserWorkItem(s => { lock (_viewManager) callback(s); }, state);
+        }
     }
 }

@@ -132,6 +132,7 @@ namespace ValvoTec.Tests
             });
             var tree = _container.Resolve<IDeviceTreeViewModel<Channel>>();
             var channel = (Channel)Row(tree, device).Channels[0].Content;
+            var runner = SynchronizationContext.Current;
             try
             {
                 channel.Name = "Doca";
@@ -147,7 +148,7 @@ namespace ValvoTec.Tests
             finally
             {
                 free.Set();
-                SynchronizationContext.SetSynchronizationContext(null);
+                SynchronizationContext.SetSynchronizationContext(runner);
                 _devices.DisconnectDevice(device);
                 _devices.Delete(device.Id);
             }

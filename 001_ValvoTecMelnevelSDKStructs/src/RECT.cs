@@ -1,13 +1,13 @@
 namespace ValvoTec.MelnevelSDK.Structs
 {
     /// <summary>
-    /// Four 8-byte longs make 32 bytes, in left, top, right, bottom order.
+    /// Four 4-byte ints make 16 bytes, in left, top, right, bottom order.
     /// </summary>
     public struct RECT
     {
-        public long left;
-        public long top;
-        public long right;
-        public long bottom;
+        public int left;
+        public int top;
+        public int right;
+        public int bottom;
     }
 }

@@ -292,12 +292,21 @@ namespace ValvoTec.MelnevelSDK
 
         public void UpdateDeviceChannelsName(Device device)
         {
-            List<Tuple<int, string>> channelNames = QueryChannelsName(device);
-            if (channelNames.Count > 0)
+            try
             {
-                SetChannelsLocalName(device, channelNames);
+                List<Tuple<int, string>> channelNames = QueryChannelsName(device);
+                if (channelNames.Count > 0)
+                {
+                    SetChannelsLocalName(device, channelNames);
+                }
             }
-            deviceTaskNameMap.Remove(device);
+            finally
+            {
+                lock (_configurationLock)
+                {
+                    deviceTaskNameMap.Remove(device);
+                }
+            }
         }
 
         /// <summary>
@@ -507,7 +516,12 @@ namespace ValvoTec.MelnevelSDK
                 return false;
             }
 
-            char[] channelTitle = string.Concat(QueryChannelsName(channel.Device)
+            List<Tuple<int, string>> channelNames = QueryChannelsName(channel.Device);
+            if (channelNames.Count == 0)
+            {
+                return false;
+            }
+            char[] channelTitle = string.Concat(channelNames
                 .Select(tuple => (tuple.Item1 == channel.Number ? newChannelName : tuple.Item2).PadRight(64, '\0').Substring(0, 64))
                 .ToList()).ToCharArray();
             object config = new SDK_ChannelNameConfigAll { channelTitle = channelTitle };
@@ -536,7 +550,12 @@ namespace ValvoTec.MelnevelSDK
                 return false;
             }
 
-            char[] channelTitle = string.Concat(QueryChannelsName(channel.Device)
+            List<Tuple<int, string>> channelNames = QueryChannelsName(channel.Device);
+            if (channelNames.Count == 0)
+            {
+                return false;
+            }
+            char[] channelTitle = string.Concat(channelNames
                 .Select(tuple => (tuple.Item1 == channel.Number ? channel.Name : tuple.Item2).PadRight(64, '\0').Substring(0, 64))
                 .ToList()).ToCharArray();
             object config = new SDK_ChannelNameConfigAll { channelTitle = channelTitle };

@@ -199,10 +199,13 @@ namespace ValvoTec.MelnevelSDK
                 // The handle mappings are removed before the native stop. PlaybackDataCallback
                 // then finds no port under its lock, treats the block as consumed and leaves its
                 // retry loop instead of spinning on a port that is closing.
-                DictionaryUtils.Remove(channelPlaybackHandleMap, channel);
-                DictionaryUtils.Remove(playbackHandlePlayPortMap, realHandle);
-                DictionaryUtils.Remove(playbackHandleIsPlayingMap, realHandle);
-                DictionaryUtils.Remove(startedExternalPlayback, realHandle);
+                lock (_playLock)
+                {
+                    DictionaryUtils.Remove(channelPlaybackHandleMap, channel);
+                    DictionaryUtils.Remove(playbackHandlePlayPortMap, realHandle);
+                    DictionaryUtils.Remove(playbackHandleIsPlayingMap, realHandle);
+                    DictionaryUtils.Remove(startedExternalPlayback, realHandle);
+                }
 
                 channel.IsPlayingBack = false;
 
@@ -339,7 +342,9 @@ namespace ValvoTec.MelnevelSDK
             {
                 PlaySDKClass.H264_PLAY_Stop(playPort);
                 PlaySDKClass.H264_PLAY_CloseFile(playPort);
+                PlaySDKClass.H264_PLAY_FreePort(playPort);
 
+                DictionaryUtils.Remove(actionUpdateTimeCallbackMap, playPort);
                 DictionaryUtils.Remove(portHandleDrawCallBackMap, playPort);
                 DictionaryUtils.Remove(_playPortToVideoMap, playPort);
                 DictionaryUtils.Remove(_videoPlaybackCallback, playPort);

@@ -264,6 +264,7 @@ namespace ValvoTec.MelnevelSDK
                         if (!channelRealHandleMap.TryGetValue(channel.Id, out realHandle))
                         {
                             realHandle = NetSDKClass.H264_DVR_RealPlay(sdkClientId, ref playStruct);
+                            TrackNewRealHandle(realHandle);
                         }
                     }
                     else if (!channelRealHandleExtraMap.TryGetValue(channel.Id, out realHandle))
@@ -271,6 +272,7 @@ namespace ValvoTec.MelnevelSDK
                         // The extra stream is opened through the separate login held in
                         // deviceExtraIdMap, not through the main client id.
                         realHandle = NetSDKClass.H264_DVR_RealPlay(sdkDeviceExtraId, ref playStruct);
+                        TrackNewRealHandle(realHandle);
                     }
 
 
@@ -535,6 +537,26 @@ namespace ValvoTec.MelnevelSDK
             }
             realHandlePlayPortMap[realHandle].Add(playPort);
         }
+
+        /// <summary>
+        /// Registers a newly opened real handle with no ports yet, so a rollback can stop it.
+        /// </summary>
+        private void TrackNewRealHandle(long realHandle)
+        {
+            if (realHandle == 0)
+            {
+                return;
+            }
+            playMultiLock.EnterWriteLock();
+            try
+            {
+                realHandlePlayPortMap[realHandle] = new List<long>();
+            }
+            finally
+            {
+                playMultiLock.ExitWriteLock();
+            }
+        }
         private bool ClosePlayHandle(long channelId, long realHandle, long playPort, bool isMain, bool isLPR = false)
         {
             var success = true;
@@ -704,6 +726,7 @@ namespace ValvoTec.MelnevelSDK
                             NetSDKClass.H264_DVR_DelRealDataCallBack(realHandle, null, 0);
                             NetSDKClass.H264_DVR_StopRealPlay(realHandle, windowHandle);
                             realHandlePlayPortMap.Remove(realHandle);
+                            realDataCallbackMap.Remove(realHandle);
                         }
                     }
                 }

@@ -434,6 +434,11 @@ namespace ValvoTec.MelnevelSDK
                                 // RunPtzTour reads it from ptzPlayingTour. The first preset is
                                 // sent right away rather than after a delay. An unknown tour
                                 // number does nothing.
+                                if (ptzPlayingTourTimer.TryGetValue(channel.Id, out Timer previousTimer))
+                                {
+                                    previousTimer.Dispose();
+                                }
+
                                 ptzPlayingTour[channel.Id] = ptzTour;
                                 RunPtzTour(channel);
                             }
@@ -593,8 +598,8 @@ namespace ValvoTec.MelnevelSDK
                     PtzTourItem currentTourItem = tour.PresetList[tour.CurrentTourIndex];
                     tour.CurrentTourIndex++;
 
-                    NetSDKClass.H264_DVR_PTZControl(loginHandle, channel.Number,
-                                PTZ_ControlType.EXTPTZ_POINT_MOVE_CONTROL, false, (long)currentTourItem.Preset.Number);
+                    NetSDKClass.H264_DVR_PTZControlEx(loginHandle, channel.Number,
+                                PTZ_ControlType.EXTPTZ_POINT_MOVE_CONTROL, (long)currentTourItem.Preset.Number, 0, 0, false);
 
                     // The timer is one-shot (period Timeout.Infinite), so every step schedules the
                     // next one itself after the dwell time of the preset just sent. A dwell Time
@@ -881,7 +886,7 @@ namespace ValvoTec.MelnevelSDK
             {
                 if (deviceSDKIdMap.TryGetValue(device.Id, out var loginHandle))
                 {
-                    if (!NetSDKClass.H264_DVR_StopVoiceCom(loginHandle))
+                    if (!NetSDKClass.H264_DVR_StopVoiceCom(_currentTalkHandle))
                     {
                         throw HandleDeviceError();
                     }

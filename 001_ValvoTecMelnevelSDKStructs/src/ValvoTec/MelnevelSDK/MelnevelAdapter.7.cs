@@ -122,6 +122,8 @@ public partial class MelnevelAdapter : ICameraSDK
     /// Limit in megabytes; on a 64-bit process it is effectively unlimited.
     /// </summary>
     private static long RAMLimit = Environment.Is64BitProcess == true ? Int32.MaxValue : 950; /*in MegaBytes*/
+    // Play port whose draw callback is running on the current player thread.
+    [ThreadStatic] private static long _drawCallbackPort;
 
     public VisualEffect GetVideoEffect(IntPtr handle)
     {
@@ -241,6 +243,7 @@ public partial class MelnevelAdapter : ICameraSDK
 
     private void DrawCallback(long nPort, IntPtr hDc, long nUser)
     {
+        _drawCallbackPort = nPort;
         if (playPortToDrawLineMap.Count > 0 && playPortToDrawLineMap.ContainsKey(nPort))
         {
             DrawLine(hDc);
@@ -257,7 +260,7 @@ public partial class MelnevelAdapter : ICameraSDK
 
     private void DrawLine(IntPtr hDc)
     {
-        _graphics = Graphics.FromHdc(hDc);
+        Graphics _graphics = Graphics.FromHdc(hDc);
         if (playPortToDrawLineMap != null)
         {
             Pen redPen = new Pen(Color.Green, 3);
@@ -265,7 +268,7 @@ public partial class MelnevelAdapter : ICameraSDK
             //the conversion between UI values and those from SDK are given by the window proportions.
             float scaleX = (float)_viewBoxWidth / _graphics.VisibleClipBounds.Width;
             float scaleY = (float)_viewBoxHeight / _graphics.VisibleClipBounds.Height;
-            foreach (List<LineProperties> lineList in playPortToDrawLineMap.Values.ToList())
+            foreach (List<LineProperties> lineList in playPortToDrawLineMap.Where(p => p.Key == _drawCallbackPort).Select(p => p.Value).ToList())
             {
                 // Only the first line of each list gets the arrow and round caps. The caps are
                 // cleared after each line, so later lines in that list are plain. They are reset
@@ -296,13 +299,13 @@ public partial class MelnevelAdapter : ICameraSDK
 
     private void DrawRectangle(IntPtr hDc)
     {
-        _graphics = Graphics.FromHdc(hDc);
+        Graphics _graphics = Graphics.FromHdc(hDc);
 
         if (playPortToDrawRectangleMap != null)
         {
             float scaleX = (float)_viewBoxWidth / _graphics.VisibleClipBounds.Width;
             float scaleY = (float)_viewBoxHeight / _graphics.VisibleClipBounds.Height;
-            foreach (RectangleProperties pair in playPortToDrawRectangleMap.Values.ToList())
+            foreach (RectangleProperties pair in playPortToDrawRectangleMap.Where(p => p.Key == _drawCallbackPort).Select(p => p.Value).ToList())
             {
                 // Only the rectangle's origin is scaled. Width and Height are passed through as
                 // given.
@@ -356,7 +359,7 @@ public partial class MelnevelAdapter : ICameraSDK
 
     private void DrawPoints(IntPtr hDc, List<PointF> points, Pen pen)
     {
-        _graphics = Graphics.FromHdc(hDc);
+        Graphics _graphics = Graphics.FromHdc(hDc);
         // (-1,-1) marks that no previous point exists yet, so no segment is drawn for the first
         // point. A genuine point with X or Y equal to -1 would also suppress its following
         // segment.
@@ -393,7 +396,7 @@ public partial class MelnevelAdapter : ICameraSDK
     
     private void DrawFisheyeRegionRectangle(IntPtr hDc, FisheyeDrawingProperties fisheyeProperties, int regionNumber)
     {
-        _graphics = Graphics.FromHdc(hDc);
+        Graphics _graphics = Graphics.FromHdc(hDc);
         var pen = GetFisheyeRegionPen(regionNumber);
         float wndWidth = _graphics.VisibleClipBounds.Width;
         float wndHeight = _graphics.VisibleClipBounds.Height;
@@ -420,7 +423,7 @@ public partial class MelnevelAdapter : ICameraSDK
 
     private void DrawText(IntPtr hDc, List<ITextRectangle> textList)
     {
-        _graphics = Graphics.FromHdc(hDc);
+        Graphics _graphics = Graphics.FromHdc(hDc);
 
         foreach (ITextRectangle textRectangle in textList)
         {
@@ -528,7 +531,7 @@ public partial class MelnevelAdapter : ICameraSDK
             Pen pen = new(Color.Blue, 3);
             List<System.Drawing.PointF> points =
                 [.. ivs.Points.Select(p => new System.Drawing.PointF(p.X, p.Y))];
-            _graphics = Graphics.FromHdc(hDc);
+            Graphics _graphics = Graphics.FromHdc(hDc);
             float wndWidth = _graphics.VisibleClipBounds.Width;
             float wndHeight = _graphics.VisibleClipBounds.Height;
             _graphics.Dispose();
@@ -576,7 +579,7 @@ public partial class MelnevelAdapter : ICameraSDK
             return;
         }
 
-        _graphics = Graphics.FromHdc(hDc);
+        Graphics _graphics = Graphics.FromHdc(hDc);
         int arrowLength = 500;
         Pen arrowPen = new Pen(pen.Color, pen.Width);
         arrowPen.CustomEndCap = BigArrowCap;
@@ -596,14 +599,16 @@ public partial class MelnevelAdapter : ICameraSDK
         // gives an infinite slope, and the square-root terms below then collapse the X offset to
         // zero.
         double midSegSlope = Math.Pow(((midSegEnd.Y - midSegStart.Y) / (midSegEnd.X - midSegStart.X)), -1) * -1;
+        // Y component of the unit perpendicular; an infinite slope gives a purely vertical offset.
+        double unitY = double.IsInfinity(midSegSlope) ? Math.Sign(midSegSlope) : midSegSlope * Math.Sqrt(1 / (1 + Math.Pow(midSegSlope, 2)));
 
         // Offsets of arrowLength along the perpendicular, in device units before scaling. The
         // factor sqrt(1/(1+m²)) is the X component of a unit vector with slope m; for example m =
         // 1 gives about 0.707, so each end sits about 354 units off in X and in Y.
         float arrowStart1X = midSegMiddle.X - (float)(arrowLength * Math.Sqrt(1 / (1 + Math.Pow(midSegSlope, 2))));
-        float arrowStart1Y = midSegMiddle.Y - (float)(midSegSlope * arrowLength * Math.Sqrt(1 / (1 + Math.Pow(midSegSlope, 2))));
+        float arrowStart1Y = midSegMiddle.Y - (float)(unitY * arrowLength);
         float arrowStart2X = midSegMiddle.X + (float)(arrowLength * Math.Sqrt(1 / (1 + Math.Pow(midSegSlope, 2))));
-        float arrowStart2Y = midSegMiddle.Y + (float)(midSegSlope * arrowLength * Math.Sqrt(1 / (1 + Math.Pow(midSegSlope, 2))));
+        float arrowStart2Y = midSegMiddle.Y + (float)(unitY * arrowLength);
 
         // Device coordinates are scaled to the window with the same 8091 divisor used for the
         // region outline, so arrows and outline line up. For example X = 4045.5 in a 640-wide
@@ -622,10 +627,10 @@ public partial class MelnevelAdapter : ICameraSDK
             arrowLength = 5;
             PointF arrow1End = new PointF(
                 midSegMiddle.X-(float)(arrowLength * Math.Sqrt(1 / (1 + Math.Pow(midSegSlope, 2)))),
-                midSegMiddle.Y-(float)(midSegSlope * arrowLength * Math.Sqrt(1 / (1 + Math.Pow(midSegSlope, 2)))));
+                midSegMiddle.Y-(float)(unitY * arrowLength));
             PointF arrow2End = new PointF(
                 midSegMiddle.X + (float)(arrowLength * Math.Sqrt(1 / (1 + Math.Pow(midSegSlope, 2)))),
-                midSegMiddle.Y + (float)(midSegSlope * arrowLength * Math.Sqrt(1 / (1 + Math.Pow(midSegSlope, 2)))));
+                midSegMiddle.Y + (float)(unitY * arrowLength));
 
             // For dwell areas a short 5-unit probe is taken on each side of the middle edge. If
             // the side arrow 1 would point to is outside the polygon, or arrow 2's side is inside,

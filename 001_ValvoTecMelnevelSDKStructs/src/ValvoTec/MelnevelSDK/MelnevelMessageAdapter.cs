@@ -77,7 +77,10 @@ namespace ValvoTec.MelnevelSDK
         var _loginId = loginId.ToInt64();
         // The mapping is stored before the alarm channel opens, so messages for this login can be
         // matched to its device.
-        _loginToDeviceMap[_loginId] = device;
+        lock (_loginToDeviceMap)
+        {
+          _loginToDeviceMap[_loginId] = device;
+        }
         NetSDKClass.H264_DVR_SetupAlarmChan(_loginId);
       });
     }

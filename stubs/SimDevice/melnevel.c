@@ -228,7 +228,7 @@ static int play_fail(int code) { play_error = code; return 0; }
 static play_port *port_of(long port) { return port >= 0 && port < MAX_PORTS && ports[port].used ? &ports[port] : NULL; }
 #define PORT(p) play_port *pp = port_of(p); if (!pp) return play_fail(1 /* H264_PLAY_PARA_OVER */)
 
-SIM_EXPORT int H264_PLAY_GetPort(long *port)
+SIM_EXPORT int H264_PLAY_GetPort(int *port)
 {
     for (long p = 0; p < MAX_PORTS - 2; p++)
         if (!ports[p].used) {

@@ -576,7 +576,7 @@ namespace ValvoTec.MelnevelSDK
             return 1;
         }
 
-        private void VideoDisplayCallback(long portHandle, string buffer, long size, long width, long height, long timeStamp, long type, long received)
+        private void VideoDisplayCallback(int portHandle, IntPtr buffer, int size, int width, int height, int timeStamp, int type, int received)
         {
             int timeInSeconds = PlaySDKClass.H264_PLAY_GetPlayedTime(portHandle);
 

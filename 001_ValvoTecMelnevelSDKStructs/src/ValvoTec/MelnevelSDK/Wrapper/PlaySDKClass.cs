@@ -135,7 +135,8 @@ namespace ValvoTec.MelnevelSDK.Wrapper
         /// Decoded video is drawn into hWnd. Call this after H264_PLAY_OpenFile or
         /// H264_PLAY_OpenStream, because calls out of order fail with H264_PLAY_ORDER_ERROR.
         /// </summary>
-        [DllImport("H264Play.dll", EntryPoint = "H264_PLAY_Play")] public static extern bool H264_PLAY_Play(long nPort, IntPtr hWnd);
+        public static bool H264_PLAY_Play(long nPort, IntPtr hWnd) { return H264_PLAY_PlayNative((int)nPort, hWnd); }
+        [DllImport("H264Play.dll", EntryPoint = "H264_PLAY_Play")] private static extern bool H264_PLAY_PlayNative(int nPort, IntPtr hWnd);
         [DllImport("H264Play.dll", EntryPoint = "H264_PLAY_Stop")] public static extern bool H264_PLAY_Stop(long nPort);
         /// <summary>
         /// nPause is an int flag that chooses between pausing and resuming, not a duration.
@@ -236,7 +237,7 @@ namespace ValvoTec.MelnevelSDK.Wrapper
         /// </summary>
         [DllImport("H264Play.dll", EntryPoint = "H264_PLAY_GetRefValue")] public static extern bool H264_PLAY_GetRefValue(long nPort, ref byte pBuffer, ref int pSize);
         [DllImport("H264Play.dll", EntryPoint = "H264_PLAY_SetRefValue")] public static extern bool H264_PLAY_SetRefValue(long nPort, ref byte pBuffer, int nSize);
-        [DllImport("H264Play.dll", EntryPoint = "H264_PLAY_InputVideoData")] public static extern bool H264_PLAY_InputVideoData(long nPort, String pBuf, int nSize);
+        [DllImport("H264Play.dll", EntryPoint = "H264_PLAY_InputVideoData")] public static extern bool H264_PLAY_InputVideoData(long nPort, byte[] pBuf, int nSize);
         [DllImport("H264Play.dll", EntryPoint = "H264_PLAY_RigisterDrawFun")] public static extern bool H264_PLAY_RigisterDrawFun(long nPort, DrawCallBack pProc, long nUser);
         [DllImport("H264Play.dll", EntryPoint = "H264_PLAY_SetTimerType")] public static extern bool H264_PLAY_SetTimerType(long nPort, int nTimerType);
         [DllImport("H264Play.dll", EntryPoint = "H264_PLAY_GetTimerType")] public static extern bool H264_PLAY_GetTimerType(long nPort, ref int pTimerType);
@@ -267,7 +268,8 @@ namespace ValvoTec.MelnevelSDK.Wrapper
         [DllImport("H264Play.dll", EntryPoint = "H264_PLAY_StopAudioCapture")] public static extern bool H264_PLAY_StopAudioCapture();
 
         // 端口分配，取得端口以后可以进行其他操作, nPort = -1表示已经没有空余端口
-        [DllImport("H264Play.dll", EntryPoint = "H264_PLAY_GetPort")] public static extern bool H264_PLAY_GetPort(out long nPort);
+        public static bool H264_PLAY_GetPort(out long nPort) { int port; bool ok = H264_PLAY_GetPortNative(out port); nPort = port; return ok; }
+        [DllImport("H264Play.dll", EntryPoint = "H264_PLAY_GetPort")] private static extern bool H264_PLAY_GetPortNative(out int nPort);
 
         // 释放端口
         [DllImport("H264Play.dll", EntryPoint = "H264_PLAY_FreePort")] public static extern bool H264_PLAY_FreePort(long nPort);
@@ -323,7 +325,7 @@ namespace ValvoTec.MelnevelSDK.Wrapper
         /// pData according to them.
         /// </summary>
         [DllImport("H264Play.dll", EntryPoint = "H264_PLAY_RenderYUV420")]
-        public static extern bool H264_PLAY_RenderYUV420(long nPort, string pData, Int32 width, Int32 height);
+        public static extern bool H264_PLAY_RenderYUV420(long nPort, byte[] pData, Int32 width, Int32 height);
 
 
         //------------------------------------------------
@@ -337,7 +339,7 @@ namespace ValvoTec.MelnevelSDK.Wrapper
         /// </summary>
         public delegate void FileCallBack(long nPort, long nUser);
         public delegate void VerifyCallBack(long nPort, ref FRAME_POS pFilePos, int bIsVideo, long nUser);
-        public delegate void DisplayCallBack(long nPort, String pBuf, long nSize, long nWidth, long nHeight, long nStamp, long nType, long nUser);
+        public delegate void DisplayCallBack(int nPort, IntPtr pBuf, int nSize, int nWidth, int nHeight, int nStamp, int nType, int nUser);
         public delegate void AudioCallBack(long nPort, String pAudioBuf, long nSize, long nStamp, long nType, long nUser);
         public delegate void DrawCallBack(long nPort, IntPtr hDc, long nUser);
         public delegate void DemuxCallBack(long nPort, ref VIDEO_FRAME_INFO pFrameInfo, long nUser);
@@ -346,7 +348,7 @@ namespace ValvoTec.MelnevelSDK.Wrapper
         /// <summary>
         /// nPlayedFrames is the running count of frames played so far on this port.
         /// </summary>
-        public delegate void DecodeCallBack(long nPort, String pBuf, long nSize, ref FRAME_INFO pFrameInfo, long nPlayedFrames);
+        public delegate void DecodeCallBack(long nPort, IntPtr pBuf, long nSize, ref FRAME_INFO pFrameInfo, long nPlayedFrames);
         public delegate void AudioCaptureCallBack(String pDataBuffer, int DataLength, long nUser);
         /// <summary>
         /// 视频片段合并或者裁剪的回调
@@ -354,7 +356,7 @@ namespace ValvoTec.MelnevelSDK.Wrapper
         /// <param name="CurrentPos">开始位置</param>
         /// <param name="TotoalPos">结束位置</param>
         /// <param name="dwUser">用户数据</param>
-        public delegate void CoverFileCallBack(int CurrentPos, int TotoalPos, long dwUser);
+        public delegate void CoverFileCallBack(int CurrentPos, int TotoalPos, int dwUser);
 
         /// <summary>
         /// This is the form of InfoFramCallBack with a subtype, used by

@@ -111,7 +111,8 @@ namespace ValvoTec.LocalRecording
             catch (Exception ex)
             {
                 _logger.Error("VerifyFileSize Error {0} {1}", ex.Message, ex.StackTrace);
-                throw ex;
+                timer.Dispose();
+                timer = new System.Threading.Timer(VerifyFileSize, null, _dueTime, System.Threading.Timeout.Infinite);
             }
 
         }

@@ -85,6 +85,11 @@ namespace ValvoTec.LocalRecording
             }
             else
             {
+                var previous = item.Value.StopTask?.Target as LocalRecordingJob;
+                if (previous != null)
+                {
+                    previous._deviceService.DevicesChanged -= previous.DevicesChanged;
+                }
                 DictionaryUtils.Remove(_timerDictionary, item.Key);
             }
             try

@@ -81,10 +81,10 @@ namespace ValvoTec.MelnonexSDK
 
         public Task AppendStopAction(Action stopAction)
         {
-            // Empties the queue; when nothing was pending the stop action is never queued and a
-            // completed task is returned.
+            // Empties the queue; when nothing was pending and no task is running the stop action
+            // is never queued and a completed task is returned.
             var tasksToBeRemoved = _queue.RemoveAll(t => true);
-            if (tasksToBeRemoved.Count <= 0)
+            if (tasksToBeRemoved.Count <= 0 && _cancellationDictionary.IsEmpty)
             {
                 return Task.CompletedTask;
             }

@@ -591,9 +591,9 @@ namespace ValvoTec.MelnonexSDK
                 // A non-IP address is used only if it contains letters followed by a dot, like a
                 // host name. Anything else yields an empty string.
                 var regex = new Regex(@"[A-Za-z]+\.");
-                if (regex.IsMatch(device.Address))
+                if (address != null && regex.IsMatch(address))
                 {
-                    httpUri = port == 80 ? "http://" + device.Address + "/" : "http://" + device.Address + ":" + port + "/";
+                    httpUri = port == 80 ? "http://" + address + "/" : "http://" + address + ":" + port + "/";
                 }
             }
 

@@ -34,7 +34,10 @@ namespace ValvoTec.MelnonexSDK
             IntPtr inParam = Marshal.AllocHGlobal(netInSize);
             IntPtr outParam = Marshal.AllocHGlobal(Marshal.SizeOf<NET_OUT_VIDEO_DETECT_CAPS>());
 
-            NET_OUT_VIDEO_DETECT_CAPS videoDetectCapsStruct = new NET_OUT_VIDEO_DETECT_CAPS();
+            NET_OUT_VIDEO_DETECT_CAPS videoDetectCapsStruct = new NET_OUT_VIDEO_DETECT_CAPS
+            {
+                dwSize = (uint)Marshal.SizeOf<NET_OUT_VIDEO_DETECT_CAPS>()
+            };
             NET_IN_VIDEO_DETECT_CAPS videoDetectInParam = new NET_IN_VIDEO_DETECT_CAPS
             {
                 dwSize = (uint)netInSize,
@@ -52,6 +55,7 @@ namespace ValvoTec.MelnonexSDK
                 if (deviceSDKIdMap.TryGetValue(device.Id, out IntPtr idPtr))
                 {
                     Marshal.StructureToPtr(videoDetectInParam, inParam, false);
+                    Marshal.StructureToPtr(videoDetectCapsStruct, outParam, false);
                     // Command 5 with the video-detect caps structs. motionDetectionInformation
                     // stays null when the call fails, so callers get null for any failure.
                     if (NetSDKClass.CLIENT_GetDevCaps(idPtr, 5, inParam, outParam, 5000))

@@ -6,6 +6,7 @@ namespace ValvoTec.MelnonexSDK.Structs
 {
     public struct NET_OUT_VIDEO_DETECT_CAPS
     {
+        public uint dwSize;
         public int nMotionColumns;
         public int nMotionRows;
         public NET_SMART_MOTION_CAPS stuSmartMotionCaps;

@@ -281,7 +281,7 @@ namespace ValvoTec.MelnonexSDK
                     structType = typeof(CFG_NETWORK_INFO);
                     break;
                 default:
-                    break;
+                    return false;
             }
 
             return this.SetConvertedConfigData(device, command, structType, settingsJson, loginId, channelNumber);
@@ -347,12 +347,13 @@ namespace ValvoTec.MelnonexSDK
             {
                 // The order matters: the JSON is parsed into the native struct, the struct is
                 // packed into the device format, and only the packed buffer is sent. Failures in
-                // the first two steps are logged but do not stop the send.
+                // the first two steps are logged and stop the send.
                 if (!NetSDKClass.CLIENT_ParseData(command, settingsJsonIntPtr, cfgBuf, (uint)cfgSize, error))
                 {
                     var details = HandleDeviceError();
                     logger.Error("Unsucessful data parsing for settings of device {0}. Message: {1}. Error code: {2}. Command: {3}.",
                         device, details.Message, details.ErrorCode, command);
+                    return false;
                 }
 
                 if (!NetSDKClass.CLIENT_PacketData(command, cfgBuf, (uint)cfgSize, dataOutBuffer, (uint)dataOutBufferSize))
@@ -360,6 +361,7 @@ namespace ValvoTec.MelnonexSDK
                     var error2 = HandleDeviceError();
                     logger.Error("Unsucessful data packing for settings of device {0}. Message: {1}. Error code: {2}. Command: {3}.",
                         device, error2.Message, error2.ErrorCode, command);
+                    return false;
                 }
 
                 if (cfgBuf != IntPtr.Zero)
@@ -479,7 +481,7 @@ namespace ValvoTec.MelnonexSDK
         private bool IsValidResultAndTable(JObject result)
         {
             // Valid only when both "params" and "params.table" are non-null.
-            return IsValidResult(result) && result["params"].Type != JTokenType.Null && result["params"]["table"].Type != JTokenType.Null;
+            return IsValidResult(result) && result["params"] != null && result["params"].Type != JTokenType.Null && result["params"]["table"] != null && result["params"]["table"].Type != JTokenType.Null;
         }
 
 
@@ -548,10 +550,10 @@ namespace ValvoTec.MelnonexSDK
                 for (int j = 0; j < schedules[i].TimePeriods.Count; j++)
                 {
                     Mdl.TimePeriod timePeriod = schedules[i].TimePeriods[j];
-                    // Periods are merged when their start hour and end hour match; minutes are
-                    // ignored. Merged periods add their PeriodType bits together. For example, two
+                    // Periods are merged when their start time and end time match. Merged periods
+                    // add their PeriodType bits together. For example, two
                     // 08:00-17:00 periods of types 1 and 4 produce "5 08:00:00-17:00:00".
-                    Mdl.TimePeriod existingPeriod = timePeriods.FirstOrDefault(p => p != null && p.StartTime.Hour == timePeriod.StartTime.Hour && p.EndTime.Hour == timePeriod.EndTime.Hour);
+                    Mdl.TimePeriod existingPeriod = timePeriods.FirstOrDefault(p => p != null && p.StartTime.TimeOfDay == timePeriod.StartTime.TimeOfDay && p.EndTime.TimeOfDay == timePeriod.EndTime.TimeOfDay);
                     if (existingPeriod != null)
                     {
                         int index = Array.IndexOf(timePeriods, existingPeriod);

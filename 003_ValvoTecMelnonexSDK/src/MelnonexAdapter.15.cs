@@ -445,6 +445,10 @@ namespace ValvoTec.MelnonexSDK
 
 						NET_ADD_FACERECONGNITION_GROUP_INFO stuAddInfo = new NET_ADD_FACERECONGNITION_GROUP_INFO();
 						stuAddInfo.dwSize = (uint)Marshal.SizeOf(typeof(NET_ADD_FACERECONGNITION_GROUP_INFO));
+						stuAddInfo.stuGroupInfo.dwSize = (uint)Marshal.SizeOf(typeof(NET_FACERECONGNITION_GROUP_INFO));
+						stuAddInfo.stuGroupInfo.nFeatureState = new uint[4];
+						stuAddInfo.stuGroupInfo.nChannel = new int[1024];
+						stuAddInfo.stuGroupInfo.nSimilarity = new int[1024];
 						stuAddInfo.stuGroupInfo.emFaceDBType = EM_FACE_DB_TYPE.LOCAL;
 						stuAddInfo.stuGroupInfo.szGroupName = faceRecognitionGroup.Name;
 						stuAddInfo.stuGroupInfo.szGroupRemarks = faceRecognitionGroup.Remarks;
@@ -469,12 +473,25 @@ namespace ValvoTec.MelnonexSDK
 						{
 							throw new System.InsufficientMemoryException("Error on allocation of unmanaged memory for NET_MODIFY_FACERECONGNITION_GROUP_INFO");
 						}
-						// The edit sends only the struct size; none of the group's fields are
-						// copied.
+						// The edit sends the group id together with the group's fields.
 						NET_MODIFY_FACERECONGNITION_GROUP_INFO stuInfo = new NET_MODIFY_FACERECONGNITION_GROUP_INFO()
                         {
 							dwSize = (uint)Marshal.SizeOf(typeof(NET_MODIFY_FACERECONGNITION_GROUP_INFO)),
 						};
+						stuInfo.stuGroupInfo.dwSize = (uint)Marshal.SizeOf(typeof(NET_FACERECONGNITION_GROUP_INFO));
+						stuInfo.stuGroupInfo.nFeatureState = new uint[4];
+						stuInfo.stuGroupInfo.nChannel = new int[1024];
+						stuInfo.stuGroupInfo.nSimilarity = new int[1024];
+						stuInfo.stuGroupInfo.emFaceDBType = EM_FACE_DB_TYPE.LOCAL;
+						stuInfo.stuGroupInfo.szGroupId = faceRecognitionGroup.SzId;
+						stuInfo.stuGroupInfo.szGroupName = faceRecognitionGroup.Name;
+						stuInfo.stuGroupInfo.szGroupRemarks = faceRecognitionGroup.Remarks;
+						stuInfo.stuGroupInfo.nGroupSize = faceRecognitionGroup.GroupSize;
+						stuInfo.stuGroupInfo.nRetChnCount = faceRecognitionGroup.ChannelIdToSimilarityList.Count;
+
+						Array.Copy(faceRecognitionGroup.ChannelIdToSimilarityList.Values.ToArray(), stuInfo.stuGroupInfo.nSimilarity, faceRecognitionGroup.ChannelIdToSimilarityList.Values.ToArray().Length);
+						Array.Copy(faceRecognitionGroup.ChannelIdToSimilarityList.Keys.ToArray(), stuInfo.stuGroupInfo.nChannel, faceRecognitionGroup.ChannelIdToSimilarityList.Keys.ToArray().Length);
+						Array.Copy(faceRecognitionGroup.FeatureState, stuInfo.stuGroupInfo.nFeatureState, faceRecognitionGroup.FeatureState.Length);
 						Marshal.StructureToPtr(stuInfo, stuIn.pOPerateInfo, true);
 
 					}

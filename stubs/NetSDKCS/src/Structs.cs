@@ -803,6 +803,7 @@ namespace NetSDKCS
     public struct NET_MODIFY_FACERECONGNITION_GROUP_INFO
     {
         public uint dwSize;
+        public NET_FACERECONGNITION_GROUP_INFO stuGroupInfo;
     }
 
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]

@@ -67,7 +67,7 @@ namespace ValvoTec.MelnonexSDK
 
                 if ( NETClient.DoFindFaceRecognition(ref stFindIn, ref stFindOut, 3000))
                 {
-                    if (stFindOut.nCadidateNum > 0)
+                    if (stFindOut.nCadidateExNum > 0)
                     {
                         List<FaceRecognitionCandidateInfo> faceRecognitionCandidateInfos = new List<FaceRecognitionCandidateInfo>();
 
@@ -314,7 +314,7 @@ namespace ValvoTec.MelnonexSDK
                                 var plate = mediafileInfo.stuInfo.szPlateNumber.TrimEnd('\0');
 
                                 var startDatetime = mediafileInfo.stuInfo.starttime;
-                                var startDateTime = new DateTime((int)startDatetime.dwYear, (int)startDatetime.dwMonth, (int)startDatetime.dwDay, (int)startDatetime.dwHour, (int)startDatetime.dwMinute, (int)startDatetime.dwSecond);
+                                var startDateTime = (startDatetime.dwYear > 0 && startDatetime.dwMonth > 0 && startDatetime.dwDay > 0) ? DevTimeToDateTime(startDatetime) : (DateTime?)null;
                                 // Events are matched on the recorded start time, which has
                                 // whole-second precision, and on the exact plate string.
                                 var lprEvent = lprEventListToDownload.FirstOrDefault(q => q.Date == startDateTime && q.Plate.Equals(plate));

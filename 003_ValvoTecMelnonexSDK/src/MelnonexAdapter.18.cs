@@ -356,19 +356,24 @@ namespace ValvoTec.MelnonexSDK
 
         public void UpdateDeviceChannelsName(Device device)
         {
-            var nameGetter = QueryChannelsName(device, device.Channels.Count);
-            var channelNamesByteArray = nameGetter.Item1;
-            var numChannels = nameGetter.Item2;
-
-            if (numChannels != -1)
+            try
             {
-                SetChannelsLocalName(device, channelNamesByteArray, numChannels);
+                var nameGetter = QueryChannelsName(device, device.Channels.Count);
+                var channelNamesByteArray = nameGetter.Item1;
+                var numChannels = nameGetter.Item2;
+
+                if (numChannels != -1 && channelNamesByteArray != null)
+                {
+                    SetChannelsLocalName(device, channelNamesByteArray, numChannels);
+                }
             }
-
-            lock (this._configurationLock)
+            finally
             {
-                // The entry is removed when the work ends, so the next call starts a fresh query.
-                deviceTaskNameMap.Remove(device);
+                lock (this._configurationLock)
+                {
+                    // The entry is removed when the work ends, so the next call starts a fresh query.
+                    deviceTaskNameMap.Remove(device);
+                }
             }
         }
 

@@ -475,6 +475,7 @@ namespace ValvoTec.MelnonexSDK
                     gs.InterpolationMode = InterpolationMode.HighQualityBicubic;
                     gs.PixelOffsetMode = PixelOffsetMode.HighQuality;
                     gs.DrawImage(img, new Rectangle(0, 0, width, height));
+                    gs.Dispose();
 
                     //Delete old Image
                     img.Dispose();
@@ -484,7 +485,9 @@ namespace ValvoTec.MelnonexSDK
                     bm.Save(file, ImageFormat.Bmp);
                     photo.Width = width;
                     photo.Height = height;
+                    bm.Dispose();
                 }
+                img.Dispose();
             }
             catch (Exception e)
             {
@@ -761,7 +764,7 @@ namespace ValvoTec.MelnonexSDK
                     {
                         ConversionCleanup(video, fileStream, SCConvert);
                         logger.Error("Open file fails");
-                        result = false;
+                        return false;
                     }
 
                     byte[] strChBuffer = new byte[1024];
@@ -786,7 +789,7 @@ namespace ValvoTec.MelnonexSDK
                         {
                             ConversionCleanup(video, fileStream, SCConvert);
                             logger.Error("Input data file.");
-                            result = false;
+                            return false;
                         }
                         else
                         {

@@ -135,12 +135,12 @@ namespace ValvoTec.MelnonexSDK
                                 t.MultiboxCommandNumber ==18).ForEach(multiboxOutput =>
                             {
                                 // Each expansion box adds one output group of 6 command slots (0,
-                                // 6, 12, 18) and 16 inputs. An output with Number 6 gives s =
-                                // 6/6*16 = 16, so ids 16..31 are added on top of localInputs.
-                                // Number is compared, not MultiboxCommandNumber, so box numbering
-                                // relies on localOutputs being a multiple of 6 or zero.
-                                for (var s = multiboxOutput.Number / 6 * 16;
-                                     s < multiboxOutput.Number / 6 * 16 + 16; s++)
+                                // 6, 12, 18) and 16 inputs. An output with command number 6 gives
+                                // s = 6/6*16 = 16, so ids 16..31 are added on top of localInputs.
+                                // MultiboxCommandNumber is used, not Number, so local outputs do
+                                // not shift the box numbering.
+                                for (var s = multiboxOutput.MultiboxCommandNumber / 6 * 16;
+                                     s < multiboxOutput.MultiboxCommandNumber / 6 * 16 + 16; s++)
                                 {
                                     listAlarmInputs.Add(new AlarmChannel(device, localInputs + s, false, true,
                                         s, true));
@@ -190,10 +190,11 @@ namespace ValvoTec.MelnonexSDK
                                             q.Number == multiBoxNumber &&
                                             q.MultiboxCommandNumber == itemCounter))
                                     {
-                                        // This writes by position rather than to the entry that
-                                        // matched. It is correct only when local outputs come
-                                        // first and expansion entries follow in table order.
-                                        device.ListAlarmOutputs[i + localOutputs].State = stateOfAlarm;
+                                        // The state is written to the entry that matched.
+                                        device.ListAlarmOutputs.First(q =>
+                                            q.IsMultibox &&
+                                            q.Number == multiBoxNumber &&
+                                            q.MultiboxCommandNumber == itemCounter).State = stateOfAlarm;
                                     }
                                 }
                             }
@@ -502,12 +503,12 @@ namespace ValvoTec.MelnonexSDK
                     JToken dnsV6 = config["params"]["table"][settings.DefaultInterface]["DnsServers"];
                     if (dnsV6 != null)
                     {
-                        if (dnsV6[0] != null)
+                        if (dnsV6.Count() > 0 && dnsV6[0] != null)
                             settings.PrimaryDnsV6 = new IpAddressRange(dnsV6[0].Value<string>());
                         else
                             settings.PrimaryDnsV6 = new IpAddressRange();
 
-                        if (dnsV6[1] != null)
+                        if (dnsV6.Count() > 1 && dnsV6[1] != null)
                             settings.SecondaryDnsV6 = new IpAddressRange(dnsV6[1].Value<string>());
                         else
                             settings.SecondaryDnsV6 = new IpAddressRange();

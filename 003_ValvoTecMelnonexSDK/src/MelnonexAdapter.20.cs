@@ -68,17 +68,19 @@ namespace ValvoTec.MelnonexSDK
                         int count = 0;
                         while ((count = fileStream.Read(fileStreamBuffer, 0, fileStreamBuffer.Length)) > 0)
                         {
-                            // On cancel the partly written output file is deleted before the
-                            // exception is thrown, so no incomplete MP4 is left behind.
+                            // On cancel the converter is closed and the partly written output file
+                            // is deleted before returning, so no incomplete MP4 is left behind.
                             if (cancellationToken.IsCancellationRequested)
                             {
                                 isCanceled = true;
                                 fileStream.Close();
+                                StreamConverterClass.SC_EndInput(schandle);
+                                StreamConverterClass.SC_Close(schandle);
                                 if(File.Exists(outputFile))
                                 {
                                     File.Delete(outputFile);
                                 }
-                                cancellationToken.ThrowIfCancellationRequested();
+                                return false;
                             }
                             if (StreamConverterClass.SC_InputData(schandle, fileStreamBuffer, count) < 0)
                             {
@@ -298,10 +300,11 @@ namespace ValvoTec.MelnonexSDK
                             if (recordFilesPage.Length == 0 || (DateTime.Compare(newStartDate, recordFilesPage.Last().StartDate) == 0) && hasSetRecordedSoFarLastValue)
                                 break;
 
-                            totalRecordFiles.AddRange(recordFilesPage);
+                            RecordFile lastKept = totalRecordFiles.LastOrDefault();
+                            totalRecordFiles.AddRange(recordFilesPage.Where(r => lastKept == null || r.StartDate != lastKept.StartDate || r.EndDate != lastKept.EndDate));
                             // The next query starts at the last record's start time, so that
-                            // record comes back again on the next page and may appear twice in
-                            // totalRecordFiles.
+                            // record comes back again on the next page, where it is skipped when
+                            // the page is added to totalRecordFiles.
                             newStartDate = totalRecordFiles.Last().StartDate;
                             hasSetRecordedSoFarLastValue = true;
                         }

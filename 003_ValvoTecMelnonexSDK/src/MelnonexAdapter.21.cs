@@ -954,13 +954,13 @@ namespace ValvoTec.MelnonexSDK
                 uint error = 0;
 
                 if (NetSDKClass.CLIENT_GetDevConfig(sdkDeviceId, 1u, -1, bufferAudio, (uint)audioConfigLenght, ref error, 5000)
-                    && (int)error == Marshal.SizeOf(typeof(NET_DEV_AUTOMT_CFG)))
+                    && (int)error == audioConfigLenght)
                 {
-                    int channelConfigLenght = Marshal.SizeOf(typeof(DHDEV_SYSTEM_ATTR_CFG));
+                    int channelConfigLenght = Marshal.SizeOf(typeof(NETDEV_CHANNEL_CFG));
                     DHDEV_SYSTEM_ATTR_CFG systemConfig = (DHDEV_SYSTEM_ATTR_CFG)Marshal.PtrToStructure(bufferAudio, typeof(DHDEV_SYSTEM_ATTR_CFG));
                     foreach (var channel in device.Channels)
                     {
-                        // A buffer the size of DHDEV_SYSTEM_ATTR_CFG is allocated for each channel
+                        // A buffer the size of NETDEV_CHANNEL_CFG is allocated for each channel
                         // and freed after each iteration, whether the read succeeds or not.
                         IntPtr bufferChannel = Marshal.AllocHGlobal(channelConfigLenght);
                         if (NetSDKClass.CLIENT_GetDevConfig(sdkDeviceId, 3u, channel.Number, bufferChannel, (uint)channelConfigLenght, ref error, 5000))

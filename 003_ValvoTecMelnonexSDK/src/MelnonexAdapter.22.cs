@@ -621,6 +621,14 @@ namespace ValvoTec.MelnonexSDK
                             DictionaryUtils.Remove(realHandlePlayPortMap, realHandle);
                         }
                     }
+                    else
+                    {
+                        // A handle with no port entry was opened by this start and is used by no
+                        // other view, so its real play is ended here.
+                        NetSDKCS.NETClient.StopRealPlay(realHandle);
+                        NetSDKCS.NETClient.SetRealDataCallBack(realHandle, null, IntPtr.Zero, EM_REALDATA_FLAG.RAW_DATA);
+                        DictionaryUtils.Remove(realDataCallbackMap, realHandle);
+                    }
                 }
                 finally
                 {

@@ -430,6 +430,11 @@ namespace ValvoTec.MelnonexSDK
                             // Setting the tour before calling RunPtzTour is required, because
                             // RunPtzTour reads it back from ptzPlayingTour and does nothing when
                             // it is missing.
+                            if (ptzPlayingTourTimer.TryGetValue(channel.Id, out Timer previousTimer))
+                            {
+                                previousTimer.Dispose();
+                            }
+
                             ptzPlayingTour[channel.Id] = ptzTour;
                             RunPtzTour(channel);
                         }

@@ -156,7 +156,7 @@ namespace ValvoTec.MelnonexSDK
                     // continuation sees the port with no probe attached.
                     if (!PlaySDKClass.PLAY_SetFishEyeInfoCallBack(nPort, null, 0))
                     {
-                        throw HandleDeviceError(channel.Device);
+                        HandleDeviceError(channel.Device);
                     }
                     if (portHandleProbeFisheyeContinuationTask.TryRemove(nPort, out var taskToContinue))
                     {
@@ -606,17 +606,18 @@ namespace ValvoTec.MelnonexSDK
                     // segment's slope. For a segment from (0,0) to (100,100) the slope is 1 and
                     // this value is -1.
                     double inclination = Math.Pow((p2.Y - p1.Y) / (p2.X - p1.X), -1) * -1;
+                    double inclinationStepY = double.IsInfinity(inclination)
+                        ? Math.Sign(inclination)
+                        : inclination * Math.Sqrt(1 / (1 + Math.Pow(inclination, 2)));
 
                     // The offset along x is length / sqrt(1 + m²). With m = -1 and length 500 that
                     // is about 354, so the two tips sit about 354 units left and right of the
                     // midpoint.
                     float frontX = centre.X - (float)(arrowLength * Math.Sqrt(1 / (1 + Math.Pow(inclination, 2))));
-                    float frontY = centre.Y - (float)(inclination * arrowLength *
-                                                      Math.Sqrt(1 / (1 + Math.Pow(inclination, 2))));
+                    float frontY = centre.Y - (float)(arrowLength * inclinationStepY);
 
                     float backX = centre.X + (float)(arrowLength * Math.Sqrt(1 / (1 + Math.Pow(inclination, 2))));
-                    float backY = centre.Y + (float)(inclination * arrowLength *
-                                                     Math.Sqrt(1 / (1 + Math.Pow(inclination, 2))));
+                    float backY = centre.Y + (float)(arrowLength * inclinationStepY);
 
                     PointF centreOffset = new PointF((float)(centre.X * viewWidth / 8091), (float)(centre.Y * viewHeight / 8091));
                     PointF frontOffset = new PointF((float)(frontX * viewWidth / 8091), (float)(frontY * viewHeight / 8091));
@@ -641,8 +642,8 @@ namespace ValvoTec.MelnonexSDK
                     if (alarmType == AlarmType.LeftDetection)
                     {
                         arrowLength = 5;
-                        PointF smallAheadPoint = new PointF(centre.X - (float)(arrowLength * Math.Sqrt(1 / (1 + Math.Pow(inclination, 2)))), centre.Y - (float)(inclination * arrowLength * Math.Sqrt(1 / (1 + Math.Pow(inclination, 2)))));
-                        PointF smallBackPoint = new PointF(centre.X + (float)(arrowLength * Math.Sqrt(1 / (1 + Math.Pow(inclination, 2)))), centre.Y + (float)(inclination * arrowLength * Math.Sqrt(1 / (1 + Math.Pow(inclination, 2)))));
+                        PointF smallAheadPoint = new PointF(centre.X - (float)(arrowLength * Math.Sqrt(1 / (1 + Math.Pow(inclination, 2)))), centre.Y - (float)(arrowLength * inclinationStepY));
+                        PointF smallBackPoint = new PointF(centre.X + (float)(arrowLength * Math.Sqrt(1 / (1 + Math.Pow(inclination, 2)))), centre.Y + (float)(arrowLength * inclinationStepY));
                         if ((frontBigArrow && !IsInPolygon(points.ToArray(), smallAheadPoint)) || (backBigArrow && IsInPolygon(points.ToArray(), smallBackPoint)))
                         {
                             (frontBigArrow, backBigArrow) = (backBigArrow, frontBigArrow);

@@ -229,9 +229,9 @@ namespace ValvoTec.MelnonexSDK
                         if (ddns.DdnsServerType == DdnsServerType.Callazo)
                         {
                             ddns.DdnsCallazoDomain = (string)container["HostName"];
-                            // The single-object form reads the e-mail from UserName, while the
-                            // array form reads EmailAddress; the two shapes keep this difference.
-                            ddns.DdnsCallazoEmail = (string)container["UserName"];
+                            // Both the single-object form and the array form read the e-mail
+                            // from EmailAddress.
+                            ddns.DdnsCallazoEmail = (string)container["EmailAddress"];
                         }
                     }
 

@@ -41,7 +41,7 @@ namespace ValvoTec.MelnonexSDK
                 int outSize = Marshal.SizeOf(typeof(NET_OUT_TEST_MAIL));
                 NET_OUT_TEST_MAIL stuOutput = new NET_OUT_TEST_MAIL
                 {
-                    dwSize = (uint)inSize
+                    dwSize = (uint)outSize
                 };
 
                 IntPtr stuInputPtr = IntPtr.Zero, stuOutputPtr = IntPtr.Zero;
@@ -234,6 +234,7 @@ namespace ValvoTec.MelnonexSDK
                 }
                 if (deviceSDKIdMap.TryGetValue(device.Id, out loginId))
                 {
+                    intPtr = Marshal.AllocHGlobal(m_nAlarmOutPointItem);
                     if (!NetSDKClass.CLIENT_QueryDevState(loginId, rtspUrlListState, intPtr, m_nAlarmOutPointItem, ref deserializeNumber, 1000))
                     {
                         var dex = HandleDeviceError(device);
@@ -440,7 +441,7 @@ namespace ValvoTec.MelnonexSDK
                     }
                     else
                     {
-                        logger.Error("Error decoding compression {0} at {1}/{2}", providedEncodeProperties["Video"].Value<string>(),
+                        logger.Error("Error decoding compression {0} at {1}/{2}", providedEncodeProperties["Video"].ToString(Formatting.None),
                             channel.Device.AddressPortOrSerialNumber, channel.Id);
 
                     }
@@ -536,7 +537,7 @@ namespace ValvoTec.MelnonexSDK
                 }
                 else
                 {
-                    logger.Error("Error decoding compression {0} at {1}/{2}", extraFormatToken["Video"].Value<string>(),
+                    logger.Error("Error decoding compression {0} at {1}/{2}", extraFormatToken["Video"].ToString(Formatting.None),
                         channel.Device.AddressPortOrSerialNumber, channel.Id);
                 }
 

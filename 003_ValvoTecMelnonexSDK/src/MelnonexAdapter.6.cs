@@ -30,9 +30,9 @@ namespace ValvoTec.MelnonexSDK
                 visualEffect.IsValid = true;
 
                 // The table is either a single object or an array whose first element holds the
-                // values, so Children().First() yields an object or an inner array. For an inner
-                // array only its element 0 is read.
-                var table = config["params"]["table"].Children().First();
+                // values, so the object itself or element 0 is used, which may be an inner array.
+                // For an inner array only its element 0 is read.
+                var table = config["params"]["table"].Type == JTokenType.Array ? config["params"]["table"].First() : config["params"]["table"];
 
                 if (table is JArray)
                 {

@@ -65,8 +65,7 @@ namespace ValvoTec.MelnonexSDK
 
                     // The size filter is copied from the first existing rule in this order: face,
                     // left, cross-line, cross-region. If only an abnormal rule exists, sizeIndex
-                    // stays -1 and the SizeFilter lookup throws. The catch block handles that
-                    // case.
+                    // stays -1 and SizeFilter is sent as null.
                     int sizeIndex = facialIndex != -1
                         ? facialIndex
                         : leftIndex != -1
@@ -134,7 +133,7 @@ namespace ValvoTec.MelnonexSDK
                     {
                         { "DetectRegion", null },
                         { "HumanFaceTypes", new JArray { "Normal" } },
-                        { "SizeFilter", result["params"]["table"][sizeIndex]["Config"]["SizeFilter"] },
+                        { "SizeFilter", sizeIndex != -1 ? result["params"]["table"][sizeIndex]["Config"]["SizeFilter"] : null },
                         { "MinDuration", 10 }, {"TriggerTargets", 1}
                     };
 

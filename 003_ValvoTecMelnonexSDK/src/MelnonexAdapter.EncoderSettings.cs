@@ -68,10 +68,10 @@ namespace ValvoTec.MelnonexSDK
 				device.Username = (string)deviceJToken["UserName"];
 				device.Password = (string)deviceJToken["Password"];
 				device.Type = deviceJToken["DeviceType"] != null ? JTokenToUTF8Encoding(((string)deviceJToken["DeviceType"])) : deviceJToken["DeviceClass"] != null ? JTokenToUTF8Encoding(((string)deviceJToken["DeviceClass"])) : "";
-				// Overwrites the RemoteChannel parsed above, so every device leaves with
-				// RemoteChannel 0; CanSetRemoteChannel still reflects whether the "RemoteChannel"
+				// Keeps the RemoteChannel parsed above when it parsed, else RemoteChannel is 0;
+				// CanSetRemoteChannel still reflects whether the "RemoteChannel"
 				// value parsed.
-				device.RemoteChannel = 0;
+				device.RemoteChannel = device.CanSetRemoteChannel ? device.RemoteChannel : 0;
 				// Local channel is the last one or two digits of the property name, e.g.
 				// "RemoteDevice12" gives 12. A name not ending in a digit gives an empty match and
 				// int.Parse throws.
@@ -148,11 +148,11 @@ namespace ValvoTec.MelnonexSDK
 						}
 						else
 						{
-							if (destinyPropertyAdd.Type == JTokenType.Object && originProperty.Type == JTokenType.Object)
+							if (destinyPropertyAdd.Value.Type == JTokenType.Object && originProperty.Value.Type == JTokenType.Object)
 							{
-								destinyPropertyAdd.Value = AddDeepMissingParams(originProperty, destinyPropertyAdd);
+								destinyPropertyAdd.Value = AddDeepMissingParams(originProperty.Value, destinyPropertyAdd.Value);
 							}
-							else if (destinyPropertyAdd.Type == JTokenType.Array && originProperty.Type == JTokenType.Array)
+							else if (destinyPropertyAdd.Value.Type == JTokenType.Array && originProperty.Value.Type == JTokenType.Array)
 							{
 								var destinyPropertyArray = destinyPropertyAdd.Value as JArray;
 								var originPropertyArray = originProperty.Value as JArray;

@@ -137,6 +137,8 @@ namespace ValvoTec.MelnonexSDK
             {
                 PlaySDKClass.PLAY_Stop(portHandle);
                 PlaySDKClass.PLAY_CloseFile(portHandle);
+                PlaySDKClass.PlayControl(PLAY_COMMAND.ReleasePort, portHandle);
+                ((IDictionary<int, Action<DateTime>>)actionUpdateTimeCallbackMap).Remove(portHandle);
                 portHandleDrawCallBackMap.Remove(portHandle);
                 _playPortToVideoMap.Remove(portHandle);
                 _videoPlaybackCallback.Remove(portHandle);
@@ -600,13 +602,13 @@ namespace ValvoTec.MelnonexSDK
 
                                 InitializeSmartSearchFrames(frameInfoArray, frameInfoPointer, 2000);
 
-                                if (cancellationToken.IsCancellationRequested)
-                                {
-                                    cancellationToken.ThrowIfCancellationRequested();
-                                }
-
                                 try
                                 {
+                                    if (cancellationToken.IsCancellationRequested)
+                                    {
+                                        CloseSmartSearchHandle(handle);
+                                        cancellationToken.ThrowIfCancellationRequested();
+                                    }
 
                                     var pParam = new NET_IN_FINDNEXT_FRAMEINFO_PRAM()
                                     {
@@ -645,6 +647,7 @@ namespace ValvoTec.MelnonexSDK
                                         {
                                             if (cancellationToken.IsCancellationRequested)
                                             {
+                                                CloseSmartSearchHandle(handle);
                                                 cancellationToken.ThrowIfCancellationRequested();
                                             }
                                             var motionDetectionInformation = new MotionDetectionInformation

@@ -215,7 +215,9 @@ namespace ValvoTec.MelnonexSDK
                 settings.IsDeviceErrorAlarmEnabled = eventHandler["AlarmOutEnable"].Value<bool>();
                 if (eventHandler["AlarmOutChannels"] != null && eventHandler["AlarmOutChannels"].Type != JTokenType.Null)
                 {
-                    settings.DeviceErrorAlarmList = eventHandler["AlarmOutChannels"].Values<int>().ToList();
+                    settings.DeviceErrorAlarmList = eventHandler["AlarmOutChannels"] is JArray
+                        ? eventHandler["AlarmOutChannels"].Values<int>().ToList()
+                        : new List<int>() { eventHandler["AlarmOutChannels"].Value<int>() };
                 }
                 settings.DeviceErrorAlarmDelay = eventHandler["AlarmOutLatch"].Value<int>();
                 settings.IsDeviceErrorShowMessageEnabled = eventHandler["TipEnable"].Value<bool>();

@@ -484,13 +484,9 @@ namespace ValvoTec.MelnonexSDK
 				OnDeviceConnected(this, new DevicesChangedEventArgs(device, DataOperationType.ConnectionLost));
 				OnDeviceStatusChanged(this, new DevicesChangedEventArgs(device, DataOperationType.ConnectionLost));
 
-				if ((device.Channels != null) && (device.Channels.Count > 0))
-				{
-					// Dropping the entry lets a later SyncDevice create a fresh task for this
-					// device. It also stops disconnect calls from returning early as "pending".
-					// This only happens for devices that have channels.
-					deviceTaskMap.Remove(device);
-				}
+				// Dropping the entry lets a later SyncDevice create a fresh task for this
+				// device. It also stops disconnect calls from returning early as "pending".
+				deviceTaskMap.Remove(device);
 				// Only one reconnection window exists per login id. Repeated disconnect callbacks
 				// during the window do not restart or extend it.
 				if (!reconnectionTimerMap.ContainsKey(lLoginID))

@@ -208,11 +208,9 @@ namespace ValvoTec.MelnonexSDK
 							if (i < _deviceStateMap[lLoginId][type].Count() && _deviceStateMap[lLoginId][type][i] != buffer[i] && _loginToDeviceMap.ContainsKey(lLoginId))
 							{
 								SendAlarmEvent(new AlarmEventArgs(buffer[i] != 0, _loginToDeviceMap[lLoginId], type, i));
-								// The whole fresh buffer replaces the cached array for this type.
-								// From then on the cache and the buffer are the same array, so
-								// later bytes in this loop always compare equal. Only the first
-								// changed channel in a message raises an event.
-								_deviceStateMap[lLoginId][type] = buffer;
+								// The changed channel's byte is copied into the cached array, so
+								// every changed channel in a message raises its own event.
+								_deviceStateMap[lLoginId][type][i] = buffer[i];
 							}
 						}
 					}
@@ -392,10 +390,10 @@ namespace ValvoTec.MelnonexSDK
 					case AlarmType.SceneChange:
 					{
 						NET_ALARM_AUDIO_MUTATION audioMutationInfo = (NET_ALARM_AUDIO_MUTATION)Marshal.PtrToStructure(pBuf, typeof(NET_ALARM_AUDIO_MUTATION));
-						// The alarm event counts action 1 as the end, while the cache counts
-						// action 2 as the end.
+						// Action 1 ends this alarm, as it ends a no-disk alarm; the alarm event and the cache
+						// both count it as the end.
 						SendAlarmEvent(new AlarmEventArgs(audioMutationInfo.dwAction != 1, device, AlarmType.SceneChange, (int)audioMutationInfo.dwChannelID));
-						UpdateChannelAlarmCache(device, AlarmType.SceneChange, audioMutationInfo.dwAction != 2, (int)audioMutationInfo.dwChannelID);
+						UpdateChannelAlarmCache(device, AlarmType.SceneChange, audioMutationInfo.dwAction != 1, (int)audioMutationInfo.dwChannelID);
 						break;
 					}
 					}

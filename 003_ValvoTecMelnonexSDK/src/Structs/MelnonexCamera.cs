@@ -179,14 +179,14 @@ namespace ValvoTec.MelnonexSDK.Structs
         /// <returns></returns>
         public string DevSerialNo()
         {
-            // Appends the decimal value of every byte with no separator, across all 48 bytes
-            // including trailing zeros. Bytes 1, 23, 0 give "1230", the same text as 12, 3, 0, so
-            // the result cannot be turned back into the bytes. The array is set by marshalling,
+            // Appends each byte as a character, stopping at the first zero byte, which gives the
+            // serial text. The array is set by marshalling,
             // and on a default struct it is null, so the loop throws NullReferenceException.
             var serialNo = "";
             foreach (var r in szDevSerialNo)
             {
-                serialNo += r.ToString("D");
+                if (r == 0) break;
+                serialNo += (char)r;
             }
             return serialNo;
         }

@@ -57,6 +57,7 @@ namespace ValvoTec.View.Controls
                         _fullScreenWindow = new Window();
                         _fullScreenWindow.Closing += FullScreenWindowClosing;
                         _content = Content;
+                        Content = null;
                         _fullScreenWindow.Owner = System.Windows.Window.GetWindow(this);
                         _fullScreenWindow.Content = _content;
                         // The grid's bindings read the tab's view model, as they did in the control.
@@ -89,8 +90,8 @@ namespace ValvoTec.View.Controls
         {
             if (_fullScreenWindow != null)
             {
-                Content = _content;
                 _fullScreenWindow.Content = null;
+                Content = _content;
                 _fullScreenWindow = null;
                 (DataContext as Core.ViewModel.Visualization.ICameraDisplayParent)?.ExitFullscreen();
             }

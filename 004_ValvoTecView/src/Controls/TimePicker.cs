@@ -405,7 +405,7 @@ namespace ValvoTec.View.Controls
             }
             else
             {
-                if (!string.IsNullOrEmpty(textBox.Text))
+                if (ValvoTec.View.Helpers.ConverterHelper.IsInteger(textBox.Text))
                 {
                     return Convert.ToInt32(textBox.Text);
                 }

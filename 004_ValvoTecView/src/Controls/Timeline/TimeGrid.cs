@@ -153,7 +153,7 @@ public class TimeGrid: Grid
         // Marks start one step after StartDate and stop before EndDate; with a 09:00 to 12:00
         // range and hourly steps this yields 10:00 and 11:00, and none when EndDate is not past
         // StartDate plus one step.
-        while (displayTime < EndDate)
+        while (StartDate != DateTime.MinValue && displayTime < EndDate)
         {
             var tb = new Label
             {

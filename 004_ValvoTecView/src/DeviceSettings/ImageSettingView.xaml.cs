@@ -96,11 +96,11 @@ namespace ValvoTec.View.DeviceSettings
                         continue;
 
                     var checkItemAux = (CheckItem<Channel>)item;
-                    // The text is built from the combo text at the second checked item; with
-                    // channels A and B checked it becomes "<combo text>, ...".
+                    // The text is built from the first checked name at the second checked item; with
+                    // channels A and B checked it becomes "A, ...".
                     if (firstText && checkItemAux.IsChecked && count == 1)
                     {
-                        text = ChannelComboBox.Text + ", ...";
+                        text = text + ", ...";
                         count++;
                     }else if (checkItemAux.IsChecked && count == 0)
                     {

@@ -97,11 +97,11 @@ namespace ValvoTec.View.DeviceSettings
 					if (item.GetType() == typeof(CheckItem<Channel>))
 					{
 						CheckItem<Channel> checkItem = (item as CheckItem<Channel>);
-						// The second checked row appends ", ..." to the box's current text. The
+						// The second checked row appends ", ..." to the first checked name. The
 						// count then stays at 2, so later rows add nothing.
 						if (selected && checkItem.IsChecked && count == 1)
 						{
-							text = ChannelComboBox.Text + ", ...";
+							text = text + ", ...";
 							count++;
 						}
 						else if (checkItem.IsChecked && count == 0)

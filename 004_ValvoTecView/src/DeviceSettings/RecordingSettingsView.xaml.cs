@@ -105,6 +105,7 @@ namespace ValvoTec.View.DeviceSettings
         {
             // Null when no stroke is in progress, so a second release or the view model's early
             // end does nothing.
+            Mouse.Capture(null);
             if (_selectedStackPanel != null)
             {
                 _selectedStackPanel.Children.OfType<DiaryControl>().ElementAtOrDefault(_typeIndex).timeline_MouseUp(sender, null);
@@ -246,9 +247,8 @@ namespace ValvoTec.View.DeviceSettings
                         var x = (CheckItem<Channel>)item;
                         if (foundHeadChannel && x.IsChecked && check == 1)
                         {
-                            // This takes ChannelComboBox.Text before adding ", ...", not the name
-                            // just stored in text.
-                            text = ChannelComboBox.Text + ", ...";
+                            // This takes the name just stored in text before adding ", ...".
+                            text = text + ", ...";
                             check++;
                         }
                         else if (x.IsChecked && check == 0)

@@ -12,7 +12,7 @@ namespace ValvoTec.View.Maps
     public partial class MapDisplayView : UserControl, Core.ITabView
     {
         /// <summary>
-        /// Set by a left press in edit mode and cleared on drop; a mouse move only starts a drag
+        /// Set by a left press in edit mode and cleared when the drag ends or the button is released; a mouse move only starts a drag
         /// while it is true and the left button is held.
         /// </summary>
         private bool _isDragging;
@@ -229,6 +229,12 @@ namespace ValvoTec.View.Maps
                 {
                     _logger.Error(error, "DragAndDrop Error on camera display.");
                 }
+                finally
+                {
+                    _draggingPanel = null;
+                    _isDragging = false;
+                    ZoomBox.DragModifiers = new KeyModifierCollection() { KeyModifier.None };
+                }
             }
         }
 
@@ -249,6 +255,8 @@ namespace ValvoTec.View.Maps
         {
             if (EditModeButton.IsChecked == true)
             {
+                _isDragging = false;
+                ZoomBox.DragModifiers = new KeyModifierCollection() { KeyModifier.None };
                 SelectMapChannelButton.Command.Execute(((sender as FrameworkElement).DataContext) as CheckItem<MapChannel>);
             }
         }
@@ -257,6 +265,8 @@ namespace ValvoTec.View.Maps
         {
             if (EditModeButton.IsChecked == true)
             {
+                _isDragging = false;
+                ZoomBox.DragModifiers = new KeyModifierCollection() { KeyModifier.None };
                 SelectAreaButton.Command.Execute(((sender as FrameworkElement).DataContext) as CheckItem<Map>);
             }
         }

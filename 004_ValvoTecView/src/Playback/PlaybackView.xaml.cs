@@ -178,6 +178,10 @@ namespace ValvoTec.View.Playback
             // Zoom factor grows by 8/25 per slider unit: slider 25 gives 9 times the viewport
             // width, slider 0 gives exactly the viewport width.
             TimelineGrid.Width = TimelineScrollViewer.ActualWidth * (1 + (SliderScale.Value * 8 / 25));
+            if (!double.IsNaN(verticalPosition) && !double.IsInfinity(verticalPosition))
+            {
+                TimelineScrollViewer.ScrollToHorizontalOffset((verticalPosition * TimelineGrid.Width) - middle);
+            }
             if (TimelineGrid.DataContext != null)
             {
                 var viewModel = TimelineGrid.DataContext as ValvoTec.ViewModel.Playback.PlaybackViewModel;

@@ -36,8 +36,8 @@ namespace ValvoTec.View.Playback
             EndDatePicker.MaxDate = StartDatePicker.Value.Value.AddDays(1).AddTicks(-1);
 
             // The end is reset to the latest allowed value when it lies more than a day after the
-            // start or more than a day before it.
-            if (EndDatePicker.Value > startDate.AddDays(1).AddTicks(-1) || startDate > EndDatePicker.Value?.AddDays(1).AddTicks(-1))
+            // start or before it.
+            if (EndDatePicker.Value > startDate.AddDays(1).AddTicks(-1) || EndDatePicker.Value < startDate)
                 EndDatePicker.Value = startDate.AddDays(1).AddTicks(-1);
         }
 

@@ -101,7 +101,7 @@ namespace ValvoTec.View.Playback
 
             // The relative position is computed before the width changes. A NaN width means the
             // grid has never been sized, so the anchor falls back to the start.
-            var relativePos = double.IsNaN(TimelineGrid.Width) ? 0 : ((TimelineScrollViewer.HorizontalOffset + relativeX) / TimelineGrid.Width);
+            var relativePos = double.IsNaN(TimelineGrid.Width) || TimelineGrid.Width == 0 ? 0 : ((TimelineScrollViewer.HorizontalOffset + relativeX) / TimelineGrid.Width);
 
             // Width is the viewport width times (1 + value * 8 / 25). For example, slider value 25
             // gives 9 times the viewport width, and value 0 gives exactly the viewport width.

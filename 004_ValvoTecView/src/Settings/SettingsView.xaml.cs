@@ -29,8 +29,7 @@ namespace ValvoTec.View.Settings
             this.InitializeComponent();
             this.Icon = "../Images/icon-settings.png";
             this.Title = "SettingsWindowTitle";
-            // This panel is the last child of the Connection grid, so once visible it is drawn
-            // over the login controls and the loading panel.
+            // The panel has its own row below the login controls, so showing it covers nothing.
             uniqueAccountPanel.Visibility = Visibility.Visible;
         }
 

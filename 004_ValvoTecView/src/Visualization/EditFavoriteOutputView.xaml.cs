@@ -26,6 +26,7 @@ namespace ValvoTec.View.Visualization
         /// </summary>
         public override void OnApplyTemplate()
         {
+            base.OnApplyTemplate();
             model = this.DataContext as IEditFavoriteOutputViewModel;
             model.SelectedCheckBoxCount = model.AlarmChannelsSelected.Where(x => x.IsFavoriteItem).ToList().Count;
         }

@@ -53,6 +53,8 @@ namespace ValvoTec.Model
             this.FishEyeType = gridSetup.FishEyeType;
             this.FishEyeVisualization = gridSetup.FishEyeVisualization;
             this.IsFishEye = gridSetup.IsFishEye;
+            this.CurrentVisualizationName = gridSetup.CurrentVisualizationName;
+            this.ChannelId = gridSetup.ChannelId;
             this.Channel = gridSetup.Channel;
         }
 

@@ -65,10 +65,10 @@ namespace ValvoTec.Model.DeviceSettings
                 maxX += 1;
                 maxY += 1;
             }
-            // X is scaled by heightDivider and Y by widthDivider, so each is divided by the other
-            // axis count (rows for X, columns for Y). Truncation rounds down, so with rows = 18
+            // X is scaled by widthDivider and Y by heightDivider, so each is divided by its own
+            // axis count (columns for X, rows for Y). Truncation rounds down, so with rows = 18
             // cell 1 maps to 455.
-            return new List<int> { Convert.ToInt32(Math.Truncate(minX * heightDivider)), Convert.ToInt32(Math.Truncate(minY * widthDivider)), Convert.ToInt32(Math.Truncate(maxX * heightDivider)), Convert.ToInt32(Math.Truncate(maxY * widthDivider)) };
+            return new List<int> { Convert.ToInt32(Math.Truncate(minX * widthDivider)), Convert.ToInt32(Math.Truncate(minY * heightDivider)), Convert.ToInt32(Math.Truncate(maxX * widthDivider)), Convert.ToInt32(Math.Truncate(maxY * heightDivider)) };
         }
     }
 }

@@ -85,6 +85,8 @@ namespace ValvoTec.Model
             // Channels are rebuilt with Id 0. MapChannels must not be null here, or Select throws.
             this.MapChannels = map.MapChannels.Select(mc => new MapChannel(mc)).ToList();
             this.ParentMapId = map.ParentMapId;
+            this.PositionX = map.PositionX;
+            this.PositionY = map.PositionY;
         }
 
         #endregion

@@ -107,6 +107,7 @@ namespace ValvoTec.Model
             if (exceptionOccurred)
             {
                 padding = 31;
+                keyBytes = new byte[32];
                 PasswordDecryption(key, keyBytes, padding, encryptedBytes, out decryptedPassword);
             }
 

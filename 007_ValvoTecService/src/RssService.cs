@@ -139,7 +139,12 @@ namespace ValvoTec.Service
                                     var imageUrl = node.GetAttributeValue("src", "");
                                     using (WebResponse wr = WebRequest.CreateDefault(new Uri(imageUrl)).GetResponse())
                                     using (Stream stream = wr.GetResponseStream())
-                                        rssItem.ImageSrc = Image.FromStream(stream);
+                                    {
+                                        var buffer = new MemoryStream();
+                                        stream.CopyTo(buffer);
+                                        buffer.Position = 0;
+                                        rssItem.ImageSrc = Image.FromStream(buffer);
+                                    }
                                 }
 
                                
@@ -232,7 +237,10 @@ namespace ValvoTec.Service
                             using (WebResponse wr = WebRequest.CreateDefault(new Uri(url)).GetResponse())
                             using (Stream stream = wr.GetResponseStream())
                             {
-                                rssItem.ImageSrc = Image.FromStream(stream);
+                                var buffer = new MemoryStream();
+                                stream.CopyTo(buffer);
+                                buffer.Position = 0;
+                                rssItem.ImageSrc = Image.FromStream(buffer);
                                 imageCache[url] = rssItem.ImageSrc;
                             }
                                 

@@ -170,7 +170,7 @@ namespace XmlConverter {
             if (e.ColumnIndex == 6) {
                 // Value is the bound password string. The error text is set on CurrentCell, which
                 // is assumed to be the cell just validated.
-                if (HasWhitespaces(dataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString())) {
+                if (HasWhitespaces(dataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex].Value?.ToString() ?? "")) {
                     dataGridView.CurrentCell.ErrorText = "Caractere inválido. Insira outra senha.";
                 } else {
                     dataGridView.CurrentCell.ErrorText = string.Empty;

@@ -123,7 +123,7 @@ namespace ValvoTec.Core.Enums
                     rowMultiplier = 1.0;
                     break;
                 case FisheyeVisualization.LeftMainWithFourSecondaries:
-                    columnMultiplier = 2 * height / width + 2;
+                    columnMultiplier = 2.0 * height / width + 2;
                     rowMultiplier = 2.0;
                     break;
                 case FisheyeVisualization.MainWithEightSecondaries:
@@ -131,7 +131,7 @@ namespace ValvoTec.Core.Enums
                     rowMultiplier = 3.0;
                     break;
                 case FisheyeVisualization.LeftCircleWithFourSecondaries:
-                    columnMultiplier = 2 * height / width + 2;
+                    columnMultiplier = 2.0 * height / width + 2;
                     rowMultiplier = 2.0;
                     break;
                 case FisheyeVisualization.PanoramicWithSixSecondaries:
@@ -143,7 +143,7 @@ namespace ValvoTec.Core.Enums
                     rowMultiplier = 3.0;
                     break;
                 case FisheyeVisualization.LeftCircleWithTwoSecondaries:
-                    columnMultiplier = 1 + 2 * height / width;
+                    columnMultiplier = 1 + 2.0 * height / width;
                     rowMultiplier = 1.0 * width / height;
                     break;
                 case FisheyeVisualization.MainwithThreeSecondaries:

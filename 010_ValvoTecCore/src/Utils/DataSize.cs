@@ -19,11 +19,11 @@ namespace ValvoTec.Core.Utils
         public const long MegabyteSize = 1024 * KilobyteSize;
         public const long GigabyteSize = 1024 * MegabyteSize;
         public const long TerabyteSize = 1024 * GigabyteSize;
-        public const string ByteSuffix = "Bps";
-        public const string KilobyteSuffix = "Kbps";
-        public const string MegabyteSuffix = "Mbps";
-        public const string GigabyteSuffix = "Gbps";
-        public const string TerabyteSuffix = "Tbps";
+        public const string ByteSuffix = "B";
+        public const string KilobyteSuffix = "KB";
+        public const string MegabyteSuffix = "MB";
+        public const string GigabyteSuffix = "GB";
+        public const string TerabyteSuffix = "TB";
 
         private static readonly Regex formatRegex =
             new Regex(@"(?<unit>A|B|K|M|G|T)(?<precision>\d+)?(?<nosuffix>\*)?",

@@ -209,9 +209,8 @@ namespace ValvoTec.Core.Utils
                 }
       
 
-                // Parts are joined as text before parsing, so "1.2.1" becomes 121 and "1.10.0"
-                // becomes 1100; part widths affect the result.
-                if (int.Parse(Miri + miri + mMiri) <= int.Parse(MIRI + NIRI + MMIRI))
+                // Parts are parsed and compared one by one, so "1.10.0" is higher than "1.2.1".
+                if (new System.Version(int.Parse(Miri), int.Parse(miri), int.Parse(mMiri)) <= new System.Version(int.Parse(MIRI), int.Parse(NIRI), int.Parse(MMIRI)))
                 {
                     return true;
                 }

@@ -171,10 +171,11 @@ namespace ValvoTec.Core.Wrappers
         private void OnChildrenChanged(object sender, PropertyChangedEventArgs e)
         {
             // This branch returns, so the IsEnabled test in the next condition is never reached
-            // from here, and the check state is not recomputed on enable changes.
+            // from here; the check state is recomputed in this branch instead.
             if (e.PropertyName.Equals("IsEnabled"))
             {
                 ReloadEnabled();
+                ReloadChecked();
                 return;
             }
 

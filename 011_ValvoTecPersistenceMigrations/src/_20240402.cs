@@ -52,7 +52,7 @@ namespace ValvoTec.Persistence.Migrations
                         IsMigrated = c.Int(nullable: false),
                         ExportCount = c.Int(nullable: false),
                         ImportCount = c.Int(nullable: false),
-                        RecTimeStamp = c.Long(nullable: false, identity: true),
+                        RecTimeStamp = c.Long(nullable: false),
                     })
                 .PrimaryKey(t => t.Id);
             

@@ -677,7 +677,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
 
             // A device with any multibox alarm output is marked unsupported, and nothing is loaded
             // from it.
-            if (Device.ListAlarmOutputs.Any(a => a.IsMultibox))
+            if (Device.ListAlarmOutputs != null && Device.ListAlarmOutputs.Any(a => a.IsMultibox))
             {
                 IsUnsupported = true;
                 return;

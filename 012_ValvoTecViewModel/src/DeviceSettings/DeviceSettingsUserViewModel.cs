@@ -57,7 +57,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
 
         public string TitleKey
         {
-            get { return UserInfo != null && (UserInfo.Id != 0 || !IsNotAdmin) ? "CREATE_USER" : "EDIT_USER"; }
+            get { return UserInfo != null && (UserInfo.Id != 0 || !IsNotAdmin) ? "EDIT_USER" : "CREATE_USER"; }
         }
 
         public bool CanEditUserInfo

@@ -991,9 +991,9 @@ namespace ValvoTec.ViewModel.DeviceSettings
                     networkSettings.Subject = Subject;
                     networkSettings.SmtpRecipients = SmtpRecipients.ToList();
                     networkSettings.SmtpInterval = SmtpInterval;
-                    // The device receives 60 times the entered interval, so 5 is sent as 300. The
-                    // load path reads the value back without dividing it.
-                    networkSettings.SmtpTestEmailInterval = SmtpTestEmailInterval * 60;
+                    // The interval is in minutes, as the adapter reads it; the adapter itself
+                    // converts it to the device's seconds, so 5 is sent as 300.
+                    networkSettings.SmtpTestEmailInterval = SmtpTestEmailInterval;
                     networkSettings.IsSmtpTestEmail = IsSmtpTestEmail;
                     success = _deviceSettingsService.SetEmailSettings(Device, networkSettings);
                     break;

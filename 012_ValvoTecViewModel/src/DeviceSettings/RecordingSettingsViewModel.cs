@@ -629,10 +629,10 @@ namespace ValvoTec.ViewModel.DeviceSettings
                     haveFreeSlot = true;
                     while (CheckQuantityTimePeriod(dayOfWeek) > 6)
                     {
-                        // Endpoint is decremented before each rollback, so cells are reverted one
-                        // at a time from the far end; the loop relies on the count eventually
-                        // falling back to 6 or less.
-                        UpdateDiary(dayOfWeek, typeIndex, --endPoint);
+                        // Endpoint is moved one step toward initialPoint before each rollback, so
+                        // cells are reverted one at a time from the far end; the loop relies on the
+                        // count eventually falling back to 6 or less.
+                        UpdateDiary(dayOfWeek, typeIndex, initialPoint <= endPoint ? --endPoint : ++endPoint);
                     }
                 }
                 else
@@ -644,6 +644,7 @@ namespace ValvoTec.ViewModel.DeviceSettings
                     // nothing is propagated in that case.
                     if (selectedDays.Remove(dayOfWeek))
                     {
+                        var acceptedDays = new List<int> { dayOfWeek };
                         foreach (var selectedDay in selectedDays)
                         {
                             // The first bound day that cannot take the range makes the whole edit
@@ -651,23 +652,33 @@ namespace ValvoTec.ViewModel.DeviceSettings
                             int stopPoint = FillingAllTypeDay(selectedDay, typeIndex, startPoint, finalPoint, selectedDateTime.GetValue(selectedPeriodType));
                             if (stopPoint != -1)
                             {
-                                for (int i = startPoint; i <= finalPoint; i++)
+                                // Only a range that set Motion_Alarm made FillingAllDays clear the Alarm and
+                                // Motion cells; read before the edited day is reverted.
+                                bool revertAlarmAndMotion = selectedPeriodType == PeriodType.Motion_Alarm && selectedDateTime.GetValue(selectedPeriodType);
+                                foreach (var revertDay in acceptedDays)
                                 {
-                                    UpdateDiary(dayOfWeek, typeIndex, i);
-                                }
+                                    for (int i = startPoint; i <= finalPoint; i++)
+                                    {
+                                        UpdateDiary(revertDay, typeIndex, i);
+                                    }
 
-                                // For Motion_Alarm the separate Alarm and Motion cells at the stop
-                                // point are reverted as well, since FillingAllDays may have
-                                // cleared them.
-                                if (selectedPeriodType == PeriodType.Motion_Alarm)
-                                {
-                                    UpdateDiary(dayOfWeek, PeriodTypeMap.IndexOf(PeriodType.Alarm), stopPoint);
-                                    UpdateDiary(dayOfWeek, PeriodTypeMap.IndexOf(PeriodType.Motion), stopPoint);
+                                    // For Motion_Alarm the separate Alarm and Motion cells across
+                                    // the range are reverted as well, since FillingAllDays may have
+                                    // cleared them.
+                                    if (revertAlarmAndMotion)
+                                    {
+                                        for (int i = startPoint; i <= finalPoint; i++)
+                                        {
+                                            UpdateDiary(revertDay, PeriodTypeMap.IndexOf(PeriodType.Alarm), i);
+                                            UpdateDiary(revertDay, PeriodTypeMap.IndexOf(PeriodType.Motion), i);
+                                        }
+                                    }
                                 }
 
                                 haveFreeSlot = true;
                                 break;
                             }
+                            acceptedDays.Add(selectedDay);
                         }
                     }
                 }

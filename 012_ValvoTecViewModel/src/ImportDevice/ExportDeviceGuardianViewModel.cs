@@ -114,12 +114,14 @@ namespace ValvoTec.ViewModel.ImportDevice
         /// </summary>
         private async void InitializeAsync()
         {
+            try
+            {
             var loadExportSettings = _exportService.ExportSystemSettings();
             var uuid = loadExportSettings.ValvoTecUserName;
-            // Reloading clears the list and the local devices, but _deviceList is never cleared,
-            // so remote devices accumulate across reloads and may match stale entries.
+            // Reloading clears the list, the local devices and the remote devices.
             ListDeviceDto.Clear();
             _guardianDevices.Clear();
+            _deviceList.Clear();
             _guardianDevices = _exportService.GetDevices();
             // The account e-mail is read from the login view for the current token; a missing
             // "Email" entry fails the cast or lookup before any devices load.
@@ -203,6 +205,11 @@ namespace ValvoTec.ViewModel.ImportDevice
             // Every row starts selected, so both counters show the same number after loading.
             All = ListDeviceDto.Count().ToString();
             SelectedItens = ListDeviceDto.Where(x => x.IsSelectedItem).Count().ToString();
+            }
+            catch (Exception)
+            {
+                ErrorValidation = true;
+            }
         }
 
         /// <summary>
@@ -249,9 +256,9 @@ namespace ValvoTec.ViewModel.ImportDevice
                 return true;
             }
 
-            // Matching only counts as divergent when both the password and the user name differ;
-            // either one alone being equal leaves the device as matching.
-            if (!string.IsNullOrEmpty(x.Password) && !x.Password.Equals(y.Password) && !x.UserName.Equals(y.UserName))
+            // When the local password is non-empty, a difference in either the password or the
+            // user name counts as divergent.
+            if (!string.IsNullOrEmpty(x.Password) && (!x.Password.Equals(y.Password) || !string.Equals(x.UserName, y.UserName)))
             {
                 return true;
             }

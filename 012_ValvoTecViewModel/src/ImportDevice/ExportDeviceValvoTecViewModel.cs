@@ -529,11 +529,13 @@ namespace ValvoTec.ViewModel.ImportDevice
 
                                 if (updateList.Any())
                                 {
-                                    response = await _service.PutVideoDevices(updateList);
+                                    var putResponse = await _service.PutVideoDevices(updateList);
+                                    if (!removeList.Any() || (bool)response["status"])
+                                        response = putResponse;
                                 }
 
-                                // When both calls run, the PUT response replaces the POST one, so
-                                // the status checked is the one from the last call made.
+                                // When both calls run, a failed POST response is kept, so the
+                                // status checked shows a failure from either call.
                                 if ((bool)response["status"])
                                 {
                                     _viewManager.ShowWarningMessageModal("NameHub", "ExportSucessful");
@@ -547,6 +549,7 @@ namespace ValvoTec.ViewModel.ImportDevice
                                 }
                                 else
                                 {
+                                    IsLoading = false;
                                     _viewManager.ShowWarningMessageModal("NameHub", "ExportError");
                                 }
 

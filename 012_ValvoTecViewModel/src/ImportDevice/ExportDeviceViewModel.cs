@@ -253,6 +253,21 @@ namespace ValvoTec.ViewModel.ImportDevice
                             {
                                 _viewManager.ShowErrorModal("Export file error", "Could not export file ", null, true);
                             }
+                            finally
+                            {
+                                var stagingFolder = Path.Combine(Path.GetTempPath(), "ValvoTecDevices");
+
+                                try
+                                {
+                                    if (Directory.Exists(stagingFolder))
+                                    {
+                                        Directory.Delete(stagingFolder, true);
+                                    }
+                                }
+                                catch (Exception)
+                                {
+                                }
+                            }
                         }
                     }, false, true);
 

@@ -134,11 +134,15 @@ namespace ValvoTec.ViewModel.ImportDevice
             // credentials.
             if (string.IsNullOrEmpty(settings.SavedCloudPassword) && string.IsNullOrEmpty(settings.CloudUsername))
             {
-                // With empty input the check is skipped and ErrorLogin keeps its earlier value,
-                // which can be true from a previous success.
+                // With empty input the check is skipped and ErrorLogin is set to false, so an
+                // earlier success does not carry over.
                 if (!string.IsNullOrEmpty(UserName) && !string.IsNullOrEmpty(Password))
                 {
                     ErrorLogin = await _serviceCallazo.CheckUserPassword(UserName, Password);
+                }
+                else
+                {
+                    ErrorLogin = false;
                 }
                 if (ErrorLogin)
                 {

@@ -110,9 +110,8 @@ namespace ValvoTec.ViewModel.Playback
                 // continuation, so the spinner may stop while the device list is still loading.
                 _viewManager.Invoke(() =>
                 {
-                    // The continuation reads t.Result without checking for failure, so a faulted
-                    // or cancelled query rethrows inside the continuation and the list and loading
-                    // flag stay unchanged.
+                    // A faulted or cancelled query leaves the external list empty and still clears
+                    // the loading flag.
                     this._deviceService.GetRecordFileList(_channel, this.TimelineStartDate, this.TimelineEndDate, _videoRecordFileTypes, ctx.Token, TimelineType.ExternalServerService, _mainStreamType).ContinueWith(t =>
                     {
                         // The continuation runs on a pool thread; the collection bound to the view
@@ -122,9 +121,12 @@ namespace ValvoTec.ViewModel.Playback
                             // Clearing before refilling replaces any earlier results instead of
                             // appending a second copy.
                             this._externalRecordFiles.Clear();
-                            foreach (RecordFile rf in t.Result)
+                            if (!t.IsFaulted && !t.IsCanceled)
                             {
-                                this._externalRecordFiles.Add(new TimelineDataType() { StartTime = rf.StartDate, EndTime = rf.EndDate, Name = rf.ChannelName, RecordFileType = rf.RecordFileType, Video = rf.Video });
+                                foreach (RecordFile rf in t.Result)
+                                {
+                                    this._externalRecordFiles.Add(new TimelineDataType() { StartTime = rf.StartDate, EndTime = rf.EndDate, Name = rf.ChannelName, RecordFileType = rf.RecordFileType, Video = rf.Video });
+                                }
                             }
 
                             // In smart search the external side counts as having items even when
@@ -139,9 +141,12 @@ namespace ValvoTec.ViewModel.Playback
                         this._viewManager.Invoke(() =>
                         {
                             this._localRecordFiles.Clear();
-                            foreach (RecordFile rf in t.Result)
+                            if (!t.IsFaulted && !t.IsCanceled)
                             {
-                                this._localRecordFiles.Add(new TimelineDataType() { StartTime = rf.StartDate, EndTime = rf.EndDate, Name = rf.ChannelName, RecordFileType = rf.RecordFileType, Video = rf.Video });
+                                foreach (RecordFile rf in t.Result)
+                                {
+                                    this._localRecordFiles.Add(new TimelineDataType() { StartTime = rf.StartDate, EndTime = rf.EndDate, Name = rf.ChannelName, RecordFileType = rf.RecordFileType, Video = rf.Video });
+                                }
                             }
 
                             // Unlike the external list, the local list is not forced to report
@@ -209,9 +214,12 @@ namespace ValvoTec.ViewModel.Playback
                         this._viewManager.Invoke(() =>
                         {
                             this._externalRecordFiles.Clear();
-                            foreach (RecordFile rf in t.Result)
+                            if (!t.IsFaulted && !t.IsCanceled)
                             {
-                                this._externalRecordFiles.Add(new TimelineDataType() { StartTime = rf.StartDate, EndTime = rf.EndDate, Name = rf.ChannelName, RecordFileType = rf.RecordFileType, Video = rf.Video });
+                                foreach (RecordFile rf in t.Result)
+                                {
+                                    this._externalRecordFiles.Add(new TimelineDataType() { StartTime = rf.StartDate, EndTime = rf.EndDate, Name = rf.ChannelName, RecordFileType = rf.RecordFileType, Video = rf.Video });
+                                }
                             }
 
                             // Smart search keeps the external side flagged as non-empty so the
@@ -226,9 +234,12 @@ namespace ValvoTec.ViewModel.Playback
                         this._viewManager.Invoke(() =>
                         {
                             this._localRecordFiles.Clear();
-                            foreach (RecordFile rf in t.Result)
+                            if (!t.IsFaulted && !t.IsCanceled)
                             {
-                                this._localRecordFiles.Add(new TimelineDataType() { StartTime = rf.StartDate, EndTime = rf.EndDate, Name = rf.ChannelName, RecordFileType = rf.RecordFileType, Video = rf.Video });
+                                foreach (RecordFile rf in t.Result)
+                                {
+                                    this._localRecordFiles.Add(new TimelineDataType() { StartTime = rf.StartDate, EndTime = rf.EndDate, Name = rf.ChannelName, RecordFileType = rf.RecordFileType, Video = rf.Video });
+                                }
                             }
 
                             HasLocalItems = this._localRecordFiles.Count != 0;

@@ -161,8 +161,8 @@ namespace ValvoTec.ViewModel.Users
             {
                 var existingUserGroup = _userGroupService.GetUserGroupByName(userGroup.Name);
 
-                // A new user group must not reuse the name of an existing one.
-                if (!IsExistingUserGroup && existingUserGroup != null)
+                // A user group must not reuse the name of another existing one.
+                if (existingUserGroup != null && (!IsExistingUserGroup || existingUserGroup.Id != userGroup.Id))
                 {
                     _viewManager.ShowWarningMessageModal(UserGroup_Validation_GroupExists, Validation_Validation,
                         null);

@@ -50,11 +50,17 @@ namespace ValvoTec.ViewModel.Visualization
                 // The flag is set only around the await, so it is cleared as soon as the photos
                 // return and before the save panel is updated.
                 isPhotoing = true;
-                var photoResult = await task;
-                isPhotoing = false;
-                // The save panel is updated through the dispatcher because the code after the
-                // await may resume off the UI thread.
-                messageSelector.Invoke(() => CameraSaveUCViewModel.TriplePhoto(photoResult), DispatcherPriority.Normal);
+                try
+                {
+                    var photoResult = await task;
+                    // The save panel is updated through the dispatcher because the code after the
+                    // await may resume off the UI thread.
+                    messageSelector.Invoke(() => CameraSaveUCViewModel.TriplePhoto(photoResult), DispatcherPriority.Normal);
+                }
+                finally
+                {
+                    isPhotoing = false;
+                }
             }
             else
             {
@@ -108,7 +114,7 @@ namespace ValvoTec.ViewModel.Visualization
                     // any result is looked at.
                     if (keepCurrentTime) DisplayStatus = DisplayStatus.Standby;
 
-                    if (task.IsCompleted)
+                    if (task.Status == TaskStatus.RanToCompletion)
                     {
                         messageSelector.Invoke(() =>
                         {
@@ -192,8 +198,8 @@ namespace ValvoTec.ViewModel.Visualization
                         // than one second after the timeline start; for example, a timeline start
                         // of 00:00:00 and a first file at 00:05:00 give a gap from 00:00:00 to
                         // 00:05:00.
-                        var tsFirst = TimelineStartDate - timeLineDataItem.StartTime.Value;
-                        if (tsFirst.Duration() > TimeSpan.FromSeconds(1))
+                        var tsFirst = timeLineDataItem.StartTime.Value - TimelineStartDate;
+                        if (tsFirst > TimeSpan.FromSeconds(1))
                         {
                             var timeLineEmptyItem = new TimelineDataType()
                             {
@@ -212,14 +218,13 @@ namespace ValvoTec.ViewModel.Visualization
                         var firstTimelineDateTime = ListOriginalTimelineDataItems[i].EndTime.Value;
                         var secondTimelineDateTime = ListOriginalTimelineDataItems[i + 1].StartTime.Value;
 
-                        // Duration() makes the one-second tolerance apply whichever way the two
-                        // times differ, so overlapping files are skipped just like files that
-                        // touch.
+                        // Overlapping files give a negative span, so they are skipped just like
+                        // files that touch.
                         var ts = secondTimelineDateTime - firstTimelineDateTime;
                         // Gaps of one second or less are treated as continuous recording and get
                         // no follow-up query; for example, an end at 10:00:00 and a start at
                         // 10:00:01 give no gap item.
-                        if (ts.Duration() <= TimeSpan.FromSeconds(1))
+                        if (ts <= TimeSpan.FromSeconds(1))
                             continue;
 
                         var timeLineItem = new TimelineDataType()
@@ -237,7 +242,7 @@ namespace ValvoTec.ViewModel.Visualization
                         // The trailing gap runs from the end of the latest-starting item to the
                         // timeline end, again only when it is longer than one second.
                         var tsLast = TimelineEndDate - timeLineDataItem.EndTime.Value;
-                        if (tsLast.Duration() > TimeSpan.FromSeconds(1))
+                        if (tsLast > TimeSpan.FromSeconds(1))
                         {
                             var timeLineEmptyItem = new TimelineDataType()
                             {
@@ -277,7 +282,7 @@ namespace ValvoTec.ViewModel.Visualization
                                     {
                                         DisplayStatus = DisplayStatus.Standby;
 
-                                        if (task2.IsCompleted)
+                                        if (task2.Status == TaskStatus.RanToCompletion)
                                         {
                                             // Results are appended to RecordFiles and
                                             // TimeLineDataItems on the dispatcher, so the
@@ -385,7 +390,7 @@ namespace ValvoTec.ViewModel.Visualization
                         CameraManager.DateSpanHasRecords(Channel, TimelineStartDate, TimelineEndDate,
                             cancelTokenSource.Token, model: StreamType.Sub).ContinueWith(t =>
                         {
-                            if (t.IsCompleted)
+                            if (t.Status == TaskStatus.RanToCompletion)
                             {
                                 messageSelector.Invoke(() => { isAuxStreamAvailable = t.Result; },
                                     DispatcherPriority.Normal);
@@ -397,7 +402,7 @@ namespace ValvoTec.ViewModel.Visualization
                         CameraManager.DateSpanHasRecords(Channel, TimelineStartDate, TimelineEndDate,
                             cancelTokenSource.Token, model: StreamType.Main).ContinueWith(t =>
                         {
-                            if (t.IsCompleted)
+                            if (t.Status == TaskStatus.RanToCompletion)
                             {
                                 messageSelector.Invoke(() => { IsMainStreamAvailable = t.Result; },
                                     DispatcherPriority.Normal);

@@ -317,6 +317,7 @@ namespace ValvoTec.MelnevelSDK
                     gfx.InterpolationMode = InterpolationMode.HighQualityBicubic;
                     gfx.PixelOffsetMode = PixelOffsetMode.HighQuality;
                     gfx.DrawImage(img, new Rectangle(0, 0, width, height));
+                    gfx.Dispose();
                     // Image.FromFile keeps the file locked until disposed. The image must be
                     // released before the file can be deleted and overwritten.
                     img.Dispose();
@@ -325,7 +326,9 @@ namespace ValvoTec.MelnevelSDK
                     // Width and Height are only set when the image was rescaled.
                     photo.Width = width;
                     photo.Height = height;
+                    bitmap.Dispose();
                 }
+                img.Dispose();
             }
             catch (Exception ex)
             {

@@ -47,7 +47,7 @@ namespace ValvoTec.View.Playback
             double centerOffset = double.IsNaN(TimelineScrollViewer.ViewportWidth) ? 0 : TimelineScrollViewer.ViewportWidth / 2;
             // Before the first layout Width is NaN, so the fraction starts at 0 and the view opens
             // at the start.
-            double centerOfViewport = double.IsNaN(timelineGrid.Width) ? 0 : (TimelineScrollViewer.HorizontalOffset + centerOffset) / timelineGrid.Width;
+            double centerOfViewport = double.IsNaN(timelineGrid.Width) || timelineGrid.Width == 0 ? 0 : (TimelineScrollViewer.HorizontalOffset + centerOffset) / timelineGrid.Width;
 
             timelineGrid.Width = TimelineScrollViewer.ActualWidth * (1 + Slider_Scale.Value * 8.0 / 25.0);
 

@@ -258,6 +258,8 @@ namespace ValvoTec.Tests
 
             var held = Held("MotionDetect", channel.Number);
             Assert.Matches("\"Region\": \\[\\s*0,\\s*0,\\s*524288,\\s*0,", held);
+            // the zone's window on the device's 8192-wide axes: x over the 22 columns, y over the 18 rows
+            Assert.Matches("\"Window\": \\[\\s*744,\\s*910,\\s*1116,\\s*1365\\s*\\]", held);
             Assert.Contains("\"Sensitive\": 5", held);
             VerifySaved(Times.Once());
         }

@@ -131,6 +131,22 @@ namespace ValvoTec.Tests
         }
 
         [Fact]
+        public void Network_EmailTabOfAMelnonexDevice_KeepsTheTestMailIntervalWhenApplied()
+        {
+            var device = Connect(ManufacturerType.Melnonex);
+            var network = new NetworkModalViewModel(_viewManager.Object, _settings, _devices) { Device = device };
+            network.Load();
+            network.SelectedIndex = 4;
+            network.OnTabChanged.Execute(null);
+            Assert.Equal(60, network.SmtpTestEmailInterval);
+
+            network.ApplyCommand.Execute(null);
+
+            // minutes in the tab, seconds on the device: the device's hour stays an hour
+            Assert.Equal(60, _settings.GetEmailSettings(device).SmtpTestEmailInterval);
+        }
+
+        [Fact]
         public void Image_ReadsTheChannelsColoursAndSavesAChangeBack()
         {
             var image = new ImageSettingViewModel(_viewManager.Object, _devices, _settings) { Channel = FirstChannel(Connect()) };

@@ -89,6 +89,10 @@ namespace ValvoTec.Tests
             Assert.Equal(2, guardian.Max_get);
             Assert.Equal(2, guardian.Max_post);
 
+            // the parts are compared one by one: 1.1.10 is older than this software
+            Server.MinVideoDevicesVersion = "1.1.10";
+            Assert.True((bool)(await guardian.ValidateTokenCompatibilty())["status"]);
+
             Server.MinVideoDevicesVersion = "9.9.9";
             var refused = await guardian.ValidateTokenCompatibilty();
             Assert.False((bool)refused["status"]);

@@ -157,5 +157,27 @@ namespace ValvoTec.Tests
             scanner.Stop();
             service.Verify(s => s.FreeLocalRecordingSpace());
         }
+
+        [Fact]
+        public void DriveScanner_ACheckThatFails_IsLoggedAndTheNextCheckRuns()
+        {
+            var drive = new LocalRecordingDrive { Id = 1, TotalSize = 10L << 30, UsedSize = (10L << 30) - (100L << 20), AvailableSize = 100L << 20 };
+            var service = new Mock<ILocalRecordingService>();
+            service.SetupSequence(s => s.UpdateLocalRecordingDrives())
+                .Returns(Task.FromException<List<LocalRecordingDrive>>(new IOException("drive gone")))
+                .ReturnsAsync(new List<LocalRecordingDrive> { drive });
+            service.Setup(s => s.FreeLocalRecordingSpace()).Returns(Task.CompletedTask);
+            var settings = new Mock<ISystemSettingsService>();
+            settings.Setup(s => s.GetCurrentSettings()).Returns(new SystemSettings { SelectedFullDiskOption = FullDriveOptions.Overwrite });
+            var windowsService = new WindowsService(service.Object, null, null, null);
+            var restarted = new TaskCompletionSource<bool>();
+            windowsService.TimerDictionary["trigger"] = new LocalRecordingInfo { ChannelId = 7, DriveId = 1, RestartAction = () => { restarted.TrySetResult(true); return Task.CompletedTask; } };
+            var scanner = new DriveScanner(null, service.Object, settings.Object) { windowService = windowsService };
+
+            scanner.Start();
+
+            Assert.True(restarted.Task.Wait(20000));
+            scanner.Stop();
+        }
     }
 }

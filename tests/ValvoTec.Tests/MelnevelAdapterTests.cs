@@ -223,5 +223,26 @@ namespace ValvoTec.Tests
 
             Assert.Throws<NotSupportedException>(() => adapter.GetSmartAudioSettings(new Channel { Device = device }));
         }
+
+        [Fact]
+        public void LocalPlayback_StartedAndStoppedMoreTimesThanThePlayerHasPorts_StillStarts()
+        {
+            var adapter = CreateAdapter();
+            var video = new Video { VideoSrc = Path.GetTempFileName() };
+            File.WriteAllBytes(video.VideoSrc, new byte[4096]);
+            try
+            {
+                // each stop gives its play port back
+                for (var i = 0; i < 510; i++)
+                {
+                    adapter.StartLocalPlayback(new IntPtr(1), video, null).Wait();
+                    adapter.StopLocalPlayback(new IntPtr(1), video).Wait();
+                }
+            }
+            finally
+            {
+                File.Delete(video.VideoSrc);
+            }
+        }
     }
 }

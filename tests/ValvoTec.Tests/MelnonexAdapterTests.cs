@@ -189,5 +189,27 @@ namespace ValvoTec.Tests
                 return expected.SequenceEqual(recorded);
             });
         }
+
+        [Fact]
+        public async Task LocalPlayback_StartedAndStoppedMoreTimesThanThePlayerHasPorts_StillStarts()
+        {
+            var video = new Video { VideoSrc = Path.Combine(Path.GetTempPath(), $"melnonex-{Guid.NewGuid()}.dav") };
+            var bytes = new byte[SimDevice.BytesPerSecond];
+            SimDevice.sim_stream_bytes(0, 0, bytes, bytes.Length);
+            File.WriteAllBytes(video.VideoSrc, bytes);
+            try
+            {
+                // each stop gives its play port back
+                for (var i = 0; i < 510; i++)
+                {
+                    await _fixture.Adapter.StartLocalPlayback(new IntPtr(77), video, null);
+                    await _fixture.Adapter.StopLocalPlayback(new IntPtr(77), video);
+                }
+            }
+            finally
+            {
+                File.Delete(video.VideoSrc);
+            }
+        }
     }
 }

@@ -201,6 +201,15 @@ BOOL CLIENT_InitEx(fDisConnect cb, void *user, void *param) { (void)param; retur
 void CLIENT_Cleanup(void) { }
 void CLIENT_SetAutoReconnect(void *cb, void *user) { reconnect_cb = cb; reconnect_user = user; }
 void CLIENT_SetDVRMessCallBack(void *cb, void *user) { message_cb = cb; message_user = user; }
+
+/* An alarm report of the device (command and payload as the SDK names them, e.g. 8449 with one byte an
+   alarm input) to a session that listens: the SDK hands it to the message callback. */
+SIM_EXPORT BOOL sim_melnonex_alarm_report(LLONG login, int command, const char *payload, unsigned len)
+{
+    typedef BOOL (*fMessCallBack)(int, LLONG, char *, unsigned, char *, int, BOOL, int, void *);
+    if (!valid(login) || !message_cb) return 0;
+    return ((fMessCallBack)message_cb)(command, login, (char *)payload, len, "127.0.0.1", 37777, 0, 0, message_user);
+}
 void CLIENT_SetNetworkParam(void *param) { (void)param; }
 int CLIENT_GetLastError(void) { return sim_get_last_error(); }
 int CLIENT_GetSDKVersion(void) { return 0x00030001; }

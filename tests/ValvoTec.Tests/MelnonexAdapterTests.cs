@@ -75,6 +75,7 @@ namespace ValvoTec.Tests
         [DllImport("simdevice")] public static extern int sim_logout(IntPtr handle);
         [DllImport("simdevice")] public static extern int sim_time_set(IntPtr handle, ref Time time);
         [DllImport("simdevice")] public static extern int sim_record_add(IntPtr handle, int channel, int type, long start, long end);
+        [DllImport("simdevice")] public static extern bool sim_melnonex_alarm_report(IntPtr login, int command, byte[] payload, int length);
         public const int BytesPerSecond = 4096;
     }
 
@@ -210,6 +211,22 @@ namespace ValvoTec.Tests
             {
                 File.Delete(video.VideoSrc);
             }
+        }
+
+        [Fact]
+        public void AlarmInputsThatChangeInOneReport_EachRaiseTheirAlarm()
+        {
+            var messages = new MessageAdapter();
+            var raised = new List<(int, bool)>();
+            messages.AlarmEvent += (sender, e) => raised.Add((e.ChannelNumber, e.IsActive));
+            IntPtr login = SimDevice.sim_login("127.0.0.1", 37777, "admin", "admin123", 0, 0, out _);
+            messages.SetDVRMessCallback();
+            messages.StartListenMessages(login, new Device { Name = "alarms" }).Wait();
+
+            Assert.True(SimDevice.sim_melnonex_alarm_report(login, 8449, new byte[] { 1, 1, 0, 0 }, 4));
+            SimDevice.sim_logout(login);
+
+            Assert.Equal(new[] { (0, true), (1, true) }, raised);
         }
     }
 }

@@ -1203,7 +1203,7 @@ int SC_Close(int h)
     return 0;
 }
 
-/* ==== Playback (issue 18): the frame search of motion and the player's clock ==== */
+/* ==== Playback: the frame search of motion and the player's clock ==== */
 #include <time.h>
 #include <unistd.h>
 

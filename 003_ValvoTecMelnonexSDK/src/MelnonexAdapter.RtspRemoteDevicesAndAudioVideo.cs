@@ -58,8 +58,7 @@ namespace ValvoTec.MelnonexSDK
 
                     // The device sends the test mail itself. The SDK call waits up to 10000 ms,
                     // and its boolean is the result.
-                    var vvv = NetSDKClass.CLIENT_ControlDeviceEx(loginId, NetSDKCS.EM_CtrlType.SMTP_TEST_MAIL_EX, stuInputPtr, stuOutputPtr, 10000);
-                    return vvv;
+                    return NetSDKClass.CLIENT_ControlDeviceEx(loginId, NetSDKCS.EM_CtrlType.SMTP_TEST_MAIL_EX, stuInputPtr, stuOutputPtr, 10000);
                 } catch (Exception ex)
                 {
                     logger.Error(ex, "Error testing email for device {0}:{1}", device.Id, device.AddressPortOrSerialNumber);
@@ -641,7 +640,7 @@ namespace ValvoTec.MelnonexSDK
                 jobjVideoWaterMark["String"] = settings.WatermarkValue;
                 // The watermark is written first, to its own config section, and its result is
                 // held until the end.
-                var vvv = ConfigManagerSetConfig(channel, "VideoWaterMark", jobjVideoWaterMark);
+                var watermarkSaved = ConfigManagerSetConfig(channel, "VideoWaterMark", jobjVideoWaterMark);
 
                 JObject vPart = new JObject();
 
@@ -651,8 +650,8 @@ namespace ValvoTec.MelnonexSDK
                 JArray mainJArray = new JArray();
                 foreach (var s in settings.MainStreamAVProperties)
                 {
-                    JObject vvv2 = ConstructAudioVideoJObject(s);
-                    mainJArray.Add(vvv2);
+                    JObject mainFormat = ConstructAudioVideoJObject(s);
+                    mainJArray.Add(mainFormat);
                 }
                 vPart["MainFormat"] = mainJArray;
                 // The existing table fills in every key not built above, so fields the settings
@@ -673,7 +672,7 @@ namespace ValvoTec.MelnonexSDK
                 // The watermark write happens before the encode write and is not rolled back. The
                 // method returns true only when both the watermark write and one of the two encode
                 // writes report success.
-                return vvv & settingsResult;
+                return watermarkSaved & settingsResult;
             }
             catch (Exception ex)
             {

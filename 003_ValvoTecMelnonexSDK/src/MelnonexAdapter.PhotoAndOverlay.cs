@@ -253,11 +253,11 @@ namespace ValvoTec.MelnonexSDK
                 // stream resolution. At 1920 wide the factor is about 4.267, so pixel 100 becomes
                 // grid unit 426. MainWidth and MainHeight must be non-zero. Otherwise the factor
                 // becomes infinity and the positions overflow the int casts.
-                var multiplier = 8192f / channel.MainWidth;
-                var dapletH = 8192f / channel.MainHeight;
+                var gridScaleX = 8192f / channel.MainWidth;
+                var gridScaleY = 8192f / channel.MainHeight;
 
-                var positionX = (int)Math.Floor(settings.OverlaySettings.TimePositionX * multiplier);
-                var positionY = (int)Math.Floor(settings.OverlaySettings.TimePositionY * dapletH);
+                var positionX = (int)Math.Floor(settings.OverlaySettings.TimePositionX * gridScaleX);
+                var positionY = (int)Math.Floor(settings.OverlaySettings.TimePositionY * gridScaleY);
                 // Rect is [left, top, right, bottom] in grid units. The existing size is read so
                 // that it can be kept after the origin is moved.
                 var width = jObject["TimeTitle"]["Rect"][2].Value<int>() - jObject["TimeTitle"]["Rect"][0].Value<int>();
@@ -266,27 +266,27 @@ namespace ValvoTec.MelnonexSDK
                 // Title width and height are kept as the device reports them, and only the origin
                 // moves. When the box would reach or pass the grid edge (8192), it is pulled back
                 // to end exactly at the edge.
-                positionX = positionX + width < multiplier * channel.MainWidth
+                positionX = positionX + width < gridScaleX * channel.MainWidth
                     ? positionX
-                    : (int)Math.Floor(multiplier * channel.MainWidth - width);
-                positionY = positionY + height < dapletH * channel.MainHeight
+                    : (int)Math.Floor(gridScaleX * channel.MainWidth - width);
+                positionY = positionY + height < gridScaleY * channel.MainHeight
                     ? positionY
-                    : (int)Math.Floor(dapletH * channel.MainHeight - height);
+                    : (int)Math.Floor(gridScaleY * channel.MainHeight - height);
                 // This runs after the edge pull-back, so a box wider than the grid ends up at 0
                 // rather than at a negative origin.
                 positionX = positionX > 0 ? positionX : 0;
                 positionY = positionY > 0 ? positionY : 0;
 
-                var positionX1 = (int)Math.Floor(settings.OverlaySettings.NamePositionX * multiplier);
-                var positionY1 = (int)Math.Floor(settings.OverlaySettings.NamePositionY * dapletH);
+                var positionX1 = (int)Math.Floor(settings.OverlaySettings.NamePositionX * gridScaleX);
+                var positionY1 = (int)Math.Floor(settings.OverlaySettings.NamePositionY * gridScaleY);
                 var width1 = jObject["ChannelTitle"]["Rect"][2].Value<int>() - jObject["ChannelTitle"]["Rect"][0].Value<int>();
                 var height1 = jObject["ChannelTitle"]["Rect"][3].Value<int>() - jObject["ChannelTitle"]["Rect"][1].Value<int>();
-                positionX1 = positionX1 + width1 < multiplier * channel.MainWidth
+                positionX1 = positionX1 + width1 < gridScaleX * channel.MainWidth
                     ? positionX1
-                    : (int)Math.Floor(multiplier * channel.MainWidth - width1);
-                positionY1 = positionY1 + height1 < dapletH * channel.MainHeight
+                    : (int)Math.Floor(gridScaleX * channel.MainWidth - width1);
+                positionY1 = positionY1 + height1 < gridScaleY * channel.MainHeight
                     ? positionY1
-                    : (int)Math.Floor(dapletH * channel.MainHeight - height1);
+                    : (int)Math.Floor(gridScaleY * channel.MainHeight - height1);
 
                 positionX1 = positionX1 > 0 ? positionX1 : 0;
                 positionY1 = positionY1 > 0 ? positionY1 : 0;
@@ -308,18 +308,18 @@ namespace ValvoTec.MelnonexSDK
                 // and the whole call returns Error.
                 for (var i = 0; i < settings.OverlaySettings.MaskingPositionX.Count; i++)
                 {
-                    var positionX2 = (int)Math.Floor(settings.OverlaySettings.MaskingPositionX[i] * multiplier);
-                    var positionY2 = (int)Math.Floor(settings.OverlaySettings.MaskingPositionY[i] * dapletH);
+                    var positionX2 = (int)Math.Floor(settings.OverlaySettings.MaskingPositionX[i] * gridScaleX);
+                    var positionY2 = (int)Math.Floor(settings.OverlaySettings.MaskingPositionY[i] * gridScaleY);
                     // Unlike the titles, mask size comes from the caller in pixels and is scaled
                     // to the grid the same way as the position.
-                    var width2 = (int)Math.Floor(settings.OverlaySettings.MaskingWidth[i] * multiplier);
-                    var height2 = (int)Math.Floor(settings.OverlaySettings.MaskingHeight[i] * dapletH);
-                    positionX2 = positionX2 + width2 < multiplier * channel.MainWidth
+                    var width2 = (int)Math.Floor(settings.OverlaySettings.MaskingWidth[i] * gridScaleX);
+                    var height2 = (int)Math.Floor(settings.OverlaySettings.MaskingHeight[i] * gridScaleY);
+                    positionX2 = positionX2 + width2 < gridScaleX * channel.MainWidth
                         ? positionX2
-                        : (int)Math.Floor(multiplier * channel.MainWidth - width2);
-                    positionY2 = positionY2 + height2 < dapletH * channel.MainHeight
+                        : (int)Math.Floor(gridScaleX * channel.MainWidth - width2);
+                    positionY2 = positionY2 + height2 < gridScaleY * channel.MainHeight
                         ? positionY2
-                        : (int)Math.Floor(dapletH * channel.MainHeight - height2);
+                        : (int)Math.Floor(gridScaleY * channel.MainHeight - height2);
 
                     positionX2 = positionX2 > 0 ? positionX2 : 0;
                     positionY2 = positionY2 > 0 ? positionY2 : 0;
@@ -400,18 +400,18 @@ namespace ValvoTec.MelnonexSDK
                 var masterConfig = ConfigManagerGetConfig(channel, "VideoWidget");
                 // This does the reverse of the set conversion: grid units divided by the factor
                 // and rounded. Because the set side floors, a round trip can shift by one pixel.
-                var multiplier = 8192f / channel.MainWidth;
-                var dapletH = 8192f / channel.MainHeight;
+                var gridScaleX = 8192f / channel.MainWidth;
+                var gridScaleY = 8192f / channel.MainHeight;
 
-                overlay.TimePositionX = (int)Math.Round(masterConfig["params"]["table"]["TimeTitle"]["Rect"][0].Value<int>() / multiplier);
-                overlay.TimePositionY = (int)Math.Round(masterConfig["params"]["table"]["TimeTitle"]["Rect"][1].Value<int>() / dapletH);
+                overlay.TimePositionX = (int)Math.Round(masterConfig["params"]["table"]["TimeTitle"]["Rect"][0].Value<int>() / gridScaleX);
+                overlay.TimePositionY = (int)Math.Round(masterConfig["params"]["table"]["TimeTitle"]["Rect"][1].Value<int>() / gridScaleY);
                 var width = masterConfig["params"]["table"]["TimeTitle"]["Rect"][2].Value<int>() -
                             masterConfig["params"]["table"]["TimeTitle"]["Rect"][0].Value<int>();
                 var height = masterConfig["params"]["table"]["TimeTitle"]["Rect"][3].Value<int>() -
                              masterConfig["params"]["table"]["TimeTitle"]["Rect"][1].Value<int>();
 
-                overlay.TimeWidth = (int)Math.Round(width / multiplier);
-                overlay.TimeHeight = (int)Math.Round(height / dapletH);
+                overlay.TimeWidth = (int)Math.Round(width / gridScaleX);
+                overlay.TimeHeight = (int)Math.Round(height / gridScaleY);
 
                 // Keeps the pixel box inside the picture by moving the origin and not shrinking
                 // the size. The origin can go negative when the box is larger than the picture.
@@ -425,16 +425,16 @@ namespace ValvoTec.MelnonexSDK
                 }
 
                 overlay.NamePositionX = (int)Math.Round(
-                    masterConfig["params"]["table"]["ChannelTitle"]["Rect"][0].Value<int>() / multiplier);
+                    masterConfig["params"]["table"]["ChannelTitle"]["Rect"][0].Value<int>() / gridScaleX);
                 overlay.NamePositionY = (int)Math.Round(
-                    masterConfig["params"]["table"]["ChannelTitle"]["Rect"][1].Value<int>() / dapletH);
+                    masterConfig["params"]["table"]["ChannelTitle"]["Rect"][1].Value<int>() / gridScaleY);
                 var width1 = masterConfig["params"]["table"]["ChannelTitle"]["Rect"][2].Value<int>() -
                              masterConfig["params"]["table"]["ChannelTitle"]["Rect"][0].Value<int>();
                 var height1 = masterConfig["params"]["table"]["ChannelTitle"]["Rect"][3].Value<int>() -
                               masterConfig["params"]["table"]["ChannelTitle"]["Rect"][1].Value<int>();
 
-                overlay.NameWidth = (int)Math.Round(width1 / multiplier);
-                overlay.NameHeight = (int)Math.Round(height1 / dapletH);
+                overlay.NameWidth = (int)Math.Round(width1 / gridScaleX);
+                overlay.NameHeight = (int)Math.Round(height1 / gridScaleY);
 
                 if (overlay.NamePositionX + overlay.NameWidth > channel.MainWidth)
                 {
@@ -457,9 +457,9 @@ namespace ValvoTec.MelnonexSDK
                         && i < masterConfig["params"]["table"]["Covers"].Count())
                     {
                         overlay.MaskingPositionX.Add((int)Math.Round(
-                            masterConfig["params"]["table"]["Covers"][i]["Rect"][0].Value<int>() / multiplier));
+                            masterConfig["params"]["table"]["Covers"][i]["Rect"][0].Value<int>() / gridScaleX));
                         overlay.MaskingPositionY.Add((int)Math.Round(
-                            masterConfig["params"]["table"]["Covers"][i]["Rect"][1].Value<int>() / dapletH));
+                            masterConfig["params"]["table"]["Covers"][i]["Rect"][1].Value<int>() / gridScaleY));
                         var width2 = masterConfig["params"]["table"]["Covers"][i]["Rect"][2].Value<int>() -
                                      masterConfig["params"]["table"]["Covers"][i]["Rect"][0].Value<int>();
                         var height2 = masterConfig["params"]["table"]["Covers"][i]["Rect"][3].Value<int>() -
@@ -476,8 +476,8 @@ namespace ValvoTec.MelnonexSDK
                             height2 = 128;
                         }
 
-                        overlay.MaskingWidth.Add((int)Math.Round(width2 / multiplier));
-                        overlay.MaskingHeight.Add((int)Math.Round(height2 / dapletH));
+                        overlay.MaskingWidth.Add((int)Math.Round(width2 / gridScaleX));
+                        overlay.MaskingHeight.Add((int)Math.Round(height2 / gridScaleY));
 
                         // Indexing by i works because the lists were cleared and one entry is
                         // added per pass.

@@ -557,7 +557,7 @@ namespace ValvoTec.MelnonexSDK
                 return false;
             }
 
-            if (deviceSDKIdMap.TryGetValue(device.Id, out IntPtr lindev) && lindev != IntPtr.Zero)
+            if (deviceSDKIdMap.TryGetValue(device.Id, out IntPtr loginId) && loginId != IntPtr.Zero)
             {
                 nint ptrValue = IntPtr.Zero;
                 nint talkEncodeTypePtr = IntPtr.Zero;
@@ -574,7 +574,7 @@ namespace ValvoTec.MelnonexSDK
                     
                     // The query waits up to 5000 ms. If it fails, or the device reports no
                     // formats, no session is started.
-                    bool bRet = NetSDKClass.CLIENT_QueryDevState(lindev, 9, ptrValue, queryDevTalkFormatSize, ref err, 5000);
+                    bool bRet = NetSDKClass.CLIENT_QueryDevState(loginId, 9, ptrValue, queryDevTalkFormatSize, ref err, 5000);
                     if (!bRet)
                     {
                         logger.Warn("Failed to retrieve supported audio formats from the device.");
@@ -598,7 +598,7 @@ namespace ValvoTec.MelnonexSDK
                         talkEncodeTypePtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(NET_DEV_TALKDECODE_INFO)));
                         Marshal.StructureToPtr(talkEncode, talkEncodeTypePtr, true);
 
-                        if (!NetSDKCS.NETClient.SetDeviceMode(lindev, EM_USEDEV_MODE.TALK_ENCODE_TYPE, talkEncodeTypePtr))
+                        if (!NetSDKCS.NETClient.SetDeviceMode(loginId, EM_USEDEV_MODE.TALK_ENCODE_TYPE, talkEncodeTypePtr))
                         {
                             logger.Warn("Failed to set talk encoding type.");
                             return false;
@@ -616,7 +616,7 @@ namespace ValvoTec.MelnonexSDK
                         talkSpeakModePtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(NET_SPEAK_PARAM)));
                         Marshal.StructureToPtr(talkSpeakMode, talkSpeakModePtr, true);
 
-                        if (!NetSDKCS.NETClient.SetDeviceMode(lindev, EM_USEDEV_MODE.TALK_SPEAK_PARAM, talkSpeakModePtr))
+                        if (!NetSDKCS.NETClient.SetDeviceMode(loginId, EM_USEDEV_MODE.TALK_SPEAK_PARAM, talkSpeakModePtr))
                         {
                             logger.Warn("Failed to set talk speak mode.");
                             return false;
@@ -630,7 +630,7 @@ namespace ValvoTec.MelnonexSDK
                             talkChannelPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(int)));
                             Marshal.WriteInt32(talkChannelPtr, channel.Number);
 
-                            if (!NetSDKCS.NETClient.SetDeviceMode(lindev, EM_USEDEV_MODE.TALK_TALK_CHANNEL, talkChannelPtr))
+                            if (!NetSDKCS.NETClient.SetDeviceMode(loginId, EM_USEDEV_MODE.TALK_TALK_CHANNEL, talkChannelPtr))
                             {
                                 logger.Warn("Failed to set talk channel.");
                                 return false;
@@ -647,7 +647,7 @@ namespace ValvoTec.MelnonexSDK
                         talkTransferModePtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(NET_TALK_TRANSFER_PARAM)));
                         Marshal.StructureToPtr(talkTransferMode, talkTransferModePtr, true);
 
-                        if (!NetSDKCS.NETClient.SetDeviceMode(lindev, EM_USEDEV_MODE.TALK_TRANSFER_MODE, talkTransferModePtr))
+                        if (!NetSDKCS.NETClient.SetDeviceMode(loginId, EM_USEDEV_MODE.TALK_TRANSFER_MODE, talkTransferModePtr))
                         {
                             logger.Warn("Failed to configure talk transfer mode.");
                             return false;
@@ -655,7 +655,7 @@ namespace ValvoTec.MelnonexSDK
 
                         // Start the bidirectional audio session.
                         _audioCallback = new fAudioDataCallBack(AudioDataCallback);
-                        _currentTalkHandle = NetSDKCS.NETClient.StartTalk(lindev, _audioCallback, IntPtr.Zero);
+                        _currentTalkHandle = NetSDKCS.NETClient.StartTalk(loginId, _audioCallback, IntPtr.Zero);
 
                         if (_currentTalkHandle == IntPtr.Zero)
                         {
@@ -665,7 +665,7 @@ namespace ValvoTec.MelnonexSDK
 
                         // If recording fails to start, the talk session is closed again, so
                         // _currentTalkHandle is never left set without recording running.
-                        if (!NetSDKCS.NETClient.RecordStart(lindev))
+                        if (!NetSDKCS.NETClient.RecordStart(loginId))
                         {
                             NetSDKCS.NETClient.StopTalk(_currentTalkHandle);
                             _currentTalkHandle = IntPtr.Zero;
@@ -698,9 +698,9 @@ namespace ValvoTec.MelnonexSDK
         {
             if (_currentTalkHandle != IntPtr.Zero)
             {
-                if (deviceSDKIdMap.TryGetValue(device.Id, out IntPtr lindev))
+                if (deviceSDKIdMap.TryGetValue(device.Id, out IntPtr loginId))
                 {
-                    if (!NetSDKCS.NETClient.RecordStop(lindev))
+                    if (!NetSDKCS.NETClient.RecordStop(loginId))
                         throw HandleDeviceError(null);
                 }
 

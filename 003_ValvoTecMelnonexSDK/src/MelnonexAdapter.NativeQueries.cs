@@ -251,21 +251,21 @@ namespace ValvoTec.MelnonexSDK
         /// lowest bit. Example: 0x5A with 4..7 gives 5 and with 0..3 gives 10. end must stay below
         /// 8 and the span within 32 bits, or the bit indexing or the copy into one int throws.
         /// </summary>
-        private int ByteToInt(byte bytevar, int start, int end)
+        private int ByteToInt(byte value, int start, int end)
         {
-            BitArray varBits = new BitArray(new[] { bytevar });
+            BitArray valueBits = new BitArray(new[] { value });
             BitArray tmpBits = new BitArray(end - start + 1);
             int varIndex = 0;
             for (int i = start; i <= end; i++)
             {
-                tmpBits[varIndex] = varBits[i];
+                tmpBits[varIndex] = valueBits[i];
                 varIndex += 1;
             }
-            int[] tbyte = new int[1];
+            int[] result = new int[1];
             // The copy needs the destination to hold the whole span, so a span wider than 32 bits
             // throws here.
-            tmpBits.CopyTo(tbyte, 0);
-            return tbyte[0];
+            tmpBits.CopyTo(result, 0);
+            return result[0];
         }
 
         private bool ControlDisk(Device device, int ctrlType, int diskNumber)

@@ -42,21 +42,21 @@ namespace ValvoTec.MelnonexSDK
                 photoDeviceSettings.PhotoProperties = new List<PhotoEncoderProperties>();
                 for (var i = 0; i < encJson.Count(); i++)
                 {
-                    var siteProps = new PhotoEncoderProperties();
+                    var photoProperties = new PhotoEncoderProperties();
                     var currentEnc = encJson[i];
                     // The position in the SnapFormat array becomes the stream type. The enum order
                     // must match the device's array order.
-                    siteProps.PhotoType = (EncoderStreamType)i;
-                    siteProps.PhotoInterval = currentEnc["Video"]["FPS"].Value<double>();
-                    siteProps.PhotoQuality = (QualityType)currentEnc["Video"]["Quality"].Value<int>();
+                    photoProperties.PhotoType = (EncoderStreamType)i;
+                    photoProperties.PhotoInterval = currentEnc["Video"]["FPS"].Value<double>();
+                    photoProperties.PhotoQuality = (QualityType)currentEnc["Video"]["Quality"].Value<int>();
                     var width = currentEnc["Video"]["Width"].Value<int>();
                     var height = currentEnc["Video"]["Height"].Value<int>();
-                    siteProps.PhotoSize = ImageSizeType.GetByResolution(width, height, videoStandard);
+                    photoProperties.PhotoSize = ImageSizeType.GetByResolution(width, height, videoStandard);
                     // Some devices omit SnapEnable. HasSnapEnable records this, and SnapEnable
                     // then reads as false.
-                    siteProps.HasSnapEnable = currentEnc["SnapEnable"] != null;
-                    siteProps.SnapEnable = siteProps.HasSnapEnable && currentEnc["SnapEnable"].Value<bool>();
-                    photoDeviceSettings.PhotoProperties.Add(siteProps);
+                    photoProperties.HasSnapEnable = currentEnc["SnapEnable"] != null;
+                    photoProperties.SnapEnable = photoProperties.HasSnapEnable && currentEnc["SnapEnable"].Value<bool>();
+                    photoDeviceSettings.PhotoProperties.Add(photoProperties);
                 }
                 // Called only when SnapFormat parsed without error. An exception before this point
                 // skips the capability fill and marks the result invalid.

@@ -60,14 +60,12 @@ namespace ValvoTec.MelnonexSDK
                 structColor.pHue = 64;
                 structColor.pSaturation = 64;
             }
-            VisualEffect visual = new VisualEffect(structColor.pBrightness, structColor.pContrast, structColor.pHue, structColor.pSaturation);
-            return visual;
+            return new VisualEffect(structColor.pBrightness, structColor.pContrast, structColor.pHue, structColor.pSaturation);
         }
 
         public void ResetVideoEffect(IntPtr handle)
         {
-            VisualEffect visualEffect = new VisualEffect(64, 64, 64, 64);
-            SetVideoEffect(handle, visualEffect);
+            SetVideoEffect(handle, new VisualEffect(64, 64, 64, 64));
         }
 
         private void RealDataCallback(IntPtr lRealHandle, uint dwDataType, IntPtr pBuffer, uint dwBufSize, IntPtr dwUser, IntPtr ptr)

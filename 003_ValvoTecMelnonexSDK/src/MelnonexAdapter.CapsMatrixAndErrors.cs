@@ -263,7 +263,7 @@ namespace ValvoTec.MelnonexSDK
 
                         success = NetSDKClass.CLIENT_GetDevCaps(
                             deviceSDKId,
-                            (int)0x02,
+                            0x02,
                             encodeCapsIn,
                             encodeCapsOut,
                             5000);
@@ -538,8 +538,8 @@ namespace ValvoTec.MelnonexSDK
                     nChannelID = 0,
                     nUniqueChannel = x.nUniqueChannel,
                     bRemoteDevice = 1,
-                    emChannelType = (NET_LOGIC_CHN_TYPE)x.emChannelType,
-                    emStreamType = (NET_STREAM_TYPE)x.emStreamType
+                    emChannelType = x.emChannelType,
+                    emStreamType = x.emStreamType
                 }));
 
             var pstuCamerasArrayPtr = ObjectArrayToPtr(pstuCamerasArray, Marshal.SizeOf<DH_MATRIX_CAMERA_INFO>());

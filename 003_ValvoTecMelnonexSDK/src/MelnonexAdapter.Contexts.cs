@@ -65,7 +65,7 @@ namespace ValvoTec.MelnonexSDK
             {
                 // An unmapped width and height yields a type whose first size is not positive, and
                 // such entries are skipped.
-                ImageSizeType imageSizeType = ImageSizeType.GetByResolution((int)info.snWidth, (int)info.snHight, encoderContext.encoderProperties.VideoStandard);
+                ImageSizeType imageSizeType = ImageSizeType.GetByResolution(info.snWidth, info.snHight, encoderContext.encoderProperties.VideoStandard);
                 if (imageSizeType.First().Value.Item1 > 0 && imageSizeType.First().Value.Item2 > 0)
                 {
                     Tuple<ImageSizeType, int> supportedResintem = new Tuple<ImageSizeType, int>(imageSizeType, fps);

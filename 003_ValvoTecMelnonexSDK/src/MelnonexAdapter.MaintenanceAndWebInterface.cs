@@ -253,7 +253,7 @@ namespace ValvoTec.MelnonexSDK
 
                 var daysJson = new JObject
                 {
-                    { "FileHoldTime", (int)settings.SelfMaintenanceDeletionDaysAgo }
+                    { "FileHoldTime", settings.SelfMaintenanceDeletionDaysAgo }
                 };
 
                 var params2 = storageObject["params"]["table"];

@@ -175,7 +175,7 @@ namespace ValvoTec.MelnonexSDK
                 }
 
                 // 开启流播
-                if (!PlaySDKClass.PlayControl(PLAY_COMMAND.OpenStream, playPort, IntPtr.Zero, (uint)0, (uint)1024 * 2048))
+                if (!PlaySDKClass.PlayControl(PLAY_COMMAND.OpenStream, playPort, IntPtr.Zero, 0, (uint)1024 * 2048))
                 {
                     logger.Error("PlaySDK PlayControl error. Possible connection in erratic state for device id {0} name {1} channel id {2} channel name {3}",
                         channel.Device.Id, channel.Device.Name, channel.Id, channel.Name);
@@ -196,7 +196,7 @@ namespace ValvoTec.MelnonexSDK
 
                     // Private-data rendering must be on for the SDK to draw analytics overlays on
                     // the port.
-                    if (!PlaySDKClass.PLAY_RenderPrivateData(playPort, true, (uint)0))
+                    if (!PlaySDKClass.PLAY_RenderPrivateData(playPort, true, 0))
                     {
                         RollbackVisualization(playHandle, playPort, handle);
                         throw HandleDeviceError(channel.Device);

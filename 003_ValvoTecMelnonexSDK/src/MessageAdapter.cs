@@ -796,7 +796,7 @@ namespace ValvoTec.MelnonexSDK
 				case AlarmType.FaceDetection:
 				{
 					DEV_EVENT_FACEDETECT_INFO faceDetectInfo = (DEV_EVENT_FACEDETECT_INFO)Marshal.PtrToStructure(pAlarmInfo, typeof(DEV_EVENT_FACEDETECT_INFO));
-					double pts = (double)faceDetectInfo.PTS;
+					double pts = faceDetectInfo.PTS;
 					// The same face frame can arrive more than once. A nonzero PTS already seen is
 					// skipped. PTS values are added and never removed, so the set only grows.
 					if (pts != 0.0 && _currentsFaceDetectionPTS.Contains(pts))

@@ -177,40 +177,40 @@ namespace ValvoTec.Core.Utils
             if (!string.IsNullOrEmpty(backEndVersion))
             {
                 // A version with a single part has no index 1 and throws here.
-                string[] v = backEndVersion.Split('.');
-                string Miri = ""; string miri = ""; string mMiri = ""; 
-                string MIRI = ""; string NIRI = ""; string MMIRI = "";
+                string[] backEndParts = backEndVersion.Split('.');
+                string backEndMajor = ""; string backEndMinor = ""; string backEndPatch = ""; 
+                string localMajor = ""; string localMinor = ""; string localPatch = "";
 
-                if (v.Length > 2) { 
-                    Miri = v[0].ToString() . ToString();
-                    miri = v[1].ToString() ;
-                    mMiri = v[2].ToString() ;
+                if (backEndParts.Length > 2) { 
+                    backEndMajor = backEndParts[0];
+                    backEndMinor = backEndParts[1];
+                    backEndPatch = backEndParts[2];
                 }
                 else
                 {
-                    Miri = v[0].ToString();
-                    miri = v[1].ToString();
-                    mMiri = "0";
+                    backEndMajor = backEndParts[0];
+                    backEndMinor = backEndParts[1];
+                    backEndPatch = "0";
                 }
             
 
-                string[] DIRI = Version.Split('.');
-                if (DIRI.Length > 2)
+                string[] localParts = Version.Split('.');
+                if (localParts.Length > 2)
                 {
-                    MIRI = DIRI[0].ToString();
-                    NIRI = DIRI[1].ToString();
-                    MMIRI = DIRI[2].ToString();
+                    localMajor = localParts[0];
+                    localMinor = localParts[1];
+                    localPatch = localParts[2];
                 }
                 else
                 {
-                    MIRI = DIRI[0].ToString();
-                    NIRI = DIRI[1].ToString();
-                    MMIRI = "0";
+                    localMajor = localParts[0];
+                    localMinor = localParts[1];
+                    localPatch = "0";
                 }
       
 
                 // Parts are parsed and compared one by one, so "1.10.0" is higher than "1.2.1".
-                if (new System.Version(int.Parse(Miri), int.Parse(miri), int.Parse(mMiri)) <= new System.Version(int.Parse(MIRI), int.Parse(NIRI), int.Parse(MMIRI)))
+                if (new System.Version(int.Parse(backEndMajor), int.Parse(backEndMinor), int.Parse(backEndPatch)) <= new System.Version(int.Parse(localMajor), int.Parse(localMinor), int.Parse(localPatch)))
                 {
                     return true;
                 }

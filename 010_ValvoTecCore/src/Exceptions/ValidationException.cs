@@ -35,8 +35,8 @@ namespace ValvoTec.Core.Exceptions
 
                     foreach (var ve in eve.ValidationErrors)
                     {
-                        ValidationError residuo = new ValidationError(ve.PropertyName, ve.ErrorMessage);
-                        ValidationErrors.Add(residuo);
+                        ValidationError validationError = new ValidationError(ve.PropertyName, ve.ErrorMessage);
+                        ValidationErrors.Add(validationError);
                     }
                 }
                 sb.AppendLine();

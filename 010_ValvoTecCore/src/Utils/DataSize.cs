@@ -98,25 +98,25 @@ namespace ValvoTec.Core.Utils
 
             input = input.Trim();
 
-            string boo = null;
+            string numberText = null;
             string suffix = null;
 
             int spaceIndex = input.IndexOf(' ');
             if (spaceIndex > -1)
             {
-                boo = input.Substring(0, spaceIndex).Trim();
+                numberText = input.Substring(0, spaceIndex).Trim();
                 suffix = input.Substring(spaceIndex + 1).Trim();
             }
             else
             {
                 if (requireUnit) return false;
-                boo = input;
+                numberText = input;
                 suffix = "B";
             }
 
             decimal number = 0;
 
-            if (decimal.TryParse(boo, NumberStyles.Number, null, out number))
+            if (decimal.TryParse(numberText, NumberStyles.Number, null, out number))
             {
                 switch (suffix.ToUpper(CultureInfo.InvariantCulture))
                 {

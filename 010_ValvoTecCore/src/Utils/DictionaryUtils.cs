@@ -10,8 +10,8 @@ namespace ValvoTec.Core.Utils
         /// </summary>
         public static bool Remove<TKey, TValue>(this ConcurrentDictionary<TKey, TValue> self, TKey key)
         {
-            TValue stuff;
-            return self.TryRemove(key, out stuff);
+            TValue removedValue;
+            return self.TryRemove(key, out removedValue);
         }
     }
 }

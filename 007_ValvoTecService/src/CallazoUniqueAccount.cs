@@ -70,11 +70,11 @@ namespace ValvoTec.Service
                 Object ObjectSerial = _registryService.GetHKLMValue("Serial");
                 if (ObjectSerial != null)
                 {
-                    System.Array covert = ObjectSerial as System.Array;
-                    var input = new byte[covert.Length];
-                    for (int i = 0; i < covert.Length; i ++)
+                    System.Array serialArray = ObjectSerial as System.Array;
+                    var input = new byte[serialArray.Length];
+                    for (int i = 0; i < serialArray.Length; i ++)
                     {
-                        input[i] = (byte) covert.GetValue(i);
+                        input[i] = (byte) serialArray.GetValue(i);
                     }
 
                     // MachineIDbytes stays unset when the Serial value is missing.

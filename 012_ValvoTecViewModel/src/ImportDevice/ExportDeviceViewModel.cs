@@ -109,7 +109,7 @@ namespace ValvoTec.ViewModel.ImportDevice
             // GetAll may return null; the list then stays empty and both counters show "0".
             _devices?.ForEach(x =>
             {
-                DeviceDto ent = new DeviceDto()
+                DeviceDto deviceDto = new DeviceDto()
                 {
                     Id = x.Id,
                     Address = x.AddressPortOrSerialNumber,
@@ -118,7 +118,7 @@ namespace ValvoTec.ViewModel.ImportDevice
                     IsSelectedItem = true
                 };
 
-                this._ListDeviceDto.Add(ent);
+                this._ListDeviceDto.Add(deviceDto);
             });
 
             // SelectedItens and All are set once here and are not recalculated when selections

@@ -80,7 +80,7 @@ namespace ValvoTec.ViewModel.Visualization
                 // The confirmation handler decides what happens next, so this path does not close
                 // the channel itself.
                 messageSelector.ShowConfirmationModal("ValvoTec.View:Message_TurnOffRecordVideo",
-                    "ValvoTec.View:Caption_TurnOffRecordVideo", rectureHandle);
+                    "ValvoTec.View:Caption_TurnOffRecordVideo", closeWhileRecordingHandler);
                 return;
             }
 
@@ -180,7 +180,7 @@ namespace ValvoTec.ViewModel.Visualization
                     if (task.Exception != null && task.IsFaulted)
                     {
                         DisplayStatus = DisplayStatus.Offline;
-                        LoggerExtension.HandleAggregateException(ln, task.Exception,
+                        LoggerExtension.HandleAggregateException(logger, task.Exception,
                             "ValvoTec.ViewModel:Message_CameraDisplay_GetRecordFileOnDate_DisplayStatus");
 
                         return;
@@ -323,7 +323,7 @@ namespace ValvoTec.ViewModel.Visualization
                                         if (task2.Exception != null && task2.IsFaulted)
                                         {
                                             DisplayStatus = DisplayStatus.Offline;
-                                            LoggerExtension.HandleAggregateException(ln,
+                                            LoggerExtension.HandleAggregateException(logger,
                                                 task2.Exception,
                                                 "ValvoTec.ViewModel:Message_CameraDisplay_GetRecordFileOnDate_DisplayStatus");
                                         }
@@ -353,7 +353,7 @@ namespace ValvoTec.ViewModel.Visualization
                                 // Drawing starts from the timeline start date here, even when
                                 // keepCurrentTime was requested.
                                 CurrentTimelineItem = TimeLineDataItems.FirstOrDefault();
-                                TimelineContructionPipelineClass(TimelineStartDate,
+                                PlayTimelineFrom(TimelineStartDate,
                                     isChangeDate: true);
                             }
                         });
@@ -377,9 +377,9 @@ namespace ValvoTec.ViewModel.Visualization
 
                         CurrentTimelineItem = TimeLineDataItems.FirstOrDefault();
                         if (keepCurrentTime)
-                            TimelineContructionPipelineClass(CurrentTime, isChangeDate: true, isOnlySeekAction: false);
+                            PlayTimelineFrom(CurrentTime, isChangeDate: true, isOnlySeekAction: false);
                         else
-                            TimelineContructionPipelineClass(TimelineStartDate, isChangeDate: true,
+                            PlayTimelineFrom(TimelineStartDate, isChangeDate: true,
                                 isOnlySeekAction: false);
                     }
 

@@ -26,7 +26,7 @@ namespace ValvoTec.ViewModel.Visualization
     /// </summary>
     public partial class CameraDisplayViewModel
     {
-        private static readonly Logger ln = LogManager.GetCurrentClassLogger();
+        private static readonly Logger logger = LogManager.GetCurrentClassLogger();
         private readonly IViewManager _viewManager;
         private readonly ISystemSettingsService _settingsService;
         private readonly IDeviceSettingsService _deviceSettingsService;
@@ -77,7 +77,7 @@ namespace ValvoTec.ViewModel.Visualization
         /// <summary>
         /// Answer to the confirmation of closing a display that records: stop and close.
         /// </summary>
-        private Action<bool> rectureHandle => async confirmed =>
+        private Action<bool> closeWhileRecordingHandler => async confirmed =>
         {
             if (!confirmed)
                 return;
@@ -135,8 +135,8 @@ namespace ValvoTec.ViewModel.Visualization
             _deviceService.PauseOrResumePlayback(Handle, IsPlaybackPlaying, Channel);
             IsPlaybackPlaying = !IsPlaybackPlaying;
         });
-        public ICommand SeekBarCommand => new DelegateCommand(o => { if (o is DateTime time) TimelineContructionPipelineClass(time, isOnlySeekAction: true); });
-        public ICommand FastGoToCommand => new DelegateCommand(o => TimelineContructionPipelineClass(CurrentTime.AddSeconds(Convert.ToDouble(o)), isOnlySeekAction: true));
+        public ICommand SeekBarCommand => new DelegateCommand(o => { if (o is DateTime time) PlayTimelineFrom(time, isOnlySeekAction: true); });
+        public ICommand FastGoToCommand => new DelegateCommand(o => PlayTimelineFrom(CurrentTime.AddSeconds(Convert.ToDouble(o)), isOnlySeekAction: true));
         public ICommand StartPlaybackOnChannelCommand => new DelegateCommand(o => { if (Channel != null) _viewManager.AddPlaybackTab(Parent, new List<Channel> { Channel }); });
         public ICommand ChangeFisheyeCommand => new DelegateCommand(o => { if (o is FisheyeType type) ChangeFisheye(type, FisheyeVisualizationId); });
         public ICommand ChangeFisheyeVisualizationCommand => new DelegateCommand(o => { if (o is FisheyeVisualization visualization) ChangeFisheye(FisheyeMountType, visualization); });
@@ -240,7 +240,7 @@ namespace ValvoTec.ViewModel.Visualization
             }
             catch (Exception ex)
             {
-                ln.Error(ex, "Failed to start the live stream of {0}", channel.Name);
+                logger.Error(ex, "Failed to start the live stream of {0}", channel.Name);
                 DisplayStatus = ex is CameraLimitExceededException ? DisplayStatus.LimitExceeded : DisplayStatus.Offline;
             }
         }
@@ -385,7 +385,7 @@ namespace ValvoTec.ViewModel.Visualization
             }
             catch (Exception ex)
             {
-                ln.Error(ex, "Failed to take a snapshot of {0}", Channel.Name);
+                logger.Error(ex, "Failed to take a snapshot of {0}", Channel.Name);
             }
             if (photo != null)
                 _viewManager.ShowPhotoModal(photo);
@@ -447,7 +447,7 @@ namespace ValvoTec.ViewModel.Visualization
         /// <summary>
         /// Plays the timeline's recordings from the given time.
         /// </summary>
-        private async void TimelineContructionPipelineClass(DateTime time, bool isChangeDate = false, bool isOnlySeekAction = false)
+        private async void PlayTimelineFrom(DateTime time, bool isChangeDate = false, bool isOnlySeekAction = false)
         {
             if (Channel == null || !IsInstantPlaybackOn)
                 return;
@@ -463,7 +463,7 @@ namespace ValvoTec.ViewModel.Visualization
             }
             catch (Exception ex)
             {
-                ln.Error(ex, "Failed to play back {0}", Channel.Name);
+                logger.Error(ex, "Failed to play back {0}", Channel.Name);
                 IsPlaybackPlaying = _isPlaybackOpen = false;
             }
         }

@@ -70,7 +70,6 @@ namespace ValvoTec.Core
 
             lock (_lock)
             {
-                const int i = 0;
                 // A loop, not an if: PulseAll wakes every waiter, and another taker or TryTake may
                 // empty the list before this thread reacquires the lock.
                 while (_list.Count <= 0)
@@ -84,8 +83,8 @@ namespace ValvoTec.Core
                     if (!Monitor.Wait(_lock)) return default(T);
                 }
                 IsQueueEmpty = false;
-                var t = _list[i];
-                _list.RemoveAt(i);
+                var t = _list[0];
+                _list.RemoveAt(0);
                 return t;
             }
         }

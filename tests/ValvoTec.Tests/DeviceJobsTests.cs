@@ -25,7 +25,7 @@ using Xunit;
 namespace ValvoTec.Tests
 {
     /// <summary>
-    /// The devices tab's and the device settings modals' jobs of issue 27, through their view models
+    /// The devices tab's and the device settings modals' jobs, through their view models
     /// as the container builds them, over the test database, the Melnonex adapter and the simulated
     /// device; the view manager is mocked.
     /// </summary>
@@ -67,11 +67,11 @@ namespace ValvoTec.Tests
         public void Dispose()
         {
             _connected.ForEach(d => _devices.DisconnectDevice(d));
-            _devices.GetAll().Where(d => d.Name?.StartsWith("T27-") == true).ToList().ForEach(d => _devices.Delete(d.Id));
+            _devices.GetAll().Where(d => d.Name?.StartsWith("Job-") == true).ToList().ForEach(d => _devices.Delete(d.Id));
             _container.Dispose();
         }
 
-        private static string NewName() => "T27-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+        private static string NewName() => "Job-" + Guid.NewGuid().ToString("N").Substring(0, 12);
 
         private DeviceMenuWindowViewModel NewDeviceModal(string name, string password = "admin123")
         {

@@ -28,7 +28,7 @@ using Xunit;
 namespace ValvoTec.Tests
 {
     /// <summary>
-    /// The device settings tab and the modals of issue 16 through their view models, over the real
+    /// The device settings tab and the modals through their view models, over the real
     /// DeviceSettingsService and the simulated device's Melnonex (and once Melnevel) adapter, with a
     /// mocked view manager. The device keeps a Melnonex table as the client's JSON; a table the
     /// device never held reads as unsupported.
@@ -498,7 +498,7 @@ namespace ValvoTec.Tests
             using (var container = builder.Build())
             {
                 var devices = container.Resolve<IDeviceService>();
-                var device = devices.ConnectDevice(new Device { Name = "T43", Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = ManufacturerType.Melnonex }, false).Result;
+                var device = devices.ConnectDevice(new Device { Name = "Fresh", Address = "127.0.0.1", Port = 37777, UserName = "admin", Password = "admin123", Manufacturer = ManufacturerType.Melnonex }, false).Result;
                 try
                 {
                     devices.UpdateAlarmOut(device);

@@ -21,7 +21,7 @@ namespace ValvoTec.View.Controls
 
         public object Item
         {
-            get { return (object)GetValue(ItemProperty); }
+            get { return GetValue(ItemProperty); }
             set { SetValue(ItemProperty, value); }
         }
 

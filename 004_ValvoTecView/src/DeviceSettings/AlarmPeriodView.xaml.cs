@@ -45,7 +45,7 @@ namespace ValvoTec.View.DeviceSettings
 
         private int GetClickedDiaryDateTime(DiaryControl child)
         {
-            Point p = System.Windows.Input.Mouse.GetPosition(child as IInputElement);
+            Point p = System.Windows.Input.Mouse.GetPosition(child);
 
             // Width per cell; with 600 pixels and 24 items each cell is 25 pixels wide.
             double cellWidth = child.ActualWidth / child.timeline.Items.Count;

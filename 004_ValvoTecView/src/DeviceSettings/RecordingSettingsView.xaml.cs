@@ -132,7 +132,7 @@ namespace ValvoTec.View.DeviceSettings
 
         private DiaryDateTime GetClickedDiaryDateTime(DiaryControl child)
         {
-            Point point = Mouse.GetPosition(child as IInputElement);
+            Point point = Mouse.GetPosition(child);
             // One timeline slot is the control width divided by the number of slots; for 960
             // pixels and 96 slots each slot is 10 pixels wide, and X = 255 gives slot 25.
             double quarterWidth = child.ActualWidth / child.timeline.Items.Count;

@@ -53,7 +53,7 @@ namespace ValvoTec.View.GridFullscreen
 
                 // Leaving full screen from the view model follows the same steps as pressing
                 // Escape: clear the flag, restore the grid, then close.
-                if (!((ICameraDisplayParent)_viewModel).IsFullscreen)
+                if (!_viewModel.IsFullscreen)
                 {
                     var instance = ViewManager.Instance;
 

@@ -115,7 +115,7 @@ namespace ValvoTec.View.Maps
         /// </summary>
         private void RelativeGrid_Drop(object sender, DragEventArgs e)
         {
-            var targetPosition = _draggingPanel != null ? new Point(_draggingPanel.Margin.Left, _draggingPanel.Margin.Top) : e.GetPosition(MapImage as IInputElement);
+            var targetPosition = _draggingPanel != null ? new Point(_draggingPanel.Margin.Left, _draggingPanel.Margin.Top) : e.GetPosition(MapImage);
             UpdatePointButton.Command.Execute(targetPosition);
             // The tree drags a channel in its wrapper; the map takes the channel.
             var dropped = e.Data.GetData("device");
@@ -138,8 +138,8 @@ namespace ValvoTec.View.Maps
             }
             else if (_isDragging && _draggingPanel != null)
             {
-                Point transformedPosition = e.GetPosition(MapImage as IInputElement);
-                Point panelPosition = e.GetPosition(_draggingPanel as IInputElement);
+                Point transformedPosition = e.GetPosition(MapImage);
+                Point panelPosition = e.GetPosition(_draggingPanel);
 
                 // Positions outside the image bounds are refused, so an icon cannot be placed off
                 // the map.

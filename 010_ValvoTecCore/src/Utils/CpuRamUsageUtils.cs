@@ -38,8 +38,7 @@ namespace ValvoTec.Core.Utils
                 }
 
                 // Percentage of memory in use, e.g. 4 GB free of 16 GB gives 75.
-                double usage = 100 - ((freeRam / totalRam) * 100);
-                return usage;
+                return 100 - ((freeRam / totalRam) * 100);
             }
             catch (Exception e)
             {

@@ -116,7 +116,7 @@ namespace ValvoTec.Tests
             Assert.All(_playback.CameraGridItems, i => Assert.Equal(3, ((CameraPlaybackViewModel)i.Content).TimeLineDataItems.Count));
             // Each cell's view hands its own window to the camera, as CameraDisplayView does.
             for (int row = 0; row < 2; row++)
-                ((CameraBaseViewModel)Camera(row)).Handle = new IntPtr(2600 + row);
+                Camera(row).Handle = new IntPtr(2600 + row);
 
             TogglePlay(0);
             TogglePlay(1);
@@ -216,7 +216,7 @@ namespace ValvoTec.Tests
             await _playback.Search();
             // The search may end on the adapter's queue thread, which the waits below would hold from the play they queue.
             await Task.Yield();
-            ((CameraBaseViewModel)Camera(0)).Handle = new IntPtr(handle);
+            Camera(0).Handle = new IntPtr(handle);
             TogglePlay(0);
             WaitFor(() => Camera(0).IsPlaying);
         }
@@ -260,7 +260,7 @@ namespace ValvoTec.Tests
         {
             var channel = _device.Channels[2];
             var file = Path.GetTempFileName();
-            File.WriteAllBytes(file, new byte[4096 * 60]);
+            File.WriteAllBytes(file, new byte[SimDevice.BytesPerSecond * 60]);
             using (var context = TestDatabase.NewContext())
             {
                 context.Video.Add(new Video { Name = "playback-" + Guid.NewGuid().ToString("N"), ChannelId = channel.Id, StartDateTime = DateTime.Now.AddHours(-2), EndDateTime = DateTime.Now.AddHours(-2).AddMinutes(1), VideoSrc = file });
@@ -270,7 +270,7 @@ namespace ValvoTec.Tests
             _playback.SearchParameters.IncludeDevice = false;
             _playback.SetChannels(new List<Channel> { channel });
             await _playback.Search();
-            ((CameraBaseViewModel)Camera(0)).Handle = new IntPtr(2630);
+            Camera(0).Handle = new IntPtr(2630);
             var video = Camera(0).RecordFiles.Single().Video;
 
             TogglePlay(0);

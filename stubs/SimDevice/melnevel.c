@@ -3,13 +3,13 @@
 #include <stdio.h>
 #include <string.h>
 
-/* SDK_RET_CODE values of 001's Types.2.cs. */
+/* SDK_RET_CODE values of 001's ReturnCodesAndConfigs.cs. */
 #define INVALID_HANDLE -10003
 #define PASSWORD_NOT_VALID -10025
 #define CONNECT_DEVICE_ERROR -10031
 #define SDK_NOTFOUND -10050
 #define MAX_HANDLES 256
-/* SDK_CONFIG_TYPE values of 001's Types.2.cs that the device answers itself. */
+/* SDK_CONFIG_TYPE values of 001's ReturnCodesAndConfigs.cs that the device answers itself. */
 #define CONFIG_SYS_TIME 10
 #define CONFIG_ALARM_OUT 24
 #define MAX_PORTS 501

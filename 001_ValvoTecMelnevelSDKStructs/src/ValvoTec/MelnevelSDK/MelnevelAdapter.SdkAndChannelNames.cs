@@ -40,11 +40,10 @@ namespace ValvoTec.MelnevelSDK
         private DeviceException HandlePlayError(long playPort)
         {
             var errorCode = PlaySDKClass.H264_PLAY_GetLastError(playPort);
-            var error = new DeviceException(
+            return new DeviceException(
                 MelnevelSDK.Wrapper.PlaySDKErrorClass.GetErrorMessage(errorCode),
                 errorCode
             );
-            return error;
         }
 
         /// <summary>
@@ -69,9 +68,7 @@ namespace ValvoTec.MelnevelSDK
                 }
             }
 
-            DeviceException exception = new DeviceException(error, (int)errorCode);
-
-            return exception;
+            return new DeviceException(error, (int)errorCode);
         }
 
         private void HandleGetMediaError(Channel channel, string methodName)

@@ -313,7 +313,7 @@ namespace ValvoTec.MelnevelSDK
                         // delete all address the same preset slot by this number.
                         hasOperateSucceed =
                                 NetSDKClass.H264_DVR_PTZControlEx(loginHandle, channel.Number,
-                                PTZ_ControlType.EXTPTZ_POINT_MOVE_CONTROL, (long)ptzOperation.PtzPresetNumber, 0, 0, false);
+                                PTZ_ControlType.EXTPTZ_POINT_MOVE_CONTROL, ptzOperation.PtzPresetNumber, 0, 0, false);
 
                         break;
 
@@ -321,14 +321,14 @@ namespace ValvoTec.MelnevelSDK
 
                         hasOperateSucceed =
                                 NetSDKClass.H264_DVR_PTZControlEx(loginHandle, channel.Number,
-                                PTZ_ControlType.EXTPTZ_POINT_SET_CONTROL, (long)ptzOperation.PtzPresetNumber, 0, 0, false);
+                                PTZ_ControlType.EXTPTZ_POINT_SET_CONTROL, ptzOperation.PtzPresetNumber, 0, 0, false);
                         break;
 
                     case PtzCommand.RemovePreset:
 
                         hasOperateSucceed =
                             NetSDKClass.H264_DVR_PTZControlEx(loginHandle, channel.Number,
-                            PTZ_ControlType.EXTPTZ_POINT_DEL_CONTROL, (long)ptzOperation.PtzPresetNumber, 0, 0, false);
+                            PTZ_ControlType.EXTPTZ_POINT_DEL_CONTROL, ptzOperation.PtzPresetNumber, 0, 0, false);
                         break;
 
                     #endregion 预置点

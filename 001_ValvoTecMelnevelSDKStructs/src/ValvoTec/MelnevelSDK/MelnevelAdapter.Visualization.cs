@@ -750,12 +750,11 @@ namespace ValvoTec.MelnevelSDK
         {
             var list = new List<LineProperties>();
             list.Add(lineProperties);
-            // The cast applies to the difference before the division, and integer division
-            // truncates toward zero, so gaps under 50 give 0. For example, start 100 and end 300
-            // give -200 / 50 = -4, while start 100 and end 149 give 0. Only when both are 0 is no
-            // arrowhead added.
-            int intervalX = (int)(lineProperties.StartPositionX - lineProperties.EndPositionX) / 50;
-            int intervalY = (int)(lineProperties.StartPositionY - lineProperties.EndPositionY) / 50;
+            // Integer division truncates toward zero, so gaps under 50 give 0. For example, start
+            // 100 and end 300 give -200 / 50 = -4, while start 100 and end 149 give 0. Only when
+            // both are 0 is no arrowhead added.
+            int intervalX = (lineProperties.StartPositionX - lineProperties.EndPositionX) / 50;
+            int intervalY = (lineProperties.StartPositionY - lineProperties.EndPositionY) / 50;
             if (intervalX != 0 || intervalY != 0)
             {
                 LineProperties temp = new LineProperties();
@@ -765,106 +764,106 @@ namespace ValvoTec.MelnevelSDK
                 // vertical lines use 20 and 10.
                 if (intervalX < 0 && intervalY > 0)
                 {
-                    temp.StartPositionX = (int)lineProperties.EndPositionX;
-                    temp.StartPositionY = (int)lineProperties.EndPositionY;
-                    temp.EndPositionX = (int)lineProperties.EndPositionX - 21;
-                    temp.EndPositionY = (int)lineProperties.EndPositionY + 7;
+                    temp.StartPositionX = lineProperties.EndPositionX;
+                    temp.StartPositionY = lineProperties.EndPositionY;
+                    temp.EndPositionX = lineProperties.EndPositionX - 21;
+                    temp.EndPositionY = lineProperties.EndPositionY + 7;
                     list.Add(temp);
-                    temp2.StartPositionX = (int)lineProperties.EndPositionX;
-                    temp2.StartPositionY = (int)lineProperties.EndPositionY;
-                    temp2.EndPositionX = (int)lineProperties.EndPositionX - 7;
-                    temp2.EndPositionY = (int)lineProperties.EndPositionY + 21;
+                    temp2.StartPositionX = lineProperties.EndPositionX;
+                    temp2.StartPositionY = lineProperties.EndPositionY;
+                    temp2.EndPositionX = lineProperties.EndPositionX - 7;
+                    temp2.EndPositionY = lineProperties.EndPositionY + 21;
                     list.Add(temp2);
                 }
                 else if (intervalX < 0 && intervalY < 0)
                 {
-                    temp.StartPositionX = (int)lineProperties.EndPositionX;
-                    temp.StartPositionY = (int)lineProperties.EndPositionY;
-                    temp.EndPositionX = (int)lineProperties.EndPositionX - 21;
-                    temp.EndPositionY = (int)lineProperties.EndPositionY - 7;
+                    temp.StartPositionX = lineProperties.EndPositionX;
+                    temp.StartPositionY = lineProperties.EndPositionY;
+                    temp.EndPositionX = lineProperties.EndPositionX - 21;
+                    temp.EndPositionY = lineProperties.EndPositionY - 7;
                     list.Add(temp);
-                    temp2.StartPositionX = (int)lineProperties.EndPositionX;
-                    temp2.StartPositionY = (int)lineProperties.EndPositionY;
-                    temp2.EndPositionX = (int)lineProperties.EndPositionX - 7;
-                    temp2.EndPositionY = (int)lineProperties.EndPositionY - 21;
+                    temp2.StartPositionX = lineProperties.EndPositionX;
+                    temp2.StartPositionY = lineProperties.EndPositionY;
+                    temp2.EndPositionX = lineProperties.EndPositionX - 7;
+                    temp2.EndPositionY = lineProperties.EndPositionY - 21;
                     list.Add(temp2);
                 }
                 else if (intervalX > 0 && intervalY > 0)
                 {
-                    temp.StartPositionX = (int)lineProperties.EndPositionX;
-                    temp.StartPositionY = (int)lineProperties.EndPositionY;
-                    temp.EndPositionX = (int)lineProperties.EndPositionX + 21;
-                    temp.EndPositionY = (int)lineProperties.EndPositionY + 7;
+                    temp.StartPositionX = lineProperties.EndPositionX;
+                    temp.StartPositionY = lineProperties.EndPositionY;
+                    temp.EndPositionX = lineProperties.EndPositionX + 21;
+                    temp.EndPositionY = lineProperties.EndPositionY + 7;
                     list.Add(temp);
-                    temp2.StartPositionX = (int)lineProperties.EndPositionX;
-                    temp2.StartPositionY = (int)lineProperties.EndPositionY;
-                    temp2.EndPositionX = (int)lineProperties.EndPositionX + 7;
-                    temp2.EndPositionY = (int)lineProperties.EndPositionY + 21;
+                    temp2.StartPositionX = lineProperties.EndPositionX;
+                    temp2.StartPositionY = lineProperties.EndPositionY;
+                    temp2.EndPositionX = lineProperties.EndPositionX + 7;
+                    temp2.EndPositionY = lineProperties.EndPositionY + 21;
                     list.Add(temp2);
                 }
                 else if (intervalX > 0 && intervalY < 0)
                 {
-                    temp.StartPositionX = (int)lineProperties.EndPositionX;
-                    temp.StartPositionY = (int)lineProperties.EndPositionY;
-                    temp.EndPositionX = (int)lineProperties.EndPositionX + 21;
-                    temp.EndPositionY = (int)lineProperties.EndPositionY - 7;
+                    temp.StartPositionX = lineProperties.EndPositionX;
+                    temp.StartPositionY = lineProperties.EndPositionY;
+                    temp.EndPositionX = lineProperties.EndPositionX + 21;
+                    temp.EndPositionY = lineProperties.EndPositionY - 7;
                     list.Add(temp);
-                    temp2.StartPositionX = (int)lineProperties.EndPositionX;
-                    temp2.StartPositionY = (int)lineProperties.EndPositionY;
-                    temp2.EndPositionX = (int)lineProperties.EndPositionX + 7;
-                    temp2.EndPositionY = (int)lineProperties.EndPositionY - 21;
+                    temp2.StartPositionX = lineProperties.EndPositionX;
+                    temp2.StartPositionY = lineProperties.EndPositionY;
+                    temp2.EndPositionX = lineProperties.EndPositionX + 7;
+                    temp2.EndPositionY = lineProperties.EndPositionY - 21;
                     list.Add(temp2);
                 }
                 else if (intervalX < 0)
                 {
-                    temp.StartPositionX = (int)lineProperties.EndPositionX;
-                    temp.StartPositionY = (int)lineProperties.EndPositionY;
-                    temp.EndPositionX = (int)lineProperties.EndPositionX - 20;
-                    temp.EndPositionY = (int)lineProperties.EndPositionY - 10;
+                    temp.StartPositionX = lineProperties.EndPositionX;
+                    temp.StartPositionY = lineProperties.EndPositionY;
+                    temp.EndPositionX = lineProperties.EndPositionX - 20;
+                    temp.EndPositionY = lineProperties.EndPositionY - 10;
                     list.Add(temp);
-                    temp2.StartPositionX = (int)lineProperties.EndPositionX;
-                    temp2.StartPositionY = (int)lineProperties.EndPositionY;
-                    temp2.EndPositionX = (int)lineProperties.EndPositionX - 20;
-                    temp2.EndPositionY = (int)lineProperties.EndPositionY + 10;
+                    temp2.StartPositionX = lineProperties.EndPositionX;
+                    temp2.StartPositionY = lineProperties.EndPositionY;
+                    temp2.EndPositionX = lineProperties.EndPositionX - 20;
+                    temp2.EndPositionY = lineProperties.EndPositionY + 10;
                     list.Add(temp2);
                 }
                 else if (intervalX > 0)
                 {
-                    temp.StartPositionX = (int)lineProperties.EndPositionX;
-                    temp.StartPositionY = (int)lineProperties.EndPositionY;
-                    temp.EndPositionX = (int)lineProperties.EndPositionX + 20;
-                    temp.EndPositionY = (int)lineProperties.EndPositionY - 10;
+                    temp.StartPositionX = lineProperties.EndPositionX;
+                    temp.StartPositionY = lineProperties.EndPositionY;
+                    temp.EndPositionX = lineProperties.EndPositionX + 20;
+                    temp.EndPositionY = lineProperties.EndPositionY - 10;
                     list.Add(temp);
-                    temp2.StartPositionX = (int)lineProperties.EndPositionX;
-                    temp2.StartPositionY = (int)lineProperties.EndPositionY;
-                    temp2.EndPositionX = (int)lineProperties.EndPositionX + 20;
-                    temp2.EndPositionY = (int)lineProperties.EndPositionY + 10;
+                    temp2.StartPositionX = lineProperties.EndPositionX;
+                    temp2.StartPositionY = lineProperties.EndPositionY;
+                    temp2.EndPositionX = lineProperties.EndPositionX + 20;
+                    temp2.EndPositionY = lineProperties.EndPositionY + 10;
                     list.Add(temp2);
                 }
                 else if (intervalY > 0)
                 {
-                    temp.StartPositionX = (int)lineProperties.EndPositionX;
-                    temp.StartPositionY = (int)lineProperties.EndPositionY;
-                    temp.EndPositionX = (int)lineProperties.EndPositionX - 10;
-                    temp.EndPositionY = (int)lineProperties.EndPositionY + 20;
+                    temp.StartPositionX = lineProperties.EndPositionX;
+                    temp.StartPositionY = lineProperties.EndPositionY;
+                    temp.EndPositionX = lineProperties.EndPositionX - 10;
+                    temp.EndPositionY = lineProperties.EndPositionY + 20;
                     list.Add(temp);
-                    temp2.StartPositionX = (int)lineProperties.EndPositionX;
-                    temp2.StartPositionY = (int)lineProperties.EndPositionY;
-                    temp2.EndPositionX = (int)lineProperties.EndPositionX + 10;
-                    temp2.EndPositionY = (int)lineProperties.EndPositionY + 20;
+                    temp2.StartPositionX = lineProperties.EndPositionX;
+                    temp2.StartPositionY = lineProperties.EndPositionY;
+                    temp2.EndPositionX = lineProperties.EndPositionX + 10;
+                    temp2.EndPositionY = lineProperties.EndPositionY + 20;
                     list.Add(temp2);
                 }
                 else if (intervalY < 0)
                 {
-                    temp.StartPositionX = (int)lineProperties.EndPositionX;
-                    temp.StartPositionY = (int)lineProperties.EndPositionY;
-                    temp.EndPositionX = (int)lineProperties.EndPositionX - 10;
-                    temp.EndPositionY = (int)lineProperties.EndPositionY - 20;
+                    temp.StartPositionX = lineProperties.EndPositionX;
+                    temp.StartPositionY = lineProperties.EndPositionY;
+                    temp.EndPositionX = lineProperties.EndPositionX - 10;
+                    temp.EndPositionY = lineProperties.EndPositionY - 20;
                     list.Add(temp);
-                    temp2.StartPositionX = (int)lineProperties.EndPositionX;
-                    temp2.StartPositionY = (int)lineProperties.EndPositionY;
-                    temp2.EndPositionX = (int)lineProperties.EndPositionX + 10;
-                    temp2.EndPositionY = (int)lineProperties.EndPositionY - 20;
+                    temp2.StartPositionX = lineProperties.EndPositionX;
+                    temp2.StartPositionY = lineProperties.EndPositionY;
+                    temp2.EndPositionX = lineProperties.EndPositionX + 10;
+                    temp2.EndPositionY = lineProperties.EndPositionY - 20;
                     list.Add(temp2);
                 }
             }

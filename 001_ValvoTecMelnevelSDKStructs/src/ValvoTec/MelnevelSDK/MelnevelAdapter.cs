@@ -214,9 +214,9 @@ namespace ValvoTec.MelnevelSDK
           // Reached when no login id exists even after the connect attempt; the result is returned
           // with IsValid still false.
           DeviceException deviceException = this.HandleDeviceError(device);
-          MelnevelAdapter.logger.Error((Exception) deviceException, "There was an error retrieving user info from device {0}", new object[1]
+          MelnevelAdapter.logger.Error(deviceException, "There was an error retrieving user info from device {0}", new object[1]
           {
-            (object) device.Name
+            device.Name
           });
         }
       }
@@ -394,7 +394,7 @@ namespace ValvoTec.MelnevelSDK
 
     private int GetWebSettings(long loginId)
     {
-      object lpOutBuffer = (object) new SDK_CONFIG_NET_COMMON();
+      object lpOutBuffer = new SDK_CONFIG_NET_COMMON();
       // The SDK fills a boxed struct, so the result must be unboxed from lpOutBuffer rather than
       // read from a local.
       if (!NetSDKClass.GetDevConfig(loginId, SDK_CONFIG_TYPE.E_SDK_CONFIG_SYSNET, -1, ref lpOutBuffer))
@@ -492,7 +492,7 @@ namespace ValvoTec.MelnevelSDK
     private static bool QueryUserInfoNew(long lLoginID, ref USER_MANAGE_INFO account)
     {
       // The struct is boxed so the SDK can write into it through the ref object parameter.
-      object lpOutBuffer = (object) new USER_MANAGE_INFO();
+      object lpOutBuffer = new USER_MANAGE_INFO();
       // The user table is read with channel -1, the same value used for the other whole-device
       // reads here.
       bool devConfig = NetSDKClass.GetDevConfig(lLoginID, SDK_CONFIG_TYPE.E_SDK_CONFIG_USER, -1, ref lpOutBuffer);
@@ -709,24 +709,24 @@ namespace ValvoTec.MelnevelSDK
         long loginId;
         if (this.deviceSDKIdMap.TryGetValue(device.Id, out loginId))
         {
-          object lpOutBuffer = (object) new H264_DVR_DEVICEINFO();
+          object lpOutBuffer = new H264_DVR_DEVICEINFO();
           if (NetSDKClass.GetDevConfig(loginId, SDK_CONFIG_TYPE.E_SDK_CONFIG_SYSINFO, -1, ref lpOutBuffer))
             return (H264_DVR_DEVICEINFO) lpOutBuffer;
         }
         // Reached both when no login id exists and when the SDK read fails.
         DeviceException deviceException = this.HandleDeviceError(device);
-        MelnevelAdapter.logger.Error((Exception) deviceException, "GetDeviceVersion returned false for device {0}:{1}", new object[2]
+        MelnevelAdapter.logger.Error(deviceException, "GetDeviceVersion returned false for device {0}:{1}", new object[2]
         {
-          (object) device.Id,
-          (object) device.Name
+          device.Id,
+          device.Name
         });
       }
       catch (Exception ex)
       {
         MelnevelAdapter.logger.Error(ex, "GetDeviceVersion error for device {0}:{1}", new object[2]
         {
-          (object) device.Id,
-          (object) device.Name
+          device.Id,
+          device.Name
         });
       }
       return new H264_DVR_DEVICEINFO();
@@ -745,23 +745,23 @@ namespace ValvoTec.MelnevelSDK
           long loginId;
           if (this.deviceSDKIdMap.TryGetValue(device.Id, out loginId))
           {
-            object lpOutBuffer = (object) new H264_DVR_DEVICEINFO();
+            object lpOutBuffer = new H264_DVR_DEVICEINFO();
             if (NetSDKClass.GetDevConfig(loginId, SDK_CONFIG_TYPE.E_SDK_CONFIG_SYSINFO, -1, ref lpOutBuffer))
               return (H264_DVR_DEVICEINFO) lpOutBuffer;
           }
           DeviceException deviceException = this.HandleDeviceError(device);
-          MelnevelAdapter.logger.Error((Exception) deviceException, "GetDeviceSystemAttribute returned false for device {0}:{1}", new object[2]
+          MelnevelAdapter.logger.Error(deviceException, "GetDeviceSystemAttribute returned false for device {0}:{1}", new object[2]
           {
-            (object) device.Id,
-            (object) device.Name
+            device.Id,
+            device.Name
           });
         }
         catch (Exception ex)
         {
           MelnevelAdapter.logger.Error(ex, "GetDeviceSystemAttribute error for device {0}:{1}", new object[2]
           {
-            (object) device.Id,
-            (object) device.Name
+            device.Id,
+            device.Name
           });
         }
       }

@@ -456,23 +456,23 @@ namespace ValvoTec.MelnevelSDK
 
         private Tuple<int, int> ChannelToMask(int channelNumber)
         {
-            long val = 1;
+            long mask = 1;
             if (channelNumber == 0)
             {
                 // All channels
-                val = 0;
+                mask = 0;
             }
             else
             {
                 // Channels are 1-based, so channel 1 sets bit 0. For example, channel 3 gives 1 <<
                 // 2 = 4, which yields (4, 0).
-                val = 1 << (channelNumber - 1);
+                mask = 1 << (channelNumber - 1);
             }
             // The 64-bit mask is split into a low and a high 32-bit half.
-            int val1 = (int)(val & 0xFFFFFFFF);
-            int val2 = (int)(val >> 32);
+            int lowHalf = (int)(mask & 0xFFFFFFFF);
+            int highHalf = (int)(mask >> 32);
 
-            return new Tuple<int, int>(val1, val2);
+            return new Tuple<int, int>(lowHalf, highHalf);
         }
 
         public Task<List<RecordFile>> GetRecordFileList(Channel channel, DateTime startDate, DateTime endDate, List<RecordFileType> recordFileTypes, CancellationToken cancellationToken, StreamType streamType = StreamType.Auto)
@@ -604,7 +604,7 @@ namespace ValvoTec.MelnevelSDK
                 // The buffer has room for one record only. For each day it only matters whether at
                 // least one file exists, so the count is requested with a maximum of 1.
                 int nBufferLen = Marshal.SizeOf(typeof(H264_DVR_FILE_DATA));
-                List<DateTime> OKList = new List<DateTime>() { };
+                List<DateTime> datesWithRecords = new List<DateTime>() { };
                 if (cancellationToken.IsCancellationRequested)
                 {
                     cancellationToken.ThrowIfCancellationRequested();
@@ -616,27 +616,27 @@ namespace ValvoTec.MelnevelSDK
                     {
                         foreach (var sdkRecordFile in this.RecordToFileTypeList(recordFileTypes))
                         {
-                            DateTime dia = startDate.Date;
-                            while (dia.CompareTo(endDate.Date) <= 0)
+                            DateTime day = startDate.Date;
+                            while (day.CompareTo(endDate.Date) <= 0)
                             {
-                                // Days already known to the caller are not queried again. dia is
+                                // Days already known to the caller are not queried again. day is
                                 // always midnight, so bypass entries only match if they are
                                 // date-only values.
-                                if (bypassDateList == null || !bypassDateList.Contains(dia))
+                                if (bypassDateList == null || !bypassDateList.Contains(day))
                                 {
                                     // Days from tomorrow onward are never queried, because they
                                     // cannot hold recordings yet.
-                                    if (dia < tomorrow)
+                                    if (day < tomorrow)
                                     {
                                         // The day is searched from its midnight to the next
                                         // midnight.
-                                        var tomorrowDia = dia.AddDays(1);
+                                        var nextDay = day.AddDays(1);
                                         H264_DVR_FINDINFO findinfo = new H264_DVR_FINDINFO()
                                         {
                                             nChannelN0 = channel.Number,
                                             nFileType = sdkRecordFile,
-                                            startTime = this.DateTimeToDVRTime(dia),
-                                            endTime = this.DateTimeToDVRTime(tomorrowDia),
+                                            startTime = this.DateTimeToDVRTime(day),
+                                            endTime = this.DateTimeToDVRTime(nextDay),
                                             szFileName = new char[32],
                                             hWnd = IntPtr.Zero,
                                             StreamType = 0
@@ -661,11 +661,11 @@ namespace ValvoTec.MelnevelSDK
                                         // for example, Regular maps to several types.
                                         if (nRecordFileCount > 0)
                                         {
-                                            OKList.Add(dia);
+                                            datesWithRecords.Add(day);
                                         }
                                     }
                                 }
-                                dia = dia.AddDays(1);
+                                day = day.AddDays(1);
                             }
                         }
                     }
@@ -678,7 +678,7 @@ namespace ValvoTec.MelnevelSDK
                 {
                     cancellationToken.ThrowIfCancellationRequested();
                 }
-                return OKList;
+                return datesWithRecords;
             }, CameraTaskType.GetRecordFileList);
         }
 

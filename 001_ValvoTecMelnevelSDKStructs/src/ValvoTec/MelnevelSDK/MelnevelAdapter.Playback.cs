@@ -225,14 +225,14 @@ namespace ValvoTec.MelnevelSDK
                 // and callback maps are cleared before any error is thrown, so a failure still
                 // releases the window.
                 var stopPlayBackResult = NetSDKClass.H264_DVR_StopPlayBack(realHandle);
-                var stopPlaybackResult = PlaySDKClass.H264_PLAY_Stop(playPort);
+                var playStopResult = PlaySDKClass.H264_PLAY_Stop(playPort);
 
-                var closeStreamResultue = PlaySDKClass.H264_PLAY_CloseStream(playPort);
+                var closeStreamResult = PlaySDKClass.H264_PLAY_CloseStream(playPort);
                 var freePortResult = PlaySDKClass.H264_PLAY_FreePort(playPort);
 
                 // The non-short-circuit & combines the four results, and any false result reports
                 // an error.
-                if (!(stopPlayBackResult & stopPlaybackResult & closeStreamResultue & freePortResult))
+                if (!(stopPlayBackResult & playStopResult & closeStreamResult & freePortResult))
                 {
                     hasError = true;
                 }

@@ -827,17 +827,17 @@ namespace ValvoTec.MelnevelSDK
             {
                 // Reads the device's talk ability and uses its first audio format as the talk
                 // mode. A device reporting no format returns false instead of throwing.
-                object objConn = new SDK_AudioInFormatConfigAll();
-                if (!NetSDKClass.GetDevConfig(loginHandle, SDK_CONFIG_TYPE.E_SDK_CONFIG_ABILITY_TALK, -1, ref objConn))
+                object talkAbilityBuffer = new SDK_AudioInFormatConfigAll();
+                if (!NetSDKClass.GetDevConfig(loginHandle, SDK_CONFIG_TYPE.E_SDK_CONFIG_ABILITY_TALK, -1, ref talkAbilityBuffer))
                 {
                     throw HandleDeviceError(channel.Device);
                 }
 
-                SDK_AudioInFormatConfigAll tmp = (SDK_AudioInFormatConfigAll)objConn;
-                if (tmp.vAudioInFormatConfig != null && tmp.vAudioInFormatConfig.Length > 0)
+                SDK_AudioInFormatConfigAll talkAbility = (SDK_AudioInFormatConfigAll)talkAbilityBuffer;
+                if (talkAbility.vAudioInFormatConfig != null && talkAbility.vAudioInFormatConfig.Length > 0)
                 {
-                    SDK_AudioInFormatConfig objconnTemp = tmp.vAudioInFormatConfig[0];
-                    if (!NetSDKClass.H264_DVR_SetTalkMode(loginHandle, ref objconnTemp))
+                    SDK_AudioInFormatConfig talkFormat = talkAbility.vAudioInFormatConfig[0];
+                    if (!NetSDKClass.H264_DVR_SetTalkMode(loginHandle, ref talkFormat))
                     {
                         throw HandleDeviceError(channel.Device);
                     }
@@ -906,14 +906,14 @@ namespace ValvoTec.MelnevelSDK
             {
                 // The region is built from origin plus size and truncated to whole pixels. x 10.7
                 // with width 100 gives left 10 and right 110.
-                RECT ret = new RECT
+                RECT displayRegion = new RECT
                 {
                     left = (int)x,
                     top = (int)y,
                     right = (int)(x + width),
                     bottom = (int)(y + height)
                 };
-                PlaySDKClass.H264_PLAY_SetDisplayRegion(playHandle, 0, ref ret, handle, true);
+                PlaySDKClass.H264_PLAY_SetDisplayRegion(playHandle, 0, ref displayRegion, handle, true);
             }
             else
             {

@@ -37,7 +37,7 @@ namespace ValvoTec.MelnevelSDK
             int width;
             // Set when any channel ends with a valid resolution; then the fallback based on
             // digital channel info below is skipped for the whole device.
-            bool needToDestroyDevice = false;
+            bool hasValidChannelResolution = false;
             foreach (Model.Devices.Channel channel in device.Channels)
             {
                 // If the device is analog device, use the analog device settings. Otherwise use regular configuration
@@ -139,14 +139,14 @@ namespace ValvoTec.MelnevelSDK
                     }
                     else
                     {
-                        needToDestroyDevice = true;
+                        hasValidChannelResolution = true;
                     }
                 }
             }
 
             // This path reads the combined encode mode per channel and always takes the first
             // entry of the per-channel image size lists.
-            if (!needToDestroyDevice) //If device its analog and doesn have HD channels
+            if (!hasValidChannelResolution) //If device its analog and doesn have HD channels
             {
                 object objInDig = new SDK_DigitDevInfo();
                 if (NetSDKClass.GetDevConfig(sdkDeviceId, SDK_CONFIG_TYPE.E_SDK_CFG_DIGITAL_ENCODE, -1, ref objInDig))
@@ -439,14 +439,14 @@ namespace ValvoTec.MelnevelSDK
                 long realHandle = 0;
                 long channelId = 0;
                 bool isMain = true;
-                List<long> tempPort;
+                List<long> playPorts;
                 // These loops don't stop at the first match. If a port were listed under both, the
                 // extra stream, searched last, would win; AddPlayHandleToRealHandleMap keeps each
                 // port under a single handle so this doesn't arise.
                 foreach (KeyValuePair<long, long> pair in channelRealHandleMap)
                 {
                     long key = pair.Value;
-                    if (realHandlePlayPortMap.TryGetValue(key, out tempPort) && tempPort.Contains(playPort)) //Gets if playPort is a existing value on the PortHandle for the main stream
+                    if (realHandlePlayPortMap.TryGetValue(key, out playPorts) && playPorts.Contains(playPort)) //Gets if playPort is a existing value on the PortHandle for the main stream
                     {
                         realHandle = key;
                         isMain = true;
@@ -457,7 +457,7 @@ namespace ValvoTec.MelnevelSDK
                 foreach (KeyValuePair<long, long> pair in channelRealHandleExtraMap)
                 {
                     long key = pair.Value;
-                    if (realHandlePlayPortMap.TryGetValue(key, out tempPort) && tempPort.Contains(playPort))  //Gets if playPort is a existing value on the PortHandle for the extra stream
+                    if (realHandlePlayPortMap.TryGetValue(key, out playPorts) && playPorts.Contains(playPort))  //Gets if playPort is a existing value on the PortHandle for the extra stream
                     {
                         realHandle = key;
                         isMain = false;
@@ -563,17 +563,17 @@ namespace ValvoTec.MelnevelSDK
             //finally close original.
             //dant close RealHandle if its already being shown in other windows  between different player ports.
             var shouldCloseRealHandle = false;
-            List<long> tempPort = new List<long>();
+            List<long> playPorts = new List<long>();
             playMultiLock.EnterWriteLock();
             try
             {
-                if (realHandlePlayPortMap.TryGetValue(realHandle, out tempPort))
+                if (realHandlePlayPortMap.TryGetValue(realHandle, out playPorts))
                 {
                     //remove port from list of windows that are ignited on the specific handle. If we got it, we proceed to destroy the RealHandle AND the port.
                     //if its the last one, destroy the realHandle as well after destiying all of the windows.
-                    if (tempPort.Remove(playPort))
+                    if (playPorts.Remove(playPort))
                     {
-                        if (tempPort.Count == 0)
+                        if (playPorts.Count == 0)
                         {
                             // The data callback is detached before the real handle is stopped, so
                             // no frame is delivered to a port that is about to be freed.
@@ -587,7 +587,7 @@ namespace ValvoTec.MelnevelSDK
                     }
                     else
                     {
-                        shouldCloseRealHandle = tempPort.Count == 0; //Whaaaat. Anyway a realHandle without association to ports makes no sense so destroy it
+                        shouldCloseRealHandle = playPorts.Count == 0; //Whaaaat. Anyway a realHandle without association to ports makes no sense so destroy it
                     }
                 }
             }
@@ -757,114 +757,114 @@ namespace ValvoTec.MelnevelSDK
             int intervalY = (lineProperties.StartPositionY - lineProperties.EndPositionY) / 50;
             if (intervalX != 0 || intervalY != 0)
             {
-                LineProperties temp = new LineProperties();
-                LineProperties temp2 = new LineProperties();
+                LineProperties arrowheadSegment1 = new LineProperties();
+                LineProperties arrowheadSegment2 = new LineProperties();
                 // Each branch adds two short segments that start at the line's end point and form
                 // the arrowhead. Diagonal lines use offsets of 21 and 7; purely horizontal or
                 // vertical lines use 20 and 10.
                 if (intervalX < 0 && intervalY > 0)
                 {
-                    temp.StartPositionX = lineProperties.EndPositionX;
-                    temp.StartPositionY = lineProperties.EndPositionY;
-                    temp.EndPositionX = lineProperties.EndPositionX - 21;
-                    temp.EndPositionY = lineProperties.EndPositionY + 7;
-                    list.Add(temp);
-                    temp2.StartPositionX = lineProperties.EndPositionX;
-                    temp2.StartPositionY = lineProperties.EndPositionY;
-                    temp2.EndPositionX = lineProperties.EndPositionX - 7;
-                    temp2.EndPositionY = lineProperties.EndPositionY + 21;
-                    list.Add(temp2);
+                    arrowheadSegment1.StartPositionX = lineProperties.EndPositionX;
+                    arrowheadSegment1.StartPositionY = lineProperties.EndPositionY;
+                    arrowheadSegment1.EndPositionX = lineProperties.EndPositionX - 21;
+                    arrowheadSegment1.EndPositionY = lineProperties.EndPositionY + 7;
+                    list.Add(arrowheadSegment1);
+                    arrowheadSegment2.StartPositionX = lineProperties.EndPositionX;
+                    arrowheadSegment2.StartPositionY = lineProperties.EndPositionY;
+                    arrowheadSegment2.EndPositionX = lineProperties.EndPositionX - 7;
+                    arrowheadSegment2.EndPositionY = lineProperties.EndPositionY + 21;
+                    list.Add(arrowheadSegment2);
                 }
                 else if (intervalX < 0 && intervalY < 0)
                 {
-                    temp.StartPositionX = lineProperties.EndPositionX;
-                    temp.StartPositionY = lineProperties.EndPositionY;
-                    temp.EndPositionX = lineProperties.EndPositionX - 21;
-                    temp.EndPositionY = lineProperties.EndPositionY - 7;
-                    list.Add(temp);
-                    temp2.StartPositionX = lineProperties.EndPositionX;
-                    temp2.StartPositionY = lineProperties.EndPositionY;
-                    temp2.EndPositionX = lineProperties.EndPositionX - 7;
-                    temp2.EndPositionY = lineProperties.EndPositionY - 21;
-                    list.Add(temp2);
+                    arrowheadSegment1.StartPositionX = lineProperties.EndPositionX;
+                    arrowheadSegment1.StartPositionY = lineProperties.EndPositionY;
+                    arrowheadSegment1.EndPositionX = lineProperties.EndPositionX - 21;
+                    arrowheadSegment1.EndPositionY = lineProperties.EndPositionY - 7;
+                    list.Add(arrowheadSegment1);
+                    arrowheadSegment2.StartPositionX = lineProperties.EndPositionX;
+                    arrowheadSegment2.StartPositionY = lineProperties.EndPositionY;
+                    arrowheadSegment2.EndPositionX = lineProperties.EndPositionX - 7;
+                    arrowheadSegment2.EndPositionY = lineProperties.EndPositionY - 21;
+                    list.Add(arrowheadSegment2);
                 }
                 else if (intervalX > 0 && intervalY > 0)
                 {
-                    temp.StartPositionX = lineProperties.EndPositionX;
-                    temp.StartPositionY = lineProperties.EndPositionY;
-                    temp.EndPositionX = lineProperties.EndPositionX + 21;
-                    temp.EndPositionY = lineProperties.EndPositionY + 7;
-                    list.Add(temp);
-                    temp2.StartPositionX = lineProperties.EndPositionX;
-                    temp2.StartPositionY = lineProperties.EndPositionY;
-                    temp2.EndPositionX = lineProperties.EndPositionX + 7;
-                    temp2.EndPositionY = lineProperties.EndPositionY + 21;
-                    list.Add(temp2);
+                    arrowheadSegment1.StartPositionX = lineProperties.EndPositionX;
+                    arrowheadSegment1.StartPositionY = lineProperties.EndPositionY;
+                    arrowheadSegment1.EndPositionX = lineProperties.EndPositionX + 21;
+                    arrowheadSegment1.EndPositionY = lineProperties.EndPositionY + 7;
+                    list.Add(arrowheadSegment1);
+                    arrowheadSegment2.StartPositionX = lineProperties.EndPositionX;
+                    arrowheadSegment2.StartPositionY = lineProperties.EndPositionY;
+                    arrowheadSegment2.EndPositionX = lineProperties.EndPositionX + 7;
+                    arrowheadSegment2.EndPositionY = lineProperties.EndPositionY + 21;
+                    list.Add(arrowheadSegment2);
                 }
                 else if (intervalX > 0 && intervalY < 0)
                 {
-                    temp.StartPositionX = lineProperties.EndPositionX;
-                    temp.StartPositionY = lineProperties.EndPositionY;
-                    temp.EndPositionX = lineProperties.EndPositionX + 21;
-                    temp.EndPositionY = lineProperties.EndPositionY - 7;
-                    list.Add(temp);
-                    temp2.StartPositionX = lineProperties.EndPositionX;
-                    temp2.StartPositionY = lineProperties.EndPositionY;
-                    temp2.EndPositionX = lineProperties.EndPositionX + 7;
-                    temp2.EndPositionY = lineProperties.EndPositionY - 21;
-                    list.Add(temp2);
+                    arrowheadSegment1.StartPositionX = lineProperties.EndPositionX;
+                    arrowheadSegment1.StartPositionY = lineProperties.EndPositionY;
+                    arrowheadSegment1.EndPositionX = lineProperties.EndPositionX + 21;
+                    arrowheadSegment1.EndPositionY = lineProperties.EndPositionY - 7;
+                    list.Add(arrowheadSegment1);
+                    arrowheadSegment2.StartPositionX = lineProperties.EndPositionX;
+                    arrowheadSegment2.StartPositionY = lineProperties.EndPositionY;
+                    arrowheadSegment2.EndPositionX = lineProperties.EndPositionX + 7;
+                    arrowheadSegment2.EndPositionY = lineProperties.EndPositionY - 21;
+                    list.Add(arrowheadSegment2);
                 }
                 else if (intervalX < 0)
                 {
-                    temp.StartPositionX = lineProperties.EndPositionX;
-                    temp.StartPositionY = lineProperties.EndPositionY;
-                    temp.EndPositionX = lineProperties.EndPositionX - 20;
-                    temp.EndPositionY = lineProperties.EndPositionY - 10;
-                    list.Add(temp);
-                    temp2.StartPositionX = lineProperties.EndPositionX;
-                    temp2.StartPositionY = lineProperties.EndPositionY;
-                    temp2.EndPositionX = lineProperties.EndPositionX - 20;
-                    temp2.EndPositionY = lineProperties.EndPositionY + 10;
-                    list.Add(temp2);
+                    arrowheadSegment1.StartPositionX = lineProperties.EndPositionX;
+                    arrowheadSegment1.StartPositionY = lineProperties.EndPositionY;
+                    arrowheadSegment1.EndPositionX = lineProperties.EndPositionX - 20;
+                    arrowheadSegment1.EndPositionY = lineProperties.EndPositionY - 10;
+                    list.Add(arrowheadSegment1);
+                    arrowheadSegment2.StartPositionX = lineProperties.EndPositionX;
+                    arrowheadSegment2.StartPositionY = lineProperties.EndPositionY;
+                    arrowheadSegment2.EndPositionX = lineProperties.EndPositionX - 20;
+                    arrowheadSegment2.EndPositionY = lineProperties.EndPositionY + 10;
+                    list.Add(arrowheadSegment2);
                 }
                 else if (intervalX > 0)
                 {
-                    temp.StartPositionX = lineProperties.EndPositionX;
-                    temp.StartPositionY = lineProperties.EndPositionY;
-                    temp.EndPositionX = lineProperties.EndPositionX + 20;
-                    temp.EndPositionY = lineProperties.EndPositionY - 10;
-                    list.Add(temp);
-                    temp2.StartPositionX = lineProperties.EndPositionX;
-                    temp2.StartPositionY = lineProperties.EndPositionY;
-                    temp2.EndPositionX = lineProperties.EndPositionX + 20;
-                    temp2.EndPositionY = lineProperties.EndPositionY + 10;
-                    list.Add(temp2);
+                    arrowheadSegment1.StartPositionX = lineProperties.EndPositionX;
+                    arrowheadSegment1.StartPositionY = lineProperties.EndPositionY;
+                    arrowheadSegment1.EndPositionX = lineProperties.EndPositionX + 20;
+                    arrowheadSegment1.EndPositionY = lineProperties.EndPositionY - 10;
+                    list.Add(arrowheadSegment1);
+                    arrowheadSegment2.StartPositionX = lineProperties.EndPositionX;
+                    arrowheadSegment2.StartPositionY = lineProperties.EndPositionY;
+                    arrowheadSegment2.EndPositionX = lineProperties.EndPositionX + 20;
+                    arrowheadSegment2.EndPositionY = lineProperties.EndPositionY + 10;
+                    list.Add(arrowheadSegment2);
                 }
                 else if (intervalY > 0)
                 {
-                    temp.StartPositionX = lineProperties.EndPositionX;
-                    temp.StartPositionY = lineProperties.EndPositionY;
-                    temp.EndPositionX = lineProperties.EndPositionX - 10;
-                    temp.EndPositionY = lineProperties.EndPositionY + 20;
-                    list.Add(temp);
-                    temp2.StartPositionX = lineProperties.EndPositionX;
-                    temp2.StartPositionY = lineProperties.EndPositionY;
-                    temp2.EndPositionX = lineProperties.EndPositionX + 10;
-                    temp2.EndPositionY = lineProperties.EndPositionY + 20;
-                    list.Add(temp2);
+                    arrowheadSegment1.StartPositionX = lineProperties.EndPositionX;
+                    arrowheadSegment1.StartPositionY = lineProperties.EndPositionY;
+                    arrowheadSegment1.EndPositionX = lineProperties.EndPositionX - 10;
+                    arrowheadSegment1.EndPositionY = lineProperties.EndPositionY + 20;
+                    list.Add(arrowheadSegment1);
+                    arrowheadSegment2.StartPositionX = lineProperties.EndPositionX;
+                    arrowheadSegment2.StartPositionY = lineProperties.EndPositionY;
+                    arrowheadSegment2.EndPositionX = lineProperties.EndPositionX + 10;
+                    arrowheadSegment2.EndPositionY = lineProperties.EndPositionY + 20;
+                    list.Add(arrowheadSegment2);
                 }
                 else if (intervalY < 0)
                 {
-                    temp.StartPositionX = lineProperties.EndPositionX;
-                    temp.StartPositionY = lineProperties.EndPositionY;
-                    temp.EndPositionX = lineProperties.EndPositionX - 10;
-                    temp.EndPositionY = lineProperties.EndPositionY - 20;
-                    list.Add(temp);
-                    temp2.StartPositionX = lineProperties.EndPositionX;
-                    temp2.StartPositionY = lineProperties.EndPositionY;
-                    temp2.EndPositionX = lineProperties.EndPositionX + 10;
-                    temp2.EndPositionY = lineProperties.EndPositionY - 20;
-                    list.Add(temp2);
+                    arrowheadSegment1.StartPositionX = lineProperties.EndPositionX;
+                    arrowheadSegment1.StartPositionY = lineProperties.EndPositionY;
+                    arrowheadSegment1.EndPositionX = lineProperties.EndPositionX - 10;
+                    arrowheadSegment1.EndPositionY = lineProperties.EndPositionY - 20;
+                    list.Add(arrowheadSegment1);
+                    arrowheadSegment2.StartPositionX = lineProperties.EndPositionX;
+                    arrowheadSegment2.StartPositionY = lineProperties.EndPositionY;
+                    arrowheadSegment2.EndPositionX = lineProperties.EndPositionX + 10;
+                    arrowheadSegment2.EndPositionY = lineProperties.EndPositionY - 20;
+                    list.Add(arrowheadSegment2);
                 }
             }
 

@@ -126,17 +126,17 @@ namespace ValvoTec.MelnevelSDK
       var line = "";
       line += device.Name;
       line += ";" + alarmType.ToString();
-      var hex = "";
+      var data = "";
       if (buffer is byte[])
       {
-        (buffer as byte[]).ForEach(q => hex += q.ToString());
+        (buffer as byte[]).ForEach(q => data += q.ToString());
       }
       else if (buffer is LPREvent)
       {
-        hex = buffer.ToString();
+        data = buffer.ToString();
       }
 
-      line += ";" + hex;
+      line += ";" + data;
       Logger.Trace(line);
     }
 

@@ -260,14 +260,14 @@ public partial class MelnevelAdapter : ICameraSDK
 
     private void DrawLine(IntPtr hDc)
     {
-        Graphics _graphics = Graphics.FromHdc(hDc);
+        Graphics graphics = Graphics.FromHdc(hDc);
         if (playPortToDrawLineMap != null)
         {
             Pen redPen = new Pen(Color.Green, 3);
             Pen blackPen = new Pen(Color.FromArgb(127, 0, 32, 0), 3);
             //the conversion between UI values and those from SDK are given by the window proportions.
-            float scaleX = (float)_viewBoxWidth / _graphics.VisibleClipBounds.Width;
-            float scaleY = (float)_viewBoxHeight / _graphics.VisibleClipBounds.Height;
+            float scaleX = (float)_viewBoxWidth / graphics.VisibleClipBounds.Width;
+            float scaleY = (float)_viewBoxHeight / graphics.VisibleClipBounds.Height;
             foreach (List<LineProperties> lineList in playPortToDrawLineMap.Where(p => p.Key == _drawCallbackPort).Select(p => p.Value).ToList())
             {
                 // Only the first line of each list gets the arrow and round caps. The caps are
@@ -279,7 +279,7 @@ public partial class MelnevelAdapter : ICameraSDK
                 {
                     // The translucent dark copy is offset by 2 pixels and drawn before the green
                     // lines, so it acts as a drop shadow beneath them.
-                    _graphics.DrawLine(blackPen, pair.StartPositionX / scaleX + 2, pair.StartPositionY / scaleY + 2, pair.EndPositionX / scaleX + 2, pair.EndPositionY / scaleY + 2);
+                    graphics.DrawLine(blackPen, pair.StartPositionX / scaleX + 2, pair.StartPositionY / scaleY + 2, pair.EndPositionX / scaleX + 2, pair.EndPositionY / scaleY + 2);
                     blackPen.EndCap = LineCap.NoAnchor;
                     blackPen.StartCap = LineCap.NoAnchor;
                 }
@@ -287,32 +287,32 @@ public partial class MelnevelAdapter : ICameraSDK
                 redPen.StartCap = LineCap.RoundAnchor;
                 foreach (LineProperties pair in lineList)
                 {
-                    _graphics.DrawLine(redPen, pair.StartPositionX / scaleX, pair.StartPositionY / scaleY, pair.EndPositionX / scaleX, pair.EndPositionY / scaleY);
+                    graphics.DrawLine(redPen, pair.StartPositionX / scaleX, pair.StartPositionY / scaleY, pair.EndPositionX / scaleX, pair.EndPositionY / scaleY);
 
                     redPen.EndCap = LineCap.NoAnchor;
                     redPen.StartCap = LineCap.NoAnchor;
                 }
             }
         }
-        _graphics.Dispose();
+        graphics.Dispose();
     }
 
     private void DrawRectangle(IntPtr hDc)
     {
-        Graphics _graphics = Graphics.FromHdc(hDc);
+        Graphics graphics = Graphics.FromHdc(hDc);
 
         if (playPortToDrawRectangleMap != null)
         {
-            float scaleX = (float)_viewBoxWidth / _graphics.VisibleClipBounds.Width;
-            float scaleY = (float)_viewBoxHeight / _graphics.VisibleClipBounds.Height;
+            float scaleX = (float)_viewBoxWidth / graphics.VisibleClipBounds.Width;
+            float scaleY = (float)_viewBoxHeight / graphics.VisibleClipBounds.Height;
             foreach (RectangleProperties pair in playPortToDrawRectangleMap.Where(p => p.Key == _drawCallbackPort).Select(p => p.Value).ToList())
             {
                 // Only the rectangle's origin is scaled. Width and Height are passed through as
                 // given.
-                _graphics.DrawRectangle(new Pen(Color.Yellow, 10), pair.StartPositionX / scaleX, pair.StartPositionY / scaleY, (float)pair.Width, (float)pair.Height);
+                graphics.DrawRectangle(new Pen(Color.Yellow, 10), pair.StartPositionX / scaleX, pair.StartPositionY / scaleY, (float)pair.Width, (float)pair.Height);
             }
         }
-        _graphics.Dispose();
+        graphics.Dispose();
     }
 
     private void DrawFisheyeRegion(IntPtr hDc, FISHEYE_OPTPARAM optParam, FisheyeDrawingData fisheyeData)
@@ -359,7 +359,7 @@ public partial class MelnevelAdapter : ICameraSDK
 
     private void DrawPoints(IntPtr hDc, List<PointF> points, Pen pen)
     {
-        Graphics _graphics = Graphics.FromHdc(hDc);
+        Graphics graphics = Graphics.FromHdc(hDc);
         // (-1,-1) marks that no previous point exists yet, so no segment is drawn for the first
         // point. A genuine point with X or Y equal to -1 would also suppress its following
         // segment.
@@ -373,15 +373,15 @@ public partial class MelnevelAdapter : ICameraSDK
                 // opposite edge, such as X going from width to 0, or 0 to width, and the same for
                 // Y. Such a jump would otherwise draw a line across the whole picture where the
                 // warp path wraps around.
-                if (last.X != _graphics.VisibleClipBounds.Width || current.X != 0)
+                if (last.X != graphics.VisibleClipBounds.Width || current.X != 0)
                 {
-                    if (current.X != _graphics.VisibleClipBounds.Width || last.X != 0)
+                    if (current.X != graphics.VisibleClipBounds.Width || last.X != 0)
                     {
-                        if (last.Y != _graphics.VisibleClipBounds.Height || current.Y != 0)
+                        if (last.Y != graphics.VisibleClipBounds.Height || current.Y != 0)
                         {
-                            if (current.Y != _graphics.VisibleClipBounds.Height || last.Y != 0 )
+                            if (current.Y != graphics.VisibleClipBounds.Height || last.Y != 0 )
                             {
-                                _graphics.DrawLine(pen, last.X, last.Y, current.X, current.Y);
+                                graphics.DrawLine(pen, last.X, last.Y, current.X, current.Y);
 
                             }
                         }
@@ -391,15 +391,15 @@ public partial class MelnevelAdapter : ICameraSDK
 
             last = new PointF(current.X, current.Y);
         }
-        _graphics.Dispose();
+        graphics.Dispose();
     }
     
     private void DrawFisheyeRegionRectangle(IntPtr hDc, FisheyeDrawingProperties fisheyeProperties, int regionNumber)
     {
-        Graphics _graphics = Graphics.FromHdc(hDc);
+        Graphics graphics = Graphics.FromHdc(hDc);
         var pen = GetFisheyeRegionPen(regionNumber);
-        float wndWidth = _graphics.VisibleClipBounds.Width;
-        float wndHeight = _graphics.VisibleClipBounds.Height;
+        float wndWidth = graphics.VisibleClipBounds.Width;
+        float wndHeight = graphics.VisibleClipBounds.Height;
 
         Tuple<double, double> region = fisheyeProperties.GetRegionOffsetRatio(regionNumber);
         double offsetX = region.Item1 * wndWidth;
@@ -416,18 +416,18 @@ public partial class MelnevelAdapter : ICameraSDK
 
         // The 0.1 offset and the 2-pixel reduction keep the 2-pixel pen inside the region cell, so
         // neighbouring regions' borders do not overlap.
-        _graphics.DrawRectangle(pen, (float)(offsetX + 0.1), (float)(offsetY + 0.1), (float)(regionWidth - 2),
+        graphics.DrawRectangle(pen, (float)(offsetX + 0.1), (float)(offsetY + 0.1), (float)(regionWidth - 2),
             (float)(regionHeight - 2));
-        _graphics.Dispose();
+        graphics.Dispose();
     }
 
     private void DrawText(IntPtr hDc, List<ITextRectangle> textList)
     {
-        Graphics _graphics = Graphics.FromHdc(hDc);
+        Graphics graphics = Graphics.FromHdc(hDc);
 
         foreach (ITextRectangle textRectangle in textList)
         {
-            SizeF textSize = _graphics.MeasureString(textRectangle.Text, textRectangle.Font);
+            SizeF textSize = graphics.MeasureString(textRectangle.Text, textRectangle.Font);
             // The box grows to at least the measured text size but never shrinks. The enlarged
             // size is written back to the object, so it persists across frames.
             textRectangle.Width = textRectangle.Width > textSize.Width ? textRectangle.Width : textSize.Width;
@@ -436,10 +436,10 @@ public partial class MelnevelAdapter : ICameraSDK
                 (float)textRectangle.Width, (float)textRectangle.Height);
             if (textRectangle.Background != null)
             {
-                _graphics.FillRectangle(textRectangle.Background, (float)textRectangle.X, (float)textRectangle.Y, (float)textRectangle.Width, (float)textRectangle.Height);
+                graphics.FillRectangle(textRectangle.Background, (float)textRectangle.X, (float)textRectangle.Y, (float)textRectangle.Width, (float)textRectangle.Height);
                 if (textRectangle is MaskingRectangle maskingRectangle)
                 {
-                    _graphics.DrawRectangle(maskingRectangle.Border,
+                    graphics.DrawRectangle(maskingRectangle.Border,
                         (float)maskingRectangle.X,
                         (float)maskingRectangle.Y,
                         (float)maskingRectangle.Width,
@@ -457,44 +457,44 @@ public partial class MelnevelAdapter : ICameraSDK
                         double farBottom = maskingRectangle.Y + maskingRectangle.Height - cornerSize - 1;
 
 
-                        _graphics.FillRectangle(maskingRectangle.Adorner, 
+                        graphics.FillRectangle(maskingRectangle.Adorner, 
                             (float)maskingRectangle.X + 1,
                             (float)maskingRectangle.Y + 1,
                             cornerSize,
                             cornerSize);
-                        _graphics.FillRectangle(maskingRectangle.Adorner, 
+                        graphics.FillRectangle(maskingRectangle.Adorner, 
                             (float)middleX,
                             (float)maskingRectangle.Y + 1,
                             cornerSize,
                             cornerSize);
-                        _graphics.FillRectangle(maskingRectangle.Adorner, 
+                        graphics.FillRectangle(maskingRectangle.Adorner, 
                             (float)farRight,
                             (float)maskingRectangle.Y + 1,
                             cornerSize,
                             cornerSize);
 
-                        _graphics.FillRectangle(maskingRectangle.Adorner, 
+                        graphics.FillRectangle(maskingRectangle.Adorner, 
                             (float)maskingRectangle.X + 1,
                             (float)middleY,
                             cornerSize,
                             cornerSize);
-                        _graphics.FillRectangle(maskingRectangle.Adorner, 
+                        graphics.FillRectangle(maskingRectangle.Adorner, 
                             (float)farRight,
                             (float)middleY,
                             cornerSize,
                             cornerSize);
 
-                        _graphics.FillRectangle(maskingRectangle.Adorner, 
+                        graphics.FillRectangle(maskingRectangle.Adorner, 
                             (float)maskingRectangle.X + 1,
                             (float)farBottom,
                             cornerSize,
                             cornerSize);
-                        _graphics.FillRectangle(maskingRectangle.Adorner, 
+                        graphics.FillRectangle(maskingRectangle.Adorner, 
                             (float)middleX,
                             (float)farBottom,
                             cornerSize,
                             cornerSize);
-                        _graphics.FillRectangle(maskingRectangle.Adorner, 
+                        graphics.FillRectangle(maskingRectangle.Adorner, 
                             (float)farRight,
                             (float)farBottom,
                             cornerSize,
@@ -510,12 +510,12 @@ public partial class MelnevelAdapter : ICameraSDK
             // only the text.
             if (textRectangle.Text != "")
             {
-                _graphics.DrawString(textRectangle.Text, textRectangle.Font,
+                graphics.DrawString(textRectangle.Text, textRectangle.Font,
                     textRectangle.Foreground, area, sf);
             }
 
         }
-        _graphics.Dispose();
+        graphics.Dispose();
     }
 
     // DrawIVSRegion method with alarm types and arrows
@@ -531,10 +531,10 @@ public partial class MelnevelAdapter : ICameraSDK
             Pen pen = new(Color.Blue, 3);
             List<System.Drawing.PointF> points =
                 [.. ivs.Points.Select(p => new System.Drawing.PointF(p.X, p.Y))];
-            Graphics _graphics = Graphics.FromHdc(hDc);
-            float wndWidth = _graphics.VisibleClipBounds.Width;
-            float wndHeight = _graphics.VisibleClipBounds.Height;
-            _graphics.Dispose();
+            Graphics graphics = Graphics.FromHdc(hDc);
+            float wndWidth = graphics.VisibleClipBounds.Width;
+            float wndHeight = graphics.VisibleClipBounds.Height;
+            graphics.Dispose();
             /***************************NOTE*********************************
              * The value of 8091 was established as a constant because that
              * is the value the grid of areas on the camera display uses.
@@ -579,12 +579,12 @@ public partial class MelnevelAdapter : ICameraSDK
             return;
         }
 
-        Graphics _graphics = Graphics.FromHdc(hDc);
+        Graphics graphics = Graphics.FromHdc(hDc);
         int arrowLength = 500;
         Pen arrowPen = new Pen(pen.Color, pen.Width);
         arrowPen.CustomEndCap = BigArrowCap;
-        float wndWidth = _graphics.VisibleClipBounds.Width;
-        float wndHeight = _graphics.VisibleClipBounds.Height;
+        float wndWidth = graphics.VisibleClipBounds.Width;
+        float wndHeight = graphics.VisibleClipBounds.Height;
 
         // With more than two points the arrow sits on the edge that starts at index Count/2, so 5
         // points use points[2]→points[3]. With exactly two points it uses the only segment,
@@ -644,16 +644,16 @@ public partial class MelnevelAdapter : ICameraSDK
 
         // Draw the arrows
         if (drawArrow1)
-            _graphics.DrawLine(arrowPen, arrowStart1.X, arrowStart1.Y, arrowEnd1.X, arrowEnd1.Y);
+            graphics.DrawLine(arrowPen, arrowStart1.X, arrowStart1.Y, arrowEnd1.X, arrowEnd1.Y);
         else
-            _graphics.DrawLine(pen, arrowStart1.X, arrowStart1.Y, arrowEnd1.X, arrowEnd1.Y);
+            graphics.DrawLine(pen, arrowStart1.X, arrowStart1.Y, arrowEnd1.X, arrowEnd1.Y);
 
         if (drawArrow2)
-            _graphics.DrawLine(arrowPen, arrowStart2.X, arrowStart2.Y, arrowEnd2.X, arrowEnd2.Y);
+            graphics.DrawLine(arrowPen, arrowStart2.X, arrowStart2.Y, arrowEnd2.X, arrowEnd2.Y);
         else
-            _graphics.DrawLine(pen, arrowStart2.X, arrowStart2.Y, arrowEnd2.X, arrowEnd2.Y);
+            graphics.DrawLine(pen, arrowStart2.X, arrowStart2.Y, arrowEnd2.X, arrowEnd2.Y);
 
-        _graphics.Dispose();
+        graphics.Dispose();
     }
 
     private NET_RealPlayType ToRealType(StreamType streamType)

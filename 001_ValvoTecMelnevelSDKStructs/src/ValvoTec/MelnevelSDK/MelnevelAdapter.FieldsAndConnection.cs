@@ -63,7 +63,6 @@ namespace ValvoTec.MelnevelSDK
         private ConcurrentDictionary<long, FisheyeDrawingData> playPortToFisheyeDataMap;
         private ConcurrentDictionary<long, FISHEYE_OPTPARAM> portHandleFisheyeParams;
         private ConcurrentDictionary<long, Channel> portHandleFisheyeParamsFirstCall;
-        private Graphics _graphics;
         private CustomLineCap BigArrowCap;
         private double _viewBoxWidth;
         private double _viewBoxHeight;

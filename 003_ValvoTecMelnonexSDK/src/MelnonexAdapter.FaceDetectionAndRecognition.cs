@@ -418,6 +418,32 @@ namespace ValvoTec.MelnonexSDK
 					);
 		}
 
+		/// <summary>
+		/// The group's fields as the device takes them to add or to modify a group; the arrays are
+		/// allocated at their native sizes before the group's values are copied in.
+		/// </summary>
+		private static NET_FACERECONGNITION_GROUP_INFO GroupInfoOf(FaceRecognitionGroupInfo faceRecognitionGroup)
+		{
+			NET_FACERECONGNITION_GROUP_INFO groupInfo = new NET_FACERECONGNITION_GROUP_INFO();
+			groupInfo.dwSize = (uint)Marshal.SizeOf(typeof(NET_FACERECONGNITION_GROUP_INFO));
+			groupInfo.nFeatureState = new uint[4];
+			groupInfo.nChannel = new int[1024];
+			groupInfo.nSimilarity = new int[1024];
+			groupInfo.emFaceDBType = EM_FACE_DB_TYPE.LOCAL;
+			groupInfo.szGroupName = faceRecognitionGroup.Name;
+			groupInfo.szGroupRemarks = faceRecognitionGroup.Remarks;
+			groupInfo.nGroupSize = faceRecognitionGroup.GroupSize;
+			// The channel count tells the device how many entries of nSimilarity and
+			// nChannel to read. The values and the keys are copied from the same
+			// dictionary, so each similarity stays paired with its channel.
+			groupInfo.nRetChnCount = faceRecognitionGroup.ChannelIdToSimilarityList.Count; //用于指定从数组nSimilarity,nChannel中取多少个对象来新增
+
+			Array.Copy(faceRecognitionGroup.ChannelIdToSimilarityList.Values.ToArray(), groupInfo.nSimilarity, faceRecognitionGroup.ChannelIdToSimilarityList.Values.ToArray().Length);
+			Array.Copy(faceRecognitionGroup.ChannelIdToSimilarityList.Keys.ToArray(), groupInfo.nChannel, faceRecognitionGroup.ChannelIdToSimilarityList.Keys.ToArray().Length);
+			Array.Copy(faceRecognitionGroup.FeatureState, groupInfo.nFeatureState, faceRecognitionGroup.FeatureState.Length);
+			return groupInfo;
+		}
+
 		private bool ManipulateFaceRecognitionGroup(FaceRecognitionGroupOperationType operationType, FaceRecognitionGroupInfo faceRecognitionGroup, Device device, CancellationToken cancellationToken)
         {
 			bool toReturn = false;
@@ -445,22 +471,7 @@ namespace ValvoTec.MelnonexSDK
 
 						NET_ADD_FACERECONGNITION_GROUP_INFO stuAddInfo = new NET_ADD_FACERECONGNITION_GROUP_INFO();
 						stuAddInfo.dwSize = (uint)Marshal.SizeOf(typeof(NET_ADD_FACERECONGNITION_GROUP_INFO));
-						stuAddInfo.stuGroupInfo.dwSize = (uint)Marshal.SizeOf(typeof(NET_FACERECONGNITION_GROUP_INFO));
-						stuAddInfo.stuGroupInfo.nFeatureState = new uint[4];
-						stuAddInfo.stuGroupInfo.nChannel = new int[1024];
-						stuAddInfo.stuGroupInfo.nSimilarity = new int[1024];
-						stuAddInfo.stuGroupInfo.emFaceDBType = EM_FACE_DB_TYPE.LOCAL;
-						stuAddInfo.stuGroupInfo.szGroupName = faceRecognitionGroup.Name;
-						stuAddInfo.stuGroupInfo.szGroupRemarks = faceRecognitionGroup.Remarks;
-						stuAddInfo.stuGroupInfo.nGroupSize = faceRecognitionGroup.GroupSize;
-						// The channel count tells the device how many entries of nSimilarity and
-						// nChannel to read. The values and the keys are copied from the same
-						// dictionary, so each similarity stays paired with its channel.
-						stuAddInfo.stuGroupInfo.nRetChnCount = faceRecognitionGroup.ChannelIdToSimilarityList.Count; //用于指定从数组nSimilarity,nChannel中取多少个对象来新增
-
-						Array.Copy(faceRecognitionGroup.ChannelIdToSimilarityList.Values.ToArray(), stuAddInfo.stuGroupInfo.nSimilarity, faceRecognitionGroup.ChannelIdToSimilarityList.Values.ToArray().Length);
-						Array.Copy(faceRecognitionGroup.ChannelIdToSimilarityList.Keys.ToArray(), stuAddInfo.stuGroupInfo.nChannel, faceRecognitionGroup.ChannelIdToSimilarityList.Keys.ToArray().Length);
-						Array.Copy(faceRecognitionGroup.FeatureState, stuAddInfo.stuGroupInfo.nFeatureState, faceRecognitionGroup.FeatureState.Length);
+						stuAddInfo.stuGroupInfo = GroupInfoOf(faceRecognitionGroup);
 
 						Marshal.StructureToPtr(stuAddInfo, stuIn.pOPerateInfo, true);
 					}
@@ -478,20 +489,8 @@ namespace ValvoTec.MelnonexSDK
                         {
 							dwSize = (uint)Marshal.SizeOf(typeof(NET_MODIFY_FACERECONGNITION_GROUP_INFO)),
 						};
-						stuInfo.stuGroupInfo.dwSize = (uint)Marshal.SizeOf(typeof(NET_FACERECONGNITION_GROUP_INFO));
-						stuInfo.stuGroupInfo.nFeatureState = new uint[4];
-						stuInfo.stuGroupInfo.nChannel = new int[1024];
-						stuInfo.stuGroupInfo.nSimilarity = new int[1024];
-						stuInfo.stuGroupInfo.emFaceDBType = EM_FACE_DB_TYPE.LOCAL;
+						stuInfo.stuGroupInfo = GroupInfoOf(faceRecognitionGroup);
 						stuInfo.stuGroupInfo.szGroupId = faceRecognitionGroup.SzId;
-						stuInfo.stuGroupInfo.szGroupName = faceRecognitionGroup.Name;
-						stuInfo.stuGroupInfo.szGroupRemarks = faceRecognitionGroup.Remarks;
-						stuInfo.stuGroupInfo.nGroupSize = faceRecognitionGroup.GroupSize;
-						stuInfo.stuGroupInfo.nRetChnCount = faceRecognitionGroup.ChannelIdToSimilarityList.Count;
-
-						Array.Copy(faceRecognitionGroup.ChannelIdToSimilarityList.Values.ToArray(), stuInfo.stuGroupInfo.nSimilarity, faceRecognitionGroup.ChannelIdToSimilarityList.Values.ToArray().Length);
-						Array.Copy(faceRecognitionGroup.ChannelIdToSimilarityList.Keys.ToArray(), stuInfo.stuGroupInfo.nChannel, faceRecognitionGroup.ChannelIdToSimilarityList.Keys.ToArray().Length);
-						Array.Copy(faceRecognitionGroup.FeatureState, stuInfo.stuGroupInfo.nFeatureState, faceRecognitionGroup.FeatureState.Length);
 						Marshal.StructureToPtr(stuInfo, stuIn.pOPerateInfo, true);
 
 					}

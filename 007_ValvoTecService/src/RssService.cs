@@ -137,14 +137,7 @@ namespace ValvoTec.Service
                                 if (rssItem.ImageSrc == null)
                                 {
                                     var imageUrl = node.GetAttributeValue("src", "");
-                                    using (WebResponse wr = WebRequest.CreateDefault(new Uri(imageUrl)).GetResponse())
-                                    using (Stream stream = wr.GetResponseStream())
-                                    {
-                                        var buffer = new MemoryStream();
-                                        stream.CopyTo(buffer);
-                                        buffer.Position = 0;
-                                        rssItem.ImageSrc = Image.FromStream(buffer);
-                                    }
+                                    rssItem.ImageSrc = DownloadImage(imageUrl);
                                 }
 
                                
@@ -234,15 +227,8 @@ namespace ValvoTec.Service
                     {
                         try
                         {
-                            using (WebResponse wr = WebRequest.CreateDefault(new Uri(url)).GetResponse())
-                            using (Stream stream = wr.GetResponseStream())
-                            {
-                                var buffer = new MemoryStream();
-                                stream.CopyTo(buffer);
-                                buffer.Position = 0;
-                                rssItem.ImageSrc = Image.FromStream(buffer);
-                                imageCache[url] = rssItem.ImageSrc;
-                            }
+                            rssItem.ImageSrc = DownloadImage(url);
+                            imageCache[url] = rssItem.ImageSrc;
                                 
                         }
                         catch(Exception e)
@@ -255,6 +241,22 @@ namespace ValvoTec.Service
             }
 
             return rssItem;
+        }
+
+        /// <summary>
+        /// Downloads a picture from a copy of the response: an image reads its stream again after
+        /// FromStream, when the response is already closed.
+        /// </summary>
+        private static Image DownloadImage(string url)
+        {
+            using (WebResponse wr = WebRequest.CreateDefault(new Uri(url)).GetResponse())
+            using (Stream stream = wr.GetResponseStream())
+            {
+                var buffer = new MemoryStream();
+                stream.CopyTo(buffer);
+                buffer.Position = 0;
+                return Image.FromStream(buffer);
+            }
         }
 
         private string CropWholeWords(string value, int length, HashSet<char> nonWordCharacters = null)

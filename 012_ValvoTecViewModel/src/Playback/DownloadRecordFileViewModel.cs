@@ -120,14 +120,7 @@ namespace ValvoTec.ViewModel.Playback
                         {
                             // Clearing before refilling replaces any earlier results instead of
                             // appending a second copy.
-                            this._externalRecordFiles.Clear();
-                            if (!t.IsFaulted && !t.IsCanceled)
-                            {
-                                foreach (RecordFile rf in t.Result)
-                                {
-                                    this._externalRecordFiles.Add(new TimelineDataType() { StartTime = rf.StartDate, EndTime = rf.EndDate, Name = rf.ChannelName, RecordFileType = rf.RecordFileType, Video = rf.Video });
-                                }
-                            }
+                            Refill(this._externalRecordFiles, t);
 
                             // In smart search the external side counts as having items even when
                             // the returned list is empty.
@@ -140,14 +133,7 @@ namespace ValvoTec.ViewModel.Playback
                     {
                         this._viewManager.Invoke(() =>
                         {
-                            this._localRecordFiles.Clear();
-                            if (!t.IsFaulted && !t.IsCanceled)
-                            {
-                                foreach (RecordFile rf in t.Result)
-                                {
-                                    this._localRecordFiles.Add(new TimelineDataType() { StartTime = rf.StartDate, EndTime = rf.EndDate, Name = rf.ChannelName, RecordFileType = rf.RecordFileType, Video = rf.Video });
-                                }
-                            }
+                            Refill(this._localRecordFiles, t);
 
                             // Unlike the external list, the local list is not forced to report
                             // items during smart search and leaves IsLoading alone.
@@ -213,14 +199,7 @@ namespace ValvoTec.ViewModel.Playback
                     {
                         this._viewManager.Invoke(() =>
                         {
-                            this._externalRecordFiles.Clear();
-                            if (!t.IsFaulted && !t.IsCanceled)
-                            {
-                                foreach (RecordFile rf in t.Result)
-                                {
-                                    this._externalRecordFiles.Add(new TimelineDataType() { StartTime = rf.StartDate, EndTime = rf.EndDate, Name = rf.ChannelName, RecordFileType = rf.RecordFileType, Video = rf.Video });
-                                }
-                            }
+                            Refill(this._externalRecordFiles, t);
 
                             // Smart search keeps the external side flagged as non-empty so the
                             // dialog still offers that source with no results.
@@ -233,14 +212,7 @@ namespace ValvoTec.ViewModel.Playback
                     {
                         this._viewManager.Invoke(() =>
                         {
-                            this._localRecordFiles.Clear();
-                            if (!t.IsFaulted && !t.IsCanceled)
-                            {
-                                foreach (RecordFile rf in t.Result)
-                                {
-                                    this._localRecordFiles.Add(new TimelineDataType() { StartTime = rf.StartDate, EndTime = rf.EndDate, Name = rf.ChannelName, RecordFileType = rf.RecordFileType, Video = rf.Video });
-                                }
-                            }
+                            Refill(this._localRecordFiles, t);
 
                             HasLocalItems = this._localRecordFiles.Count != 0;
                         });
@@ -478,6 +450,22 @@ namespace ValvoTec.ViewModel.Playback
         /// <summary>
         /// Method sets new time offset based on the dates
         /// </summary>
+        /// <summary>
+        /// Replaces the list's items with the search's record files; a faulted or cancelled search
+        /// leaves the list empty.
+        /// </summary>
+        private static void Refill(ObservableCollection<ITimelineDataItem> recordFiles, System.Threading.Tasks.Task<List<RecordFile>> search)
+        {
+            recordFiles.Clear();
+            if (!search.IsFaulted && !search.IsCanceled)
+            {
+                foreach (RecordFile rf in search.Result)
+                {
+                    recordFiles.Add(new TimelineDataType() { StartTime = rf.StartDate, EndTime = rf.EndDate, Name = rf.ChannelName, RecordFileType = rf.RecordFileType, Video = rf.Video });
+                }
+            }
+        }
+
         private void CalculateOffsetFromStartTimeAndEndTime()
         {
             // The guard keeps the offset from going negative; when the times are out of order the

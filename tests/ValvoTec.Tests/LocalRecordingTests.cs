@@ -137,19 +137,30 @@ namespace ValvoTec.Tests
             service.Verify(s => s.RemoveDeletedLocalRecordings());
         }
 
-        [Fact]
-        public void DriveScanner_FreesSpaceAndMovesTheRecordingsOfADriveUnderItsThreshold()
+        /// <summary>A drive with 100 MiB of its 10 GiB free, under the scanner's threshold.</summary>
+        private static LocalRecordingDrive NearlyFullDrive() => new LocalRecordingDrive { Id = 1, TotalSize = 10L << 30, UsedSize = (10L << 30) - (100L << 20), AvailableSize = 100L << 20 };
+
+        /// <summary>
+        /// The drive scanner of a service that records a channel on drive 1 and overwrites when a drive is full;
+        /// the recording's restart sets restarted.
+        /// </summary>
+        private static DriveScanner ScannerOfARecordingOnDrive1(Mock<ILocalRecordingService> service, TaskCompletionSource<bool> restarted)
         {
-            var drive = new LocalRecordingDrive { Id = 1, TotalSize = 10L << 30, UsedSize = (10L << 30) - (100L << 20), AvailableSize = 100L << 20 };
-            var service = new Mock<ILocalRecordingService>();
-            service.Setup(s => s.UpdateLocalRecordingDrives()).ReturnsAsync(new List<LocalRecordingDrive> { drive });
             service.Setup(s => s.FreeLocalRecordingSpace()).Returns(Task.CompletedTask);
             var settings = new Mock<ISystemSettingsService>();
             settings.Setup(s => s.GetCurrentSettings()).Returns(new SystemSettings { SelectedFullDiskOption = FullDriveOptions.Overwrite });
             var windowsService = new WindowsService(service.Object, null, null, null);
-            var restarted = new TaskCompletionSource<bool>();
             windowsService.TimerDictionary["trigger"] = new LocalRecordingInfo { ChannelId = 7, DriveId = 1, RestartAction = () => { restarted.TrySetResult(true); return Task.CompletedTask; } };
-            var scanner = new DriveScanner(null, service.Object, settings.Object) { windowService = windowsService };
+            return new DriveScanner(null, service.Object, settings.Object) { windowService = windowsService };
+        }
+
+        [Fact]
+        public void DriveScanner_FreesSpaceAndMovesTheRecordingsOfADriveUnderItsThreshold()
+        {
+            var service = new Mock<ILocalRecordingService>();
+            service.Setup(s => s.UpdateLocalRecordingDrives()).ReturnsAsync(new List<LocalRecordingDrive> { NearlyFullDrive() });
+            var restarted = new TaskCompletionSource<bool>();
+            var scanner = ScannerOfARecordingOnDrive1(service, restarted);
 
             scanner.Start();
 
@@ -161,18 +172,12 @@ namespace ValvoTec.Tests
         [Fact]
         public void DriveScanner_ACheckThatFails_IsLoggedAndTheNextCheckRuns()
         {
-            var drive = new LocalRecordingDrive { Id = 1, TotalSize = 10L << 30, UsedSize = (10L << 30) - (100L << 20), AvailableSize = 100L << 20 };
             var service = new Mock<ILocalRecordingService>();
             service.SetupSequence(s => s.UpdateLocalRecordingDrives())
                 .Returns(Task.FromException<List<LocalRecordingDrive>>(new IOException("drive gone")))
-                .ReturnsAsync(new List<LocalRecordingDrive> { drive });
-            service.Setup(s => s.FreeLocalRecordingSpace()).Returns(Task.CompletedTask);
-            var settings = new Mock<ISystemSettingsService>();
-            settings.Setup(s => s.GetCurrentSettings()).Returns(new SystemSettings { SelectedFullDiskOption = FullDriveOptions.Overwrite });
-            var windowsService = new WindowsService(service.Object, null, null, null);
+                .ReturnsAsync(new List<LocalRecordingDrive> { NearlyFullDrive() });
             var restarted = new TaskCompletionSource<bool>();
-            windowsService.TimerDictionary["trigger"] = new LocalRecordingInfo { ChannelId = 7, DriveId = 1, RestartAction = () => { restarted.TrySetResult(true); return Task.CompletedTask; } };
-            var scanner = new DriveScanner(null, service.Object, settings.Object) { windowService = windowsService };
+            var scanner = ScannerOfARecordingOnDrive1(service, restarted);
 
             scanner.Start();
 

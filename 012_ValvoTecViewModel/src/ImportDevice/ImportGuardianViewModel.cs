@@ -135,10 +135,8 @@ namespace ValvoTec.ViewModel.ImportDevice
                 return true;
             }
 
-            // Counts as divergent only when both password and user name differ; a changed password
-            // with the same user name returns false. x.UserName must be non-null whenever
-            // x.Password is set, or this throws.
-            if (!string.IsNullOrEmpty(x.Password) && !x.Password.Equals(y.Password) && !x.UserName.Equals(y.UserName))
+            // A set password counts as divergent when either the password or the user name differs.
+            if (!string.IsNullOrEmpty(x.Password) && (!x.Password.Equals(y.Password) || !string.Equals(x.UserName, y.UserName)))
             {
                 return true;
             }
@@ -169,9 +167,9 @@ namespace ValvoTec.ViewModel.ImportDevice
         }
         public void Import()
         {
-            // RemoveAll runs on the copy made by ToList, so ListDeviceDto itself keeps its "Same"
-            // entries. Conflict must be non-null on every item or Equals throws.
-            ListDeviceDto.ToList().RemoveAll(x => x.Conflict.Equals("Same"));
+            // ListDeviceDto itself loses its "Same" entries. Conflict must be non-null on every item
+            // or Equals throws.
+            ListDeviceDto = new ObservableCollection<DeviceDto>(ListDeviceDto.Where(x => !x.Conflict.Equals("Same")));
             // Keeps only the devices whose AddressPortOrSerialNumber matches the Address of a
             // selected row. With nothing selected the result is an empty list, not null.
             var DevicesToGuardian = _devicesToGuardian.Where(x => ListDeviceDto.Where(v => v.IsSelectedItem).Select(c => c.Address).Contains(x.AddressPortOrSerialNumber)).ToList();
@@ -199,8 +197,8 @@ namespace ValvoTec.ViewModel.ImportDevice
                     return;
                 }
 
-                // The task is not awaited. IsFaulted is checked once, at this moment, so a task
-                // that fails later is not reported here.
+                // The task is waited for, so a failure is reported here.
+                returnCall.ContinueWith(t => { }).Wait();
                 if (returnCall.IsFaulted)
                 {
                     // Only an ExportException carries a message meant for the user; any other

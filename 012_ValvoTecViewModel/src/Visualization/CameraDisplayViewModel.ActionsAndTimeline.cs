@@ -350,10 +350,8 @@ namespace ValvoTec.ViewModel.Visualization
                             }
                             else
                             {
-                                // Drawing starts from the timeline start date here, even when
-                                // keepCurrentTime was requested.
                                 CurrentTimelineItem = TimeLineDataItems.FirstOrDefault();
-                                PlayTimelineFrom(TimelineStartDate,
+                                PlayTimelineFrom(keepCurrentTime ? CurrentTime : TimelineStartDate,
                                     isChangeDate: true);
                             }
                         });

@@ -330,13 +330,14 @@ namespace ValvoTec.View.Controls
         }
 
         /// <summary>
-        /// Builds the time on MinTime's date, or on MaxTime's date if that falls before MinTime,
+        /// Builds the time on SelectedTime's date when MinTime is left at its default, else on
+        /// MinTime's date, or on MaxTime's date if that falls before MinTime,
         /// which allows a range across midnight. Example: Min 22:00 on day D, Max 02:00 on D+1,
         /// fields 01:00 gives D+1 01:00. The fields are then rewritten from the clamped result.
         /// </summary>
         private void ValidateAndSetTime()
         {
-            DateTime validTime = MinTime.Date + new TimeSpan(SelectedHour, SelectedMinute, SelectedSecond);
+            DateTime validTime = (MinTime == DateTime.MinValue ? SelectedTime.Date : MinTime.Date) + new TimeSpan(SelectedHour, SelectedMinute, SelectedSecond);
             if (validTime < MinTime)
             {
                 validTime = MaxTime.Date + new TimeSpan(SelectedHour, SelectedMinute, SelectedSecond);

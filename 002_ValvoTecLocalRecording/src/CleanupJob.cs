@@ -13,13 +13,12 @@ namespace ValvoTec.LocalRecording
             _localRecordingService = localRecordingService;
         }
 
-        public Task Execute(IJobExecutionContext context)
+        public async Task Execute(IJobExecutionContext context)
         {
-            _localRecordingService.UpdateLocalRecordingDrives();
+            await _localRecordingService.UpdateLocalRecordingDrives();
             _localRecordingService.CleanupDrives();
-            _localRecordingService.DeleteDriveVideos(true);
+            await _localRecordingService.DeleteDriveVideos(true);
             _localRecordingService.RemoveDeletedLocalRecordings();
-            return Task.CompletedTask;
 
         }
     }

@@ -1,10 +1,11 @@
+using System;
 using System.Runtime.InteropServices;
 namespace ValvoTec.MelnevelSDK.Structs
 {
     public struct PACKET_INFO_EX
     {
         public int nPacketType;
-        public string pPacketBuffer;
+        public IntPtr pPacketBuffer;
         public uint dwPacketSize;
         public uint nEncodeType;
         public int nYear;

@@ -94,10 +94,10 @@ namespace ValvoTec.MelnonexSDK
                         obj = AddDeepMissingParams(table[0][0], obj);
                     }
                     
-                    // Only element 0 is replaced. For the nested shape the whole inner array
-                    // becomes one object, and any further elements are sent back as read. If the
-                    // table is empty, it is sent back empty.
-                    table[0].Replace(obj);
+                    // Only the first profile is replaced: element 0, or element 0 of the inner
+                    // array for the nested shape. Any further elements are sent back as read. If
+                    // the table is empty, it is sent back empty.
+                    (table.First().Type != JTokenType.Array ? table[0] : table[0][0]).Replace(obj);
                 }
 
                 return ConfigManagerSetConfig(channel, "VideoColor", table);

@@ -99,14 +99,14 @@ namespace ValvoTec.MelnonexSDK
                     });
             }
 
-            // When profile ranks are reported, any H265 entry added from the mask is removed. One
-            // entry per reported rank is then appended, so the same type can appear more than
-            // once.
+            // When profile ranks are reported, the generic H264 entry added from the mask is
+            // removed. One entry per reported rank is then appended, so the same type can appear
+            // more than once.
             if (stream.nH264ProfileRankNum > 0)
             {
-                if (encoderProperties.SupportedVideoCompressionType.Contains(VideoCompressionType.H_265))
+                if (encoderProperties.SupportedVideoCompressionType.Contains(VideoCompressionType.H_264))
                 {
-                    encoderProperties.SupportedVideoCompressionType.Remove(VideoCompressionType.H_265);
+                    encoderProperties.SupportedVideoCompressionType.Remove(VideoCompressionType.H_264);
                 }
 
                 stream.bH264ProfileRank.Where(rank => rank <= maxH264).ForEach(rank =>

@@ -196,6 +196,7 @@ namespace ValvoTec.MelnonexSDK
             var encodeCapsIn = Marshal.AllocHGlobal(inSize);
             var encodeCapsOut = Marshal.AllocHGlobal(outSize);
             var encodeCapsJson = Marshal.AllocHGlobal(jSize);
+            var jConfig = IntPtr.Zero;
             compositeOut = NewEncodeCaps();
             try
             {
@@ -211,7 +212,7 @@ namespace ValvoTec.MelnonexSDK
 
                 if (deviceSDKIdMap.TryGetValue(device.Id, out var deviceSDKId))
                 {
-                    var jConfig = Marshal.AllocHGlobal(bufferSize);
+                    jConfig = Marshal.AllocHGlobal(bufferSize);
 
                     var succeed = NetSDKClass.CLIENT_GetNewDevConfig(
                         deviceSDKId,
@@ -236,6 +237,7 @@ namespace ValvoTec.MelnonexSDK
                             (uint)jSize,
                             pBuffer);
 
+                        Marshal.FreeHGlobal(pBuffer);
                         Marshal.FreeHGlobal(jConfig);
 
                         // A fresh buffer receives the repacked JSON. The previous one was freed
@@ -290,6 +292,8 @@ namespace ValvoTec.MelnonexSDK
             {
                 Marshal.FreeHGlobal(encodeCapsIn);
                 Marshal.FreeHGlobal(encodeCapsOut);
+                Marshal.FreeHGlobal(encodeCapsJson);
+                Marshal.FreeHGlobal(jConfig);
             }
 
             return success;

@@ -460,9 +460,9 @@ namespace ValvoTec.MelnonexSDK
                 if (deviceSDKIdMap.TryGetValue(device.Id, out var deviceSDKId))
                 {
                     var matrixGetIn = NewMatrixIn();
-                    var matrixOutGet = NewMatrixOut(numCameras);
-                    // This call overwrites matrixOutGet, including its pstuCameras pointer, with
-                    // what the device returned.
+                    DH_OUT_MATRIX_GET_CAMERAS matrixOutGet;
+                    // This call sets matrixOutGet, including its pstuCameras pointer, to what the
+                    // device returned.
                     var matrix = MatrixGetCameras(device, out matrixOutGet);
                     matrixOutGet = FillMatrixOut(listCameras, matrixOutGet, matrix, numCameras);
                     

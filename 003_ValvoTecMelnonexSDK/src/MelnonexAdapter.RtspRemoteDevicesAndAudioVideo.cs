@@ -281,9 +281,8 @@ namespace ValvoTec.MelnonexSDK
                     if (IsValidResultAndTable(resultJObject))
                     {
                         result.IsValid = true;
-                        // The matrix output is sized by the number of channels known for this
-                        // device.
-                        DH_OUT_MATRIX_GET_CAMERAS cameraOut = NewMatrixOut(device.Channels.Count);
+                        // MatrixGetCameras allocates and sizes the matrix output itself.
+                        DH_OUT_MATRIX_GET_CAMERAS cameraOut;
 
                         List<DH_MATRIX_CAMERA_INFO> cameras = MatrixGetCameras(device, out cameraOut);
                         // The table and the camera list from the matrix query are combined into

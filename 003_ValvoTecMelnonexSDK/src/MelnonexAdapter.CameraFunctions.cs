@@ -278,7 +278,7 @@ namespace ValvoTec.MelnonexSDK
             // replaces it.
             fSnapRevCallBack cbSnapRevCallBack = (lLoginID, pBuf, RevLen, EncodeType, CmdSerial, dwUser) =>
             {
-                SnapRevCallback(pBuf, callBack);
+                SnapRevCallback(pBuf, RevLen, callBack);
             };
 
 

@@ -668,18 +668,16 @@ namespace ValvoTec.MelnonexSDK
 
             return Encoding.ASCII.GetChars(Encoding.ASCII.GetBytes(value.PadRight(maxLength, pad)));
         }
-        private void SnapRevCallback(IntPtr pBuf, Action<Bitmap> callBack)
+        private void SnapRevCallback(IntPtr pBuf, uint revLen, Action<Bitmap> callBack)
         {
-            // 0x00020000 = 131072 bytes are always copied from pBuf, whatever the real snapshot
-            // size is. The source buffer must be at least that large.
-            int nBufferLen = 0x00020000;
+            // Exactly the revLen bytes the SDK reports for this snapshot are copied from pBuf.
+            int nBufferLen = (int)revLen;
             var bufferByteArray = new byte[nBufferLen];
             Marshal.Copy(pBuf, bufferByteArray, 0, nBufferLen);
 
             var converter = new ImageConverter();
 
-            // ImageConverter decodes the bytes as an encoded image such as JPEG. Trailing bytes
-            // past the image data are part of the copied array.
+            // ImageConverter decodes the bytes as an encoded image such as JPEG.
             var tempImg = (Bitmap)converter.ConvertFrom(bufferByteArray);
 
             callBack.Invoke(tempImg);

@@ -754,10 +754,9 @@ namespace ValvoTec.MelnonexSDK
                 }
                 var value = field.GetValue(item);
 
-                // Value-type fields, including primitives and enums, take this branch and are
-                // dumped by recursion. The primitive branch further down is reached only by
-                // reference-type fields such as strings.
-                if (field.FieldType.IsValueType && !field.FieldType.IsClass)
+                // Struct fields take this branch and are dumped by recursion. Primitives,
+                // pointers and enums go to the branches further down.
+                if (field.FieldType.IsValueType && !field.FieldType.IsPrimitive && !field.FieldType.IsEnum)
                 {
                     // Struct
                     finalString += $"{field.Name}: {{{separator}{StructToStringMarshal(value, indentLevel + 1)}}}{separator}";

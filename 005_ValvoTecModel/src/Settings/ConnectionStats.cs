@@ -113,8 +113,8 @@ namespace ValvoTec.Model.Settings
         public bool HasNewData => ConnectionCountRelay > 0 || ConnectionCountP2P > 0 || ConnectionCountIP > 0;
 
         /// <summary>
-        /// The IPv6 and DDNS lost counters are serialized but are not copied by the copy
-        /// constructor or compared in Equals.
+        /// The IPv6 and DDNS lost counters are serialized and copied by the copy constructor, but
+        /// are not compared in Equals.
         /// </summary>
         [JsonProperty(PropertyName = "num_conn_lost_ipv6_interrupted")]
         public int NumberConnectionLostIPV6Interrupted { get; set; }
@@ -226,9 +226,9 @@ namespace ValvoTec.Model.Settings
 
         }
         /// <summary>
-        /// Copies the reported counters and status strings. The IPv4, IPv6 and DDNS fields and
-        /// CallazoAccountStatus are not copied and keep their defaults of zero or null. Original
-        /// must not be null, because it is dereferenced without a check.
+        /// Copies the reported counters and status strings. The IPv4 fields and the IPv6 and DDNS
+        /// connection counts, which are not serialized, are not copied and keep their defaults of
+        /// zero. Original must not be null, because it is dereferenced without a check.
         /// </summary>
         public ConnectionStats(ConnectionStats Original)
         {
@@ -247,6 +247,15 @@ namespace ValvoTec.Model.Settings
             this.NumberConnectionLostIPAuthFailed = Original.NumberConnectionLostIPAuthFailed;
             this.NumberConnectionLostIPOffline = Original.NumberConnectionLostIPOffline;
 
+            this.ConnectionCountIPV6Active = Original.ConnectionCountIPV6Active;
+            this.ConnectionCountDDNSActive = Original.ConnectionCountDDNSActive;
+            this.NumberConnectionLostIPV6Interrupted = Original.NumberConnectionLostIPV6Interrupted;
+            this.NumberConnectionLostIPV6AuthFailed = Original.NumberConnectionLostIPV6AuthFailed;
+            this.NumberConnectionLostIPV6Offline = Original.NumberConnectionLostIPV6Offline;
+            this.NumberConnectionLostDDNSInterrupted = Original.NumberConnectionLostDDNSInterrupted;
+            this.NumberConnectionLostDDNSAuthFailed = Original.NumberConnectionLostDDNSAuthFailed;
+            this.NumberConnectionLostDDNSOffline = Original.NumberConnectionLostDDNSOffline;
+
             this.ConnectionCountRegister = Original.ConnectionCountRegister;
             this.ConnectionCountRegisterActive = Original.ConnectionCountRegisterActive;
             this.NumberConnectionLostRegisterFailed = Original.NumberConnectionLostRegisterFailed;
@@ -261,6 +270,7 @@ namespace ValvoTec.Model.Settings
             this.RegisterServerStatus = Original.RegisterServerStatus;
             this.InvalidTokenPeriod = Original.InvalidTokenPeriod;
             this.InControlStatus = Original.InControlStatus;
+            this.CallazoAccountStatus = Original.CallazoAccountStatus;
         }
 
         /// <summary>

@@ -275,8 +275,8 @@ namespace ValvoTec.Model.Settings
 
         /// <summary>
         /// Zeroes the counters at the start of a new reporting period. The status strings become
-        /// empty rather than null. CallazoAccountStatus and the IPv4, IPv6 and active DDNS
-        /// counters are left unchanged.
+        /// empty rather than null. CallazoAccountStatus, the IPv4 counters and the IPv6 and DDNS
+        /// connection counts, which are not serialized, are left unchanged.
         /// </summary>
         public void ResetIndicators()
         {
@@ -309,6 +309,12 @@ namespace ValvoTec.Model.Settings
             this.NumberConnectionLostDDNSInterrupted = 0;
             this.NumberConnectionLostDDNSAuthFailed = 0;
             this.NumberConnectionLostDDNSOffline = 0;
+
+            this.ConnectionCountIPV6Active = 0;
+            this.ConnectionCountDDNSActive = 0;
+            this.NumberConnectionLostIPV6Interrupted = 0;
+            this.NumberConnectionLostIPV6AuthFailed = 0;
+            this.NumberConnectionLostIPV6Offline = 0;
 
             this.InvalidTokenPeriod = 0;
             this.RegisterServerStatus = string.Empty;

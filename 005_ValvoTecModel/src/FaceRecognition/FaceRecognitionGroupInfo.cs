@@ -135,23 +135,13 @@ namespace ValvoTec.Model.FaceRecognition
         }
 
         /// <summary>
-        /// The hash combines every field. The dictionary, array and list contribute by reference
-        /// identity, not by content, so it can change whenever any of these members is reassigned.
+        /// The hash is taken from SzId alone, as Equals compares SzId alone, so groups that are
+        /// equal hash alike.
         /// </summary>
         public override int GetHashCode()
         {
             var hashCode = -1525411330;
             hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(_szid);
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(_name);
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(_remarks);
-            hashCode = hashCode * -1521134295 + Id.GetHashCode();
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(SzId);
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(Name);
-            hashCode = hashCode * -1521134295 + EqualityComparer<string>.Default.GetHashCode(Remarks);
-            hashCode = hashCode * -1521134295 + GroupSize.GetHashCode();
-            hashCode = hashCode * -1521134295 + EqualityComparer<Dictionary<int, int>>.Default.GetHashCode(ChannelIdToSimilarityList);
-            hashCode = hashCode * -1521134295 + EqualityComparer<uint[]>.Default.GetHashCode(FeatureState);
-            hashCode = hashCode * -1521134295 + EqualityComparer<List<Channel>>.Default.GetHashCode(Channels);
             return hashCode;
         }
     }

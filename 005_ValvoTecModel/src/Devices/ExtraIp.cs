@@ -37,10 +37,9 @@ namespace ValvoTec.Model.Devices
 
 
         /// <summary>
-        /// Column 2 of the unique index UniqueDeviceChannel, which Entity Framework builds from
-        /// every Index attribute with that name. No change notice is raised here.
+        /// A device has any number of extra addresses, so the foreign key keeps Entity Framework's
+        /// plain index IX_DeviceId. No change notice is raised here.
         /// </summary>
-        [Index("UniqueDeviceChannel", 2, IsUnique = true)]
         public long DeviceId { get; set; }
         public string Ip
         {

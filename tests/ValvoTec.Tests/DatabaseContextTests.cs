@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.Entity;
 using System.Data.Entity.Core.Metadata.Edm;
@@ -67,6 +68,7 @@ namespace ValvoTec.Tests
                 var device = new Device { Name = "Entrance", Address = "10.0.0.2", Password = "s3cret", DeviceGroup = context.DefaultGroup };
                 device.Channels.Add(new Channel { Number = 1, Name = "Gate" });
                 device.Channels.Add(new Channel { Number = 2, Name = "Hall" });
+                device.ExtraIp = new List<ExtraIp> { new ExtraIp { Ip = "10.0.0.3" }, new ExtraIp { Ip = "10.0.0.4" } };
                 context.Device.Add(device);
                 context.SaveChanges();
                 id = device.Id;
@@ -74,11 +76,12 @@ namespace ValvoTec.Tests
 
             using (var context = new DatabaseContext())
             {
-                var device = context.Device.Include(d => d.Channels).Include(d => d.DeviceGroup).Single(d => d.Id == id);
+                var device = context.Device.Include(d => d.Channels).Include(d => d.DeviceGroup).Include(d => d.ExtraIp).Single(d => d.Id == id);
                 Assert.Equal("DefaultGroup", device.DeviceGroup.Name);
                 Assert.Equal(37777, device.Port);
                 Assert.Equal("s3cret", device.Password);
                 Assert.Equal(new[] { "Gate", "Hall" }, device.Channels.OrderBy(c => c.Number).Select(c => c.Name));
+                Assert.Equal(new[] { "10.0.0.3", "10.0.0.4" }, device.ExtraIp.Select(e => e.Ip).OrderBy(ip => ip));
             }
         }
 

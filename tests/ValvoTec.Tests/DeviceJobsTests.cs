@@ -100,13 +100,13 @@ namespace ValvoTec.Tests
             SimDevice.sim_logout(handle);
         }
 
-        private static Newtonsoft.Json.Linq.JObject Held(string key, int channel)
+        private static Newtonsoft.Json.Linq.JToken Held(string key, int channel)
         {
             var handle = SimDevice.sim_login("127.0.0.1", 37777, "admin", "admin123", 0, 0, out _);
             var buffer = new byte[32 * 1024];
             var length = sim_config_get(handle, key, channel, buffer, buffer.Length);
             SimDevice.sim_logout(handle);
-            return Newtonsoft.Json.Linq.JObject.Parse(Encoding.ASCII.GetString(buffer, 0, Math.Max(length, 0)));
+            return Newtonsoft.Json.Linq.JToken.Parse(Encoding.ASCII.GetString(buffer, 0, Math.Max(length, 0)));
         }
 
         private static string Handler(string more = "") => "\"EventHandler\":{" + more + "\"RecordEnable\":false,\"RecordLatch\":10,\"AlarmOutEnable\":false,\"AlarmOutLatch\":10,"
@@ -140,6 +140,21 @@ namespace ValvoTec.Tests
             Assert.Equal(5, (int)held["Level"]);
             Assert.Equal(new[] { ivs.CameraMaskingRecordingChannelCheckItemList[1].Content }, held["EventHandler"]["RecordChannels"].Select(c => (int)c));
             _viewManager.Verify(v => v.ShowMessageModal("Success", "Settings_Saved_Successfully", null, It.IsAny<Action<bool>>(), false, null, null));
+        }
+
+        [Fact]
+        public void Image_AColourChangeOnATableOfProfiles_KeepsTheOtherProfiles()
+        {
+            var channel = Connected().Channels.OrderBy(c => c.Number).First();
+            Seed("VideoColor", channel.Number, "[[{\"Brightness\":50,\"Contrast\":50,\"Hue\":50,\"Saturation\":50},{\"Brightness\":40,\"Contrast\":40,\"Hue\":40,\"Saturation\":40}]]");
+            var image = _container.Resolve<ImageSettingViewModel>();
+            image.Channel = channel;
+            image.FirstLoad();
+            image.Brightness = 61;
+            image.ApplyCommand.Execute(null);
+
+            var profiles = Held("VideoColor", channel.Number)[0];
+            Assert.Equal(new[] { 61, 40 }, profiles.Select(p => (int)p["Brightness"]));
         }
 
         [Fact]

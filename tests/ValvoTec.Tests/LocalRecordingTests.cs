@@ -128,8 +128,14 @@ namespace ValvoTec.Tests
         public void CleanupJob_CleansTheDrivesThroughTheService()
         {
             var service = new Mock<ILocalRecordingService>();
+            var measured = new TaskCompletionSource<List<LocalRecordingDrive>>();
+            service.Setup(s => s.UpdateLocalRecordingDrives()).Returns(measured.Task);
 
-            new CleanupJob(service.Object).Execute(null).Wait();
+            var job = new CleanupJob(service.Object).Execute(null);
+            // the drives are cleaned on their new sizes only
+            service.Verify(s => s.CleanupDrives(), Times.Never());
+            measured.SetResult(new List<LocalRecordingDrive>());
+            job.Wait();
 
             service.Verify(s => s.UpdateLocalRecordingDrives());
             service.Verify(s => s.CleanupDrives());

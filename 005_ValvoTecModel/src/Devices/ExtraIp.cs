@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
+using System.Xml.Serialization;
 
 namespace ValvoTec.Model.Devices
 {
@@ -51,6 +52,10 @@ namespace ValvoTec.Model.Devices
             }
         }
 
+        /// <summary>
+        /// Left out of an exported device, which holds its extra addresses itself.
+        /// </summary>
+        [XmlIgnore]
         public Device Device
         {
             get { return _device; }

@@ -24,6 +24,7 @@ namespace ValvoTec.Tests
                 var group = context.DefaultGroup ?? context.DeviceGroup.Add(new DeviceGroup { Name = "DefaultGroup" });
                 var device = new Device { Name = name, Address = "10.0.0.9", SerialNumber = name, DeviceGroup = group, Password = "dev-pass" };
                 device.Channels.Add(new Channel { Number = 1, Name = "gate" });
+                device.ExtraIp.Add(new ExtraIp { Ip = "10.0.0.10" });
                 context.Device.Add(device);
                 context.LPRChannel.Add(new LPRChannel { Channel = device.Channels[0], DateEnabled = DateTime.Today, LastProcessedFileDateTime = DateTime.Today, LastProcessedLPREventTime = DateTime.Today });
                 var alarm = new Alarm { Name = name, Type = AlarmType.VideoMotion };
@@ -48,6 +49,7 @@ namespace ValvoTec.Tests
             var imported = service.GetDevices().Single(d => d.Name == name);
             Assert.Equal("dev-pass", imported.Password);
             Assert.Equal("gate", imported.Channels.Single().Name);
+            Assert.Equal("10.0.0.10", imported.ExtraIp.Single().Ip);
             using (var context = TestDatabase.NewContext())
                 Assert.NotNull(context.LPRChannel.Find(imported.Channels.Single().Id));
             var importedAlarm = service.ExportAlarms().Single(a => a.Name == name);

@@ -169,7 +169,7 @@ namespace ValvoTec.ViewModel.ImportDevice
         {
             // ListDeviceDto itself loses its "Same" entries. Conflict must be non-null on every item
             // or Equals throws.
-            ListDeviceDto = new ObservableCollection<DeviceDto>(ListDeviceDto.Where(x => !x.Conflict.Equals("Same")));
+            ListDeviceDto.Where(x => x.Conflict.Equals("Same")).ToList().ForEach(x => ListDeviceDto.Remove(x));
             // Keeps only the devices whose AddressPortOrSerialNumber matches the Address of a
             // selected row. With nothing selected the result is an empty list, not null.
             var DevicesToGuardian = _devicesToGuardian.Where(x => ListDeviceDto.Where(v => v.IsSelectedItem).Select(c => c.Address).Contains(x.AddressPortOrSerialNumber)).ToList();

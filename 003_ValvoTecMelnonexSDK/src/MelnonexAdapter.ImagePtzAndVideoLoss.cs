@@ -83,21 +83,16 @@ namespace ValvoTec.MelnonexSDK
 
                 if (table != null && table.Count > 0)
                 {
-                    if (table.First().Type != JTokenType.Array)
-                    {
-                        // Fields the device returned but VisualEffect does not model are merged
-                        // into the new object, so the write changes only the four colour values.
-                        obj = AddDeepMissingParams(table[0], obj);
-                    }
-                    else
-                    {
-                        obj = AddDeepMissingParams(table[0][0], obj);
-                    }
-                    
-                    // Only the first profile is replaced: element 0, or element 0 of the inner
-                    // array for the nested shape. Any further elements are sent back as read. If
-                    // the table is empty, it is sent back empty.
-                    (table.First().Type != JTokenType.Array ? table[0] : table[0][0]).Replace(obj);
+                    // The first profile: element 0, or element 0 of the inner array for the nested
+                    // shape.
+                    var profile = table.First().Type != JTokenType.Array ? table[0] : table[0][0];
+                    // Fields the device returned but VisualEffect does not model are merged
+                    // into the new object, so the write changes only the four colour values.
+                    obj = AddDeepMissingParams(profile, obj);
+
+                    // Only the first profile is replaced. Any further elements are sent back as
+                    // read. If the table is empty, it is sent back empty.
+                    profile.Replace(obj);
                 }
 
                 return ConfigManagerSetConfig(channel, "VideoColor", table);

@@ -372,8 +372,8 @@ namespace ValvoTec.MelnonexSDK
                 {
                     {"PacketLength",settings.FileDuration },
                 };
-                // MediaGlobal is sent with only PacketLength and is not merged with the table read
-                // above.
+                // MediaGlobal is merged in the same way, so only PacketLength changes.
+                mediaGlobalCfgJson = AddMissingParams(mediaGlobalCfg["params"]["table"], mediaGlobalCfgJson);
                 var mediaGlobalResult = ConfigManagerSetConfig(device, "MediaGlobal", mediaGlobalCfgJson);
 
                 // The same one-element test as the read side decides whether to patch element 0 or

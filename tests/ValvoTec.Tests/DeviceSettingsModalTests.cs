@@ -108,7 +108,7 @@ namespace ValvoTec.Tests
         {
             Seed("General", "{\"MachineName\":\"sim\",\"LocalNo\":8}");
             Seed("VideoStandard", "\"PAL\"");
-            Seed("MediaGlobal", "{\"PacketLength\":60}");
+            Seed("MediaGlobal", "{\"PacketLength\":60,\"PacketType\":\"Duration\"}");
             Seed("StorageGroup", "[{\"OverWrite\":true}]");
         }
 
@@ -132,6 +132,7 @@ namespace ValvoTec.Tests
             viewModel.SaveCommand.Execute(null);
 
             Assert.Contains("\"MachineName\": \"recepcao\"", Held("General"));
+            Assert.Contains("\"PacketType\": \"Duration\"", Held("MediaGlobal"));
             VerifySaved(Times.Once());
             _viewManager.Verify(v => v.CloseModal(viewModel, true, false), Times.Once());
             Assert.Equal("recepcao", Maintenance(_device).DeviceName);
